@@ -1,0 +1,17 @@
+using BelviLix.AutoDesign.Common.Enums;
+using BelviLix.AutoDesign.Common.Interfaces.Models;
+using System;
+
+namespace BelviLix.AutoDesign.Common.Models
+{
+    /// <summary>
+    /// A single log record. The Code field is a string, so any code value can be stored in it.
+    /// </summary>
+    public class LogEntry : ILogEntry
+    {
+        public DateTime Timestamp { get; set; }
+        public ErrorLevel Level { get; set; }
+        public string Code { get; set; }
+        public string Message { get; set; }
+    }
+}

@@ -1,0 +1,44 @@
+using System;
+
+namespace BelviLix.AutoDesign.Common.Services.Configuration
+{
+    public class Transmission
+    {
+        /// <summary>
+        /// Start is stamped with the UTC time at construction.
+        /// </summary>
+        public Transmission(Guid id) 
+        {
+            Id = id;
+
+            Start = DateTime.UtcNow;
+        }
+
+        public Guid Id { get; }
+
+        public DateTime? Start { get; }
+
+        /// <summary>
+        /// No setter, so End stays null and Duration returns null for every instance.
+        /// </summary>
+        public DateTime? End { get; }
+
+        public TimeSpan? Duration
+        {
+            get
+            {
+                if (Start is null || End is null)
+                {
+                    return null;
+                }
+
+                // When Start precedes End this subtraction gives a negative span, for example
+                // 10:00 - 10:05 = -5 minutes.
+                return Start.Value < End.Value
+                    ? Start.Value - End.Value : TimeSpan.Zero;
+            }
+        }
+
+        public object? Context { get; set; }
+    }
+}

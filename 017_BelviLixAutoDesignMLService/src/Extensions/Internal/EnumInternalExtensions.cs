@@ -1,0 +1,31 @@
+using BelviLix.AutoDesign.Common.Enums;
+using BelviLix.AutoDesign.ML.Service.Enum.Internal;
+
+namespace BelviLix.AutoDesign.ML.Service.Extensions.Internal;
+
+internal static class EnumInternalExtensions
+{
+	#region Internal
+
+	/// <summary>
+	/// Same mapping as ToDefaultErrorCode, with the same throw for unlisted levels.
+	/// </summary>
+	internal static ErrorCode GetDefaultErrorCode(this ErrorLevel level)
+	{
+		switch (level)
+		{
+			case ErrorLevel.ERROR_FATAL:
+				return ErrorCode.UNSPECIFIED_FATAL_ERROR;
+			case ErrorLevel.ERROR:
+				return ErrorCode.UNSPECIFIED_ERROR;
+			case ErrorLevel.WARNING:
+				return ErrorCode.UNSPECIFIED_WARNING;
+			case ErrorLevel.INFO:
+				return ErrorCode.GENERIC_INFO;
+			default:
+				throw new ArgumentOutOfRangeException(nameof(level), level, null);
+		}
+	}
+
+	#endregion
+}

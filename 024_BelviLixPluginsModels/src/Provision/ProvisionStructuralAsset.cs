@@ -1,0 +1,17 @@
+namespace BelviLix.Plugins.Models.Provision
+{
+#pragma warning disable 1591
+	public class ProvisionStructuralAsset
+	{
+		public double DensityKgM3 { get; set; }
+
+		/// <summary>
+		/// A density of 0 is treated as unknown and left out.
+		/// </summary>
+		public bool ShouldSerializeDensityKgM3()
+		{
+			return DensityKgM3 != (double) 0;
+		}
+	}
+#pragma warning restore 1591
+}

@@ -1,0 +1,9 @@
+namespace DalneNex.API.Domain.Models
+{
+    /// <summary>
+    /// Currently carries no data.
+    /// </summary>
+    public class PropertyTypeResponse
+    {
+    }
+}

@@ -1,0 +1,13 @@
+namespace SyveRia.Enums
+{
+    /// <summary>
+    /// Where an obstacle is expected to sit within a room relative to its walls or borders.
+    /// </summary>
+    public enum ObstaclePositioningType
+    {
+        NearWall,
+        NearExternalWall,
+        Center,
+        NearApartmentBorder,
+    }
+}

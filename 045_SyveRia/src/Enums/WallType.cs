@@ -1,0 +1,9 @@
+namespace SyveRia.Enums
+{
+    public enum WallType
+    {
+        All,
+        Internal,
+        External,
+    }
+}

@@ -1,0 +1,20 @@
+using System.Collections.Generic;
+
+namespace RenroTo.Models.Variants
+{
+    /// <summary>
+    /// Shows no data groups at all; the base groups are not carried over.
+    /// </summary>
+    public class PipeSeriesAndFittingsVariant : Variant
+    {
+        public override Dictionary<Dataset, List<string>> AvailableDatasets
+        {
+            get
+            {
+                var availableDatasets = new Dictionary<Dataset, List<string>>();
+
+                return availableDatasets;
+            }
+        }        
+    }
+}

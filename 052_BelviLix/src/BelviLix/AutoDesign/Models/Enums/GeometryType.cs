@@ -1,0 +1,17 @@
+using System.Runtime.Serialization;
+
+namespace BelviLix.AutoDesign.Models.Enums
+{
+    /// <summary>
+    /// Serialized by member name; None is 0 and so is the value of an unset field.
+    /// </summary>
+    [DataContract(Name = nameof(GeometryType), Namespace = "", IsReference = false)]
+    public enum GeometryType
+    {
+        [EnumMember(Value = "None")] None,
+        [EnumMember(Value = "Extrusion")] Extrusion,
+        [EnumMember(Value = "PointCloud")] PointCloud,
+        [EnumMember(Value = "Voxel")] Voxel,
+        [EnumMember(Value = "Mesh")] Mesh,
+    }
+}

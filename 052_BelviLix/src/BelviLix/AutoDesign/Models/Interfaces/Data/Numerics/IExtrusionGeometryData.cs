@@ -1,0 +1,14 @@
+using BelviLix.AutoDesign.Models.Enums;
+
+namespace BelviLix.AutoDesign.Models.Interfaces.Data.Numerics
+{
+    /// <summary>
+    /// Outline is a 2D polygon raised by ZOffset and extended upward by Height.
+    /// </summary>
+    public interface IExtrusionGeometryData : IGeometryData
+    {
+        IPolygon2 Outline { get; }
+        double ZOffset { get; }
+        double Height { get; }
+    }
+}

@@ -1,0 +1,12 @@
+using BelviLix.AutoDesign.Models.Enums;
+
+namespace BelviLix.AutoDesign.Models.Interfaces.Data.Numerics
+{
+    public interface IGeometryData
+    {
+      /// <summary>
+      /// Repeats the type so the data can be dispatched on without its IGeometry.
+      /// </summary>
+      GeometryType Type { get; } 
+    }
+}

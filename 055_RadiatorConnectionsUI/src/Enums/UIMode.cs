@@ -1,0 +1,13 @@
+namespace RadiatorConnections.UI.Enums
+{
+    /// <summary>
+    /// Selects how much of the viewer interface is exposed.
+    /// </summary>
+    public enum UIMode
+    {
+        None,
+        PlainView,
+        ViewWithOptions,
+        DeveloperMode
+    }
+}

@@ -1,0 +1,29 @@
+using System.Collections.Generic;
+using SyveRia.Extensions;
+using SyveRia.Models.Geometry;
+using System.Linq;
+using UnderfloorHeating.BL.Interfaces;
+
+namespace UnderfloorHeating.BL.Services
+{
+    public class Grid2D3DConverter : IGrid2D3DConverter
+    {
+        public SpaceGridNode Get3DCell(Int2 cell2D, List<SpaceGridNode> gridNodes)
+        {
+            // Only X and Y are compared, so among nodes sharing a 2D position the first in the
+            // list wins; null when none match.
+            SpaceGridNode cell3D =
+                gridNodes.FirstOrDefault(node3D => Get2DCell(node3D) == cell2D);
+
+            return cell3D;
+        }
+
+        public Int2 Get2DCell(SpaceGridNode node)
+        {
+            if (node == null)
+                return null;
+            Int2 cell2D = new Int2(node.Position.X, node.Position.Y);
+            return cell2D;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using MathNet.Spatial.Euclidean;
+using UnderfloorHeating.BL.Interfaces;
+
+namespace UnderfloorHeating.BL.Services
+{
+    public partial class RoomMainDirectionCalculationService : IRoomMainDirectionCalculationService
+    {
+    }
+}
