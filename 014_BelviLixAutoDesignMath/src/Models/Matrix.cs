@@ -3,6 +3,7 @@ using BelviLix.AutoDesign.Math.Extensions;
 using BelviLix.AutoDesign.Math.Interfaces.Enumerator;
 using BelviLix.AutoDesign.Math.Interfaces.Models;
 using System.Collections;
+using System.Collections.Generic;
 
 namespace BelviLix.AutoDesign.Math.Models;
 
@@ -19,6 +20,12 @@ public class Matrix : IMatrix
         Length = RowCount * ColumnCount;
 
         Values = new double[RowCount, ColumnCount];
+    }
+
+    public Matrix(double[,] values)
+        : this(values.GetLength(0), values.GetLength(1))
+    {
+        Values = values;
     }
 
     /// <inheritdoc />

@@ -1,0 +1,29 @@
+using BelviLix.AutoDesign.Math.Factories;
+using BelviLix.AutoDesign.Math.Interfaces.Models;
+using BelviLix.AutoDesign.Math.Services;
+using Xunit;
+
+namespace Math.Tests
+{
+    public class MathTests
+    {
+        [Fact]
+        public void VectorAndMatrixArithmeticThroughTheFactory()
+        {
+            var factory = new DefaultModelFactory();
+            var vectors = new VectorMathService(factory);
+            IVector<double> sum = vectors.Sum(factory.GetDouble3(1, 2, 3), factory.GetDouble3(3, 2, 1));
+            Assert.Equal(new[] { 4.0, 4.0, 4.0 }, sum.ToArray());
+            Assert.Equal(10.0, vectors.DotProduct(factory.GetDouble2(1, 2), factory.GetDouble2(4, 3)), 9);
+            Assert.Equal(5.0, vectors.Length(factory.GetDouble2(3, 4)), 9);
+
+            var matrices = new MatrixMathService(factory);
+            IMatrix m = factory.GetMatrix(new double[,] { { 1, 2, 3 }, { 4, 5, 6 } });
+            IMatrix t = matrices.Transpose(m);
+            Assert.Equal(3, t.RowCount);
+            Assert.Equal(6.0, t[2, 1]);
+            // The enumerator walks the first index fastest.
+            Assert.Equal(new[] { 2.0, 8.0, 4.0, 10.0, 6.0, 12.0 }, matrices.Multiply(m, 2));
+        }
+    }
+}
