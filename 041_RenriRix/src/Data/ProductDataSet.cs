@@ -1,0 +1,40 @@
+using System.Collections.Generic;
+using Newtonsoft.Json;
+
+namespace RenriRix.Data
+{
+    /// <summary>A set of products selected together (a package or a batch).</summary>
+    public class ProductDataSet
+    {
+        [JsonProperty("Products")]
+        public List<ProductData> ProductDataList { get; set; } = new List<ProductData>();
+
+        [JsonProperty("PackageInfo", NullValueHandling = NullValueHandling.Ignore)]
+        public Common.ProductPackageInfo ProductPackageInfo { get; set; }
+    }
+
+    /// <summary>A feature (command) as the cloud configuration lists it.</summary>
+    public class FeatureData
+    {
+        [JsonProperty("Key")]
+        public string Key { get; set; }
+
+        [JsonProperty("ModuleKey")]
+        public string ModuleKey { get; set; }
+
+        [JsonProperty("FeatureName")]
+        public string FeatureName { get; set; }
+
+        [JsonProperty("IsEnabled")]
+        public bool IsEnabled { get; set; }
+
+        [JsonProperty("IsVisible")]
+        public bool IsVisible { get; set; }
+
+        [JsonProperty("Mode")]
+        public Enums.FeatureMode Mode { get; set; }
+
+        [JsonProperty("HelpUrl", NullValueHandling = NullValueHandling.Ignore)]
+        public string HelpUrl { get; set; }
+    }
+}

@@ -1,0 +1,16 @@
+// Stand-in for EO.WebEngine (the engine that runs EO.WebBrowser views): holds its settings only.
+namespace EO.WebEngine
+{
+    public class Engine
+    {
+        public string Name { get; }
+        public bool AllowRestart { get; set; }
+
+        public Engine(string name)
+        {
+            Name = name;
+        }
+
+        public static Engine Create(string name) => new Engine(name);
+    }
+}
