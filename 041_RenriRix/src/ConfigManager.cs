@@ -169,12 +169,12 @@ namespace RenriRix
             internal void SetFeatures(JArray value) => features = value;
 
             /// <summary>The configured features, each read as T (the caller's own feature type).</summary>
-            public List<T> GetFeatures<T>() where T : FeatureData
+            public List<T> GetFeatures<T>()
             {
                 return features.ToObject<List<T>>();
             }
 
-            public T GetFeature<T>(string key) where T : FeatureData
+            public T GetFeature<T>(string key)
             {
                 var token = features.FirstOrDefault(f => (string)f["Key"] == key);
                 return token?.ToObject<T>();

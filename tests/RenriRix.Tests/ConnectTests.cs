@@ -52,5 +52,17 @@ namespace RenriRix.Tests
             Assert.Equal("E315", ErrorHandler.SessionLogs.Last().ErrorCode);
             Assert.Contains(fixture.Server.Received, r => r.Key == "api/telemetry/metrics" && r.Value.Contains("\"errorcode\":\"E315\""));
         }
+
+        [Fact]
+        public void An_exception_is_handled_only_once()
+        {
+            var e = Factories.GALSARENExceptionFactory.CreateGALSARENException(ResourceCode.ErrorZipUnzipFailed);
+            int before = ErrorHandler.SessionLogs.Count(l => l.ErrorCode == e.ErrorCode);
+
+            ErrorHandler.HandleError(e, false, MessageViewMethod.None);
+            ErrorHandler.HandleError(e, false, MessageViewMethod.None);
+
+            Assert.Equal(before + 1, ErrorHandler.SessionLogs.Count(l => l.ErrorCode == e.ErrorCode));
+        }
     }
 }

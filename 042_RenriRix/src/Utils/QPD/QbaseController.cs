@@ -75,7 +75,7 @@ namespace RenriRix.Utils.QPD
             lock ( threadLock )
             {
                 CQbaseFile cqb = new CQbaseFile();
-                if ( cqb.openDatabase( DDQFile, qpdFile ) )
+                if ( !cqb.openDatabase( DDQFile, qpdFile ) )
                 {
                     throw new ApplicationException( "Failed to open QPD file." );
                 }
