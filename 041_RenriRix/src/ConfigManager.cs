@@ -177,7 +177,7 @@ namespace RenriRix
             public T GetFeature<T>(string key)
             {
                 var token = features.FirstOrDefault(f => (string)f["Key"] == key);
-                return token?.ToObject<T>();
+                return token == null ? default : token.ToObject<T>();
             }
 
             public FeatureData GetFeature(string key) => GetFeature<FeatureData>(key);

@@ -49,9 +49,12 @@ namespace RenriRix.Utils.QPD.Data
         public void SetValue(object value, Type type = null)
         {
             this.value = value;
-            Type = type ?? value?.GetType() ?? Type;
+            Type = type == null || type == typeof(object) || type == typeof(Array) ? value?.GetType() ?? type ?? Type : type;
             IsValueSet = true;
         }
+
+        /// <summary>Sets the value with the type it is given as (also for a null value).</summary>
+        public void SetValue<T>(T value) => SetValue(value, typeof(T));
 
         public T GetValue<T>()
         {
