@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using RenriRix.Utils.QPD;
 using Xunit;
 
@@ -25,7 +26,7 @@ namespace RenriRix.Tests
 
             Assert.Equal(3, controller.ReadAllIDsForClass(SupplyAirDeviceClass).Count);
             var entry = controller.GetEntry(SupplyAirDeviceClass, "KSO-125");
-            Assert.Equal("KSO-125", entry.GetAttribute(100).GetValue<string>());
+            Assert.Equal("KSO-125", entry.GetAttributes().Single(a => a.AttributeID == 100).GetValue<string>());
             Assert.Equal(0.019, controller.GetProperty(SupplyAirDeviceClass, "KSO-125", 102, typeof(double)).GetValue<double>());
 
             controller.CloseQbaseFile();

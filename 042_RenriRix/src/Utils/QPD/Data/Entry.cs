@@ -20,11 +20,6 @@ namespace RenriRix.Utils.QPD.Data
 
         public bool HasAttribute(short attributeID) => attributes.ContainsKey(attributeID);
 
-        public ProductAttribute GetAttribute(short attributeID)
-        {
-            return attributes.TryGetValue(attributeID, out var attr) ? attr : null;
-        }
-
         /// <summary>Adds an attribute without a value; an existing attribute is replaced.</summary>
         public ProductAttribute AddAttribute(short attributeID, Type type)
         {
@@ -65,12 +60,5 @@ namespace RenriRix.Utils.QPD.Data
         public short AttributeID { get; set; }
         public string CompareOperator { get; set; }
         public T Value { get; set; }
-
-        public AttributeSearchFilter(short attributeID, string compareOperator, T value)
-        {
-            AttributeID = attributeID;
-            CompareOperator = compareOperator;
-            Value = value;
-        }
     }
 }

@@ -6,30 +6,16 @@ namespace RenriRix.Utils.QPD.Data
 {
     /// <summary>
     /// Attribute ids of the product database: the name an attribute is shown under, and the
-    /// .NET type a structure attribute is read into. Attributes without a registered name are
-    /// named by their id.
+    /// .NET type a structure attribute is read into. The controller knows no attribute by name
+    /// nor any structure type: attributes are named by their id and structures are read
+    /// without a type.
     /// </summary>
     public static class eaid
     {
-        private static readonly Dictionary<short, string> names = new Dictionary<short, string>();
-        private static readonly Dictionary<short, Type> complexTypes = new Dictionary<short, Type>();
+        public static string GetMCName(short attributeId) => attributeId.ToString(CultureInfo.InvariantCulture);
 
-        public static void RegisterName(short attributeId, string name) => names[attributeId] = name;
-
-        public static void RegisterComplexType(short attributeId, Type elementType) => complexTypes[attributeId] = elementType;
-
-        public static string GetMCName(short attributeId)
-        {
-            return names.TryGetValue(attributeId, out string name) ? name : attributeId.ToString(CultureInfo.InvariantCulture);
-        }
-
-        /// <summary>The structure type of the attribute (its array type when asked), or null when none is registered.</summary>
-        public static Type TryGetComplexTypeForAttribute(short attributeId, bool isArray)
-        {
-            if (!complexTypes.TryGetValue(attributeId, out Type type))
-                return null;
-            return isArray ? type.MakeArrayType() : type;
-        }
+        /// <summary>The structure type of the attribute (its array type when asked), or null when none is known.</summary>
+        public static Type TryGetComplexTypeForAttribute(short attributeId, bool isArray) => null;
     }
 
     /// <summary>Class ids of the product database.</summary>
