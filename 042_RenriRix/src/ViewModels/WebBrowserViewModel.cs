@@ -561,8 +561,8 @@ namespace RenriRix.ViewModels
 
                 // generate urlRequest
 
-                // replace last guid but include "?connectParams="
-                url = url.Substring(0, guidParamStart + 1) + guid;
+                // replace the last segment, the encoded connection info
+                url = url.Substring(0, guidParamStart) + guid;
             }
 
             // update
