@@ -23,5 +23,10 @@ namespace BelviLix.AutoDesign.Models.Enums
         [EnumMember(Value = "Return")] Return,
         [EnumMember(Value = "Extract")] Extract,
         [EnumMember(Value = "Exhaust")] Exhaust,
+        [EnumMember(Value = "Undefined")] Undefined,
+        [EnumMember(Value = "Inlet")] Inlet,
+        [EnumMember(Value = "Outlet")] Outlet,
+        [EnumMember(Value = "Unknown")] Unknown,
+        [EnumMember(Value = "Branch")] Branch,
     }
 }

@@ -13,5 +13,13 @@ namespace BelviLix.AutoDesign.Models.Enums
         [EnumMember(Value = "PointCloud")] PointCloud,
         [EnumMember(Value = "Voxel")] Voxel,
         [EnumMember(Value = "Mesh")] Mesh,
+        [EnumMember(Value = "Line")] Line,
+        [EnumMember(Value = "Height")] Height,
+        [EnumMember(Value = "Rectangle")] Rectangle,
+        [EnumMember(Value = "Insert")] Insert,
+        [EnumMember(Value = "BoundingBoxData")] BoundingBoxData,
+        [EnumMember(Value = "RevSurface")] RevSurface,
+        [EnumMember(Value = "BrepData")] BrepData,
+        [EnumMember(Value = "CurveData")] CurveData,
     }
 }

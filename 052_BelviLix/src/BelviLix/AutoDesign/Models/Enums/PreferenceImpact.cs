@@ -9,6 +9,8 @@ namespace BelviLix.AutoDesign.Models.Enums
         Default = 0,
         Low = 1,
         Medium = 2,
-        High = 3
+        High = 3,
+        NoImpact = 0,
+        MaximizeAvailability = 4
     }
 }

@@ -16,6 +16,15 @@ namespace BelviLix.AutoDesign.Models.Enums
         [EnumMember(Value = "SameDirectionSystems")] SameDirectionSystems,
         [EnumMember(Value = "RowPattern")] RowPattern,
         [EnumMember(Value = "DoubleRowPattern")] DoubleRowPattern,
-        [EnumMember(Value = "SpiralPattern")] SpiralPattern
+        [EnumMember(Value = "SpiralPattern")] SpiralPattern,
+        [EnumMember(Value = "Default")] Default,
+        [EnumMember(Value = "Parallel")] Parallel,
+        [EnumMember(Value = "Serial")] Serial,
+        [EnumMember(Value = "Regular")] Regular,
+        [EnumMember(Value = "ShortestRoute")] ShortestRoute,
+        [EnumMember(Value = "Meander")] Meander,
+        [EnumMember(Value = "SpiralOutward")] SpiralOutward,
+        [EnumMember(Value = "SpiralInward")] SpiralInward,
+        [EnumMember(Value = "StraightToTee")] StraightToTee,
     }
 }

@@ -15,6 +15,20 @@ namespace BelviLix.AutoDesign.Models.Enums
         Main = 1,
         Branch = 2,
         ConnectionBranch = 4,
-        Circuit = 8
+        Circuit = 8,
+        Freespace = 16,
+        Unknown = 32,
+        Wall = 64,
+        FitObstacle = 128,
+        Rigid = 256,
+        Flexible = 512,
+        Hose = 1024,
+        Connection = 2048,
+        MainSupply = 4096,
+        MainReturn = 8192,
+        Supply = 16384,
+        InstallationNetwork = 32768,
+        InstallationNetworkBranch = 65536,
+        Radiator = 131072
     }
 }

@@ -7,6 +7,8 @@ namespace BelviLix.AutoDesign.Models.Enums
     {
         None,
         Warning,
-        Error
+        Error,
+        Problem,
+        Undefined
     }
 }

@@ -12,5 +12,10 @@ namespace BelviLix.AutoDesign.Models.Enums
         [EnumMember(Value = "PureViewer")] PureViewer,
         [EnumMember(Value = "ViewAndEdit")] ViewAndEdit,
         [EnumMember(Value = "Developer")] Developer,
+        [EnumMember(Value = "Review")] Review,
+        [EnumMember(Value = "Invisible")] Invisible,
+        [EnumMember(Value = "DesignateRoutes")] DesignateRoutes,
+        [EnumMember(Value = "ModifyRoutes")] ModifyRoutes,
+        [EnumMember(Value = "DisplayResults")] DisplayResults,
     }
 }

@@ -68,9 +68,9 @@ namespace BelviLix.AutoDesign.Models.Extensions
             var pts = polygon.Vertices.ToList();
             return polygon.GetLineSegmentIndexes().ConvertAll(tuple => new LineSegment2(pts[tuple.Item1], pts[tuple.Item2]));
         }
-        public static List<(int, int)> GetLineSegmentIndexes(this IPolygon2 polygon)
+        public static List<(int index1, int index2)> GetLineSegmentIndexes(this IPolygon2 polygon)
         {
-            var pts = new List<(int, int)>();
+            var pts = new List<(int index1, int index2)>();
             var count = polygon.Vertices.ToList().Count;
             if (count < 2)
             {

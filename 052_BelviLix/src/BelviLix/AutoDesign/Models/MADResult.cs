@@ -1,10 +1,10 @@
-using Acme.AutoDesign.Models.Data.Result;
-using Acme.AutoDesign.Models.Enums;
+using BelviLix.AutoDesign.Models.Data.Result;
+using BelviLix.AutoDesign.Models.Enums;
 using System;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
 
-namespace Acme.AutoDesign.Models
+namespace BelviLix.AutoDesign.Models
 {
     /*
       The MADResult class is used to return the result of a run.
@@ -21,15 +21,15 @@ namespace Acme.AutoDesign.Models
         [DataMember(EmitDefaultValue = true, IsRequired = false)]
         public string Id { get; set; } = Guid.NewGuid().ToString("D").ToUpper(); // GUID to be used to trace the request in the host apps
 
-        public MADResult(bool init)
+        public MADResult(bool isError)
         {
-            // Without init the lists stay null, and because EmitDefaultValue is false they are
+            // Without isError the lists stay null, and because EmitDefaultValue is false they are
             // then left out of the JSON.
-            if (init)
+            if (isError)
             {
                 this.Solutions = new List<RoutingSolution>();
                 this.ValidationErrors = new List<ValidationError>();
-                // MetaData is required when serializing, so a result built without init must set
+                // MetaData is required when serializing, so a result built without isError must set
                 // it before being written.
                 this.MetaData = new ResultMetaData
                 {

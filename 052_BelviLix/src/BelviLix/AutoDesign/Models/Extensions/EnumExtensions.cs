@@ -1,7 +1,7 @@
-using Acme.AutoDesign.Models.Enums;
+using BelviLix.AutoDesign.Models.Enums;
 using System;
 
-namespace Acme.AutoDesign.Models.Extensions
+namespace BelviLix.AutoDesign.Models.Extensions
 {
     public static class EnumExtensions
     {

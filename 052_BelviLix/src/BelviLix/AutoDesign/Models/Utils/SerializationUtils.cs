@@ -2,14 +2,14 @@ using System.IO;
 using System.Runtime.Serialization.Json;
 using System.Text;
 
-namespace Acme.AutoDesign.Models.Utils
+namespace BelviLix.AutoDesign.Models.Utils
 {
     public static class SerializationUtils
     {
         /// <summary>
         /// Throws on a null sourceObj, since GetType is called on it.
         /// </summary>
-        public static string SerializeToJSONUsingDataContracts(object sourceObj)
+        public static string SerializeToJSONUsingDataContracts(this object sourceObj)
         {
             var serializer = new DataContractJsonSerializer(sourceObj.GetType());
             var stream = new MemoryStream();
@@ -23,7 +23,7 @@ namespace Acme.AutoDesign.Models.Utils
         /// <summary>
         /// Returns null when the JSON holds a type that cannot be cast to T.
         /// </summary>
-        public static T DeserializeFromJSONUsingDataContracts<T>(string json) where T : class
+        public static T DeserializeFromJSONUsingDataContracts<T>(this string json) where T : class
         {
             var bytes = Encoding.UTF8.GetBytes(json);
             var stream = new MemoryStream(bytes);

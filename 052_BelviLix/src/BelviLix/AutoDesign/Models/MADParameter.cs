@@ -1,10 +1,10 @@
-using Acme.AutoDesign.Models.Data.Parameter;
-using Acme.AutoDesign.Models.Interfaces;
+using BelviLix.AutoDesign.Models.Data.Parameter;
+using BelviLix.AutoDesign.Models.Interfaces;
 using System.Runtime.Serialization;
 using System;
-using Acme.AutoDesign.Models.Interfaces.Data.Parameter;
+using BelviLix.AutoDesign.Models.Interfaces.Data.Parameter;
 
-namespace Acme.AutoDesign.Models
+namespace BelviLix.AutoDesign.Models
 {
     /*
       The MADParameter class is used to define a run.

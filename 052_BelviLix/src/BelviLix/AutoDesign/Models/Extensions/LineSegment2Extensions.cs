@@ -1,8 +1,8 @@
-using Acme.AutoDesign.Models.Data.Numerics;
-using Acme.AutoDesign.Models.Interfaces.Data.Numerics;
+using BelviLix.AutoDesign.Models.Data.Numerics;
+using BelviLix.AutoDesign.Models.Interfaces.Data.Numerics;
 using System;
 
-namespace Acme.AutoDesign.Models.Extensions
+namespace BelviLix.AutoDesign.Models.Extensions
 {
     public static class LineSegment2Extensions
     {

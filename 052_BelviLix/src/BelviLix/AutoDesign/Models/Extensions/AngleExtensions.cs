@@ -1,7 +1,7 @@
-using Acme.AutoDesign.Models.Data.Numerics;
+using BelviLix.AutoDesign.Models.Data.Numerics;
 using System;
 
-namespace Acme.AutoDesign.Models.Extensions
+namespace BelviLix.AutoDesign.Models.Extensions
 {
     public static class AngleExtensions
     {
@@ -39,7 +39,7 @@ namespace Acme.AutoDesign.Models.Extensions
             // Reduces the angle to its offset within the sector, e.g. 100 in sector 2 gives 100 -
             // 90 = 10.
             var direction = val + (Math.Sign(sector) < 0 ? -sector * 90 : -(sector - 1) * 90);
-            var angle0To90 = new Angle(direction, Enums.AngleUnits.Degree);
+            var angle0To90 = new Angle(direction, Enums.AngleUnits.Degrees);
             var sineAngle = Math.Sin(angle0To90.ValueInRadians);
             var cosAngle = Math.Cos(angle0To90.ValueInRadians);
 

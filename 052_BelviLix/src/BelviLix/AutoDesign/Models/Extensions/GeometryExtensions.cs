@@ -1,17 +1,17 @@
-using Acme.AutoDesign.Models.Data.Numerics;
-using Acme.AutoDesign.Models.Interfaces.Data.Numerics;
+using BelviLix.AutoDesign.Models.Data.Numerics;
+using BelviLix.AutoDesign.Models.Interfaces.Data.Numerics;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using I_IBoundingBox3 = Acme.AutoDesign.Models.Interfaces.Data.Numerics.IBoundingBox3;
-using I_IExtrusionGeometryData = Acme.AutoDesign.Models.Interfaces.Data.Numerics.IExtrusionGeometryData;
-using I_IGeometry = Acme.AutoDesign.Models.Interfaces.Data.Numerics.IGeometry;
-using I_IPolygon2 = Acme.AutoDesign.Models.Interfaces.Data.Numerics.IPolygon2;
-using I_IVector2 = Acme.AutoDesign.Models.Interfaces.Data.Numerics.IVector2;
-using I_IVector3 = Acme.AutoDesign.Models.Interfaces.Data.Numerics.IVector3;
+using I_IBoundingBox3 = BelviLix.AutoDesign.Models.Interfaces.Data.Numerics.IBoundingBox3;
+using I_IExtrusionGeometryData = BelviLix.AutoDesign.Models.Interfaces.Data.Numerics.IExtrusionGeometryData;
+using I_IGeometry = BelviLix.AutoDesign.Models.Interfaces.Data.Numerics.IGeometry;
+using I_IPolygon2 = BelviLix.AutoDesign.Models.Interfaces.Data.Numerics.IPolygon2;
+using I_IVector2 = BelviLix.AutoDesign.Models.Interfaces.Data.Numerics.IVector2;
+using I_IVector3 = BelviLix.AutoDesign.Models.Interfaces.Data.Numerics.IVector3;
 
-namespace Acme.AutoDesign.Models.Extensions
+namespace BelviLix.AutoDesign.Models.Extensions
 {
     public static class GeometryExtensions
     {

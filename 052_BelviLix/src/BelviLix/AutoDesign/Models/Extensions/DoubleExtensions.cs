@@ -1,6 +1,6 @@
 using System;
 
-namespace Acme.AutoDesign.Models.Extensions
+namespace BelviLix.AutoDesign.Models.Extensions
 {
     public static class DoubleExtensions
     {

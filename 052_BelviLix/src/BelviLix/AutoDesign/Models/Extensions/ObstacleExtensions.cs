@@ -1,6 +1,6 @@
-using Acme.AutoDesign.Models.Interfaces.Data.Parameter;
+using BelviLix.AutoDesign.Models.Interfaces.Data.Parameter;
 
-namespace Acme.AutoDesign.Models.Extensions
+namespace BelviLix.AutoDesign.Models.Extensions
 {
     public static class ObstacleExtensions
     {

@@ -1,0 +1,11 @@
+using BelviLix.AutoDesign.Models.Data.Numerics;
+using BelviLix.AutoDesign.Models.Enums;
+
+namespace BelviLix.AutoDesign.Models.Interfaces.Data.Result
+{
+    public interface IResultMetaData
+    {
+        DesignDomain DesignDomain { get; }
+        ICoordinateSystem2D UsedCoordinateSystem2D { get; }
+    }
+}
