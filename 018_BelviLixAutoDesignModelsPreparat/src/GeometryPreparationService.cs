@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using BelviLix.AutoDesign.Models.Data.Numerics;
 using BelviLix.AutoDesign.Models.Data.Parameter;
+using BelviLix.AutoDesign.Models.Enums;
 using BelviLix.AutoDesign.Models.Interfaces;
 using BelviLix.AutoDesign.Models.Interfaces.Data.Numerics;
 using BelviLix.AutoDesign.Models.Preparations.Interfaces.Services;
@@ -96,13 +97,13 @@ namespace BelviLix.AutoDesign.Models.Preparations.Services
         {
             switch (geometry.Type)
             {
-                case Enums.GeometryType.Extrusion:
+                case GeometryType.Extrusion:
                     Prepare(geometry.ExtrusionData);
                     break;
-                case Enums.GeometryType.Line:
-                case Enums.GeometryType.Height:
-                case Enums.GeometryType.Undefined:
-                case Enums.GeometryType.Rectangle:
+                case GeometryType.Line:
+                case GeometryType.Height:
+                case GeometryType.None:
+                case GeometryType.Rectangle:
                     break;
                 default:
                     // Any geometry type added later must be listed above, otherwise preparation

@@ -326,10 +326,10 @@ namespace BelviLix.AutoDesign.Models.Preparations.Services
         {
             switch (geometry.Type)
             {
-                case ME.GeometryType.Unknown:
+                case ME.GeometryType.None:
                     // Geometry of unknown type is left unchanged.
                     break;
-                case ME.GeometryType.ExtrusionData:
+                case ME.GeometryType.Extrusion:
                     OrientateExtrusionGeometryDataTo(geometry.Data as MV.ExtrusionGeometryData, system);
                     break;
                 case ME.GeometryType.Insert:
@@ -594,7 +594,7 @@ namespace BelviLix.AutoDesign.Models.Preparations.Services
                 // Each direction is truncated to whole degrees and counted in its own bin and in
                 // the bins one degree either side. Edges 0.4° and 1.6° apart therefore both land
                 // in bins 0, 1 and 2 and reinforce each other. Bins outside 0..180 are dropped.
-                int angle = (int)Math.Round(dir.Angle.Value, MidpointRounding.ToZero);
+                int angle = (int)Math.Truncate(dir.Angle.Value);
                 for (int i = -1; i <= 1; i++)
                 {
                     int modifiedAngle = angle + i;

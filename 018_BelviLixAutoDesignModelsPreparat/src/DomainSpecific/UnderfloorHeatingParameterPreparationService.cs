@@ -3,9 +3,7 @@ using BelviLix.AutoDesign.Models.Interfaces;
 using BelviLix.AutoDesign.Models.Interfaces.Data;
 using BelviLix.AutoDesign.Models.Interfaces.Data.Parameter;
 using BelviLix.AutoDesign.Models.Preparations.Enums;
-using BelviLix.AutoDesign.Models.Preparations.Helpers;
 using BelviLix.AutoDesign.Models.Preparations.Interfaces.Services;
-using BelviLix.AutoDesign.Models.ValueTypes;
 using System.Collections.Generic;
 using System.Linq;
 

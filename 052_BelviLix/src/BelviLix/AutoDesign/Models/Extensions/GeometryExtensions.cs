@@ -1,4 +1,5 @@
 using BelviLix.AutoDesign.Models.Data.Numerics;
+using BelviLix.AutoDesign.Models.Interfaces;
 using BelviLix.AutoDesign.Models.Interfaces.Data.Numerics;
 using System;
 using System.Collections.Generic;
@@ -110,6 +111,24 @@ namespace BelviLix.AutoDesign.Models.Extensions
                 }
             }
             throw new InvalidOperationException("Geometry type (" + geom.Type.ToString("G") + ") not supported");
+        }
+
+        public static I_IPolygon2 GetOutline(this ISpaceObjectBase obj)
+        {
+            return obj.Geometry.GetOutline();
+        }
+
+        /// <summary>
+        /// The box of the object's extrusion, or BoundingBox.Nill when it has none.
+        /// </summary>
+        public static I_IBoundingBox3 GetBoundingBox(this ISpaceObjectBase obj, double offset = 0)
+        {
+            return (obj?.Geometry?.Data as I_IExtrusionGeometryData).GetBoundingBox(offset);
+        }
+
+        public static bool IsPointInside(this ISpaceObjectBase obj, I_IVector2 pt)
+        {
+            return pt != null && obj.GetOutline().IsPointInside(pt);
         }
     }
 }
