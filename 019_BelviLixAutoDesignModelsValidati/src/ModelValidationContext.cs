@@ -29,7 +29,7 @@ namespace BelviLix.AutoDesign.Models.Validation
         /// </summary>
         /// <param name="useIndexes"></param>
         /// <returns></returns>
-        public string GetContextString(bool useIndexes)
+        public string GetContextString(bool useIndexes = true)
         {
             // With an empty stack the path is the empty string, which CopyByContext then matches
             // only against an empty key.
@@ -86,7 +86,7 @@ namespace BelviLix.AutoDesign.Models.Validation
         /// <param name="applyIndex"></param>
         /// <param name="additionalIndex"></param>
         /// <returns></returns>
-        public string PeekContextString(string additional, bool applyIndex, string additionalIndex = "")
+        public string PeekContextString(string additional, bool applyIndex = true, string additionalIndex = "")
         {
             if (string.IsNullOrEmpty(additional))
                 return GetContextString(applyIndex);

@@ -22,7 +22,7 @@ namespace BelviLix.AutoDesign.Models.Validation
             // Any domain other than radiator or underfloor heating throws.
             switch (mp.Options.DesignDomain)
             {
-                case DesignDomain.Radiatior:
+                case DesignDomain.RadiatorHeating:
                     return CreateRadiatorContext(mp);
                 case DesignDomain.UnderfloorHeating:
                     return CreateUFHContext(mp);
@@ -39,7 +39,7 @@ namespace BelviLix.AutoDesign.Models.Validation
 
             switch (mr.MetaData.DesignDomain)
             {
-                case DesignDomain.Radiatior:
+                case DesignDomain.RadiatorHeating:
                     return CreateRadiatorContext(mr);
                 case DesignDomain.UnderfloorHeating:
                     return CreateUFHContext(mr);

@@ -16,8 +16,8 @@ namespace BelviLix.AutoDesign.Models.Validation.Validators.Data
             {
                 return vr;
             }
-            // Only Cuboid3 geometry is accepted.
-            vr = ValidationResult.CreateByEquality(GeometryType.Cuboid3, model.Geometry.Type,
+            // Only extrusion geometry is accepted.
+            vr = ValidationResult.CreateByEquality(GeometryType.Extrusion, model.Geometry.Type,
                 ValidationResultCode.InvalidValue, validator.ValidationContext.PeekContextString("Geometry.Type"));
 
             if (vr.Code != ValidationResultCode.Success)
