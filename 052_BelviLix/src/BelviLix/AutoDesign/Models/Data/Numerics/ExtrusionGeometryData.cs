@@ -17,7 +17,7 @@ namespace BelviLix.AutoDesign.Models.Data.Numerics
         public Polygon2 Outline { get; set; }
 
         [IgnoreDataMember]
-        IPolygon2 IExtrusionGeometryData.Outline => Outline;
+        IPolygon2 IGeometryData.Outline => Outline;
 
         [DataMember(Name = "ZOffset", EmitDefaultValue = true, IsRequired = false)]
         public double ZOffset { get; set; }

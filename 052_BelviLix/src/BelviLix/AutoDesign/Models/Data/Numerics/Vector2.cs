@@ -18,6 +18,10 @@ namespace BelviLix.AutoDesign.Models.Data.Numerics
             Y = y;
         }
 
+        public Vector2(double value) : this(value, value)
+        {
+        }
+
         [DataMember(Name = "X", EmitDefaultValue = true, IsRequired = true)]
         public double X { get; set; }
 

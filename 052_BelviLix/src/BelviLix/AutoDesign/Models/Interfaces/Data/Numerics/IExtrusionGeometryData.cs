@@ -7,7 +7,6 @@ namespace BelviLix.AutoDesign.Models.Interfaces.Data.Numerics
     /// </summary>
     public interface IExtrusionGeometryData : IGeometryData
     {
-        IPolygon2 Outline { get; }
         double ZOffset { get; }
         double Height { get; }
     }
