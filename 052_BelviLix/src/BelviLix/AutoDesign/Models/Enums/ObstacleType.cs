@@ -45,5 +45,12 @@ namespace BelviLix.AutoDesign.Models.Enums
         [EnumMember(Value = "BoundaryObstacle")] BoundaryObstacle,
         [EnumMember(Value = "FlexiblePipe")] FlexiblePipe,
         [EnumMember(Value = "GuideLine")] GuideLine,
+        [EnumMember(Value = "RESTRICTED_ROUTING")] RESTRICTED_ROUTING,
+        [EnumMember(Value = "COLUMN")] COLUMN,
+        [EnumMember(Value = "CEILING")] CEILING,
+        [EnumMember(Value = "BEAM")] BEAM,
+        [EnumMember(Value = "RADIATOR")] RADIATOR,
+        [EnumMember(Value = "UNIT_HEATER")] UNIT_HEATER,
+        [EnumMember(Value = "ROUTING_AREA")] ROUTING_AREA,
     }
 }

@@ -33,6 +33,17 @@ namespace BelviLix.AutoDesign.Models.Enums
         [EnumMember(Value = "Default")] Default,
         [EnumMember(Value = "ClassifiedRoom")] ClassifiedRoom,
         [EnumMember(Value = "Structure")] Structure,
+        [EnumMember(Value = "TYPE_A")] TYPE_A,
+        [EnumMember(Value = "TYPE_B")] TYPE_B,
+        [EnumMember(Value = "TYPE_C")] TYPE_C,
+        [EnumMember(Value = "TYPE_D")] TYPE_D,
+        [EnumMember(Value = "TYPE_E")] TYPE_E,
+        [EnumMember(Value = "TYPE_F")] TYPE_F,
+        [EnumMember(Value = "TYPE_G")] TYPE_G,
+        [EnumMember(Value = "TYPE_H")] TYPE_H,
+        [EnumMember(Value = "TYPE_I")] TYPE_I,
+        [EnumMember(Value = "OUTERROOM")] OUTERROOM,
+        [EnumMember(Value = "ROUTING_AREA")] ROUTING_AREA,
         /// <summary>
         /// Explicit 100 keeps its number stable when members are added above it.
         /// </summary>
