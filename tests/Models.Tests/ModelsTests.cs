@@ -48,19 +48,21 @@ namespace Models.Tests
             Assert.Equal(3000, room[2].Y, 6);
             Assert.Equal(0.9f, parameter.Space.Terminals[0].Weight);
 
+            // Y runs towards the bottom in the model, so a clockwise turn is the positive rotation of (x, y).
             var rotated = Copy(parameter);
-            new SpaceOrientationService().RotateParameter(rotated, new Angle(90, AngleUnits.Degrees));
+            new SpaceOrientationService().RotateParameter(rotated, new Angle(120, AngleUnits.Degrees));
             var turnedRoom = rotated.Space.Rooms[0].Geometry.ExtrusionData.Outline.Vertices;
             for (int i = 0; i < room.Count; i++)
             {
-                var expected = Samples.Turn(room[i].X, room[i].Y, 90);
+                var expected = Samples.Turn(room[i].X, room[i].Y, 120);
                 Assert.Equal(expected.X, turnedRoom[i].X, 6);
                 Assert.Equal(expected.Y, turnedRoom[i].Y, 6);
             }
             var supply = parameter.Space.Terminals[0].ConnectionPoints[0].Position;
             var turnedSupply = rotated.Space.Terminals[0].ConnectionPoints[0].Position;
-            Assert.Equal(-supply.Y, turnedSupply.X, 6);
-            Assert.Equal(supply.X, turnedSupply.Y, 6);
+            var expectedSupply = Samples.Turn(supply.X, supply.Y, 120);
+            Assert.Equal(expectedSupply.X, turnedSupply.X, 6);
+            Assert.Equal(expectedSupply.Y, turnedSupply.Y, 6);
         }
 
         private static ValidationResultSet Validate(MADParameter parameter) =>
