@@ -1,4 +1,3 @@
-using BelviLix.AutoDesign.Common.Constants;
 using BelviLix.AutoDesign.Common.Enums;
 using BelviLix.AutoDesign.Common.Exceptions;
 using BelviLix.AutoDesign.Common.Extensions;

@@ -21,9 +21,9 @@ namespace BelviLix.AutoDesign.Common.Factories
         /// </summary>
         public string? SoftwareAbbreviation => Runtime?.CurrentApp?.Type.ToAbbreviation();
 
-        public string Create(ErrorLevel level, string moduleAbbr, string errorCode)
+        public string Create(ErrorLevel level, string moduleAbbreviation, string id)
         {
-            return Create(level, SoftwareAbbreviation, moduleAbbr, errorCode);
+            return Create(level, SoftwareAbbreviation, moduleAbbreviation, id);
         }
 
         /// <summary>

@@ -1,7 +1,6 @@
 using BelviLix.AutoDesign.Common.Enums;
 using BelviLix.AutoDesign.Common.Extensions;
 using BelviLix.AutoDesign.Common.Interfaces.Exceptions;
-using BelviLix.AutoDesign.Common.Utilities;
 using System;
 using System.Runtime.Serialization;
 
@@ -26,12 +25,11 @@ namespace BelviLix.AutoDesign.Common.Models
         [DataMember(IsRequired = false, EmitDefaultValue = false, Name = "ShouldLogException")]
         public bool ShouldLogException
         {
-            // True only while the status still calls for action, so setting true and reading back
-            // may not return true.
+            // True only while the status still calls for action.
             get => LogExceptionStatus.IsActionRequired();
             // Only two states are reachable through this setter; other status values can be set
             // only through LogExceptionStatus.
-            set => LogExceptionStatus = value ? HandleErrorStatus.HandledAllSteps : HandleErrorStatus.Handling;
+            set => LogExceptionStatus = value ? HandleErrorStatus.ActionRequired : HandleErrorStatus.NoAction;
         }
 
         [DataMember(IsRequired = false, EmitDefaultValue = false, Name = "ShouldSendTelemetryException")]
@@ -40,7 +38,7 @@ namespace BelviLix.AutoDesign.Common.Models
             // Same mapping as ShouldLogException: the serialized bool is derived from the status
             // and not stored.
             get => SendTelemetryExceptionStatus.IsActionRequired();
-            set => SendTelemetryExceptionStatus = value ? HandleErrorStatus.HandledAllSteps : HandleErrorStatus.Handling;
+            set => SendTelemetryExceptionStatus = value ? HandleErrorStatus.ActionRequired : HandleErrorStatus.NoAction;
         }
 
         [DataMember(IsRequired = false, EmitDefaultValue = false, Name = "ShouldReportException")]
@@ -48,7 +46,7 @@ namespace BelviLix.AutoDesign.Common.Models
         {
             // Same mapping as ShouldLogException, applied to the report status.
             get => ReportExceptionStatus.IsActionRequired();
-            set => ReportExceptionStatus = value ? HandleErrorStatus.HandledAllSteps : HandleErrorStatus.Handling;
+            set => ReportExceptionStatus = value ? HandleErrorStatus.ActionRequired : HandleErrorStatus.NoAction;
         }
 
         [DataMember(IsRequired = false, EmitDefaultValue = false, Name = "ShouldShowException")]
@@ -56,7 +54,7 @@ namespace BelviLix.AutoDesign.Common.Models
         {
             // Same mapping as ShouldLogException, applied to the show status.
             get => ShowExceptionStatus.IsActionRequired();
-            set => ShowExceptionStatus = value ? HandleErrorStatus.HandledAllSteps : HandleErrorStatus.Handling;
+            set => ShowExceptionStatus = value ? HandleErrorStatus.ActionRequired : HandleErrorStatus.NoAction;
         }
 
         /// <summary>

@@ -19,7 +19,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using Resources = BelviLix.AutoDesign.Common.Properties.Resources;
+using Resources = BelviLix.AutoDesign.Common.Resources;
 using MessageCode = BelviLix.AutoDesign.Common.Enums.Internal.MessageCode;
 using ErrorCode = BelviLix.AutoDesign.Common.Enums.Internal.ErrorCode;
 
@@ -147,6 +147,8 @@ namespace BelviLix.AutoDesign.Common.Module
             typeof(Services.Configuration.FeedbackConfigurationService),
             typeof(ITelemetryConfigurationService),
             typeof(Services.Configuration.TelemetryConfigurationService),
+            typeof(IDIContainer),
+            typeof(Services.DIContainer),
             typeof(ITransmissionMonitorService),
             typeof(Services.TransmissionMonitorService)
         };
@@ -161,15 +163,15 @@ namespace BelviLix.AutoDesign.Common.Module
 
         private void InitializeModuleResources()
         {
-            // The isDefault entries mark the fallback texts for each code family; the other
+            // The globalScope entries are registered without the module prefix, as the fallback texts for each code family; the other
             // entries carry specific texts.
             var resourceService = DIContainer.Instance.Resolve<IResourceService>();
 
-            resourceService.Register(ErrorCode.NONE, () => "CODE MISSING", isDefault: true);
-            resourceService.Register(ErrorCode.GENERIC_INFO, () => Resources.InfoDefault, isDefault: true);
-            resourceService.Register(ErrorCode.UNSPECIFIED_WARNING, () => Resources.WarningDefault, isDefault: true);
-            resourceService.Register(ErrorCode.UNSPECIFIED_ERROR, () => Resources.ErrorDefault, isDefault: true);
-            resourceService.Register(ErrorCode.UNSPECIFIED_FATAL_ERROR, () => Resources.FatalErrorDefault, isDefault: true);
+            resourceService.Register(ErrorCode.NONE, () => "CODE MISSING", globalScope: true);
+            resourceService.Register(ErrorCode.GENERIC_INFO, () => Resources.InfoDefault, globalScope: true);
+            resourceService.Register(ErrorCode.UNSPECIFIED_WARNING, () => Resources.WarningDefault, globalScope: true);
+            resourceService.Register(ErrorCode.UNSPECIFIED_ERROR, () => Resources.ErrorDefault, globalScope: true);
+            resourceService.Register(ErrorCode.UNSPECIFIED_FATAL_ERROR, () => Resources.FatalErrorDefault, globalScope: true);
             resourceService.Register(ErrorCode.AUTHENTICATION_FAILED_BAD_REQUEST, () => Resources.ErrorAuthenticationFailedBadReuqest);
             resourceService.Register(ErrorCode.AUTHENTICATION_FAILED_INVALID, () => Resources.ErrorAuthenticationFailedInvalidRequest);
             resourceService.Register(ErrorCode.AUTHENTICATION_FAILED_INTERNAL, () => Resources.ErrorAuthenticationFailedInternalError);
@@ -185,10 +187,10 @@ namespace BelviLix.AutoDesign.Common.Module
             resourceService.Register(ErrorCode.REGISTRY_WRITE_FAILED, () => Resources.ErrorRegistryWrite);
             resourceService.Register(ErrorCode.REGISTRY_NO_ACCESS, () => Resources.ErrorRegistryNoAccess);
 
-            resourceService.Register(MessageCode.NONE, () => "CODE MISSING", isDefault: true);
-            resourceService.Register(MessageCode.GENERIC, () => Resources.InfoDefault, isDefault: true);
-            resourceService.Register(MessageCode.INITIALIZING, () => Resources.InfoInitializing, isDefault: true);
-            resourceService.Register(MessageCode.INITIALIZING_MODULE, () => Resources.InfoInitializingModule, isDefault: true);
+            resourceService.Register(MessageCode.NONE, () => "CODE MISSING", globalScope: true);
+            resourceService.Register(MessageCode.GENERIC, () => Resources.InfoDefault, globalScope: true);
+            resourceService.Register(MessageCode.INITIALIZING, () => Resources.InfoInitializing, globalScope: true);
+            resourceService.Register(MessageCode.INITIALIZING_MODULE, () => Resources.InfoInitializingModule, globalScope: true);
             resourceService.Register(MessageCode.APP_STATE_CHANGED, () => Resources.InfoAppState);
             resourceService.Register(MessageCode.TELEMETRY_SEND_STATUS, () => Resources.InfoTelemetryStatus);
         }

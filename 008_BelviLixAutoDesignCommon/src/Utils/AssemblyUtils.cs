@@ -71,7 +71,7 @@ namespace BelviLix.AutoDesign.Common.Utils {
             assembly ??= Assembly.GetCallingAssembly();
 
             AssemblyName name = assembly.GetName();
-            Module manifestModule = assembly.ManifestModule;
+            System.Reflection.Module manifestModule = assembly.ManifestModule;
 
             {
                 string[] lines = new string[] {

@@ -84,7 +84,7 @@ namespace BelviLix.AutoDesign.Common.Utils {
             return obj;
         }
 
-        public static bool IsValidJSON(string json) {
+        public static bool IsValidJSON(this string json) {
             if (String.IsNullOrEmpty(json) || String.IsNullOrWhiteSpace(json))
                 return false;
 

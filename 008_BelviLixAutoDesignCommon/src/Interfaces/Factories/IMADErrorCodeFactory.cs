@@ -7,6 +7,6 @@ namespace BelviLix.AutoDesign.Common.Interfaces.Factories
     /// </summary>
     public interface IMADErrorCodeFactory
     {
-        string Create(ErrorLevel level, string moduleAbbr, string errorCode);
+        string Create(ErrorLevel level, string moduleAbbreviation, string id);
     }
 }

@@ -20,7 +20,7 @@ public class MADTelemetryConfiguration
     {
         get => ErrorLevel.ToString("G");
         // Unlike EnvironmentStr, this is case-sensitive and throws on an unknown or null value.
-        set => ErrorLevel = Enum.Parse<ErrorLevel>(value);
+        set => ErrorLevel = (ErrorLevel)Enum.Parse(typeof(ErrorLevel), value);
     }
 
     [JsonProperty]

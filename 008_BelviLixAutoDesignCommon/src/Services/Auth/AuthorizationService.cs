@@ -8,7 +8,6 @@ using BelviLix.AutoDesign.Common.Extensions.Internal;
 using BelviLix.AutoDesign.Common.Interfaces.Services;
 using BelviLix.AutoDesign.Common.Interfaces.Services.Auth;
 using BelviLix.AutoDesign.Common.Interfaces.Services.Cryptography;
-using BelviLix.AutoDesign.Common.Models.Apps;
 using BelviLix.AutoDesign.Common.Models.Auth;
 using BelviLix.AutoDesign.Common.Utils;
 using MADErrorCode = BelviLix.AutoDesign.Common.Enums.Internal.ErrorCode;

@@ -1,6 +1,6 @@
 using System;
 
-namespace BelviLix.AutoDesign.Common.Services.Configuration
+namespace BelviLix.AutoDesign.Common.Models
 {
     public class RoutingServiceConnectionInfo
     {

@@ -1,6 +1,6 @@
 using System;
 
-namespace BelviLix.AutoDesign.Common.Services.Configuration
+namespace BelviLix.AutoDesign.Common.Models
 {
     public class Transmission
     {
@@ -32,10 +32,9 @@ namespace BelviLix.AutoDesign.Common.Services.Configuration
                     return null;
                 }
 
-                // When Start precedes End this subtraction gives a negative span, for example
-                // 10:00 - 10:05 = -5 minutes.
+                // A negative span is clamped to zero.
                 return Start.Value < End.Value
-                    ? Start.Value - End.Value : TimeSpan.Zero;
+                    ? End.Value - Start.Value : TimeSpan.Zero;
             }
         }
 

@@ -1,7 +1,6 @@
 using System;
 using System.Text.Json;
 
-using BelviLix.AutoDesign.Common.Models.Logging;
 using BelviLix.AutoDesign.Common.Interfaces.Models;
 using BelviLix.AutoDesign.Common.Interfaces.Services.Logging;
 using BelviLix.AutoDesign.Common.Interfaces.Services.Cryptography;

@@ -17,7 +17,7 @@ namespace BelviLix.AutoDesign.Common.Services.Reporting
         /// <summary>
         /// Get the separator defined for email addresses.
         /// </summary>
-        private const char EmailSeparator = ';';
+        private const string EmailSeparator = ";";
 
         /// <summary>
         /// Opens the default email client with the given email data.
@@ -34,7 +34,7 @@ namespace BelviLix.AutoDesign.Common.Services.Reporting
             // Attachments become one quoted, comma-joined, escaped value, e.g.
             // "&attachments=%22a.log%2Cb.log%22".
             var cs = (email.AttachmentFiles != null && email.AttachmentFiles.Count > 0)
-                ? "&" + string.Format(string.Join("&", acceptableKeys.ConvertAll(agn => agn += "={0}")), Uri.EscapeDataString("\"" + string.Join(',', email.AttachmentFiles) + "\""))
+                ? "&" + string.Format(string.Join("&", acceptableKeys.ConvertAll(agn => agn += "={0}")), Uri.EscapeDataString("\"" + string.Join(",", email.AttachmentFiles) + "\""))
                 : null;
 
             // Body and signature are separated by a blank line. Either one alone is enough to
@@ -65,7 +65,7 @@ namespace BelviLix.AutoDesign.Common.Services.Reporting
                 parts.RemoveAt(1);
             }
 
-            var link = string.Join('&', parts);
+            var link = string.Join("&", parts);
 
             Process process = null;
             try

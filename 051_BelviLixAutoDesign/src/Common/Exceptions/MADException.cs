@@ -7,7 +7,7 @@ namespace BelviLix.AutoDesign.Common.Exceptions
 	using Interfaces.Exceptions;
 
 	/// <summary>Default Exception class that will be used to throw typed <see cref="ErrorCode"/> <see cref="MADException"/>s.</summary>
-	internal class MADException : ApplicationException, IMADException
+	public class MADException : ApplicationException, IMADException
 	{
 		/// <summary>Constructor that creates a new <see cref="MADException"/>. This will create an IMadException that contains a
 		/// unique error code, a Level and basic user friendly and detailed message</summary>
@@ -38,9 +38,9 @@ namespace BelviLix.AutoDesign.Common.Exceptions
 		private void InitializeErrorHandlingStatuses()
 		{
 			LogExceptionStatus = HandleErrorStatus.ActionRequired;
-			ShowExceptionStatus = Level >= ErrorLevel.Error ? HandleErrorStatus.ActionRequired : HandleErrorStatus.NoActionRequired;
-			SendTelemetryExceptionStatus = Level >= ErrorLevel.Error ? HandleErrorStatus.ActionRequired : HandleErrorStatus.NoActionRequired;
-			ReportExceptionStatus = Level >= ErrorLevel.Critical ? HandleErrorStatus.ActionRequired : HandleErrorStatus.NoActionRequired;
+			ShowExceptionStatus = Level >= ErrorLevel.Error ? HandleErrorStatus.ActionRequired : HandleErrorStatus.NoAction;
+			SendTelemetryExceptionStatus = Level >= ErrorLevel.Error ? HandleErrorStatus.ActionRequired : HandleErrorStatus.NoAction;
+			ReportExceptionStatus = Level >= ErrorLevel.Fatal ? HandleErrorStatus.ActionRequired : HandleErrorStatus.NoAction;
 		}
 
 		#region IMADException implementation
@@ -54,7 +54,7 @@ namespace BelviLix.AutoDesign.Common.Exceptions
 			// The bool view and the status property share one backing value, so setting either one
 			// changes both.
 			get => LogExceptionStatus.IsActionRequired();
-			set => LogExceptionStatus = value ? HandleErrorStatus.ActionRequired : HandleErrorStatus.NoActionRequired;
+			set => LogExceptionStatus = value ? HandleErrorStatus.ActionRequired : HandleErrorStatus.NoAction;
 		}
 		/// <inheritdoc/>
 		public HandleErrorStatus LogExceptionStatus { get; set; }
@@ -63,7 +63,7 @@ namespace BelviLix.AutoDesign.Common.Exceptions
 		public bool ShouldReportException
 		{
 			get => ReportExceptionStatus.IsActionRequired();
-			set => ReportExceptionStatus = value ? HandleErrorStatus.ActionRequired : HandleErrorStatus.NoActionRequired;
+			set => ReportExceptionStatus = value ? HandleErrorStatus.ActionRequired : HandleErrorStatus.NoAction;
 		}
 
 		/// <inheritdoc/>
@@ -73,7 +73,7 @@ namespace BelviLix.AutoDesign.Common.Exceptions
 		public bool ShouldShowException
 		{
 			get => ShowExceptionStatus.IsActionRequired();
-			set => ShowExceptionStatus = value ? HandleErrorStatus.ActionRequired : HandleErrorStatus.NoActionRequired;
+			set => ShowExceptionStatus = value ? HandleErrorStatus.ActionRequired : HandleErrorStatus.NoAction;
 		}
 
 		/// <inheritdoc/>
@@ -83,7 +83,7 @@ namespace BelviLix.AutoDesign.Common.Exceptions
 		public bool ShouldSendTelemetryException
 		{
 			get => SendTelemetryExceptionStatus.IsActionRequired();
-			set => SendTelemetryExceptionStatus = value ? HandleErrorStatus.ActionRequired : HandleErrorStatus.NoActionRequired;
+			set => SendTelemetryExceptionStatus = value ? HandleErrorStatus.ActionRequired : HandleErrorStatus.NoAction;
 		}
 
 		/// <inheritdoc/>
@@ -113,7 +113,6 @@ namespace BelviLix.AutoDesign.Common.Exceptions
 		/// <summary>
 		/// Explicit implementation that exposes the base InnerException through the interface.
 		/// </summary>
-		Exception IMADException.InnerException => InnerException;
 
 		#endregion IMADException implementation
 

@@ -3,7 +3,7 @@ using BelviLix.AutoDesign.Common.Services;
 
 namespace BelviLix.AutoDesign.Common.Extensions
 {
-    internal static class ResourceServicesExtensions
+    public static class ResourceServicesExtensions
     {
         /// <summary>
         /// Resolved once on first use of this class; the container must be set up by then.

@@ -12,7 +12,7 @@ namespace BelviLix.AutoDesign.Common.Extensions.Internal
         /// </summary>
         internal static string Create(this IMADErrorCodeFactory factory, ErrorLevel level, ErrorCode errorCode)
         {
-            return factory.Create(level, errorCode.ToString("G"));
+            return factory.Create(level, "COMM", errorCode.ToString("G"));
         }
     }
 }

@@ -8,7 +8,7 @@ namespace BelviLix.AutoDesign.Common.Models.Configuration
     /// default-enabled flags.
     /// </summary>
     [DebuggerDisplay("{ModuleKey} {Key}: {IsEnabled} {IsVisible} {IsEnabledByDefault}")]
-    internal class FeatureConfiguration : IFeatureConfiguration
+    public class FeatureConfiguration : IFeatureConfiguration
     {
         public string Key { get; set; }
         public string HelpKey { get; set; }

@@ -9,7 +9,7 @@ using BelviLix.AutoDesign.Common.Factories.Internal;
 
 namespace BelviLix.AutoDesign.Common.Services.Configuration
 {
-    internal class ConfigurationService : IConfigurationService
+    public class ConfigurationService : IConfigurationService
     {
         #region --- Properties ---
 
@@ -38,6 +38,7 @@ namespace BelviLix.AutoDesign.Common.Services.Configuration
                 args.PlatformApp, args.TempPath);
 
             LoggingInitialize(args);
+            DialogsInitialize(args);
 
             _HasRegistryAccess = args.HasWindowsRegistryAccess;
 
@@ -104,7 +105,7 @@ namespace BelviLix.AutoDesign.Common.Services.Configuration
 
         #region --- Properties ---
 
-        public bool IsLoaded => _IsLoaded;
+        public bool IsInitialized => _IsLoaded;
         public bool HasRegistryAccess => _HasRegistryAccess;
         public ITelemetryConfigurationService Telemetry { get; }
         public IFeedbackConfigurationService Feedback { get; }

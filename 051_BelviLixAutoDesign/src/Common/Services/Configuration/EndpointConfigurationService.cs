@@ -11,7 +11,7 @@ using System.Linq;
 
 namespace BelviLix.AutoDesign.Common.Services.Configuration
 {
-    internal class EndpointConfigurationService : IEndpointConfigurationService, IConfigWithOnlineUpdateSupport
+    public class EndpointConfigurationService : IEndpointConfigurationService, IConfigWithOnlineUpdateSupport
     {
         #region --- Properties ---
         /// <summary>

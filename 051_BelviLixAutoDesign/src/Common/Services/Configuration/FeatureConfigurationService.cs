@@ -8,7 +8,7 @@ using BelviLix.AutoDesign.Common.Extensions;
 
 namespace BelviLix.AutoDesign.Common.Services.Configuration
 {
-    class FeatureConfigurationService : IFeatureConfigurationService
+    public class FeatureConfigurationService : IFeatureConfigurationService
     {
         /// <summary>
         /// An ordered list of features. Order drives the GUI feature list.

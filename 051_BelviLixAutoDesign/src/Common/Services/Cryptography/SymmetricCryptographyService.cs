@@ -11,7 +11,7 @@ namespace BelviLix.AutoDesign.Common.Services.Cryptography
     /// Ciphertext layout before encryption: 16 random salt bytes, the plaintext padded with zeros,
     /// a stopper byte of 1, then 16 more random salt bytes.
     /// </summary>
-    internal class SymmetricCryptographyService : ISymmetricCryptographyService
+    public class SymmetricCryptographyService : ISymmetricCryptographyService
     {
         #region --- Constants ---
 

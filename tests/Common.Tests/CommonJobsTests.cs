@@ -1,0 +1,89 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using BelviLix.AutoDesign.Common.Enums;
+using BelviLix.AutoDesign.Common.Interfaces.Services;
+using BelviLix.AutoDesign.Common.Interfaces.Services.Configuration;
+using BelviLix.AutoDesign.Common.Models;
+using BelviLix.AutoDesign.Common.Services;
+using Xunit;
+
+namespace Common.Tests
+{
+    [Collection("Common")]
+    public class CommonJobsTests
+    {
+        private static IAppServices Services => DIContainer.Instance.Resolve<IAppServices>();
+
+        [Fact]
+        public void Container_resolves_app_services()
+        {
+            var services = DIContainer.Instance.Resolve<IAppServices>();
+
+            Assert.NotNull(services.Logger);
+            Assert.NotNull(services.ErrorHandler);
+            Assert.Equal(AppType.UnitTest, services.Runtime.CurrentApp.Type);
+            Assert.Same(services, DIContainer.Instance.Resolve<IAppServices>());
+        }
+
+        [Fact]
+        public void Configuration_loads_from_settings_and_reports_status()
+        {
+            var online = DIContainer.Instance.Resolve<IOnlineConfigurationService>();
+            var configuration = Services.Configuration;
+
+            online.UpdateConfiguration();
+
+            Assert.Equal(ConfigLoadStatus.Online, online.LoadedStatus);
+            Assert.True(configuration.IsInitialized);
+            Assert.Equal($"http://127.0.0.1:{CommonHost.FeedbackPort}", configuration.Endpoints.GetUrl(Endpoint.FeedbackAPI));
+        }
+
+        [Fact]
+        public void Logging_writes_the_log_file()
+        {
+            Services.Logger.Log(ErrorLevel.Warning, "W-UT-TEST-LOG", "written to the log file");
+
+            var lines = File.ReadAllLines(CommonHost.LogFile);
+            Assert.Contains(lines, l => l.Contains("W-UT-TEST-LOG\twritten to the log file"));
+        }
+
+        [Fact]
+        public void MADException_reaches_error_handler_with_code_and_level()
+        {
+            var entries = new System.Collections.Generic.List<BelviLix.AutoDesign.Common.Interfaces.Models.ILogEntry>();
+            NewLogEntryHandler handler = (s, a) => entries.Add(a.LogEntry);
+            Services.Logger.OnNewLogEntry += handler;
+            try
+            {
+                var code = Services.ErrorCodeFactory.Create(ErrorLevel.Warning, "COMM", "TEST_FAILURE");
+                var exception = Services.ExceptionFactory.Create(ErrorLevel.Warning, code, "friendly", "developer text");
+
+                Services.ErrorHandler.HandleException(exception);
+
+                Assert.Equal("W-UT-COMM-TEST_FAILURE", code);
+                var entry = Assert.Single(entries);
+                Assert.Equal(ErrorLevel.Warning, entry.Level);
+                Assert.Equal(code, entry.Code);
+                Assert.True(exception.IsHandled);
+                Assert.Equal(HandleErrorStatus.Successful, exception.LogExceptionStatus);
+            }
+            finally
+            {
+                Services.Logger.OnNewLogEntry -= handler;
+            }
+        }
+
+        [Fact]
+        public void Data_sharing_writes_and_reads_by_process_id()
+        {
+            var id = DataShareId.CreateFromProcessId(Process.GetCurrentProcess().Id, DataShareContext.ConnectionInfo);
+
+            DIContainer.Instance.Resolve<IDataSharingService>().ShareProperty(id, "Port", "50051");
+
+            Assert.Equal("50051", DIContainer.Instance.Resolve<ISharedDataAcquireService>().AcquireProperty(id, "Port"));
+            Assert.Equal((true, true), DIContainer.Instance.Resolve<ISharedDataAccessService>().TryAccessProperty(id, "Port"));
+        }
+    }
+}
