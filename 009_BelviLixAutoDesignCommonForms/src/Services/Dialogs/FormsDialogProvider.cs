@@ -63,8 +63,8 @@ namespace BelviLix.AutoDesign.Common.Forms.Services.Dialogs
             {
                 try
                 {
-                    // The user's choice is discarded; the handler only shows the dialog.
-                    ShowDialog(args.Text, args.Title, args.Buttons, args.IconType);
+                    // The user's choice goes back in the request, where DialogService reads it.
+                    args.Result = ShowDialog(args.Text, args.Title, args.Buttons, args.IconType);
                 }
                 finally
                 {
