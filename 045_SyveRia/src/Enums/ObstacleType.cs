@@ -20,5 +20,14 @@ namespace SyveRia.Enums
         Stairs,
         KitchenIsland,
         ReturnRoute,
+        GenericObstacle,
+        PipingElement,
+        BoundaryObstacle,
+        GuideLine,
+        WallObstacle,
+        DoorWayObstacle,
+        StructuralElement,
+        Amenity,
+        INNER,
     }
 }

@@ -5,5 +5,10 @@ namespace SyveRia.Enums
         All,
         Internal,
         External,
+        Any = All,
+        any = All,
+        Wall = Internal,
+        ExternalWall = External,
+        THICK,
     }
 }

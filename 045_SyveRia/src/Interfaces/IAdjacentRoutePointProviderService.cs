@@ -22,6 +22,6 @@ namespace SyveRia.Interfaces
         /// </param>
         /// <param name="dist"></param>
         /// <returns></returns>
-        List<Point2<int>> GetAdjacentPoints(List<Point2<int>> refPoints, List<Point2<int>> refDetailPoints, bool onLeft, double dist);
+        List<Int2> GetAdjacentPoints(List<Int2> refPoints, List<Int2> refDetailPoints, bool onLeft, double dist);
     }
 }

@@ -21,6 +21,6 @@ namespace SyveRia.Interfaces
         /// <param name="options">Routing options.</param>
         /// <param name="obstacles">Relevant obstacles.</param>
         /// <returns></returns>
-        (double totalCost, double costFactor) GetToPositionCost(Point3<int> to, Point3<int> from, AutoRouterSpace space, McRoutingOptions options, List<(Obstacle obs, Polygon2D am, double fl, double fh)> obstacles);
+        (double cost, double difficultyLevel) GetToPositionCost(Point3<int> to, Point3<int> from, AutoRouterSpace space, McRoutingOptions options, List<(Obstacle obstacle, Polygon2D polygon2D, double minZ, double maxZ)> obstacles);
     }
 }

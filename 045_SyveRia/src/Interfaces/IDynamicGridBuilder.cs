@@ -10,7 +10,7 @@ namespace SyveRia.Interfaces
     /// </summary>
     public interface IDynamicGridBuilder
     {
-        (DynamicGrid grid, GridIndex startIndex, List<GridIndex> endIndices) CreateDynamicGrid(
+        (DynamicGrid dynamicGrid, GridIndex startPtGridPos, List<GridIndex> endPtGridPositions) CreateDynamicGrid(
             AutoRouterSpace space, Point3<double> start, IEnumerable<Point3<double>> endPoints, McRoutingOptions options);
     }
 }

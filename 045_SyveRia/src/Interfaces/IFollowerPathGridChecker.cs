@@ -18,6 +18,6 @@ namespace SyveRia.Interfaces
         /// <param name="grid">Grid of searched space.</param>
         /// <param name="distanceToReferencePipe">Distance to the original "pipe" to follow from corresponding grid cell.</param>
         /// <returns>List of indices and what direction to the original pipe it is.</returns>
-        List<(IGridIndex gi, FollowPathPosition fpp)> GetFollowerPathGridPositions(List<RoomReferencePaths> roomReferencePaths, SpaceGrid grid, double distanceToReferencePipe, FollowPathPosition followPathPosition);
+        List<(IGridIndex position, FollowPathPosition followPathPosition)> GetFollowerPathGridPositions(List<RoomReferencePaths> roomReferencePaths, SpaceGrid grid, double distanceToReferencePipe, FollowPathPosition followPathPosition);
     }
 }

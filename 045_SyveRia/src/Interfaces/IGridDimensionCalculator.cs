@@ -15,6 +15,6 @@ namespace SyveRia.Interfaces
         /// <param name="size"></param>
         /// <param name="is2D"></param>
         /// <returns>Rows, Columns and Levels.</returns>
-        (int rows, int cols, int levels) GetGridDimensions(double gridLength, Point3<double> size, bool is2D);
+        (int gridWidth, int gridDepth, int gridHeight) GetGridDimensions(double gridLength, Point3<double> size, bool is2D);
     }
 }

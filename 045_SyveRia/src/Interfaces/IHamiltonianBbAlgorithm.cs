@@ -17,7 +17,7 @@ namespace SyveRia.Interfaces
         /// <param name="points">Points to go between.</param>
         /// <param name="nrUsedPoints">How many points to skip from start and end to be considered.</param>
         /// <returns>Hamiltonian route and the areas between the points.</returns>
-        List<(double, List<Int2>)> HamiltonianBbCrossAndReturn(
+        List<(double cost, List<Int2> path)> HamiltonianBbCrossAndReturn(
             List<Int2> points,
             int nrUsedPoints = 1,
             bool _flag_use_deployed_version = false);
@@ -27,7 +27,7 @@ namespace SyveRia.Interfaces
         /// </summary>
         /// <param name="points">Points to go between.</param>
         /// <param name="nrUsedPoints">How many points to skip from start and end to be considered.</param>
-        List<(double, List<Int2>)> HamiltonianBbCross(
+        List<(double cost, List<Int2> path)> HamiltonianBbCross(
           List<Int2> points,
           int nrUsedPoints = 1);
     }

@@ -46,6 +46,6 @@ namespace SyveRia.Interfaces
         /// <param name="freeCells">Free cells</param>
         /// <param name="data">BB data</param>
         /// <returns></returns>
-        (List<float> reach, bool reachZero) GetReachablilityInfo(List<Int2> neighbors, HashSet<Int2> freeCells, HamiltonianBbAlgorithmData data);
+        (List<float> ReachabilityValues, bool AllInPathLoop) GetReachablilityInfo(List<Int2> neighbors, HashSet<Int2> freeCells, HamiltonianBbAlgorithmData data);
     }
 }

@@ -18,7 +18,7 @@ namespace SyveRia.Interfaces
         /// <param name="point"></param>
         /// <param name="loZ"></param>
         /// <param name="hiZ"></param>
-        List<Obstacle> GetMatchingObstacles(Polygon2D polygon, Point2D point, double loZ, double hiZ, List<Obstacle> obstacles);
+        List<Obstacle> GetMatchingObstacles(Polygon2D nodePolygon2D, Point2D nodeCenterPoint2D, double minimumZ, double maximumZ, List<Obstacle> checkObstacles);
     }
 
     /// <summary>

@@ -17,7 +17,7 @@ namespace SyveRia.Interfaces
         /// (route found boolean, distance of the shortest route,
         /// List{points of the shortest path})
         /// </returns>
-        (bool foundRoute, double distance, List<IPipeworkPart> shortestPath) FindShortestRoute(
+        (bool isValid, double pathLength, List<IPipeworkPart> path) FindShortestRoute(
             McRoutingOptions options);
     }
 }

@@ -40,7 +40,7 @@ namespace SyveRia.Services
             _obstacles = space.Obstacles.Select(obstacle => (obstacle: obstacle, polygon2D: obstacle.GetOffsetPolygon2D(distFromObstacle), minZ: obstacle.Position.Z - obstacle.Size.Z / 2 - distFromObstacle, maxZ: obstacle.Position.Z + obstacle.Size.Z / 2 + distFromObstacle)).ToList();
         }
 
-        public (bool isSuccessfull, double cost, List<IPipeworkPart> parts) FindShortestRoute(McRoutingOptions options)
+        public (bool isValid, double pathLength, List<IPipeworkPart> path) FindShortestRoute(McRoutingOptions options)
         {
             var services = GetDynamicRouteFinderServices(_dynamicCostCalculator, _dynamicGrid, _startPtGridPos, _endPtGridPositions, _space, _obstacles, options);
             var path = AStarSearch.Search(_startPtGridPos, services, out float actualCost);

@@ -88,7 +88,7 @@ namespace SyveRia.Services
 
         public void NeighborFunction(
             DynamicAStartSearchNode currentNode, DynamicAStartSearchNode previousNode,
-            AStarSearch<DynamicAStartSearchNode>.Step neighbors, int iter)
+            AStarSearch.Step<DynamicAStartSearchNode> neighbors, int iter)
         {
             /// Special movements
 

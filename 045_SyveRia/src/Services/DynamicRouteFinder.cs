@@ -45,7 +45,7 @@ namespace SyveRia.Services
         {
             // This clears the visited set and the timer, so the same finder can be searched again.
             _cellRouteFinderService.Reset();
-            var pathNodes = AStarSearch<DynamicAStartSearchNode>.Search(new DynamicAStartSearchNode { Point = _startPoint, Direction = _startingDirection, Normal = _startingNormal }, _cellRouteFinderService, out float cost, null, null, null);
+            var pathNodes = AStarSearch.Search(new DynamicAStartSearchNode { Point = _startPoint, Direction = _startingDirection, Normal = _startingNormal }, _cellRouteFinderService, out float cost, null, null, null);
 
             // When no path is found, the first value is false and the part list is empty, because
             // an empty sequence is turned into parts. The cost is returned either way.

@@ -62,7 +62,7 @@ namespace SyveRia.Services
                 })
                 .Where(i => !i.IsVertical)
                 .Select(i => GeometryHelpers.GetPipeSegmentAsPolygon(i.Pt1, i.Pt2, pipeSize)) // Create pipe segments from points
-                .Select(info => Obstacle.FromPolygon(info.Polygon2D, ObstacleType.Pipe, info.Height, info.Elevation, cost)) // and convert them to obstacles
+                .Select(info => Obstacle.FromPolygon(info.polygon, ObstacleType.Pipe, info.zUpper, info.zLower, cost)) // and convert them to obstacles
                 .Select(obstacle => obstacle.GetOffsettedObstacle(obstacleOffset)) // expand obstacle
                 .ToList();
 

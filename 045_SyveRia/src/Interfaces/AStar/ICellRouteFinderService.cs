@@ -18,7 +18,7 @@ namespace SyveRia.Interfaces.AStar
         /// </summary>
         float HeuristicFunction(TNode currentNode, int iteration);
 
-        (float cost, bool checkIsNecessary) CostFunction(TNode from, TNode to, (int, int, int) previousDir);
+        (float, bool) CostFunction(TNode from, TNode to, (int x, int y, int z) previousDir);
 
         /// <summary>
         /// Decides whether the search continues, stops or has reached the goal.

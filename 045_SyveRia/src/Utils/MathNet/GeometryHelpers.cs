@@ -19,7 +19,7 @@ namespace SyveRia.Utils.MathNet
         /// <summary>
         /// Throws on null input; returns true only when the clipped intersection is non-empty.
         /// </summary>
-        public static bool PolygonsIntersect(Polygon2D polygon1, Polygon2D polygon2)
+        public static bool PolygonsIntersect(this Polygon2D polygon1, Polygon2D polygon2)
         {
             if (polygon1 == null || polygon2 == null)
             {
@@ -268,7 +268,7 @@ namespace SyveRia.Utils.MathNet
         /// True when either end of the object's range lies within the limits, with near equality at
         /// the boundaries; an object spanning past both limits is not caught.
         /// </summary>
-        public static bool IsInRange(double limitingLoZ, double limitingHiZ, double objLoZ, double objHiZ)
+        public static bool IsInRange(this double limitingLoZ, double limitingHiZ, double objLoZ, double objHiZ)
         {
             // checks whether the object's range reaches into the specified range
 
