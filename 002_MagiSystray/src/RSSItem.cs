@@ -25,8 +25,9 @@ namespace MagiSystray
             {
                 _summary = value;
                 // HTML is decoded, reduced to plain text and cut before the first "[…]"; a null or
-                // blank summary gives an empty string.
-                SummaryAsText = !string.IsNullOrWhiteSpace(_summary) ? TrimAtEllipsisMark(X.Text.TextHelper.ToPlainText(HttpUtility.HtmlDecode(_summary))) : string.Empty;
+                // blank summary gives an empty string. WebUtility decodes as HttpUtility does, and
+                // under Mono HttpUtility swaps in the web configuration, which empties appSettings.
+                SummaryAsText = !string.IsNullOrWhiteSpace(_summary) ? TrimAtEllipsisMark(X.Text.TextHelper.ToPlainText(System.Net.WebUtility.HtmlDecode(_summary))) : string.Empty;
             }
         }
         private string TrimAtEllipsisMark(string textToTrim)
