@@ -1,0 +1,335 @@
+// Stand-in for AutoCAD's DBObject, XData (ResultBuffer/TypedValue), dictionaries, Xrecord and the DWG filer.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.AutoCAD.Geometry;
+using Autodesk.AutoCAD.Runtime;
+using Exception = Autodesk.AutoCAD.Runtime.Exception;
+
+namespace Autodesk.AutoCAD.DatabaseServices
+{
+    public abstract class DBObject : IDisposable
+    {
+        List<KeyValuePair<string, List<TypedValue>>> xdata = new List<KeyValuePair<string, List<TypedValue>>>();
+
+        public Database Database { get; internal set; }
+        public Handle Handle { get; internal set; }
+        public ObjectId OwnerId { get; internal set; }
+        public ObjectId ObjectId => Database == null ? ObjectId.Null : new ObjectId(this);
+        public ObjectId Id => ObjectId;
+        public bool IsErased { get; internal set; }
+        public bool IsWriteEnabled { get; private set; } = true;
+        public bool IsReadEnabled => true;
+        public bool IsDisposed { get; private set; }
+        public ObjectId ExtensionDictionary { get; private set; }
+
+        internal void Open(OpenMode mode) { IsWriteEnabled = mode == OpenMode.ForWrite; }
+        public void UpgradeOpen() { IsWriteEnabled = true; }
+        public void DowngradeOpen() { IsWriteEnabled = false; }
+        public void Erase() => Erase(true);
+        public virtual void Erase(bool erasing) { IsErased = erasing; }
+        public void Close() { }
+        public void Dispose() { IsDisposed = true; }
+
+        /// <summary>All XData of the object: for each application a 1001 name, then its values.</summary>
+        public ResultBuffer XData
+        {
+            get
+            {
+                if (xdata.Count == 0) return null;
+                var rb = new ResultBuffer();
+                foreach (var app in xdata)
+                {
+                    rb.Add(new TypedValue((int)DxfCode.ExtendedDataRegAppName, app.Key));
+                    foreach (var v in app.Value) rb.Add(v);
+                }
+                return rb;
+            }
+            set
+            {
+                if (value == null) return;
+                string app = null;
+                var groups = new List<KeyValuePair<string, List<TypedValue>>>();
+                foreach (TypedValue v in value)
+                {
+                    if (v.TypeCode == (short)DxfCode.ExtendedDataRegAppName)
+                    {
+                        app = (string)v.Value;
+                        var table = Database == null ? null : (RegAppTable)Database.RegAppTableId.Obj;
+                        if (table != null && !table.Has(app)) throw new Exception(ErrorStatus.RegappIdNotFound, "Application not registered: " + app);
+                        groups.Add(new KeyValuePair<string, List<TypedValue>>(app, new List<TypedValue>()));
+                    }
+                    else if (app == null) throw new Exception(ErrorStatus.BadDxfSequence, "XData must start with a 1001 application name");
+                    else groups[groups.Count - 1].Value.Add(v);
+                }
+                foreach (var g in groups)
+                {
+                    int i = xdata.FindIndex(x => string.Equals(x.Key, g.Key, StringComparison.OrdinalIgnoreCase));
+                    if (g.Value.Count == 0) { if (i >= 0) xdata.RemoveAt(i); }
+                    else if (i >= 0) xdata[i] = g;
+                    else xdata.Add(g);
+                }
+            }
+        }
+
+        public ResultBuffer GetXDataForApplication(string applicationName)
+        {
+            foreach (var app in xdata)
+                if (string.Equals(app.Key, applicationName, StringComparison.OrdinalIgnoreCase))
+                {
+                    var rb = new ResultBuffer(new TypedValue((int)DxfCode.ExtendedDataRegAppName, app.Key));
+                    foreach (var v in app.Value) rb.Add(v);
+                    return rb;
+                }
+            return null;
+        }
+
+        public void CreateExtensionDictionary()
+        {
+            if (!ExtensionDictionary.IsNull) return;
+            if (Database == null) throw new Exception(ErrorStatus.NoDatabase);
+            ExtensionDictionary = Database.Add(new DBDictionary(), ObjectId);
+        }
+
+        /// <summary>Writes the object's fields to a filer, in the order of the stand-in's own fields.</summary>
+        public void DwgOut(DwgFiler filer)
+        {
+            filer.WriteHandle(Handle);
+            filer.WriteSoftPointerId(OwnerId);
+            filer.WriteHardOwnershipId(ExtensionDictionary);
+            foreach (var app in xdata)
+            {
+                filer.WriteString(app.Key);
+                foreach (var v in app.Value) filer.WriteString(v.ToString());
+            }
+            WriteFields(filer);
+        }
+
+        internal virtual void WriteFields(DwgFiler filer) { }
+
+        /// <summary>A one-line account of the object (type, handle, fields, XData) used by the host to show changes.</summary>
+        public string Describe()
+        {
+            var parts = new List<string>();
+            Describe(parts);
+            if (!ExtensionDictionary.IsNull) parts.Add("extdict " + ExtensionDictionary.Handle);
+            foreach (var app in xdata) parts.Add("xdata " + app.Key + "=[" + string.Join(" ", app.Value.Select(v => v.ToString())) + "]");
+            return GetType().Name + " " + Handle + (parts.Count == 0 ? "" : ": " + string.Join(", ", parts));
+        }
+
+        internal virtual void Describe(List<string> parts) { }
+
+        /// <summary>A copy that is in no database (used by explode and insert).</summary>
+        public virtual DBObject Clone()
+        {
+            var copy = (DBObject)MemberwiseClone();
+            copy.Database = null; copy.Handle = default(Handle); copy.OwnerId = ObjectId.Null; copy.ExtensionDictionary = ObjectId.Null;
+            copy.IsErased = false;
+            copy.xdata = xdata.Select(x => new KeyValuePair<string, List<TypedValue>>(x.Key, new List<TypedValue>(x.Value))).ToList();
+            return copy;
+        }
+    }
+
+    public enum DxfCode
+    {
+        Invalid = -9999,
+        Start = 0,
+        Text = 1,
+        XTextString = 3,
+        BlockName = 2,
+        AttributeTag = 2,
+        Handle = 5,
+        LinetypeName = 6,
+        TextStyleName = 7,
+        LayerName = 8,
+        XCoordinate = 10,
+        Real = 40,
+        Color = 62,
+        Int16 = 70,
+        Int32 = 90,
+        ControlString = 102,
+        Subclass = 100,
+        BinaryChunk = 310,
+        SoftPointerId = 330,
+        HardPointerId = 340,
+        SoftOwnershipId = 350,
+        HardOwnershipId = 360,
+        Int64 = 160,
+        Bool = 290,
+        ExtendedDataAsciiString = 1000,
+        ExtendedDataRegAppName = 1001,
+        ExtendedDataControlString = 1002,
+        ExtendedDataLayerName = 1003,
+        ExtendedDataBinaryChunk = 1004,
+        ExtendedDataHandle = 1005,
+        ExtendedDataXCoordinate = 1010,
+        ExtendedDataWorldXCoordinate = 1011,
+        ExtendedDataReal = 1040,
+        ExtendedDataDist = 1041,
+        ExtendedDataScale = 1042,
+        ExtendedDataInteger16 = 1070,
+        ExtendedDataInteger32 = 1071,
+    }
+
+    public struct TypedValue
+    {
+        public TypedValue(int typeCode) : this(typeCode, null) { }
+        public TypedValue(int typeCode, object value) { TypeCode = (short)typeCode; Value = value; }
+        public short TypeCode { get; }
+        public object Value { get; }
+        public override bool Equals(object obj) => obj is TypedValue t && t.TypeCode == TypeCode && Equals(t.Value, Value);
+        public override int GetHashCode() => TypeCode ^ (Value?.GetHashCode() ?? 0);
+        public override string ToString()
+        {
+            var v = Value is byte[] b ? BitConverter.ToString(b).Replace("-", "") : Value is double d ? Fmt.F(d) : Convert.ToString(Value, System.Globalization.CultureInfo.InvariantCulture);
+            return "(" + TypeCode + "," + v + ")";
+        }
+    }
+
+    public sealed class ResultBuffer : IEnumerable, IDisposable
+    {
+        readonly List<TypedValue> values = new List<TypedValue>();
+        public ResultBuffer() { }
+        public ResultBuffer(params TypedValue[] values) { this.values.AddRange(values); }
+        public void Add(TypedValue value) => values.Add(value);
+        public void Add(object value) => values.Add((TypedValue)value);
+        public TypedValue[] AsArray() => values.ToArray();
+        public ResultBufferEnumerator GetEnumerator() => new ResultBufferEnumerator(values);
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+        public void Dispose() { }
+        public override string ToString() => "(" + string.Join("", values.Select(v => v.ToString())) + ")";
+    }
+
+    public sealed class ResultBufferEnumerator : IEnumerator
+    {
+        readonly List<TypedValue> values;
+        int index = -1;
+        internal ResultBufferEnumerator(List<TypedValue> values) { this.values = values; }
+        public TypedValue Current => values[index];
+        object IEnumerator.Current => Current;
+        public bool MoveNext() => ++index < values.Count;
+        public void Reset() => index = -1;
+    }
+
+    public class Xrecord : DBObject
+    {
+        ResultBuffer data;
+        /// <summary>The stored values; set and get both copy.</summary>
+        public ResultBuffer Data
+        {
+            get => data == null ? null : new ResultBuffer(data.AsArray());
+            set => data = value == null ? null : new ResultBuffer(value.AsArray());
+        }
+        internal override void Describe(List<string> parts) { if (data != null) parts.Add("data " + data); }
+    }
+
+    public struct DBDictionaryEntry
+    {
+        public DBDictionaryEntry(string key, ObjectId value) { Key = key; Value = value; }
+        public string Key { get; }
+        public ObjectId Value { get; }
+    }
+
+    public class DBDictionary : DBObject, IEnumerable<DBDictionaryEntry>
+    {
+        readonly SortedDictionary<string, ObjectId> entries = new SortedDictionary<string, ObjectId>(StringComparer.OrdinalIgnoreCase);
+
+        public int Count => Live().Count();
+        IEnumerable<KeyValuePair<string, ObjectId>> Live() => entries.Where(e => !e.Value.IsErased);
+
+        public ObjectId SetAt(string searchKey, DBObject newValue)
+        {
+            if (Database == null) throw new Exception(ErrorStatus.NoDatabase);
+            if (newValue.Database == null) Database.Add(newValue, ObjectId);
+            else newValue.OwnerId = ObjectId;
+            if (entries.TryGetValue(searchKey, out var old) && old != newValue.ObjectId && !old.IsNull) old.Obj.Erase();
+            entries[searchKey] = newValue.ObjectId;
+            return newValue.ObjectId;
+        }
+
+        public ObjectId GetAt(string entryName)
+        {
+            if (entries.TryGetValue(entryName, out var id) && !id.IsErased) return id;
+            throw new Exception(ErrorStatus.KeyNotFound, "No entry " + entryName);
+        }
+
+        public bool Contains(string searchKey) => entries.TryGetValue(searchKey, out var id) && !id.IsErased;
+        public bool Contains(ObjectId id) => Live().Any(e => e.Value == id);
+
+        public ObjectId Remove(string key)
+        {
+            var id = GetAt(key);
+            entries.Remove(key);
+            return id;
+        }
+
+        public string NameAt(ObjectId id) => Live().FirstOrDefault(e => e.Value == id).Key;
+
+        public IEnumerator<DBDictionaryEntry> GetEnumerator() => Live().Select(e => new DBDictionaryEntry(e.Key, e.Value)).ToList().GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+
+        internal override void Describe(List<string> parts)
+        {
+            foreach (var e in Live()) parts.Add(e.Key + "=" + e.Value.Handle);
+        }
+    }
+
+    public enum FilerType { FileFiler = 0, CopyFiler = 1, UndoFiler = 2, BagFiler = 3, IdXlateFiler = 4, PageFiler = 5, DeepCloneFiler = 6, IdFiler = 7, PurgeFiler = 8, WblockCloneFiler = 9 }
+
+    /// <summary>A sink or source of object fields; DBObject.DwgOut writes to it.</summary>
+    public abstract class DwgFiler
+    {
+        public abstract long Position { get; }
+        public abstract FilerType FilerType { get; }
+        public abstract ErrorStatus FilerStatus { get; set; }
+        public abstract IntPtr ReadAddress();
+        public abstract byte[] ReadBinaryChunk();
+        public abstract bool ReadBoolean();
+        public abstract byte ReadByte();
+        public abstract void ReadBytes(byte[] value);
+        public abstract double ReadDouble();
+        public abstract Handle ReadHandle();
+        public abstract ObjectId ReadHardOwnershipId();
+        public abstract ObjectId ReadHardPointerId();
+        public abstract short ReadInt16();
+        public abstract int ReadInt32();
+        public abstract long ReadInt64();
+        public abstract Point2d ReadPoint2d();
+        public abstract Point3d ReadPoint3d();
+        public abstract Scale3d ReadScale3d();
+        public abstract ObjectId ReadSoftOwnershipId();
+        public abstract ObjectId ReadSoftPointerId();
+        public abstract string ReadString();
+        public abstract ushort ReadUInt16();
+        public abstract uint ReadUInt32();
+        public abstract ulong ReadUInt64();
+        public abstract Vector2d ReadVector2d();
+        public abstract Vector3d ReadVector3d();
+        public abstract void ResetFilerStatus();
+        public abstract void Seek(long offset, int method);
+        public abstract void WriteAddress(IntPtr value);
+        public abstract void WriteBinaryChunk(byte[] chunk);
+        public abstract void WriteBoolean(bool value);
+        public abstract void WriteByte(byte value);
+        public abstract void WriteBytes(byte[] value);
+        public abstract void WriteDouble(double value);
+        public abstract void WriteHandle(Handle handle);
+        public abstract void WriteHardOwnershipId(ObjectId value);
+        public abstract void WriteHardPointerId(ObjectId value);
+        public abstract void WriteInt16(short value);
+        public abstract void WriteInt32(int value);
+        public abstract void WriteInt64(long value);
+        public abstract void WritePoint2d(Point2d value);
+        public abstract void WritePoint3d(Point3d value);
+        public abstract void WriteScale3d(Scale3d value);
+        public abstract void WriteSoftOwnershipId(ObjectId value);
+        public abstract void WriteSoftPointerId(ObjectId value);
+        public abstract void WriteString(string value);
+        public abstract void WriteUInt16(ushort value);
+        public abstract void WriteUInt32(uint value);
+        public abstract void WriteUInt64(ulong value);
+        public abstract void WriteVector2d(Vector2d value);
+        public abstract void WriteVector3d(Vector3d value);
+    }
+}

@@ -1,0 +1,162 @@
+// Stand-in for AutoCAD's symbol tables: blocks (model space), layers, text styles, line types, registered applications, viewports.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.AutoCAD.Colors;
+using Autodesk.AutoCAD.Geometry;
+using Autodesk.AutoCAD.GraphicsInterface;
+using Autodesk.AutoCAD.Runtime;
+using Exception = Autodesk.AutoCAD.Runtime.Exception;
+
+namespace Autodesk.AutoCAD.DatabaseServices
+{
+    public abstract class SymbolTable : DBObject, IEnumerable
+    {
+        readonly List<ObjectId> records = new List<ObjectId>();
+
+        IEnumerable<ObjectId> Live => records.Where(r => !r.IsErased && r.Database != null);
+
+        ObjectId Find(string name) =>
+            Live.FirstOrDefault(r => string.Equals(((SymbolTableRecord)r.Obj).Name, name, StringComparison.OrdinalIgnoreCase));
+
+        public ObjectId this[string key]
+        {
+            get
+            {
+                var id = Find(key);
+                if (id.IsNull) throw new Exception(ErrorStatus.KeyNotFound, "No record " + key);
+                return id;
+            }
+        }
+
+        public bool Has(string key) => !Find(key).IsNull;
+        public bool Has(ObjectId id) => Live.Contains(id);
+
+        public ObjectId Add(SymbolTableRecord value)
+        {
+            if (Database == null) throw new Exception(ErrorStatus.NoDatabase);
+            if (string.IsNullOrEmpty(value.Name) || Has(value.Name)) throw new Exception(ErrorStatus.DuplicateKey, "Duplicate or empty record name " + value.Name);
+            var id = Database.Add(value, ObjectId);
+            records.Add(id);
+            return id;
+        }
+
+        public SymbolTableEnumerator GetEnumerator() => new SymbolTableEnumerator(Live.ToList());
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+
+        internal override void Describe(List<string> parts) => parts.Add(Live.Count() + " records");
+    }
+
+    public sealed class SymbolTableEnumerator : IEnumerator
+    {
+        readonly List<ObjectId> ids;
+        int index = -1;
+        internal SymbolTableEnumerator(List<ObjectId> ids) { this.ids = ids; }
+        public ObjectId Current => ids[index];
+        object IEnumerator.Current => Current;
+        public bool MoveNext() => ++index < ids.Count;
+        public void Reset() => index = -1;
+    }
+
+    public abstract class SymbolTableRecord : DBObject
+    {
+        public string Name { get; set; } = "";
+        internal override void Describe(List<string> parts) => parts.Add("name " + Name);
+    }
+
+    public sealed class BlockTable : SymbolTable { }
+    public sealed class LayerTable : SymbolTable { }
+    public sealed class TextStyleTable : SymbolTable { }
+    public sealed class LinetypeTable : SymbolTable { }
+    public sealed class RegAppTable : SymbolTable { }
+    public sealed class ViewportTable : SymbolTable { }
+
+    public class BlockTableRecord : SymbolTableRecord, IEnumerable
+    {
+        public static readonly string ModelSpace = "*Model_Space";
+        public static readonly string PaperSpace = "*Paper_Space";
+
+        readonly List<ObjectId> entities = new List<ObjectId>();
+
+        public Point3d Origin { get; set; }
+        public string Comments { get; set; } = "";
+        public bool IsLayout => Name.StartsWith("*Model_Space", StringComparison.OrdinalIgnoreCase) || Name.StartsWith("*Paper_Space", StringComparison.OrdinalIgnoreCase);
+        public bool IsAnonymous => Name.StartsWith("*") && !IsLayout;
+        public bool HasAttributeDefinitions => Live.Any(id => id.Obj is AttributeDefinition);
+        internal IEnumerable<ObjectId> Live => entities.Where(e => !e.IsErased && e.Database != null);
+
+        public ObjectId AppendEntity(Entity entity)
+        {
+            if (Database == null) throw new Exception(ErrorStatus.NoDatabase, "The block is in no database");
+            var id = Database.Add(entity, ObjectId);
+            entities.Add(id);
+            return id;
+        }
+
+        public BlockTableRecordEnumerator GetEnumerator() => new BlockTableRecordEnumerator(Live.ToList());
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+
+        internal override void Describe(List<string> parts) { base.Describe(parts); parts.Add(Live.Count() + " entities"); }
+    }
+
+    public sealed class BlockTableRecordEnumerator : IEnumerator
+    {
+        readonly List<ObjectId> ids;
+        int index = -1;
+        internal BlockTableRecordEnumerator(List<ObjectId> ids) { this.ids = ids; }
+        public ObjectId Current => ids[index];
+        object IEnumerator.Current => Current;
+        public bool MoveNext() => ++index < ids.Count;
+        public void Reset() => index = -1;
+    }
+
+    public class LayerTableRecord : SymbolTableRecord
+    {
+        public Color Color { get; set; } = Color.FromColorIndex(ColorMethod.ByAci, 7);
+        public bool IsOff { get; set; }
+        public bool IsFrozen { get; set; }
+        public bool IsLocked { get; set; }
+        public bool IsPlottable { get; set; } = true;
+        public ObjectId LinetypeObjectId { get; set; }
+        public string Description { get; set; } = "";
+        internal override void Describe(List<string> parts) { base.Describe(parts); parts.Add("color " + Color); }
+    }
+
+    public class TextStyleTableRecord : SymbolTableRecord
+    {
+        public FontDescriptor Font { get; set; }
+        public string FileName { get; set; } = "";
+        public string BigFontFileName { get; set; } = "";
+        public double TextSize { get; set; }
+        public double PriorSize { get; set; } = 2.5;
+        public double XScale { get; set; } = 1;
+        public double ObliquingAngle { get; set; }
+        internal override void Describe(List<string> parts) { base.Describe(parts); parts.Add("font " + (Font.TypeFace ?? FileName)); }
+    }
+
+    public class LinetypeTableRecord : SymbolTableRecord
+    {
+        public string AsciiDescription { get; set; } = "";
+    }
+
+    public class RegAppTableRecord : SymbolTableRecord { }
+
+    public abstract class AbstractViewTableRecord : SymbolTableRecord
+    {
+        public Point2d CenterPoint { get; set; }
+        public double Height { get; set; }
+        public double Width { get; set; }
+        public Point3d Target { get; set; }
+        public Vector3d ViewDirection { get; set; } = Vector3d.ZAxis;
+        public double ViewTwist { get; set; }
+        internal override void Describe(List<string> parts)
+        {
+            base.Describe(parts);
+            parts.Add("center " + CenterPoint + " size " + Fmt.F(Width) + "x" + Fmt.F(Height) + " target " + Target + " direction " + ViewDirection + " twist " + Fmt.F(ViewTwist));
+        }
+    }
+
+    public class ViewportTableRecord : AbstractViewTableRecord { }
+    public class ViewTableRecord : AbstractViewTableRecord { }
+}
