@@ -9,19 +9,17 @@ namespace Hardcodet.Wpf.TaskbarNotification
 {
     public class TaskbarIcon : IDisposable
     {
-        private static readonly ConditionalWeakTable<object, TaskbarIcon> Parents = new ConditionalWeakTable<object, TaskbarIcon>();
-        private static readonly ConditionalWeakTable<object, Delegate> ClosingHandlers = new ConditionalWeakTable<object, Delegate>();
+        private static readonly ConditionalWeakTable<DependencyObject, TaskbarIcon> Parents = new ConditionalWeakTable<DependencyObject, TaskbarIcon>();
+        private static readonly ConditionalWeakTable<UIElement, RoutedEventHandler> ClosingHandlers = new ConditionalWeakTable<UIElement, RoutedEventHandler>();
         private DispatcherTimer closeTimer;
-        private int visibility;
-        private object customBalloon;
 
-        public Visibility Visibility { get => (Visibility)visibility; set => visibility = (int)value; }
-        public UIElement CustomBalloon { get => (UIElement)customBalloon; private set => customBalloon = value; }
+        public Visibility Visibility { get; set; }
+        private UIElement customBalloon;
 
         public void ShowCustomBalloon(UIElement balloon, PopupAnimation animation, int? timeout)
         {
             CloseBalloon();
-            CustomBalloon = balloon;
+            customBalloon = balloon;
             Parents.Remove(balloon);
             Parents.Add(balloon, this);
             if (timeout.HasValue)
@@ -43,13 +41,13 @@ namespace Hardcodet.Wpf.TaskbarNotification
         {
             closeTimer?.Stop();
             closeTimer = null;
-            var balloon = CustomBalloon;
+            var balloon = customBalloon;
             if (balloon == null) return;
-            CustomBalloon = null;
+            customBalloon = null;
             Parents.Remove(balloon);
             if (ClosingHandlers.TryGetValue(balloon, out var handler))
             {
-                ((RoutedEventHandler)handler)(this, new RoutedEventArgs());
+                handler(this, new RoutedEventArgs());
             }
         }
 
@@ -57,7 +55,7 @@ namespace Hardcodet.Wpf.TaskbarNotification
         {
             var existing = ClosingHandlers.GetValue(element, e => null);
             ClosingHandlers.Remove(element);
-            ClosingHandlers.Add(element, Delegate.Combine(existing, handler));
+            ClosingHandlers.Add(element, (RoutedEventHandler)Delegate.Combine(existing, handler));
         }
 
         public static TaskbarIcon GetParentTaskbarIcon(DependencyObject element)
