@@ -19,12 +19,12 @@ namespace BelviLix.AutoDesign.Models.Validation
             res.TreatAsWarning && res.Code != ValidationResultCode.Success);
 
         /// <summary>
-        /// Undefined (the default 0) returns every non-success result; Warning or Error keeps only
+        /// None (the default 0) returns every non-success result; Warning or Error keeps only
         /// results whose TreatAsWarning flag matches.
         /// </summary>
         public IEnumerable<ValidationResult> Errors(ValidationErrorSeverity severityFilter = 0) =>
             this.Where(e => !e.IsSuccess &&
-                (severityFilter == ValidationErrorSeverity.Undefined
+                (severityFilter == ValidationErrorSeverity.None
                     || (e.TreatAsWarning
                         ? severityFilter == ValidationErrorSeverity.Warning
                         : severityFilter == ValidationErrorSeverity.Error)

@@ -11,11 +11,11 @@ namespace BelviLix.AutoDesign.Models.Validation.Validators.Data.Result
         protected override ValidationResultSet Validate(IRoute model)
         {
             var vrs = new ValidationResultSet();
-            // Unknown connection and route types are warnings only.
-            var vr = ValidationResult.CreateByInEquality(ConnectionType.Unknown, model.ConnectionType,
+            // Unset (None) connection and route types are warnings only.
+            var vr = ValidationResult.CreateByInEquality(ConnectionType.None, model.ConnectionType,
                  ValidationResultCode.InvalidValue, ValidationContext.PeekContextString("ConnectionType"), true);
             vrs.Add(vr);
-            vr = ValidationResult.CreateByInEquality(RouteType.Unknown, model.RouteType,
+            vr = ValidationResult.CreateByInEquality(RouteType.None, model.RouteType,
                  ValidationResultCode.InvalidValue, ValidationContext.PeekContextString("RouteType"), true);
             vrs.Add(vr);
             // Zero length passes; only negative lengths are errors.

@@ -26,7 +26,6 @@ namespace BelviLix.AutoDesign.Models.Enums
         [EnumMember(Value = "Undefined")] Undefined,
         [EnumMember(Value = "Inlet")] Inlet,
         [EnumMember(Value = "Outlet")] Outlet,
-        [EnumMember(Value = "Unknown")] Unknown,
         [EnumMember(Value = "Branch")] Branch,
     }
 }

@@ -17,7 +17,6 @@ namespace BelviLix.AutoDesign.Models.Enums
         ConnectionBranch = 4,
         Circuit = 8,
         Freespace = 16,
-        Unknown = 32,
         Wall = 64,
         FitObstacle = 128,
         Rigid = 256,

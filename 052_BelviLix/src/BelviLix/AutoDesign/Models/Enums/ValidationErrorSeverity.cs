@@ -8,7 +8,6 @@ namespace BelviLix.AutoDesign.Models.Enums
         None,
         Warning,
         Error,
-        Problem,
-        Undefined
+        Problem
     }
 }
