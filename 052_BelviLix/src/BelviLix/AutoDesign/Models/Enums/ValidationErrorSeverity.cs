@@ -7,6 +7,7 @@ namespace BelviLix.AutoDesign.Models.Enums
     {
         None,
         Warning,
-        Error
+        Error,
+        Problem
     }
 }
