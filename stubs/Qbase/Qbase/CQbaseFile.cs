@@ -9,10 +9,10 @@ namespace Qbase
     /// <summary>
     /// A product database (.qpd) or Q-model (.qmd). The fetch and create calls move a cursor to a
     /// record; the get/set calls read and change a working copy of that record, which saveRec writes
-    /// back. A database opened from a file keeps that file open for writing (others may only read it)
-    /// until closeDatabase, and every saveRec or deleteRec rewrites it. A new object holds an empty
-    /// in-memory database; readStreamBuffer and writeStreamBuffer move a whole database in and out of
-    /// memory.
+    /// back. A database opened from a file keeps that file open for writing until closeDatabase, and
+    /// every saveRec or deleteRec rewrites it; meanwhile others can open it for reading only. A new
+    /// object holds an empty in-memory database; readStreamBuffer and writeStreamBuffer move a whole
+    /// database in and out of memory.
     /// </summary>
     public class CQbaseFile : IDisposable
     {
@@ -66,9 +66,11 @@ namespace Qbase
                         file = new FileStream(path, FileMode.Open, FileAccess.ReadWrite, FileShare.Read);
                         readOnly = false;
                     }
-                    catch (UnauthorizedAccessException)
+                    catch (Exception ex) when (ex is UnauthorizedAccessException || ex is IOException)
                     {
-                        file = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read);
+                        // A read-only file, or one that another holder has open for writing, opens
+                        // for reading only: saving to it then fails.
+                        file = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
                         readOnly = true;
                     }
 
