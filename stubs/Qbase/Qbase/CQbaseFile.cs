@@ -30,6 +30,7 @@ namespace Qbase
         bool readOnly;
         bool streamLoaded;
         bool closed;
+        bool changed;           // records differ from the file
         int lockDepth;
 
         /// <summary>
@@ -90,7 +91,7 @@ namespace Qbase
                 dictionary = ddq;
                 filePath = path;
                 streamLoaded = false;
-                return !protect || Flush();
+                return !protect || Flush(force: true);
             }
             catch (IOException)
             {
@@ -107,7 +108,7 @@ namespace Qbase
         /// <summary>Writes the open database to its file (used right after creating a new one).</summary>
         public bool createFile()
         {
-            return !closed && file != null && Flush();
+            return !closed && file != null && Flush(force: true);
         }
 
         public bool isFileOpen()
@@ -115,7 +116,7 @@ namespace Qbase
             return !closed && (file != null || streamLoaded);
         }
 
-        /// <summary>Writes the file one last time, releases it and empties the object.</summary>
+        /// <summary>Writes what changed since the last write, releases the file and empties the object.</summary>
         public bool closeDatabase()
         {
             if (closed)
@@ -306,6 +307,7 @@ namespace Qbase
             if (closed || string.IsNullOrEmpty(objectId) || existRec(classId, objectId))
                 return false;
             records.Add(new QbRecord(classId, objectId));
+            changed = true;
             return MoveTo(records.Count - 1);
         }
 
@@ -329,6 +331,7 @@ namespace Qbase
             records.RemoveAt(index);
             if (index <= cursor)
                 cursor--;
+            changed = true;
             return Flush();
         }
 
@@ -366,6 +369,7 @@ namespace Qbase
 
             currentSource = stored;
             cursor = index;
+            changed = true;
             return Flush();
         }
 
@@ -423,6 +427,7 @@ namespace Qbase
                 index = records.Count - 1;
             }
 
+            changed = true;
             return MoveTo(index);
         }
 
@@ -585,12 +590,13 @@ namespace Qbase
             memberClass = null;
             lockDepth = 0;
             closed = false;
+            changed = false;
         }
 
-        /// <summary>Rewrites the file from the stored records; an in-memory database has nothing to write.</summary>
-        bool Flush()
+        /// <summary>Rewrites the file from the stored records when they changed; an in-memory database has nothing to write.</summary>
+        bool Flush(bool force = false)
         {
-            if (file == null)
+            if (file == null || !(changed || force))
                 return true;
             if (readOnly)
                 return false;
@@ -601,6 +607,7 @@ namespace Qbase
                 file.Position = 0;
                 file.Write(bytes, 0, bytes.Length);
                 file.Flush(true);
+                changed = false;
                 return true;
             }
             catch (IOException)

@@ -6,7 +6,7 @@ namespace Qdraw
     public enum qmdKeyWordEnum : uint
     {
         /// <summary>Class of the record that holds a Q-model in a .qmd database.</summary>
-        E_QKW_QMODEL = 4476241
+        E_QKW_QMODEL = 5395539
     }
 
     public enum qmdHeaderEnum : short
