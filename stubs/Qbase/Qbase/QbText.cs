@@ -2,7 +2,7 @@
 //
 // A database file is UTF-8 text, one item a line, tokens separated by single spaces:
 //
-//   QBASE 1                                  first line, format and version
+//   QBASE 1                                  format and version, before any record
 //   record <classId> <objectId>              starts a record
 //   <attrId> <type> <value tokens...>        one attribute of that record
 //   attachment <base64>                      the record's attachment (e.g. a Q-model), optional
