@@ -9,10 +9,10 @@ namespace Qbase
     /// <summary>
     /// A product database (.qpd) or Q-model (.qmd). The fetch and create calls move a cursor to a
     /// record; the get/set calls read and change a working copy of that record, which saveRec writes
-    /// back. A database opened from a file keeps that file open for writing (others may only read it)
-    /// until closeDatabase, and every saveRec or deleteRec rewrites it. A new object holds an empty
-    /// in-memory database; readStreamBuffer and writeStreamBuffer move a whole database in and out of
-    /// memory.
+    /// back. A database opened from a file keeps that file open for writing until closeDatabase, and
+    /// every saveRec or deleteRec rewrites it; meanwhile others can open it for reading only. A new
+    /// object holds an empty in-memory database; readStreamBuffer and writeStreamBuffer move a whole
+    /// database in and out of memory.
     /// </summary>
     public class CQbaseFile : IDisposable
     {
@@ -30,6 +30,7 @@ namespace Qbase
         bool readOnly;
         bool streamLoaded;
         bool closed;
+        bool changed;           // records differ from the file
         int lockDepth;
 
         /// <summary>
@@ -66,9 +67,11 @@ namespace Qbase
                         file = new FileStream(path, FileMode.Open, FileAccess.ReadWrite, FileShare.Read);
                         readOnly = false;
                     }
-                    catch (UnauthorizedAccessException)
+                    catch (Exception ex) when (ex is UnauthorizedAccessException || ex is IOException)
                     {
-                        file = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read);
+                        // A read-only file, or one that another holder has open for writing, opens
+                        // for reading only: saving to it then fails.
+                        file = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
                         readOnly = true;
                     }
 
@@ -88,7 +91,7 @@ namespace Qbase
                 dictionary = ddq;
                 filePath = path;
                 streamLoaded = false;
-                return !protect || Flush();
+                return !protect || Flush(force: true);
             }
             catch (IOException)
             {
@@ -105,7 +108,7 @@ namespace Qbase
         /// <summary>Writes the open database to its file (used right after creating a new one).</summary>
         public bool createFile()
         {
-            return !closed && file != null && Flush();
+            return !closed && file != null && Flush(force: true);
         }
 
         public bool isFileOpen()
@@ -113,7 +116,7 @@ namespace Qbase
             return !closed && (file != null || streamLoaded);
         }
 
-        /// <summary>Writes the file one last time, releases it and empties the object.</summary>
+        /// <summary>Writes what changed since the last write, releases the file and empties the object.</summary>
         public bool closeDatabase()
         {
             if (closed)
@@ -304,6 +307,7 @@ namespace Qbase
             if (closed || string.IsNullOrEmpty(objectId) || existRec(classId, objectId))
                 return false;
             records.Add(new QbRecord(classId, objectId));
+            changed = true;
             return MoveTo(records.Count - 1);
         }
 
@@ -327,6 +331,7 @@ namespace Qbase
             records.RemoveAt(index);
             if (index <= cursor)
                 cursor--;
+            changed = true;
             return Flush();
         }
 
@@ -364,6 +369,7 @@ namespace Qbase
 
             currentSource = stored;
             cursor = index;
+            changed = true;
             return Flush();
         }
 
@@ -421,6 +427,7 @@ namespace Qbase
                 index = records.Count - 1;
             }
 
+            changed = true;
             return MoveTo(index);
         }
 
@@ -583,12 +590,13 @@ namespace Qbase
             memberClass = null;
             lockDepth = 0;
             closed = false;
+            changed = false;
         }
 
-        /// <summary>Rewrites the file from the stored records; an in-memory database has nothing to write.</summary>
-        bool Flush()
+        /// <summary>Rewrites the file from the stored records when they changed; an in-memory database has nothing to write.</summary>
+        bool Flush(bool force = false)
         {
-            if (file == null)
+            if (file == null || !(changed || force))
                 return true;
             if (readOnly)
                 return false;
@@ -599,6 +607,7 @@ namespace Qbase
                 file.Position = 0;
                 file.Write(bytes, 0, bytes.Length);
                 file.Flush(true);
+                changed = false;
                 return true;
             }
             catch (IOException)
