@@ -9,5 +9,10 @@ namespace SyveRia.Enums
         ByBothPointAndPolygon,
         ByPolygonIntersect,
         ByPointInsidePolygon,
+        Standard = ByBothPointAndPolygon,
+        FromSpace = ByBothPointAndPolygon,
+        Polygon = ByPolygonIntersect,
+        StraightLinePathChecker = ByPointInsidePolygon,
+        None,
     }
 }

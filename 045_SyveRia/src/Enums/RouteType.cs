@@ -13,5 +13,16 @@ namespace SyveRia.Enums
         MainRoute = 1,
         BranchRoute = 2,
         ConnectionBranchRoute = 4,
+        Rigid = 8,
+        Flexible = 16,
+        Hose = 32,
+        InsideApartment = 64,
+        OutsideOnly = 128,
+        IndoorUnits = 256,
+        OutdoorUnits = 512,
+        NoEntryOrForcedHorizontal = 1024,
+        StraightRoute = 2048,
+        McRouteFaster = 4096,
+        FullRoute = 8192,
     }
 }

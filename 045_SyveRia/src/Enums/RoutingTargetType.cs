@@ -8,6 +8,15 @@ namespace SyveRia.Enums
         StartPoint,
         EndPoint,
         Device,
-        Any
+        Any,
+        Start = StartPoint,
+        None,
+        Other,
+        Point,
+        Spot,
+        Connection,
+        Branch,
+        Radiator,
+        HeatSource,
     }
 }

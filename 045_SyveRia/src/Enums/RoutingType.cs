@@ -9,6 +9,9 @@ namespace SyveRia.Enums
     public enum RoutingType
     {
         DivideToCells = 1,
+        McRoutingOptions = DivideToCells,
+        Main = DivideToCells,
+        Manhattan = DivideToCells,
 
         [Obsolete("Implementation is incomplete, use DivideToCells instead.")]
         DynamicPositions = 2,

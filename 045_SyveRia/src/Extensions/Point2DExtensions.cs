@@ -12,6 +12,9 @@ namespace SyveRia.Extensions
 
         public static Point2D ToPoint2D(this Point2<double> point) => new Point2D(point.X, point.Y);
 
-        public static Point3D ToPoint3D(this Point2D point, double z) => new Point3D(point.X, point.Y, z);
+        public static Point3D ToPoint3D(this Point2D point, double z = 0) => new Point3D(point.X, point.Y, z);
+
+        /// <summary>Cuts to whole units.</summary>
+        public static Int2 ToInt2(this Point2D point) => new Int2((int)point.X, (int)point.Y);
     }
 }

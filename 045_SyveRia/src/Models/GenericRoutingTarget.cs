@@ -12,7 +12,7 @@ namespace SyveRia.Models
         /// <summary>
         /// A goal point with an optional approach direction and extra secondary points.
         /// </summary>
-        public GenericRoutingTarget(RoutingTargetType type, ProxyPoint locationPoint, Vector3D? direction)
+        public GenericRoutingTarget(RoutingTargetType type, ProxyPoint locationPoint, Vector3D? direction = null)
         {
             Type = type;
             LocationPoint = locationPoint;

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using SyveRia.Extensions;
 using SyveRia.Models.Geometry;
 
 namespace SyveRia.Models

@@ -18,6 +18,7 @@ namespace SyveRia.Models
         /// </summary>
         public delegate bool NearWallChecker(Point2D point);
 
+        public RoutingType Type { get; set; } = RoutingType.DivideToCells;
         public double PipeSize { get; set; }
         public double ObstacleOffset { get; set; }
         public double RoutingMargin { get; set; }
@@ -34,6 +35,8 @@ namespace SyveRia.Models
         public bool UseStartingDirection { get; set; }
         public Vector3D StartingDirection { get; set; }
         public double StartingOffset { get; set; }
+        public Vector3D StartingNormal { get; set; }
+        public bool EnableRoutingBiases { get; set; }
 
         public bool PreferWalls { get; set; }
         public double PreferWallsFactor { get; set; } = 1;
@@ -43,7 +46,7 @@ namespace SyveRia.Models
         public Dictionary<int, double> HeightFactors { get; set; }
         public List<IRoutingBias> RoutingBiases { get; set; }
 
-        public List<PathToFollow> PathsToFollow { get; set; }
+        public List<ReferencePathPart> PathsToFollow { get; set; }
         public FollowPathPosition FollowPathPosition { get; set; }
         public double? DistanceToFollowedPath { get; set; }
         public double? IgnoreFollowFactorDistanceFromGoals { get; set; }

@@ -23,7 +23,7 @@ namespace SyveRia.Models
         }
 
         public List<Int2> Path { get; }
-        public double PathCost { get; }
+        public double PathCost { get; set; }
         public HashSet<Int2> VisitedCells { get; }
     }
 }

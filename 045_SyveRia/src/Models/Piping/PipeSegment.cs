@@ -11,6 +11,16 @@ namespace SyveRia.Models.Piping
     /// </summary>
     public class PipeSegment : IPipeworkPart
     {
+        public PipeSegment()
+        {
+        }
+
+        public PipeSegment(Point3<double> startPoint, Point3<double> endPoint)
+        {
+            StartPoint = startPoint;
+            EndPoint = endPoint;
+        }
+
         public Point3<double> StartPoint { get; set; }
         public Point3<double> EndPoint { get; set; }
         public UnitVector3D Direction => (EndPoint.ToPoint3D() - StartPoint.ToPoint3D()).Normalize();

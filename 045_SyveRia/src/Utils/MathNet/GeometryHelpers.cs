@@ -296,7 +296,7 @@ namespace SyveRia.Utils.MathNet
             return GetDistanceToOutline(point, polygon, out closestPoint, out closestEdge);
         }
 
-        public static double GetDistanceToOutline(Point2D point, Polygon2D polygon, out Point2D? closestPoint)
+        public static double GetDistanceToOutline(this Point2D point, Polygon2D polygon, out Point2D? closestPoint)
         {
             return GetDistanceToOutline(point, polygon, out closestPoint, out _);
         }

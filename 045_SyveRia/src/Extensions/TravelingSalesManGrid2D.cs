@@ -3,9 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using MathNet.Spatial.Euclidean;
 using SyveRia.Enums;
+using SyveRia.Models;
 using SyveRia.Models.Geometry;
 
-namespace SyveRia.Models
+namespace SyveRia.Extensions
 {
     /// <summary>
     /// The square-cell grid of one room for the underfloor-heating room fill. Cell (0, 0) is
