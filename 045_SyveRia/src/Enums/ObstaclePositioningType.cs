@@ -9,5 +9,12 @@ namespace SyveRia.Enums
         NearExternalWall,
         Center,
         NearApartmentBorder,
+        NearExtWall = NearExternalWall,
+        Unspecified,
+        Room,
+        Edge,
+        Encroachment,
+        Cutout,
+        ExternalWall,
     }
 }

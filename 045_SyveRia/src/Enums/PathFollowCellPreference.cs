@@ -8,5 +8,8 @@ namespace SyveRia.Enums
         Equal,
         PreferNearest,
         PreferFarthest,
+        NONE = Equal,
+        FAR = PreferFarthest,
+        AvoidPathCells,
     }
 }

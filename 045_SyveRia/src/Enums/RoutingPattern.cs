@@ -9,5 +9,18 @@ namespace SyveRia.Enums
         DoubleRow,
         Spiral,
         LRows,
+        None,
+        Auto,
+        Grid,
+        Meander,
+        Serpentine = Meander,
+        InwardSpiral,
+        Inwards = InwardSpiral,
+        SPIRAL_IN = InwardSpiral,
+        Outwards = Spiral,
+        Single,
+        GALLERY_SINGLE,
+        GALLERY_DOUBLE,
+        PressureBalance,
     }
 }

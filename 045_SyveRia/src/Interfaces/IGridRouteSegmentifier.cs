@@ -16,6 +16,6 @@ namespace SyveRia.Interfaces
         /// <returns>
         ///      <dir, lastPoint, totalTurnsBefore, lastDirTurns, lastDirSegmentNumber, endOfSegment, segmentedRoute>
         /// </returns>
-        List<(Int2 StartCell, Int2 EndCell, int Length, int StartIdx, int EndIdx, Int2 Dir, List<Int2> Cells)> Segmentify(List<Int2> route);
+        List<(Int2 Start, Int2 End, int Length, int StartSegmentNode, int EndSegmentNode, Int2 Dir, List<Int2> RouteCells)> Segmentify(List<Int2> route);
     }
 }

@@ -31,6 +31,6 @@ namespace SyveRia.Interfaces
         /// <param name="roomPolygon2D">polygon</param>
         /// <param name="normalized">normalized.</param>
         /// <returns></returns>
-        (Point2D highLowVertice, Point2D lowHighVerticle) GetBoundingBox(Polygon2D roomPolygon2D, bool normalized = false);
+        (Point2D Min, Point2D Max) GetBoundingBox(Polygon2D roomPolygon2D, bool closestToZero = false);
     }
 }

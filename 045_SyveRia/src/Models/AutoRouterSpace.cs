@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using MathNet.Spatial.Euclidean;
+using MathNet.Spatial.Units;
 using SyveRia.Extensions;
 using SyveRia.Models.Geometry;
 
@@ -30,5 +31,33 @@ namespace SyveRia.Models
         public bool IsValid => Size != null && Size.X > 0 && Size.Y > 0 && GridLength > 0 && Rooms?.Any() == true;
 
         public AutoRouterSpace Clone() => this.DeepClone();
+
+        /// <summary>
+        /// Turns the rooms, holes, obstacles and search area about the origin by the given angle
+        /// (counter-clockwise); the box becomes the box around the turned old box.
+        /// </summary>
+        public void Rotate(double degrees)
+        {
+            var angle = Angle.FromDegrees(degrees);
+            Polygon2D Turn(Polygon2D p) => p?.Rotate(angle);
+            foreach (var room in Rooms ?? Enumerable.Empty<AutoRouterRoom>())
+            {
+                room.Area = Turn(room.Area);
+                room.InnerArea = Turn(room.InnerArea);
+                room.Holes = room.Holes?.Select(Turn).ToList();
+            }
+            foreach (var obstacle in Obstacles ?? Enumerable.Empty<Obstacle>())
+            {
+                obstacle.Polygon2D = Turn(obstacle.Polygon2D);
+            }
+            Holes = Holes?.Select(Turn).ToList();
+            SearchArea = Turn(SearchArea);
+
+            var box = Turn(new Polygon2D(new Point2D(LeftBottomPoint.X, LeftBottomPoint.Y), new Point2D(LeftBottomPoint.X + Size.X, LeftBottomPoint.Y),
+                new Point2D(LeftBottomPoint.X + Size.X, LeftBottomPoint.Y + Size.Y), new Point2D(LeftBottomPoint.X, LeftBottomPoint.Y + Size.Y)));
+            var (min, max) = box.GetAxisAlignedBoundingBox();
+            LeftBottomPoint = new Point3<double>(min.X, min.Y, LeftBottomPoint.Z);
+            Size = new Point3<double>(max.X - min.X, max.Y - min.Y, Size.Z);
+        }
     }
 }

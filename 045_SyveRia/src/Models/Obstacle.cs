@@ -22,6 +22,7 @@ namespace SyveRia.Models
         public double HiZ { get; set; }
         public double DifficultyLevel { get; set; }
         public double NearCellPreferWeight { get; set; }
+        public ObstaclePositioningType PositioningType { get; set; } = ObstaclePositioningType.Unspecified;
 
         /// <summary>Centre of the obstacle's bounding box.</summary>
         public Point3D Position

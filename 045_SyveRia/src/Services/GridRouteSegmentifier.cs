@@ -14,13 +14,13 @@ namespace SyveRia.Services
     public class GridRouteSegmentifier : IGridRouteSegmentifier
     {
         public List<(
-            Int2 StartCell,
-            Int2 EndCell,
+            Int2 Start,
+            Int2 End,
             int Length,
-            int StartIdx,
-            int EndIdx,
+            int StartSegmentNode,
+            int EndSegmentNode,
             Int2 Dir,
-            List<Int2> Cells
+            List<Int2> RouteCells
         )> Segmentify(List<Int2> route)
         {
             // Only pairs differing on exactly one axis are kept; diagonal pairs and repeated

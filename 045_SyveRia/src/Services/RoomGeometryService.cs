@@ -46,7 +46,7 @@ namespace SyveRia.Services
             return wall1Direction.SignedAngleTo(dir, false, false).Degrees < 180 ? Direction.Left : Direction.Right;
         }
 
-        public (Point2D highLowVertice, Point2D lowHighVerticle) GetBoundingBox(Polygon2D roomPolygon2D, bool normalized = false)
+        public (Point2D Min, Point2D Max) GetBoundingBox(Polygon2D roomPolygon2D, bool normalized = false)
         {
             var minX = roomPolygon2D.Vertices.MinBy(v => v.X).First().X;
             var maxX = roomPolygon2D.Vertices.MaxBy(v => v.X).First().X;
