@@ -20,7 +20,7 @@ using MathNet.Spatial.Units;
 using RadiatorConnections.BL.Models;
 using RadiatorConnections.BL.Models.Parameters;
 using UnderfloorHeating.Common.Models;
-using DefaultValues = SyveRia.Adapter.Enums.DefaultValues;
+using DefaultValues = SyveRia.Adapter.DefaultValues;
 using IMarker = BelviLix.AutoDesign.Models.Interfaces.Data.Parameter.IMarker;
 using IObstacle = BelviLix.AutoDesign.Models.Interfaces.Data.Parameter.IObstacle;
 using IRoom = BelviLix.AutoDesign.Models.Interfaces.Data.Parameter.IRoom;

@@ -2,7 +2,7 @@ using SyveRia.Adapter.Extensions.Legacy;
 using SyveRia.Models;
 using BelviLix.AutoDesign.Models.Interfaces.Data.Result;
 using IConnectionPoint = BelviLix.AutoDesign.Models.Interfaces.Data.Result.IConnectionPoint;
-using DefaultValues = SyveRia.Adapter.Enums.DefaultValues;
+using DefaultValues = SyveRia.Adapter.DefaultValues;
 
 namespace SyveRia.Adapter.Extensions.MAD.Data.Parameter;
 

@@ -1,5 +1,5 @@
 using BelviLix.AutoDesign.Models.Interfaces.Data.Parameter;
-using DefaultValues = SyveRia.Adapter.Enums.DefaultValues;
+using DefaultValues = SyveRia.Adapter.DefaultValues;
 
 namespace SyveRia.Adapter.Extensions.MAD.Data.Parameter;
 
