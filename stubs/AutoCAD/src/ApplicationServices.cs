@@ -47,6 +47,8 @@ namespace Autodesk.AutoCAD.ApplicationServices
         public bool IsActive => Core.Application.DocumentManager.MdiActiveDocument == this;
         public DocumentLockMode LockMode { get; internal set; }
         public Hashtable UserData { get; } = new Hashtable();
+        GraphicsSystem.Manager graphicsManager;
+        public GraphicsSystem.Manager GraphicsManager => graphicsManager ?? (graphicsManager = new GraphicsSystem.Manager(this));
 
         public event CommandEventHandler CommandWillStart;
         public event CommandEventHandler CommandEnded;

@@ -9,7 +9,7 @@ using Exception = Autodesk.AutoCAD.Runtime.Exception;
 
 namespace Autodesk.AutoCAD.DatabaseServices
 {
-    public abstract class DBObject : IDisposable
+    public abstract class DBObject : GraphicsInterface.Drawable, IDisposable
     {
         List<KeyValuePair<string, List<TypedValue>>> xdata = new List<KeyValuePair<string, List<TypedValue>>>();
 
@@ -278,8 +278,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public enum FilerType { FileFiler = 0, CopyFiler = 1, UndoFiler = 2, BagFiler = 3, IdXlateFiler = 4, PageFiler = 5, DeepCloneFiler = 6, IdFiler = 7, PurgeFiler = 8, WblockCloneFiler = 9 }
 
     /// <summary>A sink or source of object fields; DBObject.DwgOut writes to it.</summary>
-    public abstract class DwgFiler
+    public abstract class DwgFiler : IDisposable
     {
+        public void Dispose() { }
         public abstract long Position { get; }
         public abstract FilerType FilerType { get; }
         public abstract ErrorStatus FilerStatus { get; set; }

@@ -37,6 +37,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Database Database => Obj?.Database;
         public Type ObjectType => Obj?.GetType();
         public DBObject GetObject(OpenMode mode) => GetObject(mode, false);
+        public DBObject Open(OpenMode mode, bool openErased, bool forceOpenOnLockedLayer) => GetObject(mode, openErased);
         public DBObject GetObject(OpenMode mode, bool openErased)
         {
             if (Obj == null) throw new Exception(ErrorStatus.NullObjectId);
@@ -127,6 +128,21 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public ObjectId Clayer { get; set; }
         public ObjectId Textstyle { get; set; }
         public string Filename { get; internal set; } = "";
+        Geometry.Point3d? extmin, extmax;
+        /// <summary>The drawing extents: the set value, else the box around model space (inverted when empty).</summary>
+        public Geometry.Point3d Extmin { get => extmin ?? ModelExtents(true); set => extmin = value; }
+        public Geometry.Point3d Extmax { get => extmax ?? ModelExtents(false); set => extmax = value; }
+
+        Geometry.Point3d ModelExtents(bool min)
+        {
+            var space = (BlockTableRecord)CurrentSpaceId.Obj;
+            var boxes = space.Live.Select(id => ((Entity)id.Obj).Bounds).Where(b => b.HasValue).Select(b => b.Value).ToList();
+            if (boxes.Count == 0) return min ? new Geometry.Point3d(1e20, 1e20, 1e20) : new Geometry.Point3d(-1e20, -1e20, -1e20);
+            var e = boxes[0];
+            foreach (var b in boxes) e.AddExtents(b);
+            return min ? e.MinPoint : e.MaxPoint;
+        }
+
         public ObjectId CurrentSpaceId => ((BlockTable)BlockTableId.Obj)[BlockTableRecord.ModelSpace];
 
         public event ObjectEventHandler ObjectAppended;

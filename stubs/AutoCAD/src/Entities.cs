@@ -21,6 +21,13 @@ namespace Autodesk.AutoCAD.DatabaseServices
             MaxPoint = new Point3d(Math.Max(MaxPoint.X, p.X), Math.Max(MaxPoint.Y, p.Y), Math.Max(MaxPoint.Z, p.Z));
         }
         public void AddExtents(Extents3d e) { AddPoint(e.MinPoint); AddPoint(e.MaxPoint); }
+        /// <summary>Becomes the box around the eight transformed corners.</summary>
+        public void TransformBy(Matrix3d m)
+        {
+            Point3d a = MinPoint, b = MaxPoint;
+            var corners = new[] { a.X, b.X }.SelectMany(x => new[] { a.Y, b.Y }.SelectMany(y => new[] { a.Z, b.Z }.Select(z => new Point3d(x, y, z).TransformBy(m)))).ToList();
+            this = Of(corners);
+        }
         internal static Extents3d Of(IEnumerable<Point3d> points)
         {
             var list = points.ToList();
@@ -32,7 +39,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public override string ToString() => "(" + MinPoint + "," + MaxPoint + ")";
     }
 
-    public abstract class Entity : DBObject
+    public abstract partial class Entity : DBObject
     {
         string layer = "0";
         public string Layer { get => layer; set => layer = value; }
@@ -474,4 +481,56 @@ namespace Autodesk.AutoCAD.DatabaseServices
             if (ContentType == ContentType.MTextContent && MText != null) parts.Add("text \"" + MText.Contents + "\" at " + MText.Location);
         }
     }
+}
+
+namespace Autodesk.AutoCAD.DatabaseServices
+{
+    public enum Intersect { ExtendNone = 0, ExtendThis = 1, ExtendArgument = 2, ExtendBoth = 3 }
+
+    static class EntityIntersections
+    {
+        /// <summary>The straight pieces of an entity (a bulged polyline segment counts as its chord).</summary>
+        internal static IEnumerable<Tuple<Point3d, Point3d>> Segments(Entity e)
+        {
+            if (e is Line l) yield return Tuple.Create(l.StartPoint, l.EndPoint);
+            else if (e is Polyline p)
+            {
+                int n = p.Closed ? p.NumberOfVertices : p.NumberOfVertices - 1;
+                for (int i = 0; i < n; i++) yield return Tuple.Create(p.GetPoint3dAt(i), p.GetPoint3dAt((i + 1) % p.NumberOfVertices));
+            }
+        }
+
+        /// <summary>Crossing point of two segments in the XY plane; 'extend' lets the segment run on as a line.</summary>
+        internal static Point3d? Cross(Tuple<Point3d, Point3d> a, bool extendA, Tuple<Point3d, Point3d> b, bool extendB)
+        {
+            var r = a.Item2 - a.Item1; var s = b.Item2 - b.Item1;
+            var den = r.X * s.Y - r.Y * s.X;
+            if (Math.Abs(den) < 1e-12) return null;
+            var q = b.Item1 - a.Item1;
+            var t = (q.X * s.Y - q.Y * s.X) / den; var u = (q.X * r.Y - q.Y * r.X) / den;
+            const double eps = 1e-9;
+            if (!extendA && (t < -eps || t > 1 + eps) || !extendB && (u < -eps || u > 1 + eps)) return null;
+            return a.Item1 + r * t;
+        }
+    }
+
+    public abstract partial class Entity
+    {
+        /// <summary>Adds the points where the straight pieces of this entity and of the other cross.</summary>
+        public void IntersectWith(Entity entityPointer, Intersect intersectType, Point3dCollection points, IntPtr thisGraphicSystemMarker, IntPtr otherGraphicSystemMarker)
+        {
+            bool extendThis = intersectType == Intersect.ExtendThis || intersectType == Intersect.ExtendBoth;
+            bool extendOther = intersectType == Intersect.ExtendArgument || intersectType == Intersect.ExtendBoth;
+            foreach (var a in EntityIntersections.Segments(this))
+                foreach (var b in EntityIntersections.Segments(entityPointer))
+                    if (EntityIntersections.Cross(a, extendThis, b, extendOther) is Point3d p && !points.Any(x => x.IsEqualTo(p)))
+                        points.Add(p);
+        }
+    }
+}
+
+namespace Autodesk.AutoCAD.DatabaseServices.Filters
+{
+    /// <summary>Stand-in for the filters namespace; no caller uses a filter yet.</summary>
+    public abstract class Filter : DBObject { }
 }

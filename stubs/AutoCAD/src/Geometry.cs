@@ -101,6 +101,7 @@ namespace Autodesk.AutoCAD.Geometry
         public static Vector3d YAxis => new Vector3d(0, 1, 0);
         public static Vector3d ZAxis => new Vector3d(0, 0, 1);
         public double Length => Math.Sqrt(X * X + Y * Y + Z * Z);
+        public double LengthSqrd => X * X + Y * Y + Z * Z;
         public bool IsZeroLength() => Length <= Tolerance.Global.EqualVector;
         public Vector3d GetNormal() { var l = Length; return l == 0 ? this : new Vector3d(X / l, Y / l, Z / l); }
         public Vector3d Negate() => -this;
