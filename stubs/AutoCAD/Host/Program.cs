@@ -19,6 +19,7 @@ namespace AcadStandIn
             {
                 try { Assembly.LoadFrom(Path.GetFullPath(path)); }
                 catch (Exception e) { Console.WriteLine("Cannot load " + path + ": " + e.Message); }
+                Session.LoadPending();
             }
             Session.Run();
             return 0;

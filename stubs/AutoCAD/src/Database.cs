@@ -158,7 +158,17 @@ namespace Autodesk.AutoCAD.DatabaseServices
             return obj.ObjectId;
         }
 
-        internal void Remove(DBObject obj) => objects.Remove(obj.Handle.Value);
+        internal long NextHandle => nextHandle;
+
+        /// <summary>Drops the objects added since the given handle (a transaction's abort).</summary>
+        internal void RemoveFrom(long firstHandle)
+        {
+            foreach (var obj in objects.Values.Where(o => o.Handle.Value >= firstHandle).ToList())
+            {
+                obj.IsErased = true;
+                objects.Remove(obj.Handle.Value);
+            }
+        }
 
         /// <summary>Every object of the drawing, in handle order (the host lists changes from it).</summary>
         public IEnumerable<DBObject> GetAllObjects() => objects.Values.ToList();
@@ -209,7 +219,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         readonly List<Transaction> open = new List<Transaction>();
         internal TransactionManager(Database db) { Database = db; }
         internal Database Database { get; }
-        public Transaction StartTransaction() { var t = new Transaction(this); open.Add(t); return t; }
+        public Transaction StartTransaction() { var t = new Transaction(this, Database.NextHandle); open.Add(t); return t; }
         public Transaction StartOpenCloseTransaction() => StartTransaction();
         public Transaction TopTransaction => open.Count == 0 ? null : open[open.Count - 1];
         public int NumberOfActiveTransactions => open.Count;
@@ -224,13 +234,13 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal void End(Transaction t) => open.Remove(t);
     }
 
-    /// <summary>Abort drops the objects that the transaction created; changes to existing objects stay.</summary>
+    /// <summary>Abort drops the objects added to the drawing while the transaction was open; changes to existing objects stay.</summary>
     public class Transaction : IDisposable
     {
         readonly TransactionManager manager;
-        readonly List<DBObject> created = new List<DBObject>();
+        readonly long firstHandle;
         bool ended;
-        internal Transaction(TransactionManager manager) { this.manager = manager; }
+        internal Transaction(TransactionManager manager, long firstHandle) { this.manager = manager; this.firstHandle = firstHandle; }
         public TransactionManager TransactionManager => manager;
 
         public DBObject GetObject(ObjectId id, OpenMode mode) => GetObject(id, mode, false, false);
@@ -241,11 +251,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             return id.GetObject(mode, openErased);
         }
 
-        public void AddNewlyCreatedDBObject(DBObject obj, bool add)
-        {
-            if (add && !created.Contains(obj)) created.Add(obj);
-            if (!add) created.Remove(obj);
-        }
+        public void AddNewlyCreatedDBObject(DBObject obj, bool add) { }
 
         public void Commit() { ended = true; manager.End(this); }
 
@@ -253,8 +259,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         {
             if (ended) return;
             ended = true;
-            foreach (var obj in created)
-                if (obj.Database != null) { obj.IsErased = true; obj.Database.Remove(obj); }
+            manager.Database.RemoveFrom(firstHandle);
             manager.End(this);
         }
 

@@ -245,8 +245,8 @@ namespace Autodesk.AutoCAD.EditorInput
         public Matrix3d CurrentUserCoordinateSystem { get; set; } = Matrix3d.Identity;
         public event PointMonitorEventHandler PointMonitor;
 
-        public void WriteMessage(string message) => Session.Output.Write(message);
-        public void WriteMessage(string message, params object[] parameter) => Session.Output.Write(string.Format(message, parameter));
+        public void WriteMessage(string message) => Session.Write(message);
+        public void WriteMessage(string message, params object[] parameter) => Session.Write(string.Format(message, parameter));
 
         string Ask(string prompt, out PromptStatus status)
         {

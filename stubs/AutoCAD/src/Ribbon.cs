@@ -20,7 +20,28 @@ namespace Autodesk.Windows
     {
         public static RibbonControl Ribbon { get; } = new RibbonControl();
         public static event EventHandler<RibbonItemEventArgs> ItemInitialized;
-        internal static void OnItemInitialized(RibbonItem item) => ItemInitialized?.Invoke(null, new RibbonItemEventArgs(item));
+        static readonly HashSet<RibbonItem> initialized = new HashSet<RibbonItem>();
+
+        /// <summary>Raises ItemInitialized once for each item shown on the ribbon since the last call (the host calls it when idle).</summary>
+        internal static void InitializeNewItems()
+        {
+            var items = new List<RibbonItem>();
+            foreach (var tab in Ribbon.Tabs)
+                foreach (var panel in tab.Panels)
+                    if (panel.Source != null) Collect(panel.Source.Items, items);
+            foreach (var item in items)
+                if (initialized.Add(item)) ItemInitialized?.Invoke(null, new RibbonItemEventArgs(item));
+        }
+
+        static void Collect(IEnumerable<RibbonItem> source, List<RibbonItem> into)
+        {
+            foreach (var item in source)
+            {
+                into.Add(item);
+                if (item is RibbonRowPanel row) Collect(row.Items, into);
+                if (item is RibbonSplitButton split) Collect(split.Items, into);
+            }
+        }
     }
 
     public class RibbonControl
