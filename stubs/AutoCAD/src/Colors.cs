@@ -3,24 +3,20 @@ using System;
 
 namespace Autodesk.AutoCAD.Colors
 {
-    public enum ColorMethod { ByLayer = 192, ByBlock = 193, ByColor = 194, ByAci = 195, ByPen = 196, Foreground = 197, None = 200 }
+    public enum ColorMethod { ByLayer = 192, ByBlock = 193, ByColor = 194, ByAci = 195 }
 
     public sealed class Color
     {
         // The first nine index colours; the others are worked out from their hue/shade place in the index.
         static readonly int[] Basic = { 0x000000, 0xFF0000, 0xFFFF00, 0x00FF00, 0x00FFFF, 0x0000FF, 0xFF00FF, 0xFFFFFF, 0x808080, 0xC0C0C0 };
 
-        Color(ColorMethod method, short index, byte r, byte g, byte b) { ColorMethod = method; ColorIndex = index; Red = r; Green = g; Blue = b; }
+        Color(ColorMethod method, short index, byte r, byte g, byte b) { this.method = method; ColorIndex = index; Red = r; Green = g; Blue = b; }
 
-        public ColorMethod ColorMethod { get; }
+        readonly ColorMethod method;
         public short ColorIndex { get; }
         public byte Red { get; }
         public byte Green { get; }
         public byte Blue { get; }
-        public bool IsByLayer => ColorMethod == ColorMethod.ByLayer;
-        public bool IsByBlock => ColorMethod == ColorMethod.ByBlock;
-        public bool IsByAci => ColorMethod == ColorMethod.ByAci;
-        public System.Drawing.Color ColorValue => System.Drawing.Color.FromArgb(Red, Green, Blue);
 
         public static Color FromColorIndex(ColorMethod colorMethod, short colorIndex)
         {
@@ -30,8 +26,7 @@ namespace Autodesk.AutoCAD.Colors
             return new Color(colorMethod, colorIndex, (byte)(rgb >> 16), (byte)(rgb >> 8), (byte)rgb);
         }
 
-        public static Color FromRgb(byte red, byte green, byte blue) => new Color(ColorMethod.ByColor, NearestIndex(red, green, blue), red, green, blue);
-        public static Color FromColor(System.Drawing.Color color) => FromRgb(color.R, color.G, color.B);
+        public static Color FromColor(System.Drawing.Color color) => new Color(ColorMethod.ByColor, NearestIndex(color.R, color.G, color.B), color.R, color.G, color.B);
 
         static int IndexToRgb(int index)
         {
@@ -64,7 +59,7 @@ namespace Autodesk.AutoCAD.Colors
             return best;
         }
 
-        public override string ToString() => ColorMethod == ColorMethod.ByColor ? Red + "," + Green + "," + Blue : IsByLayer ? "BYLAYER" : IsByBlock ? "BYBLOCK" : ColorIndex.ToString();
+        public override string ToString() => method == ColorMethod.ByColor ? Red + "," + Green + "," + Blue : method == ColorMethod.ByLayer ? "BYLAYER" : method == ColorMethod.ByBlock ? "BYBLOCK" : ColorIndex.ToString();
     }
 }
 
@@ -72,12 +67,9 @@ namespace Autodesk.AutoCAD.GraphicsInterface
 {
     public struct FontDescriptor
     {
-        public FontDescriptor(string typeFace, bool bold, bool italic, int characterSet, int pitchAndFamily)
-        { TypeFace = typeFace; Bold = bold; Italic = italic; CharacterSet = characterSet; PitchAndFamily = pitchAndFamily; }
-        public string TypeFace { get; }
-        public bool Bold { get; }
-        public bool Italic { get; }
-        public int CharacterSet { get; }
-        public int PitchAndFamily { get; }
+        readonly bool bold, italic;
+        public FontDescriptor(string typeFace, bool bold, bool italic, int characterSet, int pitchAndFamily) { TypeFace = typeFace; this.bold = bold; this.italic = italic; }
+        internal string TypeFace { get; }
+        public override string ToString() => TypeFace + (bold ? " bold" : "") + (italic ? " italic" : "");
     }
 }

@@ -19,18 +19,13 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public ObjectId ObjectId => Database == null ? ObjectId.Null : new ObjectId(this);
         public ObjectId Id => ObjectId;
         public bool IsErased { get; internal set; }
-        public bool IsWriteEnabled { get; private set; } = true;
-        public bool IsReadEnabled => true;
-        public bool IsDisposed { get; private set; }
         public ObjectId ExtensionDictionary { get; private set; }
 
-        internal void Open(OpenMode mode) { IsWriteEnabled = mode == OpenMode.ForWrite; }
-        public void UpgradeOpen() { IsWriteEnabled = true; }
-        public void DowngradeOpen() { IsWriteEnabled = false; }
-        public void Erase() => Erase(true);
-        public virtual void Erase(bool erasing) { IsErased = erasing; }
-        public void Close() { }
-        public void Dispose() { IsDisposed = true; }
+        // The stand-in lets every opened object be changed, so the open mode is not kept.
+        public void UpgradeOpen() { }
+        public void DowngradeOpen() { }
+        public void Erase() { IsErased = true; }
+        public void Dispose() { }
 
         /// <summary>All XData of the object: for each application a 1001 name, then its values.</summary>
         public ResultBuffer XData
@@ -109,7 +104,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal virtual void WriteFields(DwgFiler filer) { }
 
         /// <summary>A one-line account of the object (type, handle, fields, XData) used by the host to show changes.</summary>
-        public string Describe()
+        internal string Describe()
         {
             var parts = new List<string>();
             Describe(parts);
@@ -121,7 +116,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal virtual void Describe(List<string> parts) { }
 
         /// <summary>A copy that is in no database (used by explode and insert).</summary>
-        public virtual DBObject Clone()
+        internal virtual DBObject Clone()
         {
             var copy = (DBObject)MemberwiseClone();
             copy.Database = null; copy.Handle = default(Handle); copy.OwnerId = ObjectId.Null; copy.ExtensionDictionary = ObjectId.Null;
@@ -133,48 +128,14 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public enum DxfCode
     {
-        Invalid = -9999,
-        Start = 0,
-        Text = 1,
-        XTextString = 3,
-        BlockName = 2,
-        AttributeTag = 2,
-        Handle = 5,
-        LinetypeName = 6,
-        TextStyleName = 7,
-        LayerName = 8,
-        XCoordinate = 10,
-        Real = 40,
-        Color = 62,
-        Int16 = 70,
-        Int32 = 90,
-        ControlString = 102,
-        Subclass = 100,
         BinaryChunk = 310,
-        SoftPointerId = 330,
-        HardPointerId = 340,
-        SoftOwnershipId = 350,
-        HardOwnershipId = 360,
-        Int64 = 160,
-        Bool = 290,
         ExtendedDataAsciiString = 1000,
         ExtendedDataRegAppName = 1001,
-        ExtendedDataControlString = 1002,
-        ExtendedDataLayerName = 1003,
         ExtendedDataBinaryChunk = 1004,
-        ExtendedDataHandle = 1005,
-        ExtendedDataXCoordinate = 1010,
-        ExtendedDataWorldXCoordinate = 1011,
-        ExtendedDataReal = 1040,
-        ExtendedDataDist = 1041,
-        ExtendedDataScale = 1042,
-        ExtendedDataInteger16 = 1070,
-        ExtendedDataInteger32 = 1071,
     }
 
     public struct TypedValue
     {
-        public TypedValue(int typeCode) : this(typeCode, null) { }
         public TypedValue(int typeCode, object value) { TypeCode = (short)typeCode; Value = value; }
         public short TypeCode { get; }
         public object Value { get; }
@@ -193,7 +154,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public ResultBuffer() { }
         public ResultBuffer(params TypedValue[] values) { this.values.AddRange(values); }
         public void Add(TypedValue value) => values.Add(value);
-        public void Add(object value) => values.Add((TypedValue)value);
         public TypedValue[] AsArray() => values.ToArray();
         public ResultBufferEnumerator GetEnumerator() => new ResultBufferEnumerator(values);
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
@@ -224,20 +184,11 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal override void Describe(List<string> parts) { if (data != null) parts.Add("data " + data); }
     }
 
-    public struct DBDictionaryEntry
-    {
-        public DBDictionaryEntry(string key, ObjectId value) { Key = key; Value = value; }
-        public string Key { get; }
-        public ObjectId Value { get; }
-    }
-
-    public class DBDictionary : DBObject, IEnumerable<DBDictionaryEntry>
+    public class DBDictionary : DBObject
     {
         readonly SortedDictionary<string, ObjectId> entries = new SortedDictionary<string, ObjectId>(StringComparer.OrdinalIgnoreCase);
 
-        public int Count => Live().Count();
-        IEnumerable<KeyValuePair<string, ObjectId>> Live() => entries.Where(e => !e.Value.IsErased);
-
+        /// <summary>Puts the object under the key (adding it to the drawing when it is in none); an object held there before is erased.</summary>
         public ObjectId SetAt(string searchKey, DBObject newValue)
         {
             if (Database == null) throw new Exception(ErrorStatus.NoDatabase);
@@ -250,32 +201,17 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public ObjectId GetAt(string entryName)
         {
-            if (entries.TryGetValue(entryName, out var id) && !id.IsErased) return id;
+            if (entries.TryGetValue(entryName, out var id) && !id.IsErased && id.Database != null) return id;
             throw new Exception(ErrorStatus.KeyNotFound, "No entry " + entryName);
         }
 
-        public bool Contains(string searchKey) => entries.TryGetValue(searchKey, out var id) && !id.IsErased;
-        public bool Contains(ObjectId id) => Live().Any(e => e.Value == id);
-
-        public ObjectId Remove(string key)
-        {
-            var id = GetAt(key);
-            entries.Remove(key);
-            return id;
-        }
-
-        public string NameAt(ObjectId id) => Live().FirstOrDefault(e => e.Value == id).Key;
-
-        public IEnumerator<DBDictionaryEntry> GetEnumerator() => Live().Select(e => new DBDictionaryEntry(e.Key, e.Value)).ToList().GetEnumerator();
-        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
-
         internal override void Describe(List<string> parts)
         {
-            foreach (var e in Live()) parts.Add(e.Key + "=" + e.Value.Handle);
+            foreach (var e in entries.Where(e => !e.Value.IsErased && e.Value.Database != null)) parts.Add(e.Key + "=" + e.Value.Handle);
         }
     }
 
-    public enum FilerType { FileFiler = 0, CopyFiler = 1, UndoFiler = 2, BagFiler = 3, IdXlateFiler = 4, PageFiler = 5, DeepCloneFiler = 6, IdFiler = 7, PurgeFiler = 8, WblockCloneFiler = 9 }
+    public enum FilerType { FileFiler = 0, CopyFiler = 1 }
 
     /// <summary>A sink or source of object fields; DBObject.DwgOut writes to it.</summary>
     public abstract class DwgFiler : IDisposable

@@ -16,36 +16,28 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         public Handle(long value) { Value = value; }
         public long Value { get; }
-        public static bool operator ==(Handle a, Handle b) => a.Value == b.Value;
-        public static bool operator !=(Handle a, Handle b) => a.Value != b.Value;
-        public override bool Equals(object obj) => obj is Handle h && h.Value == Value;
-        public override int GetHashCode() => Value.GetHashCode();
         public override string ToString() => Value.ToString("X");
     }
 
     /// <summary>Refers to one object of a database; the stand-in keeps the object itself.</summary>
-    public struct ObjectId : IComparable<ObjectId>
+    public struct ObjectId
     {
         internal ObjectId(DBObject obj) { Obj = obj; }
         internal readonly DBObject Obj;
         public static ObjectId Null => default(ObjectId);
         public bool IsNull => Obj == null;
         public bool IsValid => Obj != null && Obj.Database != null;
-        public bool IsErased => Obj != null && Obj.IsErased;
-        public bool IsResident => IsValid;
+        internal bool IsErased => Obj != null && Obj.IsErased;
         public Handle Handle => Obj == null ? default(Handle) : Obj.Handle;
         public Database Database => Obj?.Database;
-        public Type ObjectType => Obj?.GetType();
         public DBObject GetObject(OpenMode mode) => GetObject(mode, false);
         public DBObject Open(OpenMode mode, bool openErased, bool forceOpenOnLockedLayer) => GetObject(mode, openErased);
-        public DBObject GetObject(OpenMode mode, bool openErased)
+        internal DBObject GetObject(OpenMode mode, bool openErased)
         {
             if (Obj == null) throw new Exception(ErrorStatus.NullObjectId);
             if (Obj.IsErased && !openErased) throw new Exception(ErrorStatus.WasErased);
-            Obj.Open(mode);
             return Obj;
         }
-        public int CompareTo(ObjectId other) => Handle.Value.CompareTo(other.Handle.Value);
         public static bool operator ==(ObjectId a, ObjectId b) => ReferenceEquals(a.Obj, b.Obj);
         public static bool operator !=(ObjectId a, ObjectId b) => !ReferenceEquals(a.Obj, b.Obj);
         public override bool Equals(object obj) => obj is ObjectId o && o == this;
@@ -53,34 +45,19 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public override string ToString() => "(" + (Obj == null ? "0" : Obj.Handle.ToString()) + ")";
     }
 
-    public class ObjectIdCollection : IEnumerable<ObjectId>, IDisposable
+    public class ObjectIdCollection : IEnumerable<ObjectId>
     {
         readonly List<ObjectId> ids = new List<ObjectId>();
-        public ObjectIdCollection() { }
-        public ObjectIdCollection(ObjectId[] values) { ids.AddRange(values); }
-        public int Count => ids.Count;
-        public ObjectId this[int index] { get => ids[index]; set => ids[index] = value; }
         public int Add(ObjectId value) { ids.Add(value); return ids.Count - 1; }
-        public void Remove(ObjectId value) => ids.Remove(value);
-        public void RemoveAt(int index) => ids.RemoveAt(index);
-        public bool Contains(ObjectId value) => ids.Contains(value);
-        public int IndexOf(ObjectId value) => ids.IndexOf(value);
         public void Clear() => ids.Clear();
-        public void CopyTo(ObjectId[] array, int index) => ids.CopyTo(array, index);
         public List<ObjectId>.Enumerator GetEnumerator() => ids.GetEnumerator();
         IEnumerator<ObjectId> IEnumerable<ObjectId>.GetEnumerator() => ids.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => ids.GetEnumerator();
-        public void Dispose() { }
-    }
-
-    public class DBObjectCollection : List<DBObject>, IDisposable
-    {
-        public void Dispose() { }
     }
 
     public class ObjectEventArgs : EventArgs
     {
-        public ObjectEventArgs(DBObject obj) { DBObject = obj; }
+        internal ObjectEventArgs(DBObject obj) { DBObject = obj; }
         public DBObject DBObject { get; }
     }
     public delegate void ObjectEventHandler(object sender, ObjectEventArgs e);
@@ -102,17 +79,13 @@ namespace Autodesk.AutoCAD.DatabaseServices
             BlockTableId = Add(new BlockTable(), ObjectId.Null);
             LayerTableId = Add(new LayerTable(), ObjectId.Null);
             TextStyleTableId = Add(new TextStyleTable(), ObjectId.Null);
-            LinetypeTableId = Add(new LinetypeTable(), ObjectId.Null);
             RegAppTableId = Add(new RegAppTable(), ObjectId.Null);
             ViewportTableId = Add(new ViewportTable(), ObjectId.Null);
             NamedObjectsDictionaryId = Add(new DBDictionary(), ObjectId.Null);
             var bt = (BlockTable)BlockTableId.Obj;
             bt.Add(new BlockTableRecord { Name = BlockTableRecord.ModelSpace });
-            bt.Add(new BlockTableRecord { Name = BlockTableRecord.PaperSpace });
             Clayer = ((LayerTable)LayerTableId.Obj).Add(new LayerTableRecord { Name = "0" });
-            Textstyle = ((TextStyleTable)TextStyleTableId.Obj).Add(new TextStyleTableRecord { Name = "Standard", FileName = "txt" });
-            foreach (var lt in new[] { "ByBlock", "ByLayer", "Continuous" })
-                ((LinetypeTable)LinetypeTableId.Obj).Add(new LinetypeTableRecord { Name = lt });
+            Textstyle = ((TextStyleTable)TextStyleTableId.Obj).Add(new TextStyleTableRecord { Name = "Standard" });
             ((RegAppTable)RegAppTableId.Obj).Add(new RegAppTableRecord { Name = "ACAD" });
             ((ViewportTable)ViewportTableId.Obj).Add(new ViewportTableRecord { Name = "*Active", Height = 100, Width = 150, ViewDirection = Geometry.Vector3d.ZAxis });
         }
@@ -121,13 +94,11 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public ObjectId BlockTableId { get; private set; }
         public ObjectId LayerTableId { get; private set; }
         public ObjectId TextStyleTableId { get; private set; }
-        public ObjectId LinetypeTableId { get; private set; }
         public ObjectId RegAppTableId { get; private set; }
         public ObjectId ViewportTableId { get; private set; }
         public ObjectId NamedObjectsDictionaryId { get; private set; }
         public ObjectId Clayer { get; set; }
         public ObjectId Textstyle { get; set; }
-        public string Filename { get; internal set; } = "";
         Geometry.Point3d? extmin, extmax;
         /// <summary>The drawing extents: the set value, else the box around model space (inverted when empty).</summary>
         public Geometry.Point3d Extmin { get => extmin ?? ModelExtents(true); set => extmin = value; }
@@ -171,7 +142,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
 
         /// <summary>Every object of the drawing, in handle order (the host lists changes from it).</summary>
-        public IEnumerable<DBObject> GetAllObjects() => objects.Values.ToList();
+        internal IEnumerable<DBObject> GetAllObjects() => objects.Values.ToList();
 
         public ObjectId GetObjectId(bool createIfNotFound, Handle objHandle, int identifier)
         {
@@ -179,7 +150,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             throw new Exception(ErrorStatus.UnknownHandle);
         }
 
-        public bool TryGetObjectId(Handle handle, out ObjectId id)
+        internal bool TryGetObjectId(Handle handle, out ObjectId id)
         {
             id = objects.TryGetValue(handle.Value, out var obj) ? obj.ObjectId : ObjectId.Null;
             return !id.IsNull;
@@ -220,17 +191,12 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal TransactionManager(Database db) { Database = db; }
         internal Database Database { get; }
         public Transaction StartTransaction() { var t = new Transaction(this, Database.NextHandle); open.Add(t); return t; }
-        public Transaction StartOpenCloseTransaction() => StartTransaction();
-        public Transaction TopTransaction => open.Count == 0 ? null : open[open.Count - 1];
-        public int NumberOfActiveTransactions => open.Count;
-        public DBObject GetObject(ObjectId id, OpenMode mode) => GetObject(id, mode, false);
-        public DBObject GetObject(ObjectId id, OpenMode mode, bool openErased)
+        Transaction TopTransaction => open.Count == 0 ? null : open[open.Count - 1];
+        public DBObject GetObject(ObjectId id, OpenMode mode)
         {
             if (TopTransaction == null) throw new Exception(ErrorStatus.NoActiveTransactions);
-            return TopTransaction.GetObject(id, mode, openErased);
+            return TopTransaction.GetObject(id, mode);
         }
-        public void AddNewlyCreatedDBObject(DBObject obj, bool add) => TopTransaction?.AddNewlyCreatedDBObject(obj, add);
-        public void QueueForGraphicsFlush() { }
         internal void End(Transaction t) => open.Remove(t);
     }
 
@@ -241,7 +207,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         readonly long firstHandle;
         bool ended;
         internal Transaction(TransactionManager manager, long firstHandle) { this.manager = manager; this.firstHandle = firstHandle; }
-        public TransactionManager TransactionManager => manager;
 
         public DBObject GetObject(ObjectId id, OpenMode mode) => GetObject(id, mode, false, false);
         public DBObject GetObject(ObjectId id, OpenMode mode, bool openErased) => GetObject(id, mode, openErased, false);
@@ -251,6 +216,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             return id.GetObject(mode, openErased);
         }
 
+        /// <summary>The object is already in the drawing (appended); an abort drops it with the others added since the start.</summary>
         public void AddNewlyCreatedDBObject(DBObject obj, bool add) { }
 
         public void Commit() { ended = true; manager.End(this); }
@@ -288,12 +254,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 if (Array.IndexOf(Invalid, chars[i]) >= 0 && !(allowVerticalBar && chars[i] == '|') || char.IsControl(chars[i]))
                     chars[i] = '_';
             return new string(chars);
-        }
-
-        public static void ValidateSymbolName(string name, bool allowVerticalBar)
-        {
-            if (string.IsNullOrEmpty(name) || RepairSymbolName(name, allowVerticalBar) != name)
-                throw new Exception(ErrorStatus.InvalidInput, "Invalid symbol name: " + name);
         }
 
         public static string GetSymbolNameFromPathName(string pathName, string extensions)

@@ -2,9 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using System.Linq;
-using Autodesk.AutoCAD.ApplicationServices;
-using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 
 namespace Autodesk.AutoCAD.GraphicsInterface
@@ -15,16 +12,15 @@ namespace Autodesk.AutoCAD.GraphicsInterface
     public class WorldGeometry
     {
         readonly Stack<Matrix3d> transforms = new Stack<Matrix3d>();
-        internal List<Tuple<Drawable, Matrix3d>> Drawn { get; } = new List<Tuple<Drawable, Matrix3d>>();
-        public bool PushModelTransform(Matrix3d matrix) { transforms.Push(transforms.Count == 0 ? matrix : transforms.Peek() * matrix); return true; }
+        readonly List<Tuple<Drawable, Matrix3d>> drawn = new List<Tuple<Drawable, Matrix3d>>();
+        public bool PushModelTransform(Matrix3d matrix) { transforms.Push(transforms.Count == 0 ? matrix : Matrix3d.Multiply(transforms.Peek(), matrix)); return true; }
         public bool PopModelTransform() { if (transforms.Count > 0) transforms.Pop(); return true; }
-        public bool Draw(Drawable value) { Drawn.Add(Tuple.Create(value, transforms.Count == 0 ? Matrix3d.Identity : transforms.Peek())); return true; }
+        public bool Draw(Drawable value) { drawn.Add(Tuple.Create(value, transforms.Count == 0 ? Matrix3d.Identity : transforms.Peek())); return true; }
     }
 
     public class WorldDraw
     {
         public WorldGeometry Geometry { get; } = new WorldGeometry();
-        public bool RegenAbort => false;
     }
 }
 
@@ -39,18 +35,18 @@ namespace Autodesk.AutoCAD.EditorInput
 
 namespace Autodesk.AutoCAD.GraphicsSystem
 {
-    public enum VisualStyleType { Flat = 0, FlatWithEdges = 1, Gouraud = 2, GouraudWithEdges = 3, Wireframe2D = 4, Wireframe3D = 5, Hidden = 6, Basic = 7, Realistic = 8, Conceptual = 9, Custom = 10 }
-
-    public class VisualStyle : GraphicsObject
-    {
-        public VisualStyle(VisualStyleType type) { Type = type; }
-        public VisualStyleType Type { get; }
-    }
+    public enum VisualStyleType { Flat = 0, Gouraud = 2, Wireframe2D = 4, Wireframe3D = 5, Hidden = 6, Realistic = 8, Conceptual = 9 }
 
     public abstract class GraphicsObject : IDisposable
     {
         public bool IsDisposed { get; private set; }
-        public virtual void Dispose() { IsDisposed = true; }
+        public void Dispose() { IsDisposed = true; }
+    }
+
+    public class VisualStyle : GraphicsObject
+    {
+        readonly VisualStyleType type;
+        public VisualStyle(VisualStyleType type) { this.type = type; }
     }
 
     public class GraphicsKernel : GraphicsObject { }
@@ -58,8 +54,6 @@ namespace Autodesk.AutoCAD.GraphicsSystem
 
     public class Manager : GraphicsObject
     {
-        internal Manager(Document document) { Document = document; }
-        public Document Document { get; }
         public Model CreateAutoCADModel(GraphicsKernel kernel) => new Model();
         public Device CreateAutoCADDevice(GraphicsKernel kernel, IntPtr windowHandle) => new Device();
     }
@@ -67,25 +61,24 @@ namespace Autodesk.AutoCAD.GraphicsSystem
     public class Device : GraphicsObject
     {
         readonly List<View> views = new List<View>();
-        public Size Size { get; private set; }
+        Size size;
         public bool Add(View view) { if (!views.Contains(view)) views.Add(view); return true; }
         public bool Erase(View view) => views.Remove(view);
         public void EraseAll() => views.Clear();
-        public void OnSize(Size size) { Size = size; }
+        public void OnSize(Size size) { this.size = size; }
     }
 
     /// <summary>A camera (position, target, up, field) over a list of drawables; the view operations move the camera.</summary>
     public class View : GraphicsObject
     {
         readonly List<Tuple<GraphicsInterface.Drawable, Model>> drawables = new List<Tuple<GraphicsInterface.Drawable, Model>>();
-        public Point3d Position { get; private set; } = new Point3d(0, 0, 1);
-        public Point3d Target { get; private set; }
-        public Vector3d UpVector { get; private set; } = Vector3d.YAxis;
-        public double FieldWidth { get; private set; } = 1;
-        public double FieldHeight { get; private set; } = 1;
+        Point3d position = new Point3d(0, 0, 1), target;
+        Vector3d up = Vector3d.YAxis;
+        double fieldWidth = 1, fieldHeight = 1;
+
         public VisualStyle VisualStyle { get; set; } = new VisualStyle(VisualStyleType.Wireframe2D);
-        public Extents2d ViewportExtents { get; set; } = new Extents2d(0, 0, 1, 1);
-        public int Count => drawables.Count;
+        /// <summary>The part of the device window the view fills, as fractions of its size.</summary>
+        public Extents2d ViewportExtents { get; } = new Extents2d(new Point2d(0, 0), new Point2d(1, 1));
 
         public bool Add(GraphicsInterface.Drawable drawable, Model model) { drawables.Add(Tuple.Create(drawable, model)); return true; }
         public void EraseAll() => drawables.Clear();
@@ -93,37 +86,36 @@ namespace Autodesk.AutoCAD.GraphicsSystem
         public void Update() { }
 
         public void SetView(Point3d position, Point3d target, Vector3d upVector, double fieldWidth, double fieldHeight)
-        { Position = position; Target = target; UpVector = upVector; FieldWidth = fieldWidth; FieldHeight = fieldHeight; }
+        { this.position = position; this.target = target; up = upVector; this.fieldWidth = fieldWidth; this.fieldHeight = fieldHeight; }
 
-        Vector3d Eye => Position - Target;
-        Vector3d Right => Eye.CrossProduct(UpVector).GetNormal() * -1;
+        Vector3d Eye => position - target;
+        Vector3d Right => up.CrossProduct(Eye).GetNormal();
 
-        public void Zoom(double factor) { FieldWidth /= factor; FieldHeight /= factor; }
+        public void Zoom(double factor) { fieldWidth /= factor; fieldHeight /= factor; }
         public void ZoomExtents(Point3d minPoint, Point3d maxPoint)
         {
             var center = minPoint + (maxPoint - minPoint) * 0.5;
-            var move = center - Target;
-            Target = center; Position = Position + move;
-            FieldWidth = Math.Max(Math.Abs(maxPoint.X - minPoint.X), 1e-9); FieldHeight = Math.Max(Math.Abs(maxPoint.Y - minPoint.Y), 1e-9);
+            position += center - target; target = center;
+            fieldWidth = Math.Max(Math.Abs(maxPoint.X - minPoint.X), 1e-9); fieldHeight = Math.Max(Math.Abs(maxPoint.Y - minPoint.Y), 1e-9);
         }
+        /// <summary>Moves eye and target together: x to the right, y up, z towards the eye.</summary>
         public void Dolly(Vector3d vector)
         {
-            var m = Right * vector.X + UpVector.GetNormal() * vector.Y + Eye.GetNormal() * vector.Z;
-            Position += m; Target += m;
+            var m = Right * vector.X + up.GetNormal() * vector.Y + Eye.GetNormal() * vector.Z;
+            position += m; target += m;
         }
-        public void Dolly(double x, double y, double z) => Dolly(new Vector3d(x, y, z));
-        public void Roll(double angle) { UpVector = UpVector.RotateBy(angle, Eye); }
+        public void Roll(double angle) { up = up.RotateBy(angle, Eye); }
         /// <summary>Turns the eye about the target: x about the up vector, y about the right vector.</summary>
         public void Orbit(double x, double y)
         {
-            var m = Matrix3d.Rotation(x, UpVector, Target) * Matrix3d.Rotation(y, Right, Target);
-            Position = Position.TransformBy(m); UpVector = UpVector.TransformBy(m);
+            var m = Matrix3d.Multiply(Matrix3d.Rotation(x, up, target), Matrix3d.Rotation(y, Right, target));
+            position = position.TransformBy(m); up = up.TransformBy(m);
         }
     }
 
     public struct Extents2d
     {
-        public Extents2d(double minX, double minY, double maxX, double maxY) { MinPoint = new Point2d(minX, minY); MaxPoint = new Point2d(maxX, maxY); }
+        internal Extents2d(Point2d min, Point2d max) { MinPoint = min; MaxPoint = max; }
         public Point2d MinPoint { get; }
         public Point2d MaxPoint { get; }
     }
@@ -134,8 +126,9 @@ namespace Autodesk.AutoCAD.Windows
     /// <summary>Asks for the file name on the next input line; an empty answer or the end of input cancels.</summary>
     public class SaveFileDialog
     {
+        /// <summary>Callers pass the flags as a number.</summary>
         [Flags]
-        public enum SaveFileDialogFlags { NoUrls = 2, DoNotTransferRemoteFiles = 4, DefaultIsFolder = 8, ForceDefaultFolder = 16, DoNotWarnIfFileExist = 32, AllowAnyExtension = 256, NoFtpSites = 512 }
+        public enum SaveFileDialogFlags { }
 
         readonly string title, defaultName, extension;
         public SaveFileDialog(string title, string defaultName, string extension, string dialogName, SaveFileDialogFlags flags)

@@ -12,7 +12,7 @@ namespace Autodesk.Windows
 
     public class RibbonItemEventArgs : EventArgs
     {
-        public RibbonItemEventArgs(RibbonItem item) { Item = item; }
+        internal RibbonItemEventArgs(RibbonItem item) { Item = item; }
         public RibbonItem Item { get; }
     }
 
@@ -48,7 +48,6 @@ namespace Autodesk.Windows
     {
         public RibbonTabCollection Tabs { get; } = new RibbonTabCollection();
         public RibbonTab ActiveTab { get; set; }
-        public RibbonTab FindTab(string id) => Tabs.FirstOrDefault(t => t.Id == id);
     }
 
     public class RibbonTabCollection : Collection<RibbonTab> { }
@@ -62,13 +61,11 @@ namespace Autodesk.Windows
         public string Title { get; set; }
         public bool IsVisible { get; set; } = true;
         public bool IsActive { get; set; }
-        public bool IsContextualTab { get; set; }
         public RibbonPanelCollection Panels { get; } = new RibbonPanelCollection();
     }
 
     public class RibbonPanel
     {
-        public string Id { get; set; }
         public RibbonPanelSource Source { get; set; }
         public bool IsVisible { get; set; } = true;
         public bool IsEnabled { get; set; } = true;
@@ -76,8 +73,6 @@ namespace Autodesk.Windows
 
     public class RibbonPanelSource
     {
-        public string Id { get; set; }
-        public string Name { get; set; }
         public string Title { get; set; }
         public RibbonItemCollection Items { get; } = new RibbonItemCollection();
     }
@@ -95,13 +90,9 @@ namespace Autodesk.Windows
         public bool ShowText { get; set; } = true;
         public bool ShowImage { get; set; } = true;
         public RibbonItemSize Size { get; set; }
-        public object Tag { get; set; }
     }
 
     public class RibbonRowBreak : RibbonItem { }
-    public class RibbonSeparator : RibbonItem { }
-
-    public class RibbonLabel : RibbonItem { }
 
     public class RibbonRowPanel : RibbonItem
     {
@@ -119,16 +110,7 @@ namespace Autodesk.Windows
         public ICommand CommandHandler { get; set; }
         public object CommandHandlerBinding { get; set; }
         public Uri HelpSource { get; set; }
-        public string HelpTopic { get; set; }
         public bool IsToolTipEnabled { get; set; } = true;
-        public bool IsCheckable { get; set; }
-        public bool IsChecked { get; set; }
-
-        /// <summary>Presses the button: its command handler runs with the button as parameter.</summary>
-        public void Execute()
-        {
-            if (CommandHandler != null && CommandHandler.CanExecute(this)) CommandHandler.Execute(this);
-        }
     }
 
     public class RibbonSplitButton : RibbonButton
@@ -136,7 +118,6 @@ namespace Autodesk.Windows
         public RibbonItemCollection Items { get; } = new RibbonItemCollection();
         public bool IsSplit { get; set; } = true;
         public bool IsSynchronizedWithCurrentItem { get; set; } = true;
-        public RibbonItem Current { get; set; }
     }
 
     public class RibbonToolTip
@@ -147,8 +128,6 @@ namespace Autodesk.Windows
         public object ExpandedContent { get; set; }
         public System.Windows.Media.ImageSource ExpandedImage { get => (System.Windows.Media.ImageSource)expandedImage; set => expandedImage = value; }
         public bool IsHelpEnabled { get; set; }
-        public string Command { get; set; }
-        public override string ToString() => Title + (Content == null ? "" : ": " + Content);
     }
 }
 
@@ -157,9 +136,9 @@ namespace AcadStandIn
     using Autodesk.Windows;
 
     /// <summary>Writes the ribbon's tabs, panels and items as indented lines.</summary>
-    public static class RibbonPrinter
+    static class RibbonPrinter
     {
-        public static string Describe()
+        internal static string Describe()
         {
             var sb = new StringBuilder();
             foreach (var tab in ComponentManager.Ribbon.Tabs)

@@ -9,46 +9,16 @@ namespace Autodesk.AutoCAD.Runtime
     public enum CommandFlags
     {
         Modal = 0,
-        Transparent = 1,
         UsePickSet = 2,
-        Redraw = 4,
-        NoPerspective = 8,
-        NoMultiple = 16,
-        NoTileMode = 32,
-        NoPaperSpace = 64,
-        NoOem = 256,
-        Undefined = 512,
-        InProgress = 1024,
-        Defun = 2048,
-        NoNewStack = 65536,
-        NoInternalLock = 131072,
-        DocReadLock = 524288,
-        DocExclusiveLock = 1048576,
-        Session = 2097152,
-        Interruptible = 4194304,
-        NoHistory = 8388608,
-        NoUndoMarker = 16777216,
-        NoBlockEditor = 33554432,
     }
 
     [AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
     public sealed class CommandMethodAttribute : Attribute
     {
-        public CommandMethodAttribute(string globalName) : this(null, globalName, null, CommandFlags.Modal) { }
-        public CommandMethodAttribute(string globalName, CommandFlags flags) : this(null, globalName, null, flags) { }
-        public CommandMethodAttribute(string groupName, string globalName, CommandFlags flags) : this(groupName, globalName, null, flags) { }
-        public CommandMethodAttribute(string groupName, string globalName, string localizedNameId, CommandFlags flags)
-        {
-            GroupName = groupName;
-            GlobalName = globalName;
-            LocalizedNameId = localizedNameId;
-            Flags = flags;
-        }
-        public string GroupName { get; }
+        public CommandMethodAttribute(string globalName) : this(globalName, CommandFlags.Modal) { }
+        public CommandMethodAttribute(string globalName, CommandFlags flags) { GlobalName = globalName; Flags = flags; }
         public string GlobalName { get; }
-        public string LocalizedNameId { get; }
         public CommandFlags Flags { get; }
-        public string HelpTopic { get; set; }
     }
 
     public interface IExtensionApplication
@@ -64,13 +34,6 @@ namespace Autodesk.AutoCAD.Runtime
         public Type Type { get; }
     }
 
-    [AttributeUsage(AttributeTargets.Assembly, AllowMultiple = true)]
-    public sealed class CommandClassAttribute : Attribute
-    {
-        public CommandClassAttribute(Type type) { Type = type; }
-        public Type Type { get; }
-    }
-
     public enum ErrorStatus
     {
         OK = 0,
@@ -81,13 +44,10 @@ namespace Autodesk.AutoCAD.Runtime
         DuplicateKey = 12,
         WasErased = 30,
         NullObjectId = 34,
-        NotOpenForWrite = 36,
         RegappIdNotFound = 84,
         InvalidIndex = 96,
         NotApplicable = 101,
         BadDxfSequence = 146,
-        FilerError = 165,
-        UserBreak = 410,
         UnknownHandle = 60,
         NoActiveTransactions = 402,
         NotTopTransaction = 403,
@@ -112,7 +72,6 @@ namespace Autodesk.AutoCAD.Runtime
     {
         readonly List<string> modules = new List<string>();
         public int ProductLcid { get; set; } = 1033;
-        public string ProductKey => @"Software\Autodesk\AutoCAD";
 
         public bool LoadModule(string fileName, bool printIt, bool asCmd)
         {
@@ -125,8 +84,5 @@ namespace Autodesk.AutoCAD.Runtime
             return true;
         }
 
-        public bool UnloadModule(string fileName, bool asCmd) => modules.Remove(fileName);
-
-        public string[] GetLoadedModules() => modules.ToArray();
     }
 }

@@ -11,7 +11,7 @@ using Exception = Autodesk.AutoCAD.Runtime.Exception;
 
 namespace Autodesk.AutoCAD.DatabaseServices
 {
-    public abstract class SymbolTable : DBObject, IEnumerable
+    public abstract class SymbolTable : DBObject
     {
         readonly List<ObjectId> records = new List<ObjectId>();
 
@@ -31,7 +31,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
 
         public bool Has(string key) => !Find(key).IsNull;
-        public bool Has(ObjectId id) => Live.Contains(id);
 
         public ObjectId Add(SymbolTableRecord value)
         {
@@ -42,21 +41,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             return id;
         }
 
-        public SymbolTableEnumerator GetEnumerator() => new SymbolTableEnumerator(Live.ToList());
-        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
-
         internal override void Describe(List<string> parts) => parts.Add(Live.Count() + " records");
-    }
-
-    public sealed class SymbolTableEnumerator : IEnumerator
-    {
-        readonly List<ObjectId> ids;
-        int index = -1;
-        internal SymbolTableEnumerator(List<ObjectId> ids) { this.ids = ids; }
-        public ObjectId Current => ids[index];
-        object IEnumerator.Current => Current;
-        public bool MoveNext() => ++index < ids.Count;
-        public void Reset() => index = -1;
     }
 
     public abstract class SymbolTableRecord : DBObject
@@ -68,22 +53,15 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public sealed class BlockTable : SymbolTable { }
     public sealed class LayerTable : SymbolTable { }
     public sealed class TextStyleTable : SymbolTable { }
-    public sealed class LinetypeTable : SymbolTable { }
     public sealed class RegAppTable : SymbolTable { }
     public sealed class ViewportTable : SymbolTable { }
 
     public class BlockTableRecord : SymbolTableRecord, IEnumerable
     {
         public static readonly string ModelSpace = "*Model_Space";
-        public static readonly string PaperSpace = "*Paper_Space";
 
         readonly List<ObjectId> entities = new List<ObjectId>();
 
-        public Point3d Origin { get; set; }
-        public string Comments { get; set; } = "";
-        public bool IsLayout => Name.StartsWith("*Model_Space", StringComparison.OrdinalIgnoreCase) || Name.StartsWith("*Paper_Space", StringComparison.OrdinalIgnoreCase);
-        public bool IsAnonymous => Name.StartsWith("*") && !IsLayout;
-        public bool HasAttributeDefinitions => Live.Any(id => id.Obj is AttributeDefinition);
         internal IEnumerable<ObjectId> Live => entities.Where(e => !e.IsErased && e.Database != null);
 
         public ObjectId AppendEntity(Entity entity)
@@ -114,37 +92,20 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public class LayerTableRecord : SymbolTableRecord
     {
         public Color Color { get; set; } = Color.FromColorIndex(ColorMethod.ByAci, 7);
-        public bool IsOff { get; set; }
-        public bool IsFrozen { get; set; }
-        public bool IsLocked { get; set; }
-        public bool IsPlottable { get; set; } = true;
-        public ObjectId LinetypeObjectId { get; set; }
-        public string Description { get; set; } = "";
         internal override void Describe(List<string> parts) { base.Describe(parts); parts.Add("color " + Color); }
     }
 
     public class TextStyleTableRecord : SymbolTableRecord
     {
         public FontDescriptor Font { get; set; }
-        public string FileName { get; set; } = "";
-        public string BigFontFileName { get; set; } = "";
-        public double TextSize { get; set; }
         public double PriorSize { get; set; } = 2.5;
-        public double XScale { get; set; } = 1;
-        public double ObliquingAngle { get; set; }
-        internal override void Describe(List<string> parts) { base.Describe(parts); parts.Add("font " + (Font.TypeFace ?? FileName)); }
-    }
-
-    public class LinetypeTableRecord : SymbolTableRecord
-    {
-        public string AsciiDescription { get; set; } = "";
+        internal override void Describe(List<string> parts) { base.Describe(parts); parts.Add("font " + Font + " size " + Fmt.F(PriorSize)); }
     }
 
     public class RegAppTableRecord : SymbolTableRecord { }
 
     public abstract class AbstractViewTableRecord : SymbolTableRecord
     {
-        public Point2d CenterPoint { get; set; }
         public double Height { get; set; }
         public double Width { get; set; }
         public Point3d Target { get; set; }
@@ -153,7 +114,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal override void Describe(List<string> parts)
         {
             base.Describe(parts);
-            parts.Add("center " + CenterPoint + " size " + Fmt.F(Width) + "x" + Fmt.F(Height) + " target " + Target + " direction " + ViewDirection + " twist " + Fmt.F(ViewTwist));
+            parts.Add("size " + Fmt.F(Width) + "x" + Fmt.F(Height) + " target " + Target + " direction " + ViewDirection + " twist " + Fmt.F(ViewTwist));
         }
     }
 
