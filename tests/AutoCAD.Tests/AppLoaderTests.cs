@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Text;
+using System.Threading.Tasks;
 using Autodesk.AutoCAD.Runtime;
 using Microsoft.Win32;
 using Xunit;
@@ -42,7 +43,7 @@ namespace AutoCAD.Tests
         }
 
         [Fact]
-        public void MccloadLoadsListedAppsThroughTheHost()
+        public async Task MccloadLoadsListedAppsThroughTheHost()
         {
             var bin = AppDomain.CurrentDomain.BaseDirectory;
             // The loader resolves entries under Program Files (empty under Mono, so the folder is /MagiCloud Connect/Acad).
@@ -69,8 +70,8 @@ namespace AutoCAD.Tests
                 host.StandardInput.WriteLine("MCCLOAD");
                 host.StandardInput.Close();
                 var read = host.StandardOutput.ReadToEndAsync();
-                Assert.True(read.Wait(60000), "the host did not end");
-                var output = read.Result;
+                Assert.Same(read, await Task.WhenAny(read, Task.Delay(60000)));
+                var output = await read;
 
                 Assert.Contains("ListedPlugin initialized", output);
                 Assert.Contains("] Failed to load: " + appsDir + "Broken.dll", output);

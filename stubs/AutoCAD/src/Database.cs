@@ -2,15 +2,15 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Linq;
+using AcadStandIn;
 using Autodesk.AutoCAD.Runtime;
 using Exception = Autodesk.AutoCAD.Runtime.Exception;
 
 namespace Autodesk.AutoCAD.DatabaseServices
 {
-    public enum OpenMode { ForRead = 0, ForWrite = 1, ForNotify = 2 }
+    public enum OpenMode { ForRead = 0, ForWrite = 1 }
 
     public struct Handle
     {
@@ -264,10 +264,5 @@ namespace Autodesk.AutoCAD.DatabaseServices
                     name = name.Substring(0, name.Length - ext.TrimStart('.').Length - 1);
             return RepairSymbolName(name, false);
         }
-    }
-
-    static class Fmt
-    {
-        public static string F(double d) => Math.Round(d, 6).ToString("0.######", CultureInfo.InvariantCulture);
     }
 }

@@ -1,7 +1,7 @@
 // Stand-in for AutoCAD's Autodesk.AutoCAD.Geometry namespace: points, vectors, matrices and lines in 2D/3D.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
+using AcadStandIn;
 
 namespace Autodesk.AutoCAD.Geometry
 {
@@ -18,7 +18,7 @@ namespace Autodesk.AutoCAD.Geometry
         public Point2d(double x, double y) { X = x; Y = y; }
         public double X { get; }
         public double Y { get; }
-        public override string ToString() => "(" + Num.F(X) + "," + Num.F(Y) + ")";
+        public override string ToString() => "(" + Fmt.F(X) + "," + Fmt.F(Y) + ")";
     }
 
     public struct Vector2d
@@ -29,7 +29,7 @@ namespace Autodesk.AutoCAD.Geometry
         public double Length => Math.Sqrt(X * X + Y * Y);
         public Vector2d RotateBy(double angle) => new Vector2d(X * Math.Cos(angle) - Y * Math.Sin(angle), X * Math.Sin(angle) + Y * Math.Cos(angle));
         public double GetAngleTo(Vector2d v) => Math.Acos(Math.Max(-1, Math.Min(1, (X * v.X + Y * v.Y) / (Length * v.Length))));
-        public override string ToString() => "(" + Num.F(X) + "," + Num.F(Y) + ")";
+        public override string ToString() => "(" + Fmt.F(X) + "," + Fmt.F(Y) + ")";
     }
 
     public struct Point3d
@@ -52,7 +52,7 @@ namespace Autodesk.AutoCAD.Geometry
         public static bool operator !=(Point3d a, Point3d b) => !(a == b);
         public override bool Equals(object obj) => obj is Point3d p && p == this;
         public override int GetHashCode() => X.GetHashCode() ^ (Y.GetHashCode() * 31) ^ (Z.GetHashCode() * 961);
-        public override string ToString() => "(" + Num.F(X) + "," + Num.F(Y) + "," + Num.F(Z) + ")";
+        public override string ToString() => "(" + Fmt.F(X) + "," + Fmt.F(Y) + "," + Fmt.F(Z) + ")";
     }
 
     public struct Vector3d
@@ -86,7 +86,7 @@ namespace Autodesk.AutoCAD.Geometry
         public static Vector3d operator -(Vector3d a, Vector3d b) => new Vector3d(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
         public override bool Equals(object obj) => obj is Vector3d v && v.X == X && v.Y == Y && v.Z == Z;
         public override int GetHashCode() => X.GetHashCode() ^ (Y.GetHashCode() * 31) ^ (Z.GetHashCode() * 961);
-        public override string ToString() => "(" + Num.F(X) + "," + Num.F(Y) + "," + Num.F(Z) + ")";
+        public override string ToString() => "(" + Fmt.F(X) + "," + Fmt.F(Y) + "," + Fmt.F(Z) + ")";
     }
 
     public struct Scale3d
@@ -95,7 +95,7 @@ namespace Autodesk.AutoCAD.Geometry
         public double X { get; }
         public double Y { get; }
         public double Z { get; }
-        public override string ToString() => "(" + Num.F(X) + "," + Num.F(Y) + "," + Num.F(Z) + ")";
+        public override string ToString() => "(" + Fmt.F(X) + "," + Fmt.F(Y) + "," + Fmt.F(Z) + ")";
     }
 
     public struct CoordinateSystem3d
@@ -252,9 +252,4 @@ namespace Autodesk.AutoCAD.Geometry
     }
 
     public class Point3dCollection : List<Point3d> { }
-
-    static class Num
-    {
-        public static string F(double d) => Math.Round(d, 6).ToString("0.######", CultureInfo.InvariantCulture);
-    }
 }
