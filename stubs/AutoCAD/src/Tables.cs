@@ -1,4 +1,4 @@
-// Stand-in for AutoCAD's symbol tables: blocks (model space), layers, text styles, line types, registered applications, viewports.
+// Stand-in for AutoCAD's symbol tables: blocks (model space), layers, text styles, registered applications, viewports.
 using System;
 using System.Collections;
 using System.Collections.Generic;
