@@ -2,49 +2,42 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Linq;
+using AcadStandIn;
 using Autodesk.AutoCAD.Runtime;
 using Exception = Autodesk.AutoCAD.Runtime.Exception;
 
 namespace Autodesk.AutoCAD.DatabaseServices
 {
-    public enum OpenMode { ForRead = 0, ForWrite = 1, ForNotify = 2 }
+    public enum OpenMode { ForRead = 0, ForWrite = 1 }
 
     public struct Handle
     {
         public Handle(long value) { Value = value; }
         public long Value { get; }
-        public static bool operator ==(Handle a, Handle b) => a.Value == b.Value;
-        public static bool operator !=(Handle a, Handle b) => a.Value != b.Value;
-        public override bool Equals(object obj) => obj is Handle h && h.Value == Value;
-        public override int GetHashCode() => Value.GetHashCode();
         public override string ToString() => Value.ToString("X");
     }
 
     /// <summary>Refers to one object of a database; the stand-in keeps the object itself.</summary>
-    public struct ObjectId : IComparable<ObjectId>
+    public struct ObjectId
     {
         internal ObjectId(DBObject obj) { Obj = obj; }
         internal readonly DBObject Obj;
         public static ObjectId Null => default(ObjectId);
         public bool IsNull => Obj == null;
         public bool IsValid => Obj != null && Obj.Database != null;
-        public bool IsErased => Obj != null && Obj.IsErased;
-        public bool IsResident => IsValid;
+        internal bool IsErased => Obj != null && Obj.IsErased;
         public Handle Handle => Obj == null ? default(Handle) : Obj.Handle;
         public Database Database => Obj?.Database;
-        public Type ObjectType => Obj?.GetType();
         public DBObject GetObject(OpenMode mode) => GetObject(mode, false);
-        public DBObject GetObject(OpenMode mode, bool openErased)
+        public DBObject Open(OpenMode mode, bool openErased, bool forceOpenOnLockedLayer) => GetObject(mode, openErased);
+        internal DBObject GetObject(OpenMode mode, bool openErased)
         {
             if (Obj == null) throw new Exception(ErrorStatus.NullObjectId);
             if (Obj.IsErased && !openErased) throw new Exception(ErrorStatus.WasErased);
-            Obj.Open(mode);
             return Obj;
         }
-        public int CompareTo(ObjectId other) => Handle.Value.CompareTo(other.Handle.Value);
         public static bool operator ==(ObjectId a, ObjectId b) => ReferenceEquals(a.Obj, b.Obj);
         public static bool operator !=(ObjectId a, ObjectId b) => !ReferenceEquals(a.Obj, b.Obj);
         public override bool Equals(object obj) => obj is ObjectId o && o == this;
@@ -52,34 +45,19 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public override string ToString() => "(" + (Obj == null ? "0" : Obj.Handle.ToString()) + ")";
     }
 
-    public class ObjectIdCollection : IEnumerable<ObjectId>, IDisposable
+    public class ObjectIdCollection : IEnumerable<ObjectId>
     {
         readonly List<ObjectId> ids = new List<ObjectId>();
-        public ObjectIdCollection() { }
-        public ObjectIdCollection(ObjectId[] values) { ids.AddRange(values); }
-        public int Count => ids.Count;
-        public ObjectId this[int index] { get => ids[index]; set => ids[index] = value; }
         public int Add(ObjectId value) { ids.Add(value); return ids.Count - 1; }
-        public void Remove(ObjectId value) => ids.Remove(value);
-        public void RemoveAt(int index) => ids.RemoveAt(index);
-        public bool Contains(ObjectId value) => ids.Contains(value);
-        public int IndexOf(ObjectId value) => ids.IndexOf(value);
         public void Clear() => ids.Clear();
-        public void CopyTo(ObjectId[] array, int index) => ids.CopyTo(array, index);
         public List<ObjectId>.Enumerator GetEnumerator() => ids.GetEnumerator();
         IEnumerator<ObjectId> IEnumerable<ObjectId>.GetEnumerator() => ids.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => ids.GetEnumerator();
-        public void Dispose() { }
-    }
-
-    public class DBObjectCollection : List<DBObject>, IDisposable
-    {
-        public void Dispose() { }
     }
 
     public class ObjectEventArgs : EventArgs
     {
-        public ObjectEventArgs(DBObject obj) { DBObject = obj; }
+        internal ObjectEventArgs(DBObject obj) { DBObject = obj; }
         public DBObject DBObject { get; }
     }
     public delegate void ObjectEventHandler(object sender, ObjectEventArgs e);
@@ -101,17 +79,13 @@ namespace Autodesk.AutoCAD.DatabaseServices
             BlockTableId = Add(new BlockTable(), ObjectId.Null);
             LayerTableId = Add(new LayerTable(), ObjectId.Null);
             TextStyleTableId = Add(new TextStyleTable(), ObjectId.Null);
-            LinetypeTableId = Add(new LinetypeTable(), ObjectId.Null);
             RegAppTableId = Add(new RegAppTable(), ObjectId.Null);
             ViewportTableId = Add(new ViewportTable(), ObjectId.Null);
             NamedObjectsDictionaryId = Add(new DBDictionary(), ObjectId.Null);
             var bt = (BlockTable)BlockTableId.Obj;
             bt.Add(new BlockTableRecord { Name = BlockTableRecord.ModelSpace });
-            bt.Add(new BlockTableRecord { Name = BlockTableRecord.PaperSpace });
             Clayer = ((LayerTable)LayerTableId.Obj).Add(new LayerTableRecord { Name = "0" });
-            Textstyle = ((TextStyleTable)TextStyleTableId.Obj).Add(new TextStyleTableRecord { Name = "Standard", FileName = "txt" });
-            foreach (var lt in new[] { "ByBlock", "ByLayer", "Continuous" })
-                ((LinetypeTable)LinetypeTableId.Obj).Add(new LinetypeTableRecord { Name = lt });
+            Textstyle = ((TextStyleTable)TextStyleTableId.Obj).Add(new TextStyleTableRecord { Name = "Standard" });
             ((RegAppTable)RegAppTableId.Obj).Add(new RegAppTableRecord { Name = "ACAD" });
             ((ViewportTable)ViewportTableId.Obj).Add(new ViewportTableRecord { Name = "*Active", Height = 100, Width = 150, ViewDirection = Geometry.Vector3d.ZAxis });
         }
@@ -120,13 +94,26 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public ObjectId BlockTableId { get; private set; }
         public ObjectId LayerTableId { get; private set; }
         public ObjectId TextStyleTableId { get; private set; }
-        public ObjectId LinetypeTableId { get; private set; }
         public ObjectId RegAppTableId { get; private set; }
         public ObjectId ViewportTableId { get; private set; }
         public ObjectId NamedObjectsDictionaryId { get; private set; }
         public ObjectId Clayer { get; set; }
         public ObjectId Textstyle { get; set; }
-        public string Filename { get; internal set; } = "";
+        Geometry.Point3d? extmin, extmax;
+        /// <summary>The drawing extents: the set value, else the box around model space (inverted when empty).</summary>
+        public Geometry.Point3d Extmin { get => extmin ?? ModelExtents(true); set => extmin = value; }
+        public Geometry.Point3d Extmax { get => extmax ?? ModelExtents(false); set => extmax = value; }
+
+        Geometry.Point3d ModelExtents(bool min)
+        {
+            var space = (BlockTableRecord)CurrentSpaceId.Obj;
+            var boxes = space.Live.Select(id => ((Entity)id.Obj).Bounds).Where(b => b.HasValue).Select(b => b.Value).ToList();
+            if (boxes.Count == 0) return min ? new Geometry.Point3d(1e20, 1e20, 1e20) : new Geometry.Point3d(-1e20, -1e20, -1e20);
+            var e = boxes[0];
+            foreach (var b in boxes) e.AddExtents(b);
+            return min ? e.MinPoint : e.MaxPoint;
+        }
+
         public ObjectId CurrentSpaceId => ((BlockTable)BlockTableId.Obj)[BlockTableRecord.ModelSpace];
 
         public event ObjectEventHandler ObjectAppended;
@@ -142,10 +129,20 @@ namespace Autodesk.AutoCAD.DatabaseServices
             return obj.ObjectId;
         }
 
-        internal void Remove(DBObject obj) => objects.Remove(obj.Handle.Value);
+        internal long NextHandle => nextHandle;
+
+        /// <summary>Drops the objects added since the given handle (a transaction's abort).</summary>
+        internal void RemoveFrom(long firstHandle)
+        {
+            foreach (var obj in objects.Values.Where(o => o.Handle.Value >= firstHandle).ToList())
+            {
+                obj.IsErased = true;
+                objects.Remove(obj.Handle.Value);
+            }
+        }
 
         /// <summary>Every object of the drawing, in handle order (the host lists changes from it).</summary>
-        public IEnumerable<DBObject> GetAllObjects() => objects.Values.ToList();
+        internal IEnumerable<DBObject> GetAllObjects() => objects.Values.ToList();
 
         public ObjectId GetObjectId(bool createIfNotFound, Handle objHandle, int identifier)
         {
@@ -153,7 +150,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             throw new Exception(ErrorStatus.UnknownHandle);
         }
 
-        public bool TryGetObjectId(Handle handle, out ObjectId id)
+        internal bool TryGetObjectId(Handle handle, out ObjectId id)
         {
             id = objects.TryGetValue(handle.Value, out var obj) ? obj.ObjectId : ObjectId.Null;
             return !id.IsNull;
@@ -193,29 +190,23 @@ namespace Autodesk.AutoCAD.DatabaseServices
         readonly List<Transaction> open = new List<Transaction>();
         internal TransactionManager(Database db) { Database = db; }
         internal Database Database { get; }
-        public Transaction StartTransaction() { var t = new Transaction(this); open.Add(t); return t; }
-        public Transaction StartOpenCloseTransaction() => StartTransaction();
-        public Transaction TopTransaction => open.Count == 0 ? null : open[open.Count - 1];
-        public int NumberOfActiveTransactions => open.Count;
-        public DBObject GetObject(ObjectId id, OpenMode mode) => GetObject(id, mode, false);
-        public DBObject GetObject(ObjectId id, OpenMode mode, bool openErased)
+        public Transaction StartTransaction() { var t = new Transaction(this, Database.NextHandle); open.Add(t); return t; }
+        Transaction TopTransaction => open.Count == 0 ? null : open[open.Count - 1];
+        public DBObject GetObject(ObjectId id, OpenMode mode)
         {
             if (TopTransaction == null) throw new Exception(ErrorStatus.NoActiveTransactions);
-            return TopTransaction.GetObject(id, mode, openErased);
+            return TopTransaction.GetObject(id, mode);
         }
-        public void AddNewlyCreatedDBObject(DBObject obj, bool add) => TopTransaction?.AddNewlyCreatedDBObject(obj, add);
-        public void QueueForGraphicsFlush() { }
         internal void End(Transaction t) => open.Remove(t);
     }
 
-    /// <summary>Abort drops the objects that the transaction created; changes to existing objects stay.</summary>
+    /// <summary>Abort drops the objects added to the drawing while the transaction was open; changes to existing objects stay.</summary>
     public class Transaction : IDisposable
     {
         readonly TransactionManager manager;
-        readonly List<DBObject> created = new List<DBObject>();
+        readonly long firstHandle;
         bool ended;
-        internal Transaction(TransactionManager manager) { this.manager = manager; }
-        public TransactionManager TransactionManager => manager;
+        internal Transaction(TransactionManager manager, long firstHandle) { this.manager = manager; this.firstHandle = firstHandle; }
 
         public DBObject GetObject(ObjectId id, OpenMode mode) => GetObject(id, mode, false, false);
         public DBObject GetObject(ObjectId id, OpenMode mode, bool openErased) => GetObject(id, mode, openErased, false);
@@ -225,11 +216,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
             return id.GetObject(mode, openErased);
         }
 
-        public void AddNewlyCreatedDBObject(DBObject obj, bool add)
-        {
-            if (add && !created.Contains(obj)) created.Add(obj);
-            if (!add) created.Remove(obj);
-        }
+        /// <summary>The object is already in the drawing (appended); an abort drops it with the others added since the start.</summary>
+        public void AddNewlyCreatedDBObject(DBObject obj, bool add) { }
 
         public void Commit() { ended = true; manager.End(this); }
 
@@ -237,8 +225,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         {
             if (ended) return;
             ended = true;
-            foreach (var obj in created)
-                if (obj.Database != null) { obj.IsErased = true; obj.Database.Remove(obj); }
+            manager.Database.RemoveFrom(firstHandle);
             manager.End(this);
         }
 
@@ -269,12 +256,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             return new string(chars);
         }
 
-        public static void ValidateSymbolName(string name, bool allowVerticalBar)
-        {
-            if (string.IsNullOrEmpty(name) || RepairSymbolName(name, allowVerticalBar) != name)
-                throw new Exception(ErrorStatus.InvalidInput, "Invalid symbol name: " + name);
-        }
-
         public static string GetSymbolNameFromPathName(string pathName, string extensions)
         {
             var name = Path.GetFileName(pathName);
@@ -283,10 +264,5 @@ namespace Autodesk.AutoCAD.DatabaseServices
                     name = name.Substring(0, name.Length - ext.TrimStart('.').Length - 1);
             return RepairSymbolName(name, false);
         }
-    }
-
-    static class Fmt
-    {
-        public static string F(double d) => Math.Round(d, 6).ToString("0.######", CultureInfo.InvariantCulture);
     }
 }
