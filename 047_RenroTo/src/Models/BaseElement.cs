@@ -1044,18 +1044,18 @@ namespace RenroTo.Models
 			}
 		}
 
-		public void AddAttribute(short attributeId, Type type, string attributeName, string structureType)
+		public void AddAttribute(short attributeId, Type type, string name, string techName = "")
 		{
 			ProductAttribute newAttribute = new ProductAttribute
 			{
 				AttributeID = attributeId,
 				Type = type,
-				AttributeName = attributeName,
-				StructureType = structureType
+				AttributeName = name,
+				StructureType = techName
 			};
 			// Dictionary.Add throws if the name already exists. Callers check with TryGetValue
 			// first.
-			this.Attributes.Add(attributeName, newAttribute);
+			this.Attributes.Add(name, newAttribute);
 		}
 		#endregion
 

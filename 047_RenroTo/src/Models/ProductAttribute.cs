@@ -15,7 +15,7 @@ namespace RenroTo.Models
     /// valueAndTypeLock, but the public Value field and the other members can be used without the
     /// lock.
     /// </summary>
-    public class ProductAttribute
+    public partial class ProductAttribute
     {
 
         /// <summary>

@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using RenroTo.Models;
+using Group = RenroTo.Models.Group;
 using RenroTo.Models.OverridedMagiQpd;
 using RenroTo.Models.Products;
 using RenroTo.Utils;

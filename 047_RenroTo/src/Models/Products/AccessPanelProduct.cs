@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using RenroTo.QbaseHandlers;
 using RenroTo.Utils;
+using RenroTo.Models.OverridedMagiQpd;
 using Qdraw;
 
 namespace RenroTo.Models.Products

@@ -61,7 +61,7 @@ namespace RenroTo.Models.Products
         public override void ProductUpdateAfterRead(uint classId, QbaseController qbaseController, bool isCreateMissingQmodelParams = true)
         {
             ProductAttribute shapeAttribute;
-            TryGetAttribute(CommonUtils.GetName<ak<short>>(() => Shape), out shapeAttribute);
+            TryGetAttribute(CommonUtils.GetName(new ak<short>(1110)), out shapeAttribute);
             if (shapeAttribute != null && shapeAttribute.GetValue<List<short>>() != null && shapeAttribute.GetValue<List<short>>().Count > 0)
             {
                 // An unmatched shape code gives default(ComponentDeviceType), which is FlowMeter.
@@ -88,7 +88,7 @@ namespace RenroTo.Models.Products
             UpdateQmodelParamsFromDimensions();
 
             ProductAttribute attribute;
-            TryGetAttribute(CommonUtils.GetName<ak<short>>(() => Shape), out attribute);
+            TryGetAttribute(CommonUtils.GetName(new ak<short>(1110)), out attribute);
             if (attribute != null)
             {
                 // Throws KeyNotFoundException if DeviceType is UNKNOWN.
@@ -212,7 +212,7 @@ namespace RenroTo.Models.Products
             ProductAttribute behaviorAttribute;
 
             // With no variants or no Behaviour attribute, nothing is changed.
-            if (this.Variants.Count == 0 || TryGetAttribute(CommonUtils.GetName<u<short>>(() => Behaviour), out behaviorAttribute) == false)
+            if (this.Variants.Count == 0 || TryGetAttribute(eaid.eaidBehaviour_LOV_.GetMCName(), out behaviorAttribute) == false)
             {
                 return;
             }

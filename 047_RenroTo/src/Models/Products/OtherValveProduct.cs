@@ -64,7 +64,7 @@ namespace RenroTo.Models.Products
 
             // Only the first entry of the shape list is used; a null or empty list keeps the
             // CheckValve default.
-            if (TryGetAttribute(CommonUtils.GetName<ak<short>>(() => Shape), out shapeAttribute)
+            if (TryGetAttribute(CommonUtils.GetName(new ak<short>(1110)), out shapeAttribute)
                 && shapeAttribute.GetValue<List<short>>() != null && shapeAttribute.GetValue<List<short>>().Count > 0)
             {
                 // FirstOrDefault returns default(ValveDeviceType), which is PressureReducingValve,
@@ -86,7 +86,7 @@ namespace RenroTo.Models.Products
         {
             ProductAttribute attribute;
             // The shape attribute may be absent; then no shape code is written.
-            TryGetAttribute(CommonUtils.GetName<ak<short>>(() => Shape), out attribute);
+            TryGetAttribute(CommonUtils.GetName(new ak<short>(1110)), out attribute);
             if (attribute != null)
             {
                 // Throws KeyNotFoundException if DeviceType is UNKNOWN, since that value has no
@@ -151,7 +151,7 @@ namespace RenroTo.Models.Products
                 ProductAttribute behaviourAttribute;
                 // The lookup result is not checked, so a missing Behaviour attribute gives a null
                 // reference below.
-                TryGetAttribute(CommonUtils.GetName<u<short>>(() => Behaviour), out behaviourAttribute);
+                TryGetAttribute(eaid.eaidBehaviour_LOV_.GetMCName(), out behaviourAttribute);
 
                 // A safety valve gets the same code list plus 104001.
                 if (this.DeviceType == ValveDeviceType.SafetyValve)

@@ -1,5 +1,6 @@
 using RenroTo.QbaseHandlers;
 using RenroTo.Utils;
+using RenroTo.Models.OverridedMagiQpd;
 using Qdraw;
 using System;
 using System.Collections.Generic;

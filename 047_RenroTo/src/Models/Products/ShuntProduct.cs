@@ -87,7 +87,7 @@ namespace RenroTo.Models.Products
                 object[] pipeConnectionInfo = new object[] { info1, info2, info3, info4 };
                 ProductAttribute pipeConnectionAttribute = new ProductAttribute();
                 pipeConnectionAttribute.SetValue<object[]>(pipeConnectionInfo);
-                SetAttribute<object[]>(CommonUtils.GetName<an<short>>(() => QpdPipeConnectionInfo), pipeConnectionAttribute);
+                SetAttribute<object[]>(CommonUtils.GetName(new { pipeConnectionInfo = (short)1695 }), pipeConnectionAttribute);
             }
         }
 
@@ -102,7 +102,7 @@ namespace RenroTo.Models.Products
                 ProductAttribute pipeConnectionAttribute;
                 // The lookup result is not checked, so a missing attribute gives a null reference
                 // on the next access.
-                TryGetAttribute(CommonUtils.GetName<an<short>>(() => QpdPipeConnectionInfo), out pipeConnectionAttribute);
+                TryGetAttribute(CommonUtils.GetName(new { pipeConnectionInfo = (short)1695 }), out pipeConnectionAttribute);
                 List<Models.OverridedMagiQpd.QpdPipeConnectionInfo> connectionPortInfos = new List<Models.OverridedMagiQpd.QpdPipeConnectionInfo>();
 
                 object[] values = pipeConnectionAttribute.GetValue<object[]>();
@@ -138,7 +138,7 @@ namespace RenroTo.Models.Products
                         if (connectionPortInfos.Count > 0)
                         {
                             pipeConnectionAttribute.SetValue<object[]>(connectionPortInfos.ToArray());
-                            SetAttribute<object[]>(CommonUtils.GetName<an<short>>(() => QpdPipeConnectionInfo), pipeConnectionAttribute);
+                            SetAttribute<object[]>(CommonUtils.GetName(new { pipeConnectionInfo = (short)1695 }), pipeConnectionAttribute);
                         }
                     }
                     else

@@ -69,7 +69,7 @@ namespace RenroTo.Models.Products
                 ProductAttribute behaviourAttribute;
                 // The lookup result is not checked; a missing Behaviour attribute gives a null
                 // reference below.
-                TryGetAttribute(CommonUtils.GetName<u<short>>(() => Behaviour), out behaviourAttribute);
+                TryGetAttribute(eaid.eaidBehaviour_LOV_.GetMCName(), out behaviourAttribute);
 
                 behaviourAttribute.SetValue<List<long>>(new List<long>() { 108004, 101301, 101302, 101201, 101202, 103006, 107001, 109001 });
             }

@@ -162,7 +162,7 @@ namespace RenroTo.Models.Variants
         public void UpdateShape()
         {
             ProductAttribute shapeAttribute;
-            this.TryGetAttribute(CommonUtils.GetName<short>(x => x.Shape), out shapeAttribute);
+            this.TryGetAttribute(CommonUtils.GetName(new ak<short>(1110)), out shapeAttribute);
 
             AccessPanelProduct product = (AccessPanelProduct)this.Parent;
 

@@ -577,7 +577,7 @@ namespace RenroTo.Models.Variants
                 return false;
             }
 
-            Product product = this.Parent;
+            Product product = (Product)this.Parent;
 
             // The non-short-circuit "|" always runs each fill step. A failing step only clears the
             // result when its attribute is mandatory.

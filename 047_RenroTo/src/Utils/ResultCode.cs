@@ -1,0 +1,10 @@
+// Outcome of a QbaseController operation.
+namespace RenroTo.Utils
+{
+    public enum ResultCode
+    {
+        OK,
+        WARNING,
+        FATAL
+    }
+}
