@@ -53,6 +53,7 @@ namespace RenroTo.QbaseHandlers
             baseElement.AddAttribute(eaid.MATERIAL, typeof(byte), CommonUtils.GetName(new { eaid.MATERIAL }), String.Empty);
 
             baseElement.AddAttribute(eaid.CMDQMODEL_PROPERTIES, typeof(object[]), CommonUtils.GetName(new { eaid.CMDQMODEL_PROPERTIES }), typeof(CqmdMaterialProperties).Name);
+            baseElement.AddAttribute((short)e.ProductAttributeName.ProductHierarchy, typeof(string), nameof(e.ProductAttributeName.ProductHierarchy), String.Empty);
             // The property builds a new list on every read, so elements never share a description
             // list.
             baseElement.LocalizedDescriptions = LocalizedDescriptions;

@@ -1,0 +1,30 @@
+using System;
+using System.IO;
+using RenroTo.Models;
+using RenroTo.QbaseHandlers;
+using Xunit;
+
+namespace RenroTo.Tests
+{
+    public class QbaseControllerTests
+    {
+        private const uint OutletClass = 4477761;
+
+        private static readonly string SampleDatabase = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "samples", "sample.qpd");
+
+        [Fact]
+        public void The_sample_database_is_opened_and_a_products_property_read_back()
+        {
+            var controller = new QbaseController(SampleDatabase, false);
+            Assert.True(controller.IsInitialized);
+            Assert.Same(controller, QbaseController.Current);
+
+            Product product = new ProductFactory().GetProductTemplate(OutletClass);
+            Assert.True(controller.ReadProduct(OutletClass, "SD", product, false));
+
+            Assert.Equal("SD", product.ID);
+            Assert.Equal("Example Air Oy", product.Attributes["productName"].GetValue<string>());
+            controller.CloseQbaseFile();
+        }
+    }
+}
