@@ -19,7 +19,6 @@ namespace RenroTo.QbaseHandlers.RessurceExtractor { }
 namespace RenroTo.Utils.Enums { }
 namespace RenroTo.Utils.Converters { }
 namespace RenroTo.Qbase { }
-namespace RenroTo.General { }
 namespace MC4 { }
 namespace Log4NetWrapper { }
 namespace MagiCreate.Utils { }

@@ -6,5 +6,8 @@ namespace RenroTo.Models.OverridedMagiQpd
         public float a;
         public float Qv;
         public float Dp;
+
+        /// <summary>The adjustment position (a).</summary>
+        public float Adjustment => a;
     }
 }
