@@ -53,10 +53,10 @@ namespace Welvidor.Windows.Forms
             Image img = GetSelectedImage(e.Index);
             if (img != null)
             {
-                Point ptImage = new Point(e.Bounds.X + _imagePadding, e.Bounds.Y + _imagePadding);
+                System.Drawing.Point ptImage = new System.Drawing.Point(e.Bounds.X + _imagePadding, e.Bounds.Y + _imagePadding);
                 e.Graphics.DrawImage(img, ptImage.X, ptImage.Y, img.Width, img.Height);
                 Color color = System.Drawing.Color.Gray;
-                e.Graphics.DrawRectangle(new Pen(new SolidBrush(color)), new Rectangle(ptImage, new Size(img.Width, img.Height)));
+                e.Graphics.DrawRectangle(new Pen(new SolidBrush(color)), new Rectangle(ptImage, new System.Drawing.Size(img.Width, img.Height)));
 
                 // There may be fewer captions than images; an item without one gets no caption.
                 if (this.ImageLabels.Count > e.Index)
@@ -69,12 +69,12 @@ namespace Welvidor.Windows.Forms
         private void DrawLabel(DrawItemEventArgs e, string pText)
         {
             SizeF ptText = e.Graphics.MeasureString(pText, this.Font);
-            Size sizeFont = new Size((int)ptText.Width, (int)ptText.Height);
+            System.Drawing.Size sizeFont = new System.Drawing.Size((int)ptText.Width, (int)ptText.Height);
 
             // Centres the text 5 px left of the middle and 10 px above the item's bottom, e.g.
             // width 200 and text width 60 give x = 100 - 30 - 5 = 65.
-            Point point = new Point(e.Bounds.Width / 2 - sizeFont.Width / 2 - 5, e.Bounds.Height - sizeFont.Height - 10);
-            point.Offset(new Point(e.Bounds.X, e.Bounds.Y));
+            System.Drawing.Point point = new System.Drawing.Point(e.Bounds.Width / 2 - sizeFont.Width / 2 - 5, e.Bounds.Height - sizeFont.Height - 10);
+            point.Offset(new System.Drawing.Point(e.Bounds.X, e.Bounds.Y));
             System.Drawing.Color textColor = System.Drawing.Color.Gray;
             if ((e.State & DrawItemState.Selected) == DrawItemState.Selected)
             {
