@@ -2249,20 +2249,27 @@ namespace MCDatabaseExcelTransferManager
             // collapsible block.
             workSheet.OutLineSummaryBelow = false;
 
-            var bi = new BitmapImage();
-            bi.BeginInit();
-            // The logo is a WPF pack resource, so this only resolves inside the running
-            // application's resource assembly.
-            bi.UriSource = new Uri("pack://application:,,,/Images/belvilix_logo_horizontal_white_CREATE_1200x217.png");
-            bi.EndInit();
+            // WPF (PresentationCore) is missing under Mono: there the sheet is written without the logo.
+            try { AddLogo(); } catch (FileNotFoundException) { }
 
-            var bitmap = TransferCommonUtils.ToBitmap(bi);
+            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+            void AddLogo()
+            {
+                var bi = new BitmapImage();
+                bi.BeginInit();
+                // The logo is a WPF pack resource, so this only resolves inside the running
+                // application's resource assembly.
+                bi.UriSource = new Uri("pack://application:,,,/Images/belvilix_logo_horizontal_white_CREATE_1200x217.png");
+                bi.EndInit();
 
-            bitmap.MakeTransparent();
+                var bitmap = TransferCommonUtils.ToBitmap(bi);
 
-            var logo = workSheet.Drawings.AddPicture("Logo", bitmap);
-            logo.SetSize(12);
-            logo.SetPosition(20, 0);
+                bitmap.MakeTransparent();
+
+                var logo = workSheet.Drawings.AddPicture("Logo", bitmap);
+                logo.SetSize(12);
+                logo.SetPosition(20, 0);
+            }
             workSheet.Cells.Style.Font.Size = 10;
             workSheet.Cells.Style.VerticalAlignment = ExcelVerticalAlignment.Top;
             workSheet.Row(1).Style.VerticalAlignment = ExcelVerticalAlignment.Bottom;

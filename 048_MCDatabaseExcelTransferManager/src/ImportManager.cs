@@ -852,7 +852,7 @@ namespace MCDatabaseExcelTransferManager
       if (localizedDescription != null)
       {
         string str = value.ToString();
-        if (str.Replace("\n", string.Empty).Replace("\r", string.Empty) != localizedDescription.Description.Replace("\n", string.Empty).Replace("\r", string.Empty))
+        if (str.Replace("\n", string.Empty).Replace("\r", string.Empty) != (localizedDescription.Description ?? string.Empty).Replace("\n", string.Empty).Replace("\r", string.Empty))
         {
           localizedDescription.Description = str;
           changed = true;

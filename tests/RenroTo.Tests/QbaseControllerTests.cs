@@ -1,11 +1,13 @@
 using System;
 using System.IO;
+using System.Linq;
 using RenroTo.Models;
 using RenroTo.QbaseHandlers;
 using Xunit;
 
 namespace RenroTo.Tests
 {
+    [Collection("Qbase")]
     public class QbaseControllerTests
     {
         private const uint OutletClass = 4477761;
@@ -24,6 +26,7 @@ namespace RenroTo.Tests
 
             Assert.Equal("SD", product.ID);
             Assert.Equal("Example Air Oy", product.Attributes["productName"].GetValue<string>());
+            Assert.Equal(new[] { "SD-125", "SD-160" }, product.Variants.Select(v => v.ID));
             controller.CloseQbaseFile();
         }
     }

@@ -19,7 +19,7 @@ namespace RenroTo.Utils
         {
             new Localization("English", "en", "United Kingdom", "GB", 7001, (short)eaid.AttributeID.Description_en_GB, (short)eaid.AttributeID.Weblink_en_GB, (short)eaid.AttributeID.ProductCode_en_GB),
             new Localization("Finnish", "fi", "Finland", "FI", 7002, 7102, 7202, 7302),
-            new Localization("Swedish", "sv", "Sweden", "SE", 7003, 7103, 7203, 7303),
+            new Localization("Swedish", "sv", "Sweden", "SE", 7003, 9551, 7203, 7303),
             new Localization("Norwegian", "nb", "Norway", "NO", 7004, 7104, 7204, 7304),
             new Localization("Danish", "da", "Denmark", "DK", 7005, 7105, 7205, 7305),
             new Localization("German", "de", "Germany", "DE", 7006, 7106, 7206, 7306),
@@ -69,16 +69,18 @@ namespace RenroTo.Utils
         };
 
         /// <summary>
-        /// The name of the single member of an anonymous object: GetName(new { productName = (short)1503 }) is "productName".
+        /// The MC name of the attribute id that the single member of an anonymous object holds:
+        /// GetName(new { productName = (short)1503 }) is the MC name of 1503. A member that holds no id gives its own name.
         /// </summary>
         public static string GetName<T>(T item) where T : class
         {
-            if (item is ByAIDPath path)
-            {
-                return eaid.GetMCName((short)path.AttributeId);
-            }
             PropertyInfo[] properties = typeof(T).GetProperties();
-            return properties.Length > 0 ? properties[0].Name : null;
+            if (properties.Length == 0)
+                return null;
+            object value = properties[0].GetValue(item);
+            if (value is short || value is int || value is Enum)
+                return eaid.GetMCName(Convert.ToInt16(value));
+            return properties[0].Name;
         }
 
         /// <summary>The MC name of an attribute id.</summary>
@@ -193,12 +195,22 @@ namespace RenroTo.Utils
                 list.Add(0f);
         }
 
-        public static void ForEach<T>(this IEnumerable<T> source, Action<T> action)
+        public static void ForEach<T>(IEnumerable<T> source, Action<T> action)
         {
             foreach (T item in source)
             {
                 action(item);
             }
+        }
+
+        public static void ForEach<TKey, TValue>(this Dictionary<TKey, TValue> source, Action<KeyValuePair<TKey, TValue>> action)
+        {
+            ForEach<KeyValuePair<TKey, TValue>>(source, action);
+        }
+
+        public static void ForEach<T>(this T[] source, Action<T> action)
+        {
+            ForEach<T>((IEnumerable<T>)source, action);
         }
 
         public static bool IsNullOrEmpty(string value)

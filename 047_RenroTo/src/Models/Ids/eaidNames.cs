@@ -28,9 +28,19 @@ namespace RenroTo.Models
                     if (!keys.ContainsKey(name))
                         keys.Add(name, id);
                 }
+                // The localized attributes: a description, a web link and a local product code for each language and market area.
+                foreach (Localization localization in RenroTo.Utils.CommonUtils.GetAllLocalizations())
+                {
+                    string suffix = "_" + localization.LanguageCode + "_" + localization.CountryCode;
+                    Add("Description" + suffix, localization.DescriptionAttributeId);
+                    Add("qpdWeblink" + suffix, localization.WebLinkAttributeId);
+                    Add("ProductCodeALL" + suffix, localization.ProductCodeAttributeId);
+                }
+                foreach (FieldInfo field in typeof(e.ProductAttributeName).GetFields(BindingFlags.Public | BindingFlags.Static))
+                    Add(field.Name, Convert.ToInt16(field.GetValue(null)));
                 foreach (FieldInfo field in typeof(eaid).GetFields(BindingFlags.Public | BindingFlags.Static).Where(f => f.IsLiteral && f.FieldType == typeof(short)))
                     Add(field.Name, (short)field.GetValue(null));
-                foreach (Type table in new[] { typeof(e.ProductAttributeName), typeof(ICEcatAttributes.ADName), typeof(ManufacturerDefinedAttributes.ADName),
+                foreach (Type table in new[] { typeof(ICEcatAttributes.ADName), typeof(ManufacturerDefinedAttributes.ADName),
                                                typeof(PDSCAttributes.ADName), typeof(ADpCurvesPiping.DpCurvesPipingAttributes), typeof(e.UtilityAttributes), typeof(EParameterNames), typeof(global::RenroTo.Models.AttributeID), typeof(AttributeID) })
                 {
                     foreach (FieldInfo field in table.GetFields(BindingFlags.Public | BindingFlags.Static))

@@ -29,6 +29,7 @@ namespace RenroTo.Models.Products
 
         public enum DeviceType
         {
+            Undefined = 0,
             ROOFFAN = 1,
             DUCTFAN = 2,
             AHU_SUP = 3,
