@@ -67,5 +67,14 @@ namespace RenroTo.Tests
             Assert.Equal("SD", change.BaseElement.ID);
             Assert.Equal("Description_en_GB", Assert.Single(change.ChangedAttributes).Key);
         }
+
+        [Fact]
+        public void Importing_a_missing_sheet_gives_no_changes_and_no_return_code()
+        {
+            ImportResult result = Import(new FileInfo(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".xlsx")));
+
+            Assert.Equal(0, result.ReturnCode);
+            Assert.Empty(result.ProductAttributeChangeModels);
+        }
     }
 }

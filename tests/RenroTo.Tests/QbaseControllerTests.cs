@@ -29,5 +29,14 @@ namespace RenroTo.Tests
             Assert.Equal(new[] { "SD-125", "SD-160" }, product.Variants.Select(v => v.ID));
             controller.CloseQbaseFile();
         }
+
+        [Fact]
+        public void A_missing_database_leaves_the_controller_uninitialized_and_unregistered()
+        {
+            var controller = new QbaseController(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".qpd"), false);
+
+            Assert.False(controller.IsInitialized);
+            Assert.Null(QbaseController.Current);
+        }
     }
 }

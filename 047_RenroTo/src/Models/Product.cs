@@ -100,7 +100,7 @@ namespace RenroTo.Models
             return 0;
         }
 
-        /// <summary>The sizing mode (eaidSizingMode_LOV_): 3 rectangles, 4 rectangle ranges, 5 circular sizes.</summary>
+        /// <summary>The sizing mode (eaidSizingMode_LOV_, attribute 1150); 0 when it is not set.</summary>
         public short GetSizingMode()
         {
             ProductAttribute sizingMode;
