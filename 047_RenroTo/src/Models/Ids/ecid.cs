@@ -8,7 +8,7 @@ namespace RenroTo.Models
     public static class ecid
     {
         public const uint FileHeader = 3158064;
-        public const uint Group = 5263943;
+        public const uint Group = 4673584;
         public const uint Qmodel = 4476241;
         public const uint Stream = 5395539;
 
