@@ -6,7 +6,6 @@ using System.Xml.Serialization;
 
 namespace BelviLix.Plugins.Models.AHU
 {
-    using BelviLix.Plugins.Interfaces;
     using BelviLix.Plugins.Models.Extensions;
     using BelviLix.Plugins.Utils;
     using global::GALSARENLibrary;

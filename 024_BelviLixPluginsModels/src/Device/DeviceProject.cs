@@ -6,6 +6,7 @@ using System.Text;
 using System.Xml.Serialization;
 using BelviLix.Plugins.Models.AHU;
 using static BelviLix.Plugins.XmlSerializeUtils;
+using GALSARENLibrary;
 
 namespace BelviLix.Plugins.Models.Device
 {

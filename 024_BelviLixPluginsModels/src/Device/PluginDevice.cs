@@ -9,7 +9,6 @@ using BelviLix.Plugins.Models.AHU;
 namespace BelviLix.Plugins.Models.Device
 {
     using BelviLix.Plugins.Common;
-    using BelviLix.Plugins.Interfaces;
     using BelviLix.Plugins.Models.Extensions;
     using BelviLix.Plugins.Statistics;
     using BelviLix.Plugins.Utils;

@@ -8,7 +8,7 @@ namespace BelviLix.Plugins.Models.Hood
     /// Product module read from the XML data file; the dimension, connection and id fields are
     /// derived from the "qmodel_params" string when it is assigned.
     /// </summary>
-    public class HoodModule
+    public partial class HoodModule
     {
         private string qmodelParameters;
 

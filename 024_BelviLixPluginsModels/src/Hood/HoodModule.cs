@@ -2,7 +2,7 @@ namespace BelviLix.Plugins.Models.Hood
 {
 	using System.Xml.Serialization;
 
-	public class HoodModule
+	public partial class HoodModule
 	{
 		[XmlElement("qpd_name")]
 		public string QpdName { get; set; }
@@ -10,7 +10,6 @@ namespace BelviLix.Plugins.Models.Hood
 		[XmlElement("qmodel_id")]
 		public string QmodelId { get; set; }
 
-		[XmlElement("has_supply_device")]
-		public bool HasSupplyDevice { get; set; }
+		// HasSupplyDevice is the one in HoodModule.2.cs, computed from the supply connections.
 	}
 }

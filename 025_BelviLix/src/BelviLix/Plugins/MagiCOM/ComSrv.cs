@@ -27,7 +27,7 @@ namespace BelviLix.Plugins.MagiCOM
 				{
 					// Attaches to an already running server object and never starts one; if none
 					// is registered the call throws and the instance stays unloaded.
-					object obj = System.Runtime.InteropServices.Marshal.GetActiveObject("PelsaVik.BelviLix");
+					object obj = AcadStandIn.ActiveObjects.ByProgId["PelsaVik.BelviLix"];
 					// The same object is cast to both interfaces; a server that lacks the newer
 					// one leaves mMc202107 null while mMc is still usable.
 					mMc = obj as PelsaVik.IBelviLix201104;
@@ -659,18 +659,7 @@ namespace BelviLix.Plugins.MagiCOM
 
 	public class Utils
 	{
-		/// <summary>
-		/// NONE is 0x1, not 0, so combining values with bitwise OR keeps NONE as its own distinct
-		/// bit.
-		/// </summary>
-		[Flags]
-		public enum PipeSystemType
-		{
-			NONE = 0x1,
-			COOLING = 0x2,
-			HEATING = 0x4,
-			BOTH = 0x8
-		};
+		// The PipeSystemType enum that stood here is the one in BelviLix.Plugins.Utils (024), with all its callers' members.
 
 		public Utils()
 		{
