@@ -10,7 +10,9 @@ namespace BelviLix.Plugins.CAD.Utils
 {
 	public enum MtextAlign
 	{
-		Left = 1, Center = 2, Right = 3
+		Left = 1, Center = 2, Right = 3,
+		// Attachments the DalneNex plug-ins place their texts with.
+		MIDDLE = 4, bottomCenter = 5
 	}
 
 	public enum SelectObjectsRetVal
@@ -18,6 +20,10 @@ namespace BelviLix.Plugins.CAD.Utils
 		/// <summary>
 		/// Init (-1) marks a result that has not been set yet, kept apart from OK (0).
 		/// </summary>
-		Init = -1, OK = 0, Cancelled = 1, Error = 2
+		Init = -1, OK = 0, Cancelled = 1, Error = 2,
+		// The same outcomes under the names the plug-ins test them by (AutoCAD's RTNORM/RTCAN, the
+		// selection dialogs' IF_SELECTION_*); CHANGE asks for a new selection.
+		None = Init, eOk = OK, RTNORM = OK, success = OK, RTCAN = Cancelled, cancel = Cancelled, nothingSelected = Error,
+		IF_SELECTION_ACCEPT = OK, IF_SELECTION_CANCEL = Cancelled, IF_SELECTION_CHANGE = 3
 	}
 }
