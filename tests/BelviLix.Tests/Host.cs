@@ -16,6 +16,7 @@ namespace BelviLix.Tests
             foreach (var p in plugins) args += " \"" + Path.Combine(Bin, p) + "\"";
             var start = new ProcessStartInfo("mono", args) { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true };
             start.EnvironmentVariables["MONO_IOMAP"] = "all";
+            start.EnvironmentVariables["MONO_TRACE_LISTENER"] = "Console.Out";
             using (var host = Process.Start(start))
             {
                 foreach (var line in input) host.StandardInput.WriteLine(line);
