@@ -56,3 +56,26 @@ namespace BelviLix.Plugins.MagiCOM
         }
     }
 }
+
+namespace BelviLix.Plugins.MagiCOM
+{
+    using System.Windows.Media.Media3D;
+
+    /// <summary>A connection of a product model, placed and sized before it is written into a connection stub.</summary>
+    public class BelviLixConnectionStub : IBelviLixConnectionStub
+    {
+        /// <summary>The connection's number in the product model.</summary>
+        public short Id { get; set; }
+        public MagiDefines.EWA_SystemType SysType { get; set; }
+        public Point3D Position { get; set; }
+        public Vector3D Direction { get; set; }
+        public Vector3D Normal { get; set; }
+        public int ShapeID { get; set; }
+        public double Diameter { get; set; }
+        public double Width { get; set; }
+        public double Height { get; set; }
+
+        /// <summary>True when the connection points up (its direction has a positive Z).</summary>
+        public bool IsUpwardDirection() => Direction.Z > 0;
+    }
+}
