@@ -37,33 +37,33 @@ namespace BelviLix.AutoDesign.ML.RadiatorConnections.Score.Models
         /// <summary>
         /// Clamped to 0 or 1, so this only tells whether any zig-zag exists, not how many.
         /// </summary>
-        public int TotalZigZagCount => Math.Clamp(ZigZagCount?.Sum(pair => pair.Value) ?? 0, 0, 1);
+        public int TotalZigZagCount => Clamp(ZigZagCount?.Sum(pair => pair.Value) ?? 0, 0, 1);
 
         public Dictionary<RouteType, double> ZigZagPercentage { get; set; }
         /// <summary>
         /// Only main supply, main return and branch routes count; connection zig-zags are left out.
         /// </summary>
-        public double RouteZigZagPercentage => Math.Clamp(
+        public double RouteZigZagPercentage => Clamp(
             ZigZagPercentage?.Where(pair => pair.Key == RouteType.MainSupply ||
                                             pair.Key == RouteType.MainReturn ||
                                             pair.Key == RouteType.Branch).Sum(pair => pair.Value) ?? 0.0, 0.0, 1.0);
 
         [Obsolete("The value cannot be trusted, is calculated by combining all the connection branches to one \"route\" and then checking the zig-zags.")]
-        public double ConnectionZigZagPercentage => Math.Clamp(
+        public double ConnectionZigZagPercentage => Clamp(
             ZigZagPercentage?.Where(pair => pair.Key == RouteType.Connection).Sum(pair => pair.Value) ?? 0.0, 0.0,
             1.0);
 
         public bool PreferWall { get; set; }
 
         public Dictionary<ObstacleType, double> NearToWallTravelPercentage { get; set; }
-        public double TotalNearToWallTravelPercentage => Math.Clamp(
+        public double TotalNearToWallTravelPercentage => Clamp(
             NearToWallTravelPercentage?.Sum(pair => pair.Value) ?? 0.0, 0.0, 1.0);
         public double TotalFarFromWallTravelPercentage => 1.0 - TotalNearToWallTravelPercentage;
 
         public Dictionary<ObstacleType, int> WallPenetrationCounts { get; set; }
         public Dictionary<ObstacleType, double> WallPenetrationCountPerDistance { get; set; }
 
-        public double TotalInsideWallTravelPercentage => Math.Clamp(
+        public double TotalInsideWallTravelPercentage => Clamp(
             InsideWallTravelPercentage?.Sum(pair => pair.Value) ?? 0.0, 0.0,
             1.0);
         public Dictionary<ObstacleType, double> InsideWallTravelPercentage { get; set; }
@@ -72,7 +72,7 @@ namespace BelviLix.AutoDesign.ML.RadiatorConnections.Score.Models
         public int TotalObstacleCollisionCount { get; set; }
         public double ObstacleCollisionPerDistance => Length == 0.0 || Length <= TotalObstacleCollisionCount ? 1.0 : TotalObstacleCollisionCount / Length;
 
-        public double TotalInsideObstacleTravelPercentage => Math.Clamp(
+        public double TotalInsideObstacleTravelPercentage => Clamp(
             InsideObstacleTravelPercentage?.Sum(pair => pair.Value) ?? 0.0, 0.0,
             1.0);
         public Dictionary<ObstacleType, double> InsideObstacleTravelPercentage { get; set; }
@@ -96,5 +96,8 @@ namespace BelviLix.AutoDesign.ML.RadiatorConnections.Score.Models
         /// Share of total length spent in branches; 0 when the length is zero.
         /// </summary>
         public double BranchPercentage => Length > 0.0 ? TotalBranchLength / Length : 0.0;
+
+        // net48 has no Math.Clamp.
+        private static T Clamp<T>(T value, T min, T max) where T : IComparable<T> => value.CompareTo(min) < 0 ? min : value.CompareTo(max) > 0 ? max : value;
     }
 }

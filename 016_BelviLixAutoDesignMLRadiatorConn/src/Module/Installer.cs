@@ -41,8 +41,8 @@ namespace BelviLix.AutoDesign.ML.RadiatorConnections.Score.Module
                     CurrentApp = appInfo,
                     DesignApp = appInfo,
                     PlatformApp = appInfo,
-                    DialogTechUsed = DialogTechType.WPF,
-                    LogType = LogType.NO_LOG,
+                    DialogTechUsed = DialogTechType.Wpf,
+                    LogType = LogType.None,
                 };
 
                 // Configuration is set up before the container is built, with logging switched

@@ -697,7 +697,7 @@ public class RouteInformationService :IRouteInformationService
         {
             for (int i = 0; i <= length - zigZagPartCount; i++)
             {
-                if (partLengths.Take(i..(i + zigZagPartCount)).Sum() < withinDistance)
+                if (partLengths.Skip(i).Take(zigZagPartCount).Sum() < withinDistance)
                 {
                     counter++;
                 }
