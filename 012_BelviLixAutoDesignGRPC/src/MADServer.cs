@@ -88,7 +88,7 @@ namespace BelviLix.AutoDesign.GRPC
                 // Thrown outside the try below, so a second start call reaches the caller instead
                 // of being handled and turned into false.
                 throw _appService.ExceptionFactory.Create(
-                    ErrorLevel.FATAL,
+                    ErrorLevel.Fatal,
                     ErrorCode.GRPC_SERVER_ALREADY_LAUNCHED);
             }
 
@@ -104,7 +104,7 @@ namespace BelviLix.AutoDesign.GRPC
                 // A MADException keeps its own code. Anything else is wrapped as
                 // GRPC_SERVER_LAUNCH_FAILED.
                 var exception = ex as MADException ?? 
-                    _appService.ExceptionFactory.Create(ErrorLevel.FATAL, ErrorCode.GRPC_SERVER_LAUNCH_FAILED, ex);
+                    _appService.ExceptionFactory.Create(ErrorLevel.Fatal, ErrorCode.GRPC_SERVER_LAUNCH_FAILED, ex);
                 _appService.ErrorHandler.HandleException(exception);
             }
             // Reached only after an exception. Clearing the field makes the address properties

@@ -69,7 +69,7 @@ namespace BelviLix.AutoDesign.GRPC
                 if (!System.Version.TryParse(request.Version, out var version) || version is null)
                 {
                     throw Services.ExceptionFactory.Create(
-                        ErrorLevel.FATAL,
+                        ErrorLevel.Fatal,
                         ErrorCode.GRPC_HANDSHAKE_REQUEST_INVALID,
                         "The given MAD API version number " + request.Version + " is invalid.");
                 }
@@ -85,7 +85,7 @@ namespace BelviLix.AutoDesign.GRPC
                 if (!Auth.IsAuthorized(args))
                 {
                     throw Services.ExceptionFactory.Create(
-                        ErrorLevel.FATAL,
+                        ErrorLevel.Fatal,
                         ErrorCode.GRPC_HANDSHAKE_REJECTED);
                 }
 
@@ -110,7 +110,7 @@ namespace BelviLix.AutoDesign.GRPC
                 // A MADException keeps its code. Any other exception is wrapped as
                 // GRPC_HANDSHAKE_FAILED.
                 var exception = ex as MADException ??
-                    Services.ExceptionFactory.Create(ErrorLevel.FATAL, ErrorCode.GRPC_HANDSHAKE_FAILED, ex);
+                    Services.ExceptionFactory.Create(ErrorLevel.Fatal, ErrorCode.GRPC_HANDSHAKE_FAILED, ex);
                 Services.ErrorHandler.HandleException(exception);
 
                 // This can be null if building the reply itself throws.
@@ -131,7 +131,7 @@ namespace BelviLix.AutoDesign.GRPC
                 // in the list.
                 if (!ValidHandshakeErrorCodes.Exists(code => madEx.ErrorCode.Contains(code)))
                 {
-                    madEx = Services.ExceptionFactory.Create(ErrorLevel.FATAL, ErrorCode.GRPC_HANDSHAKE_FAILED, madEx);
+                    madEx = Services.ExceptionFactory.Create(ErrorLevel.Fatal, ErrorCode.GRPC_HANDSHAKE_FAILED, madEx);
                 }
 
                 // "D" gives 32 hex digits in 8-4-4-4-12 hyphenated groups. Protobuf string setters
@@ -170,7 +170,7 @@ namespace BelviLix.AutoDesign.GRPC
                 if (!System.Version.TryParse(request.Version, out var version) || version is null)
                 {
                     throw Services.ExceptionFactory.Create(
-                        ErrorLevel.FATAL,
+                        ErrorLevel.Fatal,
                         ErrorCode.GRPC_HANDSHAKE_REQUEST_INVALID,
                         "The given MAD API version number " + request.Version + " is invalid.");
                 }
@@ -181,7 +181,7 @@ namespace BelviLix.AutoDesign.GRPC
                 if (!Auth.IsAuthorized(args))
                 {
                     throw Services.ExceptionFactory.Create(
-                        ErrorLevel.FATAL,
+                        ErrorLevel.Fatal,
                         ErrorCode.GRPC_HANDSHAKE_REJECTED);
                 }
 
@@ -204,7 +204,7 @@ namespace BelviLix.AutoDesign.GRPC
                 // Non-MAD exceptions are wrapped before logging. ToSendMessageReply then maps any
                 // code outside ValidMethodInvokeErrorCodes to GRPC_REQUEST_FAILED.
                 var exception = ex as MADException ??
-                    Services.ExceptionFactory.Create(ErrorLevel.FATAL, ErrorCode.GRPC_HANDSHAKE_REJECTED, ex);
+                    Services.ExceptionFactory.Create(ErrorLevel.Fatal, ErrorCode.GRPC_HANDSHAKE_REJECTED, ex);
                 Services.ErrorHandler.HandleException(exception);
 
                 return ToSendMessageReply(exception);
@@ -223,7 +223,7 @@ namespace BelviLix.AutoDesign.GRPC
                 // so the client sees GRPC_REQUEST_FAILED.
                 if (!ValidMethodInvokeErrorCodes.Exists(code => madEx.ErrorCode.Contains(code)))
                 {
-                    madEx = Services.ExceptionFactory.Create(ErrorLevel.FATAL, ErrorCode.GRPC_REQUEST_FAILED, madEx);
+                    madEx = Services.ExceptionFactory.Create(ErrorLevel.Fatal, ErrorCode.GRPC_REQUEST_FAILED, madEx);
                 }
 
                 // Unlike the handshake failure reply, this carries no session GUID or version.

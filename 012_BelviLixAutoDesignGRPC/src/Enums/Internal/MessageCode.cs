@@ -1,5 +1,3 @@
-using BelviLix.AutoDesign.Common.Attributes.Localization;
-using BelviLix.AutoDesign.Common.Enums.Localization;
 
 namespace BelviLix.AutoDesign.GRPC.Enums.Internal
 {

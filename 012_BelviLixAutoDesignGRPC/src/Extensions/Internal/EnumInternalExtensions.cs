@@ -16,7 +16,7 @@ namespace BelviLix.AutoDesign.GRPC.Extensions.Internal
 		{
 			switch (level)
 			{
-				case ErrorLevel.FatalError:
+				case ErrorLevel.Fatal:
 					return ErrorCode.UNSPECIFIED_FATAL_ERROR;
 				case ErrorLevel.Error:
 					return ErrorCode.UNSPECIFIED_ERROR;

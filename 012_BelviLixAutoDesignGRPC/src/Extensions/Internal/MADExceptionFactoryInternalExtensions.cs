@@ -73,8 +73,8 @@ namespace BelviLix.AutoDesign.GRPC.Extensions.Internal
             // changes every error code string built from it.
             string errorCode = Services.ErrorCodeFactory.Create(
                 level: level,
-                module: CurrentModuleAbbreviation,
-                tag: code.ToString("G"));
+                moduleAbbreviation: CurrentModuleAbbreviation,
+                id: code.ToString("G"));
 
             return factory.Create(level, errorCode,
                 friendlyMessage,

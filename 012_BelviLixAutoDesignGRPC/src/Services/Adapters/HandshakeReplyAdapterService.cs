@@ -61,7 +61,7 @@ namespace BelviLix.AutoDesign.GRPC.Services.Adapters
             return new MADGRPCHandshakeReply()
             {
                 Success = false,
-                StatusCode = MADResultCode.GeneralError.ToString(),
+                StatusCode = MADResultCode.ERROR.ToString(),
                 ErrorCode = Services.ErrorCodeFactory.Create(
                     ErrorLevel.Error,
                     CurrentModuleAbbreviation,

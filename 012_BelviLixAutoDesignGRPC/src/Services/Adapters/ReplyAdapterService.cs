@@ -63,7 +63,7 @@ namespace BelviLix.AutoDesign.GRPC.Services.Adapters
             return new MADGRPCReply()
             {
                 Success = false,
-                StatusCode = MADResultCode.GeneralError.ToString(),
+                StatusCode = MADResultCode.ERROR.ToString(),
                 ErrorCode = Services.ErrorCodeFactory.Create(
                     ErrorLevel.Error,
                     CurrentModuleAbbreviation,

@@ -130,14 +130,14 @@ namespace BelviLix.AutoDesign.GRPC.Services.Internal
                 if (authToken == null)
                     throw Services.ExceptionFactory.Create(ErrorLevel.Error,
                         ErrorCode.GRPC_HANDSHAKE_FAILED,
-                        @message: "Failed to create authentication token.");
+                        customDeveloperMessage: "Failed to create authentication token.");
 
                 var accessToken = Authorization.GetToken(authToken);
 
                 if (accessToken == null)
                     throw Services.ExceptionFactory.Create(ErrorLevel.Error,
                         ErrorCode.GRPC_HANDSHAKE_FAILED,
-                        @message: "Failed to create authorization token.");
+                        customDeveloperMessage: "Failed to create authorization token.");
 
                 Authentications[handshake.Key] = new AuthenticationData()
                 {
@@ -204,7 +204,7 @@ namespace BelviLix.AutoDesign.GRPC.Services.Internal
 
             try
             {
-                return Authorization.IsAuthorized(handshake.Token, MADMethod.RequestConfig.ToClaimType().ToString());
+                return Authorization.IsAuthorized(handshake.Token, MADMethod.Handshake.ToClaimType().ToString());
             }
             catch (Exception exception)
             {
@@ -250,7 +250,7 @@ namespace BelviLix.AutoDesign.GRPC.Services.Internal
                 if (string.IsNullOrEmpty(methodInvoke.Method))
                     throw new ArgumentNullException("methodInvoke.Method");
 
-                if (!Enum.TryParse(typeof(MADMethod), methodInvoke.Method, out var method) || method is null || !(method is MADMethod))
+                if (!Enum.TryParse(methodInvoke.Method, out MADMethod method))
                     throw new ArgumentException($"Unknown method {methodInvoke.Method} invoked.", "methodInvoke.Method");
 
                 madMethod = (MADMethod)method;
@@ -303,13 +303,13 @@ namespace BelviLix.AutoDesign.GRPC.Services.Internal
                 if (string.IsNullOrEmpty(tokenAppIdKey.appId))
                     throw new ArgumentException("App identifier could not be determined from the token.");
 
-                if (string.IsNullOrEmpty(tokenAppIdKey.key))
+                if (string.IsNullOrEmpty(tokenAppIdKey.appKey))
                     throw new ArgumentException("App public key could not be determined from the token.");
 
                 if (methodInvoke.AppId != tokenAppIdKey.appId)
                     throw new ArgumentException("App identifier doesn't match to the token.");
 
-                if (methodInvoke.AppKey != tokenAppIdKey.key)
+                if (methodInvoke.AppKey != tokenAppIdKey.appKey)
                     throw new ArgumentException("App identifier doesn't match to the token.");
 
                 return Authorization.IsAuthorized(methodInvoke.Token, madMethod.ToClaimType().ToString());
