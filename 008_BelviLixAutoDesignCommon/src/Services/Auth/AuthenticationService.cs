@@ -349,7 +349,7 @@ public class AuthenticationService : AuthServiceBase, IAuthenticationService
             string data = SerializationUtils.SerializeToJSON(apiToken);
             // The token is signed with its Signature field still unset, then serialized again with
             // the signature included, and that second form is encrypted.
-            apiToken.Signature = Sign(data);
+            apiToken.Signature = Sign(apiToken.Value);
             data = SerializationUtils.SerializeToJSON(apiToken);
 
             // The caller gets only the encrypted text, so the token's fields cannot be read

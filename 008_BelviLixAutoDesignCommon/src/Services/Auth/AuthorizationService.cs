@@ -150,7 +150,7 @@ public class AuthorizationService : AuthServiceBase, IAuthorizationService
             string data = SerializationUtils.SerializeToJSON(token);
             // The signature is computed over the token without its Signature field and then added,
             // the same scheme AuthenticationService uses.
-            token.Signature = Sign(data);
+            token.Signature = Sign(token.Value);
             data = SerializationUtils.SerializeToJSON(token);
 
             return Encrypt(data);
