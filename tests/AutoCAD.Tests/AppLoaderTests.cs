@@ -81,7 +81,7 @@ namespace AutoCAD.Tests
             }
             finally
             {
-                if (!host.HasExited) host.Kill();
+                if (!host.WaitForExit(10000)) host.Kill();
                 foreach (var f in new[] { "AutoCAD.Tests.dll", "Broken.dll", "Tools.arx", "Skipped.arx" }) File.Delete(appsDir + f);
                 File.Delete(appsFile);
                 SetApps(previous);

@@ -271,9 +271,3 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public abstract void WriteVector3d(Vector3d value);
     }
 }
-
-namespace Autodesk.AutoCAD.DatabaseServices.Filters
-{
-    /// <summary>Base of the spatial and layer filters of a block reference (plug-ins import the namespace, none creates one).</summary>
-    public abstract class Filter : DBObject { }
-}

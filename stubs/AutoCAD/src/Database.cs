@@ -27,7 +27,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public static ObjectId Null => default(ObjectId);
         public bool IsNull => Obj == null;
         public bool IsValid => Obj != null && Obj.Database != null;
-        internal bool IsErased => Obj != null && Obj.IsErased;
+        public bool IsErased => Obj != null && Obj.IsErased;
         public Handle Handle => Obj == null ? default(Handle) : Obj.Handle;
         public Database Database => Obj?.Database;
         public DBObject GetObject(OpenMode mode) => GetObject(mode, false);
@@ -150,7 +150,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             throw new Exception(ErrorStatus.UnknownHandle);
         }
 
-        internal bool TryGetObjectId(Handle handle, out ObjectId id)
+        public bool TryGetObjectId(Handle handle, out ObjectId id)
         {
             id = objects.TryGetValue(handle.Value, out var obj) ? obj.ObjectId : ObjectId.Null;
             return !id.IsNull;

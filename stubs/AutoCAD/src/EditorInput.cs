@@ -169,6 +169,7 @@ namespace Autodesk.AutoCAD.EditorInput
             return true;
         }
 
+        public PromptPointResult GetPoint(string message) => GetPoint(new PromptPointOptions(message));
         public PromptPointResult GetPoint(PromptPointOptions options)
         {
             var a = Ask(options.Text, out var status);
@@ -190,6 +191,7 @@ namespace Autodesk.AutoCAD.EditorInput
         }
 
         /// <summary>The whole answer line; an empty line gives an empty string.</summary>
+        public PromptResult GetString(string message) => GetString(new PromptStringOptions(message));
         public PromptResult GetString(PromptStringOptions options)
         {
             var a = Ask(options.Text, out var status);

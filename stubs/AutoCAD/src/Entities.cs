@@ -148,6 +148,22 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal override void WriteFields(DwgFiler filer) { base.WriteFields(filer); foreach (var v in vertices) filer.WritePoint2d(v); }
     }
 
+    public class DBText : Entity
+    {
+        public Point3d Position { get; set; }
+        public string TextString { get; set; } = "";
+        public double Height { get; set; } = 2.5;
+        internal override IEnumerable<Point3d> ExtentPoints()
+        {
+            return new[] { Position, Position + Vector3d.XAxis * TextString.Length * Height * 0.8 + Vector3d.YAxis * Height };
+        }
+        public override void TransformBy(Matrix3d m)
+        {
+            Height *= m.Scale; Position = Position.TransformBy(m);
+        }
+        internal override void Describe(List<string> parts) { base.Describe(parts); parts.Add("\"" + TextString + "\" at " + Position); }
+    }
+
     public class MText : Entity
     {
         public Point3d Location { get; set; }
