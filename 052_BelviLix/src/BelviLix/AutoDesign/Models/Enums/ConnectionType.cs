@@ -23,5 +23,9 @@ namespace BelviLix.AutoDesign.Models.Enums
         [EnumMember(Value = "Return")] Return,
         [EnumMember(Value = "Extract")] Extract,
         [EnumMember(Value = "Exhaust")] Exhaust,
+        [EnumMember(Value = "Undefined")] Undefined,
+        [EnumMember(Value = "Inlet")] Inlet,
+        [EnumMember(Value = "Outlet")] Outlet,
+        [EnumMember(Value = "Branch")] Branch,
     }
 }
