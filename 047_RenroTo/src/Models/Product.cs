@@ -247,13 +247,11 @@ namespace RenroTo.Models
 
         public virtual void ProductUpdateBeforeSave(bool updateVersion = true)
         {
-            if (updateVersion)
+            // The version is the day of the change, as QbaseController.UpdateVersionId writes it.
+            ProductAttribute version;
+            if (updateVersion && TryGetAttribute(nameof(e.ProductAttributeName.ProductVersion), out version))
             {
-                ProductAttribute version;
-                if (TryGetAttribute(CommonUtils.GetName(new { version = (short)1549 }), out version) && version.Type == typeof(string))
-                {
-                    version.SetValue<string>(DateTime.Now.ToString("yyyyMMddHHmmss"));
-                }
+                version.SetValue<string>(DateTime.Today.ToString("yyyy-MM-dd"));
             }
         }
 
