@@ -1,12 +1,8 @@
-// Mirror of the database record ADpCurves (a struct attribute of the product database).
+// The model's adjustment curve point ADpCurves over its database record CaDpCurves.
 namespace RenroTo.Models.OverridedMagiQpd
 {
-    public class ADpCurves
+    public class ADpCurves : CaDpCurves
     {
-        public float a;
-        public float Qv;
-        public float Dp;
-
         /// <summary>The adjustment position (a).</summary>
         public float Adjustment => a;
     }

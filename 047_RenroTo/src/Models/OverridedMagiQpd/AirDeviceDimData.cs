@@ -1,17 +1,7 @@
-// Mirror of the database record AirDeviceDimData (a struct attribute of the product database).
+// The model's record AirDeviceDimData over its database record CAirDeviceDimData.
 namespace RenroTo.Models.OverridedMagiQpd
 {
-    public class AirDeviceDimData
+    public class AirDeviceDimData : CAirDeviceDimData
     {
-        public short Fnc;
-        public short d1;
-        public short d2;
-        public float qv;
-        public float dp;
-        public float qvmin;
-        public float qvmax;
-        public float dpmin;
-        public float dpmax;
-        public short unit;
     }
 }

@@ -1,13 +1,7 @@
-// Mirror of the database record CnDeviceDimData (a struct attribute of the product database).
+// The model's record CnDeviceDimData over its database record CCnDeviceDimData.
 namespace RenroTo.Models.OverridedMagiQpd
 {
-    public class CnDeviceDimData
+    public class CnDeviceDimData : CCnDeviceDimData
     {
-        public short Func;
-        public short DN;
-        public float QvMin;
-        public float QvMax;
-        public float DpMin;
-        public float DpMax;
     }
 }

@@ -1,9 +1,7 @@
-// Mirror of the database record CnDpCurve (a struct attribute of the product database).
+// The model's record CnDpCurve over its database record CCnDpCurve.
 namespace RenroTo.Models.OverridedMagiQpd
 {
-    public class CnDpCurve
+    public class CnDpCurve : CCnDpCurve
     {
-        public float Qv;
-        public float Dp;
     }
 }

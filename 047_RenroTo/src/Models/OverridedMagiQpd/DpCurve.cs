@@ -1,9 +1,7 @@
-// Mirror of the database record DpCurve (a struct attribute of the product database).
+// The model's record DpCurve over its database record CDpCurve.
 namespace RenroTo.Models.OverridedMagiQpd
 {
-    public class DpCurve
+    public class DpCurve : CDpCurve
     {
-        public float Qv;
-        public float Dp;
     }
 }

@@ -1,13 +1,7 @@
-// Mirror of the database record HnDeviceDimData (a struct attribute of the product database).
+// The model's record HnDeviceDimData over its database record CHnDeviceDimData.
 namespace RenroTo.Models.OverridedMagiQpd
 {
-    public class HnDeviceDimData
+    public class HnDeviceDimData : CHnDeviceDimData
     {
-        public short Func;
-        public short DN;
-        public float QvMin;
-        public float QvMax;
-        public float DpMin;
-        public float DpMax;
     }
 }

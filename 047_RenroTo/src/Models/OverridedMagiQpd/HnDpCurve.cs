@@ -1,9 +1,7 @@
-// Mirror of the database record HnDpCurve (a struct attribute of the product database).
+// The model's record HnDpCurve over its database record CHnDpCurve.
 namespace RenroTo.Models.OverridedMagiQpd
 {
-    public class HnDpCurve
+    public class HnDpCurve : CHnDpCurve
     {
-        public float Qv;
-        public float Dp;
     }
 }

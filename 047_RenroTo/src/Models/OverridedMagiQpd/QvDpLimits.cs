@@ -1,9 +1,7 @@
-// Mirror of the database record QvDpLimits (a struct attribute of the product database).
+// The model's record QvDpLimits over its database record CQvDpLimits.
 namespace RenroTo.Models.OverridedMagiQpd
 {
-    public class QvDpLimits
+    public class QvDpLimits : CQvDpLimits
     {
-        public float qvmin;
-        public float qvmax;
     }
 }

@@ -1,9 +1,7 @@
-// Mirror of the database record QvDpPoints (a struct attribute of the product database).
+// The model's record QvDpPoints over its database record CQvDpPoints.
 namespace RenroTo.Models.OverridedMagiQpd
 {
-    public class QvDpPoints
+    public class QvDpPoints : CQvDpPoints
     {
-        public float Qv;
-        public float Dp;
     }
 }

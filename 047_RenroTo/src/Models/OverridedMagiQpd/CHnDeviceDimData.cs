@@ -1,0 +1,13 @@
+// Mirror of the database record CHnDeviceDimData (a struct attribute of the product database).
+namespace RenroTo.Models.OverridedMagiQpd
+{
+    public class CHnDeviceDimData
+    {
+        public short Func;
+        public short DN;
+        public float QvMin;
+        public float QvMax;
+        public float DpMin;
+        public float DpMax;
+    }
+}
