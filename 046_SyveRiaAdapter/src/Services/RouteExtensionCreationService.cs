@@ -5,6 +5,7 @@ using BelviLix.AutoDesign.Models;
 using BelviLix.AutoDesign.Models.Data.BaseSpace;
 using BelviLix.AutoDesign.Models.Data.Numerics;
 using BelviLix.AutoDesign.Models.Data.Result;
+using BelviLix.AutoDesign.Models.Enums;
 using BelviLix.AutoDesign.Models.Extensions;
 using BelviLix.AutoDesign.Models.Interfaces.Data.Numerics;
 using SyveRia.Adapter.Interfaces;

@@ -98,7 +98,7 @@ public static class GeometryExtensions
         }
     }
 
-    public static (Point3 Size, Point3 OffSet) GetSizeAndOffset(this IGeometry geometry)
+    public static (Point3 Size, Point3 Offset) GetSizeAndOffset(this IGeometry geometry)
     {
         switch (geometry.Type)
         {
