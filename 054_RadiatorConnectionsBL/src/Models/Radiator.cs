@@ -17,7 +17,7 @@ namespace RadiatorConnections.BL.Models
         /// Returns an axis-aligned box around the possibly rotated footprint, grown by offset in X
         /// and Y only.
         /// </summary>
-        public (Point3D min, Point3D max) GetBoundingBox(double offset)
+        public (Point3D min, Point3D max) GetBoundingBox(double offset = 0)
         {
             // The footprint is centred on CenterPosition, so min is centre minus half the size in
             // every axis.

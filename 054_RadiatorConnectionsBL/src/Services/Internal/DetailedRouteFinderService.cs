@@ -131,7 +131,7 @@ namespace RadiatorConnections.BL.Services.Internal
 
 				// detailed3DPath gathers the points of every route so far, and this call must
 				// avoid them.
-				var results = _routeService.RouteBetweenPointsAvoidingExistingRoute(detailed3DPath, space, cloned, startPoint, options, clusters,lockedInDistance,(int)space.GridLength * 2,100, avoidOtherIntersetionPoints:true);
+				var results = _routeService.RouteBetweenPointsAvoidingExistingRoute(detailed3DPath, space, cloned, startPoint, options, clusters,lockedInDistance,(int)space.GridLength * 2,100, avoidExistingPath:true);
 
 				if (results?.NeighborPoint == null)
 				{

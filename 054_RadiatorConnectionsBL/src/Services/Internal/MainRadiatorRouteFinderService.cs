@@ -135,7 +135,7 @@ namespace RadiatorConnections.BL.Services.Internal
 			};
 
 			//Get the ordering
-			var (invert, normal) = _radiatorOrderingService.InferRadiatorOrdering(rough.OrderedRadiators, p, fromIndex: fromIndex);
+			var (invert, normal) = _radiatorOrderingService.InferRadiatorOrdering(rough.OrderedRadiators, p, numberOfFixedRads: fromIndex);
 
 			var detailedSpace = _spaceMaker.CreateMainRoutingSpace(
 				parameters.Space,
@@ -194,7 +194,7 @@ namespace RadiatorConnections.BL.Services.Internal
 				orderResults,
 				detailedSpace,
 				parameters,
-				startSearch: -1);
+				followDist: -1);
 
 			// Built lazily because the extra routing is only needed for same-direction systems;
 			// without them the reference route is returned unchanged.
@@ -233,7 +233,7 @@ namespace RadiatorConnections.BL.Services.Internal
 
 				var previousParts = rtn.SelectMany(res => res.RouteParts).ToList();
 
-				var options = _routeOptionsProviderService.MainRouteOptions(parameters, detailedSpace, startSearch: -1);
+				var options = _routeOptionsProviderService.MainRouteOptions(parameters, detailedSpace, followDist: -1);
 
 				// The whole reference route, including the removed parts, is passed as the route
 				// the new run must avoid.

@@ -30,7 +30,7 @@ namespace RadiatorConnections.BL.Services.Internal
             _routeOptionsProviderService = routeOptionsProviderService;
         }
 
-        public (RadiatorOrderingResult threeRadsCombined, RadiatorOrderingResult threeRadsSearched) InferRadiatorOrdering(
+        public (RadiatorOrderingResult TrueOrder, RadiatorOrderingResult ShortestOrder) InferRadiatorOrdering(
             List<Radiator> radiators,
             RadiatorOrderingData data,
             int numberOfFixedRads = 0)
@@ -112,7 +112,7 @@ namespace RadiatorConnections.BL.Services.Internal
             // routes nothing.
             targets.Insert(0, rtStart);
 
-            var options = _routeOptionsProviderService.MainRouteOptions(data);
+            var options = _routeOptionsProviderService.MainRouteOptions(data, -1);
 
             PathDetailNode pathNode = null;
             targets.ForEach(rt =>
@@ -129,7 +129,7 @@ namespace RadiatorConnections.BL.Services.Internal
                     pathNode.Path.Select(p => new Point3<double>(p.X, p.Y, data?.StartPoint?.Point.Z ?? 0)).ToList(),
                     data.Space,
                     rt,
-                    default(int?),
+                    null,
                     new Point2D(pathNode.Path.Last().X, pathNode.Path.Last().Y),
                     options);
 

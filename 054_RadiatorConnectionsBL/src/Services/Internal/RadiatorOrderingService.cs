@@ -41,7 +41,7 @@ namespace RadiatorConnections.BL.Services.Internal
         /// Throws on a null or empty list; returns (null, null) on time-out and a NoResult when no
         /// full path was found. The second tuple item is always null here.
         /// </summary>
-        public (RadiatorOrderingResult result, RadiatorOrderingResult normResult) InferRadiatorOrdering(List<Radiator> radiators, RadiatorOrderingData data, int numberOfFixedRads = 0)
+        public (RadiatorOrderingResult TrueOrder, RadiatorOrderingResult ShortestOrder) InferRadiatorOrdering(List<Radiator> radiators, RadiatorOrderingData data, int numberOfFixedRads = 0)
         {
             if (radiators == null || !radiators.Any())
             {

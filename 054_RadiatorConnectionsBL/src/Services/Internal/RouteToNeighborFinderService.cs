@@ -1,4 +1,5 @@
 using SyveRia.Extensions;
+using SyveRia.Interfaces;
 using SyveRia.Interfaces.Piping;
 using SyveRia.Models;
 using SyveRia.Models.Geometry;
