@@ -9,6 +9,7 @@ namespace RadiatorConnections.UI
 {
     using System.Windows;
     using System.Reflection;
+    using Module = RadiatorConnections.UI.Installers.Module;
     using System.Windows.Threading;
 
     /// <summary>

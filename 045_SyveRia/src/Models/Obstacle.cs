@@ -78,6 +78,9 @@ namespace SyveRia.Models
             return FromPolygon(polygon, type, position.Z + size.Z / 2, position.Z - size.Z / 2, difficultyLevel, id);
         }
 
+        /// <summary>Lowers the obstacle's bottom by the given length, so it reaches further down.</summary>
+        public void ExtrudeBottom(double length) => LoZ -= length;
+
         /// <summary>
         /// The floor-plan polygon grown by offset on every side (square corners).
         /// </summary>

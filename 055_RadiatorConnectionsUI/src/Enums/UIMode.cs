@@ -8,6 +8,10 @@ namespace RadiatorConnections.UI.Enums
         None,
         PlainView,
         ViewWithOptions,
-        DeveloperMode
+        DeveloperMode,
+        Automatic,
+        DesignateRoutes,
+        ModifyRoutes,
+        DisplayResults
     }
 }

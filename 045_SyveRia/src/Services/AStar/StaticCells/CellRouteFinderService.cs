@@ -109,7 +109,7 @@ namespace SyveRia.Services.AStar.StaticCells
         {
             if (biases == null) return 0;
             double cost = 0;
-            foreach (IRoutingBias rb in biases.Keys)
+            foreach (IRoutingBias rb in biases.Keys.ToList())
             {
                 var curr = biases[rb];
                 var target = rb.LocationPoint.Point3D;
