@@ -10,32 +10,24 @@ using SyveRia;
 using SyveRia.Models;
 using SyveRia.Models.Geometry;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace RadiatorConnections.Tests
 {
     public class RouteFinderTests
     {
-        private readonly ITestOutputHelper _out;
-        public RouteFinderTests(ITestOutputHelper o) { _out = o; }
-
-        // 054 wired as the adapter's dependency installer wires it: the router's installer on a
-        // container with the typed factory facility, then 054's own installer.
-        internal static IWindsorContainer CreateContainer()
+        // 054 wired as the SyveRia adapter's dependency installer wires it: the router's installer
+        // on a container with the typed factory facility, then 054's own installer.
+        private static IRadiatorConnectionsRouteFinderService CreateRouteFinder()
         {
             var container = new WindsorContainer().AddFacility<TypedFactoryFacility>();
             SyveRiaModule.Container = container;
             container.Install(new ModuleInsteller(false));
             container.Install(new RadiatorConnections.BL.Installers.ModuleInstaller());
-            return container;
+            return container.Resolve<IRadiatorConnectionsRouteFinderService>();
         }
 
-        private static AutoRouterRoom Room(string id, double x0, double y0, double x1, double y1) => new AutoRouterRoom
-        {
-            Id = id, Name = id, Type = "Living", Cost = 1,
-            Area = new Polygon2D(new Point2D(x0, y0), new Point2D(x1, y0), new Point2D(x1, y1), new Point2D(x0, y1)),
-        };
-
+        // A radiator on the floor with its connections 450 mm either side of its centre, both
+        // pointing down.
         private static Radiator Radiator(double x, double y) => new Radiator
         {
             CenterPosition = new Point3D(x, y, 300),
@@ -44,49 +36,70 @@ namespace RadiatorConnections.Tests
             ReturnConnection = new TerminalConnection { Position = new Point3D(x + 450, y, 100), Direction = new Point3D(0, 0, -1) },
         };
 
-        public static double StartX = 300, StartY = 3700;
-        [Theory]
-        [InlineData(300,3700,1500,300,4500,300)][InlineData(300,3700,1500,300,4500,3700)][InlineData(300,300,1500,3700,4500,3700)][InlineData(3000,3700,1500,300,4500,300)][InlineData(300,2000,2000,300,4000,300)][InlineData(300,3700,1500,300,5700,2000)]
-        public void TwoRadiatorsInARoomAreRoutedToTheirConnections(double sx, double sy, double r1x, double r1y, double r2x, double r2y)
+        // One 6 m by 4 m room with two radiators under its bottom wall; the heat source is in the
+        // top left corner.
+        private static RadiatorConnectionsRouteParameters Parameters(params Polygon2D[] holes) => new RadiatorConnectionsRouteParameters
         {
-            StartX = sx; StartY = sy;
-            var container = CreateContainer();
-            var finder = container.Resolve<IRadiatorConnectionsRouteFinderService>();
-            var radiators = new List<Radiator> { Radiator(r1x, r1y), Radiator(r2x, r2y) };
-            var parameters = new RadiatorConnectionsRouteParameters
+            Space = new AutoRouterSpace
             {
-                Space = new AutoRouterSpace
+                LeftBottomPoint = new Point3<double>(0, 0, 0),
+                Size = new Point3<double>(6000, 4000, 3000),
+                GridLength = 100,
+                Rooms = new List<AutoRouterRoom>
                 {
-                    LeftBottomPoint = new Point3<double>(0, 0, 0),
-                    Size = new Point3<double>(6000, 4000, 3000),
-                    GridLength = 100,
-                    Rooms = new List<AutoRouterRoom> { Room("R1", 0, 0, 6000, 4000) },
+                    new AutoRouterRoom { Id = "R1", Name = "R1", Type = "Living", Area = new Polygon2D(new Point2D(0, 0), new Point2D(6000, 0), new Point2D(6000, 4000), new Point2D(0, 4000)) },
                 },
-                Radiators = radiators,
-                Options = new RadiatorConnectionOptions
-                {
-                    StartPoint = new Point3D(StartX, StartY, 50),
-                    RouteRadiatorConnections = true,
-                    DistanceBetweenSupplyAndReturnPipesMm = 100,
-                    MainPipeSizeMm = 20,
-                    RougherGridLength = 200,
-                    BendFactor = 3,
-                },
-            };
+                Holes = holes.ToList(),
+            },
+            Radiators = new List<Radiator> { Radiator(1500, 300), Radiator(4500, 300) },
+            Options = new RadiatorConnectionOptions
+            {
+                StartPoint = new Point3D(300, 3700, 0),
+                RouteRadiatorConnections = true,
+                DistanceBetweenSupplyAndReturnPipesMm = 100,
+                RougherGridLength = 200,
+                BendFactor = 3,
+            },
+        };
 
-            var results = finder.FindRoutes(parameters);
-            _out.WriteLine($"{results.Results.Count} results, {results.RoutingTimeMs} ms");
-            foreach (var r in results.Results)
+        [Fact]
+        public void TwoRadiatorsInARoomAreRoutedToTheirConnections()
+        {
+            var parameters = Parameters();
+            var radiators = parameters.Radiators.ToList();
+
+            var results = CreateRouteFinder().FindRoutes(parameters);
+
+            Assert.True(results.ResultsFound);
+            foreach (var result in results.Results)
             {
-                _out.WriteLine("main supply: " + string.Join(" ", r.MainRoute.SupplyRoute.Select(p => $"({p.X},{p.Y},{p.Z})")));
-                _out.WriteLine("main return: " + string.Join(" ", r.MainRoute.ReturnRoute.Select(p => $"({p.X},{p.Y},{p.Z})")));
-                foreach (var rr in r.RadiatorRoutes)
+                Assert.True(result.RouteFound);
+                Assert.True(result.MainRoute.SupplyRoute.First().DistanceTo(parameters.Options.StartPoint) <= 100);
+                // Each radiator has its own supply and return route, and each ends at that
+                // radiator's connection (within the 50 mm connection grid).
+                Assert.Equal(radiators.Select(r => r.Id.ToString()), result.RadiatorRoutes.Select(r => r.RadiatorReference));
+                foreach (var route in result.RadiatorRoutes)
                 {
-                    _out.WriteLine(rr.RadiatorReference + " supply: " + string.Join(" ", rr.SupplyRoute.Select(p => $"({p.X},{p.Y},{p.Z})")));
-                    _out.WriteLine(rr.RadiatorReference + " return: " + string.Join(" ", rr.ReturnRoute.Select(p => $"({p.X},{p.Y},{p.Z})")));
+                    var radiator = radiators.Single(r => r.Id.ToString() == route.RadiatorReference);
+                    Assert.True(route.SupplyRoute.First().DistanceTo(radiator.SupplyConnection.Position) <= 50);
+                    Assert.True(route.ReturnRoute.First().DistanceTo(radiator.ReturnConnection.Position) <= 50);
                 }
             }
+        }
+
+        [Fact]
+        public void RadiatorWhoseConnectionCannotBeReachedIsLeftWithoutConnectionRoutes()
+        {
+            // A shaft (a hole of the space) stands where the second radiator's return connection is.
+            var parameters = Parameters(new Polygon2D(new Point2D(4800, -100), new Point2D(5100, -100), new Point2D(5100, 500), new Point2D(4800, 500)));
+            var first = parameters.Radiators.First();
+
+            var results = CreateRouteFinder().FindRoutes(parameters);
+
+            // The main routes are still found; only the reached radiator gets connection routes.
             Assert.True(results.ResultsFound);
+            Assert.All(results.Results, result =>
+                Assert.Equal(new[] { first.Id.ToString() }, result.RadiatorRoutes.Select(r => r.RadiatorReference)));
         }
     }
 }

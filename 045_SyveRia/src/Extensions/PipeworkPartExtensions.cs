@@ -10,12 +10,18 @@ namespace SyveRia.Extensions
     {
         /// <summary>
         /// The points of a route given as parts: the start of each part and the end of the last.
+        /// A point on the one before it (where a bend starts at its segment's end) is left out.
         /// </summary>
         public static List<Point3<double>> ToPoint3List(this IEnumerable<IPipeworkPart> parts)
         {
             var list = parts?.ToList() ?? new List<IPipeworkPart>();
             if (list.Count == 0) return new List<Point3<double>>();
-            return list.Select(p => p.StartPoint).Concat(new[] { list.Last().EndPoint }).ToList();
+            var result = new List<Point3<double>>();
+            foreach (var point in list.Select(p => p.StartPoint).Concat(new[] { list.Last().EndPoint }))
+            {
+                if (result.Count == 0 || result[result.Count - 1].ToPoint3D().DistanceTo(point.ToPoint3D()) > 1e-6) result.Add(point);
+            }
+            return result;
         }
 
         public static List<Point3D> ToPoint3DList(this IEnumerable<IPipeworkPart> parts) =>

@@ -20,6 +20,9 @@ namespace SyveRia.Services
 
                 case ObstacleCheckerType.ByPointInsidePolygon:
                     return new ObstaclePointInPolygonChecker();
+
+                case ObstacleCheckerType.None:
+                    return new NoObstacleChecker();
             }
 
             // Any enum value without a case ends here, including undefined casts.
