@@ -11,14 +11,18 @@ namespace RadiatorConnections.Tests
 {
     public class ViewerParameterProviderTests
     {
+        // As the program starts: the module's container gives the provider for the JSON path.
+        private static IViewerParameterProvider Provider(string jsonPath)
+        {
+            Module.Initialize();
+            return Module.Container.Resolve<IViewerParameterProvider>(
+                Arguments.FromNamed(new Dictionary<string, object> { { "jsonPath", jsonPath } }));
+        }
+
         [Fact]
         public void DemoFileIsReadIntoTheViewerParameters()
         {
-            // As the program starts: the module's container gives the provider for the JSON path.
-            Module.Initialize();
-            var jsonPath = Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "rc_demo.json");
-            var provider = Module.Container.Resolve<IViewerParameterProvider>(
-                Arguments.FromNamed(new Dictionary<string, object> { { "jsonPath", jsonPath } }));
+            var provider = Provider(Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "rc_demo.json"));
 
             var parameters = provider.GetParameters() as RadiatorConnectionsRouteViewerParameters;
 
@@ -29,6 +33,13 @@ namespace RadiatorConnections.Tests
             Assert.Equal(new Dictionary<string, int> { { "Living", 0 }, { "Bedroom", 0 } }, parameters.RoomOrderWeights);
             Assert.Equal(4, parameters.Parameters.Space.Rooms.First().AreaPoints.Length);
             Assert.Equal(3700, parameters.Parameters.Options.StartPoint.Y);
+        }
+
+        [Fact]
+        public void BlankOrMissingPathGivesNoParameters()
+        {
+            Assert.Null(Provider(" ").GetParameters());
+            Assert.Null(Provider(Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "missing.json")).GetParameters());
         }
     }
 }
