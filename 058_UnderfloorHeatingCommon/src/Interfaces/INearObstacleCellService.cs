@@ -11,6 +11,6 @@ namespace UnderfloorHeating.Common.Interfaces
     /// </summary>
     public interface INearObstacleCellService
     {
-        (HashSet<Int2>, HashSet<Int2>, HashSet<Int2>) GetNearObstacleCells(RoomDimensionData roomDimensionData, HashSet<Int2> outsideCells, HashSet<Int2> externalWallCells, HashSet<Int2> wallCells, List<(Int2, bool, ObstaclePositioningType)> obstacleCells);
+        (HashSet<Int2> cellsNearObstacles, HashSet<Int2> wallCells, HashSet<Int2> externalWallCells) GetNearObstacleCells(RoomDimensionData roomDimensionData, HashSet<Int2> outsideCells, HashSet<Int2> externalWallCells, HashSet<Int2> wallCells, List<(Int2 cell, bool isDiagonal, ObstaclePositioningType obstacleType)> obstacleCells);
     }
 }

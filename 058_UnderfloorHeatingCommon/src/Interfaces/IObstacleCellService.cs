@@ -11,6 +11,6 @@ namespace UnderfloorHeating.Common.Interfaces
         /// <summary>
         /// Gives each obstacle cell with a flag and how the obstacle sits relative to walls.
         /// </summary>
-        List<(Int2, bool, ObstaclePositioningType)> GetObstacleCells(RoomDimensionData roomDimensionData, double pipeDistance, HashSet<Int2> outsideCells, HashSet<Int2> externalWallCells, HashSet<Int2> wallCells, List<Obstacle> obstacles);
+        List<(Int2 cell, bool isDiagonal, ObstaclePositioningType obstacleType)> GetObstacleCells(RoomDimensionData roomDimensionData, double pipeDistance, HashSet<Int2> outsideCells, HashSet<Int2> externalWallCells, HashSet<Int2> wallCells, List<Obstacle> obstacles);
     }
 }
