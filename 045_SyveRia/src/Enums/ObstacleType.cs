@@ -29,5 +29,6 @@ namespace SyveRia.Enums
         StructuralElement,
         Amenity,
         INNER,
+        CKTForbiddenZone,
     }
 }

@@ -11,5 +11,8 @@ namespace UnderfloorHeating.Common.Enums
         None = 0,
         ZigZagRemoval = 1 << 0,
         NextToWallStretching = 1 << 1,
+        RemoveZigZagPatterns = ZigZagRemoval,
+        FixWallDistances = NextToWallStretching,
+        Defaults = ZigZagRemoval | NextToWallStretching,
     }
 }

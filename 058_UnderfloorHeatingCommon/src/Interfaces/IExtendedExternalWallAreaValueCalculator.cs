@@ -11,6 +11,6 @@ namespace UnderfloorHeating.Common.Interfaces
     /// </summary>
     public interface IExtendedExternalWallAreaValueCalculator
     {
-        Dictionary<int, double> CalculateLevelValues(TravelingSalesManGrid2D grid, int extendedExternalWallArea, int externalWallCellValue, FadingValueType fadingType);
+        Dictionary<int, double> CalculateLevelValues(TravelingSalesManGrid2D grid, int extendedExternalWallArea, int externalWallCellValue, FadingValueType fadingType = FadingValueType.Linear);
     }
 }

@@ -10,5 +10,14 @@ namespace UnderfloorHeating.Common.Models
         OnLeft,
 
         OnRight,
+
+        /// <summary>
+        /// The return runs as a route of its own beside the supply.
+        /// </summary>
+        OnSide,
+
+        Left = OnLeft,
+
+        Right = OnRight,
     }
 }

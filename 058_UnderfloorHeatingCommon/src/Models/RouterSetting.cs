@@ -24,5 +24,17 @@ namespace UnderfloorHeating.Common.Models
         /// Use machine learning support to assist path finder in the routing process.
         /// </summary>
         WholeRouteML,
+
+        Advanced,
+
+        BranchAndBoundRouter,
+
+        FullSolutionSpaceRoutingWithUnifiedRouter,
+
+        RibkaStandardRouter,
+
+        Thesis_2021_06_Pattern,
+
+        TopUnderfloorHeating,
     }
 }

@@ -1,5 +1,6 @@
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
+using UnderfloorHeating.Common.Defaults;
 
 namespace UnderfloorHeating.Common.Models
 {
@@ -9,14 +10,14 @@ namespace UnderfloorHeating.Common.Models
     /// </summary>
     public class UnderfloorHeatingResultScoring : INotifyPropertyChanged
     {
-        private double _factorMultiplier = 1;
-        private double _turnCountFactor = 1;
-        private double _coverageFactor = 2;
-        private double _externalWallAreaFactor = 1;
-        private double _patternFactor = 4;
-        private double _patternLayoutFactor = 1;
-        private double _returnRouteFactor = 10;
-        private double _uncoveredAreaNearExternalWallFactor = 40;
+        private double _factorMultiplier = ResultScoringDefaults.FactorMultiplier;
+        private double _turnCountFactor = ResultScoringDefaults.TurnCountFactor;
+        private double _coverageFactor = ResultScoringDefaults.CoverageFactor;
+        private double _externalWallAreaFactor = ResultScoringDefaults.ExternalWallAreaFactor;
+        private double _patternFactor = ResultScoringDefaults.PatternFactor;
+        private double _patternLayoutFactor = ResultScoringDefaults.PatternLayoutFactor;
+        private double _returnRouteFactor = ResultScoringDefaults.ReturnRouteFactor;
+        private double _uncoveredAreaNearExternalWallFactor = ResultScoringDefaults.UncoveredAreaNearExternalWallFactor;
 
         public double FactorMultiplier { get => _factorMultiplier; set => Set(ref _factorMultiplier, value); }
 

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Castle.Core.Resolvers.SpecializedResolvers;
+using Castle.MicroKernel.Resolvers.SpecializedResolvers;
 using Castle.MicroKernel.Registration;
 using Castle.Windsor;
 using UnderfloorHeating.Preview.Interfaces;

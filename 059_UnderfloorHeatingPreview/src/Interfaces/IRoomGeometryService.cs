@@ -14,7 +14,7 @@ namespace UnderfloorHeating.Preview.Interfaces
         /// </summary>
         /// <param name="point">Vizsgálandó pont</param>
         /// <returns>(legközelebbi pont, irányvektor)</returns>
-        (Point2D nearestPoint, Vector2D direction) GetNearestPointAndDirectionFromWall(Polygon2D roomPolygon2D, Point2D point);
+        (Point2D point, Vector2D direction) GetNearestPointAndDirectionFromWall(Polygon2D roomPolygon2D, Point2D point);
         /// <summary>
         /// Reports which side of the nearest wall the second point falls on, as seen from the base
         /// point.

@@ -47,7 +47,7 @@ namespace UnderfloorHeating.Preview.Services
             return Direction.Right;
         }
 
-        public (Point2D minPoint, Point2D maxPoint) GetBoundingBox(Polygon2D roomPolygon2D, bool normalized = false)
+        public (Point2D minP, Point2D maxP) GetBoundingBox(Polygon2D roomPolygon2D, bool normalized = false)
         {
             var minX = roomPolygon2D.Vertices.MinBy(v => v.X).First().X;
             var maxX = roomPolygon2D.Vertices.MaxBy(v => v.X).First().X;

@@ -10,6 +10,7 @@ using System.Linq;
 using UnderfloorHeating.Common.Interfaces;
 using UnderfloorHeating.Common.Models;
 using UnderfloorHeating.Preview.Interfaces;
+using UnderfloorHeating.Preview.Models;
 
 namespace UnderfloorHeating.Preview.Services
 {

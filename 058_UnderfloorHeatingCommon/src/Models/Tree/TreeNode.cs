@@ -2,7 +2,9 @@ using System.Collections.Generic;
 using System.Linq;
 using Priority_Queue;
 using SyveRia.Models.Grid;
+using UnderfloorHeating.Common.Extensions;
 using UnderfloorHeating.Common.Models.Grid;
+using UnderfloorHeating.Common.Route;
 
 namespace UnderfloorHeating.Common.Models.Tree
 {
@@ -57,7 +59,7 @@ namespace UnderfloorHeating.Common.Models.Tree
         /// <summary>
         /// Length of the path through the cell centres.
         /// </summary>
-        public double NodeCost => CPath.Zip(CPath.Skip(1), (a, b) => a.Point.Value.DistanceTo(b.Point.Value)).Sum();
+        public double NodeCost => RouteUtils.GetLength(CPath.ToPoint2Ds());
 
         /// <summary>
         /// Share (0..1) of the floor area the path covers.
