@@ -8,6 +8,28 @@ namespace SyveRia.Models
     /// </summary>
     public class RoutingParameters
     {
+        public RoutingParameters()
+        {
+        }
+
+        /// <summary>
+        /// A copy of the other set's values.
+        /// </summary>
+        public RoutingParameters(RoutingParameters other)
+        {
+            Name = other.Name;
+            PreferForwardNeighbor = other.PreferForwardNeighbor;
+            WallCellValue = other.WallCellValue;
+            PathNeighborCellValue = other.PathNeighborCellValue;
+            ObstacleNeighborCellValue = other.ObstacleNeighborCellValue;
+            PathFollowCellPreference = other.PathFollowCellPreference;
+            PreferForwardValue = other.PreferForwardValue;
+            ExternalWallCellValue = other.ExternalWallCellValue;
+            MinCellsBeforeTurning = other.MinCellsBeforeTurning;
+            MinCoveragePercentage = other.MinCoveragePercentage;
+            MaxNumCellVisit = other.MaxNumCellVisit;
+        }
+
         public string Name { get; set; }
         public bool PreferForwardNeighbor { get; set; } = true;
         public int WallCellValue { get; set; } = 1;

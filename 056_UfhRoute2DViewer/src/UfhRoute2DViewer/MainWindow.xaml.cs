@@ -33,6 +33,7 @@ using UnderfloorHeating.Common.Models;
 using UnderfloorHeating.Common.Models.Grid;
 using UnderfloorHeating.Preview.Interfaces;
 using UnderfloorHeating.UI.ViewModels;
+using IRoomGeometryService = SyveRia.Interfaces.IRoomGeometryService;
 
 namespace UfhRoute2DViewer
 {
@@ -916,7 +917,7 @@ namespace UfhRoute2DViewer
                         List<MLSampleOutput> mlParams = new List<MLSampleOutput>();
                         for (int i = 0; i < str.Length; i++)
                         {
-                            var mlParam = MLSampleOutputConverter.ConvertToMLSampleOutput(str[i], paramsFromNN: false);
+                            var mlParam = MLSampleOutputConverter.ConvertToMLSampleOutput(str[i], false);
                             // Each name gets its position appended, for example "(0)" and "(1)",
                             // so candidates from one run can be told apart.
                             mlParam.SampledParams.Name += "(" + i.ToString() + ")";

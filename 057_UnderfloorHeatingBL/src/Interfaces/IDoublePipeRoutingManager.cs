@@ -9,6 +9,6 @@ namespace UnderfloorHeating.BL.Interfaces
     /// </summary>
     public interface IDoublePipeRoutingManager
     {
-        (List<Point2D>, int) GetAsDoublePipeRoute(List<Point2D> middleRoute, double pipeDistance, bool supplyIsOnLeft);
+        (List<Point2D> route, int supplyVsReturnChangePoint) GetAsDoublePipeRoute(List<Point2D> middleRoute, double pipeDistance, bool supplyIsOnLeft);
     }
 }

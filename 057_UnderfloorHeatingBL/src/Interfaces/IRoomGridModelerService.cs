@@ -15,7 +15,7 @@ namespace UnderfloorHeating.BL.Interfaces
         /// </summary>
         public Dictionary<string, List<List<bool>>> GetRoomGridModelsWithGenerate(
             AutoRouterRoom room,
-            (int xObstacleVisualSize, int yObstacleVisualSize) obstacleSize);
+            (int width, int height) obstacleSize);
 
     }
 }

@@ -9,7 +9,7 @@ namespace UnderfloorHeating.BL.Interfaces
         /// Lists every routing parameter combination within the cell value limit, each paired with
         /// a flag.
         /// </summary>
-        List<(RoutingParameters, bool)> GetAllCombinations(
+        List<(RoutingParameters Parameters, bool IsForRowInstallation)> GetAllCombinations(
             int maxValueForCellValues,
             bool isForRowInstallation,
             bool useObstacleValues,

@@ -13,7 +13,7 @@ namespace UnderfloorHeating.BL.Interfaces
         bool RoomHasExternalWalls(AutoRouterSpace? space, string roomName);
         double GetMaxExternalWallWidth(AutoRouterSpace? space, string roomName);
 
-        (Point3D, List<Point3D>) GetRoomEnterAndReturnPoints(AutoRouterSpace space, string roomName, double distanceBetweenPipes, List<Point3D> feedingPipeRouteSupply);
+        (Point3D roomEnterFeedingPipeSupply, List<Point3D> roomReturnPoints) GetRoomEnterAndReturnPoints(AutoRouterSpace space, string roomName, double distanceBetweenPipes, List<Point3D> feedingPipeRouteSupply);
 
         /// <summary>
         /// Returns point chains near external walls, kept within the given depth and edge distance

@@ -36,5 +36,13 @@ namespace UnderfloorHeating.BL.Services
                 RotationMatrix2DFromNormalizedToOriginalSpace = Matrix2D.Rotation(Angle.FromDegrees(myDeg))
             };
         }
+
+        /// <summary>
+        /// Rotates a point of the normalized space back into the original space.
+        /// </summary>
+        public Point2D GetPointInOriginalSpace(Point2D point, AutoRouterSpaceNormalizationResult normalizationResult)
+        {
+            return point.TransformBy(normalizationResult.RotationMatrix2DFromNormalizedToOriginalSpace);
+        }
     }
 }

@@ -65,7 +65,7 @@ namespace UnderfloorHeating.BL.Services
                 this.CreateRoomGrid(room, new List<Int2>()) );
         }
 
-        static private List<List<bool>> GetRoomGridModel(TravelingSalesManGrid2D grid)
+        private List<List<bool>> GetRoomGridModel(TravelingSalesManGrid2D grid)
         {
             var rows = new List<List<bool>>();
 

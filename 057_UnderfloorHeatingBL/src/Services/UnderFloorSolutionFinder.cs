@@ -11,7 +11,6 @@ using UnderfloorHeating.BL.Interfaces;
 using UnderfloorHeating.BL.Models;
 using UnderfloorHeating.Common.Interfaces;
 using UnderfloorHeating.Common.Models;
-using UnderfloorHeating.Common.Models.Configurations;
 using UnderfloorHeatingDemo.Common;
 
 namespace UnderfloorHeating.BL.Services

@@ -5,6 +5,7 @@ using SyveRia.Extensions;
 using SyveRia.Models;
 using SyveRia.Models.Grid;
 using UnderfloorHeating.Common.Interfaces;
+using UnderfloorHeating.Common.Route;
 using UnderfloorHeating.Common.Extensions;
 
 namespace UnderfloorHeating.Common.Models
@@ -52,6 +53,26 @@ namespace UnderfloorHeating.Common.Models
         public bool RequiresReturnRoute { get; set; }
 
         public BranchAndBoundRoutePriceResult PricingResult { get; set; }
+
+        /// <summary>
+        /// Index of the reference-path point where half of the path length is reached (the turn
+        /// of the loop); 0 without a path.
+        /// </summary>
+        public int MiddleIndex
+        {
+            get
+            {
+                if (ReferencePath == null || ReferencePath.Count < 2) return 0;
+                var half = RouteUtils.GetLength(ReferencePath) / 2;
+                double walked = 0;
+                for (int i = 1; i < ReferencePath.Count; i++)
+                {
+                    walked += ReferencePath[i - 1].DistanceTo(ReferencePath[i]);
+                    if (walked >= half) return i;
+                }
+                return ReferencePath.Count - 1;
+            }
+        }
 
         /// <summary>
         /// A priced solution with a path.

@@ -13,6 +13,6 @@ namespace UnderfloorHeating.Preview.Interfaces
         /// room Y grows upward.
         /// </summary>
         Point2D ConvertToDisplayCoordinates(Point2D point, double factor, Point2D originPoint, double height, double offset);
-        Point2D ConvertToAbsoluteCoordinates(Point2D point, double factor, Point2D originPoint, double height, double offset);
+        Point2D ConvertToAbsoluteCoordinates(Point2D point, double factor, Point2D originPoint, double height, double offset = 0);
     }
 }

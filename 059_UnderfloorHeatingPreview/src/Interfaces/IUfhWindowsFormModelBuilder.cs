@@ -44,7 +44,7 @@ namespace UnderfloorHeating.Preview.Interfaces
                     double distanceFromWall,
                     TravelingSalesManGrid2D grid,
                     Point2D originPoint,
-                    double offset);
+                    double offset = 0);
 
         List<Shape> GetRoomModel(AutoRouterRoom room, double factor, Point2D originPoint, double height, double distanceFromWall, List<ExternalWall> externalWalls, TravelingSalesManGrid2D grid, bool showExternalArea);
 
@@ -62,7 +62,7 @@ namespace UnderfloorHeating.Preview.Interfaces
         /// The offset has to match the value used for the obstacle cells, or the layers drift
         /// apart.
         /// </summary>
-        List<Shape> GetNearWallModels(List<Int2> obstacles, double factor, Canvas canvas, double pipeDistance, double height, double distanceFromWall, TravelingSalesManGrid2D grid, Point2D originPoint, double offset);
+        List<Shape> GetNearWallModels(List<Int2> obstacles, double factor, Canvas canvas, double pipeDistance, double height, double distanceFromWall, TravelingSalesManGrid2D grid, Point2D originPoint, double offset = 0);
 
         List<Shape> GetNearObstaclesModel(List<Obstacle> obstacles, double factor, Canvas canvas, double pipeDistance, Point2D originPoint, double height, TravelingSalesManGrid2D grid);
 
