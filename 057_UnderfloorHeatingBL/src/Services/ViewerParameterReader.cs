@@ -5,6 +5,7 @@ using SyveRia.Enums;
 using SyveRia.Models.Geometry;
 using Newtonsoft.Json;
 using UnderfloorHeating.BL.Interfaces;
+using UnderfloorHeating.Common.Helpers;
 using Ufh2DEnvParameters = UnderfloorHeating.Common.Models.Ufh2DEnvParameters;
 
 namespace UnderfloorHeating.BL.Services
@@ -58,7 +59,7 @@ namespace UnderfloorHeating.BL.Services
                     Console.WriteLine("Recieved: " + env_contents.Substring(0, Math.Min(100, env_contents.Length)) + "...");
                 }
                 // Convert JSON string to object
-                environmentParams = JsonConvert.DeserializeObject<Ufh2DEnvParameters>(env_contents, new JsonSerializerSettings { ReferenceLoopHandling = ReferenceLoopHandling.Ignore });
+                environmentParams = JsonConvert.DeserializeObject<Ufh2DEnvParameters>(env_contents, new JsonSerializerSettings { ReferenceLoopHandling = ReferenceLoopHandling.Ignore, Converters = { new Polygon2DJsonConverter() } });
 
             }
             catch (Exception ex)

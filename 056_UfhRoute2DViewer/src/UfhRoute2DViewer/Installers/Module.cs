@@ -40,9 +40,8 @@ namespace UfhRoute2DViewer.Installers
                    .WithService.DefaultInterfaces()
                    .LifestyleTransient());
                 // UnderFloorHeating Preview Services
-                Container.Register(Classes.FromAssemblyNamed("UnderfloorHeating.Preview")
-                    .Where(Component.IsInNamespace("UnderfloorHeating.Preview.Services"))
-                    .WithService.DefaultInterfaces().LifestyleTransient());
+                // The Preview installer also binds the SKBitmap render service the preview service needs.
+                Container.Install(new UnderfloorHeating.Preview.Installers.Installer());
                 // UnderFloorHeating Common Services and Models
                 Container.Register(Classes.FromAssemblyNamed("UnderfloorHeating.Common")
                     .Where(Component.IsInNamespace("UnderfloorHeating.Common.Services"))

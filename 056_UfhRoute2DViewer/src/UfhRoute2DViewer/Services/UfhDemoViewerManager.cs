@@ -78,7 +78,7 @@ namespace UfhRoute2DViewer.Services
                 if (ufhParam != null && ufhResult != null)
                 {
                     this.MainWindow.Parameters = ufhParam;
-                    this.MainWindow.Result = null;
+                    this.MainWindow.Result = new UnderfloorHeatingRouterResult();
                 }
             });
         }
