@@ -34,6 +34,8 @@ using Autodesk.AutoCAD.ApplicationServices.Core;
 using Autodesk.AutoCAD.Runtime;
 using Autodesk.Windows;
 using Exception = System.Exception;
+using ACADUtils = DalneNex.Connect.AutoCAD.Utils.ACADUtils;
+using BelviLix.AutoDesign.Common.Utils;
 
 namespace DalneNex.Connect.App
 {

@@ -1,17 +1,13 @@
 using BelviLix.Plugins;
-using BelviLix.Plugins.CAD.ACAD;
 using BelviLix.Plugins.CAD.Utils;
-using BelviLix.Plugins.Services;
 using DalneNex.Connect.AutoCAD.Utils;
 using DalneNex.Connect.Common;
 using DalneNex.Connect.Common.Views;
 using RenriRix.Data;
 using RenriRix.Enums;
 using RenriRix.Data.Common;
-using RenriRix.Data.Metric;
 using Autodesk.AutoCAD.EditorInput;
 using System.Windows.Media.Media3D;
-using BelviLix.Plugins.CAD.Ventilation;
 
 namespace DalneNex.Connect.AutoCAD
 {

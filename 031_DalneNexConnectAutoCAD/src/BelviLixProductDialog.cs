@@ -8,7 +8,7 @@ using RenriRix.Enums;
 
 
 using DalneNex.Connect.Common;
-using DalneNex.Connect.Common.Resources;
+using static DalneNex.Connect.Common.Resources;
 
 namespace DalneNex.Connect.AutoCAD
 {

@@ -1,6 +1,7 @@
 using RenriRix;
 using RenriRix.Data;
 using BelviLix.Plugins.CAD.Utils;
+using ACADUtils = DalneNex.Connect.AutoCAD.Utils.ACADUtils;
 
 namespace DalneNex.Connect.AutoCAD
 {

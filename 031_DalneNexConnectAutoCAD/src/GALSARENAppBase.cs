@@ -9,10 +9,7 @@ using Autodesk.AutoCAD.Runtime;
 using Autodesk.Windows;
 using Microsoft.Win32;
 using BelviLix.Plugins.CAD.Utils;
-using BelviLix.Plugins.CAD.Global;
-using BelviLix.Plugins.CAD.Toolkit;
 using DalneNex.Connect.Common;
-using BelviLix.Plugins.CAD.Publish;
 using DalneNex.Connect.AutoCAD.Utils;
 using BelviLix.Plugins.MagiCOM;
 using BelviLix.Plugins;
@@ -26,6 +23,8 @@ using DalneNex.Connect.Common.Interfaces;
 using RenriRix.Data;
 using DalneNex.Connect.Common.Product;
 using DalneNex.Connect.Common.Enums;
+using ACADUtils = DalneNex.Connect.AutoCAD.Utils.ACADUtils;
+using BelviLix.AutoDesign.Common.Utils;
 
 namespace DalneNex.Connect.AutoCAD
 {

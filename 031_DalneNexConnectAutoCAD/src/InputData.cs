@@ -1,11 +1,11 @@
 using System;
 using Autodesk.AutoCAD.DatabaseServices;
-using BelviLix.Plugins.CAD.Global;
 using BelviLix.Plugins.CAD.Utils;
 using BelviLix.Plugins.MagiCOM;
-using BelviLix.Plugins.MagiDefines;
+using static BelviLix.Plugins.MagiDefines;
 using BelviLix.Plugins.Models;
 using DalneNex.Connect.Common.Models;
+using ACADUtils = DalneNex.Connect.AutoCAD.Utils.ACADUtils;
 
 namespace DalneNex.Connect.AutoCAD
 {

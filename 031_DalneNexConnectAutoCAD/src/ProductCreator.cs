@@ -6,14 +6,12 @@ using System.Windows.Media.Media3D;
 using DalneNex.Connect.Common;
 using DalneNex.Connect.Common.Enums;
 using DalneNex.Connect.Common.Models;
-using DalneNex.Connect.Common.Resources;
+using static DalneNex.Connect.Common.Resources;
 
 using RenriRix.Data;
 using RenriRix.Data.Cloud;
 using RenriRix.Enums;
 
-using BelviLix.Plugins.CAD.ACAD;
-using BelviLix.Plugins.CAD.Ventilation;
 using BelviLix.Plugins.CAD.Utils;
 using BelviLix.Plugins.MagiCOM;
 using DalneNex.Connect.AutoCAD.Product;
@@ -21,8 +19,9 @@ using DalneNex.Connect.AutoCAD.Utils;
 using DalneNex.Connect.Common.Data;
 using DalneNex.Connect.Common.ViewModels;
 using DalneNex.Connect.Common.Views;
-using BelviLix.Plugins.Services;
 using RenriRix.Handlers;
+using ACADUtils = DalneNex.Connect.AutoCAD.Utils.ACADUtils;
+using BelviLix.AutoDesign.Common.Utils;
 
 namespace DalneNex.Connect.AutoCAD
 {

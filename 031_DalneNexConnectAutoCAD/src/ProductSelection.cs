@@ -6,12 +6,11 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using BelviLix.Plugins.CAD.Utils;
 using BelviLix.Plugins.MagiCOM;
-using BelviLix.Plugins.MagiDefines;
+using static BelviLix.Plugins.MagiDefines;
 using BelviLix.Plugins.Models;
 using BelviLix.Plugins;
 using RenriRix.Handlers;
 using DalneNex.Connect.AutoCAD.Utils;
-using BelviLix.Plugins.CAD.Global;
 using RenriRix.Data;
 using RenriRix.Data.Cloud;
 using RenriRix.Interfaces;
@@ -22,11 +21,9 @@ using DalneNex.Connect.Common.Models;
 using DalneNex.Connect.Common.Views;
 using System.Windows.Media.Media3D;
 using DalneNex.Connect.AutoCAD.Product;
-using BelviLix.Plugins.CAD.Toolkit;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.Windows;
 using Autodesk.AutoCAD.ApplicationServices;
-using BelviLix.Plugins.CAD.Publish;
 using Microsoft.Win32;
 using RibbonItem = Autodesk.Windows.RibbonItem;
 using RibbonTab = Autodesk.Windows.RibbonTab;
@@ -35,6 +32,8 @@ using DalneNex.Connect.Common.Product;
 using DalneNex.Connect.Common;
 using Autodesk.AutoCAD.Geometry;
 using Point = System.Windows.Point;
+using ACADUtils = DalneNex.Connect.AutoCAD.Utils.ACADUtils;
+using XDataUtils = DalneNex.Connect.AutoCAD.Utils.XDataUtils;
 
 namespace DalneNex.Connect.AutoCAD
 {

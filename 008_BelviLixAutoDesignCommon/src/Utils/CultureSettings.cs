@@ -22,6 +22,10 @@ namespace BelviLix.AutoDesign.Common.Utils {
 
         public bool LocalizationFailed => SetLanguageException != null;
 
+        /// <summary>Takes the culture by its name (the Connect plug-ins pass the CultureInfo).</summary>
+        public CultureSettings(CultureInfo culture) : this(culture?.Name) {
+        }
+
         public CultureSettings(string culture) {
             // A blank culture is recorded as a failure without touching the thread, and Previous*
             // stay null so Dispose does nothing.

@@ -13,6 +13,7 @@ using RenriRix.Data.Report;
 using RenriRix.Enums;
 using Welvidor.WPFAPI.Utils;
 using System.Globalization;
+using ACADUtils = DalneNex.Connect.AutoCAD.Utils.ACADUtils;
 
 namespace DalneNex.Connect.App.Settings
 {

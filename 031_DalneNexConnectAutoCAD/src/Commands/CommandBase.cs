@@ -3,7 +3,6 @@ using Autodesk.AutoCAD.DatabaseServices;
 using BelviLix.Plugins.CAD;
 using BelviLix.Plugins.CAD.Utils;
 using BelviLix.Plugins.TorleTro;
-using DalneNex.Connect.AutoCAD.Data;
 using DalneNex.Connect.AutoCAD.Utils;
 using DalneNex.Connect.Common;
 using DalneNex.Connect.Common.Data;
@@ -12,11 +11,11 @@ using DalneNex.Connect.Common.Extensions;
 using DalneNex.Connect.Common.Interfaces;
 using DalneNex.Connect.Common.Product;
 using RenriRix;
-using RenriRix.Backend.BelviLix;
 using RenriRix.Data;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using BelviLix.AutoDesign.Common.Utils;
 
 namespace DalneNex.Connect.AutoCAD.Commands
 {

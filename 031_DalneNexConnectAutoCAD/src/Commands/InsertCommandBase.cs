@@ -2,6 +2,7 @@ using Autodesk.AutoCAD.DatabaseServices;
 using BelviLix.Plugins.CAD;
 using BelviLix.Plugins.CAD.Utils;
 using System.Collections.Generic;
+using ACADUtils = DalneNex.Connect.AutoCAD.Utils.ACADUtils;
 
 namespace DalneNex.Connect.AutoCAD.Commands
 {

@@ -4,16 +4,15 @@ using Autodesk.AutoCAD.Geometry;
 using BelviLix.Plugins.CAD.Utils;
 using BelviLix.Plugins.MagiCOM;
 using DalneNex.Connect.AutoCAD.Settings;
-using DalneNex.Connect.Common.DataAccessProviders;
 using DalneNex.Connect.Common.Models;
-using DalneNex.Connect.Common.Utilities;
 using System;
 using System.Globalization;
 using System.Linq;
 using System.Windows.Media.Media3D;
 using RenriRix.Data;
 using Newtonsoft.Json;
-using BelviLix.Plugins.CAD.Exceptions;
+using ACADUtils = DalneNex.Connect.AutoCAD.Utils.ACADUtils;
+using XDataUtils = DalneNex.Connect.AutoCAD.Utils.XDataUtils;
 
 namespace DalneNex.Connect.AutoCAD.Product
 {

@@ -1,7 +1,6 @@
 using System.Linq;
 using BelviLix.Plugins.Models;
 using BelviLix.Plugins.Models.Ventilation;
-using MagiCloud;
 using DalneNex.Connect.AutoCAD.Extensions;
 using RenriRix.Data;
 using RenriRix.Data.Cloud;

@@ -12,6 +12,8 @@ using System.Windows.Media.Media3D;
 using System.Windows.Controls;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.DatabaseServices;
+using ACADUtils = DalneNex.Connect.AutoCAD.Utils.ACADUtils;
+using XDataUtils = DalneNex.Connect.AutoCAD.Utils.XDataUtils;
 
 namespace DalneNex.Connect.AutoCAD.Product
 {

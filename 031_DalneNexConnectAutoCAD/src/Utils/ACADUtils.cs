@@ -6,7 +6,6 @@ using Autodesk.AutoCAD.Colors;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Geometry;
-using BelviLix.Plugins.CAD.Ribbon;
 using BelviLix.Plugins.CAD.Utils;
 using Application = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 using Color = System.Windows.Media.Color;

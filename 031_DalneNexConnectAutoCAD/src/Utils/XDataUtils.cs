@@ -3,16 +3,15 @@ using System.Text;
 using Autodesk.AutoCAD.ApplicationServices.Core;
 using Autodesk.AutoCAD.DatabaseServices;
 using BelviLix.Plugins;
-using ApplicationException = BelviLix.Plugins.ApplicationException;
+using ApplicationException = System.ApplicationException;
 using BelviLix.Plugins.CAD.Utils;
 
 namespace DalneNex.Connect.AutoCAD.Utils
 {
     /// <summary>
-    /// Marked obsolete with error set to true, so any remaining call to this class fails to
-    /// compile; the calls in HoodService resolve to the imported BelviLix.Plugins.CAD.Utils version.
+    /// Extended data and Xrecord strings of drawing objects; the one copy that the Connect code
+    /// and the modules call.
     /// </summary>
-    [Obsolete("Use BelviLix.Plugins.CAD.Utils.XDataUtils instead!", true)]
     public class XDataUtils
     {
         #region Basic functions

@@ -75,7 +75,7 @@ namespace DalneNex.Connect.Common.Models
             var attr = this.Data.Modifications.SelectMany(a => a.ProductAttributes).FirstOrDefault(d => d.Name.ToLower() == "qmodelparams");
             if (attr != null)
             {
-                string qmodelParam = attr.Value;
+                string qmodelParam = System.Convert.ToString(attr.Value);
                 if (!string.IsNullOrWhiteSpace(qmodelParam))
                 {
                     string[] paramArray = qmodelParam.Split(';');

@@ -8,7 +8,7 @@ using System.Windows.Input;
 
 namespace Autodesk.Windows
 {
-    public enum RibbonItemSize { Standard = 0, Large = 1 }
+    public enum RibbonItemSize { Standard = 0, Large = 1, Small = 2 }
 
     public class RibbonItemEventArgs : EventArgs
     {

@@ -10,7 +10,9 @@ namespace BelviLix.Plugins.CAD.Utils
 {
 	public enum MtextAlign
 	{
-		Left = 1, Center = 2, Right = 3
+		Left = 1, Center = 2, Right = 3,
+		// The names the Connect code (031) uses for the same alignments.
+		MIDDLE = Center, bottomCenter = Center
 	}
 
 	public enum SelectObjectsRetVal
@@ -18,6 +20,9 @@ namespace BelviLix.Plugins.CAD.Utils
 		/// <summary>
 		/// Init (-1) marks a result that has not been set yet, kept apart from OK (0).
 		/// </summary>
-		Init = -1, OK = 0, Cancelled = 1, Error = 2
+		Init = -1, OK = 0, Cancelled = 1, Error = 2,
+		// The names the Connect code (031) uses: objects selected, prompt cancelled, nothing selected.
+		success = OK, cancel = Cancelled, nothingSelected = Error,
+		IF_SELECTION_CHANGE = OK, IF_SELECTION_CANCEL = Cancelled, IF_SELECTION_ACCEPT = Error
 	}
 }

@@ -1,0 +1,109 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using BelviLix.Plugins;
+using BelviLix.Plugins.MagiCOM;
+using DalneNex.Connect.Common;
+using DalneNex.Connect.Common.Enums;
+using Autodesk.AutoCAD.Runtime;
+
+namespace DalneNex.Connect.AutoCAD.Utils
+{
+    /// <summary>
+    /// What the Connect code asks of the BelviLix add-on in AutoCAD: whether it is loaded (and
+    /// new enough), its version and language, and its project systems.
+    /// </summary>
+    public static class MCUtils
+    {
+        /// <summary>The disciplines of BelviLix MEP (MCE) and of BelviLix HPV products.</summary>
+        public static readonly List<MagiQpdSrv.disciplineId> MCEdisciplines = new List<MagiQpdSrv.disciplineId>();
+
+        public static readonly List<MagiQpdSrv.disciplineId> HPVdisciplines = new List<MagiQpdSrv.disciplineId>();
+
+        public const int DefaultMinimumVersion = 20173206;
+
+        public static bool IsBelviLixLoaded(bool notifyUser) => IsBelviLixLoaded(DefaultMinimumVersion, notifyUser);
+
+        /// <summary>True when the add-on runs in at least the given version; otherwise the user is told when asked.</summary>
+        public static bool IsBelviLixLoaded(int version = DefaultMinimumVersion, bool useDefaultErrorMessage = false, bool notifyUser = false)
+        {
+            bool loaded;
+            try
+            {
+                loaded = MagiComUtils.GetMagiComUtilsInstance().IsBelviLixLoaded(version);
+            }
+            catch (System.Exception e)
+            {
+                ErrorUtils.LogMessage("BelviLix check failed: " + e.Message, ConnectErrorLevel.Debug);
+                loaded = false;
+            }
+            if (!loaded && (useDefaultErrorMessage || notifyUser))
+                ErrorUtils.ShowErrorMessage(Resources.BelviLixNotLoaded, ConnectErrorCode.BelviLixNotLoaded);
+            return loaded;
+        }
+
+        /// <summary>The add-on's version number, e.g. 20220100, or 0 when it is not running.</summary>
+        public static int GetBelviLixVersionNumber()
+        {
+            try
+            {
+                return MagiComUtils.GetMagiComUtilsInstance().GetVersion();
+            }
+            catch (System.Exception)
+            {
+                return 0;
+            }
+        }
+
+        /// <summary>The add-on's version as major.minor (year.release), or null when it is not running.</summary>
+        public static Version GetBelviLixVersionFromRegistry()
+        {
+            var number = GetBelviLixVersionNumber();
+            return number <= 0 ? null : new Version(number / 10000, number / 100 % 100, number % 100);
+        }
+
+        /// <summary>The language of the host product (AutoCAD's language).</summary>
+        public static CultureInfo GetLanguage()
+        {
+            return AutoCADCommonSettings.GetCultureInfoFromLangID(SystemObjects.DynamicLinker.ProductLcid);
+        }
+
+        /// <summary>The add-on's language name, the host's when the add-on does not tell one.</summary>
+        public static string GetBelviLixLanguage()
+        {
+            return TryGetBelviLixLanguage(out var name) ? name : GetLanguage().Name;
+        }
+
+        public static bool TryGetBelviLixLanguage(out string cultureName)
+        {
+            cultureName = null;
+            return false;
+        }
+
+        public static List<BelviLixProjectSystem> GetVentilationSystems()
+        {
+            return MagiComUtils.GetMagiComUtilsInstance().GetSystems(MagiComUtils.SystemTypeName.ductwork);
+        }
+
+        public static List<BelviLixProjectSystem> GetPipingHeatingAndCoolingSystems()
+        {
+            return MagiComUtils.GetMagiComUtilsInstance().GetSystems(MagiComUtils.SystemTypeName.heating);
+        }
+    }
+
+    /// <summary>AutoCAD's product language as a culture.</summary>
+    public static class AutoCADCommonSettings
+    {
+        public static CultureInfo GetCultureInfoFromLangID(int lcid)
+        {
+            try
+            {
+                return new CultureInfo(lcid);
+            }
+            catch (CultureNotFoundException)
+            {
+                return new CultureInfo("en-US");
+            }
+        }
+    }
+}
