@@ -1,5 +1,7 @@
 using BelviLix.Plugins;
+using BelviLix.Plugins.CAD.ACAD;
 using BelviLix.Plugins.CAD.Utils;
+using BelviLix.Plugins.Services;
 using DalneNex.Connect.AutoCAD.Utils;
 using DalneNex.Connect.Common;
 using DalneNex.Connect.Common.Views;
@@ -9,6 +11,7 @@ using RenriRix.Data.Common;
 using Autodesk.AutoCAD.EditorInput;
 using System.Windows.Media.Media3D;
 
+using BelviLix.Plugins.CAD.Ventilation;
 namespace DalneNex.Connect.AutoCAD
 {
     /// <summary>

@@ -12,6 +12,8 @@ using RenriRix.Data;
 using RenriRix.Data.Cloud;
 using RenriRix.Enums;
 
+using BelviLix.Plugins.CAD.ACAD;
+using BelviLix.Plugins.CAD.Ventilation;
 using BelviLix.Plugins.CAD.Utils;
 using BelviLix.Plugins.MagiCOM;
 using DalneNex.Connect.AutoCAD.Product;
@@ -19,6 +21,7 @@ using DalneNex.Connect.AutoCAD.Utils;
 using DalneNex.Connect.Common.Data;
 using DalneNex.Connect.Common.ViewModels;
 using DalneNex.Connect.Common.Views;
+using BelviLix.Plugins.Services;
 using RenriRix.Handlers;
 using ACADUtils = DalneNex.Connect.AutoCAD.Utils.ACADUtils;
 using BelviLix.AutoDesign.Common.Utils;
@@ -407,7 +410,7 @@ namespace DalneNex.Connect.AutoCAD
                         {
                             if (string.Equals(attr.Name.ToLower(), "qmodelparams"))
                             {
-                                magiCOM.SetPartAttribute<string>(distBoxHandle, @"/Part/Geometry/Source[0]/QModel/Params", attr.Value);
+                                magiCOM.SetPartAttribute<string>(distBoxHandle, @"/Part/Geometry/Source[0]/QModel/Params", Convert.ToString(attr.Value));
                             }
 
                         }
@@ -427,7 +430,7 @@ namespace DalneNex.Connect.AutoCAD
                         // positions where the user placed the box.
                         JigglerUtils.Jigg(handleList, new Point3D(0, 0, 0));
 
-                        CreateDuctStubs(magiCOM, connHandle, distBox.BelviLixSystem.ID, (int)distBox.BelviLixSystem.SystemTypeID, settings.DuctSettings.DuctSizeList, 20);
+                        CreateDuctStubs(magiCOM, connHandle, distBox.BelviLixSystem.ID, (int)distBox.BelviLixSystem.SystemType, settings.DuctSettings.DuctSizeList, 20);
 
                         GenericUtils.DeleteTempFile(qmodelFile);
                         GenericUtils.DeleteTempFile(qpdFile);

@@ -8,6 +8,9 @@ using static DalneNex.Connect.Common.CommonSettings;
 
 namespace DalneNex.Connect.AutoCAD.Brinebex
 {
+    // The module's own resources; 031's public DalneNex.Connect.AutoCAD.Resources would hide them here.
+    using Resources = DalneNex.Connect.AutoCAD.Brinebex.Properties.Resources;
+
     /// <summary>
     /// These are the Brinebex plug-in settings: app identity, the per-command feature infos and the
     /// ribbon button layout.

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using DalneNex.Connect.Common.Data;
+using DalneNex.Connect.Common.Views;
 using RenriRix;
 
 namespace DalneNex.Connect.Common
@@ -61,7 +62,7 @@ namespace DalneNex.Connect.Common
             button.IsVisible = info.IsVisible;
             button.FeatureStackKey = info.FeatureStackKey ?? button.FeatureStackKey;
             if (info.UseBelviLixDialogs.HasValue)
-                button.UseBelviLixDialogs = info.UseBelviLixDialogs;
+                button.UseBelviLixDialogs = info.UseBelviLixDialogs.Value;
             var helpUrl = ConfigManager.Endpoint.GetUrl(info.HelpKey) ?? ConfigManager.Endpoint.GetFeatureHelpUrl(info.Key);
             if (helpUrl != null)
                 button.Help = new ButtonHelp { Path = helpUrl };

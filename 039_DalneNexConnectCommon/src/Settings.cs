@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using System.Drawing;
-using RenriRix.Data;
 
 namespace DalneNex.Connect.Common
 {
@@ -74,41 +72,5 @@ namespace DalneNex.Connect.Common
         public string Path { get; set; }
 
         public bool IsValid() => System.Uri.IsWellFormedUriString(Path, System.UriKind.Absolute);
-    }
-
-    /// <summary>A ribbon button of a feature; its enabled and visible state follow the feature info.</summary>
-    public class Button
-    {
-        public string ButtonName => ButtonUtils.FeatureKeyToButtonName(FeatureKey);
-
-        public string ButtonText { get; set; }
-
-        public string FeatureKey { get; set; }
-
-        public string FeatureGroupKey { get; set; }
-
-        public string FeatureStackKey { get; set; }
-
-        public string ToolTip { get; set; }
-
-        public string LongDescription { get; set; }
-
-        public string ClassName { get; set; }
-
-        public Image Image { get; set; }
-
-        public Image LargeImage { get; set; }
-
-        public Image ToolTipImage { get; set; }
-
-        public ButtonHelp Help { get; set; }
-
-        public bool IsEnabled { get; set; }
-
-        public bool IsVisible { get; set; }
-
-        public bool? UseBelviLixDialogs { get; set; }
-
-        public virtual ZenbeRixionInfo ConnInfo => null;
     }
 }

@@ -7,6 +7,9 @@ using System.Reflection;
 
 namespace DalneNex.Connect.AutoCAD.FenmeRen.Settings
 {
+    // The module's own resources; 031's public DalneNex.Connect.AutoCAD.Resources would hide them here.
+    using Resources = DalneNex.Connect.AutoCAD.FenmeRen.Properties.Resources;
+
     /// <summary>
     /// Builds the FenmeRen ribbon panel and assigns each command's static FeatureInfo. The command
     /// constructors and ApplyFeatureInfosToButtons read those statics, so this must run before

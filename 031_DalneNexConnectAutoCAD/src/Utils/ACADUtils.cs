@@ -433,12 +433,6 @@ public class ACADUtils
 		return acadHandlesList;
 	}
 
-	[Obsolete("Please don't use. Does nothing useful.")]
-	private void IncludePluginsAutoCAD()
-	{
-		new RibbonApplication("BelviLix Connect", new List<RibbonCommandData>(), "");
-	}
-
 	public static void CancelCommand()
 	{
 		// Two escape characters are sent so that both the active command and any nested prompt are
@@ -1256,5 +1250,49 @@ public class ACADUtils
 		}
 		point = default(Point3d);
 		return false;
+	}
+
+	public static double ToRadians(double degrees)
+	{
+		return degrees * Math.PI / 180.0;
+	}
+
+	/// <summary>True when the handle names an MText object of the active drawing.</summary>
+	public static bool IsMTEXTObject(string handle)
+	{
+		Document mdiActiveDocument = Application.DocumentManager.MdiActiveDocument;
+		using Transaction transaction = mdiActiveDocument.Database.TransactionManager.StartTransaction();
+		ObjectId id = mdiActiveDocument.Database.GetObjectId(false, new Handle(Convert.ToInt64(handle, 16)), 0);
+		return transaction.GetObject(id, OpenMode.ForRead) is MText;
+	}
+
+	/// <summary>
+	/// As the seven-argument form; the text then gets the given height, its colour as a 24-bit RGB
+	/// value and the attachment point of the alignment.
+	/// </summary>
+	public static object CreateMultilineText(string text, System.Windows.Media.Media3D.Point3D point, System.Windows.Media.Media3D.Vector3D dir, double width, string layerName, string styleName, double defaultTextHeight, int rgbColor, MtextAlign align)
+	{
+		object result = CreateMultilineText(text, point, dir, width, layerName, styleName, defaultTextHeight);
+		if (result is ObjectId id && !id.IsNull)
+		{
+			Document mdiActiveDocument = Application.DocumentManager.MdiActiveDocument;
+			using (mdiActiveDocument.LockDocument(DocumentLockMode.ProtectedAutoWrite, null, null, true))
+			{
+				using Transaction transaction = mdiActiveDocument.Database.TransactionManager.StartTransaction();
+				MText mText = (MText)transaction.GetObject(id, OpenMode.ForWrite);
+				mText.TextHeight = defaultTextHeight;
+				mText.Color = Autodesk.AutoCAD.Colors.Color.FromRgb((byte)((rgbColor >> 16) & 255), (byte)((rgbColor >> 8) & 255), (byte)(rgbColor & 255));
+				mText.Attachment = align switch
+				{
+					MtextAlign.Left => AttachmentPoint.TopLeft,
+					MtextAlign.Right => AttachmentPoint.TopRight,
+					MtextAlign.MIDDLE => AttachmentPoint.MiddleCenter,
+					MtextAlign.bottomCenter => AttachmentPoint.BottomCenter,
+					_ => AttachmentPoint.TopCenter
+				};
+				transaction.Commit();
+			}
+		}
+		return result;
 	}
 }

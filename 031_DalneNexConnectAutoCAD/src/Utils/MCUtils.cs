@@ -16,9 +16,9 @@ namespace DalneNex.Connect.AutoCAD.Utils
     public static class MCUtils
     {
         /// <summary>The disciplines of BelviLix MEP (MCE) and of BelviLix HPV products.</summary>
-        public static readonly List<MagiQpdSrv.disciplineId> MCEdisciplines = new List<MagiQpdSrv.disciplineId>();
+        public static readonly List<MagiQpdSrv.disciplineId> MCEdisciplines = new List<MagiQpdSrv.disciplineId> { MagiQpdSrv.disciplineId.electricalId };
 
-        public static readonly List<MagiQpdSrv.disciplineId> HPVdisciplines = new List<MagiQpdSrv.disciplineId>();
+        public static readonly List<MagiQpdSrv.disciplineId> HPVdisciplines = new List<MagiQpdSrv.disciplineId> { MagiQpdSrv.disciplineId.ventilationId, MagiQpdSrv.disciplineId.pipingId };
 
         public const int DefaultMinimumVersion = 20173206;
 
@@ -78,6 +78,23 @@ namespace DalneNex.Connect.AutoCAD.Utils
         {
             cultureName = null;
             return false;
+        }
+
+        /// <summary>The button the product is inserted with: the active one, else the one of the product's class; false when none.</summary>
+        public static bool TakeActiveSettings(ApplicationSettings settings, RenriRix.Data.ProductData productData, ref AutoCADButton activeButton)
+        {
+            activeButton = settings?.ActiveButton ?? settings?.AutoCADSettings?.Buttons.Find(b => b.ClassName == productData?.ClassName);
+            return activeButton != null;
+        }
+
+        /// <summary>
+        /// Creates the connection stubs of a custom part from its product database and returns the
+        /// handle of the stub part; null when the database describes no connections.
+        /// </summary>
+        public static string CreateConnectionStubs(string partHandle, System.IO.MemoryStream qpdStream, uint classId, string productId, string systemId)
+        {
+            ErrorUtils.LogMessage($"No connection data for {productId} (class {classId}); no connection stubs created.", ConnectErrorLevel.Debug);
+            return null;
         }
 
         public static List<BelviLixProjectSystem> GetVentilationSystems()

@@ -11,6 +11,9 @@ using static DalneNex.Connect.Common.CommonSettings;
 
 namespace DalneNex.Connect.AutoCAD.Bratevel.Settings
 {
+    // The module's own resources; 031's public DalneNex.Connect.AutoCAD.Resources would hide them here.
+    using Resources = DalneNex.Connect.AutoCAD.Bratevel.Properties.Resources;
+
     public class AppSettings : ApplicationSettings
     {
         public override void Initialize(bool checkForUpdates, params object[] parameters)

@@ -9,6 +9,9 @@ using System.Reflection;
 
 namespace DalneNex.Connect.AutoCAD.Zalvevel.Settings
 {
+    // The module's own resources; 031's public DalneNex.Connect.AutoCAD.Resources would hide them here.
+    using Resources = DalneNex.Connect.AutoCAD.Zalvevel.Properties.Resources;
+
    public class AppSettings : ApplicationSettings
    {
       public override void Initialize(bool checkForUpdates, params object[] parameters)

@@ -8,6 +8,9 @@ using static DalneNex.Connect.Common.CommonSettings;
 
 namespace DalneNex.Connect.AutoCAD.Generic.Settings
 {
+    // The module's own resources; 031's public DalneNex.Connect.AutoCAD.Resources would hide them here.
+    using Resources = DalneNex.Connect.AutoCAD.Generic.Properties.Resources;
+
     public class AppSettings : ApplicationSettings
     {
         #region Overrides

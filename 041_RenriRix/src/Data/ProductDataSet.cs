@@ -9,6 +9,9 @@ namespace RenriRix.Data
         [JsonProperty("Products")]
         public List<ProductData> ProductDataList { get; set; } = new List<ProductData>();
 
+        /// <summary>The product at the index, as the Connect code (031) reads a set.</summary>
+        public ProductData this[int index] => ProductDataList[index];
+
         [JsonProperty("PackageInfo", NullValueHandling = NullValueHandling.Ignore)]
         public Common.ProductPackageInfo ProductPackageInfo { get; set; }
     }

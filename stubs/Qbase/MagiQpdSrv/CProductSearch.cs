@@ -27,6 +27,13 @@ namespace MagiQpdSrv
 
     public class CProductSearch
     {
+        /// <summary>The discipline of a part class: air devices and dampers (2xx) are ventilation, the others piping.</summary>
+        public static disciplineId disciplineOfPartClass(partClassId partClass)
+        {
+            int id = (int)partClass;
+            return id == 0 ? disciplineId.noneId : id >= 200 && id < 300 ? disciplineId.ventilationId : disciplineId.pipingId;
+        }
+
         /// <summary>
         /// Loads the item into the calculator (a new one when null). False when the item has no
         /// curve with a positive reference flow and pressure.

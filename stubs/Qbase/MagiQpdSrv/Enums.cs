@@ -25,7 +25,10 @@ namespace MagiQpdSrv
 
     public enum disciplineId
     {
-        noneId = 0
+        noneId = 0,
+        ventilationId = 1,
+        pipingId = 2,
+        electricalId = 3
     }
 
     public enum unitId

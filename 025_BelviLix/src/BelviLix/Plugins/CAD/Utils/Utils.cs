@@ -11,8 +11,8 @@ namespace BelviLix.Plugins.CAD.Utils
 	public enum MtextAlign
 	{
 		Left = 1, Center = 2, Right = 3,
-		// The names the Connect code (031) uses for the same alignments.
-		MIDDLE = Center, bottomCenter = Center
+		// Text attached at its middle and at its bottom centre, as the Connect code (031) places labels.
+		MIDDLE = 4, bottomCenter = 5
 	}
 
 	public enum SelectObjectsRetVal

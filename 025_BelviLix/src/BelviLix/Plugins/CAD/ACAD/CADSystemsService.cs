@@ -1,0 +1,14 @@
+using System.Collections.Generic;
+using BelviLix.Plugins.MagiCOM;
+
+namespace BelviLix.Plugins.CAD.ACAD
+{
+    /// <summary>The systems of the open BelviLix project.</summary>
+    public static class CADSystemsService
+    {
+        public static List<BelviLixProjectSystem> GetVentilationSystems()
+        {
+            return MagiComUtils.GetMagiComUtilsInstance().GetSystems(MagiComUtils.SystemTypeName.ductwork);
+        }
+    }
+}

@@ -1,0 +1,57 @@
+using System.Collections.Generic;
+using System.Windows.Media.Media3D;
+using BelviLix.Plugins.CAD.Utils;
+using BelviLix.Plugins.MagiCOM;
+using DalneNex.Connect.Common.Models;
+using Newtonsoft.Json;
+using ACADUtils = DalneNex.Connect.AutoCAD.Utils.ACADUtils;
+using XDataUtils = DalneNex.Connect.AutoCAD.Utils.XDataUtils;
+
+namespace DalneNex.Connect.AutoCAD.Product
+{
+    public partial class HoodService
+    {
+        /// <summary>
+        /// Inserts the hood as a package: one part for each of its devices (extract devices in the
+        /// extract system, supply devices in the supply system), with the hood text. A new hood
+        /// (neither imported nor replacing one) is placed at a picked point. Each part keeps the
+        /// manufacturer and the hood JSON in its Xrecords.
+        /// </summary>
+        public void InsertHood(ApplicationSettings settings, ref KitchenHood hood, bool isImport, bool isReplace)
+        {
+            if (!isImport && !isReplace)
+            {
+                hood.Position = ACADUtils.TransformByUCSNoInverse(new Point3D(0, 0, hood.TopLevelOfTheHood));
+                hood.Direction = ACADUtils.TransformByUCS(new Vector3D(1, 0, 0));
+                hood.Normal = new Vector3D(0, 0, 1);
+            }
+
+            var magiCom = MagiComUtils.GetMagiComUtilsInstance();
+            var handles = new AcadHandlesList();
+            foreach (var device in hood.Devices)
+            {
+                var system = device.DeviceType == HoodDeviceType.HoodSupply ? hood.SelectedSupplySystem : hood.SelectedExtractSystem;
+                var handle = magiCom.CreateCustomObject(system?.ID ?? string.Empty, GetHoodDevicePos(hood, null, device.YPos), hood.Direction, hood.Normal,
+                    device.DeviceType == HoodDeviceType.HoodSupply ? "EWAPART_SUPPLYAIRDEVICE" : "EWAPART_EXTRACTAIRDEVICE", hood.UserCode, string.Empty);
+                magiCom.SetPartAttribute(handle, "/Part/Qv_set/ls", device.Airflow);
+                handles.Add(handle);
+            }
+            if (handles.Count == 0)
+                return;
+
+            hood.ObjectHandle = handles[0];
+            var others = new AcadHandlesList();
+            for (int i = 1; i < handles.Count; i++)
+                others.Add(handles[i]);
+            magiCom.CreateProductPackage(hood.ObjectHandle, others, "All", "Hide", "Main", string.Empty);
+
+            var hoodJson = JsonConvert.SerializeObject(hood);
+            foreach (var handle in handles)
+            {
+                XDataUtils.SetXrecord(handle, settings.AppName, settings.XRecordKeyManufacturerName, settings.ManufacturerName);
+                XDataUtils.SetXrecord(handle, settings.AppName, settings.XRecordKey, hoodJson);
+            }
+            AddHoodTextToDrawing(hood);
+        }
+    }
+}
