@@ -14,13 +14,13 @@ internal static class EnumInternalExtensions
 	{
 		switch (level)
 		{
-			case ErrorLevel.ERROR_FATAL:
+			case ErrorLevel.Fatal:
 				return ErrorCode.UNSPECIFIED_FATAL_ERROR;
-			case ErrorLevel.ERROR:
+			case ErrorLevel.Error:
 				return ErrorCode.UNSPECIFIED_ERROR;
-			case ErrorLevel.WARNING:
+			case ErrorLevel.Warning:
 				return ErrorCode.UNSPECIFIED_WARNING;
-			case ErrorLevel.INFO:
+			case ErrorLevel.Info:
 				return ErrorCode.GENERIC_INFO;
 			default:
 				throw new ArgumentOutOfRangeException(nameof(level), level, null);
