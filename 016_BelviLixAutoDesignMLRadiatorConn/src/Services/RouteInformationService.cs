@@ -263,7 +263,7 @@ public class RouteInformationService :IRouteInformationService
             wallPenetrationPerDistance[pair.Key] = wallPenetrationPerLength;
         }
 
-        foreach (var key in totalObstacleCollisionCount.Keys)
+        foreach (var key in totalObstacleCollisionCount.Keys.ToList())
         {
             // Obstacle entry and exit are both counted as intersections, so halving turns them
             // into passes. Integer division drops an odd leftover.
@@ -577,7 +577,7 @@ public class RouteInformationService :IRouteInformationService
         double sumOfWalls = totalLengthTravelledNearWall.Sum(pair => pair.Value) / segmentLength;
         if (sumOfWalls > 1)
         {
-            foreach (var type in totalLengthTravelledNearWall.Keys)
+            foreach (var type in totalLengthTravelledNearWall.Keys.ToList())
             {
                 totalLengthTravelledNearWall[type] /= sumOfWalls;
             }
