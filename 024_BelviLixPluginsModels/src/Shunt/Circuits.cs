@@ -30,7 +30,7 @@ namespace BelviLix.Plugins.Models.Shunt
 
 	public class ControlValve : Valve
 	{
-		[XmlElement("position")] public int Position { get; set; }
+		[XmlElement("position")] public short Position { get; set; }
 		[XmlElement("pressure_drop_kpa")] public double PressureDropKpa { get; set; }
 		[XmlElement("dp_min_pa")] public double DPMinPa { get; set; }
 		[XmlElement("dp_max_pa")] public double DPMaxPa { get; set; }

@@ -1,12 +1,17 @@
 // Air device products of the CAD-plugins common data structure: the product with its size variants, and the kinds derived from it.
 using System.Collections.Generic;
+using System.Linq;
 using System.Xml.Serialization;
+using BelviLix.Plugins.Models.Piping;
 
 namespace BelviLix.Plugins.Models.Ventilation
 {
     [XmlRoot("air_device")]
-    public class AirDevice : DBCommon
+    public class AirDevice : DBCommon, IDatabaseSource
     {
+        [XmlElement("air_device_dim_data")]
+        public AirDeviceDimData AirDeviceDimData { get; set; }
+
         [XmlArray("variants")]
         [XmlArrayItem(typeof(AirDeviceVariant), ElementName = "variant")]
         public List<AirDeviceVariant> Variants { get; set; } = new List<AirDeviceVariant>();
@@ -32,6 +37,33 @@ namespace BelviLix.Plugins.Models.Ventilation
             AirDeviceVariant variant = GetSelectedVariant();
             return variant != null && variant.GetGeometryModelParameterValue("collarlength", out short length) ? length : 0;
         }
+
+        public int GetSelectedVariantIndex()
+        {
+            return Variants.FindIndex(variant => variant.Selected == "1");
+        }
+
+        public string GetSelectedVariantProductCodeAll()
+        {
+            return GetSelectedVariant()?.GetProductCodeAll();
+        }
+
+        /// <summary>Gives the selected variant the id of its database record.</summary>
+        public void SetSelectedVariantId(string id)
+        {
+            GetSelectedVariant().ID = id;
+        }
+
+        public List<string> GetDatabaseVariantIdList()
+        {
+            return Variants.Select(variant => variant.ID).ToList();
+        }
+
+        /// <summary>A product handed in with its source database reads from that stream; any other from the default database.</summary>
+        public DatabaseSource GetDatabaseSource()
+        {
+            return SourceDatabaseStream != null ? DatabaseSource.SourceDatabaseStream : DatabaseSource.DefaultQpdDatabase;
+        }
     }
 
     public class AirDeviceVariant : ProductVariant
@@ -39,18 +71,83 @@ namespace BelviLix.Plugins.Models.Ventilation
         /// <summary>Air flow of the variant in l/s.</summary>
         [XmlElement("air_flow")]
         public double AirFlow { get; set; }
+
+        [XmlElement("air_device_dim_data")]
+        public AirDeviceDimData AirDeviceDimData { get; set; }
+
+        [XmlElement("dp_curve")]
+        public DpCurve DpCurve { get; set; }
+
+        [XmlElement("air_dp_exponent")]
+        public float AirDpExponent { get; set; } = 2f;
+
+        [XmlArray("adp_curves")]
+        [XmlArrayItem(ElementName = "curve")]
+        public List<ADpCurve> ADpCurves { get; set; }
+
+        [XmlArray("sound_generation")]
+        [XmlArrayItem(ElementName = "point")]
+        public List<QvDpLwPoint> SoundGeneration { get; set; }
+
+        [XmlArray("qv_dp_points")]
+        [XmlArrayItem(ElementName = "point")]
+        public List<QvDpPoint> QvDpPoints { get; set; }
+
+        [XmlElement("dlw")]
+        public QvDpLwPoint Dlw { get; set; }
+
+        [XmlArray("adlw")]
+        [XmlArrayItem(ElementName = "point")]
+        public List<ADlw> Adlw { get; set; }
+
+        [XmlElement("elect_conn_data")]
+        public ElectConnDimData ElectConnData { get; set; }
+
+        [XmlArray("connection_port_sizes")]
+        [XmlArrayItem(ElementName = "port")]
+        public List<ConnectionPortSize> ConnectionPortSizes { get; set; }
+    }
+
+    /// <summary>A variant with water-side heating and cooling data.</summary>
+    public interface IHeatingCoolingDeviceVariant
+    {
+        HeatingCoolingDimData HeatingDeviceDimData { get; set; }
+        HeatingCoolingDimData CoolingDeviceDimData { get; set; }
+        DpCurve HeatingCurve { get; set; }
+        DpCurve CoolingCurve { get; set; }
     }
 
     [XmlRoot("climate_beam")]
     public class ClimateBeam : AirDevice
     {
+        [XmlElement("heating_device_dim_data")]
+        public HeatingCoolingDimData HeatingDeviceDimData { get; set; }
+
+        [XmlElement("cooling_device_dim_data")]
+        public HeatingCoolingDimData CoolingDeviceDimData { get; set; }
     }
 
-    public class ClimateBeamVariant : ProductVariant
+    public class ClimateBeamVariant : AirDeviceVariant, IHeatingCoolingDeviceVariant
+    {
+        [XmlElement("heating_device_dim_data")]
+        public HeatingCoolingDimData HeatingDeviceDimData { get; set; }
+
+        [XmlElement("cooling_device_dim_data")]
+        public HeatingCoolingDimData CoolingDeviceDimData { get; set; }
+
+        [XmlElement("heating_curve")]
+        public DpCurve HeatingCurve { get; set; }
+
+        [XmlElement("cooling_curve")]
+        public DpCurve CoolingCurve { get; set; }
+    }
+
+    public class FanCoilVariant : AirDeviceVariant
     {
     }
 
-    public class FanCoilVariant : ProductVariant
+    [XmlRoot("silencer")]
+    public class Silencer : AirDevice
     {
     }
 
@@ -71,9 +168,24 @@ namespace BelviLix.Plugins.Models.Ventilation
 
     public class SupplyPressureDataPoint
     {
+        public float FanSpeed { get; set; }
+        public float Voltage { get; set; }
+        public float Flow { get; set; }
+        public float PressureDrop { get; set; }
     }
 
     public class SupplySoundGenerationDataPoint
     {
+        public float FanSpeed { get; set; }
+        public float Flow { get; set; }
+        public float PressureDrop { get; set; }
+        public float Lw63 { get; set; }
+        public float Lw125 { get; set; }
+        public float Lw250 { get; set; }
+        public float Lw500 { get; set; }
+        public float Lw1000 { get; set; }
+        public float Lw2000 { get; set; }
+        public float Lw4000 { get; set; }
+        public float Lw8000 { get; set; }
     }
 }
