@@ -22,13 +22,10 @@ namespace BelviLix.Plugins
             EWA_VENTILATIONAIR = 1,
             EWA_SYSTEM_DristrAir = 1,
             SYST_SUPPLY = 1,
-            EWA_VENTILATIONAIR = 1,
             EWA_SUBSYSTEMTYPE_EXTRACT = 2,
             EWA_EXHAUSTAIR = 2,
             EWA_SYSTEM_ReturnAir = 2,
             SYST_RETURN = 2,
-            // The air that the extract side of a unit takes in.
-            EWA_EXHAUSTAIR = 2,
             EWA_SUBSYSTEMTYPE_OUTDOOR = 3,
             EWA_SYSTEM_OutdoorAir = 3,
             SYST_OUTDOOR = 3,
