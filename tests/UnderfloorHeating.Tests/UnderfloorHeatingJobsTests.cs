@@ -134,6 +134,11 @@ namespace UnderfloorHeating.Tests
             Assert.Equal(new Point2D(200, 200), parameters.StartPoint);
             Assert.Equal(new Point2D(0, 200), parameters.EnteringPoint);
             Assert.True(parameters.StopOnFirstResult);
+
+            // The window then hands the parameters its grid builder: the room gets its cells, the island its obstacle cells.
+            parameters.SetGridBuilder(Resolve<ITravelingSalesManGridBuilder>());
+            Assert.NotEmpty(parameters.Grid.GetAvailableCells());
+            Assert.NotEmpty(parameters.Grid.CellsWithObstacles);
         }
     }
 }
