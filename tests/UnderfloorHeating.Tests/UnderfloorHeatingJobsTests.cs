@@ -49,28 +49,37 @@ namespace UnderfloorHeating.Tests
             return parameters;
         }
 
+        private static UfhRoutingParameters RoomPatternRequest(List<RoutingParameters> parameterSets) => new UfhRoutingParameters
+        {
+            RoutingMethod = RoutingPattern.None,
+            CircuitArea = Rectangle(1600, 1200),
+            Obstacles = new List<Obstacle>(),
+            ExternalWalls = new List<ExternalWall>(),
+            StartPoint = new Point2D(100, 100),
+            RoomEnterPoint = new Point2D(0, 100),
+            PipeDistance = 200,
+            RoutingParameters = parameterSets,
+        };
+
         [Fact]
         public async Task RoomPatternRouterGivesRankedLoopsInsideTheRoom()
         {
+            var router = Resolve<IUnderfloorHeatingRoomPatternRouter>();
+
             // No parameter sets are passed, so the router takes the stored ones (RoutingSettings.json).
-            var solutions = await Resolve<IUnderfloorHeatingRoomPatternRouter>().FindRoomPatternsAsync(new UfhRoutingParameters
-            {
-                RoutingMethod = RoutingPattern.None,
-                CircuitArea = Rectangle(1600, 1200),
-                Obstacles = new List<Obstacle>(),
-                ExternalWalls = new List<ExternalWall>(),
-                StartPoint = new Point2D(100, 100),
-                RoomEnterPoint = new Point2D(0, 100),
-                PipeDistance = 200,
-            });
+            var solutions = await router.FindRoomPatternsAsync(RoomPatternRequest(null));
 
             Assert.NotEmpty(solutions);
             Assert.All(solutions, s =>
             {
                 Assert.True(s.Route.Count > 10);
                 Assert.All(s.Route, p => Assert.True(p.X >= 0 && p.X <= 1600 && p.Y >= 0 && p.Y <= 1200, p.ToString()));
-                Assert.NotNull(s.RoutingParameterses.Single().Name);
+                Assert.Contains(s.RoutingParameterses.Single().Name, new[] { "WallFirst", "PathFollow" });
             });
+
+            // Sets given by the caller win over the stored ones.
+            var given = await router.FindRoomPatternsAsync(RoomPatternRequest(new List<RoutingParameters> { new RoutingParameters { Name = "Given", PathFollowCellPreference = PathFollowCellPreference.AvoidPathCells } }));
+            Assert.Equal("Given", given.Single().RoutingParameterses.Single().Name);
         }
 
         [Fact]
