@@ -183,6 +183,21 @@ namespace Autodesk.AutoCAD.DatabaseServices
             set => data = value == null ? null : new ResultBuffer(value.AsArray());
         }
         internal override void Describe(List<string> parts) { if (data != null) parts.Add("data " + data); }
+
+        /// <summary>Each value by its own type, without its type code; byte arrays as bytes.</summary>
+        internal override void WriteFields(DwgFiler filer)
+        {
+            if (data == null) return;
+            foreach (var v in data.AsArray())
+            {
+                if (v.Value is byte[] b) filer.WriteBytes(b);
+                else if (v.Value is short s) filer.WriteInt16(s);
+                else if (v.Value is int i) filer.WriteInt32(i);
+                else if (v.Value is long l) filer.WriteInt64(l);
+                else if (v.Value is double d) filer.WriteDouble(d);
+                else filer.WriteString(Convert.ToString(v.Value, System.Globalization.CultureInfo.InvariantCulture));
+            }
+        }
     }
 
     public class DBDictionary : DBObject

@@ -159,7 +159,12 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public void ReadDwgFile(string fileName, FileShare mode, bool allowCPConversion, string password)
         {
             if (!File.Exists(fileName)) throw new Exception(ErrorStatus.FileNotFound, "Cannot find " + fileName);
-            throw new Exception(ErrorStatus.NotImplementedYet, "The AutoCAD stand-in reads no DWG files: " + fileName);
+            // The read replaces the contents: an empty default drawing, then the file's dictionaries (see DrawingFile).
+            objects.Clear();
+            nextHandle = 1;
+            BuildDefaultDrawing();
+            using (var reader = new StreamReader(new FileStream(fileName, FileMode.Open, FileAccess.Read, mode)))
+                DrawingFile.Read(this, reader, fileName);
         }
 
         public void CloseInput(bool closeFile) { }

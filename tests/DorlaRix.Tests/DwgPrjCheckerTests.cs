@@ -1,0 +1,49 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using Xunit;
+
+namespace DorlaRix.Tests
+{
+    public class DwgPrjCheckerTests
+    {
+        [Fact]
+        public void CommandLineCheckWritesTheCsvForAFolderOfTwoDrawings()
+        {
+            var bin = AppDomain.CurrentDomain.BaseDirectory;
+            var folder = Path.Combine(Path.GetTempPath(), "DorlaRix-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(folder, "prj"));
+            try
+            {
+                foreach (var name in new[] { "Hpv.dwg", "Mce.dwg" })
+                    File.Copy(Path.Combine(bin, "Drawings", name), Path.Combine(folder, name));
+                File.WriteAllText(Path.Combine(folder, "prj", "Alpha.epj"), "");
+
+                var start = new ProcessStartInfo("mono", "\"" + Path.Combine(bin, "AcadHost.exe") + "\" \"" + Path.Combine(bin, "DorlaRix.dll") + "\"")
+                { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true };
+                string output;
+                using (var host = Process.Start(start))
+                {
+                    host.StandardInput.WriteLine("-MAGIDWGPRJCHECK");
+                    host.StandardInput.WriteLine(folder);
+                    host.StandardInput.Close();
+                    var read = host.StandardOutput.ReadToEndAsync();
+                    if (!read.Wait(60000)) host.Kill();
+                    output = read.Result;
+                }
+
+                var hpv = Path.Combine(folder, "Hpv.dwg") + "," + Path.Combine(folder, "prj", "Alpha.epj") + ",Ok";
+                var mce = Path.Combine(folder, "Mce.dwg") + ",Beta.mep,File not found";
+                var lines = File.ReadAllLines(Path.Combine(folder, "MagiDwgPrjCheck.csv"));
+                Assert.Equal("Drawing file path name,Project file path name,Status", lines[0]);
+                Assert.Equal(new[] { hpv, mce }, lines.Skip(1).OrderBy(l => l).ToArray());
+                Assert.Contains(Path.Combine(folder, "Mce.dwg") + " => Beta.mep", output);
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+        }
+    }
+}
