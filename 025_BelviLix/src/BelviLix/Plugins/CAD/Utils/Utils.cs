@@ -21,9 +21,9 @@ namespace BelviLix.Plugins.CAD.Utils
 		/// Init (-1) marks a result that has not been set yet, kept apart from OK (0).
 		/// </summary>
 		Init = -1, OK = 0, Cancelled = 1, Error = 2,
-		// The same outcomes under the names the plug-ins test them by (AutoCAD's RTNORM/RTCAN, the
-		// selection dialogs' IF_SELECTION_*); CHANGE asks for a new selection.
+		// The same outcomes under the names the plug-ins test them by (AutoCAD's RTNORM/RTCAN); the
+		// selection loops of 031 read objects selected as a selection change, nothing selected as accept.
 		None = Init, eOk = OK, RTNORM = OK, success = OK, RTCAN = Cancelled, cancel = Cancelled, nothingSelected = Error,
-		IF_SELECTION_ACCEPT = OK, IF_SELECTION_CANCEL = Cancelled, IF_SELECTION_CHANGE = 3
+		IF_SELECTION_CHANGE = OK, IF_SELECTION_CANCEL = Cancelled, IF_SELECTION_ACCEPT = Error
 	}
 }
