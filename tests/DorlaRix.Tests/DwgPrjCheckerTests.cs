@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace DorlaRix.Tests
@@ -9,7 +10,7 @@ namespace DorlaRix.Tests
     public class DwgPrjCheckerTests
     {
         [Fact]
-        public void CommandLineCheckWritesTheCsvForAFolderOfTwoDrawings()
+        public async Task CommandLineCheckWritesTheCsvForAFolderOfDrawings()
         {
             var bin = AppDomain.CurrentDomain.BaseDirectory;
             var folder = Path.Combine(Path.GetTempPath(), "DorlaRix-" + Guid.NewGuid().ToString("N"));
@@ -19,6 +20,8 @@ namespace DorlaRix.Tests
                 foreach (var name in new[] { "Hpv.dwg", "Mce.dwg" })
                     File.Copy(Path.Combine(bin, "Drawings", name), Path.Combine(folder, name));
                 File.WriteAllText(Path.Combine(folder, "prj", "Alpha.epj"), "");
+                // A file the stand-in cannot read still gets its line.
+                File.WriteAllText(Path.Combine(folder, "Plain.dwg"), "not a drawing");
 
                 var start = new ProcessStartInfo("mono", "\"" + Path.Combine(bin, "AcadHost.exe") + "\" \"" + Path.Combine(bin, "DorlaRix.dll") + "\"")
                 { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true };
@@ -29,15 +32,16 @@ namespace DorlaRix.Tests
                     host.StandardInput.WriteLine(folder);
                     host.StandardInput.Close();
                     var read = host.StandardOutput.ReadToEndAsync();
-                    if (!read.Wait(60000)) host.Kill();
-                    output = read.Result;
+                    if (await Task.WhenAny(read, Task.Delay(60000)) != read) host.Kill();
+                    output = await read;
                 }
 
                 var hpv = Path.Combine(folder, "Hpv.dwg") + "," + Path.Combine(folder, "prj", "Alpha.epj") + ",Ok";
                 var mce = Path.Combine(folder, "Mce.dwg") + ",Beta.mep,File not found";
+                var plain = Path.Combine(folder, "Plain.dwg") + ",,Data not found";
                 var lines = File.ReadAllLines(Path.Combine(folder, "MagiDwgPrjCheck.csv"));
                 Assert.Equal("Drawing file path name,Project file path name,Status", lines[0]);
-                Assert.Equal(new[] { hpv, mce }, lines.Skip(1).OrderBy(l => l).ToArray());
+                Assert.Equal(new[] { hpv, mce, plain }, lines.Skip(1).OrderBy(l => l).ToArray());
                 Assert.Contains(Path.Combine(folder, "Mce.dwg") + " => Beta.mep", output);
             }
             finally
