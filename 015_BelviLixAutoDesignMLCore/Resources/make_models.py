@@ -32,17 +32,17 @@ def gather(x, idx, out="sel"):
     return helper.make_node("Gather", [x, "idx"], [out], axis=1), const("idx", idx, np.int64)
 
 
-# rc_fe_model: 224x224 RGB floor plan (HWC floats) -> 64x64 grid of mean intensities (4096).
+# rc_fe_model: 224x224 RGB floor plan (HWC floats) -> the three colour channels and their mean,
+# each averaged over 7x7 pixel cells: 4 x 32 x 32 = 4096 features.
 nodes = [helper.make_node("Reshape", ["data", "hwc"], ["img"]),
          helper.make_node("Transpose", ["img"], ["chw"], perm=[0, 3, 1, 2]),
          helper.make_node("ReduceMean", ["chw"], ["gray"], axes=[1], keepdims=1),
-         helper.make_node("Pad", ["gray", "pads"], ["padded"]),
-         helper.make_node("AveragePool", ["padded"], ["pooled"], kernel_shape=[4, 4], strides=[4, 4]),
+         helper.make_node("Concat", ["chw", "gray"], ["channels"], axis=1),
+         helper.make_node("AveragePool", ["channels"], ["pooled"], kernel_shape=[7, 7], strides=[7, 7]),
          helper.make_node("Reshape", ["pooled", "flat"], ["flatten_70"])]
 save_model("rc_fe_model.onnx", nodes, [helper.make_tensor_value_info("data", F, [1, 150528])],
            [helper.make_tensor_value_info("flatten_70", F, [1, 4096])],
-           [const("hwc", [1, 224, 224, 3], np.int64), const("pads", [0, 0, 16, 16, 0, 0, 16, 16], np.int64),
-            const("flat", [1, 4096], np.int64)])
+           [const("hwc", [1, 224, 224, 3], np.int64), const("flat", [1, 4096], np.int64)])
 
 # rc_class_model: 4099 features [short route, prefer far from wall, spacing, image...] -> 2 data categories.
 # The category is the far-from-wall preference (feature 1).
@@ -76,6 +76,7 @@ w, b = np.zeros((4, sum(sizes)), np.float32), np.zeros(sum(sizes), np.float32)
 off = np.cumsum([0] + sizes)
 for h in range(12):
     b[off[h] + 2] = 4  # cost 1.0
+b[off[0] + 2], b[off[0] + 3] = 0, 4  # kitchen cost 1.5
 b[off[10] + 2] = 0
 b[off[10] + 4] = 4  # bend cost 2.0
 w[1, off[10] + 1] = 8  # shortest route: bend cost 0.5
@@ -103,14 +104,17 @@ save_model("ufh_class_model.onnx", nodes, [helper.make_tensor_value_info("input"
            [helper.make_tensor_value_info("probabilities", F, [1, 8])], [gi, const("W", w), const("B", b)])
 
 # ufh_pp_model: 156 features -> 11 heads, from the category (0), the external-wall share (137),
-# the entry point (139, 140) and the thicker-piping flag (149). The start point is the corner or
-# edge middle nearest the entry point; the external-wall cell value rises with external walls.
+# the entry point (139, 140) and the thicker-piping flag (149). The path-follow preference is 0 for
+# an unclassified room (-1), 1 for categories 0-3 and 2 for 4-7 (thicker piping); the start point
+# is the corner or edge middle nearest the entry point; the external-wall cell value rises with
+# external walls.
 sizes = [3, 4, 4, 4, 4, 4, 5, 5, 5, 2, 8]
 defaults = [1, 2, 1, 2, 1, 1, 2, 2, 4, 1]
 w, b = np.zeros((5, sum(sizes)), np.float32), np.zeros(sum(sizes), np.float32)
 off = np.cumsum([0] + sizes)
 for h, d in enumerate(defaults):
     b[off[h] + d] = 4
+w[0, off[0]:off[0] + 3], b[off[0]:off[0] + 3] = [-8, 0, 1], [-4, 2, -1]
 w[1, off[4] + 3] = 16
 points = [(0, 0), (0, .5), (0, 1), (.5, 1), (1, 1), (1, .5), (1, 0), (.5, 0)]
 for j, (px, py) in enumerate(points):

@@ -16,6 +16,7 @@ using OpenCvSharp;
 
 using System.Globalization;
 using System.Linq;
+using static MoreLinq.Extensions.TakeLastExtension;
 
 using MathNet.Numerics.Distributions;
 using Microsoft.ML.Data;
@@ -187,7 +188,7 @@ namespace BelviLix.AutoDesign.ML.Core.Services
             var (vertices, _) = GetRadiatorsFromParam(radiatorConnectionParameters);
             roomsList[TerminalType.Radiator.ToString()] = vertices;
 
-            var inputImageArray = DrawingService.DrawFloorPlanImage(roomsList, DebugMode: false);
+            var inputImageArray = DrawingService.DrawFloorPlanImage(roomsList, debug: false);
             return inputImageArray;
         }
 

@@ -1,7 +1,7 @@
-using BelviLix.AutoDesign.ML.Common.Extensions;
 using BelviLix.AutoDesign.ML.Core.Enums;
 using BelviLix.AutoDesign.ML.Core.Utils;
 using MathNet.Spatial.Euclidean;
+using Line2D = MathNet.Spatial.Euclidean.Line2D;
 using MathNet.Spatial.Units;
 using Newtonsoft.Json;
 using OpenCvSharp;
@@ -16,7 +16,6 @@ using SyveRia.Models.Geometry;
 using static OpenCvSharp.LineIterator;
 using NumSharp;
 using BelviLix.AutoDesign.ML.Core.Models;
-using SyveRia.Models.Common;
 using Newtonsoft.Json.Linq;
 using BelviLix.AutoDesign.Models;
 

@@ -7,6 +7,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using static MoreLinq.Extensions.TakeLastExtension;
 
 namespace BelviLix.AutoDesign.ML.Core.Services;
 
