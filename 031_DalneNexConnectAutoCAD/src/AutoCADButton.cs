@@ -8,11 +8,10 @@ using DalneNex.Connect.Common.Views;
 using RenriRix.Data;
 using RenriRix.Enums;
 using RenriRix.Data.Common;
-using RenriRix.Data.Metric;
 using Autodesk.AutoCAD.EditorInput;
 using System.Windows.Media.Media3D;
-using BelviLix.Plugins.CAD.Ventilation;
 
+using BelviLix.Plugins.CAD.Ventilation;
 namespace DalneNex.Connect.AutoCAD
 {
     /// <summary>
