@@ -356,11 +356,11 @@ namespace SyveRia.Services
 
             var currentCoveredArea = this._coveredAreaCalculatorService.CalculatePathCoveredArea(path, this._data);
             var subMinCoveredArea = DoubleExtensions.MeaningfullyGreaterThanOrEqual(currentCoveredArea, this._data.MinCoveredAreaM2, 1);
-            // Once the minimum covered area is reached within a tolerance, the path is returned as
-            // a leaf and is not extended further.
+            // Once the minimum covered area is reached within a tolerance, a copy of the path is
+            // returned as a leaf and is not extended further.
             if (subMinCoveredArea)
             {
-                return (path, currentCost);
+                return (path.ToList(), currentCost);
             }
 
             (List<Int2> grid, double? cost) returnCombination = (null, null);
@@ -386,8 +386,7 @@ namespace SyveRia.Services
                     if (this._bestCost == null || returnCombination.cost <= this._bestCost)
                     {
                         this._bestCost = returnCombination.cost;
-                        // The stored grid refers to the shared path list, which later backtracking
-                        // changes in place. This happens unless the service returned a copy.
+                        // The stored grid is the leaf's own copy, which later backtracking leaves as it is.
                         this._bestResults.Add((this._bestCost.Value, returnCombination.grid));
 
                         if (this._data.StopOnFirstResult && greaterThanMinCoveredArea)
