@@ -28,7 +28,20 @@ namespace DalneNex.Connect.Common
         protected void InitializeFeatureListForModule<T>(Assembly assembly)
         {
             Features.Clear();
-            Features.AddRange(GetLoadableTypes(assembly).Where(t => typeof(T).IsAssignableFrom(t) && !t.IsAbstract && t.IsClass));
+            Features.AddRange(GetLoadableTypes(assembly).Where(t => IsFeatureClass(t, typeof(T))));
+        }
+
+        /// <summary>A concrete class of the feature type; a class whose members cannot be loaded here is none.</summary>
+        internal static bool IsFeatureClass(Type type, Type featureType)
+        {
+            try
+            {
+                return type.IsClass && !type.IsAbstract && featureType.IsAssignableFrom(type);
+            }
+            catch (Exception e) when (e is TypeLoadException || e is System.IO.FileNotFoundException)
+            {
+                return false;
+            }
         }
 
         internal static IEnumerable<Type> GetLoadableTypes(Assembly assembly)

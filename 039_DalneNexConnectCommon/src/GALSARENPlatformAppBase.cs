@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using DalneNex.Connect.Common.Commands;
 using DalneNex.Connect.Common.Enums;
 using DalneNex.Connect.Common.FeatureHub;
-using DalneNex.Connect.Common.Utils;
 using RenriRix;
 using RenriRix.Data.Config;
 
@@ -103,9 +102,11 @@ namespace DalneNex.Connect.Common
         /// <summary>Registers the features of every loaded assembly (classes of featureType with a static featureInfoPropertyName).</summary>
         protected void InitializeFeatureHub(string featureInfoPropertyName, Type featureType)
         {
-            var types = AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic)
+            var featureAssembly = featureType.Assembly.GetName().Name;
+            var types = AppDomain.CurrentDomain.GetAssemblies()
+                .Where(a => !a.IsDynamic && a.GetReferencedAssemblies().Any(r => r.Name == featureAssembly))
                 .SelectMany(ConnectModuleBase.GetLoadableTypes)
-                .Where(t => featureType.IsAssignableFrom(t) && t.IsClass && !t.IsAbstract);
+                .Where(t => ConnectModuleBase.IsFeatureClass(t, featureType));
             ConnectFeatureHub.Initialize(types, featureInfoPropertyName);
         }
     }

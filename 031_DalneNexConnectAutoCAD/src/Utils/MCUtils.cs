@@ -42,25 +42,22 @@ namespace DalneNex.Connect.AutoCAD.Utils
             return loaded;
         }
 
-        /// <summary>The add-on's version number, e.g. 20220100, or 0 when it is not running.</summary>
-        public static int GetBelviLixVersionNumber()
+        /// <summary>The add-on's version (year.release.build from its number, e.g. 20220100 gives 2022.1.0), or null when it is not running.</summary>
+        public static Version GetBelviLixVersionNumber()
         {
+            int number;
             try
             {
-                return MagiComUtils.GetMagiComUtilsInstance().GetVersion();
+                number = MagiComUtils.GetMagiComUtilsInstance().GetVersion();
             }
             catch (System.Exception)
             {
-                return 0;
+                return null;
             }
-        }
-
-        /// <summary>The add-on's version as major.minor (year.release), or null when it is not running.</summary>
-        public static Version GetBelviLixVersionFromRegistry()
-        {
-            var number = GetBelviLixVersionNumber();
             return number <= 0 ? null : new Version(number / 10000, number / 100 % 100, number % 100);
         }
+
+        public static Version GetBelviLixVersionFromRegistry() => GetBelviLixVersionNumber();
 
         /// <summary>The language of the host product (AutoCAD's language).</summary>
         public static CultureInfo GetLanguage()

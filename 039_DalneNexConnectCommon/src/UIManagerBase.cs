@@ -6,7 +6,7 @@ using RenriRix;
 using RenriRix.Data.Config;
 using RenriRix.Enums;
 
-namespace DalneNex.Connect.Common.Utils
+namespace DalneNex.Connect.Common
 {
     /// <summary>Builds and updates the platform UI of the loaded modules from the feature infos.</summary>
     public abstract class UIManagerBase

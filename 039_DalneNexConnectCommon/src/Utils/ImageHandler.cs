@@ -5,7 +5,7 @@ using System.IO;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 
-namespace DalneNex.Connect.Common
+namespace DalneNex.Connect.Common.Utils
 {
     /// <summary>Turns bitmaps into the WPF images the ribbon shows.</summary>
     public static class ImageHandler
