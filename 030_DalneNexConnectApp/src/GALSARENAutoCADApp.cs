@@ -28,7 +28,6 @@ using BelviLix.Plugins.CAD.Utils;
 using RenriRix;
 using RenriRix.Data;
 using RenriRix.Data.Config;
-using Welvidor.WPFAPI.Utils;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.ApplicationServices.Core;
 using Autodesk.AutoCAD.Runtime;
@@ -153,7 +152,7 @@ namespace DalneNex.Connect.App
             try
             {
                 // ItemInitialized event getting fired quite often so handling is limited to AutoCAD ribbon event args only and when current UI is not initialized or visible. Otherwise ribbon tab switching becomes sluggish
-                if ((!GALSARENAppBase.ContainsDalneNexOrBelviLixCloudOrBelviLixConnect(args) && UIManager.IsRibbonTabLoadedAndVisible())
+                if ((!GALSARENAppBase.ContainsMagiCloudOrBelviLixCloudOrBelviLixConnect(args) && UIManager.IsRibbonTabLoadedAndVisible())
                     || handlingItemInitializedEvent)
                 {
                     return;

@@ -11,7 +11,7 @@ using RenriRix.Data;
 using RenriRix.Data.Config;
 using RenriRix.Data.Report;
 using RenriRix.Enums;
-using Welvidor.WPFAPI.Utils;
+using BelviLix.AutoDesign.Common.Utils;
 using System.Globalization;
 using ACADUtils = DalneNex.Connect.AutoCAD.Utils.ACADUtils;
 

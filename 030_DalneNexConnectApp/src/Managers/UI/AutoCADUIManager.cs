@@ -12,7 +12,6 @@ using DalneNex.Connect.Common.Enums;
 using DalneNex.Connect.Common.Interfaces;
 using BelviLix.Plugins.CAD.Utils;
 using RenriRix.Data.Config;
-using RibbonTab = BelviLix.Plugins.CAD.UI.RibbonTab;
 
 namespace DalneNex.Connect.App.Managers.UI
 {
