@@ -99,6 +99,25 @@ namespace DalneNex.Connect.AutoCAD.Utils
             return MagiComUtils.GetMagiComUtilsInstance().GetSystems(MagiComUtils.SystemTypeName.ductwork);
         }
 
+        /// <summary>Which of the two the drawing runs in: true for plain AutoCAD, false for AutoCAD with the BelviLix add-on.</summary>
+        public static bool IsPlainAutoCADOrBelviLix()
+        {
+            return !IsBelviLixLoaded(false);
+        }
+
+        /// <summary>Writes each user variable (e.g. UserVar1) of the part with its value.</summary>
+        public static void SetUserVariables(string handle, Dictionary<string, string> userVariables)
+        {
+            var magiCom = MagiComUtils.GetMagiComUtilsInstance();
+            foreach (var variable in userVariables)
+                magiCom.SetPartAttribute(handle, "/Part/" + variable.Key, variable.Value);
+        }
+
+        public static List<MagiProjPipeSerie> GetProjectPipeSeries()
+        {
+            return MagiComUtils.GetMagiComUtilsInstance().GetPipeSeries();
+        }
+
         public static List<BelviLixProjectSystem> GetPipingHeatingAndCoolingSystems()
         {
             return MagiComUtils.GetMagiComUtilsInstance().GetSystems(MagiComUtils.SystemTypeName.heating);
