@@ -13,13 +13,13 @@ namespace DalneNex.Connect.AutoCAD.Product
     {
         /// <summary>
         /// Inserts the hood as a package: one part for each of its devices (extract devices in the
-        /// extract system, supply devices in the supply system), with the hood text. A new hood
-        /// (neither imported nor replacing one) is placed at a picked point. Each part keeps the
+        /// extract system, supply devices in the supply system), with the hood text. A hood that
+        /// replaces none stands at the UCS origin at its top level. Each part keeps the
         /// manufacturer and the hood JSON in its Xrecords.
         /// </summary>
         public void InsertHood(ApplicationSettings settings, ref KitchenHood hood, bool isImport, bool isReplace)
         {
-            if (!isImport && !isReplace)
+            if (!isReplace)
             {
                 hood.Position = ACADUtils.TransformByUCSNoInverse(new Point3D(0, 0, hood.TopLevelOfTheHood));
                 hood.Direction = ACADUtils.TransformByUCS(new Vector3D(1, 0, 0));

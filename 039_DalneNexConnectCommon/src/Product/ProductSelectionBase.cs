@@ -159,6 +159,46 @@ namespace DalneNex.Connect.Common.Product
             return result;
         }
 
+        /// <summary>Inserts the hood the selection tool chose (its JSON in the custom data) in the project's first extract and supply systems.</summary>
+        public bool InsertHoodProduct(List<BelviLix.Plugins.BelviLixProjectSystem> systems)
+        {
+            if (ProductDataSet == null || !ProductDataSet.HasProductDatas() || !(CustomData is string json))
+                return false;
+            InsertHood(WithSystems(JsonConvert.DeserializeObject<KitchenHood>(json), systems));
+            return true;
+        }
+
+        /// <summary>Inserts a hood exported to a file earlier; nothing when no file is chosen.</summary>
+        public void ImportHood(List<BelviLix.Plugins.BelviLixProjectSystem> systems)
+        {
+            using (var dialog = new System.Windows.Forms.OpenFileDialog { Filter = "Hood (*.mchood)|*.mchood" })
+            {
+                if (dialog.ShowDialog() != System.Windows.Forms.DialogResult.OK)
+                    return;
+                InsertHood(WithSystems(JsonConvert.DeserializeObject<KitchenHood>(File.ReadAllText(dialog.FileName)), systems), true);
+            }
+        }
+
+        /// <summary>Writes the selected product's data (JSON) to a file with the extension given.</summary>
+        public void ExportProduct<T>(string prompt, string extension) where T : SelectionToolProduct
+        {
+            var product = GetSelectedProductsData<T>(prompt, true)?.FirstOrDefault();
+            if (product == null)
+                return;
+            using (var dialog = new System.Windows.Forms.SaveFileDialog { Filter = $"{extension} (*.{extension})|*.{extension}", DefaultExt = extension })
+            {
+                if (dialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                    File.WriteAllText(dialog.FileName, JsonConvert.SerializeObject(product));
+            }
+        }
+
+        private static KitchenHood WithSystems(KitchenHood hood, List<BelviLix.Plugins.BelviLixProjectSystem> systems)
+        {
+            hood.SelectedExtractSystem = hood.SelectedExtractSystem ?? systems?.FirstOrDefault(s => s.SystemType == BelviLix.Plugins.MagiDefines.EWA_SystemType.EWA_SUBSYSTEMTYPE_EXTRACT);
+            hood.SelectedSupplySystem = hood.SelectedSupplySystem ?? systems?.FirstOrDefault(s => s.SystemType == BelviLix.Plugins.MagiDefines.EWA_SystemType.EWA_SUBSYSTEMTYPE_SUPPLY);
+            return hood;
+        }
+
         /// <summary>Reads the dataset info from BelviLix when it is valid; false when there is none.</summary>
         protected bool GetAndSetDatasetInfoToConnectionInfoIfValid(ZenbeRixionInfo info)
         {
