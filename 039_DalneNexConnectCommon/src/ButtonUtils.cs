@@ -23,7 +23,7 @@ namespace DalneNex.Connect.Common
             return featureKey == null ? null : "BelviLixConnect_" + featureKey;
         }
 
-        public static void ApplyOnlyDataChanges<T>(this List<T> buttons, List<ConnectFeatureInfo> infos) where T : Button
+        public static void ApplyOnlyDataChanges<T>(List<T> buttons, List<ConnectFeatureInfo> infos) where T : Button
         {
             ApplyChanges(buttons, infos, out _);
         }

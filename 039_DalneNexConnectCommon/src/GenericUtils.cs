@@ -8,7 +8,7 @@ namespace DalneNex.Connect.Common
     public static class GenericUtils
     {
         /// <summary>The assembly's version as major.minor.build.</summary>
-        public static string GetVersionNumber(this Assembly assembly)
+        public static string GetVersionNumber(Assembly assembly)
         {
             return assembly.GetName().Version.ToString(3);
         }
