@@ -42,6 +42,7 @@ namespace Common.Tests
             Container = new WindsorContainer();
             Container.Install(new BelviLix.AutoDesign.Common.Module.Installer());
             Container.Install(new BelviLix.AutoDesign.Common.Forms.Module.Installer());
+            Container.Install(new BelviLix.AutoDesign.Feedback.Module.Installer());
         }
 
         public IWindsorContainer Container { get; }

@@ -16,7 +16,6 @@ using System.IO;
 using System.Threading.Tasks;
 using BelviLix.AutoDesign.Common.Interfaces.Services.Configuration;
 using BelviLix.AutoDesign.Common.Interfaces.Services.Cryptography;
-using BelviLix.AutoDesign.Common.Validation.Internal;
 using BelviLix.AutoDesign.Common.Utils;
 
 namespace BelviLix.AutoDesign.Feedback.Services
@@ -36,6 +35,22 @@ namespace BelviLix.AutoDesign.Feedback.Services
         private IFeedbackClient _BearerClient;
         private readonly object _HMACClientLock;
         private IFeedbackClient _HMACClient;
+
+        public FeedbackService(
+            IAppServices services,
+            IFeedbackContentCryptographyService crypter,
+            IHashCalculationService hashing,
+            ITransmissionMonitorService transmissions,
+            IFeedbackClientFactory clientFactory)
+        {
+            Services = services;
+            Crypter = crypter;
+            Hashing = hashing;
+            Transmissions = transmissions;
+            ClientFactory = clientFactory;
+            _BearerClientLock = new object();
+            _HMACClientLock = new object();
+        }
 
         private IAppServices Services { get; }
 
@@ -97,7 +112,7 @@ namespace BelviLix.AutoDesign.Feedback.Services
             }
             catch(Exception err)
             {
-                var error = err as MADException ?? Services.ExceptionFactory.Create(ErrorLevel.ERROR, ErrorCode.FEEDBACK_SEND_FAILED, err);
+                var error = err as MADException ?? Services.ExceptionFactory.Create(ErrorLevel.Error, ErrorCode.FEEDBACK_SEND_FAILED, err);
                 Services.ErrorHandler.HandleException(error);
                 return false;
             }
@@ -180,7 +195,7 @@ namespace BelviLix.AutoDesign.Feedback.Services
                 }
                 else
                 {
-                    throw Services.ExceptionFactory.Create(ErrorLevel.ERROR, ErrorCode.FEEDBACK_SEND_FAILED);
+                    throw Services.ExceptionFactory.Create(ErrorLevel.Error, ErrorCode.FEEDBACK_SEND_FAILED);
                 }
             }
             catch(MADException)
@@ -189,7 +204,7 @@ namespace BelviLix.AutoDesign.Feedback.Services
             }
             catch(Exception err)
             {
-                throw err as MADException ?? Services.ExceptionFactory.Create(ErrorLevel.ERROR, ErrorCode.FEEDBACK_SEND_FAILED, err);
+                throw err as MADException ?? Services.ExceptionFactory.Create(ErrorLevel.Error, ErrorCode.FEEDBACK_SEND_FAILED, err);
             }
             finally
             {
@@ -210,7 +225,7 @@ namespace BelviLix.AutoDesign.Feedback.Services
             }
             catch(Exception err)
             {
-                throw err as MADException ?? Services.ExceptionFactory.Create(ErrorLevel.ERROR, ErrorCode.UNSPECIFIED_ERROR, err);
+                throw err as MADException ?? Services.ExceptionFactory.Create(ErrorLevel.Error, ErrorCode.UNSPECIFIED_ERROR, err);
             }
         }
 
@@ -285,7 +300,7 @@ namespace BelviLix.AutoDesign.Feedback.Services
             }
             catch (Exception err)
             {
-                MADException error = err as MADException ?? Services.ExceptionFactory.Create(ErrorLevel.ERROR, ErrorCode.FEEDBACK_SEND_FAILED, err);
+                MADException error = err as MADException ?? Services.ExceptionFactory.Create(ErrorLevel.Error, ErrorCode.FEEDBACK_SEND_FAILED, err);
                 // A failed attempt is logged quietly, neither shown nor reported, since the other
                 // scheme may still succeed.
                 error.ShouldShowException = false;
@@ -303,7 +318,7 @@ namespace BelviLix.AutoDesign.Feedback.Services
             // handling path in the caller.
             if (!response.IsSuccess)
             {
-                MADException error = Services.ExceptionFactory.Create(ErrorLevel.ERROR, ErrorCode.FEEDBACK_SEND_FAILED, response.ErrorException);
+                MADException error = Services.ExceptionFactory.Create(ErrorLevel.Error, ErrorCode.FEEDBACK_SEND_FAILED, response.ErrorException);
                 error.ShouldShowException = false;
                 error.ShouldReportException = false;
                 throw error;

@@ -15,7 +15,7 @@ namespace BelviLix.AutoDesign.Feedback.Extensions.Internal
         /// </summary>
         internal static ErrorCode GetDefaultErrorCode(this ErrorLevel level) => level switch
         {
-            ErrorLevel.FatalError => ErrorCode.UNSPECIFIED_FATAL_ERROR,
+            ErrorLevel.Fatal => ErrorCode.UNSPECIFIED_FATAL_ERROR,
             ErrorLevel.Error => ErrorCode.UNSPECIFIED_ERROR,
             ErrorLevel.Warning => ErrorCode.UNSPECIFIED_WARNING,
             ErrorLevel.Info => ErrorCode.GENERIC_INFO,

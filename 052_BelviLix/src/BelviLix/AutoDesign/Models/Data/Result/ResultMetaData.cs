@@ -24,5 +24,15 @@ namespace BelviLix.AutoDesign.Models.Data.Result
         public CoordinateSystem2D UsedCoordinateSystem2D { get; set; }
         [IgnoreDataMember]
         ICoordinateSystem2D IResultMetaData.UsedCoordinateSystem2D => this.UsedCoordinateSystem2D;
+
+        // Read by the feedback metadata (011 FeedbackFactory).
+        [DataMember(EmitDefaultValue = false, IsRequired = false, Name = "StartTime")]
+        public System.DateTime? StartTime { get; set; }
+        [DataMember(EmitDefaultValue = false, IsRequired = false, Name = "EndTime")]
+        public System.DateTime? EndTime { get; set; }
+        [IgnoreDataMember]
+        public System.TimeSpan Duration => StartTime.HasValue && EndTime.HasValue ? EndTime.Value - StartTime.Value : System.TimeSpan.Zero;
+        [DataMember(EmitDefaultValue = false, IsRequired = false, Name = "CountryCode")]
+        public string CountryCode { get; set; }
     }
 }

@@ -7,5 +7,9 @@ namespace BelviLix.AutoDesign.Models.Interfaces.Data.Result
     {
         DesignDomain DesignDomain { get; }
         ICoordinateSystem2D UsedCoordinateSystem2D { get; }
+        System.DateTime? StartTime { get; }
+        System.DateTime? EndTime { get; }
+        System.TimeSpan Duration { get; }
+        string CountryCode { get; }
     }
 }
