@@ -7,6 +7,7 @@ using BelviLix.AutoDesign.Engine.Adapter.Services;
 using BelviLix.AutoDesign.Engine.Interfaces.Services;
 using BelviLix.AutoDesign.Models.Interfaces;
 using System;
+using IAutoDesignService = BelviLix.AutoDesign.Engine.Adapter.Interfaces.Services.IAutoDesignService;
 using System.Collections.Generic;
 using Castle.MicroKernel.SubSystems.Configuration;
 using System.Reflection;

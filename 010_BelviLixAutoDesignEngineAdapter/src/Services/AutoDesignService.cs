@@ -2,6 +2,7 @@ using BelviLix.AutoDesign.Engine.Adapter.Interfaces.Services;
 using BelviLix.AutoDesign.Engine.Interfaces.Services;
 using BelviLix.AutoDesign.Models.Interfaces;
 using System;
+using IAutoDesignService = BelviLix.AutoDesign.Engine.Adapter.Interfaces.Services.IAutoDesignService;
 
 namespace BelviLix.AutoDesign.Engine.Adapter.Services
 {
