@@ -6,7 +6,7 @@ using System.Windows.Media.Media3D;
 using DalneNex.Connect.Common;
 using DalneNex.Connect.Common.Enums;
 using DalneNex.Connect.Common.Models;
-using DalneNex.Connect.Common.Resources;
+using static DalneNex.Connect.Common.Resources;
 
 using RenriRix.Data;
 using RenriRix.Data.Cloud;
@@ -23,6 +23,8 @@ using DalneNex.Connect.Common.ViewModels;
 using DalneNex.Connect.Common.Views;
 using BelviLix.Plugins.Services;
 using RenriRix.Handlers;
+using ACADUtils = DalneNex.Connect.AutoCAD.Utils.ACADUtils;
+using BelviLix.AutoDesign.Common.Utils;
 
 namespace DalneNex.Connect.AutoCAD
 {
@@ -408,7 +410,7 @@ namespace DalneNex.Connect.AutoCAD
                         {
                             if (string.Equals(attr.Name.ToLower(), "qmodelparams"))
                             {
-                                magiCOM.SetPartAttribute<string>(distBoxHandle, @"/Part/Geometry/Source[0]/QModel/Params", attr.Value);
+                                magiCOM.SetPartAttribute<string>(distBoxHandle, @"/Part/Geometry/Source[0]/QModel/Params", Convert.ToString(attr.Value));
                             }
 
                         }
@@ -428,7 +430,7 @@ namespace DalneNex.Connect.AutoCAD
                         // positions where the user placed the box.
                         JigglerUtils.Jigg(handleList, new Point3D(0, 0, 0));
 
-                        CreateDuctStubs(magiCOM, connHandle, distBox.BelviLixSystem.ID, (int)distBox.BelviLixSystem.SystemTypeID, settings.DuctSettings.DuctSizeList, 20);
+                        CreateDuctStubs(magiCOM, connHandle, distBox.BelviLixSystem.ID, (int)distBox.BelviLixSystem.SystemType, settings.DuctSettings.DuctSizeList, 20);
 
                         GenericUtils.DeleteTempFile(qmodelFile);
                         GenericUtils.DeleteTempFile(qpdFile);

@@ -1,11 +1,10 @@
-// Stand-in for the generation-2 routing engine (BelviLix.AutoDesign.Engine, not in the repo): only the routing service contract its adapter (010) implements.
+// Stand-in for the generation-2 routing engine's service contract (BelviLix.AutoDesign.Engine); the engine itself is not in the repo.
 namespace BelviLix.AutoDesign.Engine.Interfaces.Services
 {
     /// <summary>
-    /// Routes a design parameter to a design result.
+    /// Marks a routing engine's entry for a parameter and result type; the adapter registers its service under it.
     /// </summary>
     public interface IRoutingService<TParameter, TResult>
     {
-        TResult Solve(TParameter parameter);
     }
 }

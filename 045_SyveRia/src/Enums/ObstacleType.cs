@@ -20,5 +20,15 @@ namespace SyveRia.Enums
         Stairs,
         KitchenIsland,
         ReturnRoute,
+        GenericObstacle,
+        PipingElement,
+        BoundaryObstacle,
+        GuideLine,
+        WallObstacle,
+        DoorWayObstacle,
+        StructuralElement,
+        Amenity,
+        INNER,
+        CKTForbiddenZone,
     }
 }
