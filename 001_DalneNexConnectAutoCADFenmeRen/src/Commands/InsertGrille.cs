@@ -100,7 +100,7 @@ namespace DalneNex.Connect.AutoCAD.FenmeRen.Commands
                         System.Collections.Generic.List<string> mainPartHandles = BelviLix.Plugins.MagiCOM.MagiComUtils.GetMagiComUtilsInstance().FindMainParts(CollectedHandles, true);
                         foreach (string handle in mainPartHandles)
                         {
-                            BelviLix.Plugins.CAD.Utils.XDataUtils.SetXrecord(handle, AppName, GALSARENApp.AllSettings.XRecordKeyManufacturerName, GALSARENApp.AllSettings.ManufacturerName);
+                            XDataUtils.SetXrecord(handle, AppName, GALSARENApp.AllSettings.XRecordKeyManufacturerName, GALSARENApp.AllSettings.ManufacturerName);
                             if (customDataDeserialized != null && customDataDeserialized.Accessories != null && customDataDeserialized.Accessories.Count > 0)
                             {
                                 // ToDictionary throws on a duplicate or null Variable. The catch

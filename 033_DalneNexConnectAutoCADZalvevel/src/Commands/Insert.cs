@@ -8,6 +8,9 @@ using System.Linq;
 
 namespace DalneNex.Connect.AutoCAD.Zalvevel.Commands
 {
+   // The one XDataUtils of the Connect code (031).
+   using XDataUtils = DalneNex.Connect.AutoCAD.Utils.XDataUtils;
+
    public sealed class Insert : InsertCommandBase
    {
       public Insert()

@@ -156,5 +156,64 @@ namespace DalneNex.Connect.AutoCAD.Brinebex.Properties {
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
+            internal static string InsertUnit {
+            get {
+                return ResourceManager.GetString("InsertUnit", resourceCulture);
+            }
+        }
+
+        internal static string InsertUnitToolTip {
+            get {
+                return ResourceManager.GetString("InsertUnitToolTip", resourceCulture);
+            }
+        }
+
+        internal static string EditUnit {
+            get {
+                return ResourceManager.GetString("EditUnit", resourceCulture);
+            }
+        }
+
+        internal static string EditUnitToolTip {
+            get {
+                return ResourceManager.GetString("EditUnitToolTip", resourceCulture);
+            }
+        }
+
+        internal static string ViewUnit {
+            get {
+                return ResourceManager.GetString("ViewUnit", resourceCulture);
+            }
+        }
+
+        internal static string ViewUnitToolTip {
+            get {
+                return ResourceManager.GetString("ViewUnitToolTip", resourceCulture);
+            }
+        }
+
+        internal static string AddUnitText {
+            get {
+                return ResourceManager.GetString("AddUnitText", resourceCulture);
+            }
+        }
+
+        internal static string AddUnitTextToolTip {
+            get {
+                return ResourceManager.GetString("AddUnitTextToolTip", resourceCulture);
+            }
+        }
+
+        internal static string BOM {
+            get {
+                return ResourceManager.GetString("BOM", resourceCulture);
+            }
+        }
+
+        internal static string BOMToolTip {
+            get {
+                return ResourceManager.GetString("BOMToolTip", resourceCulture);
+            }
+        }
     }
 }

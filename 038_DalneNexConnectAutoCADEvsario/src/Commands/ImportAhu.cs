@@ -95,7 +95,7 @@ namespace DalneNex.Connect.AutoCAD.Evsario.Commands
 				RestApiClientApp.Connect(RenriRix.ConfigManager.Endpoint.GetUrl("EvsarioMCSTRestApi"), ref sessionId, customData.ProjectId, ductValues, MCUtils.IsPlainAutoCADOrBelviLix());
 
 				// Must follow Connect, which is when AhuUrl is read for the landing page.
-				productSelection.SetCustomLandingPage(RestApiClientApp.AhuUrl);
+				productSelection.SetCustomLandingPage(RestApiClientApp.AhuUrl, false);
 			}
 
 			return isSuccessful;
@@ -136,8 +136,8 @@ namespace DalneNex.Connect.AutoCAD.Evsario.Commands
 					// Each main part gets two records: the manufacturer name under
 					// XRecordKeyManufacturerName (both are "Evsario"), then the raw custom data
 					// JSON under XRecordKey.
-					BelviLix.Plugins.CAD.Utils.XDataUtils.SetXrecord(mainPart, this.AppName, GALSARENApp.AllSettings.XRecordKeyManufacturerName, GALSARENApp.AllSettings.ManufacturerName);
-					BelviLix.Plugins.CAD.Utils.XDataUtils.SetXrecord(mainPart, this.AppName, GALSARENApp.AllSettings.XRecordKey, customDatas);
+					XDataUtils.SetXrecord(mainPart, this.AppName, GALSARENApp.AllSettings.XRecordKeyManufacturerName, GALSARENApp.AllSettings.ManufacturerName);
+					XDataUtils.SetXrecord(mainPart, this.AppName, GALSARENApp.AllSettings.XRecordKey, customDatas);
 				}
 			}
 

@@ -6,7 +6,10 @@ namespace DalneNex.Connect.Common.Views
     /// <summary>A ribbon button of a feature; its enabled and visible state follow the feature info.</summary>
     public class Button
     {
-        public string ButtonName => ButtonUtils.FeatureKeyToButtonName(FeatureKey);
+        private string buttonName;
+
+        /// <summary>The ribbon item name; the feature key's button name unless a module sets it.</summary>
+        public string ButtonName { get => buttonName ?? ButtonUtils.FeatureKeyToButtonName(FeatureKey); set => buttonName = value; }
 
         public string ButtonText { get; set; }
 

@@ -12,6 +12,9 @@ namespace RenriRix.Data
         /// <summary>The product at the index, as the Connect code (031) reads a set.</summary>
         public ProductData this[int index] => ProductDataList[index];
 
+        /// <summary>True when the set holds a product, as the modules ask the set itself.</summary>
+        public bool HasProductDatas() => ProductDataList != null && ProductDataList.Count > 0;
+
         [JsonProperty("PackageInfo", NullValueHandling = NullValueHandling.Ignore)]
         public Common.ProductPackageInfo ProductPackageInfo { get; set; }
     }

@@ -26,6 +26,8 @@ namespace Autodesk.AutoCAD.Colors
             return new Color(colorMethod, colorIndex, (byte)(rgb >> 16), (byte)(rgb >> 8), (byte)rgb);
         }
 
+        public static Color FromRgb(byte red, byte green, byte blue) => new Color(ColorMethod.ByColor, NearestIndex(red, green, blue), red, green, blue);
+
         public static Color FromColor(System.Drawing.Color color) => new Color(ColorMethod.ByColor, NearestIndex(color.R, color.G, color.B), color.R, color.G, color.B);
 
         static int IndexToRgb(int index)

@@ -43,6 +43,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         string layer = "0";
         Color color = Color.FromColorIndex(ColorMethod.ByLayer, 256);
         public int ColorIndex { get => color.ColorIndex; set => color = Color.FromColorIndex(ColorMethod.ByAci, (short)value); }
+        public Color Color { get => color; set => color = value; }
         public bool Visible { get; set; } = true;
 
         /// <summary>Takes the current layer of the working database and colour BYLAYER.</summary>
@@ -164,6 +165,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal override void Describe(List<string> parts) { base.Describe(parts); parts.Add("\"" + TextString + "\" at " + Position); }
     }
 
+    public enum AttachmentPoint { TopLeft = 1, TopCenter = 2, TopRight = 3, MiddleLeft = 4, MiddleCenter = 5, MiddleRight = 6, BottomLeft = 7, BottomCenter = 8, BottomRight = 9 }
+
     public class MText : Entity
     {
         public Point3d Location { get; set; }
@@ -173,6 +176,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Vector3d Direction { get; set; } = Vector3d.XAxis;
         public ObjectId TextStyleId { get; set; }
         public bool ShowBorders { get; set; }
+        public AttachmentPoint Attachment { get; set; } = AttachmentPoint.TopLeft;
 
         /// <summary>The text box: Width (or about 0.8 of the height a character) by 1.666 heights a line.</summary>
         internal override IEnumerable<Point3d> ExtentPoints()

@@ -1,0 +1,124 @@
+using Autodesk.AutoCAD.DatabaseServices;
+using DalneNex.Connect.AutoCAD.Commands;
+using DalneNex.Connect.AutoCAD.Utils;
+using DalneNex.Connect.Common.Conversions;
+using DalneNex.Connect.Common.Product;
+using RenriRix.Data;
+using System;
+using System.Linq;
+
+namespace DalneNex.Connect.AutoCAD.FenmeRen.Commands
+{
+    public sealed class InsertWallCover : InsertCommandBase
+    {
+        public static string CommandName => GetCommandName(typeof(InsertWallCover));
+
+        public override string CommandsName => CommandName;
+
+        public static DalneNex.Connect.Common.Data.ConnectFeatureInfo FeatureInfo { get; set; }
+
+        public override DalneNex.Connect.Common.Data.ConnectFeatureInfo Info { get => FeatureInfo; set => FeatureInfo = value; }
+
+        protected override string AppName => GALSARENApp.AllSettings.AppName;
+
+        /// <summary>
+        /// FeatureInfo is static and assigned in AppSettings.InitializeAppSettings. If the command
+        /// is created before that, Info is null and the line that sets CollectObjectHandles throws.
+        /// </summary>
+        public InsertWallCover()
+        {
+            productSelection = new ProductSelection(GALSARENApp.AllSettings, Info);
+            InvokeOnFeatureCreated();
+            // This makes the inserted objects available through CollectedHandles, which
+            // StartPostOperation uses to tag them.
+            Info.CollectObjectHandles = true;
+        }
+
+        [Autodesk.AutoCAD.Runtime.CommandMethod("GALSARENFenmeRenInsertWallCover")]
+        public override void Execute()
+        {
+            base.Execute();
+        }
+
+        public override bool StartPreOperation(params object[] parameters)
+        {
+            bool result = false;
+
+            try
+            {
+                if (productSelection.Initialize(parameters))
+                {
+                    ConnectionInfo.CreateSizeDatabase = true;
+
+                    productSelection.OperationData = Conversions.VentilationSystems(MCUtils.GetVentilationSystems());
+
+                    result = true;
+                }
+            }
+            catch
+            {
+                result = false;
+            }
+
+            return result;
+        }
+
+        public override bool StartPostOperation(params object[] parameters)
+        {
+            bool result;
+
+            try
+            {
+                if (productSelection.Initiated == false)
+                    return false;
+
+                if (productSelection.ProductDataSet == null || !productSelection.ProductDataSet.HasProductDatas())
+                    return false;
+
+                // A wall cover insert accepts exactly one product. Any other count is thrown into the
+                // catch below, so the command returns false.
+                if (productSelection.ProductDataSet.ProductDataList.Count != 1)
+                    throw new System.Exception();
+
+                result = base.StartPostOperation(parameters);
+
+                if (result)
+                {
+                    if (CollectedHandles?.Count > 0)
+                    {
+                        CustomData customDataDeserialized = null;
+                        // Only the first product with non-empty CustomData supplies accessories.
+                        // When none has it, parts get only the manufacturer xrecord.
+                        var customData = productSelection.ProductDataSet.ProductDataList.FirstOrDefault(pd => !string.IsNullOrEmpty(pd.CustomData))?.CustomData;
+                        if (!string.IsNullOrEmpty(customData))
+                        {
+                            customDataDeserialized = Newtonsoft.Json.JsonConvert.DeserializeObject<CustomData>(customData);
+                        }
+
+                        // Only the main parts among the collected handles are tagged with the
+                        // manufacturer xrecord and user variables.
+                        System.Collections.Generic.List<string> mainPartHandles = BelviLix.Plugins.MagiCOM.MagiComUtils.GetMagiComUtilsInstance().FindMainParts(CollectedHandles, true);
+                        foreach (string handle in mainPartHandles)
+                        {
+                            XDataUtils.SetXrecord(handle, AppName, GALSARENApp.AllSettings.XRecordKeyManufacturerName, GALSARENApp.AllSettings.ManufacturerName);
+                            if (customDataDeserialized != null && customDataDeserialized.Accessories != null && customDataDeserialized.Accessories.Count > 0)
+                            {
+                                // ToDictionary throws on a duplicate or null Variable. The catch
+                                // turns that into a false result after earlier handles in the loop
+                                // were already written.
+                                var userVarsAndAccessories = customDataDeserialized.Accessories.ToDictionary(accessory => accessory.Variable, accessory => accessory.Product);
+                                MCUtils.SetUserVariables(handle, userVarsAndAccessories);
+                            }
+                        }
+                    }
+                }
+            }
+            catch
+            {
+                result = false;
+            }
+
+            return result;
+        }
+    }
+}
