@@ -15,7 +15,11 @@ using System.Reflection;
 
 namespace DalneNex.Connect.AutoCAD.Welvidor
 {
-    public class GALSARENApp : GALSARENAppBase, IConnectModule
+    // The Welvidor command, not 031's namespace DalneNex.Connect.AutoCAD.Settings; the System exception.
+    using Settings = DalneNex.Connect.AutoCAD.Welvidor.Commands.Settings;
+    using Exception = System.Exception;
+
+    public class GALSARENApp : GALSARENAppBase, IConnectModule, IExtensionApplication
     {
         /// <summary>
         /// This is null until InitializeOnStartup succeeds.

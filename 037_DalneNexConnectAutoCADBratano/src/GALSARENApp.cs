@@ -18,7 +18,7 @@ namespace DalneNex.Connect.AutoCAD.Bratano
     /// Provides Initialize and Terminate methods to interact with an AutoCAD environment by extending its functionality.
     /// Implements IConnectModule for module specific methods.
     /// </summary>
-    public class GALSARENApp : GALSARENAppBase, IConnectModule
+    public class GALSARENApp : GALSARENAppBase, IConnectModule, IExtensionApplication
     {
         #region Properties
 
