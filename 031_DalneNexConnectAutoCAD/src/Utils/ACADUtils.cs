@@ -377,6 +377,28 @@ public class ACADUtils
 		return System.Math.Sqrt(System.Math.Pow(System.Math.Abs(point1.X - point2.X), 2.0) + System.Math.Pow(System.Math.Abs(point1.Y - point2.Y), 2.0) + System.Math.Pow(System.Math.Abs(point1.Z - point2.Z), 2.0));
 	}
 
+	/// <summary>True when exactly one object was selected before the command started; its handle is given out.</summary>
+	public static bool SingleObjectSelected(out string handle)
+	{
+		handle = null;
+		if (!ObjectsSelected(out var handles) || handles.Count != 1)
+			return false;
+		handle = handles[0];
+		return true;
+	}
+
+	/// <summary>True when objects were selected before the command started (the pick-first set); their handles are given out.</summary>
+	public static bool ObjectsSelected(out List<string> handles)
+	{
+		handles = new List<string>();
+		PromptSelectionResult implied = Application.DocumentManager.MdiActiveDocument.Editor.SelectImplied();
+		if (implied.Status != PromptStatus.OK)
+			return false;
+		foreach (ObjectId id in implied.Value.GetObjectIds())
+			handles.Add(id.Handle.ToString());
+		return handles.Count > 0;
+	}
+
 	public static AcadHandlesList SelectObjects(string prompt, ref SelectObjectsRetVal retVal, bool bSingleOnly)
 	{
 		AcadHandlesList acadHandlesList = new AcadHandlesList();

@@ -118,6 +118,12 @@ namespace DalneNex.Connect.AutoCAD.Utils
             return MagiComUtils.GetMagiComUtilsInstance().GetPipeSeries();
         }
 
+        /// <summary>The room temperature that the project's radiator heating is designed for.</summary>
+        public static double GetPipingProjectHeatingRadiatorRoomTemperature()
+        {
+            return MagiComUtils.GetMagiComUtilsInstance().GetPartAttribute<double>("", "/project/heating/radiator/roomtemperature");
+        }
+
         public static List<BelviLixProjectSystem> GetPipingHeatingAndCoolingSystems()
         {
             return MagiComUtils.GetMagiComUtilsInstance().GetSystems(MagiComUtils.SystemTypeName.heating);

@@ -14,10 +14,14 @@ using Autodesk.AutoCAD.DatabaseServices;
 using AcColor = Autodesk.AutoCAD.Colors;
 using Autodesk.AutoCAD.Colors;
 using DalneNex.Connect.AutoCAD.Utils;
-using DalneNex.Connect.Common.ConnectionJson;
+// using DalneNex.Connect.Common.ConnectionJson; (no such namespace in this build, and nothing here uses it)
 
 namespace DalneNex.Connect.AutoCAD.Bratevel.Commands
 {
+    // The one ACADUtils of the Connect code (031).
+    using ACADUtils = DalneNex.Connect.AutoCAD.Utils.ACADUtils;
+    using CommonSettings = DalneNex.Connect.Common.CommonSettings;
+
     /// <summary>
     /// Builds the bill of materials from every manufacturer part in the drawing plus the connection
     /// sets attached to its radiators.

@@ -3,7 +3,7 @@ using BelviLix.Plugins;
 using BelviLix.Plugins.CAD;
 using BelviLix.Plugins.CAD.Utils;
 using BelviLix.Plugins.MagiCOM;
-using BelviLix.Plugins.MagiCOM.Utils;
+// using BelviLix.Plugins.MagiCOM.Utils; (a class, not a namespace, in this build; nothing here uses it)
 using BelviLix.Plugins.TorleTro.CLI;
 using BelviLix.Plugins.Utils;
 using DalneNex.Connect.AutoCAD.Commands;
@@ -20,6 +20,10 @@ using System.Windows;
 
 namespace DalneNex.Connect.AutoCAD.Bratevel.Commands
 {
+    // The one ACADUtils of the Connect code (031) and the System exception.
+    using ACADUtils = DalneNex.Connect.AutoCAD.Utils.ACADUtils;
+    using Exception = System.Exception;
+
     /// <summary>
     /// Radiator insert command.
     /// </summary>

@@ -2,7 +2,8 @@ using BelviLix.Plugins;
 using BelviLix.Plugins.CAD;
 using BelviLix.Plugins.CAD.Utils;
 using BelviLix.Plugins.MagiCOM;
-using BelviLix.Plugins.MagiCOM.Data;
+// using BelviLix.Plugins.MagiCOM.Data; (no such namespace in this build)
+using BelviLix.Plugins.ProductProperties;
 using BelviLix.Plugins.Utils;
 using DalneNex.Connect.AutoCAD.Bratevel.Views;
 using DalneNex.Connect.AutoCAD.Commands;
@@ -20,6 +21,9 @@ using Autodesk.AutoCAD.Runtime;
 
 namespace DalneNex.Connect.AutoCAD.Bratevel.Commands
 {
+    // The one ACADUtils of the Connect code (031).
+    using ACADUtils = DalneNex.Connect.AutoCAD.Utils.ACADUtils;
+
     /// <summary>
     /// Inserts connection pipes for bratevel radiators.
     /// </summary>

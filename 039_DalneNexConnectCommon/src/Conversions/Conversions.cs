@@ -13,6 +13,12 @@ namespace DalneNex.Connect.Common.Conversions
                 .Select(s => (object)new { Id = s.ID, s.Name, s.UserCode, SystemType = (int)s.SystemType }).ToList();
         }
 
+        /// <summary>The project's radiator settings as the selection tool takes them.</summary>
+        public static object ProjectPipingHeatingRadiator(this double roomTemperature)
+        {
+            return new { RoomTemperature = roomTemperature };
+        }
+
         public static List<object> PipingHeatingSystems(this List<BelviLixProjectSystem> systems, string platform)
         {
             return (systems ?? new List<BelviLixProjectSystem>())

@@ -217,6 +217,9 @@ namespace Autodesk.AutoCAD.EditorInput
             return document.Database.TryGetObjectId(new Handle(h), out id) && !id.IsErased && id.Obj is Entity;
         }
 
+        /// <summary>The pick-first set: the host starts each command from its input line, with nothing selected beforehand.</summary>
+        public PromptSelectionResult SelectImplied() => new PromptSelectionResult(PromptStatus.Error, null);
+
         /// <summary>The answer lists entity handles (hex) split by spaces or commas; a keyword raises KeywordInput.</summary>
         public PromptSelectionResult GetSelection(PromptSelectionOptions options)
         {

@@ -1376,8 +1376,8 @@ namespace BelviLix.Plugins.MagiCOM
             Vector3D normal,
             string pipeSeriesId,
             double diameter,
-            double ldCoefficient,
-            bool isSizeLocked)
+            double ldCoefficient = 0,
+            bool isSizeLocked = false)
         {
             StringBuilder xmlsb = new StringBuilder();
             XmlWriter xmlw = XmlWriter.Create(xmlsb);

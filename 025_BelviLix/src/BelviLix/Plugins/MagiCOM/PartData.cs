@@ -35,6 +35,9 @@ namespace BelviLix.Plugins.MagiCOM
         }
 
         public string Name { get; protected set; }
+
+        /// <summary>The size as shown to the user.</summary>
+        public string Title => Name;
     }
 
     /// <summary>Unit ids of the add-on's product database, as the project's unit groups give them.</summary>

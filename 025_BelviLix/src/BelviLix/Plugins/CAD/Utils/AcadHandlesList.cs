@@ -17,6 +17,11 @@ namespace BelviLix.Plugins.CAD.Utils
             AddRange((handlesString ?? string.Empty).Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries));
         }
 
+        public AcadHandlesList(IEnumerable<string> handles)
+        {
+            AddRange(handles);
+        }
+
         public void Add(AcadHandlesList handles) => AddRange(handles);
 
         /// <summary>The handles joined with spaces.</summary>
