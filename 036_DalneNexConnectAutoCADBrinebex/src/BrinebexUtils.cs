@@ -5,7 +5,7 @@ using System.Text.RegularExpressions;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Geometry;
-using BelviLix.AcApplicationServicesExtension.Extensions;
+// using BelviLix.AcApplicationServicesExtension.Extensions; (no such namespace in this build, and nothing here uses it)
 using BelviLix.Plugins.CAD.Utils;
 using BelviLix.Plugins.MagiCOM;
 using DalneNex.Connect.AutoCAD.Brinebex.Input;
@@ -17,6 +17,10 @@ using Newtonsoft.Json;
 
 namespace DalneNex.Connect.AutoCAD.Brinebex
 {
+    // The one ACADUtils and XDataUtils of the Connect code (031).
+    using ACADUtils = DalneNex.Connect.AutoCAD.Utils.ACADUtils;
+    using XDataUtils = DalneNex.Connect.AutoCAD.Utils.XDataUtils;
+
     public static class BrinebexUtils
     {
         private static List<string> SupportedMaterials { get; } = new List<string>() { "Cu", "Fe", "FeZn", "Comp", "PEX" };

@@ -6,7 +6,7 @@ using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.Runtime;
 using BelviLix.Plugins.CAD.Utils;
 using BelviLix.Plugins.MagiCOM;
-using BelviLix.Plugins.MagiCOMClient;
+// using BelviLix.Plugins.MagiCOMClient; (no such namespace in this build, and nothing here uses it)
 using DalneNex.Connect.AutoCAD.Commands;
 using DalneNex.Connect.AutoCAD.Brinebex.Input;
 using DalneNex.Connect.AutoCAD.Brinebex.Model;
@@ -21,6 +21,10 @@ using BrinebexException = Autodesk.AutoCAD.Runtime.Exception;
 
 namespace DalneNex.Connect.AutoCAD.Brinebex
 {
+    // The one ACADUtils and XDataUtils of the Connect code (031).
+    using ACADUtils = DalneNex.Connect.AutoCAD.Utils.ACADUtils;
+    using XDataUtils = DalneNex.Connect.AutoCAD.Utils.XDataUtils;
+
     public class EditUnit : InsertCommandBase
     {
         private WallSelection wallSelection;
@@ -103,7 +107,7 @@ namespace DalneNex.Connect.AutoCAD.Brinebex
                 {
                     Distance = pipeDistance,
                     Thickness = wallSelection.Thickness,
-                    Series = pipeSelection.Direction == Direction.Horizontal ? "s" : "h",
+                    Series = pipeSelection.Direction == PipeSelection.PipeDirection.Horizontal ? "s" : "h",
                     Pipes = pipeSelection.Pipes,
                     Comment = comment
                 };

@@ -18,6 +18,10 @@ using Exception = Autodesk.AutoCAD.Runtime.Exception;
 
 namespace DalneNex.Connect.AutoCAD.Brinebex
 {
+    // The one ACADUtils and XDataUtils of the Connect code (031).
+    using ACADUtils = DalneNex.Connect.AutoCAD.Utils.ACADUtils;
+    using XDataUtils = DalneNex.Connect.AutoCAD.Utils.XDataUtils;
+
     public sealed class InsertUnit : InsertCommandBase
     {
         private WallSelection wallSelection;
@@ -73,7 +77,7 @@ namespace DalneNex.Connect.AutoCAD.Brinebex
                 {
                     Distance = distance,
                     Thickness = wallSelection.Thickness,
-                    Series = pipeSelection.Direction == Direction.Vertical ? "s" : "h",
+                    Series = pipeSelection.Direction == PipeSelection.PipeDirection.Vertical ? "s" : "h",
                     Pipes = pipeSelection.Pipes
                 };
 

@@ -65,6 +65,9 @@ namespace DalneNex.Connect.Common.Product
 
         public object OperationData { get; set; }
 
+        /// <summary>A request as JSON text (a module's own form); the page gets it as the operation data when no other is set.</summary>
+        public string JsonData { get; set; }
+
         public BrowseResultInfo BrowseResult { get; set; }
 
         public OperationSwitchInfo SwitchInfo { get; set; }
@@ -96,7 +99,7 @@ namespace DalneNex.Connect.Common.Product
                 return false;
             info.Language = language;
             UpdateConnectionInfo();
-            SetOperationData(FeatureInfo?.Key, OperationData);
+            SetOperationData(FeatureInfo?.Key, OperationData ?? JsonData);
             if (FeatureInfo != null && FeatureInfo.ShouldGetDatasetStream)
                 TryGetAndSetDatasetInfoToConnectionInfo();
             ConnectionInfoHandler.CompleteZenbeRixionInfo(info);

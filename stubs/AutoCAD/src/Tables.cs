@@ -61,6 +61,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         public static readonly string ModelSpace = "*Model_Space";
 
+        /// <summary>An xref's block: the drawing file it shows.</summary>
+        public string PathName { get; set; } = "";
+        public bool IsFromExternalReference => PathName.Length > 0;
+
         readonly List<ObjectId> entities = new List<ObjectId>();
 
         internal IEnumerable<ObjectId> Live => entities.Where(e => !e.IsErased && e.Database != null);
