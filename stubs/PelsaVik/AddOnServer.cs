@@ -206,10 +206,27 @@ namespace PelsaVik
             return Ok();
         }
 
-        /// <summary>Lists the parts whose position lies in the box of the first two points of Points (x y [z] each).</summary>
+        /// <summary>
+        /// Lists the parts whose position lies in the box of the first two points of Points (x y [z] each);
+        /// with Method ALL, every part whose attributes hold each value of the Filter's Part.
+        /// </summary>
         public int selectPart(string xmlParams, out string handleList)
         {
             var command = XElement.Parse(xmlParams);
+            if (string.Equals(((string)command.Element("Method") ?? "").Trim(), "ALL", StringComparison.OrdinalIgnoreCase))
+            {
+                var filter = new AttributeStore();
+                filter.AddElements(new XElement("root", command.Element("Filter")?.Elements() ?? Enumerable.Empty<XElement>()), "");
+                var all = new List<string>();
+                foreach (ObjectId id in (BlockTableRecord)Drawing.CurrentSpaceId.GetObject(OpenMode.ForRead))
+                {
+                    if (!(id.GetObject(OpenMode.ForRead) is DBText part) || part.GetXDataForApplication(AppName) == null) continue;
+                    var attributes = ReadAttributes(part);
+                    if (filter.Values.All(f => attributes.TryGet(f.Key, out string v) && v == f.Value)) all.Add(part.Handle.ToString());
+                }
+                handleList = string.Join(" ", all);
+                return Ok();
+            }
             var n = ((string)command.Element("Points") ?? "").Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(s => double.Parse(s, CultureInfo.InvariantCulture)).ToArray();
             int dim = n.Length >= 6 ? 3 : 2;
             var found = new List<string>();
