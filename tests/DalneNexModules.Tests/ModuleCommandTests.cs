@@ -126,10 +126,14 @@ namespace DalneNexModules.Tests
                 "GALSARENBrinebexEditUnit", "*Cancel*", "*Cancel*",
                 "GALSARENBrinebexViewUnit", "*Cancel*",
                 "GALSARENBrinebexAddUnitText", "*Cancel*",
-                "GALSARENBrinebexBillOfMaterials", "*Cancel*");
+                "GALSARENBrinebexBillOfMaterials", "*Cancel*",
+                "GALSARENBratanoHoodsImport");
 
             foreach (var command in new[] { "GALSARENBrinebexInsertUnit", "GALSARENBrinebexEditUnit", "GALSARENBrinebexViewUnit", "GALSARENBrinebexAddUnitText", "GALSARENBrinebexBillOfMaterials" })
                 Assert.Contains("(drawing unchanged)", After(output, command));
+            // The hood file dialog, closed unanswered (the host cancels dialogs), inserts no hood.
+            Assert.Contains("[Dialog Open] closed", After(output, "GALSARENBratanoHoodsImport"));
+            Assert.Contains("(drawing unchanged)", After(output, "GALSARENBratanoHoodsImport"));
             Assert.DoesNotContain("Unknown command", output);
         }
     }

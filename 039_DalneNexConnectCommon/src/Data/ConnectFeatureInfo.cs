@@ -38,8 +38,11 @@ namespace DalneNex.Connect.Common.Data
         [JsonIgnore]
         public Type CommandType { get; set; }
 
+        private string className;
+
+        /// <summary>The command class's full name (the one its button names), from CommandType unless set.</summary>
         [JsonIgnore]
-        public string ClassName { get; set; }
+        public string ClassName { get => className ?? CommandType?.FullName; set => className = value; }
 
         [JsonIgnore]
         public bool CollectObjectHandles { get; set; }
