@@ -26,7 +26,19 @@ namespace DalneNex.Connect.AutoCAD
             ConnSettings = new ConnectionSettings();
         }
 
-        public ConnectionSettings ConnSettings { get; set; }
+        private ConnectionSettings connSettings;
+
+        /// <summary>The button's connection; it names the button's feature unless a module named one.</summary>
+        public ConnectionSettings ConnSettings
+        {
+            get
+            {
+                if (connSettings != null && connSettings.FeatureKey == null)
+                    connSettings.FeatureKey = FeatureKey;
+                return connSettings;
+            }
+            set => connSettings = value;
+        }
 
         public override ZenbeRixionInfo ConnInfo
         {
