@@ -110,6 +110,7 @@ namespace DalneNexModules.Tests
         [Fact]
         public void BrinebexAddUnitTextLabelsThePickedUnitWithTheProductCodeItsNoteHolds()
         {
+            // The third unit placed (note BX-200) has handle F in the new drawing.
             var output = RunHost("TESTADDUNITS", "GALSARENBrinebexAddUnitText", "F", "1500,800,0");
 
             var added = After(output, "GALSARENBrinebexAddUnitText");
