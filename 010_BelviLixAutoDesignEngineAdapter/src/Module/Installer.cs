@@ -6,7 +6,6 @@ using BelviLix.AutoDesign.Engine.Adapter.Interfaces.Services;
 using BelviLix.AutoDesign.Engine.Adapter.Services;
 using BelviLix.AutoDesign.Engine.Interfaces.Services;
 using BelviLix.AutoDesign.Models.Interfaces;
-using IAutoDesignService = BelviLix.AutoDesign.Engine.Adapter.Interfaces.Services.IAutoDesignService;
 using System;
 using System.Collections.Generic;
 using Castle.MicroKernel.SubSystems.Configuration;

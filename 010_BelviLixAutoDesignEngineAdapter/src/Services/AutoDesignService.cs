@@ -1,7 +1,6 @@
 using BelviLix.AutoDesign.Engine.Adapter.Interfaces.Services;
 using BelviLix.AutoDesign.Engine.Interfaces.Services;
 using BelviLix.AutoDesign.Models.Interfaces;
-using IAutoDesignService = BelviLix.AutoDesign.Engine.Adapter.Interfaces.Services.IAutoDesignService;
 using System;
 
 namespace BelviLix.AutoDesign.Engine.Adapter.Services

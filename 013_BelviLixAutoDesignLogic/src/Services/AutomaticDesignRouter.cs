@@ -25,6 +25,7 @@ using BelviLix.AutoDesign.Models.Validation;
 using BelviLix.AutoDesign.Models.Validation.Enums;
 using BelviLix.AutoDesign.Models.Validation.Validators;
 using BelviLix.AutoDesign.Models.Utils;
+using SerializationUtils = BelviLix.AutoDesign.Models.Utils.SerializationUtils;
 using System.Linq;
 using SyveRia.Adapter.Interfaces;
 
@@ -425,7 +426,7 @@ namespace BelviLix.AutoDesign.Logic.Services
                 // An out of range argument keeps the results gathered so far and adds one error
                 // named after the parameter. Any other exception below throws those results away
                 // and returns a single error.
-                validationResults.Add(ValidationResult.CreateByBoolean(false, ValidationResultCode.Error, aoore.ParamName));
+                validationResults.Add(ValidationResult.CreateByBoolean(false, ValidationResultCode.UnknownValidationError, aoore.ParamName));
             }
             catch (Exception ex)
             {
@@ -551,7 +552,7 @@ namespace BelviLix.AutoDesign.Logic.Services
             {
                 // Here the results gathered so far are kept and one error named after the
                 // parameter is added. Other exceptions return a single error in their place.
-                validationResults.Add(ValidationResult.CreateByBoolean(false, ValidationResultCode.Error, aoore.ParamName));
+                validationResults.Add(ValidationResult.CreateByBoolean(false, ValidationResultCode.UnknownValidationError, aoore.ParamName));
             }
             catch (Exception ex)
             {
@@ -807,7 +808,7 @@ namespace BelviLix.AutoDesign.Logic.Services
             var arg = new MADFeatureTelemetryArgs
             {
                 Timestamp = DateTime.UtcNow,
-                Key = FeatureKey.RoutingStarted.ToString(),
+                Key = FeatureKey.AutoRoute.ToString(),
                 FeedbackLinkId = ((IMADModel)parameter).Id,
                 Mode = (parameter?.Options?.ViewerMode).GetValueOrDefault().ToString(),
                 ErrorCode = result?.Error?.ErrorCode,
@@ -878,7 +879,7 @@ namespace BelviLix.AutoDesign.Logic.Services
             var arg = new MADErrorTelemetryArgs
             {
                 Timestamp = DateTime.UtcNow,
-                Key = FeatureKey.RoutingStarted.ToString(),
+                Key = FeatureKey.AutoRoute.ToString(),
                 FeedbackLinkId = ((IMADModel)result).Id,
                 Level = ex.Level,
                 ErrorCode = ex.ErrorCode,
