@@ -12,6 +12,7 @@ using BelviLix.AutoDesign.GRPC.Models.Events;
 using BelviLix.AutoDesign.Logic.Interfaces.Services;
 using BelviLix.AutoDesign.Logic.Services;
 using BelviLix.AutoDesign.Models.Interfaces;
+using BelviLix.AutoDesign.Models.Utils;
 using BelviLix.AutoDesign.ServiceApp.Enums;
 using BelviLix.AutoDesign.ServiceApp.Enums.Internal;
 using BelviLix.AutoDesign.ServiceApp.Extensions;
@@ -89,11 +90,11 @@ namespace BelviLix.AutoDesign.ServiceApp
                 // here and Logger depends on it.
                 Initialize();
 
-                Services.GetStatusService().AppState = MADAppState.Initialize_AppRun;
+                Services.GetStatusService().AppState = MADAppState.INITIALIZING;
 
                 StartServices();
 
-                Services.GetStatusService().AppState = MADAppState.Initialize_StartServices_Completed;
+                Services.GetStatusService().AppState = MADAppState.IDLE;
 
                 Start();
             }
@@ -107,9 +108,9 @@ namespace BelviLix.AutoDesign.ServiceApp
         {
             // Services is null when startup stopped at argument handling.
             var statusService = Services?.GetStatusService();
-            if (statusService != null && statusService.AppState != MADAppState.ExitingRun)
+            if (statusService != null && statusService.AppState != MADAppState.CLOSING)
             {
-                statusService.AppState = MADAppState.ExitingRun;
+                statusService.AppState = MADAppState.CLOSING;
             }
             base.OnExit(args);
 
@@ -393,12 +394,12 @@ namespace BelviLix.AutoDesign.ServiceApp
         /// </summary>
         private void StartLegacyWPF()
         {
-            Services.GetStatusService().AppState = MADAppState.Routing_Starting;
+            Services.GetStatusService().AppState = MADAppState.BUSY;
             if (parameter is null) throw new InvalidOperationException("Viewer parameter is missing.");
 
             var service = Services.Container.Resolve<IAutomaticDesignRouter>() as AutomaticDesignRouter;
 
-            Services.GetStatusService().AppState = MADAppState.Routing_LegacyRoutingCompleted;
+            Services.GetStatusService().AppState = MADAppState.USERINTERACTION;
             var invoker = new SyveRia.Viewer.ViewerInvoker();
             // The viewer is bound to the legacy routing service before routing runs.
             invoker.Initialize(service.LegacyRoutingService);
@@ -411,7 +412,7 @@ namespace BelviLix.AutoDesign.ServiceApp
 
         private void StartConsole()
         {
-            this.Services.GetStatusService().AppState = MADAppState.Routing_LegacyRoutingCompleted;
+            this.Services.GetStatusService().AppState = MADAppState.USERINTERACTION;
 
             if (showHelp)
             {
@@ -445,7 +446,7 @@ namespace BelviLix.AutoDesign.ServiceApp
             this.dataShare = Container.Resolve<IDataSharingService>();
             // The connection info is keyed by this process's ID, so a program knowing that ID can
             // find the host and port.
-            DataShareId dataShareId = DataShareId.CreateFromProcessId(Process.GetCurrentProcess().Id, DataShareContext.InformationSharing);
+            DataShareId dataShareId = DataShareId.CreateFromProcessId(Process.GetCurrentProcess().Id, DataShareContext.ConnectionInfo);
             dataShare.ShareProperty(dataShareId, RoutingServiceConnectionInfo.SharedProperties.HostAddress, mADGrpcServer.ServerHostAddress);
             // ServerPort is expected to hold a value once a full address was obtained above.
             dataShare.ShareProperty(dataShareId, RoutingServiceConnectionInfo.SharedProperties.Port, mADGrpcServer.ServerPort.Value.ToString());
@@ -470,7 +471,7 @@ namespace BelviLix.AutoDesign.ServiceApp
         /// </summary>
         private void StartRouting()
         {
-            Services.GetStatusService().AppState = MADAppState.Routing_Starting;
+            Services.GetStatusService().AppState = MADAppState.BUSY;
 
             if (this.parameter is null) throw new InvalidOperationException("Routing parameter is missing.");
 
@@ -481,7 +482,7 @@ namespace BelviLix.AutoDesign.ServiceApp
 
             // Returns the status to the ready state so the background process can take further
             // calls after a parameter-file run.
-            Services.GetStatusService().AppState = MADAppState.Initialize_StartServices_Completed;
+            Services.GetStatusService().AppState = MADAppState.IDLE;
         }
 
         private bool TrySaveResult(IMADResult result)
@@ -551,9 +552,9 @@ namespace BelviLix.AutoDesign.ServiceApp
             var statusService = Services?.GetStatusService();
             // ExitingRun is set once. OnExit repeats the check for exits that do not pass through
             // here.
-            if (statusService != null && statusService.AppState != MADAppState.ExitingRun)
+            if (statusService != null && statusService.AppState != MADAppState.CLOSING)
             {
-                statusService.AppState = MADAppState.ExitingRun;
+                statusService.AppState = MADAppState.CLOSING;
             }
             // Dispatcher.Invoke lets the client guard, gRPC handlers and exit requests call this
             // from other threads.

@@ -54,11 +54,11 @@ namespace BelviLix.AutoDesign.ServiceApp.Services
         {
             try
             {
-                State = MADAppState.Busy;
+                State = MADAppState.BUSY;
                 var appInfo = new ApplicationInfo(AppType.AutomaticDesign, AppType.AutomaticDesign.ToTittle(), args.Payload.MADAPI.Version);
                 // Enum.Parse throws on an unknown app id, which lands in the catch and yields a
                 // failed reply.
-                var designType = Enum.Parse<AppType>(args.Payload.DesignApp.AppId);
+                var designType = (AppType)Enum.Parse(typeof(AppType), args.Payload.DesignApp.AppId);
                 var designInfo = new ApplicationInfo(designType, args.Payload.DesignApp.Title, args.Payload.DesignApp.Version);
                 var platformType = designType.GetPlatformType();
                 // The platform version is not part of the payload, so 0.0.0 is recorded.
@@ -68,7 +68,7 @@ namespace BelviLix.AutoDesign.ServiceApp.Services
                 args.Reply = new HandshakeReplyData
                 {
                     Success = true,
-                    StatusCode = MADResultCode.OK.ToString("G"),
+                    StatusCode = MADResultCode.SUCCESSFUL.ToString("G"),
                     FriendlyMessage = Services.Resources.GetTextResource(MessageCode.GRPC_HANDSHAKE_OK, true),
                     DeveloperMessage = Services.Resources.GetTextResource(MessageCode.GRPC_HANDSHAKE_OK, false),
                     ErrorCode = string.Empty,
@@ -79,13 +79,13 @@ namespace BelviLix.AutoDesign.ServiceApp.Services
             }
             catch (Exception exception)
             {
-                State = MADAppState.Error;
+                State = MADAppState.ERROR;
                 var serviceException = exception as MADException ?? this.Services.ExceptionFactory.Create(ErrorLevel.Error, ErrorCode.UNSPECIFIED_ERROR, exception);
                 this.Services.ErrorHandler.HandleException(serviceException);
                 args.Reply = new HandshakeReplyData
                 {
                     Success = false,
-                    StatusCode = MADResultCode.Error.ToString("G"),
+                    StatusCode = MADResultCode.ERROR.ToString("G"),
                     ErrorCode = serviceException.ErrorCode,
                     FriendlyMessage = serviceException.FriendlyMessage,
                     DeveloperMessage = serviceException.DeveloperMessage,
@@ -98,7 +98,7 @@ namespace BelviLix.AutoDesign.ServiceApp.Services
             {
                 // The state returns to Idle even after an error, so the Error state set in the
                 // catch is only visible while the reply is built.
-                State = MADAppState.Idle;
+                State = MADAppState.IDLE;
             }
         }
 
@@ -106,20 +106,20 @@ namespace BelviLix.AutoDesign.ServiceApp.Services
         {
             // Idle is the default target state; status and error-report calls replace it with the
             // current state so they leave it unchanged.
-            var nextState = MADAppState.Idle;
+            var nextState = MADAppState.IDLE;
             try
             {
                 // Unknown names get their own error code, distinct from known but unsupported
                 // methods such as None.
-                if (!Enum.TryParse(typeof(MADMethod), args.Method, out object method))
+                if (!Enum.TryParse(args.Method, out MADMethod method))
                 {
-                    State = MADAppState.Error;
+                    State = MADAppState.ERROR;
                     var error = this.Services.ExceptionFactory.Create(ErrorLevel.Error, ErrorCode.GRPC_UNKNOWN_METHOD, "Unknown method '" + (args?.Method) + "' invoked.", null);
                     this.Services.ErrorHandler.HandleException(error);
                     args.Reply = new MethodInvokeReplyData
                     {
                         Success = false,
-                        StatusCode = MADResultCode.Error.ToString("G"),
+                        StatusCode = MADResultCode.ERROR.ToString("G"),
                         FriendlyMessage = error.FriendlyMessage,
                         DeveloperMessage = error.DeveloperMessage,
                         ErrorCode = error.ErrorCode,
@@ -131,16 +131,16 @@ namespace BelviLix.AutoDesign.ServiceApp.Services
                 MADMethod madMethod = (MADMethod)method;
                 switch (madMethod)
                 {
-                    case MADMethod.GetStatus:
+                    case MADMethod.Status:
                         this.Services.Logger.LogMessage(MessageCode.SERVICE_STATUS, "Current status: " + State.ToString("G"));
                         // Capturing the state here keeps a status query from resetting Busy or
                         // Error to Idle.
                         nextState = State;
                         args.Reply = CreateStatusReply();
                         break;
-                    case MADMethod.Route:
-                    case MADMethod.Preview:
-                        State = MADAppState.Busy;
+                    case MADMethod.RouteRadiatorConnections:
+                    case MADMethod.RouteUnderfloorHeating:
+                        State = MADAppState.BUSY;
                         RouteInvokeHandler(args);
                         break;
                     case MADMethod.HandleError:
@@ -157,20 +157,20 @@ namespace BelviLix.AutoDesign.ServiceApp.Services
                         break;
                     case MADMethod.None:
                     default:
-                        State = MADAppState.Error;
+                        State = MADAppState.ERROR;
                         NotSupportedMethodInvokeHandler(args);
                         break;
                 }
             }
             catch (Exception exception)
             {
-                State = MADAppState.Error;
+                State = MADAppState.ERROR;
                 var serviceException = exception as MADException ?? this.Services.ExceptionFactory.Create(ErrorLevel.Error, ErrorCode.UNSPECIFIED_ERROR, exception);
                 this.Services.ErrorHandler.HandleException(serviceException);
                 args.Reply = new MethodInvokeReplyData
                 {
                     Success = false,
-                    StatusCode = MADResultCode.Error.ToString("G"),
+                    StatusCode = MADResultCode.ERROR.ToString("G"),
                     FriendlyMessage = serviceException.FriendlyMessage,
                     DeveloperMessage = serviceException.DeveloperMessage,
                     ErrorCode = serviceException.ErrorCode,
@@ -181,7 +181,7 @@ namespace BelviLix.AutoDesign.ServiceApp.Services
             {
                 // NotSet is never overwritten; any other state is moved to the target, so Route,
                 // Preview and failures end in Idle.
-                if (State != nextState && State != MADAppState.NotSet)
+                if (State != nextState && State != MADAppState.NONE)
                     State = nextState;
             }
         }
@@ -192,7 +192,7 @@ namespace BelviLix.AutoDesign.ServiceApp.Services
             // legacy routing service is only reachable through the concrete type.
             var router = this.Services.Container.Resolve<IAutomaticDesignRouter>() as AutomaticDesignRouter;
             var parameter = GetParameter(args);
-            if (parameter.Options.ViewerMode != ViewerMode.NONE)
+            if (parameter.Options.ViewerMode != ViewerMode.None)
             {
                 Services.Logger.LogMessage(MessageCode.ROUTING_VIEWER_ENABLED, "Viewer enabled for the routing result.");
                 // The viewer is attached to the legacy routing service before routing starts, so
@@ -208,7 +208,7 @@ namespace BelviLix.AutoDesign.ServiceApp.Services
             args.Reply = new MethodInvokeReplyData
             {
                 Success = success,
-                StatusCode = MADAppState.Idle.ToString("G"),
+                StatusCode = MADAppState.IDLE.ToString("G"),
                 FriendlyMessage = Services.Resources.GetTextResource(message, true),
                 DeveloperMessage = Services.Resources.GetTextResource(message, false),
                 ErrorCode = string.Empty,
@@ -234,7 +234,7 @@ namespace BelviLix.AutoDesign.ServiceApp.Services
             args.Reply = new MethodInvokeReplyData
             {
                 Success = false,
-                StatusCode = MADResultCode.Error.ToString("G"),
+                StatusCode = MADResultCode.ERROR.ToString("G"),
                 FriendlyMessage = exception.FriendlyMessage,
                 DeveloperMessage = exception.DeveloperMessage,
                 ErrorCode = exception.ErrorCode,

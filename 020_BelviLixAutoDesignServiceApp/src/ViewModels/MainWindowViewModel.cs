@@ -124,7 +124,7 @@ namespace BelviLix.AutoDesign.ServiceApp.ViewModels
         /// </summary>
         /// <param name="msg"></param>
         /// <param name="lvl"></param>
-        public void ShowMessage(string msg, ErrorLevel lvl = ErrorLevel.None)
+        public void ShowMessage(string msg, ErrorLevel lvl = ErrorLevel.Info)
         {
             // The lock serializes callers, and Invoke runs synchronously on the UI thread, so
             // messages are applied one at a time in call order.
@@ -141,10 +141,10 @@ namespace BelviLix.AutoDesign.ServiceApp.ViewModels
                         case ErrorLevel.Warning:
                             View.InfoLabel.Background = Brushes.LightCoral;
                             break;
-                        case ErrorLevel.System:
+                        case ErrorLevel.Fatal:
                             View.InfoLabel.Background = Brushes.Orange;
                             break;
-                        case ErrorLevel.None:
+                        case ErrorLevel.Info:
                             View.InfoLabel.Background = Brushes.LightBlue;
                             break;
                         default:

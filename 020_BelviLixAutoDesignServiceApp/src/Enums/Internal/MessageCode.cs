@@ -26,6 +26,10 @@ namespace BelviLix.AutoDesign.ServiceApp.Enums.Internal
         NAVIGATOR_ON_NAVIGATED,
         ROUTING_VIEWER_ENABLED,
         BACKGROUND_EXITCODE,
-        SERVICE_STATUS
+        SERVICE_STATUS,
+        SET_VIEW_NEW,
+        SET_VIEW_REPLACING,
+        ROUTING_SUCCESS_RESULT_RETRIEVED,
+        ROUTING_COULDNT_NOT_RETRIEVED_RESULT,
     }
 }

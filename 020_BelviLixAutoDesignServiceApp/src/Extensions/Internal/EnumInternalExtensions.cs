@@ -15,10 +15,10 @@ namespace BelviLix.AutoDesign.ServiceApp.Extensions.Internal
         /// <exception cref="ArgumentOutOfRangeException"></exception>
         internal static ErrorCode GetDefaultErrorCode(this ErrorLevel level) => level switch
         {
-            ErrorLevel.FatalError => ErrorCode.UNSPECIFIED_FATAL_ERROR,
+            ErrorLevel.Fatal => ErrorCode.UNSPECIFIED_FATAL_ERROR,
             ErrorLevel.Error => ErrorCode.UNSPECIFIED_ERROR,
             ErrorLevel.Warning => ErrorCode.UNSPECIFIED_WARNING,
-            ErrorLevel.Information => ErrorCode.GENERIC_INFO,
+            ErrorLevel.Info => ErrorCode.GENERIC_INFO,
             _ => throw new ArgumentOutOfRangeException(nameof(level), level, null),
         };
     }

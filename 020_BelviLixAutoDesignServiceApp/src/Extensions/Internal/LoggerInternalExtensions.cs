@@ -28,16 +28,16 @@ namespace BelviLix.AutoDesign.ServiceApp.Extensions.Internal
         internal static void LogMessage(this ILogger logger, MessageCode code)
         {
             logger.Log(
-                 ErrorLevel.Information,
-                 Services.ErrorCodeFactory.Create(ErrorLevel.Information, CurrentModuleAbbreviation, code.ToString("G")),
+                 ErrorLevel.Info,
+                 Services.ErrorCodeFactory.Create(ErrorLevel.Info, CurrentModuleAbbreviation, code.ToString("G")),
                  Services.Resources.GetTextResource(code));
         }
 
         internal static void LogMessage(this ILogger logger, MessageCode code, String message)
         {
             logger.Log(
-                 ErrorLevel.Information,
-                 Services.ErrorCodeFactory.Create(ErrorLevel.Information, CurrentModuleAbbreviation, code.ToString("G")),
+                 ErrorLevel.Info,
+                 Services.ErrorCodeFactory.Create(ErrorLevel.Info, CurrentModuleAbbreviation, code.ToString("G")),
                  message);
         }
 
@@ -45,7 +45,7 @@ namespace BelviLix.AutoDesign.ServiceApp.Extensions.Internal
         /// The error code is the generic default for the given level, so only levels handled by
         /// GetDefaultErrorCode are accepted here.
         /// </summary>
-        internal static void LogMessage(this ILogger logger, String message, ErrorLevel level = ErrorLevel.Information)
+        internal static void LogMessage(this ILogger logger, String message, ErrorLevel level = ErrorLevel.Info)
         {
             logger.Log(
                  level,

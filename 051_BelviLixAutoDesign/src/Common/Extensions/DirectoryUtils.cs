@@ -5,7 +5,7 @@ using System.Reflection;
 
 namespace BelviLix.AutoDesign.Common.Extensions
 {
-    internal static class DirectoryUtils
+    public static class DirectoryUtils
     {
         public static string GetAssemblyDirectory(Assembly assembly = null)
         {
@@ -30,7 +30,7 @@ namespace BelviLix.AutoDesign.Common.Extensions
             }
         }
 
-        public static void EnsurePath(string dir)
+        public static void EnsurePath(this string dir)
         {
             if (string.IsNullOrEmpty(dir))
             {
@@ -79,11 +79,11 @@ namespace BelviLix.AutoDesign.Common.Extensions
             return folder;
         }
 
-        public static string GetDirectory(string file, bool includeBackslash = true)
+        public static string GetDirectory(this string file, bool includeBackslash = true)
         {
             // The full path gives the cut position but the cut is taken from the raw argument, so
             // both must share a prefix length.
-            return file.Substring(0, Path.GetFullPath(file).LastIndexOf('\\') + (includeBackslash ? 1 : 0));
+            return file.Substring(0, Path.GetFullPath(file).LastIndexOf(Path.DirectorySeparatorChar) + (includeBackslash ? 1 : 0));
         }
 
         public static void OpenDirectory(string path)
