@@ -1,0 +1,7 @@
+// The model's record CnDpCurve over its database record CCnDpCurve.
+namespace RenroTo.Models.OverridedMagiQpd
+{
+    public class CnDpCurve : CCnDpCurve
+    {
+    }
+}

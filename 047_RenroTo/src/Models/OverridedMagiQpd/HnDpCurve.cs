@@ -1,0 +1,7 @@
+// The model's record HnDpCurve over its database record CHnDpCurve.
+namespace RenroTo.Models.OverridedMagiQpd
+{
+    public class HnDpCurve : CHnDpCurve
+    {
+    }
+}
