@@ -43,14 +43,14 @@ namespace SyveRia.Adapter
 
             // Room-specific types
             public static Dictionary<ObstacleType, double> obstacleDifficultyLevels = new Dictionary<ObstacleType, double> {
-            { ObstacleType.NONE, 0.0 },
+            { ObstacleType.None, 0.0 },
             { ObstacleType.RESTRICTED_ROUTING, 0.0 },
             { ObstacleType.COLUMN, 0.5 },
             { ObstacleType.CEILING, 1.0 },
             { ObstacleType.BEAM, 1.0 },
             { ObstacleType.RADIATOR, 0.4 },
             { ObstacleType.UNIT_HEATER, 0.6 },
-            { ObstacleType.WALL, 1.0 },
+            { ObstacleType.Wall, 1.0 },
             { ObstacleType.ROUTING_AREA, 0.2 }
         }; // the higher value, the bigger "obstacle", the router has the higher cost traveling through the specific cell
             /// <summary>
@@ -58,14 +58,14 @@ namespace SyveRia.Adapter
             /// router prefer running along walls.
             /// </summary>
             public static Dictionary<ObstacleType, double> obstacleNearCellPreferWeight = new Dictionary<ObstacleType, double> {
-            { ObstacleType.NONE, 0.0 },
+            { ObstacleType.None, 0.0 },
             { ObstacleType.RESTRICTED_ROUTING, 0.0 },
             { ObstacleType.COLUMN, 0.0 },
             { ObstacleType.CEILING, 0.0 },
             { ObstacleType.BEAM, 0.0 },
             { ObstacleType.RADIATOR, 0.4 },
             { ObstacleType.UNIT_HEATER, 0.6 },
-            { ObstacleType.WALL, 1.0 },
+            { ObstacleType.Wall, 1.0 },
             { ObstacleType.ROUTING_AREA, 0.0 }
         }; // the higher value, the bigger "attractor", the router has the lower cost traveling through the specific cell
             /// <summary>

@@ -10,6 +10,9 @@ using BelviLix.AutoDesign.Common.Services.Configuration;
 using BelviLix.AutoDesign.ServiceApp.Enums;
 using BelviLix.AutoDesign.ServiceApp.Enums.Internal;
 using BelviLix.AutoDesign.ServiceApp.Extensions.Internal;
+using BelviLix.AutoDesign.ServiceApp.Interfaces.Services;
+using BelviLix.AutoDesign.ServiceApp.Services;
+using BelviLix.AutoDesign.ServiceApp.Views;
 using Castle.MicroKernel.Registration;
 using Castle.MicroKernel.SubSystems.Configuration;
 using Castle.Windsor;
@@ -29,6 +32,15 @@ namespace BelviLix.AutoDesign.ServiceApp.Module
 
         public static void Initialize(StartupOptions options)
         {
+            InitializeServices(options, new WindsorContainer());
+            RegisterViews(Container);
+        }
+
+        /// <summary>
+        /// Everything but the window and its pages: configuration and the services, into the given container.
+        /// </summary>
+        public static void InitializeServices(StartupOptions options, IWindsorContainer container)
+        {
             var app = new ApplicationInfo(AppType.AutomaticDesign, AppType.AutomaticDesign.ToTittle(), Assembly.GetExecutingAssembly().GetName().Version);
             var tempPath = Path.Combine(Path.GetTempPath(), "BelviLix.AutoDesign");
             ConfigurationService.Initialize(new ConfigurationArgs
@@ -46,7 +58,6 @@ namespace BelviLix.AutoDesign.ServiceApp.Module
                 DialogTechUsed = options.Mode == AppRunMode.WPF || options.Mode == AppRunMode.LegacyWPF ? DialogTechType.Wpf : DialogTechType.None,
             });
 
-            var container = new WindsorContainer();
             container.Install(new BelviLix.AutoDesign.Common.Module.Installer());
             container.Install(new BelviLix.AutoDesign.GRPC.Module.Installer());
             container.Install(new BelviLix.AutoDesign.Logic.Module.Installer());
@@ -58,22 +69,26 @@ namespace BelviLix.AutoDesign.ServiceApp.Module
         {
             Container = container;
 
-            container.Register(Classes.FromAssembly(Assembly.GetExecutingAssembly())
-                .Where(c => c.Namespace == $"{ModuleRootNamespace}.Services")
-                .WithService.DefaultInterfaces()
-                .LifestyleSingleton());
-
-            // The window is one; each page is made anew.
-            container.Register(Classes.FromAssembly(Assembly.GetExecutingAssembly())
-                .Where(c => c.Namespace == $"{ModuleRootNamespace}.Views" && c.Name == "MainWindowView")
-                .WithServiceSelf()
-                .LifestyleSingleton());
-            container.Register(Classes.FromAssembly(Assembly.GetExecutingAssembly())
-                .Where(c => c.Namespace == $"{ModuleRootNamespace}.Views" && c.Name != "MainWindowView")
-                .WithServiceSelf()
-                .LifestyleTransient());
+            // Named one by one: a scan of this assembly would load its WPF types too. The view
+            // service, which holds the window, is registered with the views.
+            container.Register(
+                Component.For<IMADServiceProvider>().ImplementedBy<MADServiceProvider>().LifestyleSingleton(),
+                Component.For<IEventLogger>().ImplementedBy<EventLogger>().LifestyleSingleton(),
+                Component.For<IDebugConsoleService>().ImplementedBy<DebugConsoleService>().LifestyleSingleton(),
+                Component.For<IFileConverterService>().ImplementedBy<FileConverterService>().LifestyleSingleton());
 
             InitializeModuleResources();
+        }
+
+        /// <summary>
+        /// The window (one), its pages (made anew each time) and the view service over them.
+        /// </summary>
+        private static void RegisterViews(IWindsorContainer container)
+        {
+            container.Register(
+                Component.For<IViewService>().ImplementedBy<ViewService>().LifestyleSingleton(),
+                Component.For<MainWindowView>().LifestyleSingleton(),
+                Component.For<EventLogView>().LifestyleTransient());
         }
 
         private static void InitializeModuleResources()

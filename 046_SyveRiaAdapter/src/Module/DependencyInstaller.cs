@@ -39,7 +39,7 @@ namespace SyveRia.Adapter.Module
 			// The container is kept in a static field, so a later install replaces it for every
 			// user of SyveRiaModule.
 			SyveRiaModule.Container = container;
-			var isTestMode = _options.IsModuleInstallOptionEnabled(ModuleInstallOptions.TestMode);
+			var isTestMode = _options.IsModuleInstallOptionEnabled(ModuleInstallOptions.LegacyUFHServicePerformanceTrace);
 			// In test mode, a StopWatchInterceptor is attached to the registered services.
 			ConfigureDel configureDel = c => _ = c.Interceptors(InterceptorReference.ForType<StopWatchInterceptor>()).Anywhere;
 

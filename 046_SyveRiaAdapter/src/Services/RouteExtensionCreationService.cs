@@ -1,8 +1,6 @@
 using BelviLix.AutoDesign.Common.Enums;
-using BelviLix.AutoDesign.Common.Extensions;
 using BelviLix.AutoDesign.Common.Interfaces.Services;
 using BelviLix.AutoDesign.Models;
-using BelviLix.AutoDesign.Models.Data.BaseSpace;
 using BelviLix.AutoDesign.Models.Data.Numerics;
 using BelviLix.AutoDesign.Models.Data.Result;
 using BelviLix.AutoDesign.Models.Enums;

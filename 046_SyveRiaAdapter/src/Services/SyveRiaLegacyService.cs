@@ -69,9 +69,9 @@ namespace SyveRia.Adapter.Services
             Services.Logger.LogMessage(MessageCode.ROUTING_REQUESTED);
             switch (parameter.Options.DesignDomain)
             {
-                case DesignDomain.RadiatorConnection:
+                case DesignDomain.RadiatorHeating:
                     return SolveRadiatorConnections(parameterProvider, parameter);
-                case DesignDomain.UnderFloorHeating:
+                case DesignDomain.UnderfloorHeating:
                     return SolveUnderfloorHeating(parameter);
                 default:
                     throw Services.ExceptionFactory.Create(ErrorLevel.Error, ErrorCode.PARAMETER_INVALID,

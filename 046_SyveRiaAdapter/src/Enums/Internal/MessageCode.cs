@@ -1,4 +1,3 @@
-using BelviLix.AutoDesign.Common.Interfaces.OptionTypes;
 
 namespace SyveRia.Adapter.Enums.Internal
 {

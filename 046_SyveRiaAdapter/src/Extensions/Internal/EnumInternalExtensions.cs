@@ -14,10 +14,10 @@ namespace SyveRia.Adapter.Extensions.Internal
         {
             return level switch
             {
-                ErrorLevel.FatalError   => ErrorCode.UNSPECIFIED_FATAL_ERROR,
+                ErrorLevel.Fatal   => ErrorCode.UNSPECIFIED_FATAL_ERROR,
                 ErrorLevel.Error        => ErrorCode.UNSPECIFIED_ERROR,
                 ErrorLevel.Warning      => ErrorCode.UNSPECIFIED_WARNING,
-                ErrorLevel.Information  => ErrorCode.GENERIC_INFO,
+                ErrorLevel.Info  => ErrorCode.GENERIC_INFO,
                 _ => throw new ArgumentOutOfRangeException(nameof(level), level, null)
             };
         }

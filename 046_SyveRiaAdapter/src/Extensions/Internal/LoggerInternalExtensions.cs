@@ -21,19 +21,19 @@ namespace SyveRia.Adapter.Extensions.Internal
         {
             // The logged text is the resource registered for the code, found under the
             // module-prefixed key first and then under the bare code.
-            logger.Log(ErrorLevel.Information, Services.ErrorCodeFactory.Create(ErrorLevel.Information, CurrentModuleAbbreviation, code.ToString()), Services.Resources.GetTextResource(code));
+            logger.Log(ErrorLevel.Info, Services.ErrorCodeFactory.Create(ErrorLevel.Info, CurrentModuleAbbreviation, code.ToString()), Services.Resources.GetTextResource(code));
         }
 
         internal static void LogMessage(this ILogger logger, MessageCode code, string message)
         {
-            logger.Log(ErrorLevel.Information, Services.ErrorCodeFactory.Create(ErrorLevel.Information, CurrentModuleAbbreviation, code.ToString()), message);
+            logger.Log(ErrorLevel.Info, Services.ErrorCodeFactory.Create(ErrorLevel.Info, CurrentModuleAbbreviation, code.ToString()), message);
         }
 
         /// <summary>
         /// A plain message gets the level's default code, so a Warning is logged as
         /// UNSPECIFIED_WARNING.
         /// </summary>
-        internal static void LogMessage(this ILogger logger, string message, ErrorLevel level = ErrorLevel.Information)
+        internal static void LogMessage(this ILogger logger, string message, ErrorLevel level = ErrorLevel.Info)
         {
             logger.Log(level, Services.ErrorCodeFactory.Create(level, CurrentModuleAbbreviation, level.GetDefaultErrorCode().ToString()), message);
         }

@@ -22,15 +22,15 @@ public static class GeometryExtensions
         {
             case GeometryType.BrepData:
                 return 0.0;
-            case GeometryType.ExtrusionObject:
+            case GeometryType.Extrusion:
             {
                 var extrusionData = geometry.Data as IExtrusionGeometryData;
                 // Assumes an extrusion-typed geometry carries extrusion data; any other data type
                 // makes the cast null and this throws.
                 return extrusionData.ZOffset;
             }
-            case GeometryType.MeshData:
-            case GeometryType.PointCloudData:
+            case GeometryType.Mesh:
+            case GeometryType.PointCloud:
             case GeometryType.CurveData:
                 throw new NotSupportedException();
             default:
@@ -46,13 +46,13 @@ public static class GeometryExtensions
                 // Brep gives an empty array, while an extrusion with no vertex list gives null, so
                 // callers must handle both.
                 return new Point2[0];
-            case GeometryType.ExtrusionObject:
+            case GeometryType.Extrusion:
                 var extrusionData = geometry.Data as IExtrusionGeometryData;
                 var vertices = extrusionData.Outline.Vertices?.ToList();
                 return vertices == null ? null : vertices.ConvertAll(v => v.ToPoint2()).ToArray();
 
-            case GeometryType.MeshData:
-            case GeometryType.PointCloudData:
+            case GeometryType.Mesh:
+            case GeometryType.PointCloud:
             case GeometryType.CurveData:
                 throw new NotSupportedException();
             default:
@@ -66,10 +66,10 @@ public static class GeometryExtensions
         {
             case GeometryType.BrepData:
                 return 0.0;
-            case GeometryType.ExtrusionObject:
+            case GeometryType.Extrusion:
                 return (geometry.Data as IExtrusionGeometryData).Height;
-            case GeometryType.MeshData:
-            case GeometryType.PointCloudData:
+            case GeometryType.Mesh:
+            case GeometryType.PointCloud:
             case GeometryType.CurveData:
                 throw new NotSupportedException();
             default:
@@ -84,13 +84,13 @@ public static class GeometryExtensions
             case GeometryType.BrepData:
                 // Brep geometry has no footprint and yields null rather than throwing.
                 return null;
-            case GeometryType.ExtrusionObject:
+            case GeometryType.Extrusion:
                 var extrusionData = geometry.Data as IExtrusionGeometryData;
                 // Duplicate vertices are removed before building the polygon, so a closed outline
                 // that repeats its first vertex at the end keeps it only once.
                 return new Polygon2D(extrusionData.Outline.Vertices.ToList().ConvertAll(v => v.ToPoint2D()).Distinct());
-            case GeometryType.MeshData:
-            case GeometryType.PointCloudData:
+            case GeometryType.Mesh:
+            case GeometryType.PointCloud:
             case GeometryType.CurveData:
                 throw new NotSupportedException();
             default:
@@ -104,7 +104,7 @@ public static class GeometryExtensions
         {
             case GeometryType.BrepData:
                 return (null, null);
-            case GeometryType.ExtrusionObject:
+            case GeometryType.Extrusion:
                 var extrusionData = geometry.Data as IExtrusionGeometryData;
                 // Size is the axis-aligned bounding box of the outline, e.g. x from 100 to 700
                 // gives width 600 and offset 100; height and Z offset come from the extrusion. An
@@ -122,8 +122,8 @@ public static class GeometryExtensions
                     new Point3(xMin, yMin, extrusionData.ZOffset)
                 );
 
-            case GeometryType.MeshData:
-            case GeometryType.PointCloudData:
+            case GeometryType.Mesh:
+            case GeometryType.PointCloud:
             case GeometryType.CurveData:
                 throw new NotSupportedException();
             default:

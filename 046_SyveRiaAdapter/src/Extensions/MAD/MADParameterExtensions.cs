@@ -21,7 +21,6 @@ using RadiatorConnections.BL.Models;
 using RadiatorConnections.BL.Models.Parameters;
 using UnderfloorHeating.Common.Models;
 using DefaultValues = SyveRia.Adapter.DefaultValues;
-using IMarker = BelviLix.AutoDesign.Models.Interfaces.Data.Parameter.IMarker;
 using IObstacle = BelviLix.AutoDesign.Models.Interfaces.Data.Parameter.IObstacle;
 using IRoom = BelviLix.AutoDesign.Models.Interfaces.Data.Parameter.IRoom;
 using IWeighable = BelviLix.AutoDesign.Models.Interfaces.Data.Parameter.IWeighable;

@@ -4,6 +4,7 @@ using SyveRia.Adapter.Extensions.MathNetNumerics;
 using BelviLix.AutoDesign.Models.Data.Numerics;
 using BelviLix.AutoDesign.Models.Data.Result;
 using BelviLix.AutoDesign.Models.Enums;
+using BelviLix.AutoDesign.Models.Extensions;
 
 namespace SyveRia.Adapter.Extensions.MAD;
 

@@ -39,9 +39,9 @@ namespace SyveRia.Adapter.Factories.Internal
                 case DesignDomain.None:
                     // Not supposed to happen.
                     throw new InvalidOperationException("Design domain cannot be \"None\"");
-                case DesignDomain.RadiatorConnection:
+                case DesignDomain.RadiatorHeating:
                     return CreateRadiatorConnectionParameterProvider(madParam, container);
-                case DesignDomain.UnderFloorHeating:
+                case DesignDomain.UnderfloorHeating:
                     return CreateUnderFloorHeatingParameterProvider(madParam, container);
                 default:
                     throw new ArgumentOutOfRangeException(nameof(madParam), madParam.Options.DesignDomain, @"Design domain out of range");

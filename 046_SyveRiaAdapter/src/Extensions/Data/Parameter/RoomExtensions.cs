@@ -20,7 +20,7 @@ public static class RoomExtensions
             AreaPoints = room.Geometry.GetAreaPoints(),
             Height = room.Geometry.GetHeight(),
             Holes = new(),
-            TextPoint3D = room.Geometry.GetCenterPoint(isFloor: true),
+            TextPoint3D = room.Geometry.GetCenterPoint(zeroHeight: true),
             Type = room.Type.ToString("G"),
             Cost = room is IWeighable weighable ? weighable.Weight : room.Type.ToCost(),
             RouteTypeConstrain = room.RouteTypeConstrain.ToLegacy()

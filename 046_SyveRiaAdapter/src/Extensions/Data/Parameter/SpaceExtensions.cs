@@ -1,12 +1,8 @@
-using BelviLix.AutoDesign.Models.Data.Geometry;
 using BelviLix.AutoDesign.Models.Data.Numerics;
 using BelviLix.AutoDesign.Models.Enums;
-using BelviLix.AutoDesign.Models.Enums.Data;
 using BelviLix.AutoDesign.Models.Extensions;
-using BelviLix.AutoDesign.Models.Interfaces.Data.Geometry;
 using BelviLix.AutoDesign.Models.Interfaces.Data.Numerics;
 using BelviLix.AutoDesign.Models.Interfaces.Data.Parameter;
-using BelviLix.AutoDesign.Models.Interfaces.Data.Services;
 using MathNet.Spatial.Euclidean;
 using SyveRia.Adapter.Data;
 using SyveRia.Adapter.Extensions.MAD;

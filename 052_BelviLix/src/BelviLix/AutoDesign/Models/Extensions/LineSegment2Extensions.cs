@@ -7,6 +7,21 @@ namespace BelviLix.AutoDesign.Models.Extensions
     public static class LineSegment2Extensions
     {
         /// <summary>
+        /// The segment's end points moved <paramref name="margin"/> inwards along it; false when the
+        /// segment is not longer than twice the margin.
+        /// </summary>
+        public static bool GetOffsettedPoints(this LineSegment2 segment, double margin, out Vector2 offsettedStart, out Vector2 offsettedEnd)
+        {
+            offsettedStart = segment.Start;
+            offsettedEnd = segment.End;
+            if (segment.Length <= 2 * margin)
+                return false;
+            offsettedStart = segment.Start + segment.Direction * margin;
+            offsettedEnd = segment.End - segment.Direction * margin;
+            return true;
+        }
+
+        /// <summary>
         /// Returns the distance between <paramref name="segment"/> and <paramref name="point"/>.
         /// <paramref name="closestPoint"/> will be set to the point on <paramref name="segment"/> that lies 
         /// closest to <paramref name="point"/>.

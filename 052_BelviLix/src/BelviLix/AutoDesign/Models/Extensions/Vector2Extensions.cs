@@ -24,6 +24,9 @@ namespace BelviLix.AutoDesign.Models.Extensions
 
         public static double DistanceTo(this IVector2 a, IVector2 b) => a.Subtract(b).Length;
 
+        /// <summary>The vector at the given height.</summary>
+        public static Vector3 To3D(this IVector2 v, double z = 0) => new Vector3(v.X, v.Y, z);
+
         public static Vector2 UnitVector(this IVector2 v) => Vector2.Normalize(v.ToVector2());
 
         public static bool IsAlmostEqual(this IVector2 a, IVector2 b, double tolerance = 0.000001)

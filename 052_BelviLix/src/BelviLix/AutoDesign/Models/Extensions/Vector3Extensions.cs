@@ -19,6 +19,12 @@ namespace BelviLix.AutoDesign.Models.Extensions
 
         public static Vector3 Subtract(this IVector3 a, IVector3 b) => new Vector3(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
 
+        public static Vector3 Multiply(this IVector3 v, double d) => new Vector3(v.X * d, v.Y * d, v.Z * d);
+
+        public static Vector3 Divide(this IVector3 v, double d) => new Vector3(v.X / d, v.Y / d, v.Z / d);
+
+        public static Vector3 UnitVector(this IVector3 v) => Vector3.Normalize(v.ToVector3());
+
         public static Vector3 Add(this IVector3 a, IVector3 b) => new Vector3(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
 
         public static double Distance(this IVector3 a, IVector3 b) => a.Subtract(b).Length();

@@ -39,6 +39,14 @@ namespace BelviLix.AutoDesign.Models.Data.Numerics
             return len == 0 ? v : new Vector2(v.X / len, v.Y / len);
         }
 
+        /// <summary>The direction turned a quarter clockwise.</summary>
+        public Vector2 PerpendicularClockwise() => new Vector2(Y, -X);
+
+        /// <summary>The direction turned a quarter counterclockwise.</summary>
+        public Vector2 PerpendicularCounterClockwise() => new Vector2(-Y, X);
+
+        public static Vector2 Sum(Vector2 a, Vector2 b) => a + b;
+
         public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.X + b.X, a.Y + b.Y);
         public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.X - b.X, a.Y - b.Y);
         public static Vector2 operator -(Vector2 a) => new Vector2(-a.X, -a.Y);

@@ -19,6 +19,10 @@ namespace BelviLix.AutoDesign.Models.Data.Numerics
             Z = z;
         }
 
+        public Vector3(double value) : this(value, value, value)
+        {
+        }
+
         [DataMember(Name = "X", EmitDefaultValue = true, IsRequired = true)]
         public double X { get; set; }
 
@@ -33,6 +37,8 @@ namespace BelviLix.AutoDesign.Models.Data.Numerics
         public static Vector3 Subtract(Vector3 a, Vector3 b) => a - b;
 
         public static Vector3 Add(Vector3 a, Vector3 b) => a + b;
+
+        public Vector3 Add(Vector3 b) => this + b;
 
         public static Vector3 Normalize(Vector3 v)
         {
