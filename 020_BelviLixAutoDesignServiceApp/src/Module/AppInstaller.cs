@@ -13,6 +13,7 @@ using BelviLix.AutoDesign.ServiceApp.Extensions.Internal;
 using BelviLix.AutoDesign.ServiceApp.Interfaces.Services;
 using BelviLix.AutoDesign.ServiceApp.Services;
 using BelviLix.AutoDesign.ServiceApp.Views;
+using Castle.Facilities.TypedFactory;
 using Castle.MicroKernel.Registration;
 using Castle.MicroKernel.SubSystems.Configuration;
 using Castle.Windsor;
@@ -58,6 +59,8 @@ namespace BelviLix.AutoDesign.ServiceApp.Module
                 DialogTechUsed = options.Mode == AppRunMode.WPF || options.Mode == AppRunMode.LegacyWPF ? DialogTechType.Wpf : DialogTechType.None,
             });
 
+            // The routing engines ask for typed factories.
+            container.AddFacility<TypedFactoryFacility>();
             container.Install(new BelviLix.AutoDesign.Common.Module.Installer());
             container.Install(new BelviLix.AutoDesign.GRPC.Module.Installer());
             container.Install(new BelviLix.AutoDesign.Logic.Module.Installer());

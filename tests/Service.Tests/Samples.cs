@@ -1,0 +1,76 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using BelviLix.AutoDesign.Models;
+using BelviLix.AutoDesign.Models.Data.Numerics;
+using BelviLix.AutoDesign.Models.Data.Parameter;
+using BelviLix.AutoDesign.Models.Data.Result;
+using BelviLix.AutoDesign.Models.Enums;
+
+namespace Service.Tests
+{
+    /// <summary>
+    /// A radiator routing request: one 4 x 3 m room turned by the given angle, one radiator with supply and return.
+    /// </summary>
+    internal static class Samples
+    {
+        public static Vector2 Turn(double x, double y, double degrees)
+        {
+            var r = degrees * Math.PI / 180;
+            return new Vector2(x * Math.Cos(r) - y * Math.Sin(r), x * Math.Sin(r) + y * Math.Cos(r));
+        }
+
+        private static Geometry Extrusion(double degrees, params (double x, double y)[] pts) => new Geometry
+        {
+            Type = GeometryType.Extrusion,
+            ExtrusionData = new ExtrusionGeometryData
+            {
+                Height = 2500,
+                Outline = new Polygon2(pts.Select(p => Turn(p.x, p.y, degrees))),
+            },
+        };
+
+        private static ConnectionPoint Connection(ConnectionType type, double x, double y, double degrees)
+        {
+            var p = Turn(x, y, degrees);
+            return new ConnectionPoint(type, new Vector3(p.X, p.Y, 100), new Vector3(0, 0, -1));
+        }
+
+        public static MADParameter RadiatorParameter(double degrees = 0) => new MADParameter
+        {
+            Options = new Options
+            {
+                CountryCode = "FI",
+                DesignDomain = DesignDomain.RadiatorHeating,
+                MLEnabled = true,
+                RouteOptions = new RouteOptions
+                {
+                    RouteConfigurationType = RouteConfigurationType.Parallel,
+                    StartList = new List<RoutePoint> { new RoutePoint(Turn(100, 100, degrees), new Vector2(1, 0)) },
+                    EndList = new List<RoutePoint>(),
+                    SegmentSpacing = 100,
+                    DenserPatternSegmentSpacing = 50,
+                },
+            },
+            Space = new Space
+            {
+                Rooms = new List<Room>
+                {
+                    new Room { Id = "R1", Description = "Living room", Type = RoomType.Normal,
+                        Geometry = Extrusion(degrees, (0, 0), (4000, 0), (4000, 3000), (0, 3000), (0, 0)) },
+                },
+                Obstacles = new List<Obstacle>(),
+                Terminals = new List<Terminal>
+                {
+                    new Terminal { Id = "T1", Description = "Radiator", Type = TerminalType.Radiator,
+                        Geometry = Extrusion(degrees, (1000, 100), (2000, 100), (2000, 200), (1000, 200)),
+                        ConnectionPoints = new List<ConnectionPoint>
+                        {
+                            Connection(ConnectionType.Supply, 1050, 150, degrees),
+                            Connection(ConnectionType.Return, 1950, 150, degrees),
+                        } },
+                },
+            },
+        };
+    }
+}
