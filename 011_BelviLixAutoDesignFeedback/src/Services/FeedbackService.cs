@@ -36,6 +36,22 @@ namespace BelviLix.AutoDesign.Feedback.Services
         private readonly object _HMACClientLock;
         private IFeedbackClient _HMACClient;
 
+        public FeedbackService(
+            IAppServices services,
+            IFeedbackContentCryptographyService crypter,
+            IHashCalculationService hashing,
+            ITransmissionMonitorService transmissions,
+            IFeedbackClientFactory clientFactory)
+        {
+            Services = services;
+            Crypter = crypter;
+            Hashing = hashing;
+            Transmissions = transmissions;
+            ClientFactory = clientFactory;
+            _BearerClientLock = new object();
+            _HMACClientLock = new object();
+        }
+
         private IAppServices Services { get; }
 
         private IFeedbackConfigurationService Config => Services.Configuration.Feedback;       
