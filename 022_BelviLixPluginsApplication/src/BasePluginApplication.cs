@@ -8,7 +8,6 @@ using BelviLix.Plugins.Models;
 using BelviLix.Plugins.Extensions;
 using BelviLix.Plugins.Statistics;
 using BelviLix.Plugins.Updater;
-using BelviLix.Plugins.Core;
 using BelviLix.Plugins.Application.Models;
 using BelviLix.Plugins.Application.ViewModels;
 using BelviLix.Plugins.Application.Views;

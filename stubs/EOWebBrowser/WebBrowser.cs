@@ -22,6 +22,8 @@ namespace EO.WebBrowser
     public enum ErrorCode
     {
         None = 0,
+        NoError = 0,
+        Failed = -2,
         Aborted = -3
     }
 
@@ -229,6 +231,38 @@ namespace EO.WebBrowser
         public event EventHandler<ConsoleMessageEventArgs> ConsoleMessage;
         public event EventHandler<CertificateErrorEventArgs> CertificateError;
 
+        public event EventHandler<ShouldForceDownloadEventArgs> ShouldForceDownload;
+        public event EventHandler<BeforeDownloadEventArgs> BeforeDownload;
+        public event EventHandler<DownloadEventArgs> DownloadCompleted;
+
+        /// <summary>Functions the page's script can call by name; each raises JSExtInvoke.</summary>
+        public Dictionary<string, JSExtInvokeHandler> JSExtensionFunctions { get; } = new Dictionary<string, JSExtInvokeHandler>();
+
+        public void RegisterJSExtensionFunction(string name, JSExtInvokeHandler handler)
+        {
+            JSExtensionFunctions[name] = handler;
+        }
+
+        public void StopLoad()
+        {
+        }
+
+        /// <summary>Downloads the address to a temporary file; Failed when it cannot be fetched.</summary>
+        public DownloadResult DownloadWithResult(string url)
+        {
+            var file = System.IO.Path.GetTempFileName();
+            try
+            {
+                using (var client = new System.Net.WebClient())
+                    client.DownloadFile(url, file);
+                return new DownloadResult { ErrorCode = ErrorCode.NoError, FileName = file };
+            }
+            catch (System.Exception)
+            {
+                return new DownloadResult { ErrorCode = ErrorCode.Failed, FileName = file };
+            }
+        }
+
         public NavigationTask LoadRequest(Request request)
         {
             Url = request.Url;
@@ -240,6 +274,63 @@ namespace EO.WebBrowser
             Html = html;
             url = "about:blank";
             return new NavigationTask();
+        }
+    }
+}
+
+namespace EO.WebBrowser
+{
+    /// <summary>The browser runtime's licence (none is checked by the stand-in).</summary>
+    public static class Runtime
+    {
+        public static void AddLicense(string license)
+        {
+        }
+    }
+
+    /// <summary>A script object handed from the page to an extension function.</summary>
+    public class JSRealObject
+    {
+    }
+
+    public class DownloadResult
+    {
+        public ErrorCode ErrorCode { get; set; }
+        public string FileName { get; set; }
+    }
+
+    public class DownloadItem
+    {
+        public string MimeType { get; set; }
+        public string FullPath { get; set; }
+    }
+
+    public class ShouldForceDownloadEventArgs : EventArgs
+    {
+        public string MimeType { get; set; }
+        public bool ForceDownload { get; set; }
+    }
+
+    public class BeforeDownloadEventArgs : EventArgs
+    {
+        public DownloadItem Item { get; set; }
+        public bool ShowDialog { get; set; } = true;
+        public string FilePath { get; set; }
+    }
+
+    public class DownloadEventArgs : EventArgs
+    {
+        public DownloadItem Item { get; set; }
+    }
+}
+
+namespace EO.Base
+{
+    /// <summary>The browser's worker process (the stand-in starts none).</summary>
+    public static class Runtime
+    {
+        public static void InitWorkerProcessExecutable(string path)
+        {
         }
     }
 }

@@ -11,6 +11,20 @@ namespace EO.WebEngine
             Name = name;
         }
 
+        public EngineOptions Options { get; } = new EngineOptions();
+
+        public bool IsRunning { get; private set; } = true;
+
         public static Engine Create(string name) => new Engine(name);
+
+        public void Stop(bool force)
+        {
+            IsRunning = false;
+        }
+    }
+
+    public class EngineOptions
+    {
+        public string CachePath { get; set; }
     }
 }

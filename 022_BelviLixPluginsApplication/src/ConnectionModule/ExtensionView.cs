@@ -12,7 +12,7 @@ using BelviLix.Plugins.Application.Browser;
 using BelviLix.Plugins.Application.Cursor;
 using BelviLix.Plugins.Application.EssentialObjects.License;
 using BelviLix.Plugins.Models;
-using BelviLix.Plugins.Models.CustomerData;
+using static BelviLix.Plugins.Models.CustomerData;
 using EOBrowser = EO.WebBrowser;
 using EOEngine = EO.WebEngine;
 using EOWPF = EO.Wpf;
@@ -401,7 +401,7 @@ namespace BelviLix.Plugins.Application.ConnectionModule
 					// The file is saved to the plugin temp folder under the registry extension for
 					// its MIME type, and the path is remembered. Only a completed download whose
 					// path matches this one, ignoring case, is opened.
-					e.FilePath = Utils.GetApplicationTempPath(pluginAppName) + Path.GetFileNameWithoutExtension(e.FilePath) + extension;
+					e.FilePath = GetApplicationTempPath(pluginAppName) + Path.GetFileNameWithoutExtension(e.FilePath) + extension;
 					fileToOpen = e.FilePath;
 				}
 				else

@@ -1,7 +1,7 @@
 using BelviLix.Plugins.Application.ConnectionModule;
 using BelviLix.Plugins.Extensions;
 using BelviLix.Plugins.Models;
-using BelviLix.Plugins.Models.CustomerData;
+using static BelviLix.Plugins.Models.CustomerData;
 using BelviLix.Plugins.Models.Shunt;
 using BelviLix.Plugins.Services;
 using BelviLix.Plugins.Statistics;
@@ -12,6 +12,7 @@ using System.Windows;
 
 namespace BelviLix.Plugins.Application.Shunt
 {
+    using Models = BelviLix.Plugins.Models;
     /// <summary>
     /// Base for the platform-specific shunt plugin. Subclasses supply system discovery and
     /// primary-system selection; the commands here read circuit data, call the calculation service

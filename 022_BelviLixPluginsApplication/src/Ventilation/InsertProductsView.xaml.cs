@@ -1,11 +1,8 @@
-using BelviLix.Plugins.Application.Converters;
-using BelviLix.Plugins.Application.Forms;
 using BelviLix.Plugins.Application.Properties;
 using BelviLix.Plugins.Application.ViewModels;
-using BelviLix.Plugins.Enums.Ventilation;
 using BelviLix.Plugins.Extensions;
 using BelviLix.Plugins.Models;
-using BelviLix.Plugins.Models.CustomerData;
+using static BelviLix.Plugins.Models.CustomerData;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -2,7 +2,6 @@ using System;
 using System.Windows.Controls;
 using BelviLix.Plugins.Application.ConnectionModule;
 using BelviLix.Plugins.Application.ViewModels;
-using BelviLix.Plugins.Connection.CoreTechnologies;
 using BelviLix.Plugins.Models;
 using BelviLix.Plugins.Models.Ventilation;
 

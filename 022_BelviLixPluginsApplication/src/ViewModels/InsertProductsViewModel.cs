@@ -1,9 +1,7 @@
 using BelviLix.Plugins.Application.Properties;
 using BelviLix.Plugins.Common;
-using BelviLix.Plugins.Common.Extensions;
 using BelviLix.Plugins.Models;
 using BelviLix.Plugins.Models.Extensions;
-using BelviLix.Plugins.Models.MEP_Plugins_Utils;
 using BelviLix.Plugins.Models.Spaces;
 using BelviLix.Plugins.Models.Ventilation;
 using System;

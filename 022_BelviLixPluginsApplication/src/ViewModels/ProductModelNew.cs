@@ -8,7 +8,6 @@ using System.Windows;
 using Image = System.Drawing.Image;
 using Welvidor.WPFAPI.ViewModels;
 using BelviLix.Plugins.Common;
-using BelviLix.Plugins.Converters;
 using BelviLix.Plugins.Models;
 using BelviLix.Plugins.Models.Extensions;
 using BelviLix.Plugins.Models.Spaces;

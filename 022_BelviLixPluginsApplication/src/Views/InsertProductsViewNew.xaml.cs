@@ -8,7 +8,7 @@ using System.Windows.Media.Imaging;
 using BelviLix.Plugins.Application.ViewModels;
 using BelviLix.Plugins.Extensions;
 using BelviLix.Plugins.Models;
-using BelviLix.Plugins.Models.CustomerData;
+using static BelviLix.Plugins.Models.CustomerData;
 using BelviLix.Plugins.Models.Ventilation;
 using MessageBox = System.Windows.MessageBox;
 using UserControl = System.Windows.Controls.UserControl;

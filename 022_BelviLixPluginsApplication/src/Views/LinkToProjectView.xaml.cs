@@ -1,7 +1,6 @@
-using BelviLix.Application.Revit.AppException;
 using BelviLix.Plugins.Application.Ventilation;
 using BelviLix.Plugins.Application.ViewModels;
-using BelviLix.Plugins.Models.CustomerData;
+using static BelviLix.Plugins.Models.CustomerData;
 using System;
 using System.Diagnostics;
 using System.Windows;

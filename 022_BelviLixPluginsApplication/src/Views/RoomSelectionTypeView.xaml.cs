@@ -3,10 +3,9 @@ using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using BelviLix.Plugins.Application.Converters;
 using BelviLix.Plugins.Application.Properties;
 using BelviLix.Plugins.Application.ViewModels;
-using BelviLix.Plugins.Models.CustomerData;
+using static BelviLix.Plugins.Models.CustomerData;
 using BelviLix.Plugins.Services;
 using BelviLix.Plugins.Models;
 

@@ -3,9 +3,7 @@ using BelviLix.Plugins.Application.Space;
 using BelviLix.Plugins.Application.ViewModels;
 using System;
 using BelviLix.Plugins.Application.Ventilation;
-using BelviLix.Plugins.Models.CustomerData;
-using BelviLix.Plugins.Models.Device_Detector;
-using BelviLix.Plugins.Models.Device_Detector.CV_Data;
+using static BelviLix.Plugins.Models.CustomerData;
 
 namespace BelviLix.Plugins.Application.Views
 {

@@ -2,9 +2,8 @@ using System;
 using System.Windows;
 using BelviLix.Plugins.Application.ViewModels;
 using BelviLix.Plugins.Models;
-using BelviLix.Plugins.Models.CustomerData;
+using static BelviLix.Plugins.Models.CustomerData;
 using System.Windows.Controls;
-using BelviLix.Plugins.Application.Converters;
 using BelviLix.Plugins.Application.Properties;
 using BelviLix.Plugins.Services;
 

@@ -1,6 +1,6 @@
 using BelviLix.Plugins.CAD.Utils;
 using BelviLix.Plugins.MagiCOM;
-using BelviLix.Plugins.Models.CustomerData;
+using static BelviLix.Plugins.Models.CustomerData;
 using BelviLix.Plugins.Models.Shunt;
 using BelviLix.Plugins.QPD;
 using BelviLix.Plugins.Services;

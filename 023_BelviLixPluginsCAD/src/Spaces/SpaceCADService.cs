@@ -379,7 +379,7 @@ namespace BelviLix.Plugins.CAD.Spaces
             string productXrecData = XDataUtils.GetXrecord(origInst.Id, CustomerSpecificData.XRecordApplicationName, CustomerSpecificData.XRecordVariableName);
             if (!string.IsNullOrEmpty(productXrecData))
             {
-                AirDevice device = BelviLix.Plugins.Utils.DeserializeToProduct(productXrecData);
+                AirDevice device = XmlSerializeUtils.DeserializeToProduct(productXrecData);
                 if (device != null)
                 {
                     targetDevice.SymbolId = device.SymbolId;
@@ -549,7 +549,7 @@ namespace BelviLix.Plugins.CAD.Spaces
                         string xRecord = XDataUtils.GetXrecord(handle, csdata.XRecordApplicationName, csdata.XRecordVariableName);
                         if (!string.IsNullOrEmpty(xRecord))
                         {
-                            var airDevice = BelviLix.Plugins.Utils.DeserializeToProduct(xRecord);
+                            var airDevice = XmlSerializeUtils.DeserializeToProduct(xRecord);
                             // The first deserialized device with a given ID becomes the shared
                             // project entry; later handles with the same ID only add their variant
                             // to that entry.

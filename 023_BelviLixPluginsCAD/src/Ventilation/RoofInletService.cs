@@ -7,7 +7,7 @@ using System.Windows.Media.Media3D;
 using BelviLix.Plugins.CAD.Utils;
 using BelviLix.Plugins.MagiCOM;
 using BelviLix.Plugins.Models;
-using BelviLix.Plugins.Models.CustomerData;
+using static BelviLix.Plugins.Models.CustomerData;
 using BelviLix.Plugins.Models.Ventilation;
 using BelviLix.Plugins.QPD;
 using MagiDefines = BelviLix.Plugins.MagiCOM.MagiDefines;

@@ -1,4 +1,5 @@
 // A system of the add-on's open project (ductwork, heating, water ...), as the plug-ins list them.
+using BelviLix.Plugins.Common;
 using BelviLix.Plugins.Utils;
 
 namespace BelviLix.Plugins
@@ -32,6 +33,14 @@ namespace BelviLix.Plugins
 
         /// <summary>The system's position in the project's list of its kind.</summary>
         public string Index { get; }
+
+        /// <summary>SystemType, SupplyTemp and ReturnTemp under the names the plug-in screens use.</summary>
+        public MagiDefines.EWA_SystemType SystemTypeID => SystemType;
+        public double Temp1 => SupplyTemp;
+        public double Temp2 => ReturnTemp;
+
+        /// <summary>The role the user chose for the system in a product's system selection.</summary>
+        public PluginSystemTypes PluginSystemType { get; set; }
 
         /// <summary>A placeholder entry (no id) for system lists, e.g. "none selected".</summary>
         public static BelviLixProjectSystem DummySystem(string name, MagiDefines.EWA_SystemType systemType, PipeSystemType pipeSystemType)

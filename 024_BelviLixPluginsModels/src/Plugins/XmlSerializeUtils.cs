@@ -2,6 +2,7 @@
 using System;
 using System.IO;
 using System.Xml.Serialization;
+using BelviLix.Plugins.Models.Ventilation;
 
 namespace BelviLix.Plugins
 {
@@ -24,6 +25,21 @@ namespace BelviLix.Plugins
             {
                 return (T)serializer.Deserialize(reader);
             }
+        }
+
+        /// <summary>The air device stored as XML on a drawing object, of the kind its root element names; null for any other XML.</summary>
+        public static AirDevice DeserializeToProduct(string xml)
+        {
+            foreach (Type type in new[] { typeof(AirDevice), typeof(ClimateBeam), typeof(FlowDamper), typeof(FireDamper), typeof(Silencer) })
+            {
+                XmlSerializer serializer = new XmlSerializer(type);
+                using (var reader = System.Xml.XmlReader.Create(new StringReader(xml)))
+                {
+                    if (serializer.CanDeserialize(reader))
+                        return (AirDevice)serializer.Deserialize(reader);
+                }
+            }
+            return null;
         }
     }
 }

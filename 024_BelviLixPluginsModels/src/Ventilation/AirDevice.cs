@@ -6,12 +6,16 @@ using BelviLix.Plugins.Models.Piping;
 
 namespace BelviLix.Plugins.Models.Ventilation
 {
-    [XmlRoot("air_device")]
-    public class AirDevice : DBCommon, IDatabaseSource
+    /// <summary>A ventilation product: a product with air-side connection data.</summary>
+    public abstract class VentilationProduct : DBCommon
     {
         [XmlElement("air_device_dim_data")]
         public AirDeviceDimData AirDeviceDimData { get; set; }
+    }
 
+    [XmlRoot("air_device")]
+    public class AirDevice : VentilationProduct, IDatabaseSource
+    {
         [XmlArray("variants")]
         [XmlArrayItem(typeof(AirDeviceVariant), ElementName = "variant")]
         public List<AirDeviceVariant> Variants { get; set; } = new List<AirDeviceVariant>();

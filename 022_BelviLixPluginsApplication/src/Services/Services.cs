@@ -1,0 +1,109 @@
+// The platform services of the plug-in applications: each inserts, updates or reads products in the drawing of its platform (AutoCAD in 023).
+using System.Collections.Generic;
+using BelviLix.Plugins.Common;
+using BelviLix.Plugins.Models;
+using BelviLix.Plugins.Models.Hood;
+using BelviLix.Plugins.Models.Provision;
+using BelviLix.Plugins.Models.Pump;
+using BelviLix.Plugins.Models.Spaces;
+using BelviLix.Plugins.Models.Ventilation;
+using ShuntModel = BelviLix.Plugins.Models.Shunt.Shunt;
+using BelviLix.Plugins.Models.Shunt;
+
+namespace BelviLix.Plugins.Services
+{
+    /// <summary>Ventilation products in the drawing. Insert methods return what was inserted (empty when nothing was).</summary>
+    public abstract class VentilationService
+    {
+        public abstract AirDevice GetAirDevice(out bool cancelled, out bool dontShowMessageBox, string prompt);
+        public abstract string GetLevel(string floorId);
+        public abstract string InsertAirDevice(AirDevice device, InsertMode insertMode, InsertProductsViewConfig viewConfig, List<BelviLixProjectSystem> pipingSystems = null);
+        public abstract string InsertAirDevice(ClimateBeam climateBeam, bool showInsertView);
+        public abstract string InsertAirDevicePackage(AirDevicePackage package);
+        public abstract string InsertDuctAccessory(AirDevice accessory, InsertProductsViewConfig viewConfig, bool isDuctFan);
+        public abstract bool InsertMultipleProducts(ProductsList products, InsertProductsViewConfig viewConfig);
+        public abstract string InsertSilencer(Silencer silencer);
+        public abstract DuctData ReadDuctData(string prompt);
+        public abstract FanDuctData ReadFanDuctData(string prompt, bool bendIsAllowed);
+        public abstract AirDeviceVariant SelectDuctFanForUpdate(ref FanDuctData originalDuctData);
+        public abstract ProductSet SelectProductsToUpdate();
+        public abstract string UpdateDevice(AirDeviceInstance origInstance, AirDeviceInstance newInstance, AirDevice device);
+        public abstract string ReplaceDevice(AirDeviceInstance origInstance, AirDeviceInstance newInstance, AirDevice device);
+    }
+
+    /// <summary>Spaces (rooms) and the products placed in them.</summary>
+    public abstract class SpaceService
+    {
+        public abstract SpaceProject SpaceSelection(string prompt, bool singleOnly = false, RoomSelectionType selType = RoomSelectionType.Undefined, double roomHeight = 0d, SupportedRoomShapes allowedRoomShapes = SupportedRoomShapes.All, bool showErrorMessageForDisallowedShapes = false);
+        public abstract SpaceProject ReadSpacesFromActiveProject();
+        public abstract string PlaceAirDevice(Space space, AirDevice airDevice, ProductInstance productInstance, VentilationService ventilationService);
+        public abstract string UpdateDevice(AirDeviceInstance origInst, AirDeviceInstance newInst, AirDevice newDevice, VentilationService ventilationService, Space space);
+        public abstract string ReplaceDevice(Space space, ProductInstance origInstance, ProductInstance newInstance, AirDevice newDevice, VentilationService ventilationService);
+        public abstract bool DeleteDevice(Space space, ProductInstance productInstance);
+        public abstract bool ShowInsertProductsView(SpaceProject customerSpaceProject, object viewConfig = null, List<BelviLixProjectSystem> selectedSystems = null, PlatformSettings settings = null);
+    }
+
+    /// <summary>Shunt units in the drawing and the pipe data of their circuits.</summary>
+    public abstract class ShuntService
+    {
+        public abstract bool InsertShunt(ShuntModel shunt);
+        public abstract PrimaryCircuit ReadPrimaryCircuitDataFromSystem(List<BelviLixProjectSystem> systems1, List<BelviLixProjectSystem> systems2, List<string> systemIds);
+        public abstract SecondaryCircuit ReadSecCircuitPipeData(List<BelviLixProjectSystem> systems1, List<BelviLixProjectSystem> systems2);
+        public abstract double? ReadPrimCircuitPipeData(List<BelviLixProjectSystem> systems);
+        public abstract void UpdateShuntData(ref ShuntModel shunt, List<BelviLixProjectSystem> systems1, List<BelviLixProjectSystem> systems2);
+        public abstract void UpdateShuntPressureReq(ref ShuntModel shunt, double? primaryPressure);
+        public abstract bool UpdateShuntUnit(ShuntModel belviLixShunt, ShuntModel updatedShunt);
+        public abstract bool ReplaceShuntUnit(ShuntModel belviLixShunt, ShuntModel updatedShunt);
+
+        /// <summary>
+        /// Brings a drawing shunt up to the recalculated one: -2 when nothing changed, 3 when the same product
+        /// was updated in place, 2 when another product replaced it, -1 when that failed.
+        /// </summary>
+        public virtual int UpdateSingleShunt(ShuntModel belviLixShunt, ShuntModel updatedShunt, out string resultMessage)
+        {
+            if (belviLixShunt.Equals(updatedShunt))
+            {
+                resultMessage = "Shunt unit is up to date.";
+                return -2;
+            }
+            if (belviLixShunt.ProductDataComparison(updatedShunt))
+            {
+                bool updated = UpdateShuntUnit(belviLixShunt, updatedShunt);
+                resultMessage = updated ? "Shunt unit updated." : "Shunt unit update failed.";
+                return updated ? 3 : -1;
+            }
+            bool replaced = ReplaceShuntUnit(belviLixShunt, updatedShunt);
+            resultMessage = replaced ? "Shunt unit replaced." : "Shunt unit replace failed.";
+            return replaced ? 2 : -1;
+        }
+
+        /// <summary>UpdateSingleShunt for each drawing shunt and its recalculated shunt, in order.</summary>
+        public virtual List<int> UpdateMultipleShunts(List<ShuntModel> belviLixShunts, List<ShuntModel> updatedShunts)
+        {
+            var results = new List<int>();
+            for (int i = 0; i < belviLixShunts.Count && i < updatedShunts.Count; i++)
+                results.Add(UpdateSingleShunt(belviLixShunts[i], updatedShunts[i], out _));
+            return results;
+        }
+    }
+
+    public abstract class PipingService
+    {
+        public abstract List<BelviLixProjectSystem> GetHeatingAndCoolingSystems();
+        public abstract PumpPipeworkData ReadPumpPipeData(List<BelviLixProjectSystem> systems);
+        public abstract string InsertPump(Pump pump);
+        /// <summary>The product code of the pump the user picks, or empty.</summary>
+        public abstract string PumpSelection(string prompt);
+    }
+
+    public abstract class ProvisionService
+    {
+        public abstract ProvisionForVoids GetProvisions(bool selectSingle);
+        public abstract string InsertProvisionProduct(ProvisionForVoids provisionForVoids, ProvisionProducts provisionProducts);
+    }
+
+    public abstract class HoodService
+    {
+        public abstract string InsertHood(Hood hood);
+    }
+}
