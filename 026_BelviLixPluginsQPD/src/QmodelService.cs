@@ -294,7 +294,7 @@ namespace BelviLix.Plugins.QPD
         /// Gets min and max level values of part
         /// </summary>
         /// <returns></returns>
-        public bool GetPartMinAndMaxLevel(ref double minLevel, ref double maxLevel)
+        public bool GetPartMinAndMaxLevel(out double minLevel, out double maxLevel)
         {
             var picture = new C3dGmodel();
             // The picture model must be recalculated first so the bounding box reflects the

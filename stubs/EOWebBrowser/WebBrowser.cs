@@ -104,11 +104,26 @@ namespace EO.WebBrowser
         }
     }
 
+    /// <summary>The body items of a request.</summary>
+    public class PostDataItems : List<PostDataItem>
+    {
+        /// <summary>Makes the body the given bytes.</summary>
+        public void SetRawData(byte[] data)
+        {
+            Clear();
+            Add(new PostDataItem(data));
+        }
+    }
+
     public class Request
     {
         public string Url { get; }
         public NameValueCollection Headers { get; } = new NameValueCollection();
-        public List<PostDataItem> PostData { get; } = new List<PostDataItem>();
+        public PostDataItems PostData { get; } = new PostDataItems();
+
+        public string Method { get; set; } = "GET";
+        public string ContentType { get; set; }
+        public string ContentEncoding { get; set; }
 
         public Request(string url)
         {
@@ -291,6 +306,11 @@ namespace EO.WebBrowser
     /// <summary>A script object handed from the page to an extension function.</summary>
     public class JSRealObject
     {
+        /// <summary>Calls a function of the page's object (the stand-in runs no script and returns null).</summary>
+        public object InvokeFunction(string functionName, params object[] args)
+        {
+            return null;
+        }
     }
 
     public class DownloadResult

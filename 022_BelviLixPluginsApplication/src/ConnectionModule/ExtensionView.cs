@@ -401,7 +401,7 @@ namespace BelviLix.Plugins.Application.ConnectionModule
 					// The file is saved to the plugin temp folder under the registry extension for
 					// its MIME type, and the path is remembered. Only a completed download whose
 					// path matches this one, ignoring case, is opened.
-					e.FilePath = GetApplicationTempPath(pluginAppName) + Path.GetFileNameWithoutExtension(e.FilePath) + extension;
+					e.FilePath = Ventilation.Utils.GetApplicationTempPath(pluginAppName) + Path.GetFileNameWithoutExtension(e.FilePath) + extension;
 					fileToOpen = e.FilePath;
 				}
 				else

@@ -1,6 +1,7 @@
 // The platform services of the plug-in applications: each inserts, updates or reads products in the drawing of its platform (AutoCAD in 023).
 using System.Collections.Generic;
 using BelviLix.Plugins.Common;
+using BelviLix.Plugins.Application.ViewModels;
 using BelviLix.Plugins.Models;
 using BelviLix.Plugins.Models.Hood;
 using BelviLix.Plugins.Models.Provision;

@@ -18,7 +18,7 @@ namespace BelviLix.Plugins.Application.Views
         public RoomHeightView()
         {
             InitializeComponent();
-            Icon = BitmapToImageSource.Convert(Resources.belvilixLogo);
+            Icon = BitmapToImageSource.Convert(Properties.Resources.belvilixLogo);
         }
 
         public double RoomHeightLevel { get; set; }

@@ -36,7 +36,7 @@ namespace BelviLix.Plugins.Application.Views
 
             this.Title = CustomerSpecificData.ApplicationName;
             SelTypeCombo.SelectedIndex = 0;
-            this.Icon = BitmapToImageSource.Convert(Resources.belvilixLogo);
+            this.Icon = BitmapToImageSource.Convert(Properties.Resources.belvilixLogo);
 
 
             // The "Open " caption gets the module name appended, so this must run only once per
@@ -121,7 +121,7 @@ namespace BelviLix.Plugins.Application.Views
             var selType = comboBox?.SelectedValue as SelectionType;
             if (selType != null)
             {
-                if (selType.Name.Equals(Resources.RoomSelTypeSpaceText))
+                if (selType.Name.Equals(Properties.Resources.RoomSelTypeSpaceText))
                 {
                     this.HeightLevelInputStatus(Visibility.Collapsed);
 

@@ -27,7 +27,7 @@ namespace BelviLix.Plugins.Application.Views
             InitializeComponent();
 
             this.Title = CustomerSpecificData.ApplicationName;
-            this.Icon = BitmapToImageSource.Convert(Resources.belvilixLogo);
+            this.Icon = BitmapToImageSource.Convert(Properties.Resources.belvilixLogo);
 
             // Handle the controls visibility and Label Content changes per platform
             this.PlatformSpecificAdjustments(viewModel.IsAutoCadPlatform);

@@ -13,5 +13,11 @@ namespace BelviLix.Plugins
                 return key?.GetValue(valueName) is T value ? value : default(T);
             }
         }
+
+        /// <summary>Writes a string value under the full key name (e.g. "HKEY_CURRENT_USER\\SOFTWARE\\..."), creating the key.</summary>
+        public static void WriteToRegistry(string keyName, string valueName, string value)
+        {
+            Registry.SetValue(keyName, valueName, value);
+        }
     }
 }

@@ -16,6 +16,21 @@ namespace BelviLix.Plugins.Models.Shunt
 
 		/// <summary>The driving pressure in kPa (DrivingPressure_Pa / 1000).</summary>
 		[XmlIgnore] public double DrivingPressure_kPa => DrivingPressure_Pa / 1000.0;
+
+		/// <summary>
+		/// The primary flow that carries the secondary circuit's heat: the secondary flow scaled by the ratio of the
+		/// secondary to the primary temperature difference. Equal differences (or unreadable temperatures) give the secondary flow.
+		/// </summary>
+		public void CalculateFlow(SecondaryCircuit secondary)
+		{
+			double.TryParse(TempSupply, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out double primSupply);
+			double.TryParse(TempReturn, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out double primReturn);
+			double.TryParse(secondary.TempSupply, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out double secSupply);
+			double.TryParse(secondary.TempReturn, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out double secReturn);
+			double primDelta = System.Math.Abs(primSupply - primReturn);
+			double secDelta = System.Math.Abs(secSupply - secReturn);
+			Flow_ls = primDelta > 0 && secDelta > 0 ? secondary.Flow_ls * secDelta / primDelta : secondary.Flow_ls;
+		}
 	}
 
 	public class SecondaryCircuit
@@ -44,7 +59,11 @@ namespace BelviLix.Plugins.Models.Shunt
 		[XmlElement("kv_max_dp")] public double KvForMaxDp { get; set; }
 	}
 
+	/// <summary>One row of a shunt's product information: a count (empty when not counted), the item and its value.</summary>
 	public class ProductInfoItem
 	{
+		[XmlElement("count")] public string Count { get; set; } = string.Empty;
+		[XmlElement("item")] public string Item { get; set; }
+		[XmlElement("value")] public string Value { get; set; }
 	}
 }

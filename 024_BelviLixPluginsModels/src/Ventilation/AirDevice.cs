@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Serialization;
 using BelviLix.Plugins.Models.Piping;
+using BelviLix.Plugins.Statistics;
 
 namespace BelviLix.Plugins.Models.Ventilation
 {
@@ -14,7 +15,7 @@ namespace BelviLix.Plugins.Models.Ventilation
     }
 
     [XmlRoot("air_device")]
-    public class AirDevice : VentilationProduct, IDatabaseSource
+    public class AirDevice : VentilationProduct, IDatabaseSource, IStatistics
     {
         [XmlArray("variants")]
         [XmlArrayItem(typeof(AirDeviceVariant), ElementName = "variant")]
@@ -58,6 +59,15 @@ namespace BelviLix.Plugins.Models.Ventilation
             GetSelectedVariant().ID = id;
         }
 
+        public AirDeviceVariant GetVariantById(string id)
+        {
+            return Variants.Find(variant => variant.ID == id);
+        }
+
+        public string StatisticsProductClass() => Class;
+
+        public string StatisticsCustomClass() => string.Empty;
+
         public List<string> GetDatabaseVariantIdList()
         {
             return Variants.Select(variant => variant.ID).ToList();
@@ -74,7 +84,18 @@ namespace BelviLix.Plugins.Models.Ventilation
     {
         /// <summary>Air flow of the variant in l/s.</summary>
         [XmlElement("air_flow")]
-        public double AirFlow { get; set; }
+        public float AirFlow { get; set; }
+
+        /// <summary>Ventilation and drainage system the variant is connected to.</summary>
+        [XmlElement("system_id")]
+        public string SystemId { get; set; }
+
+        [XmlElement("drainage_system_id")]
+        public string DrainageSystemId { get; set; }
+
+        /// <summary>Installation height offset in mm.</summary>
+        [XmlElement("offset")]
+        public float Offset { get; set; }
 
         [XmlElement("air_device_dim_data")]
         public AirDeviceDimData AirDeviceDimData { get; set; }
@@ -133,6 +154,24 @@ namespace BelviLix.Plugins.Models.Ventilation
 
     public class ClimateBeamVariant : AirDeviceVariant, IHeatingCoolingDeviceVariant
     {
+        [XmlElement("cooling_power")]
+        public double CoolingPower { get; set; }
+
+        [XmlElement("heating_power")]
+        public double HeatingPower { get; set; }
+
+        [XmlIgnore]
+        public BelviLixProjectSystem CoolingSystem { get; set; }
+
+        [XmlIgnore]
+        public BelviLixProjectSystem CoolingRetSystem { get; set; }
+
+        [XmlIgnore]
+        public BelviLixProjectSystem HeatingSystem { get; set; }
+
+        [XmlIgnore]
+        public BelviLixProjectSystem HeatingRetSystem { get; set; }
+
         [XmlElement("heating_device_dim_data")]
         public HeatingCoolingDimData HeatingDeviceDimData { get; set; }
 
@@ -148,11 +187,42 @@ namespace BelviLix.Plugins.Models.Ventilation
 
     public class FanCoilVariant : AirDeviceVariant
     {
+        [XmlElement("cooling_power")]
+        public double CoolingPower { get; set; }
+
+        [XmlElement("heating_power")]
+        public double HeatingPower { get; set; }
+
+        [XmlIgnore]
+        public BelviLixProjectSystem CoolingSupplySystem { get; set; }
+
+        [XmlIgnore]
+        public BelviLixProjectSystem CoolingReturnSystem { get; set; }
+
+        [XmlIgnore]
+        public BelviLixProjectSystem HeatingSupplySystem { get; set; }
+
+        [XmlIgnore]
+        public BelviLixProjectSystem HeatingReturnSystem { get; set; }
+
+        public bool HasCoolingFeature() => CoolingPower > 0;
+
+        public bool HasHeatingFeature() => HeatingPower > 0;
+
+        /// <summary>A fan coil with an air connection takes fresh air from a ventilation system.</summary>
+        public bool HasFreshAirFeature() => AirDeviceDimData != null;
     }
 
     [XmlRoot("silencer")]
     public class Silencer : AirDevice
     {
+        /// <summary>The silencer is a bend (its ports are not opposite).</summary>
+        [XmlIgnore]
+        public bool IsBend { get; set; }
+
+        /// <summary>The duct elbow the silencer replaces, when it is a bend.</summary>
+        [XmlIgnore]
+        public string ElbowDuctUniqueId { get; set; }
     }
 
     [XmlRoot("flow_damper")]
@@ -168,6 +238,8 @@ namespace BelviLix.Plugins.Models.Ventilation
     /// <summary>Duct data of one port of a product.</summary>
     public class DuctData
     {
+        /// <summary>The duct elbow the data was read from, if any.</summary>
+        public string ElbowDuctUniqueId { get; set; }
     }
 
     public class SupplyPressureDataPoint

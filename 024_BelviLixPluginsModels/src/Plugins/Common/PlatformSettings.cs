@@ -25,6 +25,30 @@ namespace BelviLix.Plugins.Common
 
         public bool IsAutoCad => Platform == "AutoCAD";
         public bool IsRevit => Platform == "Revit";
+
+        /// <summary>Revit with the add-on (MC) loaded, or without it.</summary>
+        public bool IsRevitWithMc => IsRevit && BelviLix;
+        public bool IsRevitWithoutMc => IsRevit && !BelviLix;
+
+        /// <summary>Platform name and version, as the statistics record it.</summary>
+        public string PlatformId => Platform;
+
+        /// <summary>Makes the water or sprinkler units the piping units when a product is for such a system.</summary>
+        public void SetSystemTypeSpecificUnits(MagiDefines.EWA_SystemType systemType)
+        {
+            if (systemType == MagiDefines.EWA_SystemType.SystemType_Water)
+            {
+                PipingLiquidFlowUnit = WaterLiquidFlowUnit;
+                PipingLiquidPressureUnit = WaterLiquidPressureUnit;
+                PipingLiquidTemperatureUnit = WaterLiquidTemperatureUnit;
+            }
+            else if (systemType == MagiDefines.EWA_SystemType.SystemType_Sprinkler)
+            {
+                PipingLiquidFlowUnit = SprinklerLiquidFlowUnit;
+                PipingLiquidPressureUnit = SprinklerLiquidPressureUnit;
+                PipingLiquidTemperatureUnit = SprinklerLiquidTemperatureUnit;
+            }
+        }
     }
 
     /// <summary>Unit symbol (Value, e.g. "l/s") and its label (Name, e.g. "Liters per second").</summary>

@@ -21,19 +21,6 @@ namespace BelviLix.Plugins.Common
         public bool ShowDefaultSystemButton { get; set; }
     }
 
-    public enum RoomSelectionType
-    {
-        Undefined,
-        None,
-        NotAvailable,
-        Cancel,
-        SelectSpace,
-        PickPoint,
-        Rectangular,
-        Polygon,
-        OpenSelectionTool
-    }
-
     [Flags]
     public enum SupportedRoomShapes
     {
