@@ -73,7 +73,7 @@ namespace BelviLix.Plugins.Application.ViewModels
         {
             get
             {
-                return DevicePackage.HeightLevel;
+                return (int)DevicePackage.HeightLevel;
             }
             set
             {
