@@ -1,4 +1,4 @@
-// The platform services of the plug-in applications: each inserts, updates or reads products in the drawing of its platform (AutoCAD in 023).
+// The platform services of the plug-in applications (VentilationService stands in 025, beside the AutoCAD one 031 creates): each inserts, updates or reads products in the drawing of its platform (AutoCAD in 023).
 using System.Collections.Generic;
 using BelviLix.Plugins.Common;
 using BelviLix.Plugins.Application.ViewModels;
@@ -13,30 +13,12 @@ using BelviLix.Plugins.Models.Shunt;
 
 namespace BelviLix.Plugins.Services
 {
-    /// <summary>Ventilation products in the drawing. Insert methods return what was inserted (empty when nothing was).</summary>
-    public abstract class VentilationService
-    {
-        public abstract AirDevice GetAirDevice(out bool cancelled, out bool dontShowMessageBox, string prompt);
-        public abstract string GetLevel(string floorId);
-        public abstract string InsertAirDevice(AirDevice device, InsertMode insertMode, InsertProductsViewConfig viewConfig, List<BelviLixProjectSystem> pipingSystems = null);
-        public abstract string InsertAirDevice(ClimateBeam climateBeam, bool showInsertView);
-        public abstract string InsertAirDevicePackage(AirDevicePackage package);
-        public abstract string InsertDuctAccessory(AirDevice accessory, InsertProductsViewConfig viewConfig, bool isDuctFan);
-        public abstract bool InsertMultipleProducts(ProductsList products, InsertProductsViewConfig viewConfig);
-        public abstract string InsertSilencer(Silencer silencer);
-        public abstract DuctData ReadDuctData(string prompt);
-        public abstract FanDuctData ReadFanDuctData(string prompt, bool bendIsAllowed);
-        public abstract AirDeviceVariant SelectDuctFanForUpdate(ref FanDuctData originalDuctData);
-        public abstract ProductSet SelectProductsToUpdate();
-        public abstract string UpdateDevice(AirDeviceInstance origInstance, AirDeviceInstance newInstance, AirDevice device);
-        public abstract string ReplaceDevice(AirDeviceInstance origInstance, AirDeviceInstance newInstance, AirDevice device);
-    }
-
     /// <summary>Spaces (rooms) and the products placed in them.</summary>
     public abstract class SpaceService
     {
         public abstract SpaceProject SpaceSelection(string prompt, bool singleOnly = false, RoomSelectionType selType = RoomSelectionType.Undefined, double roomHeight = 0d, SupportedRoomShapes allowedRoomShapes = SupportedRoomShapes.All, bool showErrorMessageForDisallowedShapes = false);
-        public abstract SpaceProject ReadSpacesFromActiveProject();
+        /// <summary>The spaces the platform's own model holds (Revit); platforms without spaces give null.</summary>
+        public virtual SpaceProject ReadSpacesFromActiveProject() => null;
         public abstract string PlaceAirDevice(Space space, AirDevice airDevice, ProductInstance productInstance, VentilationService ventilationService);
         public abstract string UpdateDevice(AirDeviceInstance origInst, AirDeviceInstance newInst, AirDevice newDevice, VentilationService ventilationService, Space space);
         public abstract string ReplaceDevice(Space space, ProductInstance origInstance, ProductInstance newInstance, AirDevice newDevice, VentilationService ventilationService);

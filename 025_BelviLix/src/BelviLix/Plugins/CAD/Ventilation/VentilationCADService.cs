@@ -15,7 +15,7 @@ namespace BelviLix.Plugins.CAD.Ventilation
     /// </summary>
     public class VentilationCADService : VentilationService
     {
-        public override void InsertAirDevicePackage(AirDevicePackage package)
+        public override string InsertAirDevicePackage(AirDevicePackage package)
         {
             var magiCom = MagiComUtils.GetMagiComUtilsInstance();
             var handles = new AcadHandlesList();
@@ -32,11 +32,12 @@ namespace BelviLix.Plugins.CAD.Ventilation
                 x += 1000;
             }
             if (handles.Count == 0)
-                return;
+                return string.Empty;
             var others = new AcadHandlesList();
             others.AddRange(handles.Skip(1));
             magiCom.CreateProductPackage(handles[0], others, "All", "Hide", "Main", string.Empty);
             JigglerUtils.Jigg(handles, new Point3D(0, 0, package.HeightLevel), package.HeightLevel);
+            return handles[0];
         }
     }
 }
