@@ -60,6 +60,13 @@ namespace BelviLix.Plugins.Services
             return replaced ? 2 : -1;
         }
 
+        /// <summary>A secondary circuit without a sizing pressure or flow has not been balanced; the shunt cannot be sized for it.</summary>
+        protected virtual void CheckSecCircuitBalancing(double pressure, double flow)
+        {
+            if (pressure <= 0 || flow <= 0)
+                throw new System.Exception("The secondary circuit is not balanced. Run the balancing calculation first.");
+        }
+
         /// <summary>UpdateSingleShunt for each drawing shunt and its recalculated shunt, in order.</summary>
         public virtual List<int> UpdateMultipleShunts(List<ShuntModel> belviLixShunts, List<ShuntModel> updatedShunts)
         {
@@ -70,13 +77,14 @@ namespace BelviLix.Plugins.Services
         }
     }
 
+    /// <summary>Pumps and piping systems. A platform overrides what it supports; the others give nothing (empty, null).</summary>
     public abstract class PipingService
     {
-        public abstract List<BelviLixProjectSystem> GetHeatingAndCoolingSystems();
-        public abstract PumpPipeworkData ReadPumpPipeData(List<BelviLixProjectSystem> systems);
-        public abstract string InsertPump(Pump pump);
+        public virtual List<BelviLixProjectSystem> GetHeatingAndCoolingSystems() => new List<BelviLixProjectSystem>();
+        public virtual PumpPipeworkData ReadPumpPipeData(List<BelviLixProjectSystem> systems) => null;
+        public virtual string InsertPump(Pump pump) => string.Empty;
         /// <summary>The product code of the pump the user picks, or empty.</summary>
-        public abstract string PumpSelection(string prompt);
+        public virtual string PumpSelection(string prompt) => string.Empty;
     }
 
     public abstract class ProvisionService

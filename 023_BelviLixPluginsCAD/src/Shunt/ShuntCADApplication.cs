@@ -130,8 +130,8 @@ namespace BelviLix.Plugins.CAD.Shunt
         /// </summary>
         protected Models.Shunt.Shunt ShuntSelection(string userPrompt)
         {
-            SelectObjectsRetVal checker;
-            AcadHandlesList selectedObjectsList = ACADUtils.SelectObjects(userPrompt, out checker, true);
+            SelectObjectsRetVal checker = SelectObjectsRetVal.Init;
+            AcadHandlesList selectedObjectsList = ACADUtils.SelectObjects(userPrompt, ref checker, true);
             if (checker == SelectObjectsRetVal.eOk)
             {
                 // The first selected object that passes every check is returned; any other

@@ -38,9 +38,9 @@ namespace BelviLix.Plugins.CAD.Shunt
 
                 // The origin and axes are mapped through the current UCS, so a new unit is placed
                 // at the UCS origin and aligned with its X and Z axes.
-                Point3D ucsOrigin = ACADUtils.TransformByUCS(new(0, 0, 0));
-                Vector3D x = ACADUtils.TransformByUCS(new(1, 0, 0));
-                Vector3D z = ACADUtils.TransformByUCS(new(0, 0, 1));
+                Point3D ucsOrigin = ACADUtils.TransformByUCS(new Point3D(0, 0, 0));
+                Vector3D x = ACADUtils.TransformByUCS(new Vector3D(1, 0, 0));
+                Vector3D z = ACADUtils.TransformByUCS(new Vector3D(0, 0, 1));
 
                 string handle = CreateShunt(shunt, ucsOrigin, x, z);
                 // A creation call that did not return a real drawing handle is treated as failure.

@@ -13,7 +13,6 @@ using BelviLix.Plugins.CAD.Utils;
 using BelviLix.Plugins.CAD.Ventilation;
 using BelviLix.Plugins.CAD.Properties;
 using BelviLix.Plugins.Models;
-using BelviLix.Plugins.Models.BIMData;
 using static BelviLix.Plugins.Models.CustomerData;
 using BelviLix.Plugins.Models.Spaces;
 using BelviLix.Plugins.Models.Ventilation;

@@ -43,6 +43,12 @@ namespace BelviLix.Plugins.Models.Shunt
 		[XmlElement("pressure_drop_pa")] public double PressureDrop_pa { get; set; }
 	}
 
+	/// <summary>What sets the shunt's temperature difference.</summary>
+	public enum DeltaTMode
+	{
+		Valve
+	}
+
 	public class ControlValve : Valve
 	{
 		[XmlElement("position")] public short Position { get; set; }

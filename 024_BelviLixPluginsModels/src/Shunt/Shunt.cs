@@ -324,12 +324,21 @@ namespace BelviLix.Plugins.Models.Shunt
 	}
 	public class Valve
 	{
+		/// <summary>Flow characteristic of a control valve: linear or equal percentage.</summary>
+		public enum ValveCharType
+		{
+			LIN = 0,
+			EQM = 1
+		}
+
 		public enum ValveType
 		{
 			ControlAndBalancing = 0,
 			Adjustable = 1,
 			PressureIndependent = 2,
-			ControlAndBalancingXml = 3
+			ControlAndBalancingXml = 3,
+			// The pressure-independent valve adjusts and controls; the drawing code names it so.
+			Adjust_and_Control = PressureIndependent
 		}
 
 		[XmlElement("type")]

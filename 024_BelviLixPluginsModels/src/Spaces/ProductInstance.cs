@@ -59,10 +59,14 @@ namespace BelviLix.Plugins.Models.Spaces
         public Point3D Position { get; set; }
 
         [XmlElement("direction")]
-        public Vector3D Direction { get; set; }
+        public Point3D Direction { get; set; }
 
         [XmlElement("normal")]
-        public Vector3D Normal { get; set; }
+        public Point3D Normal { get; set; }
+
+        /// <summary>The product is no longer in the drawing.</summary>
+        [XmlElement("deleted")]
+        public bool Deleted { get; set; }
 
         [XmlArray("additional_properties")]
         [XmlArrayItem(ElementName = "property")]

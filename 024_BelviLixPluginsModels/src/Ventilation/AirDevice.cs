@@ -93,6 +93,10 @@ namespace BelviLix.Plugins.Models.Ventilation
         [XmlElement("drainage_system_id")]
         public string DrainageSystemId { get; set; }
 
+        /// <summary>Pressure drop of the variant at its air flow, in Pa.</summary>
+        [XmlElement("pressure_drop")]
+        public double PressureDrop { get; set; }
+
         /// <summary>Installation height offset in mm.</summary>
         [XmlElement("offset")]
         public float Offset { get; set; }

@@ -52,5 +52,10 @@ namespace BelviLix.Plugins.Common
     [XmlRoot("room_settings")]
     public class RoomSettings
     {
+        /// <summary>The settings that hold for all the rooms: the first room's settings; null when there are none.</summary>
+        public RoomSettings Validate(List<RoomSettings> roomSettings)
+        {
+            return roomSettings?.FirstOrDefault(settings => settings != null);
+        }
     }
 }

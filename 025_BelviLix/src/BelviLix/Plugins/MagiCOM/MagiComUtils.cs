@@ -3489,7 +3489,7 @@ namespace BelviLix.Plugins.MagiCOM
         /// when one is given, the given manufacturer. Returns null when nothing matches. The
         /// manufacturer comparison is case-sensitive.
         /// </summary>
-        public string FindProductInBelviLixProject(string className, string productKey, string productSizeKey, string manufacturer)
+        public string FindProductInBelviLixProject(string className, string productKey, string productSizeKey = null, string manufacturer = null)
         {
             string retUserCode = null;
 

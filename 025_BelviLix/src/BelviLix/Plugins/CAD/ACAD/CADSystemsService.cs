@@ -10,5 +10,11 @@ namespace BelviLix.Plugins.CAD.ACAD
         {
             return MagiComUtils.GetMagiComUtilsInstance().GetSystems(MagiComUtils.SystemTypeName.ductwork);
         }
+
+        /// <summary>The heating and cooling (water-borne) systems of the project.</summary>
+        public static List<BelviLixProjectSystem> GetPipingHeatingAndCoolingSystems()
+        {
+            return MagiComUtils.GetMagiComUtilsInstance().GetSystems(MagiComUtils.SystemTypeName.heating);
+        }
     }
 }

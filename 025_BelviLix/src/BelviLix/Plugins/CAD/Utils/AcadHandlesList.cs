@@ -22,6 +22,9 @@ namespace BelviLix.Plugins.CAD.Utils
         /// <summary>The handles joined with spaces.</summary>
         public string GetAcadHandlesString() => string.Join(" ", this);
 
+        /// <summary>The handles as a plain list.</summary>
+        public List<string> GetHandlesList() => new List<string>(this);
+
         /// <summary>
         /// True for a handle of a drawing object: non-empty hex text other than 0. The add-on
         /// writes "0" for an open end and "" when nothing is there.
