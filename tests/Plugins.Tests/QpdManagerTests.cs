@@ -1,7 +1,9 @@
 // Tests of 026's QPDManager and QmodelService on the Qbase stand-in's sample database and Q-model.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using BelviLix.Plugins.Models;
 using BelviLix.Plugins.Models.Ventilation;
 using BelviLix.Plugins.QPD;
 using Xunit;
@@ -34,6 +36,39 @@ namespace Plugins.Tests
             Assert.Equal("125", diameter);
             Assert.Equal(125, model.GetVentilationConnectionPorts().Single().Diameter);
             manager.CloseDatabase();
+        }
+
+        [Fact]
+        public void AProductOfTheDatabaseIsCopiedWithItsVariantsAndModelToTheTemporaryDatabase()
+        {
+            // As PlaceAirDevice hands a database product to the add-on: found by product codes in the one database beside the program.
+            var device = new AirDevice
+            {
+                Class = "dSupplyType",
+                DatabaseExistent = true,
+                ProductCodes = new List<ProductCode> { new ProductCode { Area = "ALL", Value = "SD" } },
+                Variants = new List<AirDeviceVariant> { new AirDeviceVariant { Selected = "1", ProductCodes = new List<ProductCode> { new ProductCode { Area = "ALL", Value = "SD-160" } } } }
+            };
+            QPDManager.CreateTempDatabase(ref device, "AutoCAD");
+            try
+            {
+                Assert.Equal("SD", device.ID);
+                Assert.Equal("SD-160", device.GetSelectedVariant().ID);
+                Assert.Equal("D=160;W=435;H=150;", device.GetSelectedVariant().GeometryModelParams);
+                Assert.Equal(1u, device.VariantSizeIndex);
+
+                var copy = new QPDManager(Path.Combine(Output, "MagiQpd.ddq"), null, "AutoCAD");
+                device.QpdMemoryStream.Position = 0;
+                copy.OpenDb(device.QpdMemoryStream);
+                var read = (AirDevice)copy.ReadProduct("SD", "dSupplyType");
+                Assert.Equal(new[] { "SD-125", "SD-160" }, read.Variants.Select(v => v.ID));
+                Assert.Equal("QM-ASD", read.GeometryModelID);
+                Assert.NotEmpty(read.GeometryModelBase64Encoded);
+            }
+            finally
+            {
+                QPDManager.DeleteTempDatabase(device.QpdTempFileName);
+            }
         }
     }
 }
