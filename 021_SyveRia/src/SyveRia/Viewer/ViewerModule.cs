@@ -22,6 +22,8 @@ namespace SyveRia.Viewer
                 if (Container == null)
                 {
                     Container = new Castle.Windsor.WindsorContainer();
+                    // The routing engine's factories (045's ModuleInsteller) are typed factories.
+                    Container.AddFacility<Castle.Facilities.TypedFactory.TypedFactoryFacility>();
                     Container.Install(new Module.Installer());
                     Container.Install(new Module.DependencyInstaller());
                     Container.Install(new SyveRia.Adapter.Module.Installer());

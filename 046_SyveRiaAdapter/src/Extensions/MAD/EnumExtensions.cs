@@ -43,7 +43,13 @@ public static class EnumExtensions
             case BelviLix.AutoDesign.Models.Enums.ObstacleType.Default:
             case BelviLix.AutoDesign.Models.Enums.ObstacleType.GenericObstacle:
             case BelviLix.AutoDesign.Models.Enums.ObstacleType.Space:
-            case BelviLix.AutoDesign.Models.Enums.ObstacleType.Terminal: return ObstacleType.GenericObstacle;
+            case BelviLix.AutoDesign.Models.Enums.ObstacleType.Terminal:
+            // The members the default difficulty table is keyed by (see DefaultValues.RadiatorConnection).
+            case BelviLix.AutoDesign.Models.Enums.ObstacleType.COLUMN:
+            case BelviLix.AutoDesign.Models.Enums.ObstacleType.CEILING:
+            case BelviLix.AutoDesign.Models.Enums.ObstacleType.BEAM:
+            case BelviLix.AutoDesign.Models.Enums.ObstacleType.RADIATOR:
+            case BelviLix.AutoDesign.Models.Enums.ObstacleType.UNIT_HEATER: return ObstacleType.GenericObstacle;
             case BelviLix.AutoDesign.Models.Enums.ObstacleType.PipingElement: return ObstacleType.PipingElement;
             case BelviLix.AutoDesign.Models.Enums.ObstacleType.Wall: return ObstacleType.Wall;
             case BelviLix.AutoDesign.Models.Enums.ObstacleType.Outline:

@@ -1,0 +1,124 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using BelviLix.AutoDesign.Common.Exceptions;
+using BelviLix.AutoDesign.Models.Data.Parameter;
+using BelviLix.AutoDesign.Models.Enums;
+using BelviLix.AutoDesign.Models.Interfaces.Data.Result;
+using MathNet.Spatial.Euclidean;
+using RadiatorConnections.BL.Models.Parameters;
+using RadiatorConnections.BL.Models.Results;
+using SyveRia.Adapter.Services;
+using Xunit;
+using static SyveRia.Tests.AdapterHost;
+
+namespace SyveRia.Tests
+{
+    [Collection("Adapter")]
+    public class AdapterJobsTests
+    {
+        private readonly AdapterHost _host;
+
+        public AdapterJobsTests(AdapterHost host) { _host = host; }
+
+        private static Point2D P2(BelviLix.AutoDesign.Models.Interfaces.Data.Numerics.IVector3 v) => new Point2D(v.X, v.Y);
+
+        private static List<Point2D> Points(IRoute route) => route.Segments.Select(s => P2(s.Start.Position)).ToList();
+
+        private static double DistanceToPolyline(Point2D p, List<Point2D> line) =>
+            line.Count == 1 ? p.DistanceTo(line[0]) : line.Zip(line.Skip(1), (a, b) => new LineSegment2D(a, b).ClosestPointTo(p).DistanceTo(p)).Min();
+
+        [Fact]
+        public void Radiator_room_with_two_terminals_and_an_obstacle_is_routed_around_it()
+        {
+            var terminals = new List<Terminal> { Radiator("T1", 1000), Radiator("T2", 4000) };
+            var column = Column("C1", 2500, 3500, 1200, 1800);
+            var outline = new Polygon2D(new Point2D(2500, 1200), new Point2D(3500, 1200), new Point2D(3500, 1800), new Point2D(2500, 1800));
+
+            var result = _host.Service.Solve(Parameter(new List<Room> { Room("R1", 0, 6000) }, terminals, column));
+
+            Assert.Null(result.Error);
+            Assert.NotEmpty(result.Solutions);
+            foreach (var solution in result.Solutions)
+            {
+                var mains = solution.Routes.Where(r => r.RouteType == RouteType.InstallationNetwork).ToList();
+                // The main supply and return leave from the start point (100, 100).
+                Assert.Equal(2, mains.Count);
+                Assert.All(mains, m => Assert.True(Points(m)[0].DistanceTo(new Point2D(100, 100)) <= 100));
+                // Each connection point of each terminal starts a radiator route that ends on the main route of its type.
+                foreach (var connection in terminals.SelectMany(t => t.ConnectionPoints))
+                {
+                    var route = solution.Routes.Single(r => r.RouteType == RouteType.Radiator && r.ConnectionType == connection.Type
+                        && P2(r.Segments.First().Start.Position).DistanceTo(P2(connection.Position)) <= 50);
+                    Assert.Equal(connection.Position.Z, route.Segments.First().Start.Position.Z);
+                    Assert.True(DistanceToPolyline(Points(route).Last(), Points(mains.Single(m => m.ConnectionType == connection.Type))) <= 100);
+                }
+                // No route runs through the column: points every 10 mm along each leg stay outside it.
+                foreach (var points in solution.Routes.Select(Points))
+                    for (var i = 1; i < points.Count; i++)
+                    {
+                        var steps = (int)(points[i - 1].DistanceTo(points[i]) / 10) + 1;
+                        for (var s = 0; s <= steps; s++)
+                            Assert.False(outline.EnclosesPoint(points[i - 1] + (points[i] - points[i - 1]) * ((double)s / steps)));
+                    }
+            }
+        }
+
+        [Fact]
+        public void A_terminal_with_no_way_to_it_ends_in_the_adapters_routing_failure()
+        {
+            // T2 lies beyond the room: the grid has no cells on the way to it, so the engine finds no route.
+            // The engine (054) throws then; the adapter reports it as its routing failure, which the
+            // service app's router turns into an error result.
+            var parameter = Parameter(new List<Room> { Room("R1", 0, 3000) }, new List<Terminal> { Radiator("T1", 1000), Radiator("T2", 10000) });
+
+            var error = Assert.Throws<MADException>(() => _host.Service.Solve(parameter));
+
+            Assert.EndsWith("RAD_ROUTING_FAILED", error.ErrorCode);
+        }
+
+        [Fact]
+        public void Parameter_and_result_conversions_keep_the_points_and_ids()
+        {
+            var parameter = Parameter(new List<Room> { Room("R1", 0, 6000) }, new List<Terminal> { Radiator("T1", 1000), Radiator("T2", 4000) });
+            RadiatorConnectionsRouteParameters legacy = null;
+            RadiatorConnectionsRouteResults legacyResult = null;
+            OnParameterConversionCompletedHandler converted = (s, a) => legacy = (RadiatorConnectionsRouteParameters)a.LegacyParameter;
+            OnRoutingCompletedHandler routed = (s, a) => legacyResult = (RadiatorConnectionsRouteResults)a.Result;
+            _host.Service.OnParameterConversionCompleted += converted;
+            _host.Service.OnRoutingCompleted += routed;
+            BelviLix.AutoDesign.Models.Interfaces.IMADResult result;
+            try { result = _host.Service.Solve(parameter); }
+            finally
+            {
+                _host.Service.OnParameterConversionCompleted -= converted;
+                _host.Service.OnRoutingCompleted -= routed;
+            }
+
+            // MADParameter → engine parameter: ids, connection points, room outline and start point.
+            Assert.Equal(new[] { "T1", "T2" }, legacy.Radiators.Select(r => r.UserCode));
+            foreach (var (terminal, radiator) in parameter.Space.Terminals.Zip(legacy.Radiators, (t, r) => (t, r)))
+            {
+                var supply = terminal.ConnectionPoints.Single(c => c.Type == ConnectionType.Supply).Position;
+                var @return = terminal.ConnectionPoints.Single(c => c.Type == ConnectionType.Return).Position;
+                Assert.Equal(new Point3D(supply.X, supply.Y, supply.Z), radiator.SupplyConnection.Position);
+                Assert.Equal(new Point3D(@return.X, @return.Y, @return.Z), radiator.ReturnConnection.Position);
+            }
+            var room = legacy.Space.Rooms.Single();
+            Assert.Equal("R1", room.Id);
+            Assert.Equal(new[] { (0d, 0d), (6000d, 0d), (6000d, 3000d), (0d, 3000d) }, room.AreaPoints.Select(p => (p.X, p.Y)).Distinct());
+            Assert.Equal((100d, 100d), (legacy.Options.StartPoint.X, legacy.Options.StartPoint.Y));
+
+            // Engine result → MADResult: one solution a result, each found route's points in order.
+            Assert.Equal(legacyResult.Results.Count, result.Solutions.Count());
+            foreach (var (legacySolution, solution) in legacyResult.Results.Zip(result.Solutions, (l, s) => (l, s)))
+            {
+                var legacyRoutes = new[] { legacySolution.MainRoute }.Concat(legacySolution.RadiatorRoutes.Where(r => r.RouteFound))
+                    .SelectMany(r => new[] { r.SupplyRoute, r.ReturnRoute }).Where(r => r != null).ToList();
+                Assert.Equal(legacyRoutes.Count, solution.Routes.Count());
+                foreach (var (points, route) in legacyRoutes.Zip(solution.Routes, (p, r) => (p, r)))
+                    Assert.Equal(points.Select(p => (p.X, p.Y, p.Z)), route.Segments.Select(s => (s.Start.Position.X, s.Start.Position.Y, s.Start.Position.Z)));
+            }
+        }
+    }
+}
