@@ -31,9 +31,12 @@ namespace SyveRia.Tests
         [Fact]
         public void Radiator_room_with_two_terminals_and_an_obstacle_is_routed_around_it()
         {
-            var terminals = new List<Terminal> { Radiator("T1", 1000), Radiator("T2", 4000) };
-            var column = Column("C1", 2500, 3500, 1200, 1800);
-            var outline = new Polygon2D(new Point2D(2500, 1200), new Point2D(3500, 1200), new Point2D(3500, 1800), new Point2D(2500, 1800));
+            // T1 on the wall beside the start, T2 on the far wall; the column stands against the first wall
+            // on the way along it, which is where the routes run without it.
+            var terminals = new List<Terminal> { Radiator("T1", 1000), Radiator("T2", 4000, 2800) };
+            var column = Column("C1", 2500, 3500, 0, 600);
+            // Its inside, 1 mm in from the faces (a route may run along a face).
+            var inside = new Polygon2D(new Point2D(2501, 1), new Point2D(3499, 1), new Point2D(3499, 599), new Point2D(2501, 599));
 
             var result = _host.Service.Solve(Parameter(new List<Room> { Room("R1", 0, 6000) }, terminals, column));
 
@@ -59,7 +62,10 @@ namespace SyveRia.Tests
                     {
                         var steps = (int)(points[i - 1].DistanceTo(points[i]) / 10) + 1;
                         for (var s = 0; s <= steps; s++)
-                            Assert.False(outline.EnclosesPoint(points[i - 1] + (points[i] - points[i - 1]) * ((double)s / steps)));
+                        {
+                            var p = points[i - 1] + (points[i] - points[i - 1]) * ((double)s / steps);
+                            Assert.False(inside.EnclosesPoint(p), $"{p} in the column");
+                        }
                     }
             }
         }
