@@ -2,7 +2,6 @@ using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using BelviLix.Plugins.Application.Converters;
 using BelviLix.Plugins.Application.Properties;
 
 namespace BelviLix.Plugins.Application.Views
@@ -19,7 +18,7 @@ namespace BelviLix.Plugins.Application.Views
         public RoomHeightView()
         {
             InitializeComponent();
-            Icon = BitmapToImageSource.Convert(Resources.belvilixLogo);
+            Icon = BitmapToImageSource.Convert(Properties.Resources.belvilixLogo);
         }
 
         public double RoomHeightLevel { get; set; }

@@ -3,10 +3,9 @@ using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using BelviLix.Plugins.Application.Converters;
 using BelviLix.Plugins.Application.Properties;
 using BelviLix.Plugins.Application.ViewModels;
-using BelviLix.Plugins.Models.CustomerData;
+using static BelviLix.Plugins.Models.CustomerData;
 using BelviLix.Plugins.Services;
 using BelviLix.Plugins.Models;
 
@@ -37,7 +36,7 @@ namespace BelviLix.Plugins.Application.Views
 
             this.Title = CustomerSpecificData.ApplicationName;
             SelTypeCombo.SelectedIndex = 0;
-            this.Icon = BitmapToImageSource.Convert(Resources.belvilixLogo);
+            this.Icon = BitmapToImageSource.Convert(Properties.Resources.belvilixLogo);
 
 
             // The "Open " caption gets the module name appended, so this must run only once per
@@ -122,7 +121,7 @@ namespace BelviLix.Plugins.Application.Views
             var selType = comboBox?.SelectedValue as SelectionType;
             if (selType != null)
             {
-                if (selType.Name.Equals(Resources.RoomSelTypeSpaceText))
+                if (selType.Name.Equals(Properties.Resources.RoomSelTypeSpaceText))
                 {
                     this.HeightLevelInputStatus(Visibility.Collapsed);
 

@@ -2,9 +2,8 @@ using System;
 using System.Windows;
 using BelviLix.Plugins.Application.ViewModels;
 using BelviLix.Plugins.Models;
-using BelviLix.Plugins.Models.CustomerData;
+using static BelviLix.Plugins.Models.CustomerData;
 using System.Windows.Controls;
-using BelviLix.Plugins.Application.Converters;
 using BelviLix.Plugins.Application.Properties;
 using BelviLix.Plugins.Services;
 
@@ -28,7 +27,7 @@ namespace BelviLix.Plugins.Application.Views
             InitializeComponent();
 
             this.Title = CustomerSpecificData.ApplicationName;
-            this.Icon = BitmapToImageSource.Convert(Resources.belvilixLogo);
+            this.Icon = BitmapToImageSource.Convert(Properties.Resources.belvilixLogo);
 
             // Handle the controls visibility and Label Content changes per platform
             this.PlatformSpecificAdjustments(viewModel.IsAutoCadPlatform);
