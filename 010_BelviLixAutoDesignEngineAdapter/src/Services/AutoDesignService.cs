@@ -11,12 +11,20 @@ namespace BelviLix.AutoDesign.Engine.Adapter.Services
     /// </summary>
     public class AutoDesignService : IAutoDesignService, IRoutingService<IMADParameter, IMADResult>
     {
+        // The router the repo holds: the SyveRia adapter's service.
+        private readonly SyveRia.Adapter.Interfaces.IAutoDesignService _router;
+
+        public AutoDesignService(SyveRia.Adapter.Interfaces.IAutoDesignService router)
+        {
+            _router = router;
+        }
+
         /// <summary>
-        /// Calling Solve always throws.
+        /// Hands the parameter to the SyveRia adapter's router.
         /// </summary>
         public IMADResult Solve(IMADParameter parameter)
         {
-            throw new NotImplementedException();
+            return _router.Solve(parameter);
         }
     }
 }
