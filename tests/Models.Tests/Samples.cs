@@ -36,12 +36,13 @@ namespace Models.Tests
             return new ConnectionPoint(type, new Vector3(p.X, p.Y, 100), new Vector3(0, 0, -1));
         }
 
-        public static MADParameter RadiatorParameter(double degrees = 0) => new MADParameter
+        public static MADParameter RadiatorParameter(double degrees = 0, bool mlEnabled = false) => new MADParameter
         {
             Options = new Options
             {
                 CountryCode = "FI",
                 DesignDomain = DesignDomain.RadiatorHeating,
+                MLEnabled = mlEnabled,
                 RouteOptions = new RouteOptions
                 {
                     RouteConfigurationType = RouteConfigurationType.Parallel,

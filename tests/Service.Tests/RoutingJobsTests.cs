@@ -11,6 +11,7 @@ using BelviLix.AutoDesign.Models;
 using BelviLix.AutoDesign.Models.Interfaces;
 using BelviLix.AutoDesign.Models.Utils;
 using Xunit;
+using Samples = global::Models.Tests.Samples;
 
 namespace Service.Tests
 {
@@ -35,7 +36,7 @@ namespace Service.Tests
         [Fact]
         public void Route_with_a_parameter_JSON_returns_the_routed_result_JSON()
         {
-            var reply = GrpcJobsTests.Call(Client, "RouteRadiatorConnections", Samples.RadiatorParameter().SerializeToJSONUsingDataContracts());
+            var reply = GrpcJobsTests.Call(Client, "RouteRadiatorConnections", Samples.RadiatorParameter(mlEnabled: true).SerializeToJSONUsingDataContracts());
             Assert.True(reply.Success, reply.DeveloperMessage);
             AssertRouted(reply.JSON.DeserializeFromJSONUsingDataContracts<MADResult>());
         }
@@ -48,7 +49,7 @@ namespace Service.Tests
             var dir = Path.Combine(Path.GetTempPath(), "ServiceTests_" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
             var parameterFile = Path.Combine(dir, "parameter.json");
-            File.WriteAllText(parameterFile, Samples.RadiatorParameter().SerializeToJSONUsingDataContracts());
+            File.WriteAllText(parameterFile, Samples.RadiatorParameter(mlEnabled: true).SerializeToJSONUsingDataContracts());
 
             var parameter = File.ReadAllText(parameterFile).DeserializeFromJSONUsingDataContracts<MADParameter>();
             var router = DIContainer.Instance.Resolve<IAutomaticDesignRouter>() as AutomaticDesignRouter;
