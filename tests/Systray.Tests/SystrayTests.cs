@@ -5,9 +5,6 @@ using MagiSystray;
 using Microsoft.Win32;
 using Xunit;
 
-// The licence test's web-service proxy and 002's start share one process's configuration and registry: run them one after another.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace Systray.Tests
 {
     public class SystrayTests
