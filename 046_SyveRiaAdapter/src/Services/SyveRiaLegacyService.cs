@@ -21,7 +21,6 @@ using SyveRia.Adapter.Interfaces;
 using SyveRia.Adapter.Models.Args;
 using UnderfloorHeating.BL.Interfaces;
 using UnderfloorHeating.BL.Models;
-using UnderfloorHeating.Common.Models;
 
 namespace SyveRia.Adapter.Services
 {
@@ -81,83 +80,56 @@ namespace SyveRia.Adapter.Services
 
         private IMADResult SolveRadiatorConnections(IDesignParameterProvider parameterProvider, IMADParameter parameter)
         {
-            RadiatorConnectionsRouteParameters legacyParameter;
-            try
+            var legacyParameter = Step(MessageCode.PARAMETER_CONVERSION, ErrorCode.RAD_PARAMETER_CONVERSION_FAILED, () =>
             {
-                Services.Logger.LogMessage(MessageCode.PARAMETER_CONVERSION);
-                legacyParameter = parameter.ToLegacyRadiator();
-                ApplyCustomValues(parameterProvider, parameter, legacyParameter);
-            }
-            catch (Exception e)
-            {
-                throw Services.ExceptionFactory.Create(ErrorLevel.Error, ErrorCode.RAD_PARAMETER_CONVERSION_FAILED, e);
-            }
+                var converted = parameter.ToLegacyRadiator();
+                ApplyCustomValues(parameterProvider, parameter, converted);
+                return converted;
+            });
             OnParameterConversionCompleted?.Invoke(this, new OnParameterConversionCompleted(parameter, legacyParameter));
 
-            RadiatorConnectionsRouteResults legacyResult;
-            try
-            {
-                Services.Logger.LogMessage(MessageCode.ROUTING_START);
-                legacyResult = _radiatorRouter.FindRoutes(legacyParameter);
-                Services.Logger.LogMessage(MessageCode.ROUTING_END);
-            }
-            catch (Exception e)
-            {
-                throw Services.ExceptionFactory.Create(ErrorLevel.Error, ErrorCode.RAD_ROUTING_FAILED, e);
-            }
+            var legacyResult = Step(MessageCode.ROUTING_START, ErrorCode.RAD_ROUTING_FAILED, () => RoutingEnded(_radiatorRouter.FindRoutes(legacyParameter)));
 
             var args = new OnRoutingCompletedArgs(legacyParameter, CreateMeta(parameter), legacyResult);
             OnRoutingCompleted?.Invoke(this, args);
 
-            try
-            {
-                Services.Logger.LogMessage(MessageCode.RESULT_CONVERSION);
-                return ((RadiatorConnectionsRouteResults)args.Result).ToMAD(parameter);
-            }
-            catch (Exception e)
-            {
-                throw Services.ExceptionFactory.Create(ErrorLevel.Error, ErrorCode.RAD_RESULT_CONVERSION_FAILED, e);
-            }
+            return Step(MessageCode.RESULT_CONVERSION, ErrorCode.RAD_RESULT_CONVERSION_FAILED, () => ((RadiatorConnectionsRouteResults)args.Result).ToMAD(parameter));
         }
 
         private IMADResult SolveUnderfloorHeating(IMADParameter parameter)
         {
-            BranchAndBoundRouteParameters legacyParameter;
-            try
-            {
-                Services.Logger.LogMessage(MessageCode.PARAMETER_CONVERSION);
-                legacyParameter = parameter.ToLegacyUFH();
-            }
-            catch (Exception e)
-            {
-                throw Services.ExceptionFactory.Create(ErrorLevel.Error, ErrorCode.UFH_PARAMETER_CONVERSION_FAILED, e);
-            }
+            var legacyParameter = Step(MessageCode.PARAMETER_CONVERSION, ErrorCode.UFH_PARAMETER_CONVERSION_FAILED, () => parameter.ToLegacyUFH());
             OnParameterConversionCompleted?.Invoke(this, new OnParameterConversionCompleted(parameter, legacyParameter));
 
-            BranchAndBoundRouterResult legacyResult;
-            try
-            {
-                Services.Logger.LogMessage(MessageCode.ROUTING_START);
-                legacyResult = _underfloorHeatingRouter.Route(legacyParameter);
-                Services.Logger.LogMessage(MessageCode.ROUTING_END);
-            }
-            catch (Exception e)
-            {
-                throw Services.ExceptionFactory.Create(ErrorLevel.Error, ErrorCode.UFH_ROUTING_FAILED, e);
-            }
+            var legacyResult = Step(MessageCode.ROUTING_START, ErrorCode.UFH_ROUTING_FAILED, () => RoutingEnded(_underfloorHeatingRouter.Route(legacyParameter)));
 
             var args = new OnRoutingCompletedArgs(legacyParameter, CreateMeta(parameter), legacyResult);
             OnRoutingCompleted?.Invoke(this, args);
 
+            return Step(MessageCode.RESULT_CONVERSION, ErrorCode.UFH_RESULT_CONVERSION_FAILED, () => ((BranchAndBoundRouterResult)args.Result).ToMAD());
+        }
+
+        /// <summary>
+        /// Logs the step's message and runs it; whatever it throws becomes an error with the step's
+        /// error code.
+        /// </summary>
+        private static T Step<T>(MessageCode message, ErrorCode failure, Func<T> step)
+        {
             try
             {
-                Services.Logger.LogMessage(MessageCode.RESULT_CONVERSION);
-                return ((BranchAndBoundRouterResult)args.Result).ToMAD();
+                Services.Logger.LogMessage(message);
+                return step();
             }
             catch (Exception e)
             {
-                throw Services.ExceptionFactory.Create(ErrorLevel.Error, ErrorCode.UFH_RESULT_CONVERSION_FAILED, e);
+                throw Services.ExceptionFactory.Create(ErrorLevel.Error, failure, e);
             }
+        }
+
+        private static T RoutingEnded<T>(T result)
+        {
+            Services.Logger.LogMessage(MessageCode.ROUTING_END);
+            return result;
         }
 
         private static CommonArgsMeta CreateMeta(IMADParameter parameter) => new CommonArgsMeta
