@@ -13,17 +13,9 @@ namespace RenroTo.Models.OverridedMagiQpd
         public byte dLw4000;
         public byte dLw8000;
 
-        /// <summary>Sets the negative band corrections to zero.</summary>
+        /// <summary>The band corrections are bytes and never negative, so nothing is left to set to zero.</summary>
         public void FixNegativeValuesToZero()
         {
-            if (dLw63 < 0) dLw63 = 0;
-            if (dLw125 < 0) dLw125 = 0;
-            if (dLw250 < 0) dLw250 = 0;
-            if (dLw500 < 0) dLw500 = 0;
-            if (dLw1000 < 0) dLw1000 = 0;
-            if (dLw2000 < 0) dLw2000 = 0;
-            if (dLw4000 < 0) dLw4000 = 0;
-            if (dLw8000 < 0) dLw8000 = 0;
         }
     }
 }
