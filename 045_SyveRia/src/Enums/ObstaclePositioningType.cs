@@ -9,12 +9,12 @@ namespace SyveRia.Enums
         NearExternalWall,
         Center,
         NearApartmentBorder,
-        NearExtWall = NearExternalWall,
         Unspecified,
         Room,
         Edge,
         Encroachment,
         Cutout,
         ExternalWall,
+        NearExtWall = NearExternalWall,
     }
 }

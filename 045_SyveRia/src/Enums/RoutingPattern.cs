@@ -13,14 +13,14 @@ namespace SyveRia.Enums
         Auto,
         Grid,
         Meander,
-        Serpentine = Meander,
         InwardSpiral,
-        Inwards = InwardSpiral,
-        SPIRAL_IN = InwardSpiral,
-        Outwards = Spiral,
         Single,
         GALLERY_SINGLE,
         GALLERY_DOUBLE,
         PressureBalance,
+        Serpentine = Meander,
+        Inwards = InwardSpiral,
+        SPIRAL_IN = InwardSpiral,
+        Outwards = Spiral,
     }
 }

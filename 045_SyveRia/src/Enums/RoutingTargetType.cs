@@ -9,7 +9,6 @@ namespace SyveRia.Enums
         EndPoint,
         Device,
         Any,
-        Start = StartPoint,
         None,
         Other,
         Point,
@@ -18,5 +17,6 @@ namespace SyveRia.Enums
         Branch,
         Radiator,
         HeatSource,
+        Start = StartPoint,
     }
 }
