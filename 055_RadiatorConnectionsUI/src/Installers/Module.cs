@@ -40,7 +40,7 @@ namespace RadiatorConnections.UI.Installers
             Container ??= container;
             // The SyveRia viewer installs this module twice into one container; the second time
             // finds the services registered.
-            if (container.Kernel.HasComponent(typeof(ViewerManager)))
+            if (container.Kernel.HasComponent(typeof(IViewerManager)))
                 return;
             container.Register(
                 Component.For<IViewerManager>().ImplementedBy<ViewerManager>().LifestyleTransient(),
