@@ -1,8 +1,6 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Threading.Tasks;
 using Xunit;
 
 namespace DorlaRix.Tests
@@ -10,7 +8,7 @@ namespace DorlaRix.Tests
     public class DwgPrjCheckerTests
     {
         [Fact]
-        public async Task CommandLineCheckWritesTheCsvForAFolderOfDrawings()
+        public void CommandLineCheckWritesTheCsvForAFolderOfDrawings()
         {
             var bin = AppDomain.CurrentDomain.BaseDirectory;
             var folder = Path.Combine(Path.GetTempPath(), "DorlaRix-" + Guid.NewGuid().ToString("N"));
@@ -23,18 +21,7 @@ namespace DorlaRix.Tests
                 // A file the stand-in cannot read still gets its line.
                 File.WriteAllText(Path.Combine(folder, "Plain.dwg"), "not a drawing");
 
-                var start = new ProcessStartInfo("mono", "\"" + Path.Combine(bin, "AcadHost.exe") + "\" \"" + Path.Combine(bin, "DorlaRix.dll") + "\"")
-                { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true };
-                string output;
-                using (var host = Process.Start(start))
-                {
-                    host.StandardInput.WriteLine("-MAGIDWGPRJCHECK");
-                    host.StandardInput.WriteLine(folder);
-                    host.StandardInput.Close();
-                    var read = host.StandardOutput.ReadToEndAsync();
-                    if (await Task.WhenAny(read, Task.Delay(60000)) != read) host.Kill();
-                    output = await read;
-                }
+                var output = BelviLix.Tests.Host.Run(new[] { "DorlaRix.dll" }, "-MAGIDWGPRJCHECK", folder);
 
                 var hpv = Path.Combine(folder, "Hpv.dwg") + "," + Path.Combine(folder, "prj", "Alpha.epj") + ",Ok";
                 var mce = Path.Combine(folder, "Mce.dwg") + ",Beta.mep,File not found";
