@@ -4,6 +4,7 @@ using System.Linq;
 using ClipperLib;
 using MathNet.Spatial.Euclidean;
 using SyveRia.Enums;
+using SyveRia.Extensions;
 using SyveRia.Models.Geometry;
 
 namespace SyveRia.Models
@@ -29,7 +30,7 @@ namespace SyveRia.Models
         {
             get
             {
-                var (min, max) = BoundingBox2D();
+                var (min, max) = Polygon2D.GetAxisAlignedBoundingBox();
                 return new Point3D((min.X + max.X) / 2, (min.Y + max.Y) / 2, (LoZ + HiZ) / 2);
             }
         }
@@ -39,7 +40,7 @@ namespace SyveRia.Models
         {
             get
             {
-                var (min, max) = BoundingBox2D();
+                var (min, max) = Polygon2D.GetAxisAlignedBoundingBox();
                 return new Point3D(max.X - min.X, max.Y - min.Y, HiZ - LoZ);
             }
         }
@@ -104,12 +105,6 @@ namespace SyveRia.Models
             copy.LoZ = LoZ - offset;
             copy.HiZ = HiZ + offset;
             return copy;
-        }
-
-        private (Point2D min, Point2D max) BoundingBox2D()
-        {
-            var vertices = Polygon2D.Vertices.ToList();
-            return (new Point2D(vertices.Min(v => v.X), vertices.Min(v => v.Y)), new Point2D(vertices.Max(v => v.X), vertices.Max(v => v.Y)));
         }
 
         private LineSegment2D LongestEdge() => Polygon2D.Edges.OrderByDescending(e => e.Length).First();
