@@ -96,11 +96,12 @@ namespace SyveRia.Extensions
 
         /// <summary>
         /// The 4 cells beside a cell, or with 8 also the diagonal ones, that lie in the grid.
+        /// A known neighbour list is handed out as it is held, for reading only.
         /// </summary>
         public List<Int2> GetNeighbors(Int2 cell, int count)
         {
             var known = count == 8 ? _cellNeighborsEight : _cellNeighborsFour;
-            if (known.TryGetValue(cell, out var neighbors)) return neighbors.ToList();
+            if (known.TryGetValue(cell, out var neighbors)) return neighbors;
 
             var steps = new List<Int2> { new Int2(1, 0), new Int2(0, 1), new Int2(-1, 0), new Int2(0, -1) };
             if (count == 8) steps.AddRange(new[] { new Int2(1, 1), new Int2(-1, 1), new Int2(-1, -1), new Int2(1, -1) });
