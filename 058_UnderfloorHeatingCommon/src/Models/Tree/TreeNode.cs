@@ -17,7 +17,9 @@ namespace UnderfloorHeating.Common.Models.Tree
     {
         private readonly AreaGrid2D _grid;
         private readonly HashSet<GridCell> _floorCells;
+        private readonly double _floorArea;
         private List<GridCell> _neighborPath;
+        private double? _nodeCost;
 
         /// <summary>
         /// Root node over the grid's free floor.
@@ -26,6 +28,7 @@ namespace UnderfloorHeating.Common.Models.Tree
         {
             _grid = grid;
             _floorCells = new HashSet<GridCell>(grid.FreeAreaCells);
+            _floorArea = _floorCells.Sum(c => c.CoverArea);
             CPath = path;
         }
 
@@ -34,6 +37,7 @@ namespace UnderfloorHeating.Common.Models.Tree
             Parent = parent;
             _grid = parent._grid;
             _floorCells = parent._floorCells;
+            _floorArea = parent._floorArea;
             CPath = path;
         }
 
@@ -59,7 +63,7 @@ namespace UnderfloorHeating.Common.Models.Tree
         /// <summary>
         /// Length of the path through the cell centres.
         /// </summary>
-        public double NodeCost => RouteUtils.GetLength(CPath.ToPoint2Ds());
+        public double NodeCost => _nodeCost ??= RouteUtils.GetLength(CPath.ToPoint2Ds());
 
         /// <summary>
         /// Share (0..1) of the floor area the path covers.
@@ -68,9 +72,8 @@ namespace UnderfloorHeating.Common.Models.Tree
         {
             get
             {
-                var total = _floorCells.Sum(c => c.CoverArea);
-                if (total <= 0) return _floorCells.Count == 0 ? 0 : (double)CPath.Count(_floorCells.Contains) / _floorCells.Count;
-                return CPath.Distinct().Where(_floorCells.Contains).Sum(c => c.CoverArea) / total;
+                if (_floorArea <= 0) return _floorCells.Count == 0 ? 0 : (double)CPath.Count(_floorCells.Contains) / _floorCells.Count;
+                return CPath.Distinct().Where(_floorCells.Contains).Sum(c => c.CoverArea) / _floorArea;
             }
         }
 
