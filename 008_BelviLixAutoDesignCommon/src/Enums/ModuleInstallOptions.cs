@@ -11,8 +11,5 @@ namespace BelviLix.AutoDesign.Common.Enums
     {
         None,
         LegacyUFHServicePerformanceTrace,
-
-        // The name the SyveRia adapter's installer uses for the same trace switch.
-        TestMode = LegacyUFHServicePerformanceTrace,
     }
 }
