@@ -1,23 +1,14 @@
-using BelviLix.AutoDesign.Models.Interfaces;
 using BelviLix.AutoDesign.Models.Preparations.Interfaces.Services;
 
 namespace BelviLix.AutoDesign.Models.Preparations.Services.DomainSpecific
 {
     /// <summary>
-    /// Turns the routes back from the coordinate system the parameter was oriented to into world coordinates.
+    /// Underfloor heating results are turned back to world coordinates the same way as radiator heating results.
     /// </summary>
-    internal class UnderfloorHeatingResultPreparationService : IMADResultPreparationService
+    internal class UnderfloorHeatingResultPreparationService : RadiatorHeatingResultPreparationService
     {
-        public UnderfloorHeatingResultPreparationService(ISpaceOrientationService orientation)
+        public UnderfloorHeatingResultPreparationService(ISpaceOrientationService orientation) : base(orientation)
         {
-            Orientation = orientation;
-        }
-
-        public ISpaceOrientationService Orientation { get; set; }
-
-        public void Prepare(IMADResult result, IMADParameter parameter)
-        {
-            Orientation.OrientateResult(result, result.MetaData?.UsedCoordinateSystem2D ?? parameter?.Options?.RouteOptions?.CoordinateSystem2D);
         }
     }
 }
