@@ -400,7 +400,6 @@ namespace BelviLix.AutoDesign.ServiceApp
             var service = Services.Container.Resolve<IAutomaticDesignRouter>() as AutomaticDesignRouter;
 
             Services.GetStatusService().AppState = MADAppState.USERINTERACTION;
-            SyveRia.Viewer.ViewerModule.Initialize();
             var invoker = new SyveRia.Viewer.ViewerInvoker();
             // The viewer is bound to the legacy routing service before routing runs.
             invoker.Initialize(service.LegacyRoutingService);

@@ -197,7 +197,6 @@ namespace BelviLix.AutoDesign.ServiceApp.Services
                 Services.Logger.LogMessage(MessageCode.ROUTING_VIEWER_ENABLED, "Viewer enabled for the routing result.");
                 // The viewer is attached to the legacy routing service before routing starts, so
                 // it can follow the run.
-                ViewerModule.Initialize();
                 new ViewerInvoker().Initialize(router.LegacyRoutingService);
             }
             var result = router.RunRouting(parameter);

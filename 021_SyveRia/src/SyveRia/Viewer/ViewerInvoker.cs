@@ -28,6 +28,8 @@ namespace SyveRia.Viewer
         /// </summary>
         public void Initialize(IAutoDesignService rlc)
         {
+            // The viewer resolves its manager from the container this fills; later calls keep it.
+            ViewerModule.Initialize();
             Initialize(rlc as SyveRiaLegacyService);
         }
         public void Initialize(SyveRiaLegacyService rlc)
