@@ -10,16 +10,7 @@ namespace BelviLix.AutoDesign.Logic.Extensions.Internal
 		/// </summary>
 		internal static string ToJsonSerializedMADResult(this TypeLoadException ex)
 		{
-			return "{ " +
-					 "\"Solutions\": { }, " +
-					 "\"Error\": { " +
-					  	"\"ErrorCode\": \"E-MA-LOGIC-TYPE_LOAD_FAILED\", " +
-					  	$"\"FriendlyMessage\": \"{EscapeJson(ex.Message)}\", " +
-					  	$"\"DeveloperMessage\": \"{EscapeJson(ex.Message)}\" " +
-					 "}, " +
-					 "\"ValidationErrors\":  { }," +
-					 "\"MetaData\": { \"DesignDomain\": \"RadiatorHeating\" }" +
-				  "}";
+			return BuildMADResultJson(ex, "E-MA-LOGIC-TYPE_LOAD_FAILED");
 		}
 
 		/// <summary>
@@ -28,16 +19,21 @@ namespace BelviLix.AutoDesign.Logic.Extensions.Internal
 		/// </summary>
 		internal static string ToJsonSerializedMADResult(this Exception ex)
 		{
+			return BuildMADResultJson(ex, "E-MA-LOGIC-UNHANDLED_FATAL_ERROR");
+		}
+
+		static string BuildMADResultJson(Exception ex, string errorCode)
+		{
 			return "{ " +
 					 "\"Solutions\": { }, " +
 					 "\"Error\": { " +
-					  	"\"ErrorCode\": \"E-MA-LOGIC-UNHANDLED_FATAL_ERROR\", " +
+					  	$"\"ErrorCode\": \"{errorCode}\", " +
 					  	$"\"FriendlyMessage\": \"{EscapeJson(ex.Message)}\", " +
 					  	$"\"DeveloperMessage\": \"{EscapeJson(ex.Message)}\" " +
 					 "}, " +
-					 "\"ValidationErrors\":  { } ," +
+					 "\"ValidationErrors\":  { }," +
 					 "\"MetaData\": { \"DesignDomain\": \"RadiatorHeating\" }" +
-				   "}";
+				  "}";
 		}
 
 		/// <summary>
