@@ -2,8 +2,6 @@ using System;
 using BelviLix.AutoDesign.Common.Enums;
 using BelviLix.AutoDesign.Common.Interfaces.Services;
 using BelviLix.AutoDesign.Logic.Enums.Internal;
-using BelviLix.AutoDesign.Logic.Extensions;
-using BelviLix.AutoDesign.Logic.Extensions.Internal;
 
 namespace BelviLix.AutoDesign.Logic.Extensions.Internal
 {
@@ -17,7 +15,7 @@ namespace BelviLix.AutoDesign.Logic.Extensions.Internal
 		private static Lazy<IAppServices> _Services { get; } =
 			new Lazy<IAppServices>(() => BelviLix.AutoDesign.Common.Services.DIContainer.Instance.Resolve<IAppServices>());
 
-		private static string CurrentModuleAbbreviation => "LOGIC";
+		private static string CurrentModuleAbbreviation => Logic.Module.StaticValues.CurrentModuleAbbreviation;
 		private static IAppServices Services => _Services.Value;
 		#endregion
 
