@@ -27,8 +27,6 @@ namespace BelviLix.AutoDesign.ServiceApp.Module
     /// </summary>
     public class AppInstaller : IWindsorInstaller
     {
-        private const string ModuleRootNamespace = "BelviLix.AutoDesign.ServiceApp";
-
         public static IWindsorContainer Container { get; private set; }
 
         public static void Initialize(StartupOptions options)
