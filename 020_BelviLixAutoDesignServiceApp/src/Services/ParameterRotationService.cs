@@ -8,14 +8,14 @@ namespace BelviLix.AutoDesign.ServiceApp.Services
 	using BelviLix.AutoDesign.Models.Interfaces;
 	using ErrorCode = BelviLix.AutoDesign.ServiceApp.Enums.Internal.ErrorCode;
 	using IAppServices = BelviLix.AutoDesign.Common.Interfaces.Services.IAppServices;
-	using IMADExceptionFactory = BelviLix.AutoDesign.Common.Interfaces.Factories.IMADExceptionFactory;
+	using IMADExceptionFactory = BelviLix.AutoDesign.Common.Interfaces.Services.Factories.IMADExceptionFactory;
 	using MADExceptionFactory  = BelviLix.AutoDesign.ServiceApp.Extensions.Internal.MADExceptionFactoryInternalExtensions;
 	using OrientationReference = BelviLix.AutoDesign.Models.Preparations.Enums.OrientationReference;
 	using IParameterRotationService = ServiceApp.Interfaces.Services.IParameterRotationService;
 	using ErrorLevel = Common.Enums.ErrorLevel;
 
 	using MADException     = Common.Exceptions.MADException;
-	using ISpaceOrientationService = BelviLix.AutoDesign.Models.Preparations.Interfaces.Services.ISpaceOrientationService;
+	using ISpaceOrientationService = Models.Preparations.Interfaces.Services.ISpaceOrientationService;
 
 	/// <summary>
 	/// Writes twelve variations of a saved parameter file: each quarter-turn rotation, plain and
@@ -65,7 +65,7 @@ namespace BelviLix.AutoDesign.ServiceApp.Services
 				MADException exception =
 					e as MADException ??
 					this.Services.ExceptionFactory.Create(
-						errorLevel: ErrorLevel.Error,
+						errorLevel: ErrorLevel.High,
 						errorCode: ErrorCode.UNSPECIFIED_ERROR,
 						innerException: e);
 				this.Services.Logger.LogException(ex: exception);
