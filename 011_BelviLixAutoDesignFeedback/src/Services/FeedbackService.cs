@@ -28,8 +28,8 @@ namespace BelviLix.AutoDesign.Feedback.Services
     {
         private const string DateTimeFormat = "yyyy-MM-dd HH:mm:ss.ffff";
         /// <summary>
-        /// These locks are readonly but never assigned here, so they stay null and entering them
-        /// throws ArgumentNullException.
+        /// These locks are readonly and assigned in the constructor, so the client getters below
+        /// always have an object to lock on.
         /// </summary>
         private readonly object _BearerClientLock;
         private IFeedbackClient _BearerClient;
