@@ -23,8 +23,10 @@ public class Matrix : IMatrix
     }
 
     public Matrix(double[,] values)
-        : this(values.GetLength(0), values.GetLength(1))
     {
+        RowCount = values.GetLength(0);
+        ColumnCount = values.GetLength(1);
+        Length = RowCount * ColumnCount;
         Values = values;
     }
 
