@@ -235,14 +235,6 @@ namespace BelviLix.Plugins.Models
             return localApplicationData.ToString();
         }
 
-        /// <summary>The application's folder in %temp%, with a trailing separator; created when missing.</summary>
-        public static string GetApplicationTempPath(string appName)
-        {
-            string dir = Path.Combine(Path.GetTempPath(), appName) + Path.DirectorySeparatorChar;
-            Directory.CreateDirectory(dir);
-            return dir;
-        }
-
         // Gets the absolute file path for the file stored in application's %temp% folder.
         // The application's temporary environment is built if not existant.
         public string GetApplicationTempFilePath(string fileName = "")
