@@ -25,8 +25,6 @@ namespace BelviLix.Plugins.Application.Space
         public abstract void ViewRoomAirDistribution(Version pluginVersion, string applicationName, SpaceProject project, List<BelviLixProjectSystem> pipingSystems);
         public abstract void ViewProduct(Version pluginVersion, string applicationName, AirDevice device);
         public abstract void ViewProductSound(Version pluginVersion, string applicationName, AirDevice device);
-        /// <summary>The design-tool project the user picks to link, or null.</summary>
-        public abstract CADSelToolProjectLink SelectActiveProject();
         public abstract bool SelectionToolProjectExists(string projectId);
         public abstract void UploadSpaces(string spaceType, Version pluginVersion, string applicationName, string projectId, SpaceProject project, string username, string password, VentilationApplication application);
         /// <summary>Lists the products that could not be handled; false when the user cancels.</summary>
