@@ -3,7 +3,7 @@ using System.Drawing;
 using System.Windows.Media;
 using Welvidor.WPFAPI.Converters;
 
-namespace BelviLix.Plugins.Application
+namespace BelviLix.Plugins.Application.Converters
 {
     public static class BitmapToImageSource
     {

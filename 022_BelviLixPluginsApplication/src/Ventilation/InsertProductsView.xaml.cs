@@ -1,3 +1,4 @@
+using BelviLix.Plugins.Application.Converters;
 using BelviLix.Plugins.Application.Properties;
 using BelviLix.Plugins.Application.ViewModels;
 using BelviLix.Plugins.Extensions;

@@ -4,6 +4,7 @@ using System.Windows.Controls;
 using BelviLix.Plugins.Application.ViewModels;
 using BelviLix.Plugins.Common;
 using BelviLix.Plugins.Models;
+using BelviLix.Plugins.Application.Converters;
 using BelviLix.Plugins.Extensions;
 using BelviLix.Plugins.Application.Properties;
 

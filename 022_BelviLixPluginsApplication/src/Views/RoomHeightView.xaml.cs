@@ -2,6 +2,7 @@ using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using BelviLix.Plugins.Application.Converters;
 using BelviLix.Plugins.Application.Properties;
 
 namespace BelviLix.Plugins.Application.Views

@@ -3,6 +3,7 @@ using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using BelviLix.Plugins.Application.Converters;
 using BelviLix.Plugins.Application.Properties;
 using BelviLix.Plugins.Application.ViewModels;
 using static BelviLix.Plugins.Models.CustomerData;

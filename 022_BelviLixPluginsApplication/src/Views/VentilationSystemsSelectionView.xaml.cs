@@ -4,6 +4,7 @@ using BelviLix.Plugins.Application.ViewModels;
 using BelviLix.Plugins.Models;
 using static BelviLix.Plugins.Models.CustomerData;
 using System.Windows.Controls;
+using BelviLix.Plugins.Application.Converters;
 using BelviLix.Plugins.Application.Properties;
 using BelviLix.Plugins.Services;
 
