@@ -90,7 +90,7 @@ namespace BelviLix.Plugins.CAD.Utils
                 using (doc.LockDocument())
                 using (var tr = doc.Database.TransactionManager.StartTransaction())
                 {
-                    var id = doc.Database.GetObjectId(false, new Handle(Convert.ToInt64(handle, 16)), 0);
+                    var id = XDataUtils.ObjectIdOf(doc.Database, handle);
                     tr.GetObject(id, OpenMode.ForWrite).Erase();
                     tr.Commit();
                 }

@@ -31,7 +31,7 @@ namespace BelviLix.Plugins.CAD.Utils
             {
                 foreach (var handle in handles)
                 {
-                    var id = doc.Database.GetObjectId(false, new Handle(Convert.ToInt64(handle, 16)), 0);
+                    var id = XDataUtils.ObjectIdOf(doc.Database, handle);
                     (tr.GetObject(id, OpenMode.ForWrite) as Entity)?.TransformBy(move);
                 }
                 tr.Commit();

@@ -64,7 +64,7 @@ namespace BelviLix.Plugins.CAD.Utils
             }
         }
 
-        private static ObjectId ObjectIdOf(Database database, string handle)
+        internal static ObjectId ObjectIdOf(Database database, string handle)
         {
             return database.GetObjectId(false, new Handle(Convert.ToInt64(handle, 16)), 0);
         }
