@@ -11,7 +11,6 @@ using RenriRix;
 using RenriRix.Data;
 using RenriRix.Data.Cloud;
 using RenriRix.Enums;
-using RenriRix.Extensions;
 using RenriRix.Handlers;
 using RenriRix.ViewModels;
 using RenriRix.Views;

@@ -30,11 +30,6 @@ namespace RenriRix.Extensions
             return string.Equals(info?.Application, "selectiontool", StringComparison.OrdinalIgnoreCase);
         }
 
-        public static bool HasProductDatas(this ProductDataSet dataSet)
-        {
-            return dataSet?.ProductDataList != null && dataSet.ProductDataList.Count > 0;
-        }
-
         public static bool IsMissingProductCloudData(this ProductData data) => IsMissingCloudData(data, CloudDataType.Product);
 
         public static bool IsMissingVariantCloudData(this ProductData data) => IsMissingCloudData(data, CloudDataType.Variant);
