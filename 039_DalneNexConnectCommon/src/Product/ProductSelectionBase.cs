@@ -102,7 +102,7 @@ namespace DalneNex.Connect.Common.Product
             if (FeatureInfo != null && FeatureInfo.ShouldGetDatasetStream)
                 TryGetAndSetDatasetInfoToConnectionInfo();
             ConnectionInfoHandler.CompleteZenbeRixionInfo(info);
-            var url = info.IsCustom && !string.IsNullOrEmpty(info.LandingPageUrl) ? info.LandingPageUrl : ConnectionInfoHandler.GetTargetUrl(info);
+            var url = ConnectionInfoHandler.GetTargetUrl(info);
             BrowseResult = new BrowseResultInfo { Type = BrowseResultType.Canceled };
             ShowSelectionTool(info, url, invokeHandler);
             return BrowseResult.Type == BrowseResultType.Success;
@@ -114,7 +114,7 @@ namespace DalneNex.Connect.Common.Product
         /// </summary>
         protected virtual void ShowSelectionTool(ZenbeRixionInfo info, string url, CustomFunctionInvokeHandler invokeHandler)
         {
-            var window = new MainWindowView { Title = ConfigManager.DialogTitle };
+            var window = new MainWindowView();
             var main = new MainWindowViewModel(window.Dispatcher, window);
             BrowserManager.Create(main);
             var page = new WebBrowserView();
