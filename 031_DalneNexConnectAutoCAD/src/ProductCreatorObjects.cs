@@ -26,16 +26,10 @@ namespace DalneNex.Connect.AutoCAD
         private string AddProductPartAtHeight(ProductData productData, out double heightMm)
         {
             heightMm = productData.AdditionalData.Position.Height;
-            var cloud = (ProductDataCloud)productData;
-            return MagiComUtils.GetMagiComUtilsInstance().CreateCustomObjectWithCustomClass(
-                productData.AdditionalData.VentilationData?.SystemData?.Id ?? string.Empty,
+            return CreateOtherPartTypeObject(null, productData,
                 ACADUtils.TransformByUCSNoInverse(new Point3D(0, 0, heightMm)),
                 ACADUtils.TransformByUCS(new Vector3D(1, 0, 0)),
-                new Vector3D(0, 0, 1),
-                MagiDefines.GetTypeDefineByQPDClassName(productData.ClassName),
-                cloud.IsFamilyInsert ? cloud.ProductID : cloud.VariantID,
-                string.Empty,
-                productData.ClassName);
+                productData.AdditionalData.VentilationData?.SystemData?.Id ?? string.Empty);
         }
 
         /// <summary>Creates a product part that is no air terminal (a system part of a ceiling group) at the position given.</summary>
