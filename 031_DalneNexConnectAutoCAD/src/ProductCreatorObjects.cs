@@ -1,4 +1,3 @@
-using System;
 using System.Windows.Media.Media3D;
 using BelviLix.Plugins;
 using BelviLix.Plugins.MagiCOM;

@@ -1,7 +1,6 @@
 // The half of AddUnitText that draws the label: a leader from the unit to the point the user drags to, with the product code.
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.EditorInput;
-using Autodesk.AutoCAD.Geometry;
 
 namespace DalneNex.Connect.AutoCAD.Brinebex
 {

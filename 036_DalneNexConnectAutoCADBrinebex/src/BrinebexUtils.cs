@@ -17,8 +17,7 @@ using Newtonsoft.Json;
 
 namespace DalneNex.Connect.AutoCAD.Brinebex
 {
-    // The one ACADUtils and XDataUtils of the Connect code (031).
-    using ACADUtils = DalneNex.Connect.AutoCAD.Utils.ACADUtils;
+    // The one XDataUtils of the Connect code (031).
     using XDataUtils = DalneNex.Connect.AutoCAD.Utils.XDataUtils;
 
     public static class BrinebexUtils

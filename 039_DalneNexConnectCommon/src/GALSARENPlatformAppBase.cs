@@ -3,7 +3,6 @@ using System.Diagnostics;
 using System.Linq;
 using System.Threading.Tasks;
 using DalneNex.Connect.Common.Commands;
-using DalneNex.Connect.Common.Enums;
 using DalneNex.Connect.Common.FeatureHub;
 using RenriRix;
 using RenriRix.Data.Config;

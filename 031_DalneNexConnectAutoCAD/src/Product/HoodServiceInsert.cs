@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Windows.Media.Media3D;
 using BelviLix.Plugins.CAD.Utils;
 using BelviLix.Plugins.MagiCOM;

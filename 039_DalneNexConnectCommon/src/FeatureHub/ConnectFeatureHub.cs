@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using DalneNex.Connect.Common.Data;
 using DalneNex.Connect.Common.Enums;
-using RenriRix;
 using RenriRix.Data;
 using RenriRix.Enums;
 using RenriRix.Handlers;

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Reflection;
 using RenriRix.Attributes;
 using RenriRix.Data;
-using RenriRix.Data.Cloud;
 using RenriRix.Data.PartnerApi;
 
 namespace RenriRix.Extensions

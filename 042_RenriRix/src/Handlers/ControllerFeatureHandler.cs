@@ -1,6 +1,5 @@
 using System;
 using RenriRix.Data;
-using RenriRix.Data.Cloud;
 using RenriRix.Data.Metrics;
 using RenriRix.Enums;
 

@@ -4,7 +4,6 @@ using RenriRix.Data;
 using RenriRix.Enums;
 using RenriRix.Interfaces;
 using RenriRix.Utils.QPD;
-using RenriRix.Utils.QPD.Data;
 
 namespace RenriRix.Handlers
 {
