@@ -3,15 +3,12 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using DalneNex.Connect.Common.Data;
-using DalneNex.Connect.Common.Enums;
 using DalneNex.Connect.Common.Models;
-using EO.WebBrowser;
 using Newtonsoft.Json;
 using RenriRix;
 using RenriRix.Data;
 using RenriRix.Data.Cloud;
 using RenriRix.Enums;
-using RenriRix.Extensions;
 using RenriRix.Handlers;
 using RenriRix.ViewModels;
 using RenriRix.Views;
@@ -103,7 +100,7 @@ namespace DalneNex.Connect.Common.Product
             if (FeatureInfo != null && FeatureInfo.ShouldGetDatasetStream)
                 TryGetAndSetDatasetInfoToConnectionInfo();
             ConnectionInfoHandler.CompleteZenbeRixionInfo(info);
-            var url = info.IsCustom && !string.IsNullOrEmpty(info.LandingPageUrl) ? info.LandingPageUrl : ConnectionInfoHandler.GetTargetUrl(info);
+            var url = ConnectionInfoHandler.GetTargetUrl(info);
             BrowseResult = new BrowseResultInfo { Type = BrowseResultType.Canceled };
             ShowSelectionTool(info, url, invokeHandler);
             return BrowseResult.Type == BrowseResultType.Success;
@@ -115,7 +112,7 @@ namespace DalneNex.Connect.Common.Product
         /// </summary>
         protected virtual void ShowSelectionTool(ZenbeRixionInfo info, string url, CustomFunctionInvokeHandler invokeHandler)
         {
-            var window = new MainWindowView { Title = ConfigManager.DialogTitle };
+            var window = new MainWindowView();
             var main = new MainWindowViewModel(window.Dispatcher, window);
             BrowserManager.Create(main);
             var page = new WebBrowserView();

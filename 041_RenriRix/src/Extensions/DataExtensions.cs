@@ -4,7 +4,6 @@ using System.Linq;
 using System.Reflection;
 using RenriRix.Attributes;
 using RenriRix.Data;
-using RenriRix.Data.Cloud;
 using RenriRix.Data.PartnerApi;
 
 namespace RenriRix.Extensions
@@ -28,11 +27,6 @@ namespace RenriRix.Extensions
         public static bool IsSelectionTool(this ZenbeRixionInfo info)
         {
             return string.Equals(info?.Application, "selectiontool", StringComparison.OrdinalIgnoreCase);
-        }
-
-        public static bool HasProductDatas(this ProductDataSet dataSet)
-        {
-            return dataSet?.ProductDataList != null && dataSet.ProductDataList.Count > 0;
         }
 
         public static bool IsMissingProductCloudData(this ProductData data) => IsMissingCloudData(data, CloudDataType.Product);
