@@ -62,7 +62,7 @@ namespace PelsaVik
 
         string FindByName(string prefix, string name)
         {
-            for (int i = 0; i < Count(prefix + "[0]"); i++)
+            for (int i = 0, count = Count(prefix + "[0]"); i < count; i++)
                 if (values.TryGetValue(prefix + "[" + i + "]/name[0]", out string n) && string.Equals(n, name, StringComparison.OrdinalIgnoreCase))
                     return i.ToString(CultureInfo.InvariantCulture);
             return "-1";
