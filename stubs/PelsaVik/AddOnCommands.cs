@@ -1,5 +1,4 @@
 // Stand-in for the add-on's command-line commands that the plug-ins send: each reads its answers and places a part through the server.
-using System.Globalization;
 using System.Xml.Linq;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.EditorInput;
@@ -22,8 +21,7 @@ namespace PelsaVik
         {
             var point = Editor.GetPoint("Insertion point");
             if (point.Status != PromptStatus.OK) return;
-            var p = point.Value;
-            part.Add(new XElement("Position", new XElement("WCS", string.Format(CultureInfo.InvariantCulture, "{0} {1} {2}", p.X, p.Y, p.Z))));
+            part.Add(new XElement("Position", new XElement("WCS", AddOnServer.FormatPoint(point.Value))));
             var command = new XElement("CreatePart", new XElement("QPDClass", new XElement("Name", qpdClass)), product, part);
             var server = (AddOnServer)AcadStandIn.ActiveObjects.ByProgId["PelsaVik.BelviLix"];
             if (server.createPart(command.ToString(), out string handle) < 0) Editor.WriteMessage("\n" + server.getLastError() + "\n");

@@ -30,6 +30,7 @@ namespace PelsaVik
 
         static Database Drawing => Application.DocumentManager.MdiActiveDocument.Database;
         static string F(double d) => d.ToString(CultureInfo.InvariantCulture);
+        internal static string FormatPoint(Point3d p) => F(p.X) + " " + F(p.Y) + " " + F(p.Z);
 
         int Ok() { lastError = string.Empty; return 0; }
 
@@ -174,10 +175,15 @@ namespace PelsaVik
             return Ok();
         }
 
-        public int setPartAttPoint(string partHandle, string attName, double x, double y, double z) => setPartAtt(partHandle, attName, F(x) + " " + F(y) + " " + F(z));
+        public int setPartAttPoint(string partHandle, string attName, double x, double y, double z) => setPartAtt(partHandle, attName, FormatPoint(new Point3d(x, y, z)));
 
         IEnumerable<DBText> Parts(string handleList) =>
             (handleList ?? string.Empty).Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(FindPart).Where(p => p != null);
+
+        /// <summary>Every part (a text with PELSAVIK XData) in the current space.</summary>
+        IEnumerable<DBText> AllParts() =>
+            ((BlockTableRecord)Drawing.CurrentSpaceId.GetObject(OpenMode.ForRead)).Cast<ObjectId>()
+                .Select(id => id.GetObject(OpenMode.ForRead) as DBText).Where(p => p != null && p.GetXDataForApplication(AppName) != null);
 
         public int erasePart(string xmlParams)
         {
@@ -200,7 +206,7 @@ namespace PelsaVik
                 var store = ReadAttributes(part);
                 store.TryGet(PositionKey, out string position);
                 var moved = ParsePoint(position ?? "") + (to - from);
-                store.Set(PositionKey, F(moved.X) + " " + F(moved.Y) + " " + F(moved.Z));
+                store.Set(PositionKey, FormatPoint(moved));
                 WriteAttributes(part, store);
             }
             return Ok();
@@ -218,9 +224,8 @@ namespace PelsaVik
                 var filter = new AttributeStore();
                 filter.AddElements(new XElement("root", command.Element("Filter")?.Elements() ?? Enumerable.Empty<XElement>()), "");
                 var all = new List<string>();
-                foreach (ObjectId id in (BlockTableRecord)Drawing.CurrentSpaceId.GetObject(OpenMode.ForRead))
+                foreach (var part in AllParts())
                 {
-                    if (!(id.GetObject(OpenMode.ForRead) is DBText part) || part.GetXDataForApplication(AppName) == null) continue;
                     var attributes = ReadAttributes(part);
                     if (filter.Values.All(f => attributes.TryGet(f.Key, out string v) && v == f.Value)) all.Add(part.Handle.ToString());
                 }
@@ -231,9 +236,8 @@ namespace PelsaVik
             int dim = n.Length >= 6 ? 3 : 2;
             var found = new List<string>();
             if (n.Length >= 2 * dim)
-                foreach (ObjectId id in (BlockTableRecord)Drawing.CurrentSpaceId.GetObject(OpenMode.ForRead))
+                foreach (var part in AllParts())
                 {
-                    if (!(id.GetObject(OpenMode.ForRead) is DBText part) || part.GetXDataForApplication(AppName) == null) continue;
                     var p = part.Position;
                     double[] c = { p.X, p.Y, p.Z };
                     bool inside = true;
