@@ -217,13 +217,13 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public ObjectId GetAt(string entryName)
         {
-            if (entries.TryGetValue(entryName, out var id) && !id.IsErased && id.Database != null) return id;
+            if (entries.TryGetValue(entryName, out var id) && id.IsLive) return id;
             throw new Exception(ErrorStatus.KeyNotFound, "No entry " + entryName);
         }
 
         internal override void Describe(List<string> parts)
         {
-            foreach (var e in entries.Where(e => !e.Value.IsErased && e.Value.Database != null)) parts.Add(e.Key + "=" + e.Value.Handle);
+            foreach (var e in entries.Where(e => e.Value.IsLive)) parts.Add(e.Key + "=" + e.Value.Handle);
         }
     }
 

@@ -28,6 +28,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public bool IsNull => Obj == null;
         public bool IsValid => Obj != null && Obj.Database != null;
         public bool IsErased => Obj != null && Obj.IsErased;
+        /// <summary>In a database and not erased.</summary>
+        internal bool IsLive => IsValid && !Obj.IsErased;
         public Handle Handle => Obj == null ? default(Handle) : Obj.Handle;
         public Database Database => Obj?.Database;
         public DBObject GetObject(OpenMode mode) => GetObject(mode, false);

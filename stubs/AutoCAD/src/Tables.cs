@@ -16,7 +16,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         readonly List<ObjectId> records = new List<ObjectId>();
 
-        IEnumerable<ObjectId> Live => records.Where(r => !r.IsErased && r.Database != null);
+        IEnumerable<ObjectId> Live => records.Where(r => r.IsLive);
 
         ObjectId Find(string name) =>
             Live.FirstOrDefault(r => string.Equals(((SymbolTableRecord)r.Obj).Name, name, StringComparison.OrdinalIgnoreCase));
@@ -67,7 +67,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         readonly List<ObjectId> entities = new List<ObjectId>();
 
-        internal IEnumerable<ObjectId> Live => entities.Where(e => !e.IsErased && e.Database != null);
+        internal IEnumerable<ObjectId> Live => entities.Where(e => e.IsLive);
 
         public ObjectId AppendEntity(Entity entity)
         {
