@@ -103,17 +103,15 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public ObjectId Textstyle { get; set; }
         Geometry.Point3d? extmin, extmax;
         /// <summary>The drawing extents: the set value, else the box around model space (inverted when empty).</summary>
-        public Geometry.Point3d Extmin { get => extmin ?? ModelExtents(true); set => extmin = value; }
-        public Geometry.Point3d Extmax { get => extmax ?? ModelExtents(false); set => extmax = value; }
+        public Geometry.Point3d Extmin { get => extmin ?? ModelExtents()?.MinPoint ?? new Geometry.Point3d(1e20, 1e20, 1e20); set => extmin = value; }
+        public Geometry.Point3d Extmax { get => extmax ?? ModelExtents()?.MaxPoint ?? new Geometry.Point3d(-1e20, -1e20, -1e20); set => extmax = value; }
 
-        Geometry.Point3d ModelExtents(bool min)
+        /// <summary>The box around the bounds of the current space's entities; null when none has bounds.</summary>
+        Extents3d? ModelExtents()
         {
-            var space = (BlockTableRecord)CurrentSpaceId.Obj;
-            var boxes = space.Live.Select(id => ((Entity)id.Obj).Bounds).Where(b => b.HasValue).Select(b => b.Value).ToList();
-            if (boxes.Count == 0) return min ? new Geometry.Point3d(1e20, 1e20, 1e20) : new Geometry.Point3d(-1e20, -1e20, -1e20);
-            var e = boxes[0];
-            foreach (var b in boxes) e.AddExtents(b);
-            return min ? e.MinPoint : e.MaxPoint;
+            var corners = ((BlockTableRecord)CurrentSpaceId.Obj).Live.Select(id => ((Entity)id.Obj).Bounds).Where(b => b.HasValue)
+                .SelectMany(b => new[] { b.Value.MinPoint, b.Value.MaxPoint }).ToList();
+            return corners.Count == 0 ? (Extents3d?)null : Extents3d.Of(corners);
         }
 
         public ObjectId CurrentSpaceId => ((BlockTable)BlockTableId.Obj)[BlockTableRecord.ModelSpace];
