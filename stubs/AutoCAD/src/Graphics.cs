@@ -8,14 +8,12 @@ namespace Autodesk.AutoCAD.GraphicsInterface
 {
     public abstract class Drawable { }
 
-    /// <summary>Keeps what a jig draws: each drawable with the model transform in force.</summary>
+    /// <summary>Takes what a jig draws; there is no screen, so nothing is kept.</summary>
     public class WorldGeometry
     {
-        readonly Stack<Matrix3d> transforms = new Stack<Matrix3d>();
-        readonly List<Tuple<Drawable, Matrix3d>> drawn = new List<Tuple<Drawable, Matrix3d>>();
-        public bool PushModelTransform(Matrix3d matrix) { transforms.Push(transforms.Count == 0 ? matrix : Matrix3d.Multiply(transforms.Peek(), matrix)); return true; }
-        public bool PopModelTransform() { if (transforms.Count > 0) transforms.Pop(); return true; }
-        public bool Draw(Drawable value) { drawn.Add(Tuple.Create(value, transforms.Count == 0 ? Matrix3d.Identity : transforms.Peek())); return true; }
+        public bool PushModelTransform(Matrix3d matrix) => true;
+        public bool PopModelTransform() => true;
+        public bool Draw(Drawable value) => true;
     }
 
     public class WorldDraw
@@ -45,8 +43,7 @@ namespace Autodesk.AutoCAD.GraphicsSystem
 
     public class VisualStyle : GraphicsObject
     {
-        readonly VisualStyleType type;
-        public VisualStyle(VisualStyleType type) { this.type = type; }
+        public VisualStyle(VisualStyleType type) { }
     }
 
     public class GraphicsKernel : GraphicsObject { }
@@ -61,56 +58,29 @@ namespace Autodesk.AutoCAD.GraphicsSystem
     public class Device : GraphicsObject
     {
         readonly List<View> views = new List<View>();
-        Size size;
         public bool Add(View view) { if (!views.Contains(view)) views.Add(view); return true; }
         public bool Erase(View view) => views.Remove(view);
         public void EraseAll() => views.Clear();
-        public void OnSize(Size size) { this.size = size; }
+        public void OnSize(Size size) { }
     }
 
-    /// <summary>A camera (position, target, up, field) over a list of drawables; the view operations move the camera.</summary>
+    /// <summary>A view of drawables; nothing is drawn on a screen, so the drawables and the camera operations are taken and not kept.</summary>
     public class View : GraphicsObject
     {
-        readonly List<Tuple<GraphicsInterface.Drawable, Model>> drawables = new List<Tuple<GraphicsInterface.Drawable, Model>>();
-        Point3d position = new Point3d(0, 0, 1), target;
-        Vector3d up = Vector3d.YAxis;
-        double fieldWidth = 1, fieldHeight = 1;
-
         public VisualStyle VisualStyle { get; set; } = new VisualStyle(VisualStyleType.Wireframe2D);
         /// <summary>The part of the device window the view fills, as fractions of its size.</summary>
         public Extents2d ViewportExtents { get; } = new Extents2d(new Point2d(0, 0), new Point2d(1, 1));
 
-        public bool Add(GraphicsInterface.Drawable drawable, Model model) { drawables.Add(Tuple.Create(drawable, model)); return true; }
-        public void EraseAll() => drawables.Clear();
+        public bool Add(GraphicsInterface.Drawable drawable, Model model) => true;
+        public void EraseAll() { }
         public void Invalidate() { }
         public void Update() { }
-
-        public void SetView(Point3d position, Point3d target, Vector3d upVector, double fieldWidth, double fieldHeight)
-        { this.position = position; this.target = target; up = upVector; this.fieldWidth = fieldWidth; this.fieldHeight = fieldHeight; }
-
-        Vector3d Eye => position - target;
-        Vector3d Right => up.CrossProduct(Eye).GetNormal();
-
-        public void Zoom(double factor) { fieldWidth /= factor; fieldHeight /= factor; }
-        public void ZoomExtents(Point3d minPoint, Point3d maxPoint)
-        {
-            var center = minPoint + (maxPoint - minPoint) * 0.5;
-            position += center - target; target = center;
-            fieldWidth = Math.Max(Math.Abs(maxPoint.X - minPoint.X), 1e-9); fieldHeight = Math.Max(Math.Abs(maxPoint.Y - minPoint.Y), 1e-9);
-        }
-        /// <summary>Moves eye and target together: x to the right, y up, z towards the eye.</summary>
-        public void Dolly(Vector3d vector)
-        {
-            var m = Right * vector.X + up.GetNormal() * vector.Y + Eye.GetNormal() * vector.Z;
-            position += m; target += m;
-        }
-        public void Roll(double angle) { up = up.RotateBy(angle, Eye); }
-        /// <summary>Turns the eye about the target: x about the up vector, y about the right vector.</summary>
-        public void Orbit(double x, double y)
-        {
-            var m = Matrix3d.Multiply(Matrix3d.Rotation(x, up, target), Matrix3d.Rotation(y, Right, target));
-            position = position.TransformBy(m); up = up.TransformBy(m);
-        }
+        public void SetView(Point3d position, Point3d target, Vector3d upVector, double fieldWidth, double fieldHeight) { }
+        public void Zoom(double factor) { }
+        public void ZoomExtents(Point3d minPoint, Point3d maxPoint) { }
+        public void Dolly(Vector3d vector) { }
+        public void Roll(double angle) { }
+        public void Orbit(double x, double y) { }
     }
 
     public struct Extents2d
