@@ -277,7 +277,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public class MLeader : Entity
     {
         List<List<Point3d>> lines = new List<List<Point3d>>();
-        Dictionary<int, Vector3d> doglegs = new Dictionary<int, Vector3d>();
         int leaders;
 
         public ContentType ContentType { get; set; }
@@ -294,20 +293,18 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public void AddFirstVertex(int leaderLineIndex, Point3d point) => Line(leaderLineIndex).Insert(0, point);
         public void AddLastVertex(int leaderLineIndex, Point3d point) => Line(leaderLineIndex).Add(point);
         public void SetLastVertex(int leaderLineIndex, Point3d point) { var v = Line(leaderLineIndex); if (v.Count == 0) v.Add(point); else v[v.Count - 1] = point; }
-        public void SetDogleg(int leaderIndex, Vector3d vector) => doglegs[leaderIndex] = vector;
+        public void SetDogleg(int leaderIndex, Vector3d vector) { }
         internal override IEnumerable<Point3d> ExtentPoints() =>
             lines.SelectMany(l => l).Concat(ContentType == ContentType.MTextContent && MText != null ? MText.ExtentPoints() : Enumerable.Empty<Point3d>());
         public override void TransformBy(Matrix3d m)
         {
             lines = lines.Select(l => l.Select(p => p.TransformBy(m)).ToList()).ToList();
-            doglegs = doglegs.ToDictionary(d => d.Key, d => d.Value.TransformBy(m));
             MText?.TransformBy(m);
         }
         internal override DBObject Clone()
         {
             var c = (MLeader)base.Clone();
             c.lines = lines.Select(l => new List<Point3d>(l)).ToList();
-            c.doglegs = new Dictionary<int, Vector3d>(doglegs);
             c.MText = (MText)MText?.Clone();
             return c;
         }

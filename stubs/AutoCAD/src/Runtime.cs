@@ -1,6 +1,5 @@
 // Stand-in for AutoCAD's Autodesk.AutoCAD.Runtime namespace: command and extension attributes, errors, the module linker.
 using System;
-using System.Collections.Generic;
 using System.IO;
 
 namespace Autodesk.AutoCAD.Runtime
@@ -67,18 +66,15 @@ namespace Autodesk.AutoCAD.Runtime
         public static DynamicLinker DynamicLinker { get; } = new DynamicLinker();
     }
 
-    /// <summary>Keeps the list of loaded native modules. The stand-in cannot run ObjectARX code; it records the module.</summary>
+    /// <summary>Loads native modules. The stand-in cannot run ObjectARX code; it only checks that the module's file is there.</summary>
     public sealed class DynamicLinker
     {
-        readonly List<string> modules = new List<string>();
         public int ProductLcid { get; set; } = 1033;
 
         public bool LoadModule(string fileName, bool printIt, bool asCmd)
         {
             if (!File.Exists(fileName))
                 throw new Exception(ErrorStatus.FileNotFound, "Cannot find module " + fileName);
-            if (!modules.Contains(fileName))
-                modules.Add(fileName);
             if (printIt)
                 Console.WriteLine("Loaded module " + fileName);
             return true;
