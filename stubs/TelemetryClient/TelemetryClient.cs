@@ -52,40 +52,33 @@ namespace BelviLix.Telemetry.Client
     {
         public TelemetryClient(string clientId, string clientSecret, TelemetrySettings settings, int bufferSize, int timeoutSeconds)
         {
-            ClientId = clientId;
-            ClientSecret = clientSecret;
             Settings = settings ?? throw new ArgumentNullException(nameof(settings));
             BufferSize = bufferSize;
-            Timeout = TimeSpan.FromSeconds(timeoutSeconds > 0 ? timeoutSeconds : 100);
+            Client = new HttpClient { Timeout = TimeSpan.FromSeconds(timeoutSeconds > 0 ? timeoutSeconds : 100) };
+            var credentials = Convert.ToBase64String(Encoding.UTF8.GetBytes($"{clientId}:{clientSecret}"));
+            Client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Basic", credentials);
         }
 
-        private string ClientId { get; }
-        private string ClientSecret { get; }
         private TelemetrySettings Settings { get; }
         private int BufferSize { get; }
-        private TimeSpan Timeout { get; }
+        private HttpClient Client { get; }
 
         public async Task<HttpStatusCode> SendEvents(TelemetryEvent[] events)
         {
             if (string.IsNullOrEmpty(Settings.EventsUrl))
                 throw new InvalidOperationException($"No telemetry address is set for '{Settings.Name}'.");
 
-            using (var client = new HttpClient { Timeout = Timeout })
+            HttpStatusCode status = HttpStatusCode.NoContent;
+            // Events go in batches of at most BufferSize; the last status is returned.
+            int batch = BufferSize > 0 ? BufferSize : events.Length;
+            for (int i = 0; i < events.Length; i += batch)
             {
-                var credentials = Convert.ToBase64String(Encoding.UTF8.GetBytes($"{ClientId}:{ClientSecret}"));
-                client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Basic", credentials);
-                HttpStatusCode status = HttpStatusCode.NoContent;
-                // Events go in batches of at most BufferSize; the last status is returned.
-                int batch = BufferSize > 0 ? BufferSize : events.Length;
-                for (int i = 0; i < events.Length; i += batch)
-                {
-                    var part = new ArraySegment<TelemetryEvent>(events, i, Math.Min(batch, events.Length - i));
-                    var content = new StringContent(JsonConvert.SerializeObject(part), Encoding.UTF8, "application/json");
-                    var response = await client.PostAsync(Settings.EventsUrl, content).ConfigureAwait(false);
-                    status = response.StatusCode;
-                }
-                return status;
+                var part = new ArraySegment<TelemetryEvent>(events, i, Math.Min(batch, events.Length - i));
+                var content = new StringContent(JsonConvert.SerializeObject(part), Encoding.UTF8, "application/json");
+                var response = await Client.PostAsync(Settings.EventsUrl, content).ConfigureAwait(false);
+                status = response.StatusCode;
             }
+            return status;
         }
     }
 }
