@@ -31,6 +31,21 @@ namespace RenroTo.Tests
         }
 
         [Fact]
+        public void A_cloned_product_and_its_variants_keep_their_attribute_types_the_save_looks_up()
+        {
+            var controller = new QbaseController(SampleDatabase, false);
+            Product product = new ProductFactory().GetProductTemplate(OutletClass);
+            Assert.True(controller.ReadProduct(OutletClass, "SD", product, false));
+
+            Product clone = product.Clone<Product>();
+
+            Assert.Equal(typeof(string), clone.Attributes["productName"].Type);
+            Assert.All(product.Variants[0].Attributes.Where(a => clone.Variants[0].Attributes.ContainsKey(a.Key)),
+                a => Assert.Equal(a.Value.Type, clone.Variants[0].Attributes[a.Key].Type));
+            controller.CloseQbaseFile();
+        }
+
+        [Fact]
         public void A_missing_database_leaves_the_controller_uninitialized_and_unregistered()
         {
             var controller = new QbaseController(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".qpd"), false);

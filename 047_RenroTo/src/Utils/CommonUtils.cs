@@ -4,6 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using Force.DeepCloner;
 using RenroTo.Models;
 using RenroTo.Models.OverridedMagiQpd;
 
@@ -305,7 +306,7 @@ namespace RenroTo.Utils
         /// <summary>A deep copy of a record, a record array or an attribute.</summary>
         public static T CloneObject<T>(this T source)
         {
-            return (T)CloneValue(source);
+            return source.DeepClone();
         }
 
         /// <summary>Copies the members of source into the members of the same name of target.</summary>
@@ -321,45 +322,13 @@ namespace RenroTo.Utils
                 MemberInfo sourceMember = RecordMembers(source.GetType()).FirstOrDefault(m => m.Name == member.Name);
                 if (sourceMember == null)
                     continue;
-                object value = CloneValue(GetMemberValue(sourceMember, source));
+                object value = GetMemberValue(sourceMember, source).DeepClone();
                 Type memberType = member is FieldInfo f ? f.FieldType : ((PropertyInfo)member).PropertyType;
                 if (value != null && !memberType.IsInstanceOfType(value))
                     value = Convert.ChangeType(value, memberType);
                 SetMemberValue(member, boxed, value);
             }
             target = (T)boxed;
-        }
-
-        private static object CloneValue(object source)
-        {
-            if (source == null)
-                return null;
-            Type type = source.GetType();
-            if (type.IsPrimitive || source is string || source is decimal || type.IsEnum)
-                return source;
-            if (source is Array array)
-            {
-                Array copy = (Array)array.Clone();
-                for (int i = 0; i < copy.Length; i++)
-                    copy.SetValue(CloneValue(array.GetValue(i)), i);
-                return copy;
-            }
-            if (source is IList list && type.IsGenericType)
-            {
-                IList copy = (IList)Activator.CreateInstance(type);
-                foreach (object item in list)
-                    copy.Add(CloneValue(item));
-                return copy;
-            }
-            MethodInfo memberwiseClone = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic);
-            object clone = memberwiseClone.Invoke(source, null);
-            foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
-            {
-                object value = field.GetValue(source);
-                if (value != null && !(value is string) && !field.FieldType.IsPrimitive && !field.FieldType.IsEnum)
-                    field.SetValue(clone, CloneValue(value));
-            }
-            return clone;
         }
 
         private static IEnumerable<MemberInfo> RecordMembers(Type type)
