@@ -31,15 +31,7 @@ namespace RenroTo.Models
         /// <summary>
         /// Selection mode 2: every variant is a product of its own in the applications.
         /// </summary>
-        public bool IsSModeTwo()
-        {
-            ProductAttribute sMode;
-            if (TryGetAttribute(nameof(e.ProductAttributeName.SMode), out sMode) && sMode.IsValueSet)
-            {
-                return Convert.ToInt64(sMode.Value) == 2;
-            }
-            return false;
-        }
+        public bool IsSModeTwo() => GetSMode() == 2;
 
         public bool IsNotSModeTwo()
         {
@@ -75,15 +67,7 @@ namespace RenroTo.Models
         public bool IsRectangleDuct { get; set; }
 
         /// <summary>A product without a Q-model (no QmodelId_2013).</summary>
-        public bool IsQModellessProduct
-        {
-            get
-            {
-                ProductAttribute qmodelName;
-                return !TryGetAttribute(CommonUtils.GetName(new { QmodelId_2013 = (short)eaid.AttributeID.QmodelId_2013 }), out qmodelName)
-                    || string.IsNullOrEmpty(qmodelName.GetValue<string>());
-            }
-        }
+        public bool IsQModellessProduct => string.IsNullOrEmpty(GetQmodelName());
 
         public bool IsSModeOne()
         {
@@ -117,7 +101,7 @@ namespace RenroTo.Models
 
         public bool IsSizingMode5() => GetSizingMode() == 5;
 
-        public bool IsSizingMode3Or4Or5() => IsSizingMode3() || IsSizingMode4() || IsSizingMode5();
+        public bool IsSizingMode3Or4Or5() => GetSizingMode() is 3 or 4 or 5;
 
         /// <summary>A product of another manufacturer than the database's own.</summary>
         public bool IsThirdPartyProduct()
