@@ -317,9 +317,10 @@ namespace RenroTo.Utils
             if (target == null)
                 target = Activator.CreateInstance<T>();
             object boxed = target;
+            ILookup<string, MemberInfo> sourceMembers = RecordMembers(source.GetType()).ToLookup(m => m.Name);
             foreach (MemberInfo member in RecordMembers(typeof(T)))
             {
-                MemberInfo sourceMember = RecordMembers(source.GetType()).FirstOrDefault(m => m.Name == member.Name);
+                MemberInfo sourceMember = sourceMembers[member.Name].FirstOrDefault();
                 if (sourceMember == null)
                     continue;
                 object value = GetMemberValue(sourceMember, source).DeepClone();
