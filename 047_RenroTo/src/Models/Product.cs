@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.IO;
-using RenroTo.Models.OverridedMagiQpd;
 using RenroTo.QbaseHandlers;
 using RenroTo.Utils;
 

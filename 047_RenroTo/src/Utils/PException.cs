@@ -6,7 +6,5 @@ namespace RenroTo.Utils
     public class PException : Exception
     {
         public PException(string message) : base(message) { }
-
-        public PException(string message, Exception innerException) : base(message, innerException) { }
     }
 }

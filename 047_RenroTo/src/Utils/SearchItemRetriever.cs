@@ -1,6 +1,5 @@
 // Builds the flow-product search item of an air device from its adjustment curves, pressure exponent and connection size.
 using System;
-using System.Collections.Generic;
 using MagiQpdSrv;
 using RenroTo.Models;
 using RenroTo.Models.OverridedMagiQpd;

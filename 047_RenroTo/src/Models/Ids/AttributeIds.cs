@@ -1,8 +1,4 @@
 // The attribute id table of the product database: the short ids of the attributes, each also known by its MC name.
-using System;
-using System.Collections.Generic;
-using System.Reflection;
-using RenroTo.Models.OverridedMagiQpd;
 
 namespace RenroTo.Models
 {

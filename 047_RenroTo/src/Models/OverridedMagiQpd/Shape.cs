@@ -1,5 +1,4 @@
 // The editable rows behind the size grids: each value is kept as text, "" for an empty cell, and read back through the As* members (-999 for empty).
-using System;
 using System.Globalization;
 
 namespace RenroTo.Models.OverridedMagiQpd

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using RenroTo.Models.OverridedMagiQpd;
 
 namespace RenroTo.Models.Variants
 {
