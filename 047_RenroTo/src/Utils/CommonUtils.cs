@@ -332,7 +332,7 @@ namespace RenroTo.Utils
             target = (T)boxed;
         }
 
-        private static IEnumerable<MemberInfo> RecordMembers(Type type)
+        public static IEnumerable<MemberInfo> RecordMembers(Type type)
         {
             foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public))
                 yield return field;
@@ -343,12 +343,12 @@ namespace RenroTo.Utils
             }
         }
 
-        private static object GetMemberValue(MemberInfo member, object owner)
+        public static object GetMemberValue(MemberInfo member, object owner)
         {
             return member is FieldInfo field ? field.GetValue(owner) : ((PropertyInfo)member).GetValue(owner);
         }
 
-        private static void SetMemberValue(MemberInfo member, object owner, object value)
+        public static void SetMemberValue(MemberInfo member, object owner, object value)
         {
             if (member is FieldInfo field)
                 field.SetValue(owner, value);

@@ -9,6 +9,7 @@ using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Windows.Media.Imaging;
+using RenroTo.Utils;
 
 namespace MCDatabaseExcelTransferManager.Utils
 {
@@ -90,9 +91,9 @@ namespace MCDatabaseExcelTransferManager.Utils
             var result = new Dictionary<string, object>();
             if (record == null)
                 return result;
-            foreach (MemberInfo member in DataMembers(record.GetType()))
+            foreach (MemberInfo member in CommonUtils.RecordMembers(record.GetType()))
             {
-                result.Add(member.Name, member is FieldInfo field ? field.GetValue(record) : ((PropertyInfo)member).GetValue(record));
+                result.Add(member.Name, CommonUtils.GetMemberValue(member, record));
             }
             return result;
         }
@@ -110,15 +111,11 @@ namespace MCDatabaseExcelTransferManager.Utils
         {
             if (structure == null || values == null || values.All(string.IsNullOrWhiteSpace))
                 return null;
-            List<MemberInfo> members = DataMembers(structure.GetType()).ToList();
+            List<MemberInfo> members = CommonUtils.RecordMembers(structure.GetType()).ToList();
             for (int i = 0; i < members.Count && i < values.Count; i++)
             {
                 Type type = members[i] is FieldInfo f ? f.FieldType : ((PropertyInfo)members[i]).PropertyType;
-                object value = Parse(values[i], type);
-                if (members[i] is FieldInfo field)
-                    field.SetValue(structure, value);
-                else
-                    ((PropertyInfo)members[i]).SetValue(structure, value);
+                CommonUtils.SetMemberValue(members[i], structure, Parse(values[i], type));
             }
             return structure;
         }
@@ -145,17 +142,6 @@ namespace MCDatabaseExcelTransferManager.Utils
             if (string.IsNullOrWhiteSpace(text))
                 return type.IsValueType ? Activator.CreateInstance(type) : null;
             return Convert.ChangeType(double.Parse(text, NumberStyles.Any, CultureInfo.InvariantCulture), type, CultureInfo.InvariantCulture);
-        }
-
-        private static IEnumerable<MemberInfo> DataMembers(Type type)
-        {
-            foreach (FieldInfo field in type.GetFields(BindingFlags.Public | BindingFlags.Instance))
-                yield return field;
-            foreach (PropertyInfo property in type.GetProperties(BindingFlags.Public | BindingFlags.Instance))
-            {
-                if (property.CanRead && property.CanWrite && property.GetIndexParameters().Length == 0)
-                    yield return property;
-            }
         }
     }
 }
