@@ -420,7 +420,7 @@ namespace MCDatabaseExcelTransferManager
         /// row writing (on real data) must produce the same keys in the same order, or values would
         /// end up under the wrong headers.
         /// </summary>
-        private static Dictionary<String, object> GetAttributeDictionary(string attributeName, object attribute, BaseElement baseElement)
+        internal static Dictionary<String, object> GetAttributeDictionary(string attributeName, object attribute, BaseElement baseElement)
         {
             var returnDictionary = new Dictionary<String, object>();
             // "Adjustment" is added before the real fields, so for QvDpLwPoints it is always the

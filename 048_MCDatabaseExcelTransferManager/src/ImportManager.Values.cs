@@ -8,9 +8,6 @@ namespace MCDatabaseExcelTransferManager
 {
   public partial class ImportManager
   {
-    /// <summary>Classes whose Dp curves keep their Qv column and QvDpLwPoints their Qv order.</summary>
-    private static readonly uint[] PipingValveClasses = { 6248008, 5724232, 5461576, 5920328, 5396040, 4411976, 5649224, 5655895 };
-
     /// <summary>
     /// The texts of the cells of one record, from column index on the row, in the order of the record's data
     /// members (an adjustment column of QvDpLwPoints comes first). consumeIndex is the number of columns read.
@@ -19,28 +16,7 @@ namespace MCDatabaseExcelTransferManager
       out int consumeIndex, int rowIndex)
     {
       List<string> memberNames = structureObject.DictionaryFromType(structureObject).Keys.ToList();
-      bool pipingValve = PipingValveClasses.Contains(existingBaseElement.ClassID);
-      var columns = new List<string>();
-      if (mcName == "QvDpLwPoints")
-      {
-        columns.Add("Adjustment");
-      }
-      foreach (string member in memberNames)
-      {
-        if (!pipingValve && member == "Qv" && mcName == "QvDpLwPoints")
-          continue;
-        if (!pipingValve && member == "Qv" && (mcName == "DpCurve" || mcName == "aDpCurves"))
-        {
-          columns.Add("Qv_ls");
-          columns.Add("Qv_ms");
-          continue;
-        }
-        columns.Add(member);
-      }
-      if (!pipingValve && mcName == "QvDpLwPoints" && memberNames.Contains("Qv"))
-      {
-        columns.Add("Qv_Air");
-      }
+      List<string> columns = ExportManager.GetAttributeDictionary(mcName, structureObject, existingBaseElement).Keys.ToList();
 
       var cells = new Dictionary<string, string>();
       for (int i = 0; i < columns.Count; i++)
