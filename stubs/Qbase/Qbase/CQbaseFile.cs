@@ -25,7 +25,6 @@ namespace Qbase
         int cursor = -1;
         uint? memberClass;      // class scanned by fetchFirstMember/fetchNextMember
 
-        string filePath;
         FileStream file;
         bool readOnly;
         bool streamLoaded;
@@ -89,7 +88,6 @@ namespace Qbase
 
                 Reset(loaded);
                 dictionary = ddq;
-                filePath = path;
                 streamLoaded = false;
                 return !protect || Flush(force: true);
             }
@@ -124,7 +122,6 @@ namespace Qbase
             bool written = Flush();
             ReleaseFile();
             Reset(new List<QbRecord>());
-            filePath = null;
             streamLoaded = false;
             closed = true;
             return written;
@@ -146,7 +143,6 @@ namespace Qbase
                 return false;
             ReleaseFile();
             Reset(loaded);
-            filePath = null;
             streamLoaded = true;
             closed = false;
             return true;
