@@ -1,4 +1,4 @@
-// Welvidor.WPFAPI, the maker's WPF helper library (not published): the view-model base and the image converter the plug-in screens call.
+// Stand-in for Welvidor.WPFAPI, the maker's WPF helper library (not published): the view-model base and the image converter the plug-in screens call.
 using System;
 using System.ComponentModel;
 using System.Globalization;
