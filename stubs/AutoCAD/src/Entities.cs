@@ -123,7 +123,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public class Polyline : Curve
     {
         List<Point2d> vertices = new List<Point2d>();
-        public int NumberOfVertices => vertices.Count;
         public bool Closed { get; set; }
         public double Elevation { get; set; }
         public void AddVertexAt(int index, Point2d pt, double bulge, double startWidth, double endWidth) => vertices.Insert(index, pt);

@@ -7,8 +7,7 @@ namespace Autodesk.AutoCAD.Geometry
 {
     public sealed class Tolerance
     {
-        public Tolerance(double equalVector, double equalPoint) { EqualVector = equalVector; EqualPoint = equalPoint; }
-        internal double EqualVector { get; }
+        public Tolerance(double equalVector, double equalPoint) { EqualPoint = equalPoint; }
         public double EqualPoint { get; }
         public static Tolerance Global { get; set; } = new Tolerance(1e-12, 1e-10);
     }
@@ -35,7 +34,6 @@ namespace Autodesk.AutoCAD.Geometry
     public struct Point3d
     {
         public Point3d(double x, double y, double z) { X = x; Y = y; Z = z; }
-        public Point3d(double[] xyz) : this(xyz[0], xyz[1], xyz[2]) { }
         public double X { get; }
         public double Y { get; }
         public double Z { get; }
