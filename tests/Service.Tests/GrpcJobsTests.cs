@@ -76,6 +76,15 @@ namespace Service.Tests
         }
 
         [Fact]
+        public void HandleError_takes_the_clients_error_and_answers()
+        {
+            var error = new MADExceptionData { ErrorCode = "E_TEST_001", LevelStr = "Warning", FriendlyMessage = "F", Message = "M", DeveloperMessage = "D", AsString = "A" };
+            var reply = Call(Client, "HandleError", SerializationUtils.SerializeToJSONUsingDataContracts(error));
+            Assert.True(reply.Success, reply.DeveloperMessage);
+            Assert.Equal("IDLE", reply.StatusCode);
+        }
+
+        [Fact]
         public void Exit_raises_the_exit_request()
         {
             var before = _host.ExitCodes.Count;

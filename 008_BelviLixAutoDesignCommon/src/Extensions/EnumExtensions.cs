@@ -193,6 +193,8 @@ namespace BelviLix.AutoDesign.Common.Extensions
                     return ClaimType.HandshakeWithService;
                 case MADMethod.Status:
                     return ClaimType.ServiceStatus;
+                case MADMethod.HandleError:
+                    return ClaimType.ServiceAppAccess;
                 case MADMethod.Exit:
                     return ClaimType.CloseServiceApp;
                 case MADMethod.RouteRadiatorConnections:

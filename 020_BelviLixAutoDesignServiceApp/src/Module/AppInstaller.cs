@@ -3,7 +3,9 @@ using System.Reflection;
 using BelviLix.AutoDesign.Common.Enums;
 using BelviLix.AutoDesign.Common.Extensions;
 using BelviLix.AutoDesign.Common.Interfaces.Services;
+using BelviLix.AutoDesign.Common.Interfaces.Services.Auth;
 using BelviLix.AutoDesign.Common.Models;
+using BelviLix.AutoDesign.Common.Models.Auth;
 using BelviLix.AutoDesign.Common.Models.Configuration.Args;
 using BelviLix.AutoDesign.Common.Services;
 using BelviLix.AutoDesign.Common.Services.Configuration;
@@ -17,6 +19,7 @@ using Castle.Facilities.TypedFactory;
 using Castle.MicroKernel.Registration;
 using Castle.MicroKernel.SubSystems.Configuration;
 using Castle.Windsor;
+using Newtonsoft.Json.Linq;
 
 namespace BelviLix.AutoDesign.ServiceApp.Module
 {
@@ -27,6 +30,8 @@ namespace BelviLix.AutoDesign.ServiceApp.Module
     /// </summary>
     public class AppInstaller : IWindsorInstaller
     {
+        public const string DevelopmentSettingsFile = "DevelopmentSettings.json";
+
         public static IWindsorContainer Container { get; private set; }
 
         public static void Initialize(StartupOptions options)
@@ -36,7 +41,8 @@ namespace BelviLix.AutoDesign.ServiceApp.Module
         }
 
         /// <summary>
-        /// Everything but the window and its pages: configuration and the services, into the given container.
+        /// Everything but the window and its pages: configuration and the services, into the given container,
+        /// and the secrets and claims of DevelopmentSettings.json.
         /// </summary>
         public static void InitializeServices(StartupOptions options, IWindsorContainer container)
         {
@@ -64,6 +70,15 @@ namespace BelviLix.AutoDesign.ServiceApp.Module
             container.Install(new BelviLix.AutoDesign.Logic.Module.Installer());
             container.Install(new BelviLix.AutoDesign.Logic.Module.DependencyInstaller(ModuleInstallOptions.None));
             container.Install(new AppInstaller());
+
+            // The handshake's secrets and the apps' claims, from the development configuration beside the program.
+            var settings = JObject.Parse(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, DevelopmentSettingsFile)));
+            var secrets = DIContainer.Instance.Resolve<ISecretService>();
+            settings["Secrets"].ToObject<List<ClientSecret>>().ForEach(secrets.AddSecret);
+            var claims = DIContainer.Instance.Resolve<IClaimsService>();
+            foreach (var appClaims in settings["Claims"].ToObject<Dictionary<AppType, HashSet<ClaimType>>>())
+                claims.AddAppClaims(appClaims.Key, appClaims.Value);
+            claims.FreezeClaims();
         }
 
         public void Install(IWindsorContainer container, IConfigurationStore store)
