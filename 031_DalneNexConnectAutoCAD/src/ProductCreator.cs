@@ -207,7 +207,7 @@ namespace DalneNex.Connect.AutoCAD
         /// installation height in the current UCS. Any exception, such as one raised when the user
         /// cancels, is reported as false.
         /// </summary>
-        private bool JiggObjects(AcadHandlesList handles, double height)
+        protected bool JiggObjects(AcadHandlesList handles, double height)
         {
             try
             {

@@ -38,7 +38,7 @@ namespace DalneNexModules.Tests
         /// test folder, with the cloud stand-in (the modules' features enabled) on a free port that the
         /// copy's RenriRix.settings.json names, and the log on standard output.
         /// </summary>
-        static string RunHost(params string[] input)
+        internal static string RunHost(params string[] input)
         {
             var bin = AppDomain.CurrentDomain.BaseDirectory;
             var dir = Path.Combine(Path.GetTempPath(), "dalnenex-modules-" + Guid.NewGuid().ToString("N"));
@@ -80,7 +80,7 @@ namespace DalneNexModules.Tests
         }
 
         /// <summary>The part of the output from the command's prompt line up to the next command.</summary>
-        static string After(string output, string command)
+        internal static string After(string output, string command)
         {
             var start = output.IndexOf("Command: " + command, StringComparison.Ordinal);
             Assert.True(start >= 0, command + " did not run");

@@ -1,8 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
+using System.Windows.Media.Media3D;
 using BelviLix.Plugins;
 using BelviLix.Plugins.MagiCOM;
+using BelviLix.Plugins.QPD;
 using DalneNex.Connect.Common;
 using DalneNex.Connect.Common.Enums;
 using Autodesk.AutoCAD.Runtime;
@@ -71,10 +74,21 @@ namespace DalneNex.Connect.AutoCAD.Utils
             return TryGetBelviLixLanguage(out var name) ? name : GetLanguage().Name;
         }
 
+        /// <summary>The culture of the language the add-on names in English (English gives en); false when it names none.</summary>
         public static bool TryGetBelviLixLanguage(out string cultureName)
         {
-            cultureName = null;
-            return false;
+            string name;
+            try
+            {
+                name = MagiComUtils.GetMagiComUtilsInstance().GetPartAttribute<string>("", "/app/language/name");
+            }
+            catch (System.Exception)
+            {
+                name = null;
+            }
+            cultureName = string.IsNullOrEmpty(name) ? null
+                : CultureInfo.GetCultures(CultureTypes.AllCultures).FirstOrDefault(c => string.Equals(c.EnglishName, name, StringComparison.OrdinalIgnoreCase))?.Name;
+            return cultureName != null;
         }
 
         /// <summary>The button the product is inserted with: the active one, else the one of the product's class; false when none.</summary>
@@ -86,12 +100,40 @@ namespace DalneNex.Connect.AutoCAD.Utils
 
         /// <summary>
         /// Creates the connection stubs of a custom part from its product database and returns the
-        /// handle of the stub part; null when the database describes no connections.
+        /// handle of the stub part; null when the database describes no connections. The connections
+        /// are the ports of the Q-model the database holds (the part's geometry, see
+        /// QbaseHandler.GetQmodel) for the part's Q-model parameters.
         /// </summary>
         public static string CreateConnectionStubs(string partHandle, System.IO.MemoryStream qpdStream, uint classId, string productId, string systemId)
         {
-            ErrorUtils.LogMessage($"No connection data for {productId} (class {classId}); no connection stubs created.", ConnectErrorLevel.Debug);
-            return null;
+            var magiCom = MagiComUtils.GetMagiComUtilsInstance();
+            var ports = new QmodelService(qpdStream, magiCom.GetPartAttribute<string>(partHandle, "/Part/Geometry/Source[0]/QModel/Params")).GetConnectionPorts();
+            if (ports.Count == 0)
+            {
+                ErrorUtils.LogMessage($"No connection data for {productId} (class {classId}); no connection stubs created.", ConnectErrorLevel.Debug);
+                return null;
+            }
+            return CreateConnectionStubs(magiCom, partHandle, ports, int.Parse(systemId));
+        }
+
+        /// <summary>One stub part with a connection at each port, placed with the part (the model's X along its direction, Z along its normal).</summary>
+        private static string CreateConnectionStubs(MagiComUtils magiCom, string partHandle, List<ConnectionPort> ports, int systemId)
+        {
+            var placement = ACADUtils.GetTransformationMatrix(magiCom.GetPartAttribute<Point3D>(partHandle, "/part/position/wcs"),
+                magiCom.GetPartAttribute<Vector3D>(partHandle, "/part/direction/wcs"), magiCom.GetPartAttribute<Vector3D>(partHandle, "/part/normal/wcs"));
+            var connections = new List<IBelviLixConnectionStub>();
+            foreach (var port in ports)
+                connections.Add(new BelviLixConnectionStub
+                {
+                    Position = placement.Transform(port.Position),
+                    Direction = placement.Transform(port.Direction),
+                    Normal = placement.Transform(port.Normal),
+                    ShapeID = port.Shape,
+                    Diameter = port.Diameter,
+                    Width = port.Width,
+                    Height = port.Height
+                });
+            return magiCom.CreateConnectionStub(MagiComUtils.ConnectionStub_FunctionalType.Component, partHandle, connections, systemId);
         }
 
         public static List<BelviLixProjectSystem> GetVentilationSystems()
