@@ -40,6 +40,16 @@ namespace DalneNexModules.Tests
     public class ConnectAppTests
     {
         [Fact]
+        public void AModuleThatFailsToLoadIsReportedAndTheOthersLoad()
+        {
+            var output = RunHost(new[] { "DalneNex.Connect.AutoCAD.TalleLor.dll" }, "GALSARENBratanoHoodsImport");
+
+            Assert.Contains("GALSAREN ERROR: System.IO.FileNotFoundException: Could not load file or assembly 'DalneNex.Connect.AutoCAD.TalleLor", output);
+            // Bratano, loaded after it, took its features: its hood import runs to the file dialog.
+            Assert.Contains("[Dialog Open] closed", After(output, "GALSARENBratanoHoodsImport"));
+        }
+
+        [Fact]
         public void TheAddOnsLanguageIsTakenAndTheHostsWhenItNamesNone()
         {
             Assert.Contains("language en\nlanguage en-US", RunHost("TESTLANGUAGE"));

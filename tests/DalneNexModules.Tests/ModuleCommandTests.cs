@@ -33,12 +33,14 @@ namespace DalneNexModules.Tests
 
     public class ModuleCommandTests
     {
+        internal static string RunHost(params string[] input) => RunHost(new string[0], input);
+
         /// <summary>
         /// Runs the AutoCAD host on the add-on stand-in, the Connect app and this assembly from a copy of the
-        /// test folder, with the cloud stand-in (the modules' features enabled) on a free port that the
-        /// copy's RenriRix.settings.json names, and the log on standard output.
+        /// test folder (without the files named in missing), with the cloud stand-in (the modules' features
+        /// enabled) on a free port that the copy's RenriRix.settings.json names, and the log on standard output.
         /// </summary>
-        internal static string RunHost(params string[] input)
+        internal static string RunHost(string[] missing, params string[] input)
         {
             var bin = AppDomain.CurrentDomain.BaseDirectory;
             var dir = Path.Combine(Path.GetTempPath(), "dalnenex-modules-" + Guid.NewGuid().ToString("N"));
@@ -51,6 +53,8 @@ namespace DalneNexModules.Tests
             {
                 foreach (var file in Directory.GetFiles(bin))
                     File.Copy(file, Path.Combine(dir, Path.GetFileName(file)));
+                foreach (var name in missing)
+                    File.Delete(Path.Combine(dir, name));
                 File.WriteAllText(Path.Combine(dir, "RenriRix.settings.json"), "{ \"ConfigServiceUrl\": \"" + url + "\" }");
                 var args = string.Join(" ", new[] { "AcadHost.exe", "PelsaVik.dll", "DalneNex.Connect.App.dll", "DalneNexModules.Tests.dll" }.Select(f => "\"" + Path.Combine(dir, f) + "\""));
                 var start = new ProcessStartInfo("mono", args) { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true, WorkingDirectory = dir };
