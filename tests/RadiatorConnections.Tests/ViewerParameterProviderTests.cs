@@ -33,6 +33,9 @@ namespace RadiatorConnections.Tests
             Assert.Equal(new Dictionary<string, int> { { "Living", 0 }, { "Bedroom", 0 } }, parameters.RoomOrderWeights);
             Assert.Equal(4, parameters.Parameters.Space.Rooms.First().AreaPoints.Length);
             Assert.Equal(3700, parameters.Parameters.Options.StartPoint.Y);
+            var column = parameters.Parameters.Space.Obstacles.Single();
+            Assert.Equal(4, column.Polygon2D.Vertices.Count());
+            Assert.Equal(-200, column.LoZ);
         }
 
         [Fact]

@@ -8,6 +8,7 @@ using RadiatorConnections.UI.ViewModels;
 using System;
 using System.IO;
 using System.Linq;
+using UnderfloorHeating.Common.Helpers;
 
 namespace RadiatorConnections.UI.Services
 {
@@ -34,7 +35,8 @@ namespace RadiatorConnections.UI.Services
                     viewerParameters = JsonConvert.DeserializeObject<RadiatorConnectionsRouteViewerParameters>(
                         json, new JsonSerializerSettings
                         {
-                            ReferenceLoopHandling = ReferenceLoopHandling.Ignore
+                            ReferenceLoopHandling = ReferenceLoopHandling.Ignore,
+                            Converters = { new Polygon2DJsonConverter() }
                         });
                     viewerParameters.Parameters.Space.Obstacles.ForEach(obstacle =>
                     {
