@@ -234,11 +234,11 @@ namespace BelviLix.AutoDesign.Models.Validation
                         return resultSet;
                     }
 
-                    // Underfloor heating also accepts Regular in addition to Serial and Parallel.
+                    // Underfloor heating accepts the loop patterns its routing converts: Meander and the two spirals.
                     var validationResult = ValidationResult.CreateByBoolean(
-                        routeOptions.RouteConfigurationType.Equals(RouteConfigurationType.Serial) ||
-                        routeOptions.RouteConfigurationType.Equals(RouteConfigurationType.Parallel) ||
-                        routeOptions.RouteConfigurationType.Equals(RouteConfigurationType.Regular),
+                        routeOptions.RouteConfigurationType.Equals(RouteConfigurationType.Meander) ||
+                        routeOptions.RouteConfigurationType.Equals(RouteConfigurationType.SpiralOutward) ||
+                        routeOptions.RouteConfigurationType.Equals(RouteConfigurationType.SpiralInward),
                         ValidationResultCode.InvalidValue,
                         routeOptionsCntx.PeekContextString("RouteConfigurationType", true));
                     resultSet.Add(validationResult);

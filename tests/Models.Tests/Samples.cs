@@ -10,7 +10,8 @@ using BelviLix.AutoDesign.Models.Enums;
 namespace Models.Tests
 {
     /// <summary>
-    /// A radiator routing request: one 4 x 3 m room turned by the given angle, one radiator with supply and return.
+    /// A radiator routing request: one 4 x 3 m room turned by the given angle, one radiator with supply and return;
+    /// an underfloor-heating request: one 1.6 x 1.2 m room entered at its supply point.
     /// </summary>
     internal static class Samples
     {
@@ -70,6 +71,33 @@ namespace Models.Tests
                             Connection(ConnectionType.Return, 1950, 150, degrees),
                         } },
                 },
+            },
+        };
+
+        public static MADParameter UnderfloorParameter() => new MADParameter
+        {
+            Options = new Options
+            {
+                CountryCode = "FI",
+                DesignDomain = DesignDomain.UnderfloorHeating,
+                RouteOptions = new RouteOptions
+                {
+                    RouteConfigurationType = RouteConfigurationType.Meander,
+                    StartList = new List<RoutePoint> { new RoutePoint(new Vector2(0, 100), new Vector2(1, 0)) },
+                    EndList = new List<RoutePoint>(),
+                    SegmentSpacing = 200,
+                    WallClearance = 100,
+                },
+            },
+            Space = new Space
+            {
+                Rooms = new List<Room>
+                {
+                    new Room { Id = "R1", Description = "Bathroom", Type = RoomType.Normal,
+                        Geometry = Extrusion(0, (0, 0), (1600, 0), (1600, 1200), (0, 1200), (0, 0)) },
+                },
+                Obstacles = new List<Obstacle>(),
+                Terminals = new List<Terminal>(),
             },
         };
     }

@@ -85,9 +85,8 @@ namespace UnderfloorHeating.Tests
         [Fact]
         public void BranchAndBoundRouteFillsTheGrid()
         {
-            // The wall band (100 mm) is the empty area allowed, so the loop must cover the grid.
+            // No empty area is allowed: the loop must cover every free cell, though the wall band (100 mm) stays empty.
             var parameters = RoomParameters(1200, 1000, 100, 0);
-            parameters.MaxEmptyAreaPercentage = 100 * (1 - parameters.Grid.FreeCellArea / parameters.TotalRoomFreeAreaM2);
             // The route as found, not moved toward the walls afterwards.
             parameters.PostProcessOperations = UnderfloorHeating.Common.Enums.RoutePostProcessOperations.None;
             var available = parameters.Grid.GetAvailableCells();

@@ -117,14 +117,12 @@ namespace UnderfloorHeating.BL.Services
             // building the grid.
             stopWatch.Restart();
 
-            var totalFreeArea = parameters.TotalRoomFreeAreaM2;
+            // The area the grid's free cells can cover: a route covers cell areas, and the cells
+            // start at the wall distance, so the room's whole area is never reached.
+            var totalFreeArea = parameters.Grid.FreeCellArea;
             // Target route area left after the allowed empty share. Example: 20 m2 free with 10%
             // gives 18 m2.
             var requiredRoute = totalFreeArea * (100 - parameters.MaxEmptyAreaPercentage) / 100.0;
-
-            if (parameters.ThickerPipingNearExternalWall && parameters.ExternalWalls?.Any() == true) {
-                requiredRoute = parameters.Grid.FreeCellArea * (100 - parameters.MaxEmptyAreaPercentage) / 100.0;
-            }
 
             // A negative result (an empty percentage over 100) is flipped to positive rather than
             // rejected.

@@ -48,7 +48,7 @@ namespace SyveRia.Adapter.Extensions.UnderFloorHeating
             {
                 MetaData = new RoutingSolutionMetaData
                 {
-                    Coverage = (float) (100.0 - legacy.UncoveredAreaPercentage), 
+                    Coverage = (float) (1 - legacy.UncoveredAreaPercentage / 100), 
                     Score = 0.5f
                 }, 
                 Routes = GetMADRoutes(legacy)
