@@ -29,13 +29,13 @@ namespace PelsaVik
 
         static XElement Define(string qpdClass) => new XElement("Part", new XElement("Type", new XElement("Define", BelviLix.Plugins.MagiDefines.GetTypeDefineByQPDClassName(qpdClass))));
 
-        /// <summary>-MAGIINSPROD: product database file, product class and product id.</summary>
+        /// <summary>-MAGIINSPROD: product database file, product class and product id; the part takes the user code the project holds the product under.</summary>
         [CommandMethod("MAGIINSPROD")]
         public static void InsertProduct()
         {
             string file = Ask("Product database"), qpdClass = Ask("Product class"), id = Ask("Product id");
             if (id == null) return;
-            Place(qpdClass, Define(qpdClass), new XElement("Database", file), new XElement("Productkey", id));
+            Place(qpdClass, Define(qpdClass), new XElement("Database", file), new XElement("Productkey", id), new XElement("Usercode", ((AddOnServer)AcadStandIn.ActiveObjects.ByProgId["PelsaVik.BelviLix"]).ProjectUserCode(id)));
         }
 
         /// <summary>The air device inserts: product id, variant code, size index, installation mode, grille angle, air flow (l/s) and collar length (mm).</summary>

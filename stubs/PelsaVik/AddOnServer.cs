@@ -276,6 +276,16 @@ namespace PelsaVik
             return Ok();
         }
 
+        /// <summary>The user code of the product with the key (product key of a variant) in the project's product data; null when the project has none.</summary>
+        internal string ProjectUserCode(string productKey)
+        {
+            application.TryGet("count(/project/productdata)", out string count);
+            for (int i = int.Parse(count) - 1; i >= 0; i--)
+                if (application.TryGet("/project/productdata[" + i + "]/productkey", out string key) && key == productKey && application.TryGet("/project/productdata[" + i + "]/usercode", out string userCode))
+                    return userCode;
+            return null;
+        }
+
         public int manageCalculationDatabase(string xmlParams, out string xmlResults)
         {
             xmlResults = string.Empty;
