@@ -30,7 +30,7 @@ namespace BelviLix.Plugins
         /// <summary>The air device stored as XML on a drawing object, of the kind its root element names; null for any other XML.</summary>
         public static AirDevice DeserializeToProduct(string xml)
         {
-            foreach (Type type in new[] { typeof(AirDevice), typeof(ClimateBeam), typeof(FlowDamper), typeof(FireDamper), typeof(Silencer) })
+            foreach (Type type in new[] { typeof(AirDevice), typeof(ClimateBeam), typeof(FlowDamper), typeof(FireDamper), typeof(Silencer), typeof(Fan), typeof(FanCoil) })
             {
                 XmlSerializer serializer = new XmlSerializer(type);
                 using (var reader = System.Xml.XmlReader.Create(new StringReader(xml)))

@@ -239,9 +239,27 @@ namespace BelviLix.Plugins.Models.Ventilation
     {
     }
 
-    /// <summary>Duct data of one port of a product.</summary>
+    /// <summary>Duct data of one port of a product: the duct's system, shape (0 round, 1 rectangular) and size in mm, and its sizing air flow in l/s.</summary>
     public class DuctData
     {
+        [XmlElement("system_id")]
+        public string SystemId { get; set; }
+
+        [XmlElement("shape_id")]
+        public int ShapeId { get; set; }
+
+        [XmlElement("diameter")]
+        public double Diameter { get; set; }
+
+        [XmlElement("width")]
+        public double Width { get; set; }
+
+        [XmlElement("height")]
+        public double Height { get; set; }
+
+        [XmlElement("air_flow")]
+        public double AirFlow { get; set; }
+
         /// <summary>The duct elbow the data was read from, if any.</summary>
         public string ElbowDuctUniqueId { get; set; }
     }
