@@ -20,7 +20,7 @@ namespace Models.Tests
             return new Vector2(x * Math.Cos(r) - y * Math.Sin(r), x * Math.Sin(r) + y * Math.Cos(r));
         }
 
-        private static Geometry Extrusion(double degrees, params (double x, double y)[] pts) => new Geometry
+        public static Geometry Extrusion(double degrees, params (double x, double y)[] pts) => new Geometry
         {
             Type = GeometryType.Extrusion,
             ExtrusionData = new ExtrusionGeometryData

@@ -25,7 +25,7 @@ namespace Service.Tests
         private IClient Client =>
             _host.Clients.GetClient(new RoutingServiceConnectionInfo(_host.Server.ServerHostAddress, _host.Server.ServerPort.Value));
 
-        private static void AssertRouted(MADResult result)
+        internal static void AssertRouted(IMADResult result)
         {
             Assert.Null(result.Error);
             Assert.NotEmpty(result.Solutions);

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using Castle.MicroKernel;
 using BelviLix.AutoDesign.Common.Enums;
 using BelviLix.AutoDesign.Common.Interfaces.Services;
 using BelviLix.AutoDesign.Common.Services;
@@ -35,12 +36,12 @@ namespace SyveRia.Adapter.Services
         private static Lazy<IAppServices> _Services { get; } = new Lazy<IAppServices>(() => DIContainer.Instance.Resolve<IAppServices>());
         private static IAppServices Services => _Services.Value;
 
-        private readonly IRadiatorConnectionsRouteFinderService _radiatorRouter;
+        private readonly IKernel _kernel;
         private readonly IBranchAndBoundRouter _underfloorHeatingRouter;
 
-        public SyveRiaLegacyService(IRadiatorConnectionsRouteFinderService radiatorRouter, IBranchAndBoundRouter underfloorHeatingRouter)
+        public SyveRiaLegacyService(IKernel kernel, IBranchAndBoundRouter underfloorHeatingRouter)
         {
-            _radiatorRouter = radiatorRouter;
+            _kernel = kernel;
             _underfloorHeatingRouter = underfloorHeatingRouter;
         }
 
@@ -88,7 +89,20 @@ namespace SyveRia.Adapter.Services
             });
             OnParameterConversionCompleted?.Invoke(this, new OnParameterConversionCompleted(parameter, legacyParameter));
 
-            var legacyResult = Step(MessageCode.ROUTING_START, ErrorCode.RAD_ROUTING_FAILED, () => RoutingEnded(_radiatorRouter.FindRoutes(legacyParameter)));
+            var legacyResult = Step(MessageCode.ROUTING_START, ErrorCode.RAD_ROUTING_FAILED, () =>
+            {
+                // The route finder keeps the grid of the first space it routes, so each solve takes
+                // its own from the container and releases it after.
+                var radiatorRouter = _kernel.Resolve<IRadiatorConnectionsRouteFinderService>();
+                try
+                {
+                    return RoutingEnded(radiatorRouter.FindRoutes(legacyParameter));
+                }
+                finally
+                {
+                    _kernel.ReleaseComponent(radiatorRouter);
+                }
+            });
 
             var args = new OnRoutingCompletedArgs(legacyParameter, CreateMeta(parameter), legacyResult);
             OnRoutingCompleted?.Invoke(this, args);

@@ -1,0 +1,37 @@
+using BelviLix.AutoDesign.Common.Services;
+using BelviLix.AutoDesign.Logic.Interfaces.Services;
+using BelviLix.AutoDesign.Logic.Services;
+using BelviLix.AutoDesign.Models;
+using BelviLix.AutoDesign.Models.Data.Numerics;
+using BelviLix.AutoDesign.Models.Data.Parameter;
+using BelviLix.AutoDesign.Models.Data.Result;
+using BelviLix.AutoDesign.Models.Interfaces;
+using Xunit;
+using static Service.Tests.RoutingJobsTests;
+using Samples = global::Models.Tests.Samples;
+
+namespace Service.Tests
+{
+    /// <summary>
+    /// Radiator requests routed as the app routes them: 013's router from the AppInstaller container.
+    /// </summary>
+    [Collection("Service")]
+    public class RoutingFaultsTests
+    {
+        public RoutingFaultsTests(ServiceHost host) { }
+
+        private static IMADResult Route(MADParameter parameter) =>
+            ((AutomaticDesignRouter)DIContainer.Instance.Resolve<IAutomaticDesignRouter>()).RunRouting(parameter);
+
+        [Fact]
+        public void A_larger_room_routes_after_a_smaller_one()
+        {
+            // The app's routing service lives as long as the app; each request routes on its own grid.
+            AssertRouted(Route(Samples.RadiatorParameter(mlEnabled: true)));
+            var larger = Samples.RadiatorParameter(mlEnabled: true);
+            larger.Space.Rooms[0].Geometry = Samples.Extrusion(0, (0, 0), (8000, 0), (8000, 3000), (0, 3000), (0, 0));
+            larger.Options.RouteOptions.StartList[0] = new RoutePoint(new Vector2(7900, 2900), new Vector2(-1, 0));
+            AssertRouted(Route(larger));
+        }
+    }
+}
