@@ -36,6 +36,16 @@ namespace Models.Tests
             return new ConnectionPoint(type, new Vector3(p.X, p.Y, 100), new Vector3(0, 0, -1));
         }
 
+        /// <summary>
+        /// A second radiator, on the far wall of the sample's room.
+        /// </summary>
+        public static Terminal FarWallRadiator() => new Terminal
+        {
+            Id = "T2", Description = "Radiator", Type = TerminalType.Radiator,
+            Geometry = Extrusion(0, (2500, 2800), (3500, 2800), (3500, 2900), (2500, 2900)),
+            ConnectionPoints = new List<ConnectionPoint> { Connection(ConnectionType.Supply, 2550, 2850, 0), Connection(ConnectionType.Return, 3450, 2850, 0) },
+        };
+
         public static MADParameter RadiatorParameter(double degrees = 0, bool mlEnabled = false) => new MADParameter
         {
             Options = new Options

@@ -5,7 +5,10 @@ using BelviLix.AutoDesign.Models;
 using BelviLix.AutoDesign.Models.Data.Numerics;
 using BelviLix.AutoDesign.Models.Data.Parameter;
 using BelviLix.AutoDesign.Models.Data.Result;
+using BelviLix.AutoDesign.Models.Enums;
 using BelviLix.AutoDesign.Models.Interfaces;
+using RadiatorConnections.BL.Interfaces;
+using SyveRia.Adapter.Extensions.MAD;
 using Xunit;
 using static Service.Tests.RoutingJobsTests;
 using Samples = global::Models.Tests.Samples;
@@ -32,6 +35,21 @@ namespace Service.Tests
             larger.Space.Rooms[0].Geometry = Samples.Extrusion(0, (0, 0), (8000, 0), (8000, 3000), (0, 3000), (0, 0));
             larger.Options.RouteOptions.StartList[0] = new RoutePoint(new Vector2(7900, 2900), new Vector2(-1, 0));
             AssertRouted(Route(larger));
+        }
+
+        [Fact]
+        public void A_start_point_above_the_floor_routes_the_return_leg_straight_to_tee()
+        {
+            // Straight to tee (same direction systems, as 055's rc_demo.json has it) routes the return
+            // leg from the start back along the supply. 019 lets radiator requests through only as
+            // Parallel or Serial, so the request is converted as 046 converts it and routed by the
+            // container's route finder.
+            var parameter = Samples.RadiatorParameter(mlEnabled: true);
+            parameter.Space.Terminals.Add(Samples.FarWallRadiator());
+            parameter.Options.RouteOptions.RouteConfigurationType = RouteConfigurationType.StraightToTee;
+            parameter.Options.RouteOptions.StartList[0] = new RoutePoint(new Vector2(100, 100), new Vector2(1, 0), 300);
+            var routeFinder = DIContainer.Instance.Resolve<IRadiatorConnectionsRouteFinderService>();
+            Assert.True(routeFinder.FindRoutes(parameter.ToLegacyRadiator()).ResultsFound);
         }
     }
 }

@@ -254,7 +254,7 @@ namespace RadiatorConnections.BL.Services.Internal
 					detailedSpace,
 					options,
 					existingRoute,
-					orderResults.Path.First(),
+					orderResults.Path.First().Flatten(),
 					orderResults.Path.Last(),
 					lastPart.EndPoint.ToPoint3D().ToPoint2D());
 
