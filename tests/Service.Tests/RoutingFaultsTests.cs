@@ -51,5 +51,17 @@ namespace Service.Tests
             var routeFinder = DIContainer.Instance.Resolve<IRadiatorConnectionsRouteFinderService>();
             Assert.True(routeFinder.FindRoutes(parameter.ToLegacyRadiator()).ResultsFound);
         }
+
+        [Fact]
+        public void A_room_walled_by_each_wall_kind_routes()
+        {
+            // 018's four wall kinds, one on each side of the room.
+            var parameter = Samples.RadiatorParameter(mlEnabled: true);
+            foreach (var (type, x0, y0, x1, y1) in new[] { (ObstacleType.WallExternal, 0, -200, 4000, 0), (ObstacleType.WallInternal, 4000, 0, 4200, 3000),
+                (ObstacleType.WallHeated, 0, 3000, 4000, 3200), (ObstacleType.Partition, -200, 0, 0, 3000) })
+                parameter.Space.Obstacles.Add(new Obstacle { Id = type.ToString(), Description = "Wall", Type = type,
+                    Geometry = Samples.Extrusion(0, (x0, y0), (x1, y0), (x1, y1), (x0, y1)) });
+            AssertRouted(Route(parameter));
+        }
     }
 }

@@ -34,9 +34,18 @@ public static class EnumExtensions
         return roomTypeCosts;
     }
 
+    /// <summary>
+    /// The wall kinds that 018 weighs are walls, to the engine and in the cost tables.
+    /// </summary>
+    private static BelviLix.AutoDesign.Models.Enums.ObstacleType AsWall(this BelviLix.AutoDesign.Models.Enums.ObstacleType type) =>
+        type is BelviLix.AutoDesign.Models.Enums.ObstacleType.WallExternal or BelviLix.AutoDesign.Models.Enums.ObstacleType.WallInternal
+            or BelviLix.AutoDesign.Models.Enums.ObstacleType.WallHeated or BelviLix.AutoDesign.Models.Enums.ObstacleType.Partition
+            ? BelviLix.AutoDesign.Models.Enums.ObstacleType.Wall
+            : type;
+
     public static ObstacleType ToLegacy(this BelviLix.AutoDesign.Models.Enums.ObstacleType type)
     {
-        switch (type)
+        switch (type.AsWall())
         {
             // Default, space and terminal obstacles all collapse to generic obstacles; flexible
             // pipes become guide lines.
@@ -76,6 +85,7 @@ public static class EnumExtensions
     /// </summary>
     public static double GetNearCellPreferFactor(this BelviLix.AutoDesign.Models.Enums.ObstacleType type)
     {
+        type = type.AsWall();
         if(DefaultValues.RadiatorConnection.obstacleNearCellPreferWeight.ContainsKey(type))
             return DefaultValues.RadiatorConnection.obstacleNearCellPreferWeight[type];
         throw new ArgumentOutOfRangeException(nameof(type), type, null);
@@ -83,6 +93,7 @@ public static class EnumExtensions
 
     public static double GetDifficultyLevel(this BelviLix.AutoDesign.Models.Enums.ObstacleType type)
     {
+        type = type.AsWall();
         if(DefaultValues.RadiatorConnection.obstacleDifficultyLevels.ContainsKey(type))
             return DefaultValues.RadiatorConnection.obstacleDifficultyLevels[type];
         throw new ArgumentOutOfRangeException(nameof(type), type, null);
