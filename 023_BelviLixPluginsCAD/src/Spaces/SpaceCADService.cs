@@ -140,12 +140,14 @@ namespace BelviLix.Plugins.CAD.Spaces
 
         public override string UpdateDevice(AirDeviceInstance origInst, AirDeviceInstance newInst, AirDevice newDevice, VentilationService ventilationService, Space space)
         {
-            return ventilationService.UpdateDevice(origInst, newInst, newDevice);
+            ventilationService.UpdateDevice(origInst, newInst, newDevice);
+            return string.Empty;
         }
 
         public override string ReplaceDevice(Space space, ProductInstance origInstance, ProductInstance newInstance, AirDevice newDevice, VentilationService ventilationService)
         {
-            return ventilationService.ReplaceDevice((AirDeviceInstance)origInstance, (AirDeviceInstance)newInstance, newDevice);
+            ventilationService.ReplaceDevice((AirDeviceInstance)origInstance, (AirDeviceInstance)newInstance, newDevice);
+            return string.Empty;
         }
 
         public override bool DeleteDevice(Space space, ProductInstance productInstance)
