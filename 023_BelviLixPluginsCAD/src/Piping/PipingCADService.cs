@@ -73,7 +73,7 @@ namespace BelviLix.Plugins.CAD.Piping
                 // The add-on's command returns no handle: the part is the one added after the last object, with the pump's user code.
                 var lastAdded = ACADUtils.GetLastObjectId();
                 AcadCommand.BelviLixInstallProduct(pump.QpdTempFileName, pump.Class, variant.ID);
-                handle = new VentilationCADService().GetHandleOfInsertedProduct(lastAdded, null, variant.UserCode);
+                handle = VentilationCADService.GetHandleOfInsertedProduct(lastAdded, null, variant.UserCode);
             }
             qpdManager.DeleteDB(pump.QpdTempFileName);
             if (!AcadHandlesList.IsRealAcadHandle(handle))

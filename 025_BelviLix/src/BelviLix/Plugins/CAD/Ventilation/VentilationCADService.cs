@@ -69,7 +69,7 @@ namespace BelviLix.Plugins.CAD.Ventilation
         /// The handle of the part that an editor command inserted after lastAdded: the first newer object whose
         /// user code is the given one; empty when there is none.
         /// </summary>
-        public string GetHandleOfInsertedProduct(ObjectId lastAdded, AirDevice airDevice, string userCode)
+        public static string GetHandleOfInsertedProduct(ObjectId lastAdded, AirDevice airDevice, string userCode)
         {
             var db = Application.DocumentManager.MdiActiveDocument.Database;
             using (var tr = db.TransactionManager.StartTransaction())
