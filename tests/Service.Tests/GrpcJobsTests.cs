@@ -17,8 +17,7 @@ namespace Service.Tests
 
         public GrpcJobsTests(ServiceHost host) { _host = host; }
 
-        private IClient Client =>
-            _host.Clients.GetClient(new RoutingServiceConnectionInfo(_host.Server.ServerHostAddress, _host.Server.ServerPort.Value));
+        private IClient Client => _host.Client;
 
         private static HandshakeRequestData Handshake(string key = ServiceHost.AppKey) => new HandshakeRequestData
         {

@@ -22,8 +22,7 @@ namespace Service.Tests
 
         public RoutingJobsTests(ServiceHost host) { _host = host; }
 
-        private IClient Client =>
-            _host.Clients.GetClient(new RoutingServiceConnectionInfo(_host.Server.ServerHostAddress, _host.Server.ServerPort.Value));
+        private IClient Client => _host.Client;
 
         internal static void AssertRouted(IMADResult result)
         {

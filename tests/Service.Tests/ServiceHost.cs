@@ -72,6 +72,7 @@ namespace Service.Tests
 
         public IMADServer Server { get; }
         internal RPCClientProvider Clients { get; }
+        internal IClient Client => Clients.GetClient(new RoutingServiceConnectionInfo(Server.ServerHostAddress, Server.ServerPort.Value));
         public List<int> ExitCodes { get; } = new List<int>();
     }
 

@@ -1,5 +1,4 @@
 using System.Linq;
-using BelviLix.AutoDesign.Common.Models;
 using BelviLix.AutoDesign.Models;
 using BelviLix.AutoDesign.Models.Utils;
 using Xunit;
@@ -17,9 +16,7 @@ namespace Service.Tests
         [Fact]
         public void Route_underfloor_heating_returns_the_rooms_loop()
         {
-            var client = _host.Clients.GetClient(new RoutingServiceConnectionInfo(_host.Server.ServerHostAddress, _host.Server.ServerPort.Value));
-
-            var reply = GrpcJobsTests.Call(client, "RouteUnderfloorHeating", Samples.UnderfloorParameter().SerializeToJSONUsingDataContracts());
+            var reply = GrpcJobsTests.Call(_host.Client, "RouteUnderfloorHeating", Samples.UnderfloorParameter().SerializeToJSONUsingDataContracts());
 
             Assert.True(reply.Success, reply.DeveloperMessage);
             var result = reply.JSON.DeserializeFromJSONUsingDataContracts<MADResult>();
