@@ -16,7 +16,7 @@ namespace MagiSystray
         /// </summary>
         private List<string> CategoryFilters => ConfigurationManager.AppSettings.Get(Registry.ApplicationIsMagiCloud ? "magicloudNewsCategories" : (Registry.PlatformIsAutoCAD ? "belvilixAcadNewsCategories" : "belvilixRevitNewsCategories"))?.Split(',')?.Where(c => !string.IsNullOrWhiteSpace(c))?.Select(c => c.Trim())?.ToList();
         private List<string> StickyCategories => ConfigurationManager.AppSettings.Get(Registry.ApplicationIsMagiCloud ? "magicloudStickyNewsCategories" : (Registry.PlatformIsAutoCAD ? "belvilixAcadStickyNewsCategories" : "belvilixRevitStickyNewsCategories"))?.Split(',')?.Where(c => !string.IsNullOrWhiteSpace(c))?.Select(c => c.Trim())?.ToList();
-        private List<string> AllCategoryFilters => CategoryFilters.Union(StickyCategories).ToList();
+        private List<string> AllCategoryFilters => (CategoryFilters ?? new List<string>()).Union(StickyCategories ?? new List<string>()).ToList();
         private List<string> IgnoredCategories => new List<string>(){"mc4w"};
         /// <summary>
         /// Parsed on every use; a missing or non-numeric value throws, which ReadRSSFeed turns into
@@ -60,7 +60,7 @@ namespace MagiSystray
                     Www = n.Links.ElementAt(0).Uri.ToString(),
                     Text = n.Title.Text,
                     TimeUTC = n.PublishDate.DateTime,
-                    IsImportant = n.Categories.Any(c => StickyCategories.Any(sc => String.Compare(c.Name, sc, true) == 0)),
+                    IsImportant = n.Categories.Any(c => StickyCategories?.Any(sc => String.Compare(c.Name, sc, true) == 0) ?? false),
                     Summary = n.Summary?.Text ?? string.Empty,
                     Categories = n.Categories.Where(c=>!IgnoredCategories.Contains(c.Name)).Select(c=>c.Name).ToList()
                 })
