@@ -22,12 +22,12 @@ namespace BelviLix.AutoDesign.Common.Extensions
             switch (truncate)
             {
                 case TruncateTo.Year:
-                    // The DateTime constructor used here yields Kind Unspecified, so Year and
-                    // Month lose the input's Kind while smaller units keep it.
-                    return new DateTime(dateTime.Year, 1, 1);
+                    // The input's Kind is passed to the DateTime constructor, so Year and
+                    // Month keep the input's Kind as the smaller units do.
+                    return new DateTime(dateTime.Year, 1, 1, 0, 0, 0, dateTime.Kind);
 
                 case TruncateTo.Month:
-                    return new DateTime(dateTime.Year, dateTime.Month, 1);
+                    return new DateTime(dateTime.Year, dateTime.Month, 1, 0, 0, 0, dateTime.Kind);
 
                 case TruncateTo.Day:
                     // Works on ticks since 0001-01-01, so whole-day truncation lands on midnight,
