@@ -69,8 +69,8 @@ namespace BelviLix.AutoDesign.Common.Extensions
         }
 
         /// <summary>
-        /// Display name per app type. MLTraining has no case here and throws, although
-        /// ToAbbreviation and GetPlatformType accept it.
+        /// Display name per app type, covering the same types that ToAbbreviation and
+        /// GetPlatformType accept.
         /// </summary>
         public static string ToTittle(this AppType type)
         {
@@ -84,6 +84,9 @@ namespace BelviLix.AutoDesign.Common.Extensions
 
                 case AppType.MADDesktop:
                     return "BelviLix Automatic Design";
+
+                case AppType.MLTraining:
+                    return "Machine Learning Training";
 
                 case AppType.MCREV:
                     return "BelviLix for Revit";
