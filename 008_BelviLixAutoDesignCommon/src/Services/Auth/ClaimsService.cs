@@ -27,9 +27,8 @@ namespace BelviLix.AutoDesign.Common.Services.Auth
             if (claim.Contains(separator)) throw new ArgumentException($"Given claim ({claim}) contains invalid character '{separator}'.", nameof(claim));
             if (!Claims.ContainsKey(appId)) throw new ArgumentException("Given appId (" + appId + ") has no claims.");
 
-            // This is a substring test on the joined string, not a set lookup, so a claim that is
-            // part of a longer stored name also returns true.
-            return Claims[appId].Contains(claim);
+            // The joined string is split and the claim must equal one stored entry exactly.
+            return Claims[appId].Split(separator).Contains(claim);
         }
 
         public HashSet<string> GetClaims(string appId)
