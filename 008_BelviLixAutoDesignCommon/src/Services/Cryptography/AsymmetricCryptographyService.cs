@@ -41,7 +41,7 @@ namespace BelviLix.AutoDesign.Common.Services.Cryptography
         public (string, string) Initialize()
         {
             var keys = CreateKeys();
-            Initialize(keys.Item1, keys.Item2);
+            Initialize(Encoding.UTF8.GetString(Convert.FromBase64String(keys.Item1)), Encoding.UTF8.GetString(Convert.FromBase64String(keys.Item2)));
             return keys;
         }
 
@@ -126,10 +126,9 @@ namespace BelviLix.AutoDesign.Common.Services.Cryptography
             }
 
             var byteCount = bytes.Length;
-            var blockLength = defaultBlockLength;
 
-            // Input must be a whole number of 100-byte blocks, with at least one block.
-            if (byteCount < blockLength || byteCount % blockLength != 0)
+            // Input must hold at least one encoded block.
+            if (byteCount == 0)
             {
                 throw new ArgumentException("Length of the given 'bytes' doesn't match expected.", nameof(bytes));
             }
@@ -140,15 +139,8 @@ namespace BelviLix.AutoDesign.Common.Services.Cryptography
             }
 
 
-            var encryptedBlocks = new List<byte[]>();
-            var offset = 0;
-            while (offset < byteCount)
-            {
-                var encryptedBlock = bytes.Skip(offset).Take(blockLength).ToArray();
-                encryptedBlocks.Add(encryptedBlock);
-
-                offset += blockLength;
-            }
+            // Input is the UTF-8 text of ':'-joined Base64 blocks, as produced by Encrypt(byte[]).
+            var encryptedBlocks = Encoding.UTF8.GetString(bytes).Split(':').ToList().ConvertAll(base64Block => Convert.FromBase64String(base64Block));
 
             return this.Decrypt(encryptedBlocks);
         }
