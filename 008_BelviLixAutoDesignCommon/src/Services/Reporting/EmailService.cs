@@ -48,8 +48,8 @@ namespace BelviLix.AutoDesign.Common.Services.Reporting
                 $"mailto:{string.Join(EmailSeparator, email.To)}",
                 email.Cc != null && email.Cc.Count > 0 ? "cc=" + string.Join(EmailSeparator, email.Cc) : null,
                 email.Bcc != null && email.Bcc.Count > 0 ? "bcc=" + string.Join(EmailSeparator, email.Bcc) : null,
-                !string.IsNullOrEmpty(email.Subject) ? "subject=" + email.Subject : null,
-                !string.IsNullOrEmpty(bcs) ? "body=" + Uri.EscapeUriString(bcs) : null,
+                !string.IsNullOrEmpty(email.Subject) ? "subject=" + Uri.EscapeDataString(email.Subject) : null,
+                !string.IsNullOrEmpty(bcs) ? "body=" + Uri.EscapeDataString(bcs) : null,
                 cs,
             };
 
