@@ -242,8 +242,8 @@ public class RuntimeService : IRuntimeService
                 tasks.Add(Task.Run(() =>
                 {
                     handler(this, args);
-                    // The counter is updated from several threads at once without synchronisation.
-                    doneCount++;
+                    // The counter is updated from several threads at once, so it is incremented atomically.
+                    Interlocked.Increment(ref doneCount);
                 }, token));
             }
         }
