@@ -188,7 +188,7 @@ public class TelemetryService : ITelemetryService
             if (exception.Level < ErrorTelemetryLevelRequirement)
                 return false;
 
-            await SendErrorTelemetryAsync(exception);
+            await SendErrorTelemetryAsync(exception).ConfigureAwait(false);
             return true;
         }
         catch (Exception)
@@ -222,7 +222,7 @@ public class TelemetryService : ITelemetryService
                 Exception = exception as Exception,
                 ForceSend = false
             };
-            await SendErrorTelemetryAsync(args);
+            await SendErrorTelemetryAsync(args).ConfigureAwait(false);
             // Success is recorded even when the inner send was skipped by the settings or failed
             // and was logged, because TrySendTelemetryAsync does not throw.
             exception.SendTelemetryExceptionStatus = HandleErrorStatus.Successful;
@@ -259,7 +259,7 @@ public class TelemetryService : ITelemetryService
             if (args.Level < ErrorTelemetryLevelRequirement)
                 return false;
 
-            await SendErrorTelemetryAsync(args);
+            await SendErrorTelemetryAsync(args).ConfigureAwait(false);
             return true;
         }
         catch (Exception)
@@ -287,7 +287,7 @@ public class TelemetryService : ITelemetryService
             IpAddress = null
         };
 
-        await TrySendTelemetryAsync(telemetry);
+        await TrySendTelemetryAsync(telemetry).ConfigureAwait(false);
         args.IsHandled = true;
     }
 
@@ -320,7 +320,7 @@ public class TelemetryService : ITelemetryService
             if (!Configuration.IsFeatureTelemetryEnabled)
                 return false;
 
-            await SendFeatureTelemetryAsync(args);
+            await SendFeatureTelemetryAsync(args).ConfigureAwait(false);
             return true;
         }
         catch (Exception)
@@ -346,7 +346,7 @@ public class TelemetryService : ITelemetryService
             IpAddress = null
         };
 
-        await TrySendTelemetryAsync(telemetry);
+        await TrySendTelemetryAsync(telemetry).ConfigureAwait(false);
         args.IsHandled = true;
     }
 
@@ -379,7 +379,7 @@ public class TelemetryService : ITelemetryService
             if (!Configuration.IsEventTelemetryEnabled)
                 return false;
 
-            await SendEventTelemetryAsync(args);
+            await SendEventTelemetryAsync(args).ConfigureAwait(false);
             return true;
         }
         catch (Exception)
@@ -405,7 +405,7 @@ public class TelemetryService : ITelemetryService
             IpAddress = null
         };
 
-        await TrySendTelemetryAsync(telemetry);
+        await TrySendTelemetryAsync(telemetry).ConfigureAwait(false);
         args.IsHandled = true;
     }
 
@@ -413,7 +413,7 @@ public class TelemetryService : ITelemetryService
     {
         try
         {
-            await SendTelemetryAsync(telemetry);
+            await SendTelemetryAsync(telemetry).ConfigureAwait(false);
             return true;
         }
         catch (Exception ex)
@@ -437,7 +437,7 @@ public class TelemetryService : ITelemetryService
         {
             guid = Transmissions.Start();
 
-            var status = await Client.SendEvents(new TelemetryEvent[] { telemetry });
+            var status = await Client.SendEvents(new TelemetryEvent[] { telemetry }).ConfigureAwait(false);
             DIContainer.Instance.Resolve<ILogger>().LogMessage(MessageCode.TELEMETRY_SEND_STATUS, $"Telemetry send with status HTTP {status.ToString("D")}: {status.ToString("G")}");
         }
         finally
