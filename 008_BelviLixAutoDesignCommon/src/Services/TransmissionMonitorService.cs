@@ -48,7 +48,14 @@ namespace BelviLix.AutoDesign.Common.Services
             var token = tokenSource.Token;
             while (OnGoingTransmissionsCount > 0 && !token.IsCancellationRequested)
             {
-                Task.Delay(50, token).GetAwaiter().GetResult();
+                try
+                {
+                    Task.Delay(50, token).GetAwaiter().GetResult();
+                }
+                catch (OperationCanceledException)
+                {
+                    break;
+                }
             }
         }
 
