@@ -118,7 +118,7 @@ namespace BelviLix.AutoDesign.Common.Utils {
             // argument is compared with assembly simple names.
             bool isFile = file.Contains('\\');
             if (isFile) {
-                return File.Exists(fullPath) && loaded.Exists(a => a.Location == fullPath);
+                return File.Exists(fullPath) && loaded.Exists(a => !a.IsDynamic && a.Location == fullPath);
             } else {
                 // The name comes from Path.GetFileName, so an argument with an extension such as
                 // "Foo.dll" will not equal the simple name "Foo".
