@@ -11,10 +11,10 @@ namespace BelviLix.AutoDesign.Common.Utils {
         private Func<T, T, Boolean> comparer { get; set; }
 
         public GenericEqualityComparer(Func<T, Object> fnc) :
-            this((obj1, obj2) => fnc(obj1).Equals(fnc(obj2)), fnc) { }
+            this((obj1, obj2) => Object.Equals(fnc(obj1), fnc(obj2)), fnc) { }
 
         public GenericEqualityComparer(Func<T, T, Boolean> cmp) :
-            this(cmp, obj => obj.GetHashCode()) { }
+            this(cmp, obj => 0) { }
 
         public GenericEqualityComparer(Func<T, T, Boolean> cmp, Func<T, Object> fnc) {
             comparer = cmp ?? throw new NullReferenceException(nameof(cmp));
