@@ -107,7 +107,7 @@ namespace BelviLix.AutoDesign.Common.Utils {
             }
             // Wildcard hosts keep their "*." prefix, so "*.example.com/x" yields "*.example.com".
             if (url.StartsWith(@"*.")) {
-                Match match = Regex.Match(url, @"\*\.([a-zA-Z][a-zA-Z0-9\-]*\.)[a-zA-Z0-9]*");
+                Match match = Regex.Match(url, @"\*\.([a-zA-Z][a-zA-Z0-9\-]*\.)+[a-zA-Z0-9]*");
                 if (match != null && match.Success) {
                     return match.Value;
                 }
@@ -136,8 +136,8 @@ namespace BelviLix.AutoDesign.Common.Utils {
             string host = GetHost(url);
             string portStr = @":[0-9]*";
 
-            // The host is used as a regex pattern unescaped, so dots in it match any character.
-            string hostPortRegex = host + portStr;
+            // The host is escaped so it matches literally in the pattern.
+            string hostPortRegex = Regex.Escape(host) + portStr;
             Match match = Regex.Match(url, hostPortRegex);
             if (match != null && match.Success) {
                 // Drops the leading colon; "example.com:8080/x" returns 8080. A colon with no
