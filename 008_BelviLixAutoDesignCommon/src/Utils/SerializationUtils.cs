@@ -17,7 +17,7 @@ namespace BelviLix.AutoDesign.Common.Utils {
         /// <returns></returns>
         public static string SerializeToJSON(object obj, Type type) {
             using MemoryStream ms = new MemoryStream();
-            using StreamWriter sw = new StreamWriter(ms, Encoding.UTF8);
+            using StreamWriter sw = new StreamWriter(ms, new UTF8Encoding(false));
             using JsonTextWriter jtw = new JsonTextWriter(sw);
 
             Newtonsoft.Json.JsonSerializer serializer = Newtonsoft.Json.JsonSerializer.Create(DefaultSettings);
