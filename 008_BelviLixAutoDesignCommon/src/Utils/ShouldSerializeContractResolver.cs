@@ -22,7 +22,7 @@ namespace BelviLix.AutoDesign.Common.Utils {
                 bool isMatchingType = TargetType == valueType || TargetType.IsAssignableFrom(valueType) || TargetType.IsSubclassOf(valueType);
                 if (!isMatchingType) return false;
                 // Name lookup on the target type; properties added only by a subclass are skipped.
-                return (TargetType.GetMember(property.PropertyName).Length != 0);
+                return (TargetType.GetMember(property.UnderlyingName).Length != 0);
             };
 
             return property;
