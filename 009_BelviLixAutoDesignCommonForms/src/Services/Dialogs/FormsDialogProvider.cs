@@ -28,10 +28,9 @@ namespace BelviLix.AutoDesign.Common.Forms.Services.Dialogs
             if (string.IsNullOrWhiteSpace(text))
                 throw new ArgumentNullException(nameof(text));
 
-            // The caption is checked the same way; DefaultTitle is not substituted, so a request
-            // with a blank title throws here.
+            // A blank or missing caption is replaced by DefaultTitle.
             if (string.IsNullOrWhiteSpace(caption))
-                throw new ArgumentNullException(nameof(caption));
+                caption = DefaultTitle;
 
             // The Windows Forms result is mapped back to the module's own DialogResult enum, so
             // callers never see System.Windows.Forms types.
@@ -68,7 +67,7 @@ namespace BelviLix.AutoDesign.Common.Forms.Services.Dialogs
                 }
                 finally
                 {
-                    // Handled is set even when ShowDialog throws, for example on a blank title, so
+                    // Handled is set even when ShowDialog throws, for example on a blank text, so
                     // the request is always marked handled while the exception still propagates.
                     args.Handled = true;
                 }
