@@ -169,9 +169,9 @@ namespace BelviLix.AutoDesign.ML.Core.Services
                 // Vertex count divided by 8, so a four-point obstacle gives 0.5.
                 obstacleFeatures[currentIdx] = (float)numObstaclePoints / numParamsMaxForEachObstacle;
                 currentIdx += 1;
-                // An obstacle with more than 8 vertices writes past its 17-float slot into the
-                // next one, and the second such obstacle can run past the array end and throw.
-                foreach (var point in roomInfo.Obstacles[i].Polygon2D.Vertices)
+                // Only the first 8 vertices are written, so each obstacle stays within its
+                // 17-float slot.
+                foreach (var point in roomInfo.Obstacles[i].Polygon2D.Vertices.Take(numParamsMaxForEachObstacle))
                 {
                     obstacleFeatures[currentIdx] = (float)((point.X - zeroPoint.X) / imageSize.X);
                     currentIdx += 1;
