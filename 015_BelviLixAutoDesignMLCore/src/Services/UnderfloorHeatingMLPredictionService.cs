@@ -89,7 +89,7 @@ public class UnderfloorHeatingMLPredictionService
 
         // Runs on the classifier's first declared input name, so the model must expose that input
         // first.
-        var lastOutput = mlClassifierSession.Run(inputs);
+        using var lastOutput = mlClassifierSession.Run(inputs);
 
         var predictions = new List<NamedOnnxValue>
         {
