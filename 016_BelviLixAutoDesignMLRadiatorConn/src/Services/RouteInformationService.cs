@@ -188,6 +188,10 @@ public class RouteInformationService :IRouteInformationService
                 {
                     totalObstacleCollisionCount[obstacle.Key] += obstacle.Value;
                 }
+                foreach (var obstacleLength in obstacleCheckResult.Item3)
+                {
+                    totalObstacleCollisionLengths[obstacleLength.Key] += obstacleLength.Value;
+                }
 
                 if (CrossesWithOthers(segment, allSegments, isNewZigZag, isLastSegment))
                 {
@@ -503,7 +507,8 @@ public class RouteInformationService :IRouteInformationService
             }
 
             // Near-wall measurement is only done when a distance is passed. The obstacle check
-            // calls this without it, so only penetration counts are used from that call.
+            // calls this without it, so only penetration counts and inside lengths are used from
+            // that call.
             if (nearWallDistance != null)
             {
                 double travelledNear = 0;
@@ -548,7 +553,7 @@ public class RouteInformationService :IRouteInformationService
                             closenessPercentage = closenessPercentage - travelledInsidePercentage;
                             if (closenessPercentage < 0)
                                 closenessPercentage = 0;
-                            length += closenessPercentage * segmentLength;
+                            length += closenessPercentage * segmentLengthingPart;
                         }
                     }
                     length = length < 0 ? 0 : length > segmentLength ? segmentLength : length;
