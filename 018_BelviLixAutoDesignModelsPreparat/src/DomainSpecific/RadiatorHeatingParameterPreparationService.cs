@@ -150,7 +150,7 @@ namespace BelviLix.AutoDesign.Models.Preparations.Services.DomainSpecific
                                 snapped = true;
                                 
                                 var snap =
-                                    Line2.FromDir(match.startPoint, rl.Direction).NearestPointOnLine(rl.End).Subtract(rl.End);
+                                    Line2.FromDir(match.endPoint, rl.Direction).NearestPointOnLine(rl.End).Subtract(rl.End);
                                 rlStart = rlStart.Add(snap);
                                 rlEnd = rlEnd.Add(snap);
                             }
