@@ -190,16 +190,17 @@ namespace BelviLix.AutoDesign.Models.Preparations.Services
 
                     for (var i = 0; i < linePoints.Count; i++)
                     {
-                        // Matching is by truncated coordinates, so First and Last pick the two
-                        // corners that fall on the same grid point; if only one corner maps there,
-                        // that corner is moved twice and ends at its starting point.
-                        first = vertices.First(p =>
+                        // Matching is by truncated coordinates, so the first and last corners that
+                        // fall on the same grid point are both picked before either moves; if only
+                        // one corner maps there, that corner is moved twice and ends at its
+                        // starting point.
+                        var firstIndex = vertices.FindIndex(p =>
                             (int)p.X == (int)linePoints[i].X && (int)p.Y == (int)linePoints[i].Y);
-                        vertices[vertices.IndexOf(first)] = first + direction;
+                        var lastIndex = vertices.FindLastIndex(p =>
+                            (int)p.X == (int)linePoints[i].X && (int)p.Y == (int)linePoints[i].Y);
 
-                        last = vertices.Last(p =>
-                            (int)p.X == (int)linePoints[i].X && (int)p.Y == (int)linePoints[i].Y);
-                        vertices[vertices.IndexOf(last)] = last - direction;
+                        vertices[firstIndex] = vertices[firstIndex] + direction;
+                        vertices[lastIndex] = vertices[lastIndex] - direction;
                     }
                 }
             }
