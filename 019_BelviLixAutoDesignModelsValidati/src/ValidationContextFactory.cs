@@ -141,12 +141,13 @@ namespace BelviLix.AutoDesign.Models.Validation
                     var cpTypes = terminalsList.SelectMany(terminal => terminal.ConnectionPoints.Select(cp => cp.Type))
                         .Distinct();
                     
-                    // Pushing onto terminalsContext changes the shared captured context, so every
-                    // later run of this lambda renders a longer path.
-                    terminalsContext.PushContext("ConnectionPoints");
-                    terminalsContext.PushContext("Type");
+                    // A separate context is built per run so the shared captured terminalsContext
+                    // keeps its path.
+                    var cpTypesContext = ModelValidationContext.ConstructFromContextStrings(paramString, "Space", "Terminals");
+                    cpTypesContext.PushContext("ConnectionPoints");
+                    cpTypesContext.PushContext("Type");
                     validationResult = ValidationResult.CreateByBoolean(cpTypes.Count() == 2, ValidationResultCode.InconsistentValues,
-                        terminalsContext.GetContextString(false));
+                        cpTypesContext.GetContextString(false));
                     resultSet.Add(validationResult);
                     
                     return resultSet;
