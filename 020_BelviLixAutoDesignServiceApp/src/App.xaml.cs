@@ -85,6 +85,10 @@ namespace BelviLix.AutoDesign.ServiceApp
                 {
                     InitRunMode(AppRunMode.Background);
                 }
+                else if (Mode == AppRunMode.Unknown)
+                {
+                    InitRunMode(DefaultMode);
+                }
 
                 // Must run before any status update or StartServices, since Services is resolved
                 // here and Logger depends on it.
