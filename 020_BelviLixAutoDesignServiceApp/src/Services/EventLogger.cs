@@ -62,7 +62,7 @@ namespace BelviLix.AutoDesign.ServiceApp.Services
                 // which keeps entries in order.
                 Application.Current.Dispatcher.Invoke((Action)(() =>
                 {
-                    TargetViewModel.PushLogText(msg);
+                    TargetViewModel?.PushLogText(msg);
                 }));
             }
         }
