@@ -92,7 +92,15 @@ namespace BelviLix.AutoDesign.ServiceApp.Services
 			// token, so it always runs its full length.
 			while (!token.IsCancellationRequested)
 			{
-				this.RefreshDelegate.Invoke();
+				try
+				{
+					this.RefreshDelegate.Invoke();
+				}
+				catch (Exception ex)
+				{
+					// A failing call does not end the loop; the next tick runs as usual.
+					System.Diagnostics.Debug.WriteLine(ex);
+				}
 				// The interval is read again on every pass, so a change takes effect from the next
 				// wait.
 				await Task.Delay(this.IntervalInMilliseconds);
