@@ -56,9 +56,8 @@ namespace BelviLix.AutoDesign.ServiceApp.ViewModels
                         // Joining the current thread never completes, so this only pauses the
                         // interface thread for 100 ms before trying again.
                         Thread.CurrentThread.Join(100);
-                        // Each further InvalidOperationException adds another pause and another
-                        // level of recursion; there is no retry count.
-                        OnPropertyChanged(propertyName);
+                        // Retry once; a further InvalidOperationException reaches the caller.
+                        handler(this, new PropertyChangedEventArgs(propertyName));
                     }
 
                 }
