@@ -66,6 +66,7 @@ namespace BelviLix.Plugins.Application.ConnectionModule
 			this.pluginAppName = pluginAppName;
 			this.pluginVersion = pluginVersion;
 			this.browserWpName = browserWpName;
+			this.pluginInsertFunc = PluginInsertFuncName;
 		}
 		
 		public ExtensionView(EOWPF.WebControl eoWebControl, string manufacturerName, string pluginAppName, string pluginVersion, string browserWpName, string pluginInsertFunc = PluginInsertFuncName)
@@ -82,15 +83,18 @@ namespace BelviLix.Plugins.Application.ConnectionModule
 
 		public static Dictionary<string, string> GetNamesAndValuesForPostRequest(string requestData)
 		{
-			string[] separators     = { "&", "=" };
-			// Splits on both '&' and '=' and drops empty pieces, so names and values must
-			// alternate; "a=1&b=2" gives a→1, b→2. An odd count such as "a=1&b" makes list[i + 1]
-			// run past the end, and a repeated name makes Add throw.
+			string[] separators     = { "&" };
+			// Splits on '&' and drops empty pieces, then splits each piece at its first '=';
+			// "a=1&b=2" gives a→1, b→2. A piece without '=' gets an empty value, and a repeated
+			// name makes Add throw.
 			string[] list           = requestData.Split(separators, StringSplitOptions.None).Where(str => !string.IsNullOrEmpty(str)).ToArray();
 			Dictionary<string, string> namesAndValues = new Dictionary<string, string>();
 
-			for (int i = 0; i < list.Length; i += 2)
-				namesAndValues.Add(list[i], list[i + 1]);
+			for (int i = 0; i < list.Length; i++)
+			{
+				int eq = list[i].IndexOf('=');
+				namesAndValues.Add(eq < 0 ? list[i] : list[i].Substring(0, eq), eq < 0 ? string.Empty : list[i].Substring(eq + 1));
+			}
 
 			return namesAndValues;
 		}
