@@ -347,6 +347,7 @@ namespace BelviLix.Plugins.Application.Ventilation
                 using (var fileStream = new FileStream(pngFilePath, System.IO.FileMode.Open, System.IO.FileAccess.Read))
                 {
                     fileStream.CopyTo(memStream);
+                    memStream.Position = 0;
 
                     var bitmap = new BitmapImage();
 
