@@ -1030,10 +1030,9 @@ namespace BelviLix.Plugins.Application.Ventilation
         }
 
         /// <summary>
-        /// Comparer that sorts dampers (flow or fire) after other products. It returns -1 for every
-        /// other pair, including two dampers or a non-damper against a damper, so the ordering is
-        /// not symmetric. It relies on every FamilyId resolving to a device in
-        /// SpaceProjectReturned.
+        /// Comparer that sorts dampers (flow or fire) after other products. It returns 0 when both
+        /// or neither are dampers, so the ordering is symmetric. It relies on every FamilyId
+        /// resolving to a device in SpaceProjectReturned.
         /// </summary>
         private int DuctComponentsToLast(ProductInstance first, ProductInstance second)
         {
@@ -1047,15 +1046,15 @@ namespace BelviLix.Plugins.Application.Ventilation
             var firstModel = SpaceProjectReturned.AirDevices.Find(dev => { return dev.ID == first.FamilyId; });
             var secondModel = SpaceProjectReturned.AirDevices.Find(dev => { return dev.ID == second.FamilyId; });
 
-            if (firstModel.Class == "dFlowDamperType" || firstModel.Class == "dFireDamperType")
+            bool firstIsDamper = firstModel.Class == "dFlowDamperType" || firstModel.Class == "dFireDamperType";
+            bool secondIsDamper = secondModel.Class == "dFlowDamperType" || secondModel.Class == "dFireDamperType";
+
+            if (firstIsDamper == secondIsDamper)
             {
-                if (secondModel.Class != "dFlowDamperType" && secondModel.Class != "dFireDamperType")
-                {
-                    return 1;
-                }
+                return 0;
             }
 
-            return -1;
+            return firstIsDamper ? 1 : -1;
         }
 
         /// <summary>
