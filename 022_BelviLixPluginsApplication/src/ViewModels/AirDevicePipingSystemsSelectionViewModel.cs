@@ -106,17 +106,21 @@ namespace BelviLix.Plugins.Application.ViewModels
 					}
 					if (heatingSupplySystems == 1)
 					{
-						// Index 1 is the first real system in the list, not necessarily the
-						// preselected one; e.g. with heating supplies [dummy, A, B] and B
-						// preselected, A is chosen.
-						HeatingSupplyIndex = 1;
+						// The index of the preselected system in its list; index 1 if it is not listed.
+						HeatingSupplyIndex = IndexOfPreSelected(HeatingSupplySystems, PreSelectedSystems.First(sys => sys.PipeSystemType == Utils.PipeSystemType.SYSTYPE_HEATING_SUPPLY && sys.SystemTypeID == MagiDefines.EWA_SystemType.SYST_SUPPLY));
 					}
 					if (coolingSupplySystems == 1)
 					{
-						CoolingSupplyIndex = 1;
+						CoolingSupplyIndex = IndexOfPreSelected(CoolingSupplySystems, PreSelectedSystems.First(sys => sys.PipeSystemType == Utils.PipeSystemType.SYSTYPE_BTYPE && sys.SystemTypeID == MagiDefines.EWA_SystemType.SYST_SUPPLY));
 					}
 				}
 			}
+		}
+
+		private static int IndexOfPreSelected(List<BelviLixProjectSystem> systems, BelviLixProjectSystem preSelected)
+		{
+			int index = systems.FindIndex(1, sys => sys == preSelected || sys.ID == preSelected.ID);
+			return index > 0 ? index : 1;
 		}
 
 		public bool DistinctiveSelection { get; set; }
