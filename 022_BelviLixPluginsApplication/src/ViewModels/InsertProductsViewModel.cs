@@ -42,9 +42,9 @@ namespace BelviLix.Plugins.Application.ViewModels
             Products = products;
             // Products must be set before this call, because filling the rows reads them. Spaces
             // is still null in this constructor, so the rows are built straight from the products.
+            IsAutoCad = isAutoCad;
             FillProductModels(ventilationSystems, pipingSystems, selectedSystems, drainageSystems);
             VisibilityRoomColumns = false;
-            IsAutoCad = isAutoCad;
             // This must run after FillProductModels so the rows exist to receive the unit
             // settings.
             SetViewColumnTitlesAndUnits(settings);
@@ -363,7 +363,7 @@ namespace BelviLix.Plugins.Application.ViewModels
                                        List<BelviLixProjectSystem> drainageSystems = null)
         {
             // The static flag is set from IsAutoCad when this runs. In the insert constructor that
-            // happens before IsAutoCad is assigned.
+            // happens after IsAutoCad is assigned.
             ProductModel.IsAutoCad = IsAutoCad;
 
             // Having spaces selects the place flow. Without them, rows are built one per product.
@@ -465,7 +465,7 @@ namespace BelviLix.Plugins.Application.ViewModels
 
                     if (drainageSystems != null)
                     {
-                        prodModel.DrainageSystems = drainageSystems;
+                        prodModel.DrainageSystems = new List<BelviLixProjectSystem>(drainageSystems);
                     }
 
                     if (prod.IsSilencerType() || prod.IsFireDamperType() || prod.IsFlowDamperType() || (prod.IsFanType() && prod.IsFanForOneSystem()))
@@ -521,7 +521,7 @@ namespace BelviLix.Plugins.Application.ViewModels
                 // The original instance is matched by instance ID. Its variant code fills the
                 // column that shows the original variant.
                 prodModel.OrigInstance = preProductSet.ProductInstances?.Find(prod => prod.Id == instance.Id);
-                var origProduct = preProductSet.AirDevices?.Find(p => p.ID.Equals(prodModel.OrigInstance.FamilyId) && p.Variants.Any(v => v.ID == prodModel.OrigInstance.VariantId));
+                var origProduct = preProductSet.AirDevices?.Find(p => p.ID.Equals(prodModel.OrigInstance?.FamilyId) && p.Variants.Any(v => v.ID == prodModel.OrigInstance?.VariantId));
                 prodModel.OrigVariantCode = origProduct?.GetVariantById(prodModel.OrigInstance?.VariantId)?.GetProductCodeAll();
                 prodModel.Product = product;
                 prodModel.ProductCode = product.GetProductCodeAll();
