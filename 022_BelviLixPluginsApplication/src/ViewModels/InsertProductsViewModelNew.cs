@@ -574,7 +574,7 @@ namespace BelviLix.Plugins.Application.ViewModels
                 var prodList = ProductModels.FindAll(model => model.IsSelected);
                 foreach (var product in prodList)
                 {
-                    if (product.Product.Class == "CoolingBeamType" ||
+                    if (product.Product == null || product.Product.Class == "CoolingBeamType" ||
                         product.Product.Class == "FancoilUnitType")
                     {
                         continue;
@@ -614,7 +614,7 @@ namespace BelviLix.Plugins.Application.ViewModels
                     return Visibility.Collapsed;
                 }
 
-                if (ProductModels.Exists(prod => prod.Product.Class == "CoolingBeamType" || prod.Product.Class == "FancoilUnitType"))
+                if (ProductModels.Exists(prod => prod.Product?.Class == "CoolingBeamType" || prod.Product?.Class == "FancoilUnitType"))
                 {
                     return Visibility.Visible;
                 }
@@ -627,7 +627,7 @@ namespace BelviLix.Plugins.Application.ViewModels
         {
             get
             {
-                if (ProductModels.Exists(prod => prod.Product.Class == "CoolingBeamType" || prod.Product.Class == "FancoilUnitType"))
+                if (ProductModels.Exists(prod => prod.Product?.Class == "CoolingBeamType" || prod.Product?.Class == "FancoilUnitType"))
                 {
                     return Visibility.Visible;
                 }
@@ -934,15 +934,14 @@ namespace BelviLix.Plugins.Application.ViewModels
         }
 
         /// <summary>
-        /// Only the first product's selected variant is checked, even when the fan coil is a later
-        /// item in the list. If the first product is not a fan coil variant, the combo stays
-        /// disabled.
+        /// The selected variant of the first fan coil in the list is checked. If it is not a fan
+        /// coil variant, the combo stays disabled.
         /// </summary>
         private void SetDrainageSystemEnabled()
         {
             if (Products.Exists(prod => prod is FanCoil))
             {
-                if (Products.First().GetSelectedVariant() is FanCoilVariant variant)
+                if (Products.First(prod => prod is FanCoil).GetSelectedVariant() is FanCoilVariant variant)
                 {
                     DrainageSystemComboEnabled = variant.HasCoolingFeature();
                     return;
@@ -1127,13 +1126,20 @@ namespace BelviLix.Plugins.Application.ViewModels
 
                 prodModel.Instance = instance;
                 // The original instance is matched by Id and may be null, which leaves the
-                // original variant code null. Unlike the insert fill, a missing product is not
-                // caught here, so ProductCode throws when the family is not found.
+                // original variant code null. As in the insert fill, a missing product gets a
+                // placeholder row with no Product.
                 prodModel.OrigInstance = preProductSet.ProductInstances?.Find(inst => inst.Id == instance.Id);
                 var origProd = preProductSet.AirDevices?.Find(
                   p => prodModel.OrigInstance != null && p.ID.Equals(prodModel.OrigInstance.FamilyId) && p.Variants.Any(
                     v => v.ID == prodModel.OrigInstance.VariantId));
                 prodModel.OrigVariantCode = origProd?.GetVariantById(prodModel.OrigInstance?.VariantId)?.GetProductCodeAll() ?? null;
+                if (prod == null)
+                {
+                    prodModel.ProductCode = "Product does not exist.";
+                    ProductModels.Add(prodModel);
+                    continue;
+                }
+
                 prodModel.Product = prod;
                 prodModel.ProductCode = prod.GetProductCodeAll();
                 prodModel.VariantCode = prod.GetVariantById(instance.VariantId)?.GetProductCodeAll() ?? null;
