@@ -28,7 +28,13 @@ namespace BelviLix.Plugins.Application.Views
         {
             // The input handlers keep the text to digits and never empty, so typed input alone
             // parses here; pasted text is not filtered by them.
-            RoomHeightLevel = System.Convert.ToDouble(HeightLevel.Text);
+            double height;
+            if (!double.TryParse(HeightLevel.Text, out height))
+            {
+                return;
+            }
+
+            RoomHeightLevel = height;
             DialogResult = true;
             Close();
         }
