@@ -146,12 +146,13 @@ namespace BelviLix.Plugins.Application.Views
                     if (vm.IsAutoCAD)
                     {
                         ExplanationText.Visibility = System.Windows.Visibility.Collapsed;
+                        this.Height += SpaceReservationExplanationText;
                     }
                     else
                     {
                         ExplanationText.Visibility = System.Windows.Visibility.Visible;
-                        // This adds back what the space branch removed for non-AutoCAD; AutoCAD
-                        // adds nothing back, so the two AutoCAD branches are not symmetric.
+                        // This adds back what the space branch removed for non-AutoCAD; the AutoCAD
+                        // branch adds back the explanation amount its space branch removed.
                         this.Height += SpaceReservationRoomHeightField + SpaceReservationExplanationText;
                     }
                 }
