@@ -256,9 +256,11 @@ namespace BelviLix.Plugins.CAD.Shunt
                         }
                     }
                 }
+                else if (returnValue == SelectObjectsRetVal.RTCAN)
+                    return null;
             }
 
-            // If neither selection was made, both SystemIds keep their defaults and compare equal,
+            // If neither selection was made and neither was cancelled, both SystemIds keep their defaults and compare equal,
             // so the method returns 0 rather than null.
             if (pipeSelections[0].SystemId != pipeSelections[1].SystemId)
             {
@@ -416,10 +418,11 @@ namespace BelviLix.Plugins.CAD.Shunt
 
         private string FindSystemIndex(ref List<BelviLixProjectSystem> heatSystems, string systemId)
         {
-            // FindIndex returns -1 when no system matches, so the result is "-1" in that case and
-            // never an empty string. The index text is placed inside attribute paths such as
+            // FindIndex returns -1 when no system matches, so the result is an empty string in
+            // that case. The index text is placed inside attribute paths such as
             // system[n].
-            return heatSystems.FindIndex(projectSystem => projectSystem.ID == systemId).ToString();
+            int index = heatSystems.FindIndex(projectSystem => projectSystem.ID == systemId);
+            return index < 0 ? string.Empty : index.ToString();
         }
 
         private void SetShuntXmlDataToXRec(string handle, Models.Shunt.Shunt shunt)
