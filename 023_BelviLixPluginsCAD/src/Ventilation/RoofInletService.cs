@@ -184,6 +184,10 @@ namespace BelviLix.Plugins.CAD.Ventilation
                         // result is used as the key into connectionsIdMap, which only holds the
                         // first connection of each pair.
                         BelviLixConnectionStub roofDuctConn = GetClosestRoofDuctConnection(cowlConn.Position, inletConnections);
+                        if (roofDuctConn == null)
+                        {
+                            continue;
+                        }
                         string roofDuct = magiCom.CreateDuct(cowlHandle, cowlConn.Position, connectionsIdMap[roofDuctConn.Id], roofDuctConn.Position, roofCowl.IncludesExhaustDevice ? roofCowl.ExhaustSystemID : roofCowl.OutdoorSystemID,
                             -1, cowlConn.Direction, cowlConn.Normal, series.ID, roofDuctConn.ShapeID == 0, roofDuctConn.ShapeID == 0 ? roofDuctConn.Diameter : roofDuctConn.Width, roofDuctConn.ShapeID == 0 ? 0.0 : roofDuctConn.Height, 0.0);
 
@@ -392,12 +396,12 @@ namespace BelviLix.Plugins.CAD.Ventilation
                         }
 
                         //outdoor duct connection
-                        if (GetSuitableDuctSeries(inletModelConnections[outdoorConnIndex].ShapeID, inletModelConnections[outdoorConnIndex].Height, inletModelConnections[outdoorConnIndex].Width, ref series))
+                        if (GetSuitableDuctSeries(cowlConnData[outdoorConnIndex].ShapeId, (cowlConnData[outdoorConnIndex].ShapeId == 0) ? cowlConnData[outdoorConnIndex].Diameter : cowlConnData[outdoorConnIndex].Width, cowlConnData[outdoorConnIndex].Height, ref series))
                         {
                             BelviLixConnectionStub roofDuctConn = GetClosestRoofDuctConnection(cowlConnData[outdoorConnIndex].Position, inletConnections);
                             // The outdoor duct starts from the extra connection handle, not from
-                            // the cowl. When no extra handle was given, an empty string is passed.
-                            string roofDuct = magiCom.CreateDuct(extraConnectionHandle, cowlConnData[outdoorConnIndex].Position, connectionsIdMap[roofDuctConn.Id], roofDuctConn.Position, roofCowl.OutdoorSystemID,
+                            // the cowl. When no extra handle was given, it starts from the cowl.
+                            string roofDuct = magiCom.CreateDuct(string.IsNullOrEmpty(extraConnectionHandle) ? cowlHandle : extraConnectionHandle, cowlConnData[outdoorConnIndex].Position, connectionsIdMap[roofDuctConn.Id], roofDuctConn.Position, roofCowl.OutdoorSystemID,
                                 -1, cowlConnData[outdoorConnIndex].Direction, cowlConnData[outdoorConnIndex].Normal, series.ID, cowlConnData[outdoorConnIndex].ShapeId == 0, cowlConnData[outdoorConnIndex].ShapeId == 0 ? cowlConnData[outdoorConnIndex].Diameter : cowlConnData[outdoorConnIndex].Width, cowlConnData[outdoorConnIndex].ShapeId == 0 ? 0 : cowlConnData[outdoorConnIndex].Height, 0.0);
 
                             if (!string.IsNullOrEmpty(roofDuct))
