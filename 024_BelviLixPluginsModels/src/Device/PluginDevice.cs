@@ -45,15 +45,15 @@ namespace BelviLix.Plugins.Models.Device
         public string DatabaseFileName { get; set; }
 
         /// <summary>
-        /// The directory is joined without a separator, e.g. "C:\\data\\x.qpd" gives
-        /// "C:\\dataMagiqpd.ddq". The setter ignores values and exists only so serializers accept
+        /// The file name is joined to the directory with a separator, e.g. "C:\\data\\x.qpd" gives
+        /// "C:\\data\\Magiqpd.ddq". The setter ignores values and exists only so serializers accept
         /// the property.
         /// </summary>
         public string DictionaryFileName
         {
             get
             {
-                return Path.GetDirectoryName(DatabaseFileName) + "Magiqpd.ddq";
+                return Path.Combine(Path.GetDirectoryName(DatabaseFileName) ?? string.Empty, "Magiqpd.ddq");
             }
 
             set
