@@ -18,11 +18,11 @@ namespace BelviLix.Plugins.Models.Provision
 		public ProvisionStructuralAsset StructuralAsset { get; set; }
 
 		/// <summary>
-		/// Throws when StructuralAsset is null; the asset is written only when it has a density.
+		/// Returns false when StructuralAsset is null; the asset is written only when it has a density.
 		/// </summary>
 		public bool ShouldSerializeStructuralAsset()
 		{
-			return StructuralAsset.ShouldSerializeDensityKgM3();
+			return StructuralAsset != null && StructuralAsset.ShouldSerializeDensityKgM3();
 		}
 	}
 #pragma warning restore 1591
