@@ -294,7 +294,7 @@ namespace BelviLix.Plugins.Models.Shunt
 		{
 			// Scans the raw JSON-like text for the first quote after "main_pump":, then reads one
 			// character; a value of "0" means no main pump.
-			if (!CalcToolData.Contains("main_pump") && !IsPr2TypeShunt()) return false;
+			if (!CalcToolData.Contains("main_pump") || !IsPr2TypeShunt()) return false;
 
 			int mainPumpIndex = CalcToolData.IndexOf("main_pump", StringComparison.InvariantCulture);
 			int colonIndex = CalcToolData.IndexOf(":", mainPumpIndex + "main_pump".Length, StringComparison.InvariantCulture);
