@@ -13,6 +13,7 @@ namespace BelviLix.Plugins.CAD.Utils
     {
         
         private Extents3d viewExtents = new Extents3d();
+        private bool hasExtents;
 
         public Manager GraphicsManager;
         public Device GraphicsDevice;
@@ -93,6 +94,7 @@ namespace BelviLix.Plugins.CAD.Utils
 
                 // Resetting the extents lets the next additions define a fresh view box.
                 viewExtents = new Extents3d();
+                hasExtents = false;
             }
         }
 
@@ -124,6 +126,7 @@ namespace BelviLix.Plugins.CAD.Utils
                 db.Extmax = new Point3d(400, 400, 400);
             }
             viewExtents = new Extents3d(db.Extmin, db.Extmax);
+            hasExtents = true;
         }
 
         /// <summary>
@@ -216,7 +219,7 @@ namespace BelviLix.Plugins.CAD.Utils
             try
             {
                 // In AutoCAD 2013 row below makes computer stuck when some drawing elements are just close zero.
-                if (entity.Bounds.HasValue) viewExtents.AddExtents(entity.GeometricExtents);
+                if (entity.Bounds.HasValue) AddToExtents(entity.GeometricExtents);
             }
             catch { }
             GraphicsView.Add(entity, GraphicsModel);
@@ -231,8 +234,10 @@ namespace BelviLix.Plugins.CAD.Utils
 
             // The caller's bounds are added to the view extents in addition to the entity's own
             // extents.
-            viewExtents.AddPoint(new Point3d(extMin.X, extMin.Y, extMin.Z));
-            viewExtents.AddPoint(new Point3d(extMax.X, extMax.Y, extMax.Z));
+            Point3d pMin = new Point3d(extMin.X, extMin.Y, extMin.Z);
+            Point3d pMax = new Point3d(extMax.X, extMax.Y, extMax.Z);
+            AddToExtents(new Extents3d(pMin, pMin));
+            AddToExtents(new Extents3d(pMax, pMax));
 
             AddEntity(entity);
         }
@@ -371,6 +376,19 @@ namespace BelviLix.Plugins.CAD.Utils
                     (GraphicsDevice != null) &&
                     (GraphicsModel != null) &&
                     (GraphicsView != null);
+        }
+
+        private void AddToExtents(Extents3d ext)
+        {
+            if (!hasExtents)
+            {
+                viewExtents = ext;
+                hasExtents = true;
+            }
+            else
+            {
+                viewExtents.AddExtents(ext);
+            }
         }
 
         private Point PanView(Point location)
