@@ -61,7 +61,7 @@ namespace BelviLix.Plugins.CAD.Utils
 
         public Jiggler(Point3d basePoint)
         {
-            basePointBeforeSelection = basePoint;
+            basePointBeforeSelection = basePoint.TransformBy(UCS);
             displacementPoint = basePoint.TransformBy(UCS);
         }
 
