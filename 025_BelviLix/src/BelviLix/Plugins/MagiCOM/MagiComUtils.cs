@@ -771,12 +771,12 @@ namespace BelviLix.Plugins.MagiCOM
 
         /// <summary>
         /// Sets the lower and upper sizing-flow limits and the message for a connection. The
-        /// doubles go through SetPartAttribute's ToString, so they use the current culture.
+        /// doubles are formatted with the invariant culture before they are set.
         /// </summary>
         public void SetAirFlowLimits(string connAcadHandle, double qvMinLimitLs, double qvMaxLimitLs, string qvLimitErrorMsg)
         {
-            SetPartAttribute(connAcadHandle, "/Part/Qv_SizingFlow/Limit/Lower/ls", qvMinLimitLs);
-            SetPartAttribute(connAcadHandle, "/Part/Qv_SizingFlow/Limit/Upper/ls", qvMaxLimitLs);
+            SetPartAttribute(connAcadHandle, "/Part/Qv_SizingFlow/Limit/Lower/ls", qvMinLimitLs.ToString(CultureInfo.InvariantCulture));
+            SetPartAttribute(connAcadHandle, "/Part/Qv_SizingFlow/Limit/Upper/ls", qvMaxLimitLs.ToString(CultureInfo.InvariantCulture));
             SetPartAttribute(connAcadHandle, "/Part/Qv_SizingFlow/Limit/Message", qvLimitErrorMsg);
         }
 
@@ -1415,9 +1415,8 @@ namespace BelviLix.Plugins.MagiCOM
                     if (ldCoefficient != 0)
                     {
                         xmlw.WriteStartElement("Bend");
-                        // Unlike NPVtoString, ToString() here uses the current culture, so a
-                        // fractional coefficient may be written with a comma.
-                        xmlw.WriteElementString("LDCoefficient", ldCoefficient.ToString());
+                        // Written with the invariant culture, like the values from NPVtoString.
+                        xmlw.WriteElementString("LDCoefficient", ldCoefficient.ToString(CultureInfo.InvariantCulture));
                         xmlw.WriteEndElement();
                     }
 
@@ -2544,7 +2543,7 @@ namespace BelviLix.Plugins.MagiCOM
 
         /// <summary>
         /// Crossing-window selection by two corners. From MagiCOM version 20150700 all three
-        /// coordinates are sent, and before that only X and Y. The coordinates use current-culture
+        /// coordinates are sent, and before that only X and Y. The coordinates use invariant-culture
         /// ToString.
         /// </summary>
         public string SelectPart(double x1, double y1, double z1, double x2, double y2, double z2, string className = "")
@@ -2552,12 +2551,12 @@ namespace BelviLix.Plugins.MagiCOM
             StringBuilder xmlSb = new StringBuilder();
             XmlWriter xmlWr = XmlWriter.Create(xmlSb);
 
-            string xMin = x1.ToString();
-            string yMin = y1.ToString();
-            string zMin = z1.ToString();
-            string xMax = x2.ToString();
-            string yMax = y2.ToString();
-            string zMax = z2.ToString();
+            string xMin = x1.ToString(CultureInfo.InvariantCulture);
+            string yMin = y1.ToString(CultureInfo.InvariantCulture);
+            string zMin = z1.ToString(CultureInfo.InvariantCulture);
+            string xMax = x2.ToString(CultureInfo.InvariantCulture);
+            string yMax = y2.ToString(CultureInfo.InvariantCulture);
+            string zMax = z2.ToString(CultureInfo.InvariantCulture);
 
             xmlWr.WriteStartElement("SelectPart");
 
@@ -2780,7 +2779,7 @@ namespace BelviLix.Plugins.MagiCOM
                 {
                     string connectedToHandle = GetPartAttribute<string>(handle, "/part/connection[" + j +
                         "]/connectedto");
-                    if (GetPartAttribute<string>(connectedToHandle, "/part/qpdclass/name").Equals("hRadiatorCoupling"))
+                    if (GetPartAttribute<string>(connectedToHandle, "/part/qpdclass/name", string.Empty).Equals("hRadiatorCoupling"))
                     {
                         return connectedToHandle;
                     }
@@ -2858,7 +2857,7 @@ namespace BelviLix.Plugins.MagiCOM
             for (int i = 0; i < connCount; i++)
             {
                 string connectedToHandle = GetPartAttribute<string>(connSetHandle, "/part/connection[" + i + "]/connectedto");
-                if (GetPartAttribute<string>(connectedToHandle, "/part/qpdclass/name").Equals("dDuctType"))
+                if (GetPartAttribute<string>(connectedToHandle, "/part/qpdclass/name", string.Empty).Equals("dDuctType"))
                 {
                     // Connection set connected to duct (possible return port duct which connects to the second radiator)
                     string dumpingDuctTempHandle = connectedToHandle;
