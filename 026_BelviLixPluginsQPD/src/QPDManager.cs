@@ -137,9 +137,10 @@ namespace BelviLix.Plugins.QPD
         /// </summary>
         public static void CreateTempDatabase(ref AirDevice airDevice, string platform = "")
         {
-            QpdManager = new QPDManager(platform);
+            var manager = new QPDManager(platform);
+            QpdManager = manager;
 
-            QpdManager.OpenTempDb(ref airDevice);
+            manager.OpenTempDb(ref airDevice);
             // Null counts as not existing, so a device with no flag set gets new records.
             if (airDevice.DatabaseExistent is null or false)
             {
@@ -154,10 +155,10 @@ namespace BelviLix.Plugins.QPD
                     case 4610113:
                     case 5462081:
                     case 5784897:
-                        QpdManager.CreateAirDeviceRecords(airDevice);
+                        manager.CreateAirDeviceRecords(airDevice);
                         break;
                     case 4342595:
-                        QpdManager.CreateClimateBeamRecords((ClimateBeam)airDevice);
+                        manager.CreateClimateBeamRecords((ClimateBeam)airDevice);
                         break;
                 }
             }
@@ -165,11 +166,11 @@ namespace BelviLix.Plugins.QPD
             {
                 // Copying sets airDevice.ID from the source record, which is why the device is
                 // passed by ref.
-                QpdManager.CopyAirDeviceRecords(ref airDevice);
+                manager.CopyAirDeviceRecords(ref airDevice);
             }
 
             // Closes only the temporary file. The source database opened for copying stays open.
-            QpdManager.CloseDB();
+            manager.CloseDB();
         }
 
         public static void DeleteTempDatabase(string fileName)
@@ -1906,7 +1907,7 @@ namespace BelviLix.Plugins.QPD
 
         /// <summary>
         /// Entries that read back as null are skipped, so the list can be shorter than the stored
-        /// array. Adjustment is not copied back.
+        /// array. Adjustment is copied back with the levels.
         /// </summary>
         private List<ADlw> ReadAdjustableDeviceAttenuation()
         {
@@ -1920,6 +1921,7 @@ namespace BelviLix.Plugins.QPD
                     var attenuationLoopIn = new ADlw();
                     if (sound != null)
                     {
+                        attenuationLoopIn.Adjustment = sound.a;
                         attenuationLoopIn.Lw63 = sound.dLw63;
                         attenuationLoopIn.Lw125 = sound.dLw125;
                         attenuationLoopIn.Lw250 = sound.dLw250;
@@ -3369,7 +3371,8 @@ namespace BelviLix.Plugins.QPD
                 var second = qmodelParameters.IndexOf(";", startIndex + 1, StringComparison.Ordinal);
                 if (first >= 0 || second >= 0)
                 {
-                    return qmodelParameters.Substring(first + 1, second - (first + 1));
+                    return qmodelParameters.Substring(first + 1,
+                        (second < 0 ? qmodelParameters.Length : second) - (first + 1));
                 }
             }
 
