@@ -383,7 +383,18 @@ namespace DorlaRix
             }
 
             // Only the top folder is searched; subfolders are not included.
-            List<FileInfo> fileInfos = GetFileInfos(Directory.GetFiles(folder, "*.dwg"));
+            string[] dwgFilePathNames;
+            try
+            {
+                dwgFilePathNames = Directory.GetFiles(folder, "*.dwg");
+            }
+            catch (Exception e)
+            {
+                CadUtils.ShowMessage("Can't read folder\n" + folder + "\n\n" + e.Message,
+                                        (commandLineVer_ != 0));
+                return;
+            }
+            List<FileInfo> fileInfos = GetFileInfos(dwgFilePathNames);
 
             CreateReport(folder, fileInfos);
         }
