@@ -118,12 +118,11 @@ namespace IxvaNo.WcfAPI
 				SendCallback(messageParams);
 			});
 
-			task.Start();
-
 			// Same handshake as OpenChannel; the wait of 1 h 31 min is one minute longer than the
 			// binding's 1 h 30 min send and receive timeouts.
 			WcfService.ResetEvent.Reset();
 			WcfService.IsTimeoutReached = true;
+			task.Start();
 			WcfService.ResetEvent.WaitOne(ReceiveMessageResetEventTimeSpan);
 
 			bool result = WcfService.IsTimeoutReached == false;
@@ -187,11 +186,12 @@ namespace IxvaNo.WcfAPI
 				string serializedParams = JsonConvert.SerializeObject(messageParams);
 
 				// Uses the callback registered by the most recent Connect; before that it is null
-				// and the exception is swallowed.
+				// and the exception ends the wait with the flag still set.
 				WcfService.Callback.SendMessageFromServer(serializedParams);
 			}
 			catch (Exception)
 			{
+				WcfService.ResetEvent.Set();
 			}
 		}	
 	}
