@@ -56,6 +56,7 @@ namespace DalneNex.Connect.AutoCAD
             // own cache.
             this.CacheFolder = string.Format("{0} {1}", "MagiCloud BelviLix AutoCAD", GenericUtils.GetVersionNumber(Assembly.GetExecutingAssembly()));
             this.DuctSettings = new AutoCADDuctSettings();
+            this.ApplicationSettingsInitialized = true;
         }
 
         public void ApplyFeatureInfosToButtons(List<ConnectFeatureInfo> infos)
