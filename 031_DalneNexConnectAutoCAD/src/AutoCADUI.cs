@@ -111,7 +111,7 @@ namespace DalneNex.Connect.AutoCAD
                                 splitButton = new RibbonSplitButton
                                 {
                                     Id = splitButtonName,
-                                    Name = Settings.PanelName,
+                                    Name = splitButtonName,
                                     Text = Settings.PanelName,
                                     ShowText = true,
                                     ShowImage = true,
@@ -165,7 +165,7 @@ namespace DalneNex.Connect.AutoCAD
                         RibbonButton newButton = new RibbonButton
                         {
                             Id = button.ButtonName,
-                            Name = button.ButtonText,
+                            Name = button.ButtonName,
                             CommandParameter = button.CommandName,
                             Text = button.ButtonText,
                             Description = button.LongDescription,
@@ -289,14 +289,16 @@ namespace DalneNex.Connect.AutoCAD
                     {
                         RibbonSplitButton split = new RibbonSplitButton
                         {
-                            Name = $"{sid.Name}InRows{Guid.NewGuid()}",
+                            Name = $"{sid.Name}InRows{Guid.NewGuid().ToString("N").ToUpper()}",
                             Text = sid.ItemText,
                         };
                         List<RibbonButton> rbtnList = new List<RibbonButton>();
                         foreach (RibbonButton item in (sid.ExistingItem as RibbonSplitButton).Items
                             .Where(i => i is RibbonButton))
                         {
-                            rbtnList.Add(GetNewRibbonButtonForRowPanel(item));
+                            RibbonButton rowCopy = GetNewRibbonButtonForRowPanel(item);
+                            rbtnList.Add(rowCopy);
+                            split.Items.Add(rowCopy);
                         }
                         splitDictionary.Add(split, rbtnList);
                         return new Tuple<RibbonItem, InRowItemData>(split, sid);
@@ -380,7 +382,7 @@ namespace DalneNex.Connect.AutoCAD
             string regex = string.Join("|", regexList);
             if (!string.IsNullOrEmpty(regex))
             {
-                foreach (RibbonItem item in panel.Source.Items.Where(item => Regex.IsMatch(item.Name, regex)))
+                foreach (RibbonItem item in panel.Source.Items.Where(item => item.Name != null && Regex.IsMatch(item.Name, regex)))
                 {
                     item.IsEnabled = false;
                     item.IsVisible = false;
