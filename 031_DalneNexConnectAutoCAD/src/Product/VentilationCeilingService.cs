@@ -166,20 +166,24 @@ namespace DalneNex.Connect.AutoCAD.Product
                     }
                 }
 
-                // A failed device still adds its empty handle, so the drag and move loops below
-                // also receive it.
-                productGroupHandles.Add(objectHandleId);
+                // Only a created part's handle is passed to the drag and move loops below.
+                if (!string.IsNullOrEmpty(objectHandleId))
+                {
+                    productGroupHandles.Add(objectHandleId);
+                }
                 ceilingProduct.ObjectHandle = objectHandleId;
 
-                // The first product's handle anchors the drag, so a failure on the first product
-                // leaves that anchor empty.
-                if (first)
+                // The first created product's handle anchors the drag.
+                if (first && !string.IsNullOrEmpty(objectHandleId))
                 {
                     groupParent = objectHandleId;
                     first = false;
                 }
 
-                StoreXrecordMetadata(ceilingProduct, objectHandleId);
+                if (!string.IsNullOrEmpty(objectHandleId))
+                {
+                    StoreXrecordMetadata(ceilingProduct, objectHandleId);
+                }
 
                 // Steps the next insert point forward by this product's length: a 600 length from
                 // the origin along Y puts the next product at (0, 600, z).
@@ -188,8 +192,11 @@ namespace DalneNex.Connect.AutoCAD.Product
                 insertPoint = ACADUtils.MovePointByVector(insertPoint, ACADUtils.AcadVectorToDotNetVector(angledVector));
             }
 
-            var groupParentInsertPoint = magiCOM.GetPartAttribute<Point3D>(groupParent, "/part/position/wcs");
-            JigglerUtils.Jigg(productGroupHandles, groupParentInsertPoint);
+            if (productGroupHandles.Count > 0)
+            {
+                var groupParentInsertPoint = magiCOM.GetPartAttribute<Point3D>(groupParent, "/part/position/wcs");
+                JigglerUtils.Jigg(productGroupHandles, groupParentInsertPoint);
+            }
 
             // Dragging can change Z, so each part is moved back to the top height level while
             // keeping its dragged X and Y.
@@ -281,9 +288,8 @@ namespace DalneNex.Connect.AutoCAD.Product
                     }
                 }
 
-                // success is never reset, so after one failure every later product is skipped from
-                // storing, dragging and moving.
-                if (success)
+                // Only a product whose part was created is stored, dragged and moved.
+                if (!string.IsNullOrEmpty(objectHandlerId))
                 {
                     var productGroupHandles = new AcadHandlesList();
                     productGroupHandles.Add(objectHandlerId);
