@@ -315,10 +315,10 @@ namespace DalneNex.Connect.AutoCAD
                                 throw new Exception("Selected object is not " + Settings.ManufacturerName + " product.");
                             }
 
-                            // The product ID is read from the selected handle, but the key is its
-                            // main part. When several handles share a main part, the first one
-                            // with an ID wins.
-                            var productId = XDataUtils.GetXrecord(idHandle, Settings.AppName, Settings.XRecordKey);
+                            // The product ID is read from the selected handle's main part, which
+                            // is also the key. When several handles share a main part, it is added
+                            // only once.
+                            var productId = XDataUtils.GetXrecord(foundPart, Settings.AppName, Settings.XRecordKey);
                             //Getting valid single return object
                             if (productId != null && !parts.ContainsKey(foundPart))
                             {
@@ -339,6 +339,11 @@ namespace DalneNex.Connect.AutoCAD
                     foreach (var foundPart in parts)
                     {
                         var productToCreate = JsonConvert.DeserializeObject<T>(foundPart.Value);
+                        var ventilationProduct = productToCreate as VentilationCeilingProduct;
+                        if (ventilationProduct != null)
+                        {
+                            ventilationProduct.ObjectHandle = foundPart.Key;
+                        }
                         productToCreate.Position = MagiComUtils.GetMagiComUtilsInstance()
                             .GetPartAttribute<Point3D>(foundPart.Key, "/part/position/wcs");
                         productToCreate.Direction = MagiComUtils.GetMagiComUtilsInstance()
