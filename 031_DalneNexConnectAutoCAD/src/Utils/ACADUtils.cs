@@ -474,7 +474,7 @@ public class ACADUtils
 				{
 					try
 					{
-						mdiActiveDocument.LockDocument();
+						using DocumentLock innerLock = mdiActiveDocument.LockDocument();
 						BlockTable blockTable = transaction.GetObject(mdiActiveDocument.Database.BlockTableId, OpenMode.ForRead) as BlockTable;
 						if (blockTable == null)
 						{
@@ -766,7 +766,7 @@ public class ACADUtils
 				using Transaction transaction = mdiActiveDocument.TransactionManager.StartTransaction();
 				try
 				{
-					mdiActiveDocument.LockDocument();
+					using DocumentLock innerLock = mdiActiveDocument.LockDocument();
 					Entity entity = (Entity)transaction.GetObject(objectId, OpenMode.ForWrite);
 					entity.Erase();
 					transaction.Commit();
