@@ -225,7 +225,7 @@ namespace DalneNex.Connect.AutoCAD.Utils
                 using (var tr = db.TransactionManager.StartTransaction())
                 {
                     var objId = new Handle(Convert.ToInt64(objectHandle, 16));
-                    var ent = (Entity)tr.GetObject(acadDoc.Database.GetObjectId(false, objId, 0), OpenMode.ForWrite);
+                    var ent = (Entity)tr.GetObject(acadDoc.Database.GetObjectId(false, objId, 0), OpenMode.ForRead);
 
                     AddRegAppTableRecord(tr, acadDoc.Database, appName);
 
