@@ -277,9 +277,9 @@ namespace DalneNex.Connect.AutoCAD.Bratevel.Commands
             {
                 // The sizes are searched in list order, and the first whole-number name larger
                 // than the wanted size is taken, so the list is assumed to be sorted ascending.
-                // int.Parse throws on a non-integer size, and First throws when no larger size
-                // exists. Either exception aborts the whole run.
-                MagiProjPipeSerieSize firstSizeBiggerThanConnectionSize = viewModel.SelectedPipeSeries.Sizes.First(size => int.TryParse(size.Name, out int result) && result > int.Parse(connSetSize));
+                // First throws when no larger size exists, and that exception aborts the whole
+                // run.
+                MagiProjPipeSerieSize firstSizeBiggerThanConnectionSize = viewModel.SelectedPipeSeries.Sizes.First(size => int.TryParse(size.Name, out int result) && result > connSize);
                 connSize = double.Parse(firstSizeBiggerThanConnectionSize.Name);
                 if (ShowPipeSizeMessage)
                 {
