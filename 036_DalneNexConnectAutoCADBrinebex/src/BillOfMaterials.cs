@@ -63,7 +63,7 @@ namespace DalneNex.Connect.AutoCAD.Brinebex
                     .Select(h =>
                     {
                         magicom.GetPartAtt(h, "/Part/Void/Note", out string note);
-                        return note.Trim();
+                        return (note ?? string.Empty).Trim();
                     })
                     .Where(p => !p.Equals("Brinebex") && !string.IsNullOrEmpty(p))
                     .ToList();
