@@ -165,6 +165,11 @@ namespace DalneNex.Connect.AutoCAD.Brinebex
             {
                 Pipe pipe;
 
+                if (!provision.Pipes.Any())
+                {
+                    continue;
+                }
+
                 try
                 {
                     // In xref mode the handles belong to the external file, so the pipe is matched
@@ -217,8 +222,8 @@ namespace DalneNex.Connect.AutoCAD.Brinebex
             // Find returns null, and this line throws, when no unit is linked to the first sorted
             // pipe, for example when that unit was erased above.
             var masterProvisionHandle = UseXref
-                ? provisionSelection.Provisions.Find(pr => pr.Pipes.First().IfcGuid == pipeSelection.Pipes.First().IfcGuid).Handle
-                : provisionSelection.Provisions.Find(pr => pr.Pipes.First().Handle == pipeSelection.Pipes.First().Handle).Handle;
+                ? provisionSelection.Provisions.Find(pr => pr.Pipes.Any() && pr.Pipes.First().IfcGuid == pipeSelection.Pipes.First().IfcGuid).Handle
+                : provisionSelection.Provisions.Find(pr => pr.Pipes.Any() && pr.Pipes.First().Handle == pipeSelection.Pipes.First().Handle).Handle;
 
             var masterProvision = provisionSelection.Provisions.Find(pr => pr.Handle == masterProvisionHandle);
 
@@ -403,6 +408,11 @@ namespace DalneNex.Connect.AutoCAD.Brinebex
                     pipeSelection.Distance = 100;
 
                     pipeSelection.Editor = BrinebexApp.DocumentManager.MdiActiveDocument.Editor;
+                }
+                else
+                {
+                    ErrorUtils.ShowInfoMessage(Resources.BrinebexPipesNotfound);
+                    return false;
                 }
             }
             catch
