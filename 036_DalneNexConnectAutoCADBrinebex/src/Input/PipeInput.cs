@@ -59,6 +59,7 @@ namespace DalneNex.Connect.AutoCAD.Brinebex.Input
             // A null result means the xref pick was cancelled or failed.
             if (selectionResult == null || selectionResult.Status == PromptStatus.Cancel)
             {
+                CloseXrefEditing(useXref && selectionResult != null);
                 return PipeSelection.Cancelled;
             }
 
