@@ -66,7 +66,7 @@ namespace DalneNex.Connect.AutoCAD.Brinebex
 
                 return productSelection.Initialize();
             }
-            catch (Exception ex)
+            catch (System.Exception ex)
             {
                 ErrorUtils.ShowErrorMessage(ex.Message);
                 return false;
