@@ -101,17 +101,17 @@ namespace DalneNex.Connect.Common.TalleLor.Controls
                     ArrangeLine(y, lineSize, arrangeBounds.Width, start, ptel);
                     y += lineSize.Height;
                     lineSize = sz;
+                    // start marks the first child of the line now being accumulated.
+                    start = ptel;
 
                     if (sz.Width > arrangeBounds.Width)                       //element width is bigger then panel width
                     {
-                        // The ++ptel skips the oversized child just placed; the loop's own
-                        // increment then moves past it.
-                        ArrangeLine(y, sz, arrangeBounds.Width, ptel, ++ptel);
+                        // The oversized child is placed alone; the next child starts a fresh line.
+                        ArrangeLine(y, sz, arrangeBounds.Width, ptel, ptel + 1);
                         y += sz.Height;
                         lineSize = new Size();
+                        start = ptel + 1;
                     }
-                    // start marks the first child of the line now being accumulated.
-                    start = ptel;
                 }
                 else                                                            //continue to accumulate a line
                 {
