@@ -60,15 +60,15 @@ namespace DalneNex.Connect.Common.TalleLor.Views
                     {
                         // At most the first five stored entries are shown, matching the cap
                         // AddToRecentlyUsed keeps.
+                        var shownFeatureInfos = new List<ConnectFeatureInfo>();
                         for (var i = 0; i < BrandedPageVM.RecentlyUsedButtonsFeatureInfos.Count && i < 5; i++)
                         {
                             // A stored entry is shown only if its key matches a current branded
-                            // feature. The match is against the full sorted list, so the entry's
-                            // own stored IsVisible and IsEnabled flags decide the rest.
-                            if (BrandedPageVM.RecentlyUsedButtonsFeatureInfos[i].IsVisible &&
-                                BrandedPageVM.RecentlyUsedButtonsFeatureInfos[i].IsEnabled &&
-                                featureInfos.Count(x => x.Key == BrandedPageVM.RecentlyUsedButtonsFeatureInfos[i].Key) > 0)
+                            // feature that is currently visible and enabled.
+                            if (featureInfos.Any(x => x.Key == BrandedPageVM.RecentlyUsedButtonsFeatureInfos[i].Key &&
+                                                      x.IsVisible && x.IsEnabled))
                             {
+                                shownFeatureInfos.Add(BrandedPageVM.RecentlyUsedButtonsFeatureInfos[i]);
                                 BrandedRecentlyUsedButtonWrapPanel.Children.Add(CreateButton(BrandedPageVM.RecentlyUsedButtonsFeatureInfos[i]));
                                 // Row 0 of BrandedPageGrid starts at height 0, so making the grid
                                 // visible is not enough. The row must also be switched to Auto.
@@ -76,6 +76,7 @@ namespace DalneNex.Connect.Common.TalleLor.Views
                                 BrandedPageGrid.RowDefinitions[0].Height = GridLength.Auto;
                             }
                         }
+                        BrandedPageVM.RecentlyUsedButtonsFeatureInfos = new ObservableCollection<ConnectFeatureInfo>(shownFeatureInfos);
                     }
                     else
                     {
@@ -107,7 +108,7 @@ namespace DalneNex.Connect.Common.TalleLor.Views
                         break;
 
                     case NotifyCollectionChangedAction.Remove:
-                        Dispatcher.Invoke(() => RemoveFromRecentlyUsed(args.NewStartingIndex));
+                        Dispatcher.Invoke(() => RemoveFromRecentlyUsed(args.OldStartingIndex));
                         break;
                 }
             };
@@ -119,9 +120,8 @@ namespace DalneNex.Connect.Common.TalleLor.Views
             BrandedRecentlyUsedButtonWrapPanel.Children.Insert(0, CreateButton(feature));
             if (BrandedRecentlyUsedButtonWrapPanel.Children.Count > 5)
             {
-                // The panel child and the collection item are both dropped at index 5, keeping at
-                // most five entries and the two sides aligned.
-                BrandedRecentlyUsedButtonWrapPanel.Children.RemoveAt(5);
+                // The collection item is dropped at index 5 and the Remove handler drops the panel
+                // child there, keeping at most five entries and the two sides aligned.
                 BrandedPageVM.RecentlyUsedButtonsFeatureInfos.RemoveAt(5);
             }
             BrandedSearchRecentlyUsedGrid.Visibility = Visibility.Visible;
