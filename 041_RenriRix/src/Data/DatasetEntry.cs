@@ -44,7 +44,7 @@ namespace RenriRix.Data
             get => VersionNumber?.ToString();
             // Setting this writes VersionId through the VersionNumber setter, keeping a dash style
             // already in use.
-            set => VersionNumber = (value != null && Version.TryParse(value, out Version version)) ? version : null;
+            set { if (value != null) VersionNumber = Version.TryParse(value, out Version version) ? version : null; }
         }
 
         [JsonIgnore]
