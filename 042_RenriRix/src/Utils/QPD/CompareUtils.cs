@@ -35,7 +35,7 @@ namespace RenriRix.Utils.QPD
                         // boxed objects would compare references.
                         if (firstType.IsPrimitive || firstType == typeof(string))
                             return first.Equals(second);
-                        if (firstType.IsArray || firstType.IsGenericType)
+                        if (firstType.IsArray || (firstType.IsGenericType && first is System.Collections.IEnumerable))
                         {
                             Type theType = null;
                             if (firstType.IsArray)
@@ -44,9 +44,10 @@ namespace RenriRix.Utils.QPD
                             }
                             if (firstType.IsGenericType)
                             {
-                                // Single() throws for a generic type with more than one argument,
-                                // such as Dictionary<TKey,TValue>.
-                                theType = firstType.GetGenericArguments().Single();
+                                // A generic type with more than one argument, such as
+                                // Dictionary<TKey,TValue>, is compared element by element as objects.
+                                var genericArguments = firstType.GetGenericArguments();
+                                theType = genericArguments.Length == 1 ? genericArguments[0] : typeof(object);
                             }
                             var typeName = theType.Name;
                             // A matching element type uses a typed SequenceEqual, so elements
@@ -138,7 +139,10 @@ namespace RenriRix.Utils.QPD
 
             // Fields are read from the source type only; the type check above guarantees target
             // has the same fields.
-            FieldInfo[] fi = source.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.FlattenHierarchy);
+            List<FieldInfo> fields = new List<FieldInfo>();
+            for (Type type = source.GetType(); type != null; type = type.BaseType)
+                fields.AddRange(type.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly));
+            FieldInfo[] fi = fields.ToArray();
 
             for (int i = 0; i < fi.Length; i++)
             {
