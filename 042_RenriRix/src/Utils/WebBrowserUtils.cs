@@ -95,6 +95,7 @@ namespace RenriRix.Utils
 				// Starting a URL runs its shell handler, which is the default browser for http
 				// links.
 				process = Process.Start(url);
+				return true;
 			}
 			catch (Exception ex)
 			{
