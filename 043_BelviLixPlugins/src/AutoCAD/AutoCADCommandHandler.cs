@@ -37,7 +37,10 @@ namespace BelviLix.Plugins.AutoCAD
                 RibbonButton command = parameter as RibbonButton;
                 // The trailing space acts as Enter, so the command runs instead of waiting at the
                 // prompt.
-                docForOpenCommand.SendStringToExecute(command.Name + " ", true, false, false);
+                if (docForOpenCommand != null)
+                {
+                    docForOpenCommand.SendStringToExecute(command.Name + " ", true, false, false);
+                }
             }
         }
     }
