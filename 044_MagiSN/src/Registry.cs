@@ -65,7 +65,7 @@ namespace MagiSN
 			try
 			{
 				//first try HKEY_CURRENT_USER
-				var value = (string)Microsoft.Win32.Registry.GetValue(fullKeyName, valueName, defValue);
+				var value = Microsoft.Win32.Registry.GetValue(fullKeyName, valueName, null);
 				if (value != null)
 					return value;
 
@@ -73,7 +73,7 @@ namespace MagiSN
 				fullKeyName = GetAppKeyName(LocalMachineString, keyName);
 				if (fullKeyName != null)
 				{
-					value = (string)Microsoft.Win32.Registry.GetValue(fullKeyName, valueName, defValue);
+					value = Microsoft.Win32.Registry.GetValue(fullKeyName, valueName, null);
 					if (value != null)
 						return value;
 				}
