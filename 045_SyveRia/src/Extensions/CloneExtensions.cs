@@ -72,9 +72,11 @@ namespace SyveRia.Extensions
                 // clone.
                 clones.Add(original, clone);
 
-                // Only fields declared on or visible from this type are read; private fields of
-                // base classes are not included.
-                var fields = type.GetFields(BindingFlags.Public | BindingFlags.Instance | BindingFlags.NonPublic);
+                // Fields declared on this type and on each of its base classes are read, private
+                // ones included.
+                var fields = new List<FieldInfo>();
+                for (var t = type; t != null; t = t.BaseType)
+                    fields.AddRange(t.GetFields(BindingFlags.Public | BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly));
 
                 foreach (var field in fields)
                 {
@@ -101,7 +103,7 @@ namespace SyveRia.Extensions
             }
             catch (Exception e)
             {
-                return null;
+                throw;
             }
         }
 
