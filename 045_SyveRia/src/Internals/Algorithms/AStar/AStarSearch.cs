@@ -107,8 +107,7 @@ namespace SyveRia.Internals.Algorithms.AStar
             }
 
             // The start and every second node are dequeued without being goal-checked or expanded;
-            // only the node dequeued after them, the last of the prefix at equal priority, is
-            // expanded.
+            // once all of them are dequeued, only the last node of the prefix is expanded.
             int nodesLeftInThisInteration = pQueue.Count;
             // for each iteration we need to look at the nodes that existed at that iteration
             while (pQueue.Count != 0)
@@ -116,6 +115,8 @@ namespace SyveRia.Internals.Algorithms.AStar
                 // Get the first node in the queue (this will be the node with the lowest cost achieved so far.)
                 var current = pQueue.Dequeue();
                 nodePicked?.Invoke(current.Value, current.MakesTurn);
+                // Ties at equal priority come out in any order, so continue from the prefix end.
+                if (nodesLeftInThisInteration == 1) current = prev;
 
                 // After the counter reaches zero it stays at or below zero, so every later
                 // dequeued node is expanded.
