@@ -103,6 +103,7 @@ namespace SyveRia.Models.Geometry
         }
 
         /// <inheritdoc />
-        public override int GetHashCode() { return Point.GetHashCode(); }
+        // Equality is tolerance-based and may ignore Z, so no coordinate-derived hash stays consistent with it.
+        public override int GetHashCode() { return 0; }
     }
 }
