@@ -43,6 +43,7 @@ namespace SyveRia.Models.Grid
 			this.CoverArea = other.CoverArea;
 			CellBox = other.CellBox;
 			this.IsInColdArea = other.IsInColdArea;
+			this.IsConnectionCell = other.IsConnectionCell;
 			this.CellObjectID = other.CellObjectID;
 			Initialize();
 			foreach (var nei in other.NeighborCells)
