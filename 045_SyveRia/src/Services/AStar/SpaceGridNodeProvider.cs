@@ -47,14 +47,14 @@ namespace SyveRia.Services.AStar
     public virtual IGridCellMakerService GridCellMakerService => _gridCellMaker;
 
     /// <summary>
-    /// Attaching the new obstacles to cached cells and evicting them makes those nodes be rebuilt
-    /// on next access.
+    /// Attaching the new obstacles to all cells and evicting the cached ones makes those nodes be
+    /// rebuilt on next access.
     /// </summary>
     public void UpdateGridCells(IEnumerable<Obstacle> addObstacles)
     {
       var updateCells = new HashSet<IGridIndex>();
-      // This locks the dictionary object, not _nodeCacheLock, which the other cache methods use.
-      lock (_nodeCache)
+      // This takes _nodeCacheLock, which the other cache methods use.
+      lock (_nodeCacheLock)
       {
         _nodeCache.ForEach(kvp =>
         {
@@ -69,6 +69,9 @@ namespace SyveRia.Services.AStar
               createArgs.AdditionalObstacles = addObstacles?.ToList();
           updateCells.Add(kvp.Key);
         });
+        foreach (var args in _createArgs)
+          if (args != null)
+            args.AdditionalObstacles = addObstacles?.ToList();
       }
       
       RemoveNodesFromCache(updateCells.ToList());
@@ -95,7 +98,8 @@ namespace SyveRia.Services.AStar
 
       // Null is returned both for cells outside the area, height range or holes and for indexes
       // with no creation arguments.
-      _nodeCache.TryGetValue(index, out node);
+      lock (_nodeCacheLock)
+        _nodeCache.TryGetValue(index, out node);
       return node;
     }
 
