@@ -124,9 +124,8 @@ namespace SyveRia.Services.AStar.StaticCells
                 : previousDir;
             var angle = GetTurningAngle(realPreviousDir, dir);
             var cost = 1f;
-            // Only 0, 45, 60, 90 and 180 degrees are accepted; a 135-degree step throws here,
-            // whereas the static variant accepts it. Also, 45 and 60 degrees cost more (3) than 90
-            // degrees (2.5).
+            // Only 0, 45, 60, 90, 135 and 180 degrees are accepted; other angles throw here.
+            // Also, 45, 60 and 135 degrees cost more (3) than 90 degrees (2.5).
             switch (angle)
             {
                 case 0:
@@ -134,6 +133,7 @@ namespace SyveRia.Services.AStar.StaticCells
                     break;
                 case 45:
                 case 60:
+                case 135:
                     cost = 3;
                     break;
                 case 90:
