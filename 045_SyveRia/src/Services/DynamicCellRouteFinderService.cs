@@ -241,9 +241,9 @@ namespace SyveRia.Services
             var (dX, dY) = GetBendDimensions(pipeSize, _radiusPerDiameter);
 
             pairedPathNodes.ForEach((nodePair) => {
-                // Directions are compared with a tolerance of 1, so any real right-angle change
+                // Directions are compared with a tolerance of 0.01, so any real right-angle change
                 // gives a bend and keeping the direction gives a segment.
-                if (!nodePair.firstNode.Direction.Equals(nodePair.secondNode.Direction, 1d))
+                if (!nodePair.firstNode.Direction.Equals(nodePair.secondNode.Direction, 0.01))
                 {
                     pipeParts.Add(new PipeBend(nodePair.firstNode.Point.ToPoint3Double(), nodePair.firstNode.Direction, nodePair.secondNode.Point.ToPoint3Double(), nodePair.secondNode.Direction));
                 }
