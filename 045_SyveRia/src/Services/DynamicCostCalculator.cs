@@ -74,7 +74,7 @@ namespace SyveRia.Services
         private double GetReferencePathFactor(McRoutingOptions options, Point3<int> to)
         {
             var totalFollowPathFactor = 1d;
-            if (options.FollowPathPosition != FollowPathPosition.None && options.PathsToFollow != null)
+            if (options.FollowPathPosition != FollowPathPosition.None && options.PathsToFollow != null && options.PathsToFollow.Any())
             {
                 totalFollowPathFactor = options.PathsToFollow.Min(path =>
                 {
