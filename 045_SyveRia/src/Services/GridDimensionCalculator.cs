@@ -10,7 +10,7 @@ namespace SyveRia.Services
 	{
 		public (int gridWidth, int gridDepth, int gridHeight) GetGridDimensions(double gridLength, Point3<double> size, bool is2D)
 		{
-			if (gridLength == 0 || size == null || new double[] { size.X, size.Y, size.Y }.Any(dim => dim == 0))
+			if (gridLength == 0 || size == null || new double[] { size.X, size.Y }.Any(dim => dim == 0) || (!is2D && size.Z == 0))
 			{
                 throw new ArgumentException();
 			}
