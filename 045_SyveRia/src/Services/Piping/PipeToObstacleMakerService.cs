@@ -29,12 +29,10 @@ namespace SyveRia.Services.Piping
         /// <inheritdoc />
         public List<Obstacle> GetRouteAsObstacles(IEnumerable<Point3<double>> routePts, double extraLengthToRouteEnds, double pipeSize, double offset, double cost, List<Int2> detailedPath)
         {
-            // The extended points are computed and then discarded, so extraLengthToRouteEnds has
-            // no effect on the obstacles returned.
-            GetRouteObstaclePoints(routePts, extraLengthToRouteEnds);
-            // The last route point is dropped before building obstacles, and the path is given a
-            // value of 0 for its third parameter.
-            return _referencePathObstacleMaker.GetPathAsObstacles(routePts.Take(routePts.Count() - 1).Select(pt => new Point3D(pt.X, pt.Y, pt.Z)), pipeSize, 0, offset, cost);
+            // The route is extended at both ends by extraLengthToRouteEnds before building obstacles.
+            var obstaclePts = GetRouteObstaclePoints(routePts, extraLengthToRouteEnds);
+            // The path is given a value of 0 for its third parameter.
+            return _referencePathObstacleMaker.GetPathAsObstacles(obstaclePts.Select(pt => new Point3D(pt.X, pt.Y, pt.Z)), pipeSize, 0, offset, cost);
         }
 
         private List<Point3<double>> GetRouteObstaclePoints(IEnumerable<Point3<double>> routePts, double extraLengthToRouteEnds)
