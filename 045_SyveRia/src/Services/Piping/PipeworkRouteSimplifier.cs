@@ -92,6 +92,8 @@ namespace SyveRia.Services.Piping
           {
             var oldHead = parts[previousBend];
             var nextBendIndex = parts.FindIndex(index+1, part => part.Type == PipeworkPartType.Bend);
+            if (nextBendIndex == -1)
+              goto cycle;
             var nextBend = parts[nextBendIndex] as PipeBend;
             if (nextBend != null)
             {
