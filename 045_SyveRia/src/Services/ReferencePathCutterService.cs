@@ -129,7 +129,7 @@ namespace SyveRia.Services
                                 // One end inside and one edge crossing: the outside end is moved
                                 // onto the crossing point, e.g. (0,0,5)->(20,0,5) with the edge at
                                 // x=10 becomes (0,0,5)->(10,0,5) when the first end is inside.
-                                if (intersectPoints.Count == 1)
+                                if (intersectPoints.All(pt => pt.DistanceTo(intersectPoints.First()) < 10))
                                 {
                                     if (seg.Point1InsideRoom)
                                         endPt = new Point3D(intersectPoints.First().X, intersectPoints.First().Y, seg.Point2.Z);
