@@ -22,7 +22,10 @@ namespace SyveRia.Services
 
         public void ClearCache()
         {
-            _roomCache.Clear();
+            lock (_cacheLock)
+            {
+                _roomCache.Clear();
+            }
         }
 
         /// <summary>
@@ -34,11 +37,14 @@ namespace SyveRia.Services
             var orig = new Point2D(0, 0);
             var hashKey = Convert.ToInt32(orig.DistanceTo(point));
 
-            // The read takes no lock, while the write below does.
-            if (_roomCache.ContainsKey(hashKey))
+            // The read takes the same lock as the write below.
+            lock (_cacheLock)
             {
-                return _roomCache[hashKey];
+                if (_roomCache.TryGetValue(hashKey, out var cachedRoom))
+                {
+                    return cachedRoom;
 
+                }
             }
 
             var roomFound = _roomFinder.FindRoomInPt(point, allowedOutsideDistance);
