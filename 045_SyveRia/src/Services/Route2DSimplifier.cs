@@ -17,7 +17,16 @@ namespace SyveRia.Services
                 return route;
             }
 
-            var direction = new Line2D(route[0], route[1]).Direction;
+            var first = 1;
+            while (route[first - 1].DistanceTo(route[first]) < 0.01)
+            {
+                if (++first == route.Count)
+                {
+                    return new List<Point2D> { route[0], route[route.Count - 1] };
+                }
+            }
+
+            var direction = new Line2D(route[first - 1], route[first]).Direction;
             var newRoute = new List<Point2D> { route[0] };
             for (var i = 2; i < route.Count; i++)
             {
@@ -26,6 +35,11 @@ namespace SyveRia.Services
                 if (route[i - 1].DistanceTo(route[i]) < 0.01)
                 {
                     //pt has zero distance from previous ignore it
+                    if (i == route.Count - 1)
+                    {
+                        newRoute.Add(route[i]);
+                    }
+
                     continue;
                 }
 
