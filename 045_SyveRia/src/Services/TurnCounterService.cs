@@ -76,11 +76,10 @@ namespace SyveRia.Services
             var turnPointCells = simplifiedRouteInGridCells.Skip(1).SkipLast(1).Except(uTurns.SelectMany(uTurn => uTurn.cells)).ToList();
 
             // A turn point is adjacent when the next turn point is exactly one cell away on one
-            // axis; the XOR rules out diagonal steps. Adjacent turns are weighted by
+            // axis and level on the other, which rules out diagonal steps. Adjacent turns are weighted by
             // factorForAdjacentTurns, all others by 1, and the last turn point is never adjacent.
             var turnPointInfos = turnPointCells.Select((turnPointCell, index) => (turnPointCell, isAdjacent: (index < turnPointCells.Count - 1
-                                                                                                                && (Math.Abs(turnPointCells[index + 1].X - turnPointCell.X) == 1)
-                                                                                                                ^ (Math.Abs(turnPointCells[index + 1].Y - turnPointCell.Y) == 1)))).
+                                                                                                                && Math.Abs(turnPointCells[index + 1].X - turnPointCell.X) + Math.Abs(turnPointCells[index + 1].Y - turnPointCell.Y) == 1))).
                                                                                                                 Select(i => (i.turnPointCell, turnCostFactor: (i.isAdjacent ? factorForAdjacentTurns : 1d))).ToList();
 
             return new TurnCountInfo
