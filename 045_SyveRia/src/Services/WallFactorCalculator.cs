@@ -37,7 +37,7 @@ namespace SyveRia.Services
 
             // minPercentage is a percentage in the range 1 to 100; a depth of zero would divide by
             // zero below.
-            if (minPercentage < 1 || minPercentage > 100 || wallDiscountAreaDepth < 0)
+            if (minPercentage < 1 || minPercentage > 100 || wallDiscountAreaDepth <= 0)
                 throw new ArgumentOutOfRangeException();
 
             var roomArea = room.Area.ToPolyLine2D();
@@ -184,7 +184,7 @@ namespace SyveRia.Services
                 var bestAdjustFactor = 1d;
                 // This is an upper bound for the closest distance, weighted by the adjust factor
                 // below; walls beyond maxDiscountDist are never chosen.
-                var closestDist = Math.Sqrt(2) * (GridLength / 2 + distanceToWall * wallDiscountAreaDepth);
+                var closestDist = Math.Sqrt(2) * (GridLength / 2 + distanceToWall + wallDiscountAreaDepth);
                 var maxDiscountDist = distanceToWall + wallDiscountAreaDepth + 0.01;
                 
                 foreach (var wall in walls)
