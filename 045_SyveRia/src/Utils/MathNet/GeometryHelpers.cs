@@ -266,7 +266,7 @@ namespace SyveRia.Utils.MathNet
 
         /// <summary>
         /// True when either end of the object's range lies within the limits, with near equality at
-        /// the boundaries; an object spanning past both limits is not caught.
+        /// the boundaries; an object spanning past both limits also counts.
         /// </summary>
         public static bool IsInRange(this double limitingLoZ, double limitingHiZ, double objLoZ, double objHiZ)
         {
@@ -275,6 +275,7 @@ namespace SyveRia.Utils.MathNet
             if (objLoZ.AlmostEqual(limitingLoZ) || (objLoZ > limitingLoZ && objLoZ < limitingHiZ)) return true;
             if (objLoZ.AlmostEqual(limitingHiZ) || objHiZ.AlmostEqual(limitingHiZ)) return true;
             if (objHiZ > limitingLoZ && objHiZ < limitingHiZ) return true;
+            if (objLoZ < limitingLoZ && objHiZ > limitingHiZ) return true;
             return false;
         }
 
