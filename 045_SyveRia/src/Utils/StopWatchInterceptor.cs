@@ -12,8 +12,8 @@ namespace SyveRia.Utils
     {
         private readonly IMethodPerformanceCounterService _methodPerformanceCounterService;
         /// <summary>
-        /// Stopwatch is an instance field, so overlapping calls on one interceptor instance share
-        /// it.
+        /// Not used for timing; each call uses its own local stopwatch, so overlapping calls on one
+        /// interceptor instance do not share it.
         /// </summary>
         private Stopwatch _stopwatch;
 
@@ -33,11 +33,12 @@ namespace SyveRia.Utils
         public virtual void Intercept(IInvocation invocation)
         {
             long elapsedTime;
+            Stopwatch stopwatch = new Stopwatch();
 
             try
             {
                 // Started inside the try so the finally always has a running stopwatch to stop.
-                _stopwatch = Stopwatch.StartNew();
+                stopwatch.Start();
                 invocation.Proceed();
             }
             catch (Exception)
@@ -47,8 +48,8 @@ namespace SyveRia.Utils
             finally
             {
                 // Runs on both success and exception, so failed calls are recorded as well.
-                _stopwatch.Stop();
-                elapsedTime = _stopwatch.ElapsedMilliseconds;
+                stopwatch.Stop();
+                elapsedTime = stopwatch.ElapsedMilliseconds;
                 // Only the method name is recorded, so overloads and methods of the same name on
                 // different services share one entry.
                 _methodPerformanceCounterService.InsertForMethod(invocation.Method.Name, elapsedTime);
