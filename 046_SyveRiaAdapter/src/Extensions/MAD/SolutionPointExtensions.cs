@@ -50,7 +50,8 @@ public static class SolutionPointExtensions
                 // Merging stops at the second-to-last point, since it needs a point after the
                 // candidate end; e.g. points (0,0),(1,0),(2,0),(3,0) give one segment from (0,0)
                 // to (3,0).
-                while (pointDirection.IsAlmostEqual(nextPointDirection) && nextNextPoint != null)
+                while (pointDirection.IsAlmostEqual(nextPointDirection) && nextNextPoint != null
+                       && LegFollows(point, nextPoint, nextPointDirection))
                 {
                     i++;
                     nextPoint = nextNextPoint;
@@ -81,6 +82,12 @@ public static class SolutionPointExtensions
     public static Vector2 ToMAD(this SolutionPoint point)
     {
         return new Vector2(point.Point2D.X, point.Point2D.Y);
+    }
+
+    private static bool LegFollows(SolutionPoint from, SolutionPoint to, Vector2 direction)
+    {
+        var leg = (to.Point2D - from.Point2D).ToMAD();
+        return leg.Length == 0 || (leg / leg.Length).IsAlmostEqual(direction);
     }
     
 }
