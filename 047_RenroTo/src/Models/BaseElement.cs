@@ -240,7 +240,7 @@ namespace RenroTo.Models
 			set{
 				ProductAttribute attribute;
 				this.TryGetAttribute(CommonUtils.GetName(new { Name = (short)eaid.AttributeID.Name }), out attribute);
-				if (attribute != null && attribute.GetValue<string>() != null && attribute.GetValue<string>() != string.Empty)
+				if (attribute != null)
 				{
 					attribute.SetValue(value);
 				}
@@ -1104,8 +1104,13 @@ namespace RenroTo.Models
 
 			if (Attributes.ContainsKey(key))
 			{
-				// Pads the list with zeros so index can be written. A list that is null at this
-				// point throws.
+				if (Attributes[key].GetValue<List<double>>() == null)
+				{
+					Attributes[key].SetValue(new List<double>());
+				}
+
+				// Pads the list with zeros so index can be written. A list that was null is
+				// created empty first.
 				while (Attributes[key].GetValue<List<double>>().Count < capacity)
 				{
 					Attributes[key].GetValue<List<double>>().Add(0);
@@ -1708,9 +1713,9 @@ namespace RenroTo.Models
 					if (!TryGetAttribute(key, out attribute))
 					{
 						AddAttribute(key, typeof(T), eaid.GetMCName(key), structure ?? string.Empty);
+						TryGetAttribute(key, out attribute);
 					}
-					// When the attribute is missing it is added, but the local variable stays
-					// null. The resulting null dereference is caught and returns false.
+					// When the attribute is missing it is added and then looked up again.
 					isSuccess &= attribute.SetValueAccordingToType(attr.Value);
 				}
 				else
