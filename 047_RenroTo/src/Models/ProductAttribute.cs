@@ -79,7 +79,7 @@ namespace RenroTo.Models
                         listCopy.Add(v.Clone());
                     }
 
-                    OriginalValue = listCopy.ToArray();
+                    OriginalValue = ToTypedArray(listCopy);
                 }
                 else if (enumerator.Count() > 0)
                 {
@@ -88,7 +88,7 @@ namespace RenroTo.Models
                         listCopy.Add(CommonUtils.CloneObject(v));
                     }
 
-                    OriginalValue = listCopy.ToArray();
+                    OriginalValue = ToTypedArray(listCopy);
                 }
 
                 return;
@@ -176,6 +176,14 @@ namespace RenroTo.Models
             Value = null;
         }
 
+        private Array ToTypedArray(List<object> items)
+        {
+            Array typed = Array.CreateInstance(Value.GetType().GetElementType(), items.Count);
+            for (int i = 0; i < items.Count; i++)
+                typed.SetValue(items[i], i);
+            return typed;
+        }
+
         #region Comparisons
 
         /// <summary>
@@ -225,7 +233,7 @@ namespace RenroTo.Models
             {
                 // Primitives and strings use Equals, so a boxed 3 (int) against a boxed 3L (long)
                 // is unequal.
-                if (Type.IsPrimitive || Type == typeof(string))
+                if (Type.IsPrimitive || Type == typeof(string) || Nullable.GetUnderlyingType(Type) != null)
                 {
                     return one_value.Equals(otherValue);
                 }
