@@ -42,7 +42,7 @@ namespace RenroTo.Models
             try
             {
                 Type type = thisPA.Type;
-                if (type.IsPrimitive)//如果类型是基元类型。基元类型包括 Boolean、Byte、SByte、Int16、UInt16、Int32、UInt32、Int64、UInt64、IntPtr、UIntPtr、Char、Double 和 Single。这些类型都不包括 Decimal
+                if (type.IsPrimitive || type == typeof(decimal))//如果类型是基元类型。基元类型包括 Boolean、Byte、SByte、Int16、UInt16、Int32、UInt32、Int64、UInt64、IntPtr、UIntPtr、Char、Double 和 Single。这些类型都不包括 Decimal
                 {
                     // For scalar types, empty text clears the attribute and reports false rather
                     // than storing 0.
@@ -242,7 +242,7 @@ namespace RenroTo.Models
             try
             {
                 Type type = thisPA.Type;
-                if (type.IsPrimitive)//如果类型是基元类型。基元类型包括 Boolean、Byte、SByte、Int16、UInt16、Int32、UInt32、Int64、UInt64、IntPtr、UIntPtr、Char、Double 和 Single。这些类型都不包括 Decimal
+                if (type.IsPrimitive || type == typeof(decimal))//如果类型是基元类型。基元类型包括 Boolean、Byte、SByte、Int16、UInt16、Int32、UInt32、Int64、UInt64、IntPtr、UIntPtr、Char、Double 和 Single。这些类型都不包括 Decimal
                 {
                     // A null value clears a scalar attribute and returns false.
                     if (objValue == null)
@@ -292,10 +292,10 @@ namespace RenroTo.Models
                 }
                 else if (type.IsArray)
                 {
-                    // The array branch accepts only an object[]. Any other value, including null
-                    // or an array typed as int[], leaves objValues null, so null is stored and
-                    // true is returned.
-                    object[] objValues = objValue as object[];
+                    // The array branch reads any array, including one typed as int[], as an
+                    // object[]. Any other value, including null, leaves objValues null, so null
+                    // is stored and true is returned.
+                    object[] objValues = objValue as object[] ?? (objValue as Array)?.Cast<object>().ToArray();
                     string elementTypeName = type.GetElementType().Name;
                     if (string.IsNullOrEmpty(elementTypeName)) return false;
 
