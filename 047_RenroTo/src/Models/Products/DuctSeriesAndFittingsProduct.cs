@@ -168,7 +168,7 @@ namespace RenroTo.Models.Products
             if (Attributes.ContainsKey("connectionTypeId"))
             {
                 var connectionTypeId = Attributes["connectionTypeId"].GetValue<List<short>>();
-                if (connectionTypeId != null)
+                if (connectionTypeId != null && connectionTypeId.Count > 0)
                 {
                     if (ClassID == (uint)EnumCatalogueClass.mc_fitting_reducing)
                     {
@@ -178,7 +178,7 @@ namespace RenroTo.Models.Products
                         }
                         else if (connectionTypeId.Count < 4)
                         {
-                            // This reads the first entry, so an empty list would throw here.
+                            // This reads the first entry; an empty list is left as it is above.
                             Attributes["connectionTypeId"].SetValue(new List<short> { connectionTypeId[0], connectionTypeId[0], connectionTypeId[0], connectionTypeId[0] });
                         }
                     }
