@@ -41,9 +41,8 @@ namespace RenroTo.Models.Products
 
         public override Product Clone<T>(Dictionary<string, ProductAttribute> selectedAttributes = null, uint? cloneClassID = null, List<Dataset> selectedDatasets = null)
         {
-            // The clone class id is always passed as null, so a requested cloneClassID is not
-            // applied.
-            return base.Clone<GasValveProduct>(selectedAttributes, null, selectedDatasets);
+            // The requested cloneClassID is passed through to the base clone.
+            return base.Clone<GasValveProduct>(selectedAttributes, cloneClassID, selectedDatasets);
         }
     }
 }
