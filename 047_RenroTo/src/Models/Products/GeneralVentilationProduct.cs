@@ -52,13 +52,14 @@ namespace RenroTo.Models.Products
                 Qdraw.C3dGeometry qcomp = new Qdraw.C3dGeometry();
                 Qdraw.CQmdConnectionPort[] connPorts = null;
                 string strQSupName = headerDrawingAttribute.GetValue<string>();
-                // An empty qmd_geometry_file falls back to default_3d_model. The TryGetAttribute
-                // result is not checked, so the previously fetched attribute object is read again
-                // if the fallback attribute is missing.
+                // An empty qmd_geometry_file falls back to default_3d_model. If the fallback
+                // attribute is missing, the name stays empty.
                 if (strQSupName == string.Empty)
                 {
-                    TryGetAttribute(CommonUtils.GetName(new { eaid.default_3d_model }), out headerDrawingAttribute);
-                    strQSupName = headerDrawingAttribute.GetValue<string>();
+                    if (TryGetAttribute(CommonUtils.GetName(new { eaid.default_3d_model }), out headerDrawingAttribute))
+                    {
+                        strQSupName = headerDrawingAttribute.GetValue<string>();
+                    }
                 }
                 if (!string.IsNullOrEmpty(strQSupName))
                 {
