@@ -50,7 +50,7 @@ namespace RenroTo.Models.Products
             if (IsPipeAngle90Degrees())
             {
                 TryGetAttribute(eaid.eaidBehaviour_LOV_.GetMCName(), out ProductAttribute behaviourAttribute);
-                behaviourAttribute.SetValue(new List<long>() { 108004, 101301, 101302, 101201, 101202, 103006, 107001, 109001 });
+                behaviourAttribute?.SetValue(new List<long>() { 108004, 101301, 101302, 101201, 101202, 103006, 107001, 109001 });
             }
         }
 
