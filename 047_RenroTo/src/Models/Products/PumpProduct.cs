@@ -74,7 +74,8 @@ namespace RenroTo.Models.Products
                 {
                     hnDeviceDim = new HnDeviceDimData { Func = (short)type };
                 }
-                Variants[0].Attributes["HnDeviceDimData"].SetValue<object>(new HnDeviceDimData { Func = (short)type });
+                hnDeviceDim.Func = (short)type;
+                Variants[0].Attributes["HnDeviceDimData"].SetValue<object>(hnDeviceDim);
 
                 Attributes["HnDeviceDimData"].SetValue<object>(new HnDeviceDimData { Func = (short)type });
                 Variants[0].Attributes["aDpCurves"].Clear();
@@ -95,7 +96,7 @@ namespace RenroTo.Models.Products
                 Attributes["HnDeviceDimData"].SetValue<object>(hnDeviceDim1);
                 foreach (Variant variant in Variants)
                 {
-                    HnDeviceDimData hnDeviceDim2 = variant.Attributes["HnDeviceDimData"].GetValue<object>() as HnDeviceDimData;
+                    HnDeviceDimData hnDeviceDim2 = variant.Attributes["HnDeviceDimData"].GetValue<object>() as HnDeviceDimData ?? new HnDeviceDimData();
                     hnDeviceDim2.Func = (short)type;
                     variant.Attributes["HnDeviceDimData"].SetValue<object>(hnDeviceDim2);
                 }
