@@ -221,13 +221,14 @@ namespace RenroTo.Models.Products
 		{
 			foreach (Variant variant in Variants)
 			{
-				// The existing value is replaced with a new object holding only Func, so any other
-				// fields of the existing data are not kept.
+				// Only Func of the existing data is changed; a new object is created when there is
+				// no existing data.
 				HnDeviceDimData hnDeviceDimData = variant.Attributes["HnDeviceDimData"].GetValue<object>() as HnDeviceDimData;
-				hnDeviceDimData = new HnDeviceDimData()
+				if (hnDeviceDimData == null)
 				{
-					Func = func
-				};
+					hnDeviceDimData = new HnDeviceDimData();
+				}
+				hnDeviceDimData.Func = func;
 				variant.Attributes["HnDeviceDimData"].SetValue<object>(hnDeviceDimData);
 			}
 
