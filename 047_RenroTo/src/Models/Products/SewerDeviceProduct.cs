@@ -142,8 +142,8 @@ namespace RenroTo.Models.Products
 						if (Dimensions.FirstOrDefault(x => x.Name == "CA") != null)
 						{
 							// useCasePerConnectionsAttribute is null here if the attribute was not
-							// found.
-							useCasePerConnectionsAttribute.SetValue(new List<long>() { 101001, 101002, 101003, 108001, 109001 });
+							// found, and then no use cases are set.
+							useCasePerConnectionsAttribute?.SetValue(new List<long>() { 101001, 101002, 101003, 108001, 109001 });
 						}
 					}
 					else if (Dimensions.FirstOrDefault(x => x.Name == "D") != null)
@@ -157,11 +157,11 @@ namespace RenroTo.Models.Products
 					shapeId = 622;
 					if (Dimensions.FirstOrDefault(x => x.Name == "CA") != null)
 					{
-						useCasePerConnectionsAttribute.SetValue(new List<long>() { 101001, 101002, 101003, 108001, 109001, 103008 });
+						useCasePerConnectionsAttribute?.SetValue(new List<long>() { 101001, 101002, 101003, 108001, 109001, 103008 });
 					}
 					else
 					{
-						useCasePerConnectionsAttribute.SetValue(new List<long>() { 101001, 101002, 108001, 109001, 103008 });
+						useCasePerConnectionsAttribute?.SetValue(new List<long>() { 101001, 101002, 108001, 109001, 103008 });
 					}
 				}
 			}
