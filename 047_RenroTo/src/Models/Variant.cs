@@ -120,7 +120,7 @@ namespace RenroTo.Models
             // The parent product's electrical connection ports attribute holds the key passed to
             // Get3DGeometry; when it is null or empty no model is loaded, connectionPorts stays
             // null and the method changes nothing.
-            string isCorruptQModelXML = electConnPortsAttrib.GetValue<string>();
+            string isCorruptQModelXML = electConnPortsAttrib != null ? electConnPortsAttrib.GetValue<string>() : null;
             if (!string.IsNullOrEmpty(isCorruptQModelXML))
             {
                 QbaseController qbaseController = QbaseController.Current;
@@ -332,7 +332,7 @@ namespace RenroTo.Models
             {
                 Attributes = templateAttributes,
                 ID = Guid.NewGuid().ToString("N").Substring(0, 30),
-                ClassID = this.ClassID,
+                ClassID = classID,
                 LocalizedDescriptions = this.LocalizedDescriptions,
                 MarketAreaWebLinks = this.MarketAreaWebLinks,
                 Parent = this.Parent
