@@ -357,6 +357,8 @@ namespace RenroTo.Models.Variants
                 if ((isADDDPBandLBSet || isCalculatedPBandLBSet) && (isADDDPBandLBSet != isCalculatedPBandLBSet))
                 {
                     AirDeviceDimData airDeviceDimData = airAttribute.GetValue<AirDeviceDimData>();
+                    if (airDeviceDimData == null)
+                        return;
                     if (isADDDPBandLBSet)
                     {
                         // With 1651 unset and 1652 set, 10 becomes 20 and 110 becomes 120. Other
