@@ -795,22 +795,22 @@ namespace RenroTo.Models.Variants
             //Check if ConnectionPortSizes contains a supply connection (ID 200-299)
             List<ConnectionPortSizes> connectionPortSizeList = GetConnectionPortSizeList(false);
             // The presence test only checks that some port has an ID in the 200-299 range. The
-            // sizes, however, are always taken from the first entry of the list, whatever its ID.
+            // sizes are taken from the first such port in the list.
             ConnectionPortSizes connectionPortSizeSupply = connectionPortSizeList.FirstOrDefault(cs => cs.connectionpointID >= 200 && cs.connectionpointID < 300); //AHU_Supply
             if (connectionPortSizeSupply != null)
             {
                 // A shape of 0 means circular, so only the diameter goes into d1 and d2 is
                 // cleared. Any other shape is treated as rectangular, with width in d1 and height
                 // in d2. The float sizes are truncated to short.
-                if (connectionPortSizeList[0].shape == 0) //Circular
+                if (connectionPortSizeSupply.shape == 0) //Circular
                 {
-                    deviceDimData.d1 = (short)connectionPortSizeList[0].b;
+                    deviceDimData.d1 = (short)connectionPortSizeSupply.b;
                     deviceDimData.d2 = 0;
                 }
                 else //Rectangular
                 {
-                    deviceDimData.d1 = (short)connectionPortSizeList[0].b;
-                    deviceDimData.d2 = (short)connectionPortSizeList[0].h;
+                    deviceDimData.d1 = (short)connectionPortSizeSupply.b;
+                    deviceDimData.d2 = (short)connectionPortSizeSupply.h;
                 }
             }
             deviceDimDataAttrib.SetValue<object>(deviceDimData);
