@@ -38,7 +38,7 @@ namespace RenroTo.Models.Variants
         {
             // The requested class ID is always dropped, so a gas valve never turns into another
             // valve type.
-            return base.Clone<GasValveVariant>(selectedAttributes, null, selectedDatasets);
+            return base.Clone<GasValveVariant>(selectedAttributes, null, selectedDatasets, updateAfterRead);
         }
     }
 }
