@@ -75,26 +75,26 @@ namespace RenroTo.Models.Variants
                 switch(cloneClassID)
                 {   
                     case 5724232:
-                        return base.Clone<OtherPipeComponentVariant>(selectedAttributes, cloneClassID, selectedDatasets);
+                        return base.Clone<OtherPipeComponentVariant>(selectedAttributes, cloneClassID, selectedDatasets, updateAfterRead);
                     case 6248008:
-                        return base.Clone<OtherValveVariant>(selectedAttributes, cloneClassID, selectedDatasets);
+                        return base.Clone<OtherValveVariant>(selectedAttributes, cloneClassID, selectedDatasets, updateAfterRead);
                     case 5396040:
-                        return base.Clone<RadiatorValveVariant>(selectedAttributes, cloneClassID, selectedDatasets);
+                        return base.Clone<RadiatorValveVariant>(selectedAttributes, cloneClassID, selectedDatasets, updateAfterRead);
                     case 4411976:
-                        return base.Clone<RadiatorValveVariant>(selectedAttributes, cloneClassID, selectedDatasets);
+                        return base.Clone<RadiatorValveVariant>(selectedAttributes, cloneClassID, selectedDatasets, updateAfterRead);
                     case 5461576:
-                        return base.Clone<StopValveVariant>(selectedAttributes, cloneClassID, selectedDatasets);
+                        return base.Clone<StopValveVariant>(selectedAttributes, cloneClassID, selectedDatasets, updateAfterRead);
                     case 5920328:
-                        return base.Clone<BalancingValveVariant>(selectedAttributes, cloneClassID, selectedDatasets);
+                        return base.Clone<BalancingValveVariant>(selectedAttributes, cloneClassID, selectedDatasets, updateAfterRead);
                     case 5649224:
-                        return base.Clone<ThreePortValveVariant>(selectedAttributes, cloneClassID, selectedDatasets);
+                        return base.Clone<ThreePortValveVariant>(selectedAttributes, cloneClassID, selectedDatasets, updateAfterRead);
                     case 5655895:
-                        return base.Clone<MixingValveVariant>(selectedAttributes, cloneClassID, selectedDatasets);
+                        return base.Clone<MixingValveVariant>(selectedAttributes, cloneClassID, selectedDatasets, updateAfterRead);
                 }
-                return base.Clone<MixingValveVariant>(selectedAttributes, cloneClassID, selectedDatasets);
+                return base.Clone<MixingValveVariant>(selectedAttributes, cloneClassID, selectedDatasets, updateAfterRead);
             }
             // With no class ID given, the copy keeps this variant's own class ID.
-            return base.Clone<MixingValveVariant>(selectedAttributes, this.ClassID, selectedDatasets);
+            return base.Clone<MixingValveVariant>(selectedAttributes, this.ClassID, selectedDatasets, updateAfterRead);
         }
 
     }
