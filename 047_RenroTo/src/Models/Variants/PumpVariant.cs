@@ -118,7 +118,10 @@ namespace RenroTo.Models.Variants
             List<CConnectionPortSizes> connectionPortSize = GetConnectionPortSizeList(false);
 
             ProductAttribute productAttribute;
-            TryGetAttribute(CommonUtils.GetName(new am<short>(1649)), out productAttribute);
+            if (!TryGetAttribute(CommonUtils.GetName(new am<short>(1649)), out productAttribute) || productAttribute == null)
+            {
+                return;
+            }
             short dn = 0;
 
             // The first port in list order with ID 301 or 302 sets the DN, whichever of the two
@@ -631,6 +634,12 @@ namespace RenroTo.Models.Variants
                         {
                             result = false;
                         }
+                    }
+
+                    ProductAttribute qvDpPointsAttribute;
+                    if (TryGetAttribute(CommonUtils.GetName(new bc<short>(1657)), out qvDpPointsAttribute) && qvDpPointsAttribute != null)
+                    {
+                        qvDpPointsAttribute.SetValue<object[]>(qvDpPointsList.ToArray());
                     }
                 }
             }
