@@ -369,7 +369,7 @@ namespace RenroTo.QbaseHandlers
             }},
             { typeof(double),       (ProductAttribute attribute) =>
             {
-                if (!currentQbf.setDouble(attribute.AttributeID, Convert.ToSingle(attribute.GetValue<double>())))
+                if (!currentQbf.setDouble(attribute.AttributeID, attribute.GetValue<double>()))
                     errorHandler.AddFatalError(new PException("Setting double value did not succeed"));
             }},
             { typeof(List<double>), (ProductAttribute attribute) =>
@@ -1570,7 +1570,9 @@ namespace RenroTo.QbaseHandlers
             ResultCode rVal = ResultCode.OK;
             lock (threadLock)
             {
-                // Filters set earlier are not reset first, so they combine with this one.
+                // Filters set earlier are reset first, so they do not combine with this one.
+                currentQbf.resetFilters();
+
                 if (!currentQbf.setFilter(1150, string.Empty, string.Empty))
                 {
                     errorHandler.AddFatalError(new PException("The given filter was not acceptable"));
@@ -1598,6 +1600,8 @@ namespace RenroTo.QbaseHandlers
             ResultCode rVal = ResultCode.OK;
             lock (threadLock)
             {
+                currentQbf.resetFilters();
+
                 if (!currentQbf.setFilter(1150, string.Empty, string.Empty))
                 {
                     errorHandler.AddFatalError(new PException("The given filter was not acceptable"));
@@ -2243,27 +2247,27 @@ namespace RenroTo.QbaseHandlers
                             case "Int64":
                                 int[] tL2 = null;
                                 isFound = currentQbf.getLongArray(attrId, ref tL2) && tL2 != null;
-                                // ConvertAll throws when tL2 is null. The isFound flag is computed
-                                // before this line but does not guard it.
-                                returnValue.SetValue(Array.ConvertAll(tL2, iv => (long)iv));
+                                // A null array is passed on as null, and isFound reports it as
+                                // missing.
+                                returnValue.SetValue(tL2 != null ? Array.ConvertAll(tL2, iv => (long)iv) : null);
                                 break;
                             case "ushort":
                             case "UInt16":
                                 int[] usL = null;
                                 isFound = currentQbf.getLongArray(attrId, ref usL) && usL != null;
-                                returnValue.SetValue(Array.ConvertAll(usL, iv => (ushort)iv));
+                                returnValue.SetValue(usL != null ? Array.ConvertAll(usL, iv => (ushort)iv) : null);
                                 break;
                             case "uint":
                             case "UInt32":
                                 int[] uiL = null;
                                 isFound = currentQbf.getLongArray(attrId, ref uiL) && uiL != null;
-                                returnValue.SetValue(Array.ConvertAll(uiL, iv => (uint)iv));
+                                returnValue.SetValue(uiL != null ? Array.ConvertAll(uiL, iv => (uint)iv) : null);
                                 break;
                             case "ulong":
                             case "UInt64":
                                 int[] ulL = null;
                                 isFound = currentQbf.getLongArray(attrId, ref ulL) && ulL != null;
-                                returnValue.SetValue(Array.ConvertAll(ulL, ulv => (ulong)ulv));
+                                returnValue.SetValue(ulL != null ? Array.ConvertAll(ulL, ulv => (ulong)ulv) : null);
                                 break;
                             case "float":
                             case "Single":
@@ -2281,7 +2285,7 @@ namespace RenroTo.QbaseHandlers
                             case "Decimal":
                                 double[] decL = null;
                                 isFound = currentQbf.getDoubleArray(attrId, ref decL) && decL != null;
-                                returnValue.SetValue(Array.ConvertAll(decL, dv => (decimal)dv));
+                                returnValue.SetValue(decL != null ? Array.ConvertAll(decL, dv => (decimal)dv) : null);
                                 break;
                             case "string":
                             case "String":
@@ -3040,12 +3044,11 @@ namespace RenroTo.QbaseHandlers
 
         
         /// <summary>
-        /// Depth-first removal of a group subtree. Products of leaf groups are moved to group
-        /// 99999998 first, so no product is left pointing at a deleted group.
+        /// Depth-first removal of a group subtree. Products of every group in the tree are moved to
+        /// group 99999998 first, so no product is left pointing at a deleted group.
         /// </summary>
         public void RemoveGroupTree(Group parentGroup, List<uint> classList)
         {
-            if (parentGroup.SubGroups.Count == 0)
             {
                 List<Product> products = new List<Product>();
                 foreach (var classId in classList)
