@@ -274,9 +274,9 @@ namespace RenroTo.QbaseHandlers
                         newElement.AddAttribute((short)EParameterNames.CMcrSoundPointsSupply, type: typeof(object[]), name: CommonUtils.GetName(EParameterNames.CMcrSoundPointsSupply), techName: typeof(CMcrSoundPointsSupply).Name);
                         newElement.AddAttribute((short)EParameterNames.CMcrSoundPointsExtract, type: typeof(object[]), name: CommonUtils.GetName(EParameterNames.CMcrSoundPointsExtract), techName: typeof(CMcrSoundPointsExtract).Name);
                         newElement.AddAttribute((short)EParameterNames.CMcrSoundPointsOutdoor, type: typeof(object[]), name: CommonUtils.GetName(EParameterNames.CMcrSoundPointsOutdoor), techName: typeof(CMcrSoundPointsOutdoor).Name);
-                        // The tech name here is the Outdoor type while the slot is the Exhaust
-                        // one, unlike the three sibling lines above.
-                        newElement.AddAttribute((short)EParameterNames.CMcrSoundPointsExhaust, type: typeof(object[]), name: CommonUtils.GetName(EParameterNames.CMcrSoundPointsExhaust), techName: typeof(CMcrSoundPointsOutdoor).Name);
+                        // The tech name here is the Exhaust type, matching the slot, as with
+                        // the three sibling lines above.
+                        newElement.AddAttribute((short)EParameterNames.CMcrSoundPointsExhaust, type: typeof(object[]), name: CommonUtils.GetName(EParameterNames.CMcrSoundPointsExhaust), techName: typeof(CMcrSoundPointsExhaust).Name);
                         newElement.AddAttribute((short)EParameterNames.CConnectionPortSizes, type: typeof(object[]), name: CommonUtils.GetName(EParameterNames.CConnectionPortSizes), techName: typeof(CConnectionPortSizes).Name);
                         newElement.AddAttribute((short)EParameterNames.CMcrUseKoct, type: typeof(object), name: CommonUtils.GetName(EParameterNames.CMcrUseKoct), techName: typeof(CMcrUseKoct).Name);
                         newElement.AddAttribute((short)EParameterNames.CMcrUseSupExtrSData, type: typeof(object), name: CommonUtils.GetName(EParameterNames.CMcrUseSupExtrSData), techName: typeof(CMcrUseSupExtrSData).Name);
