@@ -351,8 +351,8 @@ namespace MCDatabaseExcelTransferManager
                 }
                     
             // The header and row writers index this list in parallel with the filtered product
-            // list (products[i] next to exportProducts[i]). The two line up only when the
-            // selection holds nothing but products, in the same order.
+            // list (products[i] next to exportProducts[i]). It is replaced below by the filtered
+            // elements, so the two line up.
             products = selectedProducts;
 
             using (var excelPackage = new ExcelPackage(fileInfo))
@@ -369,6 +369,7 @@ namespace MCDatabaseExcelTransferManager
                 // Two group IDs are always left out of a group export, even when they are
                 // selected.
                 var exportGroups = selectedProducts.Where(item => (item is Group && item.ID != 99999999.ToString() && item.ID != 99999998.ToString())).Cast<Group>().ToList();
+                products = exportProducts.Count > 0 ? exportProducts.Cast<BaseElement>().ToList() : exportGroups.Cast<BaseElement>().ToList();
 
                 int returnValue;
                 if (exportProducts?.Count > 0)
@@ -401,7 +402,7 @@ namespace MCDatabaseExcelTransferManager
                     // variant columns were actually written. WriteProductData can still drop
                     // variants when the list yields no keys.
                     exportInfoWS.Cells[2, 1].Value = selectedTechnicalDatasets != null;
-                    exportInfoWS.Cells[3, 1].Value = exportGroups.Count > 0;
+                    exportInfoWS.Cells[3, 1].Value = exportProducts.Count == 0 && exportGroups.Count > 0;
                 }
 
                 // The sheet is very hidden even when McrVersion is empty and the sheet stays
@@ -614,8 +615,8 @@ namespace MCDatabaseExcelTransferManager
                    isSModeTwo = exportProducts[i].IsSModeTwo();
                 }
                 var initialRowIndex = rowIndex;
-                // Uses the unfiltered list; see the note above about products and exportProducts
-                // being indexed in parallel.
+                // Uses products, which holds the filtered list; see the note above about products
+                // and exportProducts being indexed in parallel.
                 var classID = ecid.GetClassID(products[i].ClassName);
                 var technicalData = exportProducts[i].GetAttributes(technicalKeys);
                 progressReport.Report(i);
@@ -1736,8 +1737,17 @@ namespace MCDatabaseExcelTransferManager
                 var columnIndexOffset = columnIndex;
                 var arrayEnumerator = ((IEnumerable)attributeValue).GetEnumerator();
                 // The enumerator is advanced once before the loop so that Current is the first
-                // element. An empty array would leave Current invalid.
-                arrayEnumerator.MoveNext();
+                // element. An empty array writes nothing, but a record array still passes over the
+                // columns its header gave a blank record, so the next key stays under its header.
+                if (!arrayEnumerator.MoveNext())
+                {
+                    if (t == typeof(object[]))
+                    {
+                        var recordType = Assembly.GetAssembly(typeof(QpdElectConnDimData)).GetType($"RenroTo.Models.OverridedMagiQpd.C{technicalKey}", true, true);
+                        columnIndex += GetAttributeDictionary(technicalKey, Activator.CreateInstance(recordType), baseElement).Keys.Count(x => !IgnoredSubAttributes.Contains(x)) - 1;
+                    }
+                    return;
+                }
 
                 HnDeviceDimData HnDeviceDimData = null;
                 if (baseElement.Attributes.ContainsKey("HnDeviceDimData"))
@@ -1856,17 +1866,16 @@ namespace MCDatabaseExcelTransferManager
                 }
 
 
-                // Here the number of elements (rows) is stored, not a row index, unlike the list
-                // branch.
-                if (rowCounter > highestRowCount)
-                    highestRowCount = rowCounter;
-
                 // Curve points reserve at least a minimum number of rows; see
                 // SetMinimumRowsForQvDpLwPoints.
                 if (technicalKey == "QvDpLwPoints")
                 {
-                    SetMinimumRowsForQvDpLwPoints(baseElement, highestRowCount, initialRowIndex, ref rowIndex);
+                    SetMinimumRowsForQvDpLwPoints(baseElement, rowCounter, initialRowIndex, ref rowIndex);
                 }
+
+                // As in the list branch, the row after the last one written is stored.
+                if (rowIndex > highestRowCount)
+                    highestRowCount = rowIndex;
 
                 if (rowIndex > rowIndexOffset)
                 {
@@ -1898,10 +1907,9 @@ namespace MCDatabaseExcelTransferManager
                         technicalDataDictionary.Remove("qvmax");
                     }
                 }
-                // The column moves on after every entry except one whose value is the same object
-                // as the last value, so the index ends on the attribute's last column. The check
-                // compares object references, not values.
-                var lastValue = technicalDataDictionary.Values.Last();
+                // The column moves on after every entry except the last one, so the index ends on
+                // the attribute's last column.
+                var lastKey = technicalDataDictionary.Keys.Last();
                 foreach (var keyValuePair in technicalDataDictionary)
                 {
                     if (!IsAttributeGreyedOut(technicalKey, baseElement, keyValuePair.Key))
@@ -1941,7 +1949,7 @@ namespace MCDatabaseExcelTransferManager
                     }
 
                     nonArrayColumns.Add(columnIndex);
-                    if (keyValuePair.Value != lastValue)
+                    if (keyValuePair.Key != lastKey)
                         columnIndex = columnIndex + 1;
                 }
             }
@@ -2156,8 +2164,8 @@ namespace MCDatabaseExcelTransferManager
             workSheet.Cells[1, 1].Style.Fill.PatternType = ExcelFillStyle.Solid;
             workSheet.Cells[1, 1].Style.Fill.BackgroundColor.SetColor(oceanBlueColor);
             // The title spans the product columns. The "Technical data" title spans from after the
-            // gap column to the last visible column; End.Column - 2 leaves out the two hidden
-            // columns.
+            // gap column to the last visible column, columnCount; the two hidden columns are left
+            // out.
             workSheet.Cells[1, 1, 1, lastHeaderKeyFieldIndex - 1].Merge = true;
             if (variants)
             {
@@ -2168,7 +2176,7 @@ namespace MCDatabaseExcelTransferManager
                         ExcelHorizontalAlignment.Center;
                     workSheet.Cells[1, lastHeaderKeyFieldIndex + 1].Style.Fill.PatternType = ExcelFillStyle.Solid;
                     workSheet.Cells[1, lastHeaderKeyFieldIndex + 1].Style.Fill.BackgroundColor.SetColor(oceanBlueColor);
-                    workSheet.Cells[1, lastHeaderKeyFieldIndex + 1, 1, workSheet.Dimension.End.Column - 2].Merge = true;
+                    workSheet.Cells[1, lastHeaderKeyFieldIndex + 1, 1, columnCount].Merge = true;
                 }
             }
             return new Tuple<SortedList<Int32, String>, SortedList<Int32, String>>(headerKeyFieldDictionary, variantHeaderKeyFieldDictionary);
@@ -2643,7 +2651,7 @@ namespace MCDatabaseExcelTransferManager
                 stringBuilder.AppendLine(" End With");
                 // The caption switches between "Change" (open the list) and "Close" (store the
                 // selection).
-                stringBuilder.AppendLine(" If SelShp.TextFrame2.TextRange.Characters.Text = \"Change\" Then");
+                stringBuilder.AppendLine($" If SelShp.TextFrame2.TextRange.Characters.Text = \"{marketAreaChangeText}\" Then");
                 stringBuilder.AppendLine("     ListBx.Visible = True");
                 stringBuilder.AppendLine("          Dim marketAreas() As String");
                 stringBuilder.AppendLine("          marketAreas = Split(Range(\"tLink\" + checkboxListBoxID).Value, \",\")");
@@ -2679,7 +2687,7 @@ namespace MCDatabaseExcelTransferManager
                 stringBuilder.AppendLine(" If isSame = True Then");
                 stringBuilder.AppendLine("     ListBx.Visible = False");
                 stringBuilder.AppendLine(" End If");
-                stringBuilder.AppendLine("     SelShp.TextFrame2.TextRange.Characters.Text = \"Change\"");
+                stringBuilder.AppendLine($"     SelShp.TextFrame2.TextRange.Characters.Text = \"{marketAreaChangeText}\"");
                 stringBuilder.AppendLine("     Dim selectedCount As Integer");
                 stringBuilder.AppendLine($"    For i = 0 To {maxIndex}");
                 stringBuilder.AppendLine("         If ListBx.Object.Selected(i) = True Then");
@@ -2710,7 +2718,7 @@ namespace MCDatabaseExcelTransferManager
             var excelMacro = new StringBuilder();
             // The open macro loops i = 3 To Count + 2, once per product, and reads
             // productRowIndexes(i - 3) from index 0.
-            var productRowCount = products.Count + 2;
+            var productRowCount = productRowIndexes.Count + 2;
 
             excelMacro.AppendLine("Sub Workbook_Open()");
 
@@ -2793,7 +2801,7 @@ namespace MCDatabaseExcelTransferManager
 
             excelMacro.AppendLine("If IsInArray(\"Btn\" & productRowIndexes(i - 3), shapeNameArray) Then");
             excelMacro.AppendLine("     Set btn = work.Shapes(\"Btn\" & productRowIndexes(i - 3))");
-            excelMacro.AppendLine("     btn.TextFrame2.TextRange.Characters.Text = \"Change\"");
+            excelMacro.AppendLine($"     btn.TextFrame2.TextRange.Characters.Text = \"{marketAreaChangeText}\"");
             excelMacro.AppendLine("End If");
 
             excelMacro.AppendLine("     Next i");
