@@ -247,7 +247,7 @@ namespace MCDatabaseExcelTransferManager
                         }
                         // A rectangle takes two columns, width and height, so this skips the
                         // height column as well as the current one.
-                        index += 2;
+                        ++index;
                       }
                       else if (sizingMode == 4 && str == "Diameters")
                       {
@@ -540,6 +540,12 @@ namespace MCDatabaseExcelTransferManager
                                   index += consumeIndex;
                                   ++rowCount;
                                 }
+                              }
+                              if (rowCount == 0)
+                              {
+                                do
+                                  ++index;
+                                while (index < startIndex && string.IsNullOrEmpty(this.workSheet.Cells[end, index].Text));
                               }
                               object[] newValue = objectList.ToArray();
                               // An empty array becomes null, so it matches a missing stored value.
