@@ -59,22 +59,21 @@ namespace MCDatabaseValidator.Validators
                 if (calculateCommonSoundLevelResult.SimpleErrorMessage != ValidatorEnums.ErrorMessage.None)
                 {
                     zeroErrorMessages.Add(index, calculateCommonSoundLevelResult.SimpleErrorMessage);
-                    index++;
                 }
 
                 var qv = GeneralValidations.ValidateForZero(x.QvAsFloat, string.Empty);
-                if (qv.SimpleErrorMessage != ValidatorEnums.ErrorMessage.None)
+                if (qv.SimpleErrorMessage != ValidatorEnums.ErrorMessage.None && !zeroErrorMessages.ContainsKey(index))
                 {
                     zeroErrorMessages.Add(index, qv.SimpleErrorMessage);
-                    index++;
                 }   
 
                 var qvNegativeValue = GeneralValidations.ValidateForNegativeValue(x.QvAsFloat, string.Empty);
-                if (qvNegativeValue.SimpleErrorMessage != ValidatorEnums.ErrorMessage.None)
+                if (qvNegativeValue.SimpleErrorMessage != ValidatorEnums.ErrorMessage.None && !zeroErrorMessages.ContainsKey(index))
                 {
                     zeroErrorMessages.Add(index, qvNegativeValue.SimpleErrorMessage);
-                    index++;
                 }
+
+                index++;
             });
             validationResults.Add(new ValidationItem(ValidatorEnums.ValidationTarget.Zero, "QvDpLwPoints")
             {
@@ -533,7 +532,7 @@ namespace MCDatabaseValidator.Validators
                     .Select(@t => new { Qv = @t.pressureLossGroup.Key.QvAsFloat, Dp = @t.pressureLossGroup.Key.DpAsFloat, Count = @t.count })
                     .Where(x => x.Count > 1))
             {
-                errorMessages.Add(airFlowValue.Qv, ValidatorEnums.ErrorMessage.PressureLossValuesCannotBeEqual);
+                errorMessages[airFlowValue.Qv] = ValidatorEnums.ErrorMessage.PressureLossValuesCannotBeEqual;
             }
 
             return new ValidationItem(ValidatorEnums.ValidationTarget.EqualPressureValue, "QvDpLwPoints")
