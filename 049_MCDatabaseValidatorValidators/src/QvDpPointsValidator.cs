@@ -32,39 +32,37 @@ namespace MCDatabaseValidator.Validators
                 RowErrorMessageDictionary = new Dictionary<int, ErrorMessage>()
             };
 
-            // These counters number findings, not rows: each hit takes the next key, so a key does
-            // not point back to the row that failed.
+            // These counters number rows: each row advances both, so a key points back to the row
+            // that failed.
             int zeroindex = 0;
             int negativeindex = 0;
             // Qv and Dp share the same zero and negative items, so a row with both values at zero
-            // adds two entries to the zero item.
+            // keeps one entry in the zero item, with the Qv result winning.
             qvdpPointsGenerals.ForEach(x =>
             {
                 ValidationItem qvvalidation = GeneralValidations.ValidateForZero(x.Qv, "QvDpPoints");
                 if (qvvalidation.SimpleErrorMessage != ErrorMessage.NoErrors)
                 {
                     qvzeroItem.RowErrorMessageDictionary.Add(zeroindex, qvvalidation.SimpleErrorMessage);
-                    zeroindex++;
                 }
                 qvvalidation = GeneralValidations.ValidateForNegativeValue(x.Qv, "QvDpPoints");
                 if (qvvalidation.SimpleErrorMessage != ErrorMessage.NoErrors)
                 {
                     qvnegativeItem.RowErrorMessageDictionary.Add(negativeindex, qvvalidation.SimpleErrorMessage);
-                    negativeindex++;
                 }
 
                 ValidationItem dpvalidation = GeneralValidations.ValidateForZero(x.Dp, "QvDpPoints");
-                if (dpvalidation.SimpleErrorMessage != ErrorMessage.NoErrors)
+                if (dpvalidation.SimpleErrorMessage != ErrorMessage.NoErrors && !qvzeroItem.RowErrorMessageDictionary.ContainsKey(zeroindex))
                 {
                     qvzeroItem.RowErrorMessageDictionary.Add(zeroindex, dpvalidation.SimpleErrorMessage);
-                    zeroindex++;
                 }
                 dpvalidation = GeneralValidations.ValidateForNegativeValue(x.Dp, "QvDpPoints");
-                if (dpvalidation.SimpleErrorMessage != ErrorMessage.NoErrors)
+                if (dpvalidation.SimpleErrorMessage != ErrorMessage.NoErrors && !qvnegativeItem.RowErrorMessageDictionary.ContainsKey(negativeindex))
                 {
                     qvnegativeItem.RowErrorMessageDictionary.Add(negativeindex, dpvalidation.SimpleErrorMessage);
-                    negativeindex++;
                 }
+                zeroindex++;
+                negativeindex++;
 
                 // The pooled items are added once, on the first row, even if they stay empty; an
                 // empty input list returns an empty list.
@@ -100,7 +98,7 @@ namespace MCDatabaseValidator.Validators
         }
 
         /// <summary>
-        /// Unlike the non-fan method, keys here are row indexes, and each row gets at most one zero
+        /// As in the non-fan method, keys here are row indexes, and each row gets at most one zero
         /// and one negative entry, with the Qv result winning over Dp.
         /// </summary>
         public static List<ValidationItem> ValidateQvDpPointsFan(List<QvDpPointsGeneral> qvdpPointsGenerals)
@@ -262,7 +260,7 @@ namespace MCDatabaseValidator.Validators
                 {
                     // A row with both Qv and Dp at -999 is skipped as a source, but its Qv can
                     // still match another row's.
-                    if (qvDpPointsGeneral.Qv == -999f && qvDpPointsGeneral.Dp == -999f) continue;
+                    if (qvDpPointsGeneral.Qv == -999f && qvDpPointsGeneral.Dp == -999f) { index++; continue; }
                     float currentfanqv = qvDpPointsGeneral.Qv;
                     foreach (QvDpPointsGeneral otherQvDpPointsGeneral in qvdpPointsGeneral)
                     {
@@ -299,9 +297,9 @@ namespace MCDatabaseValidator.Validators
             int index = 0;
             foreach (QvDpPointsGeneral firstQvDpPointsGeneral in qvdpPointsGenerals)
             {
-                // Fully -999 rows are skipped without advancing index, so later keys shift down
-                // and stop matching list positions.
-                if (firstQvDpPointsGeneral.FanSpeed == -999f && firstQvDpPointsGeneral.Qv == -999f && firstQvDpPointsGeneral.Dp == -999f) continue;
+                // Fully -999 rows are skipped, but index still advances so later keys keep
+                // matching list positions.
+                if (firstQvDpPointsGeneral.FanSpeed == -999f && firstQvDpPointsGeneral.Qv == -999f && firstQvDpPointsGeneral.Dp == -999f) { index++; continue; }
                 float currentRPM = firstQvDpPointsGeneral.FanSpeed;
                 int minimumvaluepaircounter = 0;
                 foreach (QvDpPointsGeneral secondQvDpPointsGeneral in qvdpPointsGenerals)
@@ -340,17 +338,17 @@ namespace MCDatabaseValidator.Validators
         }
 
         /// <summary>
-        /// Distinct fan speeds are counted over all rows, even fully -999 ones, so a blank row with
-        /// speed -999 counts as a second speed.
+        /// Distinct fan speeds are counted over non-blank rows only, so a fully -999 row does not
+        /// count as a second speed.
         /// </summary>
         public static ValidationItem ValidateForAtLeastTwoFanSpeeds(List<QvDpPointsGeneral> qvdpPointsGenerals)
         {
             Dictionary<int, ErrorMessage> errorMessages = new Dictionary<int, ErrorMessage>();
             int index = 0;
-            List<float> distinctRpmvaluesInList = qvdpPointsGenerals.Select(q => q.FanSpeed).Distinct().ToList();
+            List<float> distinctRpmvaluesInList = qvdpPointsGenerals.Where(q => !(q.FanSpeed == -999f && q.Qv == -999f && q.Dp == -999f)).Select(q => q.FanSpeed).Distinct().ToList();
             foreach (QvDpPointsGeneral qvDpPointsGeneral in qvdpPointsGenerals)
             {
-                if (qvDpPointsGeneral.FanSpeed == -999f && qvDpPointsGeneral.Qv == -999f && qvDpPointsGeneral.Dp == -999f) continue;
+                if (qvDpPointsGeneral.FanSpeed == -999f && qvDpPointsGeneral.Qv == -999f && qvDpPointsGeneral.Dp == -999f) { index++; continue; }
                 // The count is the same for every row, so either every non-blank row is flagged or
                 // none is.
                 if (distinctRpmvaluesInList.Count < 2)
