@@ -64,6 +64,10 @@ namespace Welvidor.Windows.Forms
                     DrawLabel(e, this.ImageLabels[e.Index]);
                 }
                 e.DrawFocusRectangle();
+                if (img is Metafile)
+                {
+                    img.Dispose();
+                }
             }
         }
         private void DrawLabel(DrawItemEventArgs e, string pText)
