@@ -71,7 +71,8 @@ namespace BelviLix.AutoDesign.Common.Extensions
         }
 
         /// <summary>
-        /// Unlike ToAbbreviation, MLTraining has no case here and falls through to the throw.
+        /// Display titles per application type; every member handled here needs a case, otherwise
+        /// the call throws.
         /// </summary>
         public static string ToTittle(this AppType type)
         {
@@ -83,6 +84,8 @@ namespace BelviLix.AutoDesign.Common.Extensions
                 return "BelviLix Automatic Design API";
             case AppType.MADDesktop:
                 return "BelviLix Automatic Design";
+            case AppType.MLTraining:
+                return "Machine Learning Training";
             case AppType.MCREV:
                 return "BelviLix for Revit";
             case AppType.MCACA:
