@@ -27,10 +27,9 @@ namespace BelviLix.AutoDesign.Common.Extensions
             {
                 if (property.CanRead && property.CanWrite)
                 {
-                    // Throws NullReferenceException if TDerived lacks a same-named property under
-                    // the same flags; the constraint makes that rare but hidden members can still
-                    // miss.
-                    typeof(TDerived).GetProperty(property.Name, bindingFlags).SetValue(derived, property.GetValue(tBase));
+                    // Uses the same-named property of TDerived under the same flags, or the base
+                    // declaration when TDerived does not expose it.
+                    (typeof(TDerived).GetProperty(property.Name, bindingFlags) ?? property).SetValue(derived, property.GetValue(tBase));
                 }
             }
 
@@ -244,8 +243,9 @@ namespace BelviLix.AutoDesign.Common.Extensions
         /// </summary>
         public static T Clone<T>(this T obj)
         {
+            object source = obj;
             return (T)Clone(
-                obj, typeMap: new Dictionary<Type, Type> { { typeof(T), typeof(T) } }
+                source, typeMap: new Dictionary<Type, Type> { { source?.GetType() ?? typeof(T), source?.GetType() ?? typeof(T) } }
             );
         }
 
@@ -330,7 +330,7 @@ namespace BelviLix.AutoDesign.Common.Extensions
                         IList targetCollection = CreateListFromType(innerType, 0) as IList;
 
                         // call GetEnumerator as method call
-                        IEnumerator original = type.GetMethod("GetEnumerator").Invoke(obj, null) as IEnumerator;
+                        IEnumerator original = ((IEnumerable)(object)obj).GetEnumerator();
 
                         int index = 0;
                         while (original.MoveNext())
@@ -472,10 +472,10 @@ namespace BelviLix.AutoDesign.Common.Extensions
             // explicitly have custom getters.
             foreach (var property in allProperties)
             {
-                // Matches by name and property type; a property missing on either side gives null
-                // and throws below.
-                var fromProperty = fromType.GetProperty(property.Name, property.PropertyType);
-                var toProperty = toType.GetProperty(property.Name, property.PropertyType);
+                // Matches by name and property type; a property not found that way is used
+                // through its declaration on type.
+                var fromProperty = fromType.GetProperty(property.Name, property.PropertyType) ?? property;
+                var toProperty = toType.GetProperty(property.Name, property.PropertyType) ?? property;
                 if (fromProperty.CanRead && toProperty.CanWrite)
                 {
                     object val = fromProperty.GetValue(from);
