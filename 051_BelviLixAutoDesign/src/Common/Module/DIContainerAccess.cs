@@ -425,7 +425,7 @@ namespace BelviLix.AutoDesign.Common.Module
 					// Expects three entries in order: app type, name, version. Fewer throws
 					// ArgumentOutOfRangeException, and a wrong value type throws
 					// InvalidCastException.
-					return (T) (object) new ApplicationInfo((AppType) parameters[0].Value, (string) Convert.ChangeType(parameters[1], typeof(string)), (Version) Convert.ChangeType(parameters[2], typeof(Version)));
+					return (T) (object) new ApplicationInfo((AppType) parameters[0].Value, (string) Convert.ChangeType(parameters[1].Value, typeof(string)), (Version) Convert.ChangeType(parameters[2].Value, typeof(Version)));
 				}
 
 				case nameof(IMADErrorCodeFactory):
