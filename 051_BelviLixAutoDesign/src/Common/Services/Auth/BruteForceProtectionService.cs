@@ -35,13 +35,12 @@ namespace BelviLix.AutoDesign.Common.Services.Auth
                     AccessHistory.Add(id, ids);
                 }
 
-                // Scans from the newest end and stops at the first entry younger than one minute;
-                // this assumes the list is in time order.
+                // Scans from the newest end and removes every entry older than one minute.
                 for (i = ids.Count - 1; i >= 0; i--)
                 {
                     if (!(ids[i] + accessHistorySpan < now))
                     {
-                        break;
+                        continue;
                     }
                     else
                     {
@@ -50,9 +49,9 @@ namespace BelviLix.AutoDesign.Common.Services.Auth
                 }
 
                 delay = delayIncrement;
-                // Nothing in this method records the current access, so the count changes only as
-                // entries expire.
+                // The current access is recorded after the delay is computed from the earlier ones.
                 delay = TimeSpan.FromTicks(delay.Ticks * ids.Count);
+                ids.Add(now);
             }
 
             return delay;
