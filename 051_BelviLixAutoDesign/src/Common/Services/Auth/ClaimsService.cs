@@ -33,9 +33,8 @@ namespace BelviLix.AutoDesign.Common.Services.Auth
             if (!Claims.ContainsKey(appId))
                 throw new ArgumentException($"Given appId ({appId}) has no claims.");
 
-            // This is a substring test on the joined string, so a claim that is part of a longer
-            // claim name also matches.
-            return Claims[appId].Contains(claim);
+            // The joined string is split back into claim names, so only an exact name matches.
+            return Claims[appId].Split(separator).Contains(claim);
         }
 
         public HashSet<string> GetClaims(string appId)
