@@ -21,9 +21,9 @@ namespace BelviLix.AutoDesign.Common.Utils
             {
                 if (propertyInfo.CanRead && propertyInfo.CanWrite)
                 {
-                    // The derived type is searched with the same binding flags, so a property the
-                    // base exposes must also be found on TDerived under that name.
-                    typeof(TDerived).GetProperty(propertyInfo.Name, bindingFlags).SetValue(result, propertyInfo.GetValue(tBase, null), null);
+                    // The derived type is searched with the same binding flags; a property not found
+                    // there under that name (such as a private base property) is set through the base.
+                    (typeof(TDerived).GetProperty(propertyInfo.Name, bindingFlags) ?? propertyInfo).SetValue(result, propertyInfo.GetValue(tBase, null), null);
                 }
             }
             return result;
