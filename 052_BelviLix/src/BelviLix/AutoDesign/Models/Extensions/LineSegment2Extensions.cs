@@ -80,8 +80,8 @@ namespace BelviLix.AutoDesign.Models.Extensions
             var line2 = Line2.FromPoints(other.Start, other.End);
 
             var intersection = line1.IntersectWith(line2);
-            // Only the first segment is checked; the point may lie outside other.
-            if (intersection != null && segment.IsOnSegment(intersection.Value))
+            // The point must lie on both segments.
+            if (intersection != null && segment.IsOnSegment(intersection.Value) && other.IsOnSegment(intersection.Value))
             {
                 return intersection;
             }
@@ -112,7 +112,7 @@ namespace BelviLix.AutoDesign.Models.Extensions
 
             // Lines with equal slopes meet only when the intercepts match exactly, and then the
             // line's own point is returned.
-            if (Math.Abs(a - c) <= 0.000001)
+            if (Math.Abs(a - c) <= 0.000001 || (double.IsInfinity(a) && double.IsInfinity(c)))
             {
                 if (b == d)
                 {
