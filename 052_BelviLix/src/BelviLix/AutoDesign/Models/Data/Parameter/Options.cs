@@ -14,7 +14,7 @@ namespace BelviLix.AutoDesign.Models.Data.Parameter
         /// <summary>
         /// Route configuration options. If the requested RouteConfigurationType is Default, RouteOptions is not required.
         /// </summary>
-        [DataMember(EmitDefaultValue = false, IsRequired = true, Name = "RouteOptions")]
+        [DataMember(EmitDefaultValue = false, IsRequired = false, Name = "RouteOptions")]
         public RouteOptions RouteOptions { get; set; }
         /// <summary>
         /// Explicit interface members expose the concrete option types through the read-only
