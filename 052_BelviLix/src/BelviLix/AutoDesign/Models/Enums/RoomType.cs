@@ -5,7 +5,7 @@ namespace BelviLix.AutoDesign.Models.Enums
     /// <summary>
     /// Restricted is pinned to 100, so appending members after ColdStorage never collides with it.
     /// </summary>
-    [DataContract(Name = nameof(ObstacleType), Namespace = "", IsReference = false)]
+    [DataContract(Name = nameof(RoomType), Namespace = "", IsReference = false)]
     public enum RoomType
     {
         [EnumMember(Value = "None")] None,
