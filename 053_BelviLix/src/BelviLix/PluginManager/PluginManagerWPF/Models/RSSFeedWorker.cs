@@ -102,14 +102,14 @@ namespace BelviLix.PluginManager.PluginManagerWPF.Models
             this.updateItemsVM.RSSUri2 = item.Links.ElementAt(0).Uri.ToString();
           }
 
-          item = feed.Items.ElementAtOrDefault(3);
+          item = feed.Items.ElementAtOrDefault(2);
           if (item != null)
           {
             this.updateItemsVM.RSS3 = item.Title.Text;
             this.updateItemsVM.RSSUri3 = item.Links.ElementAt(0).Uri.ToString();
           }
 
-          item = feed.Items.ElementAtOrDefault(4);
+          item = feed.Items.ElementAtOrDefault(3);
           if (item != null)
           {
             this.updateItemsVM.RSS4 = item.Title.Text;
