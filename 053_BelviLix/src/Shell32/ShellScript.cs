@@ -16,6 +16,8 @@ namespace Shell32
   [TypeIdentifier]
   public interface FolderItems : IEnumerable
   {
+    void _VtblGap1_4();
+
     /// <summary>
     /// The custom marshaler wraps the COM IEnumVARIANT as a .NET IEnumerator, so foreach works over
     /// folder items. DispId -4 is the standard COM new-enum dispatch id.
@@ -46,10 +48,14 @@ namespace Shell32
       get;
     }
 
+    void _VtblGap1_3();
+
     [MethodImpl(MethodImplOptions.InternalCall)]
     [return: MarshalAs(UnmanagedType.Interface)]
     [DispId(1610743812)]
     FolderItems Items();
+
+    void _VtblGap2_3();
 
     /// <summary>
     /// vItem can be a FolderItems or a path. vOptions takes shell copy flags as a variant and can
