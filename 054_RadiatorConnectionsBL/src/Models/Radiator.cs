@@ -35,9 +35,9 @@ namespace RadiatorConnections.BL.Models
 
             var poly = new Polygon2D(p1, p2, p3, p4);
 
-            // Only positive angles above the tolerance rotate; zero and negative angles keep the
+            // Only angles whose magnitude is above the tolerance rotate; near-zero angles keep the
             // unrotated rectangle.
-            if (RotationAngleDeg > 1e-5)
+            if (System.Math.Abs(RotationAngleDeg) > 1e-5)
             {
                 poly = poly.RotateAround(Angle.FromDegrees(RotationAngleDeg), CenterPosition.ToPoint2D());
             }
