@@ -84,8 +84,7 @@ namespace RadiatorConnections.BL.Models
         }
 
         /// <summary>
-        /// Used by Flatten; the flattened copy gets the default type and reachability rather than
-        /// the source's values.
+        /// Used by Flatten; the flattened copy gets the default type rather than the source's value.
         /// </summary>
         private RadiatorRoutingTarget(Radiator rad, ProxyPoint locationPoint, Vector3D primaryPtDir)
         {
@@ -184,9 +183,9 @@ namespace RadiatorConnections.BL.Models
 
         public IRoutingTarget Flatten()
         {
-            // The location point is snapped through its Int2 form; NearFieldDisabled is the only
-            // setting kept.
-            return new RadiatorRoutingTarget(_radiator, new ProxyPoint(this.LocationPoint.Int2), this.PrimaryPointDirection) { NearFieldDisabled  = this.NearFieldDisabled};
+            // The location point is snapped through its Int2 form; NearFieldDisabled and IsReachable
+            // are the settings kept.
+            return new RadiatorRoutingTarget(_radiator, new ProxyPoint(this.LocationPoint.Int2), this.PrimaryPointDirection) { NearFieldDisabled  = this.NearFieldDisabled, IsReachable = this.IsReachable};
         }
 
         /// <summary>
