@@ -210,7 +210,7 @@ namespace RadiatorConnections.BL.Services.Internal
             // its end. The tail is then redrawn as one segment, from the start point projected
             // onto the infinite main line to the closest point. ReplaceLastPart throws for two or
             // fewer parts, so the count must be checked first.
-            if (branchRouteParts.Count > 1 & closestSounds_to_segment_end && lastPartDirection.IsParallelTo(nearestLineSeg.Direction))
+            if (branchRouteParts.Count > 2 && closestSounds_to_segment_end && lastPartDirection.IsParallelTo(nearestLineSeg.Direction))
             {
                 var fullLine = nearestLineSeg.ToLine3D();
                 var freshNewPipeSegment = new PipeSegment(fullLine.ClosestPointTo(lastBranchPart.StartPoint.ToPoint3D(), false).ToPoint3(), closestPoint.ToPoint3());
