@@ -71,7 +71,8 @@ namespace RadiatorConnections.BL.Services.Internal
 					}
 				}
 
-				allNeighbors.Add(cachedResult);
+				// A copy is ranked and discounted below, so the cached result keeps its own cost.
+				allNeighbors.Add(new NeighborPointResult { NeighborPoint = cachedResult.NeighborPoint, PathParts = cachedResult.PathParts, PathCost = cachedResult.PathCost, CrossesExistingPath = cachedResult.CrossesExistingPath });
 			}
 
 			// Biases are cleared on the shared options object, so later routing calls made with it
@@ -96,8 +97,7 @@ namespace RadiatorConnections.BL.Services.Internal
 					// A discount of 25 turns a cost of 200 into 150; a discount above 100 gives a
 					// negative cost.
 					var penalty = result.PathCost * ((100d - discountPercentage) / 100d);
-					// The discounted cost is written onto the result object, which may be the
-					// cached one, so a later call applies the discount again to the cached value.
+					// The discounted cost is written onto the copy, not onto the cached result.
 					result.PathCost = penalty;
 				});
 
