@@ -58,9 +58,9 @@ namespace RadiatorConnections.BL.Services.Internal
 			}
 			
 			// Aligns the floor so the main route Z falls on a cell middle: with grid 50, route Z 0
-			// and floor -120, the remainder is 20 and the floor becomes -165.
+			// and floor -120, the remainder is 20 and the floor becomes -125.
 			var zRemainder = Math.Abs(mainRouteZ - radRoutingSpace.LeftBottomPoint.Z) % gridLength;
-			radRoutingSpace.LeftBottomPoint.Z -= (gridLength /2) + zRemainder;
+			radRoutingSpace.LeftBottomPoint.Z += zRemainder - (gridLength /2);
 
 			radRoutingSpace.Size = new Point3<double>(
 				radiatorBoundingBox.Item2.X - radiatorBoundingBox.Item1.X,
