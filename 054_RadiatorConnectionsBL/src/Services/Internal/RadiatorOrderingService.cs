@@ -103,7 +103,7 @@ namespace RadiatorConnections.BL.Services.Internal
             var hasReachedLowerBound = false;
             var numberOfVariables = startTargets.Count;
             var numberOfPoints = radiators.Count;
-            var maxQueueSize = 1;
+            var maxQueueSize = 1 + numberOfVariables;
             while (numberOfPoints > 1) maxQueueSize += numberOfPoints * (numberOfPoints -= 1);
             var allPathsQueue = new FastPriorityQueue<PathDetailNode>(maxQueueSize);
 
