@@ -207,10 +207,9 @@ public class RadiatorPointSetMarchingAntsProviderService : IRadiatorPointSetProv
                 if (posI < 0 || posI >= arrayLength || posJ < 0 || posJ >= arrayLength)
                     continue;
 
-                // This skips every neighbour on the grid diagonal where row equals column, not
-                // only the current cell. Cells next to that diagonal therefore see fewer
-                // neighbours.
-                if (posI == posJ) continue; //In a grid like this additional neighbours where i and j is the same for current point will always be far away far away
+                // Only the current cell itself is skipped; every adjacent cell counts as a
+                // neighbour.
+                if (posI == arrayPosI && posJ == arrayPosJ) continue; //The current point is never its own neighbour
 
                 var neighbour = pointsArray[posI, posJ];
                 if (neighbour.Cost > 0)
