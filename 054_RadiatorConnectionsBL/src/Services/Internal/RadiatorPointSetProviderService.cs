@@ -36,9 +36,9 @@ namespace RadiatorConnections.BL.Services.Internal
             // = -3, so i runs from -3 to 2 before the offset.
             var leftBounds = (int)-Math.Round(0.5 + psetProps.SecSize.X / 2.0, 0, MidpointRounding.AwayFromZero) +
                              psetProps.SecOffset.X;
-            // Negating leftBounds already carries the negated SecOffset.X, so adding it again
-            // recentres the right edge; the end is exclusive.
-            var rightBounds = -leftBounds;
+            // Negating the unshifted left edge gives the right edge, which then takes the same
+            // offset; the end is exclusive.
+            var rightBounds = -(leftBounds - psetProps.SecOffset.X);
             rightBounds += psetProps.SecOffset.X;
 
             int bottomBounds = (int)Math.Round(0.5 + psetProps.SecSize.Y / 2.0, 0, MidpointRounding.AwayFromZero);
