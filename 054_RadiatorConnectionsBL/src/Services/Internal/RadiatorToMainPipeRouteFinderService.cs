@@ -65,14 +65,14 @@ namespace RadiatorConnections.BL.Services.Internal
                 radiatorRouteOptions.CurrentRoom = currentRoom;
                 var superRoute = routes.MainRoute.SupplyRoute;
                 var returnRoute = routes.MainRoute.ReturnRoute;
-                // Branch routes are used only when both supply and return branches have points;
+                // Branch routes are used only when both supply and return branches have at least two points;
                 // otherwise the main supply and return runs stay in use.
                 if (currentRoom.RouteTypeConstrain == RouteType.OutsideOnly)
                 {
                     // Branch routes are matched to the radiator by its Id as text, ignoring case.
                     var branchRoute = routes.BranchRoutes.FirstOrDefault((br) => string.Equals(br.RadiatorReference, radiator.Id.ToString(), StringComparison.OrdinalIgnoreCase));
 
-                    if (branchRoute?.SupplyRoute.Any() == true && branchRoute?.ReturnRoute.Any() == true)
+                    if (branchRoute?.SupplyRoute.Skip(1).Any() == true && branchRoute?.ReturnRoute.Skip(1).Any() == true)
                     {
                         superRoute = branchRoute.SupplyRoute;
                         returnRoute = branchRoute.ReturnRoute;
