@@ -126,7 +126,7 @@ namespace RadiatorConnections.BL.Services.Internal
             // (0,0,0), (300,0,0), (300,400,0) give 300 + 400 = 700.
             shortestRouteResults.TotalPathCost = (shortestRouteResults?.Path?.Any() == true)
                 ? CalculatePathLength(shortestRouteResults.Path.ToList())
-                : 0;
+                : 1000000;
 
             // With path parts present, the neighbor point becomes the near-field point of the
             // target closest, by Manhattan distance in X and Y, to where the last part ends.
