@@ -58,11 +58,12 @@ namespace RadiatorConnections.UI.Services
                             });
                     }                       
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    System.Diagnostics.Trace.TraceError($"Failed to load viewer parameters from '{_filePath}': {ex}");
                 }
             }
-            // If a step after deserialisation throws, the exception is swallowed and the object is
+            // If a step after deserialisation throws, the exception is traced and the object is
             // still returned, carrying only the changes made before the failure.
             return viewerParameters;
         }
