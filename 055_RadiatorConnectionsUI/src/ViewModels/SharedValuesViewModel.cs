@@ -285,9 +285,9 @@ namespace RadiatorConnections.UI.ViewModels
         /// </summary>
         public Visibility DurationVisibility
         {
-            // Visible only while a search runs and Found is true. Null and false both hide the
+            // Visible only once no search runs and Found is true. Null and false both hide the
             // duration.
-            get { return (IsFinding && Found != null && Found.Value ? Visibility.Visible : Visibility.Hidden); }
+            get { return (!IsFinding && Found != null && Found.Value ? Visibility.Visible : Visibility.Hidden); }
         }
 
         /// <summary>
