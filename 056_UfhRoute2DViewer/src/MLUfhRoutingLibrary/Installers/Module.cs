@@ -47,6 +47,10 @@ namespace MLUfhRoutingLibrary.Installers
                 Container.Release(Classes.FromAssemblyNamed("UnderfloorHeating.BL").Where(Component.IsInNamespace("UnderfloorHeating.BL.Services")).WithService.DefaultInterfaces().LifestyleTransient());
                 Container.Release(Classes.FromAssemblyNamed("UnderfloorHeating.Common").Where(Component.IsInNamespace("UnderfloorHeating.Common.Services")).WithService.DefaultInterfaces().LifestyleTransient());
                 Container.Release(Classes.FromAssemblyNamed("SyveRia").Where(Component.IsInNamespace("SyveRia.Services")).WithService.DefaultInterfaces().LifestyleTransient());
+
+                // disposing the container releases every tracked component it still holds
+                Container.Dispose();
+                Container = null;
             }
         }
     }
