@@ -310,8 +310,9 @@ namespace UfhRoute2DViewer
             {
                 // A clone is assigned rather than Result being mutated, so the Result setter runs
                 // and redraws and refreshes the dependent bindings.
+                if (Result?.IsOk != true) return;
                 var r = Result.ShallowClone();
-                r.Solutions = _solutionOrderer.OrderSolutions(_resultSolutions, ResultScoring, parameters.UserParameters);
+                r.Solutions = _solutionOrderer.OrderSolutions(_resultSolutions, ResultScoring, Parameters.UserParameters);
                 Result = r; 
             };
             _modelBuilder = Module.Container.Resolve<IUfhWindowsFormModelBuilder>();
@@ -533,6 +534,7 @@ namespace UfhRoute2DViewer
             }
             catch (Exception exception)
             {
+                _resultFromWorker = new UnderfloorHeatingRouterResult();
                 MessageBox.Show("Error in routing");
             }
         }
@@ -599,7 +601,7 @@ namespace UfhRoute2DViewer
                 }
                 catch (Exception exception)
                 {
-
+                    MessageBox.Show("Error in saving parameters");
                 }
             }
         }
