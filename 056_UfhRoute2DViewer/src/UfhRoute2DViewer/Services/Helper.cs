@@ -35,7 +35,7 @@ namespace UfhRoute2DViewer.Services
 
             // Counts adjacent segment pairs that are not parallel, e.g. points
             // (0,0),(1,0),(1,1),(2,1) give three segments and two turns.
-            return path.Pairwise((p1, p2) => new Line2D(p1, p2)).ToList().Pairwise((s1, s2) => !s1.IsParallelTo(s2)).Count();
+            return path.Pairwise((p1, p2) => new Line2D(p1, p2)).ToList().Pairwise((s1, s2) => !s1.IsParallelTo(s2)).Count(isTurn => isTurn);
         }
     }
 }
