@@ -147,7 +147,7 @@ namespace UnderfloorHeating.BL.Services
             }
 
             // After sorting, the largest runs are at the end. Below, the largest one is always
-            // skipped and the next takeTop-1 are damped.
+            // skipped and the next takeTop-2 are damped.
             penalties.Sort();
 
             // Clustered rooms and rooms with obstacles tolerate more long runs. Example: both
@@ -165,7 +165,7 @@ namespace UnderfloorHeating.BL.Services
                         // Scales the k-th largest run (k = Count-2 is the second largest) by
                         // 1/(takeTop-1), 1/(takeTop-2) and so on. With takeTop = 3 the second
                         // largest counts 1/2, the third 1/1, and the rest count fully.
-                        int indexMaker = takeTop - (penalties.Count - 2 - k);
+                        int indexMaker = takeTop - 1 - (penalties.Count - 2 - k);
                         if (indexMaker > 1) {
                             newPatternPenaltyPercentage += penalties[k] * (1 / (indexMaker + float.Epsilon));
                         }
