@@ -34,7 +34,7 @@ namespace UnderfloorHeating.BL.Services
 
             // The change point is the index of that joining point, the last point of the supply
             // part.
-            return (route: supplyRoute.Concat(returnRoute).ToList(), supplyVsReturnChangePoint: supplyRoute.Count - 1);
+            return (route: supplyRoute.Concat(Enumerable.Reverse(returnRoute).Skip(1)).ToList(), supplyVsReturnChangePoint: supplyRoute.Count - 1);
         }
     }
 }
