@@ -29,7 +29,7 @@ namespace UnderfloorHeating.BL.Services
 
             // Generate grid model with no obstacles
             var gridNoObstacles = this.CreateRoomGrid(room, new List<Int2>());
-            var gridNoObstaclesModel = this.GetRoomGridModel(gridNoObstacles);
+            var gridNoObstaclesModel = GetRoomGridModel(gridNoObstacles);
             rtModels["No_obstacles"] = gridNoObstaclesModel;
 
             // Generate grid model with 1 obstacle
@@ -51,7 +51,7 @@ namespace UnderfloorHeating.BL.Services
                     // are not a full grid of positions.
                     if (obstaclePositions.Any())
                     {
-                        var gridModel = this.GetRoomGridModel(this.CreateRoomGrid(room, obstaclePositions));
+                        var gridModel = GetRoomGridModel(this.CreateRoomGrid(room, obstaclePositions));
                         rtModels[$"Obstacle_at_{width}_{height}"] = gridModel;
                     }
                 }
@@ -61,7 +61,7 @@ namespace UnderfloorHeating.BL.Services
 
         public List<List<bool>> GetRoomGridModel(AutoRouterRoom room)
         {
-            return this.GetRoomGridModel(
+            return GetRoomGridModel(
                 this.CreateRoomGrid(room, new List<Int2>()) );
         }
 
