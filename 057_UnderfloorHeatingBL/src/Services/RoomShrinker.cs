@@ -15,8 +15,8 @@ namespace UnderfloorHeating.BL.Services
             // first, and only the first result polygon is kept.
             var offsetedBox = Clipper.OffsetPolygons(new List<List<IntPoint>>() { room.AreaPoints.Select(pt => new IntPoint((int)pt.X, (int)pt.Y)).ToList() }, -offset).FirstOrDefault()?.ToList();
             var offsetedRoom = room.DeepClone();
-            // If the offset removes the whole polygon, the list is null here and this line throws.
-            offsetedRoom.AreaPoints = offsetedBox.Select(pt => new Point2<double>(pt.X, pt.Y)).ToArray();
+            // If the offset removes the whole polygon, the list is null here and the room gets no points.
+            offsetedRoom.AreaPoints = offsetedBox?.Select(pt => new Point2<double>(pt.X, pt.Y)).ToArray() ?? new Point2<double>[0];
             return offsetedRoom;
         }
     }
