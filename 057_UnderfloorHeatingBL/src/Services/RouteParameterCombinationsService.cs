@@ -60,7 +60,7 @@ namespace UnderfloorHeating.BL.Services
                                                 combinations.Add((new RoutingParameters
                                                 {
                                                     ExternalWallCellValue = externalWallCellValue,
-                                                    MinCellsBeforeTurning = 0,
+                                                    MinCellsBeforeTurning = minimumCellsCombinationIndex,
                                                     Name = Guid.NewGuid().ToString(),
                                                     ObstacleNeighborCellValue = obstacleNeighborCellValue,
                                                     PathFollowCellPreference = pathFollowValue,
