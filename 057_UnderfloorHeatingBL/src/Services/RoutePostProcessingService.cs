@@ -46,7 +46,7 @@ namespace UnderfloorHeating.BL.Services
         RemoveZigZagPatterns(gridRoute, result.Grid);
         result.GridRoutes[i] = gridRoute;
         result.Routes[i] = new Route2DPath(result.Routes[i].Cost,
-          _simplifier.SimplifyRoute(result.Routes[i].Path));
+          _simplifier.SimplifyRoute(gridRoute.GridPath.Select(gc => gc.Point.Value).ToList()));
       }
     }
 
@@ -159,7 +159,7 @@ namespace UnderfloorHeating.BL.Services
         currDist = closestTo.DistanceTo(sp);
 
         var closestToWithoutBound = refL.ClosestPointTo(sp, false);
-        var distToWithourBound = closestToWithoutBound.DistanceTo(seg.StartPoint);
+        var distToWithourBound = closestToWithoutBound.DistanceTo(sp);
 
         var nearlyEqualDist = distToWithourBound.NearlyEquals(currDist);
 
