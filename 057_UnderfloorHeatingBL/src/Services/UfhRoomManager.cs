@@ -174,6 +174,9 @@ namespace UnderfloorHeating.BL.Services
                     return (intersects, roomEnterPoint: new Point3D(intPt.X, intPt.Y, nearestSegment.segment3D.StartPoint.Z), edge: e);
                 })
                 .Where(r => r.intersects == true)
+                // A segment that starts close to an edge without crossing one enters the room at its start point.
+                .DefaultIfEmpty((intersects: true, roomEnterPoint: nearestSegment.segment3D.StartPoint,
+                    edge: room.Area.Edges.OrderBy(e => e.ClosestPointTo(nearestSegment.segment2D.StartPoint).DistanceTo(nearestSegment.segment2D.StartPoint)).First()))
                 .First();
 
             var roomEnterPointSupply = roomEdgeInfo.roomEnterPoint;
