@@ -63,9 +63,9 @@ namespace UnderfloorHeating.BL.Services
 
                         po.CancellationToken.ThrowIfCancellationRequested();
                     });
-                    // Cancelling only after ForEach has returned stops nothing; any exception is
-                    // written to the console and swallowed, so a failed solution may keep a null
-                    // PricingResult and make the sort below throw.
+                    // Cancelling only after ForEach has returned stops nothing; any other exception is
+                    // written to the console and passed on to the caller, so no solution reaches the
+                    // sort below without a PricingResult.
                     cancelSource.Cancel();
                 }
                 catch (OperationCanceledException ex)
@@ -75,6 +75,7 @@ namespace UnderfloorHeating.BL.Services
                 catch (Exception ex)
                 {
                     System.Console.WriteLine(ex.Message);
+                    throw;
                 }
                 finally
                 {
