@@ -56,10 +56,11 @@ namespace UnderfloorHeating.BL.Services
          // not cancelled.
          await Task.WhenAny(Task.WhenAll(routingTasks.Select(t => t.Item1).ToArray()),
             Task.Delay(fullRoutingTime));
+         routingTasks = routingTasks.Where(rt => rt.Item1.Status == TaskStatus.RanToCompletion).ToArray();
 
          if (parameters.IgnoreFailedResults)
          {
-            // Reading Result here blocks on any attempt that has not finished yet.
+            // Only attempts that finished in time remain, so reading Result here does not block.
             routingTasks = routingTasks.Where(rt => rt.Item1.Result?.IsOk ?? false).ToArray();
          }
 
@@ -99,7 +100,7 @@ namespace UnderfloorHeating.BL.Services
                // separated.
                Description = descr,
                ReferencePath = rt.referencePath,
-               CostFactors = rt.routerResults.First().GridRoutes.First().CostFactors,
+               CostFactors = rt.routerResults.First()?.GridRoutes?.FirstOrDefault()?.CostFactors,
                CoveredAreaM2 = rt.routerResults.First()?.CoveredAreaM2 ?? 0.0,
                RoutingParameters = routingParams.FirstOrDefault(r => rt.routingParameters.Contains(r.Name)),
                TurnCount = Helper.GetPathTurnCount(rt.referencePath),
