@@ -527,10 +527,10 @@ namespace UnderfloorHeating.Common.Models
                 {
                     _maxEmptyAreaPercentage = value;
                     // Example: 10% of 20 m2 free area with PipeDistance 200 gives 2 m2. One cell
-                    // is 0.2 * 0.2 = 0.04 m2, so the count is 50. The cell area here is always
-                    // PipeDistance squared, whatever ThickerPipingInUse says.
+                    // is 0.2 * 0.2 = 0.04 m2, so the count is 50. The cell area here is
+                    // OneCellAreaM2, a quarter of that when ThickerPipingInUse is true.
                     var maxNotCoveredArea = value / 100 * TotalRoomFreeAreaM2;
-                    var oneCellArea = Math.Pow(PipeDistance / 1000, 2);
+                    var oneCellArea = OneCellAreaM2;
                     var maxCoveredCount = maxNotCoveredArea.MeaningfullyGreaterThan(0) ? (int)Math.Round(maxNotCoveredArea / oneCellArea) : 0;
                     MaxNotCoveredCount = maxCoveredCount;
                     OnPropertyChanged();
@@ -556,7 +556,7 @@ namespace UnderfloorHeating.Common.Models
                 // Shows "?" while the grid is missing or out of date, so no figure from a stale
                 // grid appears.
                 if (Grid == null || RequiresGridRegen) return "?";
-                var maxNotCoveredArea = MaxNotCoveredCount * Math.Pow(PipeDistance / 1000, 2);
+                var maxNotCoveredArea = MaxNotCoveredCount * OneCellAreaM2;
                 return $"{maxNotCoveredArea:N1}/{TotalRoomFreeAreaM2:N1} m2";
 
             }
