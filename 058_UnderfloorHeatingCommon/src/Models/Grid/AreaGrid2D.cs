@@ -119,7 +119,7 @@ namespace UnderfloorHeating.Common.Models.Grid
             if ((room?.Area?.VertexCount ?? 0) < 3 ||
                userParameters.PipeDistance.MeaningfullyLessThan(10) ||
                userParameters.DistanceFromWall.MeaningfullyLessThan(0) ||
-               userParameters.ThickerPipeDistance.MeaningfullyLessThan(0))
+               userParameters.ThickerPipeDistance.MeaningfullyLessThanOrEqual(0))
                 throw new ArgumentException();
 
             // Methods
