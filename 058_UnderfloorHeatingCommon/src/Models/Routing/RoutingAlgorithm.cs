@@ -440,6 +440,7 @@ namespace UnderfloorHeating.Common.Models.Routing
             catch (Exception ex)
             {
                 Console.WriteLine(ex.Message);
+                throw;
             }
 
             return _intermediates;
