@@ -23,11 +23,10 @@ namespace BelviLix.AutoDesign.Common.Extensions
             switch (truncate)
             {
             case TruncateTo.Year:
-                // Year and Month truncation return DateTimeKind.Unspecified, while the tick-based
-                // cases keep the original Kind.
-                return new DateTime(dateTime.Year, month: 1, day: 1);
+                // Year and Month truncation keep the input's Kind, as the tick-based cases do.
+                return new DateTime(dateTime.Year, 1, 1, 0, 0, 0, dateTime.Kind);
             case TruncateTo.Month:
-                return new DateTime(dateTime.Year, dateTime.Month, day: 1);
+                return new DateTime(dateTime.Year, dateTime.Month, 1, 0, 0, 0, dateTime.Kind);
             case TruncateTo.Day:
                 return dateTime.Truncate(TimeSpan.FromDays(1));
             case TruncateTo.Hour:
