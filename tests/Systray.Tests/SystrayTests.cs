@@ -33,5 +33,16 @@ namespace Systray.Tests
             Assert.Equal(new[] { "BelviLix" }, items[1].Categories);
             Assert.Equal("Fresh product data for radiators.", items[1].SummaryAsText);
         }
+
+        [Fact]
+        public void FeedWithoutCategorySettingsForThePlatformGivesEveryItemWithACategory()
+        {
+            ClearRegistry();
+            // The test settings name no news or sticky categories for Revit.
+            new MagiRegistry { Application = "BelviLix", Platform = "Revit", NewsLastShownTime = new DateTime(2024, 1, 1, 0, 0, 0, DateTimeKind.Utc) };
+            var items = new RSSFeedReader().ReadRSSFeed();
+            Assert.Equal(new[] { "https://www.vendor.example/news/1", "https://www.vendor.example/news/2", "https://www.vendor.example/news/3" }, items.Select(i => i.Www));
+            Assert.DoesNotContain(items, i => i.IsImportant);
+        }
     }
 }
