@@ -6,7 +6,9 @@ using BelviLix.AutoDesign.Common.Enums;
 using BelviLix.AutoDesign.Common.Interfaces.Services;
 using BelviLix.AutoDesign.Common.Interfaces.Services.Configuration;
 using BelviLix.AutoDesign.Common.Models;
+using BelviLix.AutoDesign.Common.Models.Events;
 using BelviLix.AutoDesign.Common.Services;
+using BelviLix.AutoDesign.Common.Services.Cryptography;
 using Xunit;
 
 namespace Common.Tests
@@ -84,6 +86,27 @@ namespace Common.Tests
 
             Assert.Equal("50051", DIContainer.Instance.Resolve<ISharedDataAcquireService>().AcquireProperty(id, "Port"));
             Assert.Equal((true, true), DIContainer.Instance.Resolve<ISharedDataAccessService>().TryAccessProperty(id, "Port"));
+        }
+
+        [Fact]
+        public void Bytes_encrypted_with_a_new_key_pair_decrypt_back()
+        {
+            var crypter = new AsymmetricCryptographyService();
+            crypter.Initialize();
+            var bytes = System.Text.Encoding.UTF8.GetBytes(new string('x', 250));
+
+            Assert.Equal(bytes, crypter.Decrypt(crypter.Encrypt(bytes)));
+        }
+
+        [Fact]
+        public void Closing_waits_out_the_time_left_for_an_open_transfer_and_returns()
+        {
+            var transmissions = DIContainer.Instance.Resolve<ITransmissionMonitorService>();
+            transmissions.Start();
+
+            transmissions.OnApplicationClosing(this, new ApplicationClosingArgs(0, DateTime.UtcNow.AddMilliseconds(200)));
+
+            Assert.True(transmissions.HasOnGoingTransmissions);
         }
     }
 }
