@@ -125,6 +125,21 @@ namespace ML.Tests
             Assert.Equal(scores.Select(s => (float)s), result.Solutions.Select(s => s.MetaData.Score));
         }
 
+        [Fact]
+        public void RouteInformationMeasuresTheLengthNearTheWallAndInsideAColumn()
+        {
+            var parameter = RadiatorParameter();
+            parameter.Space.Obstacles.Add(new Obstacle { Id = "C1", Type = ObstacleType.GenericObstacle, Geometry = Box(400, 700, 600, 800) });
+            // Straight out from the outer wall, through the column.
+            var solution = new RoutingSolution { Routes = new List<Route> { Route(RouteType.Main, (500, 50), (500, 1050)) } };
+
+            var info = host.Container.Resolve<IRouteInformationService>().ExtractInfo(solution, parameter);
+
+            // Near the wall up to 200.1 mm from it: 150 mm of the 1 m route; 100 mm inside the column.
+            Assert.Equal(0.15, info.TotalNearToWallTravelPercentage, 2);
+            Assert.Equal(0.1, info.TotalInsideObstacleTravelPercentage, 3);
+        }
+
         private static BranchAndBoundRouteParameters UfhRoom(double coldArea)
         {
             var legacy = new BranchAndBoundRouteParameters(new UserParameters
@@ -155,6 +170,25 @@ namespace ML.Tests
             Assert.Equal(2, prediction.PathFollowCellPreference);
             Assert.Equal(3, prediction.ExternalWallCellValue);
             Assert.Equal(new[] { 1f, 1f }, prediction.StartPoint);
+        }
+
+        [X64Fact]
+        public void UnderfloorHeatingRoomWithARoundColumnIsClassified()
+        {
+            var legacy = UfhRoom(coldArea: 500);
+            // A round column of 16 sides, then a square one.
+            legacy.Ufh2DEnvParameters.Obstacles = new List<SyveRia.Models.Obstacle>
+            {
+                new SyveRia.Models.Obstacle { Polygon2D = new Polygon2D(Enumerable.Range(0, 16).Select(i => new Point2D(2000 + 150 * Math.Cos(i * Math.PI / 8), 1500 + 150 * Math.Sin(i * Math.PI / 8)))) },
+                new SyveRia.Models.Obstacle { Polygon2D = new Polygon2D(new[] { new Point2D(500, 500), new Point2D(800, 500), new Point2D(800, 800), new Point2D(500, 800) }) },
+            };
+            MLHost.Legacy = legacy;
+            var parameter = RadiatorParameter();
+            parameter.Options.DesignDomain = DesignDomain.UnderfloorHeating;
+
+            host.Container.Resolve<IUnderfloorHeatingMLServices>().AdjustParameter(parameter);
+
+            Assert.IsType<UFHParameters>(parameter.Options.MLMeta);
         }
 
         [X64Fact]
