@@ -1083,7 +1083,7 @@ namespace BelviLix.Plugins.Application.ViewModels
 
                         if (drainageSystems != null)
                         {
-                            row.DrainageSystems = drainageSystems;
+                            row.DrainageSystems = new List<BelviLixProjectSystem>(drainageSystems);
                         }
                         row.SetPreSelectedSystems();
 
@@ -1091,10 +1091,10 @@ namespace BelviLix.Plugins.Application.ViewModels
                         {
                             if (drainageSystems != null && drainageSystems.Any())
                             {
-                                // An empty "no system" entry is put first in the row's drainage
-                                // list. The row shares that list with the caller and with other
-                                // rows, so each fan coil row adds another entry to the same list.
-                                // The default selection is the first system whose ID is not "-1".
+                                // An empty "no system" entry is put first in the row's own copy
+                                // of the drainage list, so the caller's list and the other rows
+                                // stay as they are. The default selection is the first system
+                                // whose ID is not "-1".
                                 row.DrainageSystems.Insert(0, BelviLixProjectSystem.DummySystem("", MagiDefines.EWA_SystemType.ST_UNDEFINED, Utils.PipeSystemType.Undefined));
                                 row.SelectedDrainageSystem = drainageSystems.First(sys => sys.ID != "-1");
                             }
