@@ -286,9 +286,9 @@ namespace BelviLix.Plugins.Application.ViewModels
             }
             if (Products.Exists(prod => prod is FanCoil))
             {
-                // Visibility follows the first product's fan coil variant. Flags that a climate
-                // beam already set are never turned back off here.
-                if (Products.First().GetSelectedVariant() is FanCoilVariant variant)
+                // Visibility follows the first fan coil's variant. Flags that a climate beam
+                // already set are never turned back off here.
+                if (Products.First(prod => prod is FanCoil).GetSelectedVariant() is FanCoilVariant variant)
                 {
                     if (variant.HasCoolingFeature())
                     {
@@ -318,7 +318,7 @@ namespace BelviLix.Plugins.Application.ViewModels
         {
             if (Products.Exists(prod => prod is FanCoil))
             {
-                if (Products.First().GetSelectedVariant() is FanCoilVariant variant)
+                if (Products.First(prod => prod is FanCoil).GetSelectedVariant() is FanCoilVariant variant)
                 {
                     // The drainage column shows only for fan coils with cooling. Every other case
                     // ends with it hidden.
