@@ -523,6 +523,13 @@ namespace BelviLix.Plugins.Application.ViewModels
                 prodModel.OrigInstance = preProductSet.ProductInstances?.Find(prod => prod.Id == instance.Id);
                 var origProduct = preProductSet.AirDevices?.Find(p => p.ID.Equals(prodModel.OrigInstance?.FamilyId) && p.Variants.Any(v => v.ID == prodModel.OrigInstance?.VariantId));
                 prodModel.OrigVariantCode = origProduct?.GetVariantById(prodModel.OrigInstance?.VariantId)?.GetProductCodeAll();
+                if (product == null)
+                {
+                    prodModel.ProductCode = "Product does not exist.";
+                    ProductModels.Add(prodModel);
+                    continue;
+                }
+
                 prodModel.Product = product;
                 prodModel.ProductCode = product.GetProductCodeAll();
                 prodModel.VariantCode = product.GetVariantById(instance.VariantId)?.GetProductCodeAll();
