@@ -72,7 +72,13 @@ namespace BelviLix.Plugins.Application.Views
             if (currentVm != null)
             {
                 // Height of the space is same as what is in the textbox
-                currentVm.RoomHeightLevel = System.Convert.ToDouble(HeightLevelTextBox.Text);
+                double height;
+                if (!double.TryParse(HeightLevelTextBox.Text, out height))
+                {
+                    return;
+                }
+
+                currentVm.RoomHeightLevel = height;
             }
             DialogResult = true;
             Close();
