@@ -1558,7 +1558,7 @@ namespace BelviLix.Plugins.MagiCOM
                     if (ldCoefficient != 0)
                     {
                         xmlw.WriteStartElement("Bend");
-                        xmlw.WriteElementString("LDCoefficient", ldCoefficient.ToString());
+                        xmlw.WriteElementString("LDCoefficient", ldCoefficient.ToString(CultureInfo.InvariantCulture));
                         xmlw.WriteEndElement();
                     }
 
@@ -2636,7 +2636,7 @@ namespace BelviLix.Plugins.MagiCOM
                 {
                     first = false;
                 }
-                pointsStr += p.X.ToString() + " " + p.Y.ToString();
+                pointsStr += p.X.ToString(CultureInfo.InvariantCulture) + " " + p.Y.ToString(CultureInfo.InvariantCulture);
             }
 
             xmlWr.WriteValue(pointsStr);
