@@ -80,12 +80,11 @@ namespace IxvaNo.WcfAPI
 					OpenPipe(exePath, commandLineArguments);
 				});
 
-			task.Start();
-
 			// Reset and set the flag before waiting; SendMessageFromClient clears the flag and
 			// signals, so if the event stays unset the flag still reads true after the wait.
 			WcfService.ResetEvent.Reset();
 			WcfService.IsTimeoutReached = true;
+			task.Start();
 			// Waits at most 30 seconds for the helper's first message.
 			WcfService.ResetEvent.WaitOne(OpenChannelResetEventTimeSpan);
 
