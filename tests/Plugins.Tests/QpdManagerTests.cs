@@ -70,5 +70,27 @@ namespace Plugins.Tests
                 QPDManager.DeleteTempDatabase(device.QpdTempFileName);
             }
         }
+
+        [Fact]
+        public void AVariantsAttenuationPerDamperPositionIsReadWithItsPositions()
+        {
+            // The sample database with attenuation per damper position stored on one variant.
+            string database = Path.Combine(Path.GetTempPath(), "adlw-" + Guid.NewGuid().ToString("N") + ".qpd");
+            File.WriteAllText(database, File.ReadAllText(Path.Combine(Output, "samples", "sample.qpd")).Replace("1562 str SD-125\n",
+                "1562 str SD-125\n1655 struct[] { a:float:5 dLw125:float:3 } { a:float:9 dLw125:float:6 }\n"));
+            try
+            {
+                var manager = new QPDManager(Path.Combine(Output, "MagiQpd.ddq"), null, "AutoCAD");
+                manager.OpenDb(database);
+                List<ADlw> attenuation = ((AirDevice)manager.ReadProduct("SD", "dSupplyType")).Variants.Single(v => v.ID == "SD-125").Adlw;
+                manager.CloseDatabase();
+                Assert.Equal(new[] { 5f, 9f }, attenuation.Select(a => a.Adjustment));
+                Assert.Equal(new[] { 3f, 6f }, attenuation.Select(a => a.Lw125));
+            }
+            finally
+            {
+                File.Delete(database);
+            }
+        }
     }
 }
