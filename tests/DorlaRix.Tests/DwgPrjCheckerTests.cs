@@ -36,5 +36,15 @@ namespace DorlaRix.Tests
                 Directory.Delete(folder, true);
             }
         }
+
+        [Fact]
+        public void CommandLineCheckOfAFolderThatDoesNotExistSaysSo()
+        {
+            var folder = Path.Combine(Path.GetTempPath(), "DorlaRix-" + Guid.NewGuid().ToString("N"));
+
+            var output = BelviLix.Tests.Host.Run(new[] { "DorlaRix.dll" }, "-MAGIDWGPRJCHECK", folder);
+
+            Assert.Contains("Can't read folder\n" + folder, output);
+        }
     }
 }
