@@ -25,5 +25,14 @@ namespace BelviLix.Tests
             shunt.CalculateBValveKV(shunt);
             Assert.Equal(0, shunt.BValve.KV);
         }
+
+        [Fact]
+        public void OnlyAGalbenixPr2ShuntIsTakenAsOneWithoutMainPump()
+        {
+            const string noMainPump = "{\"main_pump\":\"0\"}";
+            Assert.True(new Shunt { Manufacturer = "Galbenix", ProductCode = "PRU-2-25", CalcToolData = noMainPump }.IsGalbenixShuntWithoutMainPump());
+            // Another maker's calculation data with the same entry does not make its shunt one.
+            Assert.False(new Shunt { Manufacturer = "Elmevik", ProductCode = "ESK-25", CalcToolData = noMainPump }.IsGalbenixShuntWithoutMainPump());
+        }
     }
 }
