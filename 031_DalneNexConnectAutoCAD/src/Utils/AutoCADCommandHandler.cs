@@ -18,7 +18,7 @@ namespace DalneNex.Connect.AutoCAD
         public void Execute(object parameter)
         {
             if (CanExecute(parameter))
-                Application.DocumentManager.MdiActiveDocument.SendStringToExecute((string)((RibbonButton)parameter).CommandParameter + " ", true, false, false);
+                Application.DocumentManager.MdiActiveDocument?.SendStringToExecute((string)((RibbonButton)parameter).CommandParameter + " ", true, false, false);
         }
     }
 }
