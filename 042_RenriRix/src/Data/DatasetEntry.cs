@@ -45,8 +45,8 @@ namespace RenriRix.Data
         public string VersionId { get;set; }
 
         /// <summary>
-        /// Serialised as dotted text derived from VersionId; setting unparsable or null text clears
-        /// VersionId.
+        /// Serialised as dotted text derived from VersionId; setting unparsable text clears
+        /// VersionId, and null leaves it.
         /// </summary>
         [JsonProperty("VersionFormated")]
         public string VersionFormated
@@ -55,7 +55,8 @@ namespace RenriRix.Data
             set
             {
                 // Assignment goes through VersionNumber, which rewrites VersionId.
-                VersionNumber = (value ==null || !System.Version.TryParse(value, out System.Version version)) ? null : version;
+                if (value != null)
+                    VersionNumber = !System.Version.TryParse(value, out System.Version version) ? null : version;
             }
         }
 
