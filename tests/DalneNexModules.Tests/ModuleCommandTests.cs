@@ -123,6 +123,17 @@ namespace DalneNexModules.Tests
         }
 
         [Fact]
+        public void BrinebexEditUnitOfUnitsItDidNotWriteSaysNoPipesWereFound()
+        {
+            // The add-on's units hold no Brinebex data (no pipe); the wall pick is skipped.
+            var output = RunHost("TESTADDUNITS", "GALSARENBrinebexEditUnit", "*Cancel*", "D E F");
+
+            var edit = After(output, "GALSARENBrinebexEditUnit");
+            Assert.Contains("No pipes were found.", edit);
+            Assert.Contains("(drawing unchanged)", edit);
+        }
+
+        [Fact]
         public void ACancelledPromptEndsTheCommandWithNothingAdded()
         {
             var output = RunHost(
