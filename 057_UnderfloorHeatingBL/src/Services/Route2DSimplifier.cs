@@ -17,13 +17,22 @@ namespace UnderfloorHeating.BL.Services
             if ((route?.Count ?? 0) < 3)
                 return route;
 
-            var currentDirection = new Line2D(route[0], route[1]).Direction;
+            // Leading points that repeat the start are skipped, since a line needs two distinct
+            // points.
+            var first = 1;
+            while (route[first - 1].DistanceTo(route[first]) < 0.01)
+            {
+                if (++first == route.Count)
+                    return new List<Point2D> { route[0], route[route.Count - 1] };
+            }
+
+            var currentDirection = new Line2D(route[first - 1], route[first]).Direction;
             var newRoute = new List<Point2D>
             {
                 route[0]
             };
 
-            for (var i = 2; i < route.Count; i++)
+            for (var i = first; i < route.Count; i++)
             {
                 var isLastOfRoute = i == route.Count - 1;
 
