@@ -71,6 +71,24 @@ namespace SyveRia.Tests
         }
 
         [Fact]
+        public void Radiator_routes_leave_their_connections_straight_down_for_the_starting_offset()
+        {
+            // 054 routes each connection pipe first along the connection's direction (down) through
+            // the grid cells of its starting offset (one or two 50 mm steps), and the search goes on
+            // from the last of them: every first leg drops at least 100 mm before it turns.
+            var result = _host.Service.Solve(Parameter(new List<Room> { Room("R1", 0, 6000) }, new List<Terminal> { Radiator("T1", 1000), Radiator("T2", 4000) }));
+
+            Assert.Null(result.Error);
+            var routes = result.Solutions.SelectMany(s => s.Routes).Where(r => r.RouteType == RouteType.Radiator).ToList();
+            Assert.NotEmpty(routes);
+            foreach (var first in routes.Select(r => r.Segments.First()))
+            {
+                Assert.Equal(P2(first.Start.Position), P2(first.End.Position));
+                Assert.True(first.Start.Position.Z - first.End.Position.Z >= 100, $"first leg drops {first.Start.Position.Z - first.End.Position.Z} mm");
+            }
+        }
+
+        [Fact]
         public void A_terminal_with_no_way_to_it_ends_in_the_adapters_routing_failure()
         {
             // T2 lies beyond the room: the grid has no cells on the way to it, so the engine finds no route.
