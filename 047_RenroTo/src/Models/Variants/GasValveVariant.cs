@@ -36,9 +36,8 @@ namespace RenroTo.Models.Variants
 
         public override Variant Clone<T>(Dictionary<string, ProductAttribute> selectedAttributes = null, uint? cloneClassID = null, List<Dataset> selectedDatasets = null, bool updateAfterRead = true)
         {
-            // The requested class ID is always dropped, so a gas valve never turns into another
-            // valve type.
-            return base.Clone<GasValveVariant>(selectedAttributes, null, selectedDatasets, updateAfterRead);
+            // The requested class ID is passed through to the base clone.
+            return base.Clone<GasValveVariant>(selectedAttributes, cloneClassID, selectedDatasets, updateAfterRead);
         }
     }
 }
