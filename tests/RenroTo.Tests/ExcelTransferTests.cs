@@ -68,6 +68,52 @@ namespace RenroTo.Tests
             Assert.Equal("Description_en_GB", Assert.Single(change.ChangedAttributes).Key);
         }
 
+        private static ExcelWorksheet Export(FileInfo file, List<BaseElement> selection, List<Dataset> technicalDatasets)
+        {
+            var export = new ExportManager(new Dictionary<string, string>
+            {
+                { "ProductData", "Product data" }, { "TechnicalData", "Technical data" }, { "Description", "Description" },
+                { "qpdWeblink", "Web link" }, { "LocalCodes", "Local codes" }, { "Diameter", "Diameter" }, { "DpCalculated", "calculated" }
+            }, "Sample", new Dictionary<string, string> { { "COUTLETS", "Outlets" } }) { IgnoredSubAttributes = new List<string>() };
+            Assert.Equal(1, export.ExportProducts(file, selection, new List<Dataset> { Dataset.Basic, Dataset.Descriptions }, technicalDatasets,
+                new List<string> { "English" }, new List<string>(), new List<string>(), new List<string>(), new Progress<int>(), 0, () => false));
+            return new ExcelPackage(file).Workbook.Worksheets["Sample"];
+        }
+
+        [Fact]
+        public void A_group_selected_before_the_products_leaves_each_product_on_its_own_row()
+        {
+            List<BaseElement> selection = ReadSampleProducts();
+            Group group = new GroupFactory().GetGroupTemplate();
+            Assert.True(QbaseController.Current.ReadGroup(4673584, "00000001", group));
+            selection.Insert(0, group);
+
+            ExcelWorksheet sheet = Export(new FileInfo(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".xlsx")), selection, null);
+
+            List<string> rows = sheet.Cells[4, 1, sheet.Dimension.End.Row, sheet.Dimension.End.Column].Select(c => c.Text).ToList();
+            Assert.Contains("SDR", rows);
+            Assert.DoesNotContain("00000001", rows);
+        }
+
+        [Fact]
+        public void An_empty_curve_list_leaves_the_next_variant_value_under_its_own_header()
+        {
+            List<BaseElement> products = ReadSampleProducts();
+            // The pressure dataset ends with the exponent, which the sample variants do not hold yet.
+            foreach (Variant variant in products.Cast<Product>().SelectMany(p => p.Variants))
+            {
+                variant.AddAttribute(eaid.GetMCKey("qpdAirDpExponent"), typeof(float), "qpdAirDpExponent");
+                variant.Attributes["qpdAirDpExponent"].SetValue(0.5f);
+            }
+            ((Product)products[0]).Variants[0].Attributes["aDpCurves"].SetValue(new object[0]);
+
+            ExcelWorksheet sheet = Export(new FileInfo(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".xlsx")), products, new List<Dataset> { Dataset.Pressure });
+
+            int exponentColumn = sheet.Cells[2, 1, 2, sheet.Dimension.End.Column].First(c => c.Text == "qpdAirDpExponent").Start.Column;
+            int row = sheet.Cells[sheet.Dimension.Address].First(c => c.Text == "SD-125").Start.Row;
+            Assert.Equal("0.5", sheet.Cells[row, exponentColumn].Text);
+        }
+
         [Fact]
         public void Importing_a_missing_sheet_gives_no_changes_and_no_return_code()
         {
