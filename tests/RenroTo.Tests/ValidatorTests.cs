@@ -37,5 +37,47 @@ namespace RenroTo.Tests
             Assert.Equal(ValidationTarget.Negative, fault.ValidationTarget);
             Assert.Equal(ErrorMessage.ValueIsNegative, fault.RowErrorMessageDictionary[1]);
         }
+
+        [Fact]
+        public void A_zero_pressure_on_a_later_point_is_named_with_its_row()
+        {
+            var points = new List<QvDpPoints>
+            {
+                new QvDpPoints { Qv = 0.1f, Dp = 20 },
+                new QvDpPoints { Qv = 0.2f, Dp = 40 },
+                new QvDpPoints { Qv = 0.3f, Dp = 0 },
+            };
+
+            ValidationItem zero = QvDpPointsValidator.ValidateQvDpPoints(points, null, false, false, false).Single(i => i.ValidationTarget == ValidationTarget.Zero);
+
+            Assert.Equal(new[] { 2 }, zero.RowErrorMessageDictionary.Keys);
+        }
+
+        [Fact]
+        public void A_fan_curve_with_one_speed_and_a_blank_row_is_asked_for_a_second_speed_on_its_rows()
+        {
+            List<QvDpPointsGeneral> curve = FanCurve(300).Take(3).ToList();
+            curve.Insert(0, new QvDpPointsGeneral(-999, -999, -999, -999));
+
+            ValidationItem speeds = QvDpPointsValidator.ValidateForAtLeastTwoFanSpeeds(curve);
+
+            Assert.Equal(new[] { 1, 2, 3 }, speeds.RowErrorMessageDictionary.Keys);
+        }
+
+        [Fact]
+        public void Two_repeated_pressure_points_at_one_flow_are_named_once_by_their_flow()
+        {
+            var points = new List<QvDpLwPointsGeneral>
+            {
+                new QvDpLwPointsGeneral(50, 0, 0.1, 20, 40, 40, 40, 40, 40, 40, 40, 40),
+                new QvDpLwPointsGeneral(50, 0, 0.1, 20, 40, 40, 40, 40, 40, 40, 40, 40),
+                new QvDpLwPointsGeneral(50, 0, 0.1, 60, 45, 45, 45, 45, 45, 45, 45, 45),
+                new QvDpLwPointsGeneral(50, 0, 0.1, 60, 45, 45, 45, 45, 45, 45, 45, 45),
+            };
+
+            ValidationItem equal = QvDpLwPointsValidator.ValidateEqualPressureValues(points);
+
+            Assert.Equal(ErrorMessage.PressureLossValuesCannotBeEqual, Assert.Single(equal.FloatValueErrorMessageDictionary).Value);
+        }
     }
 }
