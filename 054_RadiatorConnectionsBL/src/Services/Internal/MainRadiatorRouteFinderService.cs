@@ -178,7 +178,7 @@ namespace RadiatorConnections.BL.Services.Internal
 			).ToList();
 
 			// Throws when the path holds no radiator target. The near field of the last radiator
-			// is switched off when its room restricts full routes.
+			// is switched off, so the main route runs fully to it, unless its room restricts full routes.
 			var last = orderResults.Path.OfType<RadiatorRoutingTarget>().Last();
 			var lastRoom = _roomFinder.FindRoomInPt(last.LocationPoint.Point2D);
 			if (lastRoom != null && !lastRoom.IsRestrictedRouteType(RouteType.FullRoute))
