@@ -6,9 +6,9 @@ namespace RenriRix.Utils
 	public static class TypeUtils
 	{
 		/// <summary>
-		/// Copies every readable and writable property of TBase into a new TDerived. The derived
-		/// type must expose a property of the same name under the same flags, or GetProperty
-		/// returns null and SetValue throws.
+		/// Copies every readable and writable property of TBase into a new TDerived. A property the
+		/// derived type does not expose under the same flags (such as a private base property) is
+		/// set through the base.
 		/// </summary>
 		public static TDerived ToDerived<TBase, TDerived>(TBase tBase, BindingFlags bindingFlags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) where TDerived : TBase, new()
 		{
@@ -19,7 +19,7 @@ namespace RenriRix.Utils
 			{
 				if (item.CanRead && item.CanWrite)
 				{
-					typeof(TDerived).GetProperty(item.Name, bindingFlags).SetValue(tDerived, item.GetValue(tBase, null), null);
+					(typeof(TDerived).GetProperty(item.Name, bindingFlags) ?? item).SetValue(tDerived, item.GetValue(tBase, null), null);
 				}
 			}
 
