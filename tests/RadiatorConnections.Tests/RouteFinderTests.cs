@@ -88,6 +88,25 @@ namespace RadiatorConnections.Tests
         }
 
         [Fact]
+        public void ConnectionRoutesMeetTheMainRouteHeightWhenTheSpaceFloorIsOffTheConnectionGrid()
+        {
+            // The space reaches 120 mm below the floor: not a whole number of 50 mm connection
+            // grid cells under the main route (at the start point's height, 0).
+            var parameters = Parameters();
+            parameters.Space.LeftBottomPoint = new Point3<double>(0, 0, -120);
+            parameters.Space.Size = new Point3<double>(6000, 4000, 3120);
+
+            var results = CreateRouteFinder().FindRoutes(parameters);
+
+            Assert.True(results.ResultsFound);
+            Assert.All(results.Results.SelectMany(result => result.RadiatorRoutes), route =>
+            {
+                Assert.Equal(parameters.Options.StartPoint.Z, route.SupplyRoute.Last().Z, 3);
+                Assert.Equal(parameters.Options.StartPoint.Z, route.ReturnRoute.Last().Z, 3);
+            });
+        }
+
+        [Fact]
         public void RadiatorWhoseConnectionCannotBeReachedIsLeftWithoutConnectionRoutes()
         {
             // A shaft (a hole of the space) stands where the second radiator's return connection is.
