@@ -777,7 +777,7 @@ namespace UnderfloorHeating.Common.Models.Grid
         {
             var maxCellPtDistanceToWall = UserParameters.ThickerPipeDistance + UserParameters.DistanceFromWall + 1;
 
-            return externalWalls.SelectMany(extWall =>
+            return (externalWalls ?? new List<ExternalWall>()).SelectMany(extWall =>
             {
                 var extWallLineSegment = new LineSegment2D(extWall.InnerLine.StartPoint, extWall.InnerLine.EndPoint);
 
