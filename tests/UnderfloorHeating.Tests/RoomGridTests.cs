@@ -1,0 +1,34 @@
+using UnderfloorHeating.BL.Interfaces;
+using UnderfloorHeating.Common.Interfaces;
+using UnderfloorHeating.Common.Models.Grid;
+using Xunit;
+
+namespace UnderfloorHeating.Tests
+{
+    /// <summary>
+    /// The grids the viewer builds for a room read from a file, through the services its container resolves.
+    /// </summary>
+    public class RoomGridTests
+    {
+        private static T Resolve<T>() => UfhHost.Container.Resolve<T>();
+
+        [Fact]
+        public void RoomFileWithoutExternalWallsGetsBothGrids()
+        {
+            // A room with no external walls: the file lists none, so the list is null.
+            var environment = Resolve<IViewerParameterReader>().ReadParametersFromContent(
+                "{\"Obstacles\":[],\"ActiveRoom\":{\"AreaPoints\":[{\"X\":0,\"Y\":0},{\"X\":3600,\"Y\":0},{\"X\":3600,\"Y\":3000},{\"X\":0,\"Y\":3000}]}," +
+                "\"RouteStartPoint\":{\"X\":200,\"Y\":200},\"RouteEnteringPoint\":{\"X\":0,\"Y\":200}}");
+            var parameters = Resolve<IBranchAndBoundParameterConverter>().GetAllRoutingVariables(environment, null, null);
+
+            // As the viewer's window does: the cell grid through the grid builder, then the area grid.
+            parameters.SetGridBuilder(Resolve<ITravelingSalesManGridBuilder>());
+            var areaGrid = new AreaGrid2D(Resolve<SyveRia.Interfaces.IRoomGeometryService>(), Resolve<ICellAreaAndInterConnectionsService>());
+            areaGrid.BuildGrid(parameters.Room, parameters.Obstacles, parameters.ExternalWalls, parameters.StartPoint, parameters.EnteringPoint, parameters.UserParameters, parameters.RoutingControlParams);
+
+            Assert.Null(parameters.ExternalWalls);
+            Assert.NotEmpty(parameters.Grid.GetAvailableCells());
+            Assert.NotEmpty(areaGrid.FreeAreaCells);
+        }
+    }
+}
