@@ -261,12 +261,14 @@ namespace UnderfloorHeating.Common.Services
                 cellNeighborsEight: useThickPipeArea ? cellNeighborsEight : new Dictionary<Int2, List<Int2>>(),
                 nearObjectCells: nearObstacleCells, wallCellsOffset: room.AreaPoints.Length == 4 ? 0 : 1
             );
+            // A room without external walls may come with a null list; from here on it is empty.
+            externalWalls = externalWalls ?? new List<ExternalWall>();
             HashSet<Int2> externalWallsMainCells = null;
 
             // With several exterior walls under the Auto or Grid pattern, the extended
             // exterior-wall area grows only from the longest wall, measured along its inner line.
             // Otherwise it grows from all exterior-wall cells.
-            if (externalWalls != null && externalWalls.Count > 1 && (userParameters.TargetRoutingPattern == RoutingPattern.Auto || userParameters.TargetRoutingPattern == RoutingPattern.Grid))
+            if (externalWalls.Count > 1 && (userParameters.TargetRoutingPattern == RoutingPattern.Auto || userParameters.TargetRoutingPattern == RoutingPattern.Grid))
             {
                 var externalWallBoundIdx = -1;
                 // Starting below any real length means the first wall sets the initial maximum. A
@@ -295,10 +297,10 @@ namespace UnderfloorHeating.Common.Services
             var exteraExternalCellsByWalls = new List<HashSet<Int2>>();
             // Each set holds one wall's cells, in the same order as externalWalls, so corner cells
             // can be found where adjacent walls meet.
-            for (int _j = 0; _j < (externalWalls?.Count ?? 0); _j++)
+            for (int _j = 0; _j < externalWalls.Count; _j++)
                 exteraExternalCellsByWalls.Add(_externalWallCellService.GetExternalWallCells(roomDimensions, pipeDistanceForBounds, outsideCells,
                     new List<ExternalWall> { externalWalls[_j] }));
-            roomGrid.IntermediateCellsToPass = _externalWallCellService.GetExternalWallCornerCells(externalWalls ?? new List<ExternalWall>(), exteraExternalCellsByWalls, roomGrid);
+            roomGrid.IntermediateCellsToPass = _externalWallCellService.GetExternalWallCornerCells(externalWalls, exteraExternalCellsByWalls, roomGrid);
 
             #endregion
 
