@@ -32,10 +32,9 @@ namespace MCDatabaseValidator.Validators
                 RowErrorMessageDictionary = new Dictionary<int, ErrorMessage>()
             };
 
-            // These counters number rows: each row advances both, so a key points back to the row
-            // that failed.
-            int zeroindex = 0;
-            int negativeindex = 0;
+            // The key is the row index, as in the fan method, so it points back to the row that
+            // failed.
+            int index = 0;
             // Qv and Dp share the same zero and negative items, so a row with both values at zero
             // keeps one entry in the zero item, with the Qv result winning.
             qvdpPointsGenerals.ForEach(x =>
@@ -43,26 +42,25 @@ namespace MCDatabaseValidator.Validators
                 ValidationItem qvvalidation = GeneralValidations.ValidateForZero(x.Qv, "QvDpPoints");
                 if (qvvalidation.SimpleErrorMessage != ErrorMessage.NoErrors)
                 {
-                    qvzeroItem.RowErrorMessageDictionary.Add(zeroindex, qvvalidation.SimpleErrorMessage);
+                    qvzeroItem.RowErrorMessageDictionary.Add(index, qvvalidation.SimpleErrorMessage);
                 }
                 qvvalidation = GeneralValidations.ValidateForNegativeValue(x.Qv, "QvDpPoints");
                 if (qvvalidation.SimpleErrorMessage != ErrorMessage.NoErrors)
                 {
-                    qvnegativeItem.RowErrorMessageDictionary.Add(negativeindex, qvvalidation.SimpleErrorMessage);
+                    qvnegativeItem.RowErrorMessageDictionary.Add(index, qvvalidation.SimpleErrorMessage);
                 }
 
                 ValidationItem dpvalidation = GeneralValidations.ValidateForZero(x.Dp, "QvDpPoints");
-                if (dpvalidation.SimpleErrorMessage != ErrorMessage.NoErrors && !qvzeroItem.RowErrorMessageDictionary.ContainsKey(zeroindex))
+                if (dpvalidation.SimpleErrorMessage != ErrorMessage.NoErrors && !qvzeroItem.RowErrorMessageDictionary.ContainsKey(index))
                 {
-                    qvzeroItem.RowErrorMessageDictionary.Add(zeroindex, dpvalidation.SimpleErrorMessage);
+                    qvzeroItem.RowErrorMessageDictionary.Add(index, dpvalidation.SimpleErrorMessage);
                 }
                 dpvalidation = GeneralValidations.ValidateForNegativeValue(x.Dp, "QvDpPoints");
-                if (dpvalidation.SimpleErrorMessage != ErrorMessage.NoErrors && !qvnegativeItem.RowErrorMessageDictionary.ContainsKey(negativeindex))
+                if (dpvalidation.SimpleErrorMessage != ErrorMessage.NoErrors && !qvnegativeItem.RowErrorMessageDictionary.ContainsKey(index))
                 {
-                    qvnegativeItem.RowErrorMessageDictionary.Add(negativeindex, dpvalidation.SimpleErrorMessage);
+                    qvnegativeItem.RowErrorMessageDictionary.Add(index, dpvalidation.SimpleErrorMessage);
                 }
-                zeroindex++;
-                negativeindex++;
+                index++;
 
                 // The pooled items are added once, on the first row, even if they stay empty; an
                 // empty input list returns an empty list.
