@@ -31,9 +31,9 @@ namespace UnderfloorHeating.Common.Services
         {
             var points = _route2DSimplifier.SimplifyRoute(route).ToArray();
 
-            // The loop bound keeps i - 1 and i + 2 inside the array, so routes of four points or
+            // The loop bound keeps i - 1 and i + 2 inside the array, so routes of three points or
             // fewer come back unchanged.
-            for (var i = 1; i < points.Length - 3; i++)
+            for (var i = 1; i < points.Length - 2; i++)
             {
                 var middleSegment = new Line2D(points[i], points[i + 1]);
                 if (middleSegment.Length.NearlyEquals(pipeDistance))
