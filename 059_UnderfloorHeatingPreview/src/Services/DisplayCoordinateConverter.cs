@@ -19,7 +19,7 @@ namespace UnderfloorHeating.Preview.Services
         /// </summary>
         public Point2D ConvertToAbsoluteCoordinates(Point2D point, double factor, Point2D originPoint, double height, double offset)
         {
-            return new Point2D(point.X / factor + originPoint.X, originPoint.Y - (point.Y - height) / factor);
+            return new Point2D((point.X - offset) / factor + originPoint.X, originPoint.Y - (point.Y - height + offset) / factor);
         }
     }
 }
