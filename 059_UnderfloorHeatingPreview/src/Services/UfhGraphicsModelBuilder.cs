@@ -957,14 +957,13 @@ namespace UnderfloorHeating.Preview.Services
                     Color = color,
                     StrokeWidth = _shape._thickness,
                 };
-                // The stored size is halved and used as the oval's radii, then a quarter of the
-                // size is added to the top-left corner. The result is an oval centred half a
-                // radius right and below the true centre. With a size of 20 at corner (0,0), that
-                // gives centre (5,5) and radii 10.
+                // The stored size is halved and used as the oval's radii, then half the size is
+                // added to the top-left corner, which gives the true centre. With a size of 20 at
+                // corner (0,0), that gives centre (10,10) and radii 10.
                 var width = (float)_shape._shapePoints[1].X / 2;
                 var height = (float)_shape._shapePoints[1].Y / 2;
-                var startX = (float)_shape._shapePoints[0].X + width / 2;
-                var startY = (float)_shape._shapePoints[0].Y + height / 2;
+                var startX = (float)_shape._shapePoints[0].X + width;
+                var startY = (float)_shape._shapePoints[0].Y + height;
                 g.DrawOval(startX, startY, width, height, _brush);
                 g.DrawOval(startX, startY, width, height, _dash_brush);
             }
