@@ -128,6 +128,27 @@ namespace UnderfloorHeating.Tests
         }
 
         [Fact]
+        public void StartPointDotIsDrawnCentredOnThePoint()
+        {
+            var builder = Resolve<UnderfloorHeating.Preview.Interfaces.IUfhGraphicsModelBuilder>();
+            // Factor 1, origin (0,0) and height 100: the point (50,50) is drawn at pixel (50,50), a dot 20 wide.
+            var dot = builder.GetStartPointModel(new Point2D(50, 50), 1, 20, new Point2D(0, 0), 100).Single();
+
+            using (var bitmap = new SKBitmap(100, 100))
+            {
+                using (var canvas = new SKCanvas(bitmap))
+                {
+                    canvas.Clear(SKColors.Empty);
+                    builder.DrawGraphicsShapes(dot, canvas);
+                }
+                var drawn = Enumerable.Range(0, 100).SelectMany(x => Enumerable.Range(0, 100).Select(y => (x, y)))
+                    .Where(p => bitmap.GetPixel(p.x, p.y).Alpha > 0).ToList();
+                Assert.InRange(drawn.Average(p => p.x), 49, 51);
+                Assert.InRange(drawn.Average(p => p.y), 49, 51);
+            }
+        }
+
+        [Fact]
         public void DemoFileIsReadIntoTheViewersParameters()
         {
             // As UfhDemoViewerManager.ShowViewer does with the file beside the program.
