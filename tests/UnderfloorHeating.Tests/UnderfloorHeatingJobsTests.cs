@@ -49,6 +49,10 @@ namespace UnderfloorHeating.Tests
             return parameters;
         }
 
+        private static List<(int x, int y)> PixelsWhere(SKBitmap bitmap, Func<SKColor, bool> colour) =>
+            Enumerable.Range(0, bitmap.Width).SelectMany(x => Enumerable.Range(0, bitmap.Height).Select(y => (x, y)))
+                .Where(p => colour(bitmap.GetPixel(p.x, p.y))).ToList();
+
         private static UfhRoutingParameters RoomPatternRequest(List<RoutingParameters> parameterSets) => new UfhRoutingParameters
         {
             RoutingMethod = RoutingPattern.None,
@@ -118,8 +122,7 @@ namespace UnderfloorHeating.Tests
                 Assert.Equal(600, bitmap.Width);
                 Assert.Equal(600, bitmap.Height);
                 // The supply pipe (red) runs along the walls, so its extent has the room's 4:3 shape.
-                var red = Enumerable.Range(0, bitmap.Width).SelectMany(x => Enumerable.Range(0, bitmap.Height).Select(y => (x, y)))
-                    .Where(p => bitmap.GetPixel(p.x, p.y) == SKColors.Red).ToList();
+                var red = PixelsWhere(bitmap, c => c == SKColors.Red);
                 Assert.NotEmpty(red);
                 double width = red.Max(p => p.x) - red.Min(p => p.x), height = red.Max(p => p.y) - red.Min(p => p.y);
                 Assert.InRange(width / height, 1.28, 1.38);
@@ -141,8 +144,7 @@ namespace UnderfloorHeating.Tests
                     canvas.Clear(SKColors.Empty);
                     builder.DrawGraphicsShapes(dot, canvas);
                 }
-                var drawn = Enumerable.Range(0, 100).SelectMany(x => Enumerable.Range(0, 100).Select(y => (x, y)))
-                    .Where(p => bitmap.GetPixel(p.x, p.y).Alpha > 0).ToList();
+                var drawn = PixelsWhere(bitmap, c => c.Alpha > 0);
                 Assert.InRange(drawn.Average(p => p.x), 49, 51);
                 Assert.InRange(drawn.Average(p => p.y), 49, 51);
             }
