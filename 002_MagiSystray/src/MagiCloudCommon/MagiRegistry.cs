@@ -77,7 +77,7 @@ namespace MagiCloudCommon
         }
         private static bool GetBool(string name) => Get(name) == "1";
         private static DateTime? GetTime(string name) =>
-            DateTime.TryParse(Get(name), CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind, out DateTime time) ? time : (DateTime?)null;
+            DateTime.TryParse(Get(name), CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind, out DateTime time) ? time : null;
         private static void SetTime(string name, DateTime? time) => Set(name, time?.ToString("o", CultureInfo.InvariantCulture) ?? "");
     }
 }
