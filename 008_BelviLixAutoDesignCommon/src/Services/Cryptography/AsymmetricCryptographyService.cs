@@ -79,7 +79,7 @@ namespace BelviLix.AutoDesign.Common.Services.Cryptography
                 // The formula gives (length + 100) / 100 passes. For 250 bytes that is 3 passes of
                 // 100, 100 and 50 bytes. For 200 bytes the third pass encrypts an empty block, and
                 // empty input yields a single empty block.
-                var maxIterator = (int)((bytes.Length + blockLength) / blockLength);
+                var maxIterator = (bytes.Length + blockLength) / blockLength;
                 for (var i = 0; i < maxIterator; i++)
                 {
                     // The last block shrinks to the bytes that remain.
