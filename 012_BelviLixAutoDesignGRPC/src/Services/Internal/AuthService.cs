@@ -253,7 +253,7 @@ namespace BelviLix.AutoDesign.GRPC.Services.Internal
                 if (!Enum.TryParse(methodInvoke.Method, out MADMethod method))
                     throw new ArgumentException($"Unknown method {methodInvoke.Method} invoked.", "methodInvoke.Method");
 
-                madMethod = (MADMethod)method;
+                madMethod = method;
 
                 if (methodInvoke.Timestamp == default)
                     throw new ArgumentNullException("methodInvoke.Timestamp");
