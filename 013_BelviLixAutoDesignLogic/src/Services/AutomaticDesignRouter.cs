@@ -809,7 +809,7 @@ namespace BelviLix.AutoDesign.Logic.Services
             {
                 Timestamp = DateTime.UtcNow,
                 Key = FeatureKey.AutoRoute.ToString(),
-                FeedbackLinkId = ((IMADModel)parameter).Id,
+                FeedbackLinkId = parameter.Id,
                 Mode = (parameter?.Options?.ViewerMode).GetValueOrDefault().ToString(),
                 ErrorCode = result?.Error?.ErrorCode,
                 Success = (result?.MetaData?.Success).GetValueOrDefault(),
@@ -880,7 +880,7 @@ namespace BelviLix.AutoDesign.Logic.Services
             {
                 Timestamp = DateTime.UtcNow,
                 Key = FeatureKey.AutoRoute.ToString(),
-                FeedbackLinkId = ((IMADModel)result).Id,
+                FeedbackLinkId = result.Id,
                 Level = ex.Level,
                 ErrorCode = ex.ErrorCode,
                 Domain = (result?.MetaData?.DesignDomain).GetValueOrDefault().ToString(),

@@ -40,14 +40,14 @@ namespace BelviLix.AutoDesign.Logic.Extensions.Internal
         internal static MADException Create(this IMADExceptionFactory factory,
             ErrorLevel level, ErrorCode code)
         {
-            return Create(factory, level, code, (Exception)null);
+            return Create(factory, level, code, null);
         }
 
         internal static MADException Create(this IMADExceptionFactory factory,
             ErrorLevel level, ErrorCode code,
             Exception innerException)
         {
-            return Create(factory, level, code, (string)null, innerException);
+            return Create(factory, level, code, null, innerException);
         }
 
         internal static MADException Create(this IMADExceptionFactory factory,
