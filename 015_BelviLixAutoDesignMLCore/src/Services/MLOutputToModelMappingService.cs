@@ -69,7 +69,7 @@ namespace BelviLix.AutoDesign.ML.Core.Services
                     {
                         // Costs come in half steps: class 3 gives 1.5. The property must accept a
                         // double, since that is the boxed type passed in.
-                        propertyInfo.SetValue(routingParameters, (float)argMax / 2.0);
+                        propertyInfo.SetValue(routingParameters, argMax / 2.0);
                     }
                 }
             }

@@ -250,7 +250,7 @@ namespace BelviLix.AutoDesign.ML.Core.Services
             IDataView array_vec = CurrentMLContext.Data.LoadFromEnumerable<InputImageData>(new[] { new InputImageData { data = img_array } });
 
             // Trnasform to Image Features
-            var img_features_raw = (float[])CurrentMLContext.Data.CreateEnumerable<FeatureOutput>
+            var img_features_raw = CurrentMLContext.Data.CreateEnumerable<FeatureOutput>
                 (featureModelPipeline.Fit(array_vec).Transform(array_vec), false).First().flatten_70;
 
             // Instantiate Extra Features Array

@@ -145,8 +145,8 @@ namespace BelviLix.AutoDesign.ML.Core.Services
             float[] roomEdgeFeatures = new float[]
             {
                 ForceValueToMLRange((float)roomArea / (UnderfloorHeatingFeatureExtractionService.maxRoomSize + float.Epsilon), 0, 1),
-                (float)(minAreaRect.Angle / 360.0f),
-                (float)(((float)numExternalWallAreas) / (UnderfloorHeatingFeatureExtractionService.maxExternalWallCount + float.Epsilon)),
+                minAreaRect.Angle / 360.0f,
+                numExternalWallAreas / (UnderfloorHeatingFeatureExtractionService.maxExternalWallCount + float.Epsilon),
                 (float)totalExternalWallsLength / ((float)totalRoomPerimeter + float.Epsilon),
             };
 
@@ -266,7 +266,7 @@ namespace BelviLix.AutoDesign.ML.Core.Services
 
             int[] data_categories_without_360 = { 0, 2, 4, 6 };
             int[] data_categories_with_360 = { 1, 3, 5, 7 };
-            var polygonPointsList = points.Select(_p => new Point2<float>((float)(int)_p.X, (float)(int)_p.Y)).ToList();
+            var polygonPointsList = points.Select(_p => new Point2<float>((int)_p.X, (int)_p.Y)).ToList();
             var (meanHarmonicDistance, data, data_cloce_to_90, index_90, total_dis) = GetPolygonInfo(polygonPointsList, null);
 
             // Finds the largest interior angle, which is the most reflex corner. Ties keep the
@@ -558,14 +558,14 @@ namespace BelviLix.AutoDesign.ML.Core.Services
             }
             // Calculate the centroid position if a reference point is not provided
             Point2<float> refPointTemp = refPoint;
-            if ((object)refPointTemp == null)
+            if (refPointTemp == null)
             {
                 // Create a 2D array containing the polygon points
                 float[,] pointsArray = new float[polygonPoints.Count, 2];
                 for (int i = 0; i < polygonPoints.Count; i++)
                 {
-                    pointsArray[i, 0] = (float)(polygonPoints[i].X);
-                    pointsArray[i, 1] = (float)(polygonPoints[i].Y);
+                    pointsArray[i, 0] = polygonPoints[i].X;
+                    pointsArray[i, 1] = polygonPoints[i].Y;
                 }
                 // Calculate moments of the polygon
                 var moments = Cv2.Moments(pointsArray, false);
@@ -709,7 +709,7 @@ namespace BelviLix.AutoDesign.ML.Core.Services
         /// </summary>
         private float[] ImageToFeature(float[] imgArray, List<Point2D> pointsList, UFHFeatureExtractionMethods featureExtractionMethod, bool flagShow = false)
         {
-            var polygonPoints = pointsList.Select(_p => new Point2<float>((float)(int)_p.X, (float)(int)_p.Y)).ToList();
+            var polygonPoints = pointsList.Select(_p => new Point2<float>((int)_p.X, (int)_p.Y)).ToList();
 
             if (featureExtractionMethod == UFHFeatureExtractionMethods.HandPickedFeature)
             {
