@@ -247,7 +247,7 @@ public class RouteInformationService :IRouteInformationService
             {
                 // Zig-zag windows per metre of route of this type, capped at 1. For example, 2
                 // windows over 8 m gives 0.25.
-                double percentageRouteCoveredWithZigZag = zigzCount >= coveredLength ? 1 : (double)zigzCount / coveredLength;
+                double percentageRouteCoveredWithZigZag = zigzCount >= coveredLength ? 1 : zigzCount / coveredLength;
                 zigZagRoutePercentage[item.Key] = percentageRouteCoveredWithZigZag;
             }
             else
