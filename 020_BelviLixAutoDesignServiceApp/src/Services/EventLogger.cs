@@ -60,10 +60,10 @@ namespace BelviLix.AutoDesign.ServiceApp.Services
             {
                 // Invoke blocks the logging thread until the UI thread has appended the text,
                 // which keeps entries in order.
-                Application.Current.Dispatcher.Invoke((Action)(() =>
+                Application.Current.Dispatcher.Invoke(() =>
                 {
                     TargetViewModel?.PushLogText(msg);
-                }));
+                });
             }
         }
     }

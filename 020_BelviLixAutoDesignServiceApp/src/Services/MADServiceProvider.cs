@@ -128,7 +128,7 @@ namespace BelviLix.AutoDesign.ServiceApp.Services
                     return;
                 }
 
-                MADMethod madMethod = (MADMethod)method;
+                MADMethod madMethod = method;
                 switch (madMethod)
                 {
                     case MADMethod.Status:

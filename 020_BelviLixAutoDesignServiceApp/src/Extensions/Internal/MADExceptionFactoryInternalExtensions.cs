@@ -21,7 +21,7 @@ namespace BelviLix.AutoDesign.ServiceApp.Extensions.Internal
         /// The cast picks the Exception overload, which keeps the call from being ambiguous with
         /// the string overload when null is passed.
         /// </summary>
-        internal static MADException Create(this IMADExceptionFactory factory, ErrorLevel level, ErrorCode code) => factory.Create(level, code, (Exception)null);
+        internal static MADException Create(this IMADExceptionFactory factory, ErrorLevel level, ErrorCode code) => factory.Create(level, code, null);
 
         internal static MADException Create(this IMADExceptionFactory factory, ErrorLevel level, ErrorCode code, Exception innerException) => factory.Create(level, code, null, innerException);
 
