@@ -337,13 +337,13 @@ namespace BelviLix.Plugins.Application.ConnectionModule
 					case WebAppLoadedKey:
 						// The web app passes itself as the first argument; the object is kept so
 						// the timer can call back into it.
-						WebAppObject = (EOBrowser.JSRealObject)(((Object[])e.Arguments)[0]);
+						WebAppObject = (EOBrowser.JSRealObject)(e.Arguments[0]);
 						SetTimer();
 						break;
 					case WebAppInsertKey:
 						// The insert callback is expected to accept (bool success, string
 						// payload).
-						insertCallBack.DynamicInvoke(true, ((Object[])e.Arguments)[0] as string);
+						insertCallBack.DynamicInvoke(true, e.Arguments[0] as string);
 						break;
 					default:
 						throw new Exception($"Unknown event function name: {e.FunctionName}.");

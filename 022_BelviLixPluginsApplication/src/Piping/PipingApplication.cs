@@ -98,7 +98,7 @@ namespace BelviLix.Plugins.Application.Piping
 
                 if (!string.IsNullOrEmpty(inserted))
                 {
-                    AddStatistics(this, Plugins.Statistics.Action.Inserted, ((BelviLix.Plugins.Models.DBCommon)pump).GetProductCodeAll(), inserted, pump.StatisticsProductClass(), pump.StatisticsCustomClass());
+                    AddStatistics(this, Plugins.Statistics.Action.Inserted, pump.GetProductCodeAll(), inserted, pump.StatisticsProductClass(), pump.StatisticsCustomClass());
                 }
             }
             catch

@@ -1015,7 +1015,7 @@ namespace BelviLix.Plugins.Application.Ventilation
 
             silencer.ElbowDuctUniqueId = duct.ElbowDuctUniqueId;
 
-            var qService = new QmodelService(silencer.GetModelStream(), ((ProductVariant)silencer.GetSelectedVariant()).GeometryModelParams);
+            var qService = new QmodelService(silencer.GetModelStream(), silencer.GetSelectedVariant().GeometryModelParams);
 
             List<ConnectionPort> connectionPorts = qService.GetVentilationConnectionPorts();
 

@@ -423,7 +423,7 @@ namespace BelviLix.Plugins.Application.ViewModels
                         if (model.IsSelected)
                         {
 
-                            if (!model.EnableVentilationSystems() || ((VentilationProduct)model.Product).AirDeviceDimData == null)
+                            if (!model.EnableVentilationSystems() || model.Product.AirDeviceDimData == null)
                             {
                                 return false;
                             }

@@ -401,7 +401,7 @@ namespace BelviLix.Plugins.Application.ViewModels
                     case "CoolingBeamType":
                         // Beams and fan coils get air systems only when air dimension data is
                         // present. Water-only units get only the undefined systems.
-                        if (((VentilationProduct)Product).AirDeviceDimData != null)
+                        if (Product.AirDeviceDimData != null)
                         {
                             types.Add(MagiDefines.EWA_SystemType.EWA_SYSTEM_DristrAir);
                             types.Add(MagiDefines.EWA_SystemType.EWA_SYSTEM_ReturnAir);
@@ -409,7 +409,7 @@ namespace BelviLix.Plugins.Application.ViewModels
                         }
                         break;
                     case "FancoilUnitType":
-                        if (((VentilationProduct)Product).AirDeviceDimData != null)
+                        if (Product.AirDeviceDimData != null)
                         {
                             types.Add(MagiDefines.EWA_SystemType.EWA_SYSTEM_DristrAir);
                         }
@@ -940,7 +940,7 @@ namespace BelviLix.Plugins.Application.ViewModels
                 case "CoolingBeamType":
                 case "FancoilUnitType":
                     {
-                        if (((VentilationProduct)Product).AirDeviceDimData == null)
+                        if (Product.AirDeviceDimData == null)
                             return false;
                         return true;
                     }
@@ -951,7 +951,7 @@ namespace BelviLix.Plugins.Application.ViewModels
                         return false;
                     }
                 case "dFanType":
-                    return !((DBCommon)Product).IsFanForOneSystem();
+                    return !Product.IsFanForOneSystem();
                 default: return false;
             }
 
