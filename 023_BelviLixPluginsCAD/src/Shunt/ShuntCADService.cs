@@ -491,7 +491,7 @@ namespace BelviLix.Plugins.CAD.Shunt
             // The valve type picks the factory. Adjustable uses KVS limits, Adjust_and_Control
             // uses differential pressure limits, and every other type uses a control valve with a
             // balancing valve.
-            switch ((int)shunt.CValve.Type)
+            switch (shunt.CValve.Type)
             {
                 case (int)Models.Shunt.Valve.ValveType.Adjustable:
                     return magiComUtils.CreateAdjustableControlValveShunt(
