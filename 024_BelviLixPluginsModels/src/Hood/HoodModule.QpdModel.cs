@@ -10,6 +10,6 @@ namespace BelviLix.Plugins.Models.Hood
 		[XmlElement("qmodel_id")]
 		public string QmodelId { get; set; }
 
-		// HasSupplyDevice is the one in HoodModule.2.cs, computed from the supply connections.
+		// HasSupplyDevice is the one in HoodModule.cs, computed from the supply connections.
 	}
 }

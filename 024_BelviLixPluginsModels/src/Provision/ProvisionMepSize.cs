@@ -32,27 +32,27 @@ namespace BelviLix.Plugins.Models.Provision
 
 		public bool ShouldSerializeLengthMm()
 		{
-			return LengthMm != (double) 0;
+			return LengthMm != 0;
 		}
 
 		public bool ShouldSerializeWidthMm()
 		{
-			return WidthMm != (double) 0;
+			return WidthMm != 0;
 		}
 
 		public bool ShouldSerializeHeightMm()
 		{
-			return HeightMm != (double) 0;
+			return HeightMm != 0;
 		}
 
 		public bool ShouldSerializeDiameterMm()
 		{
-			return DiameterMm != (double) 0;
+			return DiameterMm != 0;
 		}
 
 		public bool ShouldSerializeOuterDiameterMm()
 		{
-			return OuterDiameterMm != (double) 0;
+			return OuterDiameterMm != 0;
 		}
 
 		/// <summary>
@@ -61,7 +61,7 @@ namespace BelviLix.Plugins.Models.Provision
 		/// </summary>
 		public bool ShouldSerializeWallThicknessMm()
 		{
-			return InnerDiameterMm != (double) 0 && OuterDiameterMm != (double) 0 && InnerDiameterMm < OuterDiameterMm && WallThicknessMm > 0;
+			return InnerDiameterMm != 0 && OuterDiameterMm != 0 && InnerDiameterMm < OuterDiameterMm && WallThicknessMm > 0;
 		}
 	}
 #pragma warning restore 1591

@@ -10,7 +10,7 @@ namespace BelviLix.Plugins.Models.Provision
 		/// </summary>
 		public bool ShouldSerializeDensityKgM3()
 		{
-			return DensityKgM3 != (double) 0;
+			return DensityKgM3 != 0;
 		}
 	}
 #pragma warning restore 1591
