@@ -2167,7 +2167,7 @@ namespace BelviLix.Plugins.MagiCOM
         /// </summary>
         public bool IsPartOfName(string handle, List<string> names)
         {
-            string partName = (string)GetPartAttribute<string>(handle, "/part/type/name");
+            string partName = GetPartAttribute<string>(handle, "/part/type/name");
 
             return names.Any(name => partName.Contains(name));
         }
