@@ -513,7 +513,7 @@ namespace BelviLix.Plugins.QPD
             shapeId = -1;
             dim1 = dim2 = 0;
             var airDeviceDimData =
-                (CAirDeviceDimData)qbaseSourceFile.getStruct((short)1650,
+                (CAirDeviceDimData)qbaseSourceFile.getStruct(1650,
                     typeof(CAirDeviceDimData));
             if (airDeviceDimData != null)
             {
@@ -538,7 +538,7 @@ namespace BelviLix.Plugins.QPD
         public DpCurve GetDpCurveAttribute()
         {
             var result = new DpCurve();
-            var dpCurve = (CDpCurve)qbaseSourceFile.getStruct((short)1651, typeof(CDpCurve));
+            var dpCurve = (CDpCurve)qbaseSourceFile.getStruct(1651, typeof(CDpCurve));
             if (dpCurve != null)
             {
                 result.FlowRef = dpCurve.Qv;
@@ -551,7 +551,7 @@ namespace BelviLix.Plugins.QPD
         public List<double> GetAttenuationAttribute()
         {
             var list = new List<double>();
-            var dLw = (CdLw)qbaseSourceFile.getStruct((short)1654, typeof(CdLw));
+            var dLw = (CdLw)qbaseSourceFile.getStruct(1654, typeof(CdLw));
             if (dLw != null)
             {
                 list.Add(dLw.dLw63);
@@ -578,7 +578,7 @@ namespace BelviLix.Plugins.QPD
         public List<QvDpLwPoint> GetSoundGenerationAttribute()
         {
             var qvDpLwPointsArray =
-                qbaseSourceFile.getStructArray((short)1653, typeof(CQvDpLwPoints));
+                qbaseSourceFile.getStructArray(1653, typeof(CQvDpLwPoints));
             var soundGenPointsList = new List<QvDpLwPoint>();
             foreach (CQvDpLwPoints soundGenPoint in qvDpLwPointsArray)
             {
@@ -863,7 +863,7 @@ namespace BelviLix.Plugins.QPD
             SetDbStringAttribute(source, modelAttributeId, modelId);
             SetDbStringAttribute(source, 1507, modelParams);
             SetDbShortAttribute(source, 1150, 0);
-            source.removeAttribute((short)1604);
+            source.removeAttribute(1604);
             SaveRecord(ref source);
             UnlockDatabase(ref source);
         }
@@ -873,10 +873,10 @@ namespace BelviLix.Plugins.QPD
             // Only the first dimension entry gets the new duct size. An absent attribute fails on
             // indexing.
             var airDeviceDimData =
-                (CAirDeviceDimData[])file.getStructArray((short)1650,
+                (CAirDeviceDimData[])file.getStructArray(1650,
                     typeof(CAirDeviceDimData));
             airDeviceDimData[0].d1 = (short)ductSize;
-            file.setStructArray((short)1650, airDeviceDimData);
+            file.setStructArray(1650, airDeviceDimData);
         }
 
         /// <summary>
@@ -928,7 +928,7 @@ namespace BelviLix.Plugins.QPD
         private int ModifyRecordAdpCurvesData(Qbase.CQbaseFile file, int value)
         {
             CaDpCurves[] chart =
-                (CaDpCurves[])file.getStructArray((short)1652,
+                (CaDpCurves[])file.getStructArray(1652,
                     typeof(CaDpCurves));
             // pos is the count before the first match, so pos equals Length when nothing matches.
             var pos = chart.TakeWhile(curve => (int)curve.a != value).Count();
@@ -942,8 +942,8 @@ namespace BelviLix.Plugins.QPD
             modifiedChart[1] = chart[pos];
             // Removed first so the two-entry array replaces the longer one and does not merge into
             // it.
-            file.removeAttribute((short)1652);
-            if (!file.setStructArray((short)1652, modifiedChart))
+            file.removeAttribute(1652);
+            if (!file.setStructArray(1652, modifiedChart))
             {
                 throw new Exception(string.Empty);
             }
@@ -958,15 +958,15 @@ namespace BelviLix.Plugins.QPD
         private void ModifyRecordQvDpLwPointsData(Qbase.CQbaseFile file, int index)
         {
             CQvDpLwPoints[] qvDpLwPointsArray =
-                (CQvDpLwPoints[])file.getStructArray((short)1653,
+                (CQvDpLwPoints[])file.getStructArray(1653,
                     typeof(CQvDpLwPoints));
             var modifiedQvDpLwPoints = new CQvDpLwPoints[4];
             modifiedQvDpLwPoints[0] = qvDpLwPointsArray[0];
             modifiedQvDpLwPoints[1] = qvDpLwPointsArray[1];
             modifiedQvDpLwPoints[2] = qvDpLwPointsArray[index * 2];
             modifiedQvDpLwPoints[3] = qvDpLwPointsArray[index * 2 + 1];
-            file.removeAttribute((short)1653);
-            if (!file.setStructArray((short)1653, modifiedQvDpLwPoints))
+            file.removeAttribute(1653);
+            if (!file.setStructArray(1653, modifiedQvDpLwPoints))
             {
                 throw new Exception(string.Empty);
             }
@@ -1732,13 +1732,13 @@ namespace BelviLix.Plugins.QPD
 
             airDevice.ID = qpdId;
 
-            if (!source.getStrArray((short)1604, ref familySizeList))
+            if (!source.getStrArray(1604, ref familySizeList))
             {
                 throw new Exception("Family variant list not found.");
             }
 
             var instDef = string.Empty;
-            if (!source.getStr((short)1513, ref instDef))
+            if (!source.getStr(1513, ref instDef))
             {
                 airDevice.InstallationDefinition = "CH";
             }
@@ -1749,15 +1749,15 @@ namespace BelviLix.Plugins.QPD
 
             // The return values are ignored. Missing attributes leave the ids empty, and the check
             // below needs at least one.
-            source.getStr((short)1549, ref qmodelId13);
-            source.getStr((short)1525, ref qmodelId);
+            source.getStr(1549, ref qmodelId13);
+            source.getStr(1525, ref qmodelId);
             if (string.IsNullOrEmpty(qmodelId13) && string.IsNullOrEmpty(qmodelId))
             {
                 throw new Exception("Model not found.");
             }
 
             short sizingMode = 0;
-            if (!source.getShort((short)1150, ref sizingMode))
+            if (!source.getShort(1150, ref sizingMode))
             {
                 throw new Exception("Sizing mode not found.");
             }
@@ -1780,7 +1780,7 @@ namespace BelviLix.Plugins.QPD
 
             airDevice.SetSelectedVariantId(qpdId);
             var bstr = string.Empty;
-            if (!source.getStr((short)1507, ref bstr))
+            if (!source.getStr(1507, ref bstr))
             {
                 throw new Exception("Model parameters not found.");
             }
@@ -1789,7 +1789,7 @@ namespace BelviLix.Plugins.QPD
             airDevice.Variants[airDevice.GetSelectedVariantIndex()].GeometryModelParams = bstr;
 
             var deviceType = string.Empty;
-            if (source.getStr((short)1517, ref deviceType))
+            if (source.getStr(1517, ref deviceType))
             {
                 airDevice.DeviceType = deviceType;
             }
@@ -1891,7 +1891,7 @@ namespace BelviLix.Plugins.QPD
                 // 2 is only the value handed to getFloat. The variant's exponent changes only when
                 // the attribute exists.
                 var airDpExponent = 2f;
-                if (qbaseSourceFile.getFloat((short)1365, ref airDpExponent))
+                if (qbaseSourceFile.getFloat(1365, ref airDpExponent))
                 {
                     variant.AirDpExponent = airDpExponent;
                 }
@@ -1911,7 +1911,7 @@ namespace BelviLix.Plugins.QPD
         /// </summary>
         private List<ADlw> ReadAdjustableDeviceAttenuation()
         {
-            var adlw = qbaseSourceFile.getStructArray((short)1655, typeof(CadLw));
+            var adlw = qbaseSourceFile.getStructArray(1655, typeof(CadLw));
             if (adlw != null)
             {
                 var attenuation = new List<ADlw>();
@@ -1943,7 +1943,7 @@ namespace BelviLix.Plugins.QPD
 
         private QvDpLwPoint ReadAttenuation()
         {
-            var attenuation = (CdLw)qbaseSourceFile.getStruct((short)1654, typeof(CdLw));
+            var attenuation = (CdLw)qbaseSourceFile.getStruct(1654, typeof(CdLw));
             if (attenuation != null)
             {
                 var soundAttenuation = new QvDpLwPoint()
@@ -1966,7 +1966,7 @@ namespace BelviLix.Plugins.QPD
 
         private DpCurve ReadDpCurve()
         {
-            var curve = (CDpCurve)qbaseSourceFile.getStruct((short)1651, typeof(CDpCurve));
+            var curve = (CDpCurve)qbaseSourceFile.getStruct(1651, typeof(CDpCurve));
             if (curve != null)
             {
                 var airDevicePressureCurve = new DpCurve()
@@ -1985,7 +1985,7 @@ namespace BelviLix.Plugins.QPD
         /// </summary>
         private List<ADpCurve> ReadADpCurves()
         {
-            var adpChart = qbaseSourceFile.getStructArray((short)1652, typeof(CaDpCurves));
+            var adpChart = qbaseSourceFile.getStructArray(1652, typeof(CaDpCurves));
             if (adpChart != null)
             {
                 var presChart = new List<ADpCurve>();
@@ -2011,7 +2011,7 @@ namespace BelviLix.Plugins.QPD
         private AirDeviceDimData ReadAirDeviceDimData()
         {
             var airDeviceDimData =
-                (CAirDeviceDimData)qbaseSourceFile.getStruct((short)1650,
+                (CAirDeviceDimData)qbaseSourceFile.getStruct(1650,
                     typeof(CAirDeviceDimData));
             if (airDeviceDimData != null)
             {
@@ -2034,7 +2034,7 @@ namespace BelviLix.Plugins.QPD
         private List<QvDpLwPoint> ReadSoundGeneration()
         {
             var qvDpLwPointsArray =
-                qbaseSourceFile.getStructArray((short)1653, typeof(CQvDpLwPoints));
+                qbaseSourceFile.getStructArray(1653, typeof(CQvDpLwPoints));
             if (qvDpLwPointsArray != null)
             {
                 var soundGenPointsList = new List<QvDpLwPoint>();
@@ -2541,13 +2541,13 @@ namespace BelviLix.Plugins.QPD
         {
             var notFoundMessage = "Product not found.";
             source.resetFilters();
-            if (!source.setFilter((short)1562, "=", searchCriteria[0]))
+            if (!source.setFilter(1562, "=", searchCriteria[0]))
             {
                 throw new Exception(notFoundMessage);
             }
 
             // An empty second entry is still applied, with an empty operator and value.
-            if (searchCriteria.Count > 1 && !source.setFilter((short)1150, searchCriteria[1], string.Empty))
+            if (searchCriteria.Count > 1 && !source.setFilter(1150, searchCriteria[1], string.Empty))
             {
                 throw new Exception(notFoundMessage);
             }
@@ -2557,7 +2557,7 @@ namespace BelviLix.Plugins.QPD
                 // Clears the 1150 filter too, so the fallback ignores sizing mode.
                 source.resetFilters();
 
-                if (!source.setFilter((short)1505, "=", searchCriteria[0]))
+                if (!source.setFilter(1505, "=", searchCriteria[0]))
                 {
                     throw new Exception(notFoundMessage);
                 }
@@ -2699,7 +2699,7 @@ namespace BelviLix.Plugins.QPD
         {
             string[] temp = null;
             var retInfo = new List<string>();
-            if (!qbaseSourceFile.getStrArray((short)1604, ref temp))
+            if (!qbaseSourceFile.getStrArray(1604, ref temp))
             {
                 throw new Exception("Family variant list not found.");
             }
@@ -2876,7 +2876,7 @@ namespace BelviLix.Plugins.QPD
         private HeatingCoolingDimData ReadHeatingDiagramData()
         {
             var hnDevDimDdata =
-                (CHnDeviceDimData)qbaseSourceFile.getStruct((short)1649,
+                (CHnDeviceDimData)qbaseSourceFile.getStruct(1649,
                     typeof(CHnDeviceDimData));
             if (hnDevDimDdata == null)
             {
@@ -2899,7 +2899,7 @@ namespace BelviLix.Plugins.QPD
         private HeatingCoolingDimData ReadCoolingDiagramData()
         {
             var cnDevDimDdata =
-                (CCnDeviceDimData)qbaseSourceFile.getStruct((short)1648,
+                (CCnDeviceDimData)qbaseSourceFile.getStruct(1648,
                     typeof(CCnDeviceDimData));
             if (cnDevDimDdata == null)
             {
@@ -2922,7 +2922,7 @@ namespace BelviLix.Plugins.QPD
         private DpCurve ReadHeatingCurve()
         {
             var hnCurve =
-                (CHnDpCurve)qbaseSourceFile.getStruct((short)1631, typeof(CHnDpCurve));
+                (CHnDpCurve)qbaseSourceFile.getStruct(1631, typeof(CHnDpCurve));
             if (hnCurve != null)
             {
                 var diagramData = new DpCurve
@@ -2940,7 +2940,7 @@ namespace BelviLix.Plugins.QPD
         private DpCurve ReadCoolingCurve()
         {
             var cnCurve =
-                (CCnDpCurve)qbaseSourceFile.getStruct((short)1632, typeof(CCnDpCurve));
+                (CCnDpCurve)qbaseSourceFile.getStruct(1632, typeof(CCnDpCurve));
             if (cnCurve != null)
             {
                 var diagramData = new DpCurve
