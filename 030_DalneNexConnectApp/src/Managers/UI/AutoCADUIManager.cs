@@ -75,7 +75,7 @@ namespace DalneNex.Connect.App.Managers.UI
             {
                 var fi = GetFeatureInfos();
 
-                var acApp = (GALSARENAutoCADApp)GALSARENAutoCADApp.Instance;
+                var acApp = GALSARENAutoCADApp.Instance;
                 //Setup buttons
                 acApp.AllSettings.ApplyFeatureInfosToButtons(fi);
 
