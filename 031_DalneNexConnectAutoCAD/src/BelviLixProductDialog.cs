@@ -50,12 +50,12 @@ namespace DalneNex.Connect.AutoCAD
                 {
                     // HPV uses the variant ID for a variant insert and the product ID otherwise.
                     // MCE always uses the variant ID.
-                    productType = this.productData.IsVariantInsert ? ((ProductDataCloud)productData).VariantID : ((ProductDataCloud)productData).ProductID;
+                    productType = this.productData.IsVariantInsert ? productData.VariantID : productData.ProductID;
                     command = this.productData.CreateInstanceToDrawing ? @"-MAGIINSTALLNEWPRODUCT" : @"-MAGIIMPPROD";
                 }
                 else if (this.isMCE)
                 {
-                    productType = ((ProductDataCloud)productData).VariantID;
+                    productType = productData.VariantID;
                     command = this.productData.CreateInstanceToDrawing ? @"-MEINSTALLNEWPRODUCT" : @"-MEIMPPROD";
                 }
 

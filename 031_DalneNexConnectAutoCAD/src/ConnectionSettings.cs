@@ -34,10 +34,10 @@ namespace DalneNex.Connect.AutoCAD
                 QvUnit = MagiQpdSrv.unitId.unit_lps,
                 VeUnit = MagiQpdSrv.unitId.unit_mps
             };
-            this.RadiatorUnits = (RenriRix.Data.RadiatorPresentationUnits)null;
-            this.ManufacturerFilter = (string)null;
-            this.OperationName = (string)null;
-            this.OperationData = (object)null;
+            this.RadiatorUnits = null;
+            this.ManufacturerFilter = null;
+            this.OperationName = null;
+            this.OperationData = null;
         }
     }
 }

@@ -82,7 +82,7 @@ namespace DalneNex.Connect.AutoCAD
                         // Part classes 207 and 208 go in as air terminals, 130 as distribution
                         // boxes, 301 as radiators and 1302 as radiator couplings. Any other class
                         // leaves result false, so the insert is reported as cancelled.
-                        switch (((ProductDataCloud)productData).PartClassID)
+                        switch (productData.PartClassID)
                         {
                             case 207:
                             case 208:
@@ -241,8 +241,8 @@ namespace DalneNex.Connect.AutoCAD
             string handle = MagiComUtils.GetMagiComUtilsInstance().CreateAirTerminalDevice(
                 productData.ClassName,
                 userCode.Substring(0, Math.Min(10, userCode.Length)),
-                ((ProductDataCloud)productData).IsFamilyInsert ? ((ProductDataCloud)productData).ProductID : ((ProductDataCloud)productData).VariantID,
-                ((ProductDataCloud)productData).VariantID,
+                productData.IsFamilyInsert ? productData.ProductID : productData.VariantID,
+                productData.VariantID,
                 BelviLix.Plugins.MagiDefines.GetTypeDefineByQPDClassName(productData.ClassName),
                 systemId,
                 ACADUtils.TransformByUCSNoInverse(new Point3D(0, 0, heightMm)),
@@ -270,8 +270,8 @@ namespace DalneNex.Connect.AutoCAD
                     productData.QpdStream,
                     productData.ClassName,
                     userCode.Substring(0, Math.Min(10, userCode.Length)),
-                    ((ProductDataCloud)productData).IsFamilyInsert ? ((ProductDataCloud)productData).ProductID : ((ProductDataCloud)productData).VariantID,
-                    ((ProductDataCloud)productData).VariantID);
+                    productData.IsFamilyInsert ? productData.ProductID : productData.VariantID,
+                    productData.VariantID);
                 if (result != 0)
                 {
                     ErrorUtils.ShowErrorMessage(string.Format("{0} {1}", Resources.ErrorToAddProduct, ConnectErrorCode.ProductCannotBeInserted));
@@ -392,21 +392,21 @@ namespace DalneNex.Connect.AutoCAD
 
                     if (!string.IsNullOrWhiteSpace(qpdFile))
                     {
-                        string qmodelFile = QbaseHandler.GetQmodel(distBox.Data.QpdStream, distBox.Data.ClassID, ((ProductDataCloud)distBox.Data).ProductID);
+                        string qmodelFile = QbaseHandler.GetQmodel(distBox.Data.QpdStream, distBox.Data.ClassID, distBox.Data.ProductID);
                         if (string.IsNullOrWhiteSpace(qmodelFile))
                         {
-                            throw new Exception(@"Could not read Qmodel for " + ((ProductDataCloud)distBox.Data).ProductID);
+                            throw new Exception(@"Could not read Qmodel for " + distBox.Data.ProductID);
                         }
 
                         BelviLix.Plugins.MagiCOM.MagiComUtils magiCOM = BelviLix.Plugins.MagiCOM.MagiComUtils.GetMagiComUtilsInstance();
 
                         var distBoxHandle = magiCOM.CreateCustomObject(distBox.BelviLixSystem.ID, new Point3D(0, 0, distBox.BottomLevel), new Vector3D(1, 0, 0),
-                            new Vector3D(0, 0, 1), "", ((ProductDataCloud)distBox.Data).ProductID, "");
+                            new Vector3D(0, 0, 1), "", distBox.Data.ProductID, "");
                         magiCOM.SetPartAttribute<string>(distBoxHandle, @"/Part/Geometry/Source[0]/QModel/Filename", qmodelFile);
                         // Only the modification whose original ID matches the product ID is read.
                         // Its "qmodelparams" attribute, matched in any letter case, supplies the
                         // geometry parameters.
-                        foreach (var attr in distBox.Data.Modifications.FirstOrDefault(z => z.OriginalID == ((ProductDataCloud)distBox.Data).ProductID).ProductAttributes)
+                        foreach (var attr in distBox.Data.Modifications.FirstOrDefault(z => z.OriginalID == distBox.Data.ProductID).ProductAttributes)
                         {
                             if (string.Equals(attr.Name.ToLower(), "qmodelparams"))
                             {
@@ -415,7 +415,7 @@ namespace DalneNex.Connect.AutoCAD
 
                         }
                         AcadHandlesList handleList = new AcadHandlesList();
-                        string connHandle = MCUtils.CreateConnectionStubs(distBoxHandle, distBox.Data.QpdStream, distBox.Data.ClassID, ((ProductDataCloud)distBox.Data).ProductID, distBox.BelviLixSystem.ID);
+                        string connHandle = MCUtils.CreateConnectionStubs(distBoxHandle, distBox.Data.QpdStream, distBox.Data.ClassID, distBox.Data.ProductID, distBox.BelviLixSystem.ID);
                         if (!string.IsNullOrWhiteSpace(connHandle))
                         {
                             handleList.Add(connHandle);
@@ -460,7 +460,7 @@ namespace DalneNex.Connect.AutoCAD
             if (this.IsBelviLixLoaded())
             {
                 MagiQpdSrv.disciplineId discipline =
-                    MagiQpdSrv.CProductSearch.disciplineOfPartClass((MagiQpdSrv.partClassId)((ProductDataCloud)productData).PartClassID);
+                    MagiQpdSrv.CProductSearch.disciplineOfPartClass((MagiQpdSrv.partClassId)productData.PartClassID);
                 this.isHPV = MCUtils.HPVdisciplines.Contains(discipline);
                 this.isMCE = MCUtils.MCEdisciplines.Contains(discipline);
                 if (this.isHPV)
@@ -505,7 +505,7 @@ namespace DalneNex.Connect.AutoCAD
                 foreach (ProductData productData in productDataSet.ProductDataList)
                 {
                     MagiQpdSrv.disciplineId discipline =
-                        MagiQpdSrv.CProductSearch.disciplineOfPartClass((MagiQpdSrv.partClassId)((ProductDataCloud)productData)
+                        MagiQpdSrv.CProductSearch.disciplineOfPartClass((MagiQpdSrv.partClassId)productData
                             .PartClassID);
                     this.isHPV |= MCUtils.HPVdisciplines.Contains(discipline);
                     this.isMCE |= MCUtils.MCEdisciplines.Contains(discipline);
@@ -566,7 +566,7 @@ namespace DalneNex.Connect.AutoCAD
         /// </summary>
         public static void FinalizeProductDataDataStream(RenriRix.Data.ZenbeRixionInfo info, ProductData productData)
         {
-            MagiQpdSrv.disciplineId discipline = MagiQpdSrv.CProductSearch.disciplineOfPartClass((MagiQpdSrv.partClassId)((ProductDataCloud)productData).PartClassID);
+            MagiQpdSrv.disciplineId discipline = MagiQpdSrv.CProductSearch.disciplineOfPartClass((MagiQpdSrv.partClassId)productData.PartClassID);
             if (MCUtils.MCEdisciplines.Contains(discipline))
             {
                 info.CreateFamilyDatabase = false;

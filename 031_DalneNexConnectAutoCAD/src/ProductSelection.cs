@@ -376,7 +376,7 @@ namespace DalneNex.Connect.AutoCAD
         /// </summary>
         protected override void FinalizeProductDataDataStream(ProductData productData)
         {
-            var disc = (MagiQpdSrv.disciplineId)MagiQpdSrv.CProductSearch.disciplineOfPartClass((MagiQpdSrv.partClassId)(int)((ProductDataCloud)productData).PartClassID);
+            var disc = MagiQpdSrv.CProductSearch.disciplineOfPartClass((MagiQpdSrv.partClassId)(int)productData.PartClassID);
 
             if (MCUtils.MCEdisciplines.Contains(disc))
             {

@@ -1131,7 +1131,7 @@ public class ACADUtils
 		if (layerTable != null && !layerTable.Has(layerName))
 		{
 			using LayerTableRecord layerTableRecord = new LayerTableRecord();
-			layerTableRecord.Color = Autodesk.AutoCAD.Colors.Color.FromColorIndex(ColorMethod.ByAci, (short)3);
+			layerTableRecord.Color = Autodesk.AutoCAD.Colors.Color.FromColorIndex(ColorMethod.ByAci, 3);
 			layerTableRecord.Name = layerName;
 			trans.GetObject(db.LayerTableId, OpenMode.ForWrite);
 			layerTable.Add(layerTableRecord);
