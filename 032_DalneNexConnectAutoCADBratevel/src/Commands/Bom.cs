@@ -32,7 +32,7 @@ namespace DalneNex.Connect.AutoCAD.Bratevel.Commands
         public static ConnectFeatureInfo FeatureInfo { get; set; }
         public override string CommandsName => CommandName;
         public override ConnectFeatureInfo Info { get => FeatureInfo; set => FeatureInfo = value; }
-        protected override string AppName => ((CommonSettings)GALSARENApp.AllSettings).AppName;
+        protected override string AppName => GALSARENApp.AllSettings.AppName;
         private readonly MagiComUtils magiCom;
 
         public Bom()
@@ -69,7 +69,7 @@ namespace DalneNex.Connect.AutoCAD.Bratevel.Commands
                     // names containing it also match.
                     string manufacturer = magiCom.GetPartAttribute<string>(handle, "/part/product/manufacturer");
                     // collect all objects of the manufacturer
-                    if (!string.IsNullOrEmpty(manufacturer) && manufacturer.Contains(((CommonSettings)GALSARENApp.AllSettings).ManufacturerName))
+                    if (!string.IsNullOrEmpty(manufacturer) && manufacturer.Contains(GALSARENApp.AllSettings.ManufacturerName))
                     {
                         string type = magiCom.GetPartAttribute<string>(handle, "/part/qpdclass/name");
                         // Only radiators become rows here; other parts from the manufacturer are
