@@ -65,7 +65,7 @@ namespace DalneNex.Connect.AutoCAD.Generic
                 AllSettings.ApplyFeatureInfosToButtons(featureInfos);
             }
 
-            return base.InitializeModuleUIOnStartup((ApplicationSettings)AllSettings);
+            return base.InitializeModuleUIOnStartup(AllSettings);
         }
 
         #endregion
