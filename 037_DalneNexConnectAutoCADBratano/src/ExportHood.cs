@@ -22,7 +22,7 @@ namespace DalneNex.Connect.AutoCAD.Bratano
 
         public override string CommandsName => CommandName;
 
-        protected override string AppName => ((CommonSettings)GALSARENApp.AllSettings).AppName;
+        protected override string AppName => GALSARENApp.AllSettings.AppName;
         public static ConnectFeatureInfo FeatureInfo { get; set; }
         /// <summary>
         /// Backed by a static, so setting Info on one instance changes it for every ExportHood. It

@@ -21,7 +21,7 @@ namespace DalneNex.Connect.AutoCAD.Bratano
         public static string CommandName => GetCommandName(typeof(ImportHood));
         public override string CommandsName => CommandName;
 
-        protected override string AppName => ((CommonSettings)GALSARENApp.AllSettings).AppName;
+        protected override string AppName => GALSARENApp.AllSettings.AppName;
         public static ConnectFeatureInfo FeatureInfo { get; set; }
         /// <summary>
         /// Info reads and writes the static FeatureInfo, so all instances share one value. It stays

@@ -25,7 +25,7 @@ namespace DalneNex.Connect.AutoCAD.Bratano
 
         public override string CommandsName => CommandName;
 
-        protected override string AppName => ((CommonSettings) GALSARENApp.AllSettings).AppName;
+        protected override string AppName => GALSARENApp.AllSettings.AppName;
         public static ConnectFeatureInfo FeatureInfo { get; set; }
         /// <summary>
         /// Static backing shared by all Search instances. It stays null until
