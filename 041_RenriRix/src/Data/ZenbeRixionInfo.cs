@@ -42,7 +42,7 @@ namespace RenriRix.Data
       get
       {
         var ret = (int)Discipline;
-        return ret > 0 ? ret : (int?)null;
+        return ret > 0 ? ret : null;
       }
       set
       {
@@ -60,7 +60,7 @@ namespace RenriRix.Data
       get
       {
         var ret = (int)PartClass;
-        return ret > 0 ? ret : (int?)null;
+        return ret > 0 ? ret : null;
       }
       set
       {
