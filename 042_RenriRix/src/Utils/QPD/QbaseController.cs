@@ -621,7 +621,7 @@ namespace RenriRix.Utils.QPD
                             // looked up again with isArray, so the stored type matches the array
                             // or single value that was read.
                             Type structType = eaid.TryGetComplexTypeForAttribute( attrId, false );
-                            object structVal = isArray ? currentQbaseFile.getStructArray( attrId, structType ) : (object)currentQbaseFile.getStruct( attrId, structType );
+                            object structVal = isArray ? currentQbaseFile.getStructArray( attrId, structType ) : currentQbaseFile.getStruct(attrId, structType);
                             structType = eaid.TryGetComplexTypeForAttribute( attrId, isArray );
                             entry.SetAttribute( attrId, structVal, structType );
                             break;
@@ -1124,7 +1124,7 @@ namespace RenriRix.Utils.QPD
                             var objsVal = currentQbaseFile.getStructArray( attrId, attrType );
                             successful = objsVal is object;
                             // Is is always an array, using a non-array type will cause a crash
-                            attr.SetValue( (object)objsVal, type );
+                            attr.SetValue(objsVal, type );
                             break;
                     }
                 }
