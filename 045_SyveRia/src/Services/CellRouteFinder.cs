@@ -62,7 +62,7 @@ namespace SyveRia.Services
                 while (dist <= options.StartingOffset)
                 {
                     dist += _grid.Grid.GridLength;
-                    var point = _grid.Grid.GetNodeAbsolutePos(_grid.StartNode.Position).ToPoint3D() + dist * (Vector3D)options.StartingDirection;
+                    var point = _grid.Grid.GetNodeAbsolutePos(_grid.StartNode.Position).ToPoint3D() + dist * options.StartingDirection;
                     var gIdx = _grid.Grid.GetNodeAtAbsolutePosition(point.ToPoint3());
                     // Sample points falling outside the grid are skipped rather than treated as
                     // errors.

@@ -18,7 +18,7 @@ namespace SyveRia.Models.Geometry
         /// <inheritdoc cref="ProxyPoint"/>
         public ProxyPoint(Point3<double> pt) => Point = pt.ToPoint3D();
         /// <inheritdoc cref="ProxyPoint"/>
-        public ProxyPoint(Int2 pt) => Point = ((Point2<int>) pt).ToPoint2D().ToPoint3D(0);
+        public ProxyPoint(Int2 pt) => Point = pt.ToPoint2D().ToPoint3D(0);
 
         #region Point
 

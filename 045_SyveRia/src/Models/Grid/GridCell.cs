@@ -81,7 +81,7 @@ namespace SyveRia.Models.Grid
 			{
 				// 360 / 8 = 45 in integer division, giving keys 0, 45, …, 315;
 				// GetFour/EightDirection look these up directly.
-				NeighborCells.Add(((double)(i * (360/ max_num_neighbors))), null);
+				NeighborCells.Add(i * (360 / max_num_neighbors), null);
 			}
 		}
 

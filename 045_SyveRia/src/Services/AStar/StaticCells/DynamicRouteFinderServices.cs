@@ -140,7 +140,7 @@ namespace SyveRia.Services.AStar.StaticCells
                     cost = 2.5f;
                     break;
                 case 180:
-                    cost = (float)180;
+                    cost = 180;
                     break;
                 default:
                     throw new ArgumentException($"Not supported angle {angle}");
