@@ -21,7 +21,7 @@ namespace SyveRia.Adapter.Extensions.Internal
 
         internal static MADException Create(this IMADExceptionFactory factory, ErrorLevel level, ErrorCode code)
         {
-            return factory.Create(level, code, (Exception)null);
+            return factory.Create(level, code, null);
         }
 
         internal static MADException Create(this IMADExceptionFactory factory, ErrorLevel level, ErrorCode code, Exception innerException)

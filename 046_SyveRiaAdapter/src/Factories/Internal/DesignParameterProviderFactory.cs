@@ -52,13 +52,13 @@ namespace SyveRia.Adapter.Factories.Internal
         {
             // The cast throws InvalidCastException if Options does not implement IMLOptions. With
             // ML off the provider gets null.
-            var isMLOn = ((IMLOptions)madParam.Options).MLEnabled;
+            var isMLOn = madParam.Options.MLEnabled;
             return new RadiatorConnectionParameterProvider(madParam, isMLOn ? container.Resolve<IRadiatorConnectionMLServices>() : null);
         }
 
         private static UnderFloorHeatingParameterProvider CreateUnderFloorHeatingParameterProvider(IMADParameter madParam, IDIContainer container)
         {
-            var isMLOn = ((IMLOptions)madParam.Options).MLEnabled;
+            var isMLOn = madParam.Options.MLEnabled;
             return new UnderFloorHeatingParameterProvider(madParam, isMLOn ? container.Resolve<IUnderfloorHeatingMLServices>() : null);
         }
     }
