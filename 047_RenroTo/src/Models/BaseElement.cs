@@ -1076,7 +1076,7 @@ namespace RenroTo.Models
 		{
 			if (Attributes.ContainsKey(key))
 			{
-				Attributes[key].SetValueAccordingToType((object)shortValue);
+				Attributes[key].SetValueAccordingToType(shortValue);
 			}
 		}
 
@@ -1199,7 +1199,7 @@ namespace RenroTo.Models
 								{
 									// For a product in sizing mode two, the generated params are
 									// cleared again instead of saved.
-									if ((Parent as Product).IsNotSModeTwo())
+									if (Parent.IsNotSModeTwo())
 									{
 										controller.SaveProductWithoutUpdate(this as Product, true);
 									}
@@ -3576,7 +3576,7 @@ namespace RenroTo.Models
 			int iterations = 0;
 			float qv = 0;
 
-			var newSoundValuePoint = (OverridedMagiQpd.QvDpLwPointsGeneral)minQvPoint.Clone();
+			var newSoundValuePoint = minQvPoint.Clone();
 			double dB;
 			// Halves the gap towards the lowest-flow point on each pass: the first try is qv/2,
 			// then 3qv/4, then 7qv/8, and so on. It stops after 100 passes, once all bands are
@@ -3625,7 +3625,7 @@ namespace RenroTo.Models
 
 			// One sound level point is added to the graph, this should not be shown on QPD UI etc.
 			// Soundinfo values are decreased with the same ratio as qv values increase. This ensures that the value is not too high.
-			OverridedMagiQpd.QvDpLwPointsGeneral newSoundValuePoint = (OverridedMagiQpd.QvDpLwPointsGeneral)maxQvPoint.Clone();
+			OverridedMagiQpd.QvDpLwPointsGeneral newSoundValuePoint = maxQvPoint.Clone();
 
 			// New qv is 0-10% bigger (the increment is biggest with small points and very small with big numbers)
 			float ratio = 1 + (10 / (float)Math.Log10(10 + newSoundValuePoint.QvAsFloat)) / 10;

@@ -37,7 +37,7 @@ namespace RenroTo.Models
             ProductAttribute modelGroup;
             // Attribute 1115 is optional, so both accessors do nothing when it is absent: the
             // getter returns null and the setter silently drops the value.
-            TryGetAttribute(eaid.GetMCName((short)1115), out modelGroup);
+            TryGetAttribute(eaid.GetMCName(1115), out modelGroup);
 
             if (modelGroup != null)
             {
@@ -48,7 +48,7 @@ namespace RenroTo.Models
          set
          {
             ProductAttribute modelGroup;
-            TryGetAttribute(eaid.GetMCName((short)1115), out modelGroup);
+            TryGetAttribute(eaid.GetMCName(1115), out modelGroup);
 
             if (modelGroup != null)
             {

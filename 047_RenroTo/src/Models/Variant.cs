@@ -151,15 +151,15 @@ namespace RenroTo.Models
 
             if (connectionPorts != null && connectionPorts.Length > 0)
             {
-                short connId = (short)0;
+                short connId = 0;
                 foreach (CQmdConnectionPort port in connectionPorts)
                 {
                     // Only a port whose connection id is 701 counts as the electrical connection;
                     // the first such port wins and later ports are not inspected.
-                    if (port.connectionId() == (short)701)
+                    if (port.connectionId() == 701)
                     {
                         this.HasElectricalConnection = true;
-                        connId = (short)701;
+                        connId = 701;
                         break;
                     }
                 }

@@ -279,7 +279,7 @@ namespace RenroTo.QbaseHandlers
                 // The struct array comes back as a typed Array. The cast to object[] works only
                 // for arrays of reference types, because array covariance does not cover
                 // value-type elements.
-                var returnValue = (Array) currentQbf.getStructArray(attribute.AttributeID, type);
+                var returnValue =  currentQbf.getStructArray(attribute.AttributeID, type);
                 attribute.SetValue((object[]) returnValue);
             }}
         };
@@ -1925,7 +1925,7 @@ namespace RenroTo.QbaseHandlers
 
                 // Attribute 1150 holds the S-mode. Mode 0 contributes nothing beyond its own
                 // product ID.
-                if (product.TryGetAttribute((short)1150, out var modeAttribute)
+                if (product.TryGetAttribute(1150, out var modeAttribute)
                     && modeAttribute.IsValueSet)
                 {
                     var mode = modeAttribute.GetValue<short>();
@@ -1959,7 +1959,7 @@ namespace RenroTo.QbaseHandlers
                                 // Multi version
                                 // Check that child products exists
 
-                                if (product.TryGetAttribute((short)1604,
+                                if (product.TryGetAttribute(1604,
                                         out var childIdsAttribute)
                                     && childIdsAttribute.IsValueSet)
                                 {
@@ -2301,7 +2301,7 @@ namespace RenroTo.QbaseHandlers
                                 Type tstL = eaid.TryGetComplexTypeForAttribute(attrId, false);
                                 Array myL = currentQbf.getStructArray(attrId, tstL);
                                 isFound = myL != null;
-                                returnValue.SetValue((object)myL, type);
+                                returnValue.SetValue(myL, type);
                                 break;
                         }
                     }

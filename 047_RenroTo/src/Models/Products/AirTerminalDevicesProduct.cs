@@ -260,7 +260,7 @@ namespace RenroTo.Models.Products
                         mandatoryAttributesForTheType = new List<short>(base.MandatoryAttributes)
                         {
                             // Change static attribute to mandatory
-                            (short)eaid.installation_definition
+                            eaid.installation_definition
                         };
 
                         // Duplicate check over the whole list. It is quadratic, but it runs only
@@ -272,7 +272,7 @@ namespace RenroTo.Models.Products
                         }
 
                         // Remove non used attribute from list
-                        mandatoryAttributesForTheType.Remove((short)eaid.speed_of_rotation);
+                        mandatoryAttributesForTheType.Remove(eaid.speed_of_rotation);
                     }
                 }
                 return mandatoryAttributesForTheType;
@@ -340,7 +340,7 @@ namespace RenroTo.Models.Products
             {
                 aidToElemNamesForTheType.Add(kvp.Key, kvp.Value);
             }
-            aidToElemNamesForTheType.Add((short)eaid.installation_definition, "installation_definition");
+            aidToElemNamesForTheType.Add(eaid.installation_definition, "installation_definition");
         }
         #endregion
 
@@ -357,12 +357,12 @@ namespace RenroTo.Models.Products
             bool success = base.Fill(productInfo);
             // speed_of_rotation is forced to 2 when the attribute exists. It is also removed from
             // the mandatory list, so the XML need not supply it.
-            SetValueForAttributeIfKeyExist(eaid.speed_of_rotation.GetMCName(), (short)2);
+            SetValueForAttributeIfKeyExist(eaid.speed_of_rotation.GetMCName(), 2);
 
             // Check also those mandatory parameters that are in xml and not constant
             var attrIdsThatMustAlsoBeInTheXML = new List<short>
                                                 {
-                                                    (short) eaid.installation_definition
+                                                     eaid.installation_definition
                                                 };
 
             foreach (short attrID in attrIdsThatMustAlsoBeInTheXML)

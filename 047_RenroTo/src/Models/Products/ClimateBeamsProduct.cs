@@ -22,7 +22,7 @@ namespace RenroTo.Models.Products
         {
             ProductAttribute serialGroup;
             // If SerialGroup exists and is empty
-            this.TryGetAttribute(((MCDbIds)MCDbIds.SerialGroup).GetName(), out serialGroup);
+            this.TryGetAttribute(MCDbIds.SerialGroup.GetName(), out serialGroup);
             if (serialGroup != null)
             {
                 // Null and empty string both count as empty; a missing attribute skips this rule.

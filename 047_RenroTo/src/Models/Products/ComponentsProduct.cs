@@ -274,7 +274,7 @@ namespace RenroTo.Models.Products
                             throw new Exception("There is a duplicate in mandatoryAttributesForTheType list!");
                         }
                         //Because SizingMode is not mandatory for components
-                        mandatoryAttributesForTheType.Remove((short)eaid.eaidSizingMode_LOV_);
+                        mandatoryAttributesForTheType.Remove(eaid.eaidSizingMode_LOV_);
                     }
                 }
                 return mandatoryAttributesForTheType;
@@ -342,7 +342,7 @@ namespace RenroTo.Models.Products
 
             // SizingMode is forced to 2 after the base fill, overriding any value read from the
             // XML, but only when the key exists.
-            SetValueForAttributeIfKeyExist(eaid.eaidSizingMode_LOV_.GetMCName(), (short)2);
+            SetValueForAttributeIfKeyExist(eaid.eaidSizingMode_LOV_.GetMCName(), 2);
 
             foreach (short i in new short[] { })
             {

@@ -41,7 +41,7 @@ namespace RenroTo.Models.Products
         {
             get
             {
-                short result = (short)-1;
+                short result = -1;
                 string nameKey = CommonUtils.GetName<MIGD_RevitCategoryType_db>(MIGD_RevitCategoryType_db.Key);
                 if (base.Attributes.ContainsKey(nameKey))
                 {

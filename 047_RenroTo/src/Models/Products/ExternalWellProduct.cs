@@ -41,15 +41,15 @@ namespace RenroTo.Models.Products
             if (IsNotSModeTwo())
             {
                 // Dim_W is removed before the model parameters are written from the dimensions.
-                Attributes.Remove(((MCDbIds)MCDbIds.Dim_W).GetName());
+                Attributes.Remove(MCDbIds.Dim_W.GetName());
                 UpdateQmodelParamsFromDimensions();
                 this.UpdateConnectionPortSizesForPlumbing();
             }
             else
             {
                 // series have no unit specific connection port sizes/airflowranges
-                Attributes.Remove(((MCDbIds)MCDbIds.ConnectionPortSizes).GetName());
-                Attributes.Remove(((MCDbIds)MCDbIds.WaterflowRange).GetName());
+                Attributes.Remove(MCDbIds.ConnectionPortSizes.GetName());
+                Attributes.Remove(MCDbIds.WaterflowRange.GetName());
             }
             base.ProductUpdateBeforeSave(updateVersion);
         }
@@ -91,7 +91,7 @@ namespace RenroTo.Models.Products
             if (portsSizes.Count > 0)
             {
                 ProductAttribute connectionPortSizesAttribute;
-                if (element.TryGetAttribute(((MCDbIds)MCDbIds.ConnectionPortSizes).GetName(), out connectionPortSizesAttribute))
+                if (element.TryGetAttribute(MCDbIds.ConnectionPortSizes.GetName(), out connectionPortSizesAttribute))
                 {
                     connectionPortSizesAttribute.SetValue<object[]>(portsSizes.ToArray());
                 }
@@ -99,7 +99,7 @@ namespace RenroTo.Models.Products
             else
             {
                 ProductAttribute connectionPortSizesAttribute2;
-                if (element.TryGetAttribute(((MCDbIds)MCDbIds.ConnectionPortSizes).GetName(), out connectionPortSizesAttribute2))
+                if (element.TryGetAttribute(MCDbIds.ConnectionPortSizes.GetName(), out connectionPortSizesAttribute2))
                 {
                     connectionPortSizesAttribute2.Clear();
                 }

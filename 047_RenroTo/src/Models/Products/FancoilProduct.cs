@@ -39,7 +39,7 @@ namespace RenroTo.Models.Products
             ProductAttribute attribute = null;
             // Port sizes are cleared rather than moved, so the series keeps no unit-specific
             // sizes.
-            if (TryGetAttribute(((MCDbIds)MCDbIds.ConnectionPortSizes).GetName(), out attribute))
+            if (TryGetAttribute(MCDbIds.ConnectionPortSizes.GetName(), out attribute))
                 attribute.SetValue<object[]>(null);
         }
 

@@ -130,7 +130,7 @@ namespace RenroTo.Models.Products
                         mandatoryAttributesForTheType = new List<short>(base.MandatoryAttributes)
                         {
                             // Change static attribute to mandatory
-                            (short)eaid.device_type
+                            eaid.device_type
                         };
 
                         if (mandatoryAttributesForTheType.Exists(item => mandatoryAttributesForTheType.FindIndex(pred => pred == item)
@@ -140,7 +140,7 @@ namespace RenroTo.Models.Products
                         }
 
                         // Remove non used attribute from list
-                        mandatoryAttributesForTheType.Remove((short)eaid.speed_of_rotation);
+                        mandatoryAttributesForTheType.Remove(eaid.speed_of_rotation);
                     }
                 }
                 return mandatoryAttributesForTheType;
@@ -163,7 +163,7 @@ namespace RenroTo.Models.Products
                             base.MandatoryAttributesWithSpecialValidation)
                         {
                             // Add new attributes to list:
-                            (short) eaid.device_type
+                             eaid.device_type
                         };
 
                         if (mandatoryAttributesWithSpecialValidationForTheType.Exists(item => mandatoryAttributesWithSpecialValidationForTheType.FindIndex(pred => pred == item)
@@ -208,21 +208,21 @@ namespace RenroTo.Models.Products
             {
                 aidToElemNamesForTheType.Add(kvp.Key, kvp.Value);
             }
-            aidToElemNamesForTheType.Add((short)eaid.device_type, "device_type");
-            aidToElemNamesForTheType.Add((short)eaid.air_device_dimension_data, "air_device_dimension_data");
-            aidToElemNamesForTheType.Add((short)eaid.function, "function");
+            aidToElemNamesForTheType.Add(eaid.device_type, "device_type");
+            aidToElemNamesForTheType.Add(eaid.air_device_dimension_data, "air_device_dimension_data");
+            aidToElemNamesForTheType.Add(eaid.function, "function");
             // Child from another index
-            aidToElemNamesForTheType.Add((short)20113, "dim1");
-            aidToElemNamesForTheType.Add((short)20114, "dim2");
-            aidToElemNamesForTheType.Add((short)20105, "qv");
-            aidToElemNamesForTheType.Add((short)20106, "min");
-            aidToElemNamesForTheType.Add((short)20107, "max");
-            aidToElemNamesForTheType.Add((short)1658, "dp");
-            aidToElemNamesForTheType.Add((short)20108, "min");
-            aidToElemNamesForTheType.Add((short)20109, "max");
-            aidToElemNamesForTheType.Add((short)20011, "unit");
-            aidToElemNamesForTheType.Add((short)eaid.custom_attributes, "custom_attributes");
-            aidToElemNamesForTheType.Add((short)20302, "attribute");
+            aidToElemNamesForTheType.Add(20113, "dim1");
+            aidToElemNamesForTheType.Add(20114, "dim2");
+            aidToElemNamesForTheType.Add(20105, "qv");
+            aidToElemNamesForTheType.Add(20106, "min");
+            aidToElemNamesForTheType.Add(20107, "max");
+            aidToElemNamesForTheType.Add(1658, "dp");
+            aidToElemNamesForTheType.Add(20108, "min");
+            aidToElemNamesForTheType.Add(20109, "max");
+            aidToElemNamesForTheType.Add(20011, "unit");
+            aidToElemNamesForTheType.Add(eaid.custom_attributes, "custom_attributes");
+            aidToElemNamesForTheType.Add(20302, "attribute");
         }
         #endregion
 
@@ -235,7 +235,7 @@ namespace RenroTo.Models.Products
                 return false; // Faster fill without parsing the xml
             }
             bool success = base.Fill(productInfo);
-            SetValueForAttributeIfKeyExist(eaid.speed_of_rotation.GetMCName(), (short)2);
+            SetValueForAttributeIfKeyExist(eaid.speed_of_rotation.GetMCName(), 2);
 
             // Check also those mandatory parameters that are in xml and not constant
             var attrIdsThatMustAlsoBeInTheXML = new List<short>
@@ -254,7 +254,7 @@ namespace RenroTo.Models.Products
             DefineIsActive();
 
             // Fill air_device_dimension_data
-            success &= !MandatoryAttributes.Contains((short)eaid.air_device_dimension_data) | FillAirDeviceDimensionData(productInfo);
+            success &= !MandatoryAttributes.Contains(eaid.air_device_dimension_data) | FillAirDeviceDimensionData(productInfo);
 
             return success;
         }
@@ -288,8 +288,8 @@ namespace RenroTo.Models.Products
                 catch (Exception)
                 {
                     // Fill system size mandatory for passive product only if system size done and give validation error, otherwise system size is already completed
-                    success &= !MandatoryAttributes.Contains((short)eaid.system_width) &&
-                               !MandatoryAttributes.Contains((short)eaid.system_height);
+                    success &= !MandatoryAttributes.Contains(eaid.system_width) &&
+                               !MandatoryAttributes.Contains(eaid.system_height);
                     // In case of error skip calculation
                 }
             }

@@ -82,7 +82,7 @@ namespace RenroTo.Models.Products
 						// the position always lands at index 1.
 						if ((attribute.GetValue<List<short>>()).Count == 0)
 						{
-							(attribute.GetValue<List<short>>()).Insert(0, (short) 2);
+							(attribute.GetValue<List<short>>()).Insert(0, 2);
 						}
 
 						if ((attribute.GetValue<List<short>>()).Count == 1)
@@ -221,11 +221,11 @@ namespace RenroTo.Models.Products
 
 					if (IsOneWayManifold())
 					{
-						(attribute.GetValue<List<short>>()).Insert(0, (short) 1); // 1wayManifold
+						(attribute.GetValue<List<short>>()).Insert(0, 1); // 1wayManifold
 					}
 					else
 					{
-						(attribute.GetValue<List<short>>()).Insert(0, (short) 2); // 2wayManifold
+						(attribute.GetValue<List<short>>()).Insert(0, 2); // 2wayManifold
 					}
 				}
 

@@ -57,7 +57,7 @@ namespace RenroTo.Models.Products
                 }
                 else
                 {
-                    return (short)0;
+                    return 0;
                 }
             }
             else

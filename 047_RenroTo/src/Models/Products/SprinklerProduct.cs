@@ -133,13 +133,13 @@ namespace RenroTo.Models.Products
                     connectionPort.getConnectionSize(ref ignored, ref sideB, ref ignored2);
 
                     ProductAttribute attributeD;
-                    TryGetAttribute(((MCDbIds)MCDbIds.Dim_D).GetName(), out attributeD);
+                    TryGetAttribute(MCDbIds.Dim_D.GetName(), out attributeD);
                     var attrValueD = new List<short>() { sideB };
 
                     if (attributeD != null)
                     {
                         attributeD.SetValue(attrValueD);
-                        SetAttribute<List<short>>(((MCDbIds)MCDbIds.Dim_D).GetName(), attributeD);
+                        SetAttribute<List<short>>(MCDbIds.Dim_D.GetName(), attributeD);
                     }
                 }
             }

@@ -382,7 +382,7 @@ namespace RenroTo.Models.Variants
 
             // Template product may contain variants
             // By default it contains 0 variants
-            if (variantCount == 0 || templateProduct || (variantCount > 0 && (object)((BalancingValveProduct)this.Parent)?.Variants[0] == this))
+            if (variantCount == 0 || templateProduct || (variantCount > 0 && (((BalancingValveProduct)this.Parent)?.Variants[0]) == this))
             {
                 ProductAttribute hndevicedataAttribute;
                 this.TryGetAttribute("HnDeviceDimData", out hndevicedataAttribute);

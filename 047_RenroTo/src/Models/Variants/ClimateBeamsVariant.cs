@@ -330,7 +330,7 @@ namespace RenroTo.Models.Variants
 
             // The non-short-circuit | and &= always run both fill steps. A port size failure only
             // counts when 1647 is mandatory.
-            result &= !MandatoryAttributes.Contains((short)1647) | FillConnectionPortSizesUsingQmodel();
+            result &= !MandatoryAttributes.Contains(1647) | FillConnectionPortSizesUsingQmodel();
             result &= FinishFillDimDatasUsingQmodel();
 
             return result;

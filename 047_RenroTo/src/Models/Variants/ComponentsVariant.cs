@@ -120,7 +120,7 @@ namespace RenroTo.Models.Variants
 
 					    // Runs after the duplicate check, so 1654 is dropped from this type's
 					    // mandatory list even if the base requires it.
-					    mandatoryAttributesForTheType.Remove((short)1654);
+					    mandatoryAttributesForTheType.Remove(1654);
                     }
                 }
 

@@ -1173,7 +1173,7 @@ namespace RenroTo.Models.Variants
                 }
                 foreach (QvDpLwPointsGeneral qvDpLwPoint in validPoints)
                 {
-                    CQvDpLwPoints qvDpLwPointsGeneral = SetSoundStructure((QvDpLwPointsGeneral)qvDpLwPoint);
+                    CQvDpLwPoints qvDpLwPointsGeneral = SetSoundStructure(qvDpLwPoint);
                     qvdpLwPoints.Add(qvDpLwPointsGeneral);
                     if (useOfSoundPoints)
                     {

@@ -150,7 +150,7 @@ namespace RenroTo.Models.Variants
             {
                 hnDeviceDimData = new HnDeviceDimData();
                 hnDeviceDimData.QvMin = (float)0.1;
-                hnDeviceDimData.QvMax = (float)10;
+                hnDeviceDimData.QvMax = 10;
                 hnDeviceDimData.DpMin = 10;
                 hnDeviceDimData.DpMax = 400;
             }
