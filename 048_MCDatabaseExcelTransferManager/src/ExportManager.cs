@@ -663,7 +663,7 @@ namespace MCDatabaseExcelTransferManager
                     {
                         if (!descriptionAttribute && !weblinkAttribute && !localProductCodeAttribute)
                         {
-                            attributeKVP = new KeyValuePair<string, ProductAttribute>(key, (ProductAttribute) technicalData[key]);
+                            attributeKVP = new KeyValuePair<string, ProductAttribute>(key, technicalData[key]);
                             attributeKVP =
                                 technicalData.FirstOrDefault(x => x.Key == attributeKVP.Key);
                             if (attributeKVP.Value.Value == null ||
@@ -2060,7 +2060,7 @@ namespace MCDatabaseExcelTransferManager
                 ProductAttribute hnDeviceDimDataAttribute = null;
                 // Attribute 1649 is read as HnDeviceDimData to decide on the ELS column handling,
                 // which has to match WriteObjects.
-                firstVariant?.TryGetAttribute((short)1649, out hnDeviceDimDataAttribute);
+                firstVariant?.TryGetAttribute(1649, out hnDeviceDimDataAttribute);
                 var hnDeviceDimData = hnDeviceDimDataAttribute?.GetValue<HnDeviceDimData>();
                 var firstVariantIsELSVariant =
                     firstVariant != null && firstVariant.ClassID == 5920328;

@@ -62,7 +62,7 @@ namespace MCDatabaseExcelTransferManager
         TransferCommonUtils.CloseExcelWorkbook(fileInfo.Name);
         // After the workbook is closed, the window of the process with this name is brought back
         // to the front.
-        Process process = Process.GetProcesses().FirstOrDefault<Process>((Func<Process, bool>) (x => x.ProcessName == "MagiCreate"));
+        Process process = Process.GetProcesses().FirstOrDefault<Process>(x => x.ProcessName == "MagiCreate");
         if (process != null)
           TransferCommonUtils.BringToFront(process.MainWindowHandle);
         if (TransferCommonUtils.IsFileLocked(fileInfo))
@@ -76,7 +76,7 @@ namespace MCDatabaseExcelTransferManager
       string name;
       using (ExcelPackage excelPackage = new ExcelPackage(fileInfo))
       {
-        this.workSheet = ((IEnumerable<ExcelWorksheet>) excelPackage.Workbook.Worksheets).First<ExcelWorksheet>();
+        this.workSheet = excelPackage.Workbook.Worksheets.First<ExcelWorksheet>();
         name = this.workSheet.Name;
         bool isSortingImportEnabled = false;
         bool enableAccessorySeries = false;
@@ -133,21 +133,21 @@ namespace MCDatabaseExcelTransferManager
           uint rowClassId = Convert.ToUInt32(this.workSheet.Cells[excelRow, idColumn + 1].Value);
           // Templates are reloaded only when the class id changes from the previous element, so
           // rows sorted by class reuse them.
-          if (!object.Equals((object) rowClassId, (object) classId))
+          if (!object.Equals(rowClassId, classId))
           {
             classId = rowClassId;
             // This class id selects the group template instead of a product template.
             if (classId == 4673584U)
               group = groupFactory.GetGroupTemplate();
             else
-              productTemplate = productFactory.GetProductTemplate(classId, (Product) null);
+              productTemplate = productFactory.GetProductTemplate(classId, null);
           }
           string cell = this.workSheet.Cells[excelRow, idColumn].Text;
           Group groupTemplate = groupFactory.GetGroupTemplate();
           groupTemplate.ID = cell;
           Product product = ProductFactory.CreateModel(classId);
           product.ID = cell;
-          BaseElement baseElement = !useGroupTemplate ? (BaseElement) product : (BaseElement) groupTemplate;
+          BaseElement baseElement = !useGroupTemplate ? product : groupTemplate;
           classId = rowClassId;
           baseElement.ClassID = classId;
           groupTemplate.ClassID = classId;
@@ -192,9 +192,9 @@ namespace MCDatabaseExcelTransferManager
                         for (int row = excelRow; row < nextRow - 1; ++row)
                         {
                           short width;
-                          short.TryParse(this.workSheet.Cells[row, index].Text.Replace(",", "."), NumberStyles.Any, (IFormatProvider) NumberFormatInfo.InvariantInfo, out width);
+                          short.TryParse(this.workSheet.Cells[row, index].Text.Replace(",", "."), NumberStyles.Any, NumberFormatInfo.InvariantInfo, out width);
                           short height;
-                          short.TryParse(this.workSheet.Cells[row, index + 1].Text.Replace(",", "."), NumberStyles.Any, (IFormatProvider) NumberFormatInfo.InvariantInfo, out height);
+                          short.TryParse(this.workSheet.Cells[row, index + 1].Text.Replace(",", "."), NumberStyles.Any, NumberFormatInfo.InvariantInfo, out height);
                           CRectangles cRectangles = new CRectangles()
                           {
                             Width = width,
@@ -202,14 +202,14 @@ namespace MCDatabaseExcelTransferManager
                           };
                           // Cells that are blank or can't be parsed stay at 0 and are dropped, so
                           // a half-filled row adds nothing.
-                          if (cRectangles.Height != (short) 0 && cRectangles.Width != (short) 0)
+                          if (cRectangles.Height != 0 && cRectangles.Width != 0)
                             cRectanglesList.Add(cRectangles);
                         }
                         CRectangles[] currentArray = baseElement.Attributes[str].GetValue<CRectangles[]>();
-                        List<CRectangles> currentRectangles = currentArray == null ? (List<CRectangles>) null : ((IEnumerable<CRectangles>) currentArray).ToList<CRectangles>();
+                        List<CRectangles> currentRectangles = currentArray == null ? null : currentArray.ToList<CRectangles>();
                         List<CRectangles> newRectangles = cRectanglesList;
                         if (newRectangles.Count == 0)
-                          newRectangles = (List<CRectangles>) null;
+                          newRectangles = null;
                         // The rectangle lists differ outright only when exactly one side is null;
                         // an empty sheet list was turned into null above so it matches a stored
                         // null.
@@ -222,11 +222,11 @@ namespace MCDatabaseExcelTransferManager
                             // Both lists are sorted by height, then width, so the comparison
                             // ignores row order in the sheet. For example, 10x20 then 5x5 equals
                             // 5x5 then 10x20.
-                            List<CRectangles> sortedCurrent = currentRectangles.OrderBy<CRectangles, short>((Func<CRectangles, short>) (x => x.Height)).ThenBy<CRectangles, short>((Func<CRectangles, short>) (x => x.Width)).ToList<CRectangles>();
-                            List<CRectangles> sortedNew = newRectangles.OrderBy<CRectangles, short>((Func<CRectangles, short>) (x => x.Height)).ThenBy<CRectangles, short>((Func<CRectangles, short>) (x => x.Width)).ToList<CRectangles>();
+                            List<CRectangles> sortedCurrent = currentRectangles.OrderBy<CRectangles, short>(x => x.Height).ThenBy<CRectangles, short>(x => x.Width).ToList<CRectangles>();
+                            List<CRectangles> sortedNew = newRectangles.OrderBy<CRectangles, short>(x => x.Height).ThenBy<CRectangles, short>(x => x.Width).ToList<CRectangles>();
                             for (int rectangleIndex = 0; rectangleIndex < currentRectangles.Count; ++rectangleIndex)
                             {
-                              if (!CommonUtils.IsRecordsContainSameValues((object) sortedCurrent[rectangleIndex], (object) sortedNew[rectangleIndex], (List<string>) null))
+                              if (!CommonUtils.IsRecordsContainSameValues(sortedCurrent[rectangleIndex], sortedNew[rectangleIndex], null))
                               {
                                 rectanglesChanged = true;
                                 break;
@@ -257,8 +257,8 @@ namespace MCDatabaseExcelTransferManager
                         for (int row = excelRow; row < nextRow - 1; ++row)
                         {
                           short result;
-                          short.TryParse(this.workSheet.Cells[row, index].Text, NumberStyles.Any, (IFormatProvider) NumberFormatInfo.InvariantInfo, out result);
-                          if (result != (short) 0)
+                          short.TryParse(this.workSheet.Cells[row, index].Text, NumberStyles.Any, NumberFormatInfo.InvariantInfo, out result);
+                          if (result != 0)
                             shortList.Add(result);
                         }
                         List<short> currentValue = baseElement.Attributes[str].GetValue<List<short>>();
@@ -274,7 +274,7 @@ namespace MCDatabaseExcelTransferManager
                   }
                   else
                   {
-                    object text = (object) this.workSheet.Cells[excelRow, index].Text;
+                    object text = workSheet.Cells[excelRow, index].Text;
                     // The market area value takes two sheet columns, so the next column is
                     // skipped.
                     if (str == "MarketArea")
@@ -296,15 +296,15 @@ namespace MCDatabaseExcelTransferManager
                         // Codes are swapped for countries, then both sides are split and sorted,
                         // so order and empty entries don't count. For example, "SE,DE" equals
                         // "DE,SE".
-                        currentText = baseElement.MarketAreaWebLinks.Aggregate<MarketAreaWebLink, string>(currentText, (Func<string, MarketAreaWebLink, string>) ((current, marketAreaWebLink) => current.Replace(marketAreaWebLink.MarketAreaCodeString, marketAreaWebLink.Country)));
-                        currentText = string.Join(",", ((IEnumerable<string>) currentText.Split(new string[1]
+                        currentText = baseElement.MarketAreaWebLinks.Aggregate<MarketAreaWebLink, string>(currentText, (current, marketAreaWebLink) => current.Replace(marketAreaWebLink.MarketAreaCodeString, marketAreaWebLink.Country));
+                        currentText = string.Join(",", currentText.Split(new string[1]
                         {
                           ","
-                        }, StringSplitOptions.RemoveEmptyEntries)).ToList<string>().OrderBy<string, string>((Func<string, string>) (x => x)));
-                        newText = string.Join(",", ((IEnumerable<string>) newText.Split(new string[1]
+                        }, StringSplitOptions.RemoveEmptyEntries).ToList<string>().OrderBy<string, string>(x => x));
+                        newText = string.Join(",", newText.Split(new string[1]
                         {
                           ","
-                        }, StringSplitOptions.RemoveEmptyEntries)).ToList<string>().OrderBy<string, string>((Func<string, string>) (x => x)));
+                        }, StringSplitOptions.RemoveEmptyEntries).ToList<string>().OrderBy<string, string>(x => x));
                         if (!(currentText != newText))
                           continue;
                         this.SetMarketAreaValue(baseElement, text.ToString());
@@ -321,7 +321,7 @@ namespace MCDatabaseExcelTransferManager
                         // Trailing spaces are removed only after the raw text was found different.
                         // So a value that differs only by trailing spaces is still written,
                         // trimmed, and still flagged as changed.
-                        text = (object) productCode.TrimEnd(chArray);
+                        text = productCode.TrimEnd(chArray);
                       }
                       baseElement.SetAttributeValueAccordingToAttributeType(mcKey, text);
                       hasChanges = true;
@@ -449,14 +449,14 @@ namespace MCDatabaseExcelTransferManager
                             // An operation area angle applies only when the type id is 2, and a
                             // radius applies only when it isn't 0. Otherwise the stored value is
                             // cleared and the sheet column is ignored.
-                            if (mcName == "operAreaAngle" && importedBaseElement.Attributes.ContainsKey("operAreaTypeId") && importedBaseElement.Attributes["operAreaTypeId"].Value != null && (short) importedBaseElement.Attributes["operAreaTypeId"].Value != (short) 2)
+                            if (mcName == "operAreaAngle" && importedBaseElement.Attributes.ContainsKey("operAreaTypeId") && importedBaseElement.Attributes["operAreaTypeId"].Value != null && (short) importedBaseElement.Attributes["operAreaTypeId"].Value != 2)
                             {
                               if (existingBaseElement.Attributes.ContainsKey("operAreaAngle"))
                                 existingBaseElement.Attributes["operAreaAngle"].Clear();
                               ++index;
                               continue;
                             }
-                            if (mcName == "operAreaRadius" && importedBaseElement.Attributes.ContainsKey("operAreaTypeId") && (importedBaseElement.Attributes["operAreaTypeId"].Value != null && (short) importedBaseElement.Attributes["operAreaTypeId"].Value == (short) 0))
+                            if (mcName == "operAreaRadius" && importedBaseElement.Attributes.ContainsKey("operAreaTypeId") && (importedBaseElement.Attributes["operAreaTypeId"].Value != null && (short) importedBaseElement.Attributes["operAreaTypeId"].Value == 0))
                             {
                               if (existingBaseElement.Attributes.ContainsKey("operAreaRadius"))
                                 existingBaseElement.Attributes["operAreaRadius"].Clear();
@@ -465,11 +465,11 @@ namespace MCDatabaseExcelTransferManager
                             }
                             // The list stays null when every row is zero or blank, so a missing
                             // list compares equal to a stored null.
-                            List<float> numList = (List<float>) null;
+                            List<float> numList = null;
                             for (int row = excelRow; row < nextRow - 1; ++row)
                             {
                               float result;
-                              float.TryParse(this.workSheet.Cells[row, index].Text, NumberStyles.Any, (IFormatProvider) NumberFormatInfo.InvariantInfo, out result);
+                              float.TryParse(this.workSheet.Cells[row, index].Text, NumberStyles.Any, NumberFormatInfo.InvariantInfo, out result);
                               if ((double) result != 0.0)
                               {
                                 if (numList == null)
@@ -550,8 +550,8 @@ namespace MCDatabaseExcelTransferManager
                               object[] newValue = objectList.ToArray();
                               // An empty array becomes null, so it matches a missing stored value.
                               if (newValue.Length == 0)
-                                newValue = (object[]) null;
-                              object[] currentValue = !existingBaseElement.Attributes.ContainsKey(mcName) ? (object[]) null : existingBaseElement.Attributes[mcName].GetValue<object[]>();
+                                newValue = null;
+                              object[] currentValue = !existingBaseElement.Attributes.ContainsKey(mcName) ? null : existingBaseElement.Attributes[mcName].GetValue<object[]>();
                               bool isSame = true;
                               if (currentValue == null || newValue == null)
                               {
@@ -590,7 +590,7 @@ namespace MCDatabaseExcelTransferManager
                               if (!isSame)
                               {
                                 if (newValue == null || newValue.Length == 0)
-                                  importedBaseElement.Attributes[mcName].SetValue<object[]>((object[]) null);
+                                  importedBaseElement.Attributes[mcName].SetValue<object[]>(null);
                                 hasVariantChanges = true;
                                 changesModel.ChangedAttributes.Add(mcName, excelRow);
                               }
@@ -600,20 +600,20 @@ namespace MCDatabaseExcelTransferManager
                             else
                             {
                               object structure = Activator.CreateInstance(structureType);
-                              object currentValue = !existingBaseElement.Attributes.ContainsKey(mcName) ? (object) null : existingBaseElement.Attributes[mcName].GetValue<object>();
+                              object currentValue = !existingBaseElement.Attributes.ContainsKey(mcName) ? null : existingBaseElement.Attributes[mcName].GetValue<object>();
                               int consumeIndex;
                               List<string> newValuesList = this.GetNewValuesList(mcName, existingBaseElement, index, excelRow, structure, out consumeIndex, 0);
-                              object newValue = (object) null;
+                              object newValue = null;
                               if (newValuesList != null)
                                 newValue = TransferCommonUtils.FillValues(structure, newValuesList);
-                              bool isSame = CommonUtils.IsRecordsContainSameValues(currentValue, newValue, (List<string>) null);
+                              bool isSame = CommonUtils.IsRecordsContainSameValues(currentValue, newValue, null);
                               // A mandatory structure left wholly blank isn't stored as empty. A
                               // default keeping the key fields of the current value is used, and
                               // the comparison is repeated against it.
-                              if (!isSame && this.mandatoryAttributes.Contains(mcName) && (((IEnumerable<string>) newValuesList).All<string>(new Func<string, bool>(string.IsNullOrEmpty)) || newValuesList.Count == 0))
+                              if (!isSame && this.mandatoryAttributes.Contains(mcName) && (newValuesList.All<string>(new Func<string, bool>(string.IsNullOrEmpty)) || newValuesList.Count == 0))
                               {
                                 newValue = this.GetDefaultValue(mcName, currentValue);
-                                isSame = CommonUtils.IsRecordsContainSameValues(currentValue, newValue, (List<string>) null);
+                                isSame = CommonUtils.IsRecordsContainSameValues(currentValue, newValue, null);
                               }
                               importedBaseElement.SetAttributeValueAccordingToAttributeType(attributeId, newValue);
                               if (!isSame)
@@ -627,7 +627,7 @@ namespace MCDatabaseExcelTransferManager
                           }
                           else
                           {
-                            string str = this.workSheet.Cells[excelRow, index].Text.ToString((IFormatProvider) CultureInfo.InvariantCulture);
+                            string str = this.workSheet.Cells[excelRow, index].Text.ToString(CultureInfo.InvariantCulture);
                             // Cells shaded this grey are not read as values, so they never cause a
                             // change.
                             if (str != null && this.workSheet.Cells[excelRow, index].Style.Fill.BackgroundColor.Rgb != "FFD2D2D2")
@@ -641,7 +641,7 @@ namespace MCDatabaseExcelTransferManager
                               else if (typeName == "Single")
                               {
                                 if (existingBaseElement.Attributes.ContainsKey(mcName) && existingBaseElement.Attributes[mcName].IsValueSet)
-                                  oldTextValue = existingBaseElement.Attributes[mcName].GetValue<float>().ToString((IFormatProvider) CultureInfo.InvariantCulture);
+                                  oldTextValue = existingBaseElement.Attributes[mcName].GetValue<float>().ToString(CultureInfo.InvariantCulture);
                                 else if (!string.IsNullOrEmpty(str) && mcName.Contains("DpExponent"))
                                   oldTextValue = "2";
                                 // Both sides are put into the current culture's decimal separator
@@ -660,7 +660,7 @@ namespace MCDatabaseExcelTransferManager
                               else if (typeName == "Int16")
                               {
                                 if (existingBaseElement.Attributes[mcName].IsValueSet)
-                                  oldTextValue = existingBaseElement.Attributes[mcName].GetValue<short>().ToString((IFormatProvider) CultureInfo.InvariantCulture);
+                                  oldTextValue = existingBaseElement.Attributes[mcName].GetValue<short>().ToString(CultureInfo.InvariantCulture);
                                 str = CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator == "," ? str.Replace(".", ",") : str.Replace(",", ".");
                                 oldTextValue = CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator == "," ? oldTextValue.Replace(".", ",") : oldTextValue.Replace(",", ".");
                               }
@@ -677,9 +677,9 @@ namespace MCDatabaseExcelTransferManager
                         }
                         else
                         {
-                          string str = this.workSheet.Cells[excelRow, index].Text.ToString((IFormatProvider) CultureInfo.InvariantCulture);
+                          string str = this.workSheet.Cells[excelRow, index].Text.ToString(CultureInfo.InvariantCulture);
                           short languageCode = Convert.ToInt16(TransferCommonUtils.DecodeAttributeId(this.workSheet.Cells[end, index].Text));
-                          if (this.SetDescriptionValue(existingBaseElement, (object) str, languageCode))
+                          if (this.SetDescriptionValue(existingBaseElement, str, languageCode))
                           {
                             if (!changesModel.ChangedAttributes.ContainsKey(mcName))
                               changesModel.ChangedAttributes.Add(mcName, excelRow);
@@ -698,30 +698,30 @@ namespace MCDatabaseExcelTransferManager
                       // Localized keys are skipped because their setters already changed that
                       // element directly. If a value can't be applied, or the imported attribute
                       // is missing, the stored attribute is cleared.
-                      CommonUtils.ForEach<KeyValuePair<string, int>>((IEnumerable<KeyValuePair<string, int>>) changesModel.ChangedAttributes, (Action<KeyValuePair<string, int>>) (x =>
+                      CommonUtils.ForEach<KeyValuePair<string, int>>(changesModel.ChangedAttributes, x =>
                       {
-                        if (x.Key.Contains("Description") || x.Key.Contains("qpdWeblink") || x.Key.Contains("ProductCodeALL"))
-                          return;
-                        if (importedBaseElement.Attributes.ContainsKey(x.Key))
-                        {
-                          if (existingBaseElement.SetAttributeValueAccordingToAttributeType(x.Key, (object) importedBaseElement.Attributes[x.Key].Value))
-                            return;
-                          if (existingBaseElement.Attributes.ContainsKey(x.Key))
-                            existingBaseElement.Attributes[x.Key].Clear();
-                        }
-                        else
-                        {
-                          if (!existingBaseElement.Attributes.ContainsKey(x.Key))
-                            return;
-                          existingBaseElement.Attributes[x.Key].Clear();
-                        }
-                      }));
+                          if (x.Key.Contains("Description") || x.Key.Contains("qpdWeblink") || x.Key.Contains("ProductCodeALL"))
+                              return;
+                          if (importedBaseElement.Attributes.ContainsKey(x.Key))
+                          {
+                              if (existingBaseElement.SetAttributeValueAccordingToAttributeType(x.Key, importedBaseElement.Attributes[x.Key].Value))
+                                  return;
+                              if (existingBaseElement.Attributes.ContainsKey(x.Key))
+                                  existingBaseElement.Attributes[x.Key].Clear();
+                          }
+                          else
+                          {
+                              if (!existingBaseElement.Attributes.ContainsKey(x.Key))
+                                  return;
+                              existingBaseElement.Attributes[x.Key].Clear();
+                          }
+                      });
                       // The model row is the variant's row, not the row where its product starts.
                       changesModel.BaseElementExcelRow = excelRow;
                       if (isSizingMode2)
                         productChangesModel.VariantChangesModels.Add(changesModel);
                       else
-                        CommonUtils.ForEach<KeyValuePair<string, int>>((IEnumerable<KeyValuePair<string, int>>) adjustmentNewValues, (Action<KeyValuePair<string, int>>) (x => productAttributesWithChanges.Add(x.Key, x.Value)));
+                        CommonUtils.ForEach<KeyValuePair<string, int>>(adjustmentNewValues, x => productAttributesWithChanges.Add(x.Key, x.Value));
                     }
                     // The next element id row becomes the next variant row. The outer product loop
                     // then goes on from the same shared next-row value.
@@ -738,7 +738,7 @@ namespace MCDatabaseExcelTransferManager
               if (activeGroup)
                 productModels.Add(groupChangesModel);
               else if (activeProduct)
-                productModels.Add((BaseElementChangesModel) productChangesModel);
+                productModels.Add(productChangesModel);
             }
           }
         }
@@ -787,15 +787,15 @@ namespace MCDatabaseExcelTransferManager
       bool isUnchanged = true;
       short fnc = existingBaseElement.Attributes["AirDeviceDimData"].GetValue<RenroTo.Models.OverridedMagiQpd.AirDeviceDimData>().Fnc;
       // Some function codes are handled as thermal radiators in the adjustment calculation.
-      bool bThermalRadiator = (int) fnc == 110 || (int) fnc == 111 || ((int) fnc == 112 || (int) fnc == 120) || (int) fnc == 122;
-      if ((int) fnc == 20 || (int) fnc == 22 || ((int) fnc == 120 || (int) fnc == 122))
+      bool bThermalRadiator = fnc == 110 || fnc == 111 || (fnc == 112 || fnc == 120) || fnc == 122;
+      if (fnc == 20 || fnc == 22 || (fnc == 120 || fnc == 122))
       {
         for (int index = 0; index < currentValue.Length; ++index)
         {
           float adjustmentsForQvDpLwPoints = CalculationUtils.GetAdjustmentsForQvDpLwPoints(existingBaseElement, ((CQvDpLwPoints) currentValue[index]).Qv, ((CQvDpLwPoints) currentValue[index]).Dp, bThermalRadiator);
           float result;
           // The adjustment text may use a comma decimal. Unparsable text reads as 0.
-          float.TryParse(adjustmentDictionary[newValue[index]].Replace(",", "."), NumberStyles.Any, (IFormatProvider) NumberFormatInfo.InvariantInfo, out result);
+          float.TryParse(adjustmentDictionary[newValue[index]].Replace(",", "."), NumberStyles.Any, NumberFormatInfo.InvariantInfo, out result);
           if (Math.Abs(adjustmentsForQvDpLwPoints - result) > 0.0001)
             isUnchanged = false;
         }
@@ -821,7 +821,7 @@ namespace MCDatabaseExcelTransferManager
       foreach (MarketAreaWebLink marketAreaWebLink in baseElement.MarketAreaWebLinks)
       {
         MarketAreaWebLink maw = marketAreaWebLink;
-        maw.MarketAreaInUse = list.Any<string>((Func<string, bool>) (x => x == maw.Country));
+        maw.MarketAreaInUse = list.Any<string>(x => x == maw.Country);
       }
     }
 
@@ -854,7 +854,7 @@ namespace MCDatabaseExcelTransferManager
       short languageCode)
     {
       bool changed = false;
-      LocalizedDescription localizedDescription = baseElement.LocalizedDescriptions.FirstOrDefault<LocalizedDescription>((Func<LocalizedDescription, bool>) (x => (int) x.LanguageCodeShort == (int) languageCode));
+      LocalizedDescription localizedDescription = baseElement.LocalizedDescriptions.FirstOrDefault<LocalizedDescription>(x => x.LanguageCodeShort == languageCode);
       if (localizedDescription != null)
       {
         string str = value.ToString();
@@ -875,7 +875,7 @@ namespace MCDatabaseExcelTransferManager
     {
       bool changed = false;
       string webLink = value.ToString();
-      MarketAreaWebLink marketAreaWebLink = baseElement.MarketAreaWebLinks.FirstOrDefault<MarketAreaWebLink>((Func<MarketAreaWebLink, bool>) (x => x.Country == country));
+      MarketAreaWebLink marketAreaWebLink = baseElement.MarketAreaWebLinks.FirstOrDefault<MarketAreaWebLink>(x => x.Country == country);
       if (marketAreaWebLink == null && webLink != baseElement.Attributes["qpdWeblink"].GetValue<string>())
       {
         baseElement.Attributes["qpdWeblink"].SetValue<string>(webLink);
@@ -900,7 +900,7 @@ namespace MCDatabaseExcelTransferManager
     {
       bool changed = false;
       string code = value.ToString();
-      MarketAreaWebLink marketAreaWebLink = baseElement.MarketAreaWebLinks.FirstOrDefault<MarketAreaWebLink>((Func<MarketAreaWebLink, bool>) (x => x.Country == country));
+      MarketAreaWebLink marketAreaWebLink = baseElement.MarketAreaWebLinks.FirstOrDefault<MarketAreaWebLink>(x => x.Country == country);
       if (marketAreaWebLink != null && code != marketAreaWebLink.Code)
       {
         marketAreaWebLink.Code = code;
@@ -920,30 +920,30 @@ namespace MCDatabaseExcelTransferManager
         case "AirDeviceDimData":
           RenroTo.Models.OverridedMagiQpd.AirDeviceDimData airDeviceDimData = currentValue as RenroTo.Models.OverridedMagiQpd.AirDeviceDimData;
           if (airDeviceDimData == null)
-            return (object) new RenroTo.Models.OverridedMagiQpd.AirDeviceDimData();
+            return new RenroTo.Models.OverridedMagiQpd.AirDeviceDimData();
           RenroTo.Models.OverridedMagiQpd.AirDeviceDimData defaultAirDeviceDimData = new RenroTo.Models.OverridedMagiQpd.AirDeviceDimData();
           defaultAirDeviceDimData.d1 = airDeviceDimData.d1;
           defaultAirDeviceDimData.d2 = airDeviceDimData.d2;
           defaultAirDeviceDimData.Fnc = airDeviceDimData.Fnc;
-          return (object) defaultAirDeviceDimData;
+          return defaultAirDeviceDimData;
         case "HnDeviceDimData":
           RenroTo.Models.OverridedMagiQpd.HnDeviceDimData hnDeviceDimData = currentValue as RenroTo.Models.OverridedMagiQpd.HnDeviceDimData;
           if (hnDeviceDimData == null)
-            return (object) new RenroTo.Models.OverridedMagiQpd.HnDeviceDimData();
+            return new RenroTo.Models.OverridedMagiQpd.HnDeviceDimData();
           RenroTo.Models.OverridedMagiQpd.HnDeviceDimData defaultHnDeviceDimData = new RenroTo.Models.OverridedMagiQpd.HnDeviceDimData();
           defaultHnDeviceDimData.DN = hnDeviceDimData.DN;
           defaultHnDeviceDimData.Func = hnDeviceDimData.Func;
-          return (object) defaultHnDeviceDimData;
+          return defaultHnDeviceDimData;
         case "CnDeviceDimData":
           RenroTo.Models.OverridedMagiQpd.CnDeviceDimData cnDeviceDimData = currentValue as RenroTo.Models.OverridedMagiQpd.CnDeviceDimData;
           if (cnDeviceDimData == null)
-            return (object) new RenroTo.Models.OverridedMagiQpd.CnDeviceDimData();
+            return new RenroTo.Models.OverridedMagiQpd.CnDeviceDimData();
           RenroTo.Models.OverridedMagiQpd.CnDeviceDimData defaultCnDeviceDimData = new RenroTo.Models.OverridedMagiQpd.CnDeviceDimData();
           defaultCnDeviceDimData.DN = cnDeviceDimData.DN;
           defaultCnDeviceDimData.Func = cnDeviceDimData.Func;
-          return (object) defaultCnDeviceDimData;
+          return defaultCnDeviceDimData;
         default:
-          return (object) null;
+          return null;
       }
     }
 
@@ -959,24 +959,24 @@ namespace MCDatabaseExcelTransferManager
     {
       // Outside sizing mode 2 this always returns true. Only one pass is made, because keepLooping
       // is cleared.
-      existingBaseElement = (BaseElement) null;
+      existingBaseElement = null;
       if (isSizingMode2)
       {
-        Variant variantTemplate = vf.GetVariantTemplate(classId, product, (Variant) null);
-        Variant variant = product.Variants.FirstOrDefault<Variant>((Func<Variant, bool>) (x => x.ID == variantId));
+        Variant variantTemplate = vf.GetVariantTemplate(classId, product, null);
+        Variant variant = product.Variants.FirstOrDefault<Variant>(x => x.ID == variantId);
         variantTemplate.ID = variantId;
-        importedBaseElement = (BaseElement) variant;
+        importedBaseElement = variant;
         // The read variant takes the imported values while a clone serves as the existing element,
         // so the changes are compared and applied on the clone.
         if (variant != null)
-          existingBaseElement = (BaseElement) variant.Clone<Variant>((Dictionary<string, RenroTo.Models.ProductAttribute>) null, new uint?(), (List<Dataset>) null, false);
+          existingBaseElement = variant.Clone<Variant>(null, new uint?(), null, false);
         else
           return false;
       }
       else
       {
         keepLooping = false;
-        importedBaseElement = (BaseElement) vf.GetVariantTemplate(classId, product, (Variant) null);
+        importedBaseElement = vf.GetVariantTemplate(classId, product, null);
         switch (classId)
         {
           // For these classes the variant data lives on the first variant. For all others it lives
@@ -986,10 +986,10 @@ namespace MCDatabaseExcelTransferManager
           case 4610113:
           case 5462081:
           case 5724225:
-            existingBaseElement = (BaseElement) product.Variants[0];
+            existingBaseElement = product.Variants[0];
             break;
           default:
-            existingBaseElement = (BaseElement) product;
+            existingBaseElement = product;
             break;
         }
       }
