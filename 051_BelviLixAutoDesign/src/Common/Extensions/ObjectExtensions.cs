@@ -337,7 +337,7 @@ namespace BelviLix.AutoDesign.Common.Extensions
                         {
                             // Items are cloned through the object overload and share the same
                             // reference map.
-                            object item = (original.Current as object).Clone(typeMap, refernceMap);
+                            object item = original.Current.Clone(typeMap, refernceMap);
                             targetCollection.Add(item);
                             ++index;
                         }
