@@ -82,7 +82,7 @@ namespace RadiatorConnections.BL.Services.Internal
                         var st = startTargets.First(stPt => stPt.LocationPoint.Int2.Equals(pt));
                         if (st == null) throw new InvalidOperationException("Path2D point not radiator nor start point");
 
-                        return (IRoutingTarget)st;
+                        return st;
                     }
 
                     return new RadiatorRoutingTarget(rad, RadiatorPrimaryPoint.SupplyConnection, true);

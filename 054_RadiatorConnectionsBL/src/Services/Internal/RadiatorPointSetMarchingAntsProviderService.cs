@@ -73,7 +73,7 @@ public class RadiatorPointSetMarchingAntsProviderService : IRadiatorPointSetProv
         {
             // Only the first quadrant is iterated here; the n and k loops below mirror each (j, i)
             // into all four quadrants.
-            if (Math.Sqrt(j * j + i * i) > (double)maxMarchingNumber) continue; //To make the shape a circle instead
+            if (Math.Sqrt(j * j + i * i) > maxMarchingNumber) continue; //To make the shape a circle instead
 
             // The four cells next to the centre are added directly as candidates in both
             // directions, whatever their stored cost. That cost is 1, so they also pass the filter
@@ -183,8 +183,8 @@ public class RadiatorPointSetMarchingAntsProviderService : IRadiatorPointSetProv
     {
         // Update this point according to position
         var costStep = mustExitRoom ? MustExitStepsCost : NormalStepsCost;
-        var coordinate = new Point3D(refPoint.X + (double)offset * (iFromCenter * rightDir2D.X + jFromCenter * primaryDir2D.X),
-            refPoint.Y + (double)offset * (iFromCenter * rightDir2D.Y + jFromCenter * primaryDir2D.Y), 0);
+        var coordinate = new Point3D(refPoint.X + offset * (iFromCenter * rightDir2D.X + jFromCenter * primaryDir2D.X),
+            refPoint.Y + offset * (iFromCenter * rightDir2D.Y + jFromCenter * primaryDir2D.Y), 0);
 
         var arrayPosI = iFromCenter + maxDistance;
         if (arrayPosI < 0 || arrayPosI >= arrayLength)
