@@ -38,7 +38,7 @@ namespace UnderfloorHeating.BL.Services
             Point2D roomEnterPoint)
       {
          // One cloned grid is shared by every task and by every returned solution.
-         var grid = (TravelingSalesManGrid2D)parameters.Grid.DeepClone();
+         var grid = parameters.Grid.DeepClone();
          var routingTasks = routingParams.Select(rp =>
          {
             var router = _routerManagerFactory.CreateRouterManagerAsync(parameters.RouterSetting);
