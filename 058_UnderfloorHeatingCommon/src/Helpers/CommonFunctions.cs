@@ -47,12 +47,12 @@ namespace UnderfloorHeating.Common.Helpers
 
                if (inter.Value.X < minX || inter.Value.X > maxX)
                {
-                   return ((Point2D?)null, l);
+                   return (null, l);
                }
 
                if (inter.Value.Y < minY || inter.Value.Y > maxY)
                {
-                   return ((Point2D?)null, l);
+                   return (null, l);
                }
 
                return (inter, l);
