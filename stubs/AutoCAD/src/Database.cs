@@ -111,7 +111,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         {
             var corners = ((BlockTableRecord)CurrentSpaceId.Obj).Live.Select(id => ((Entity)id.Obj).Bounds).Where(b => b.HasValue)
                 .SelectMany(b => new[] { b.Value.MinPoint, b.Value.MaxPoint }).ToList();
-            return corners.Count == 0 ? (Extents3d?)null : Extents3d.Of(corners);
+            return corners.Count == 0 ? null : Extents3d.Of(corners);
         }
 
         public ObjectId CurrentSpaceId => ((BlockTable)BlockTableId.Obj)[BlockTableRecord.ModelSpace];

@@ -25,7 +25,7 @@ namespace AcadStandIn
             if (reader.ReadLine() != Header)
                 throw new Exception(ErrorStatus.InvalidInput, "Not a drawing of the AutoCAD stand-in (it reads no DWG files): " + fileName);
             var open = new Stack<DBObject>();
-            open.Push((DBObject)db.NamedObjectsDictionaryId.GetObject(OpenMode.ForWrite));
+            open.Push(db.NamedObjectsDictionaryId.GetObject(OpenMode.ForWrite));
             var values = new List<TypedValue>();
             string line;
             int n = 1;
@@ -42,7 +42,7 @@ namespace AcadStandIn
                 }
                 else if (top is DBDictionary dict && parts.Length == 2 && (parts[0] == "DICTIONARY" || parts[0] == "XRECORD"))
                 {
-                    DBObject entry = parts[0] == "DICTIONARY" ? (DBObject)new DBDictionary() : new Xrecord();
+                    DBObject entry = parts[0] == "DICTIONARY" ? new DBDictionary() : new Xrecord();
                     dict.SetAt(parts[1], entry);
                     open.Push(entry);
                 }
