@@ -24,9 +24,9 @@ namespace RenroTo.Models
 		protected const float MinDpValue = 1e-05f;
 		protected const float DefaultQpdAirDpExponent = 2f;
 
-		protected static readonly uint[] FixZeroDimDataValuesForAllExceptTheseClasses = {4277825u, 5591112u};
+		protected static readonly uint[] FixZeroDimDataValuesForAllExceptTheseClasses = {cid.CFAN, cid.CPUMP};
 
-		protected static readonly uint[] FixZeroCurveValuesForTheseClasses = { 5920328, 5396040, 4607304, 4479048, 5724232, 6248008, 5461576, 5591112, 5649224, 5655895, 4411976 };
+		protected static readonly uint[] FixZeroCurveValuesForTheseClasses = { cid.CBALANCE_VALVE, cid.CRADIATOR_VALVE, cid.CMANIFOLD, cid.COTHERDEVICE, cid.COTHER_PIPE_COMPONENT, cid.COTHERVALVE, cid.CSTOPVALVE, cid.CPUMP, cid.CTHREEPORTVALVE, cid.CMIXINGVALVE, cid.CHANDLING_VALVE };
 
 		#endregion
 
@@ -561,52 +561,52 @@ namespace RenroTo.Models
 			}
 			switch (baseElement.ClassID)
 			{
-				case 4277825:
-				case 4342852:
-				case 4408129:
+				case cid.CFAN:
+				case cid.CDISTRIBUTIONBOX:
+				case cid.CACCESSPANEL:
 					{
 						classPorts = classPorts.FindAll(x => x.connectionId() > 200 && x.connectionId() < 300);
 						break;
 					}
-				case 4342595:
-				case 4408899:
+				case cid.CCLIMATEBEAMS:
+				case cid.CFANCOIL:
 					{
 						classPorts = classPorts.FindAll(x => x.connectionId() > 200 && x.connectionId() < 400);
 						break;
 					}
-				case 4411976:
-				case 4479048:
-				case 4607304:
-				case 5392456:
-				case 5396040:
-				case 5460808:
-				case 5461576:
-				case 5527126:
-				case 5591112:
-				case 5649224:
-				case 5724232:
-				case 5920328:
-				case 6248008:
+				case cid.CHANDLING_VALVE:
+				case cid.COTHERDEVICE:
+				case cid.CMANIFOLD:
+				case cid.CHEATING_RADIATOR:
+				case cid.CRADIATOR_VALVE:
+				case cid.CSUBSTATION:
+				case cid.CSTOPVALVE:
+				case cid.CVENTURIVALVE:
+				case cid.CPUMP:
+				case cid.CTHREEPORTVALVE:
+				case cid.COTHER_PIPE_COMPONENT:
+				case cid.CBALANCE_VALVE:
+				case cid.COTHERVALVE:
 					{
 						classPorts = classPorts.FindAll(x => x.connectionId() > 300 && x.connectionId() < 400);
 						break;
 					}
-				case 4477527:
-				case 5655895:
+				case cid.CHANDLING_RADIATOR:
+				case cid.CMIXINGVALVE:
 					{
 						classPorts = classPorts.FindAll(x => x.connectionId() > 400 && x.connectionId() < 500);
 						break;
 					}
-				case 4409160:
-				case 5457736:
-				case 5654344:
+				case cid.CGAS_BOILER:
+				case cid.CGAS_WATER_HEATER:
+				case cid.CGAS_VALVE:
 					{
 						classPorts = classPorts.FindAll(x => x.connectionId() > 500 && x.connectionId() < 600);
 						break;
 					}
-				case 5719635:
-				case 5721939:
-				case 5724243:
+				case cid.CSEWERDEVICE:
+				case cid.CEXTERNAL_WELL:
+				case cid.CSEWERCOMPONENT:
 					{
 						classPorts = classPorts.FindAll(x => x.connectionId() > 600 && x.connectionId() < 700);
 						break;
@@ -2830,7 +2830,7 @@ namespace RenroTo.Models
                 ProductAttribute sdd;
                 // With neither curve, this one class still counts as filled when its supply-air
                 // function is BO or BI.
-                if (!mandatoryADPCurve && ClassID == 4474433 && TryGetAttribute((short)eaid.AttributeID.SupplyAirDimensionData, out sdd) && sdd.IsValueSet)
+                if (!mandatoryADPCurve && ClassID == cid.CCOOLINGCOILS && TryGetAttribute((short)eaid.AttributeID.SupplyAirDimensionData, out sdd) && sdd.IsValueSet)
                 {
                     int fnc = sdd.GetValue<AirDeviceDimData>().Fnc;
                     return fnc == (int)eaid.AirDeviceDimensionDataFunctionType.BO || fnc == (int)eaid.AirDeviceDimensionDataFunctionType.BI;

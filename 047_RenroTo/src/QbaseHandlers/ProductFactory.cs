@@ -47,7 +47,7 @@ namespace RenroTo.QbaseHandlers
             switch (classId)
             {
                 //Fancoil
-                case 4408899:
+                case cid.CFANCOIL:
                     // Object-typed attributes carry the model type's short name as their last
                     // argument, so renaming one of these types changes the stored hint.
                     value.AddAttribute(1648, typeof(object), GetName(new { cnDimData = (short)1648 }), typeof(CnDeviceDimData).Name);
@@ -59,19 +59,19 @@ namespace RenroTo.QbaseHandlers
                     value.AddAttribute(1647, typeof(object[]), GetName(new { connectionPortSizes = (short)1647 }), typeof(CConnectionPortSizes).Name);
                     break;
                 //Fan
-                case 4277825:
+                case cid.CFAN:
                     value.AddAttribute(1517, typeof(string), GetName(new { productPurpose = (short)1517 }), string.Empty);
                     value.AddAttribute(1650, typeof(object), GetName(new { airDeviceDimData = (short)1650 }), typeof(AirDeviceDimData).Name);
                     break;
                 //ClimateBeams
-                case 4342595:
+                case cid.CCLIMATEBEAMS:
                     value.AddAttribute(1650, typeof(object), GetName(new { airDeviceDimData = (short)1650 }), typeof(AirDeviceDimData).Name);
                     break;
                 //Air terminal devices:
-                case 4474177: //Diffusers
-                case 4476737: //grilles
-                case 4477761: //Outlets
-                case 5784897: //Slot diffusers
+                case cid.CDIFFUSERS: //Diffusers
+                case cid.CGRILLES: //grilles
+                case cid.COUTLETS: //Outlets
+                case cid.CSLOT_DIFFUSERS: //Slot diffusers
                     // Air terminals get airFlow in addition to the rectangle and range block that
                     // the component classes below also receive.
                     value.AddAttribute(1513, typeof(string), GetName(new { airFlow = (short)1513 }), string.Empty);
@@ -86,10 +86,10 @@ namespace RenroTo.QbaseHandlers
                     value.AddAttribute(1610, typeof(object[]), GetName(new { rectangleRange = (short)1610 }), typeof(CRectangleRange).Name);
                     break;
                 //Components:
-                case 4474433: //CoolingCoils
-                case 4610113: //HeatingCoils
-                case 5462081: //Humidifiers
-                case 5724225: //Heat pumps
+                case cid.CCOOLINGCOILS: //CoolingCoils
+                case cid.CHEATINGCOILS: //HeatingCoils
+                case cid.CHUMIDIFIERS: //Humidifiers
+                case cid.CHEAT_PUMPS: //Heat pumps
                     value.AddAttribute(1511, typeof(string), GetName(new { libraryType = (short)1511 }), string.Empty);
                     value.AddAttribute(1569, typeof(string), GetName(new { subCategoryName = (short)1569 }), string.Empty);
                     value.AddAttribute(6500, typeof(string), GetName(new { subCategoryInternalName = (short)6500 }), string.Empty);
@@ -101,13 +101,13 @@ namespace RenroTo.QbaseHandlers
                     value.AddAttribute(1610, typeof(object[]), GetName(new { rectangleRange = (short)1610 }), typeof(CRectangleRange).Name);
                     break;
                 //Access panel
-                case 4408129:
+                case cid.CACCESSPANEL:
                     value.AddAttribute(1517, typeof(string), GetName(new { productPurpose = (short)1517 }), string.Empty);
                     value.AddAttribute(1110, typeof(List<short>), GetName(new { entryCategoryInternalNames = (short)1110 }), string.Empty);
                     value.AddAttribute(6614, typeof(object[]), GetName(new { mcrQMDParamMapping = (short)6614 }), typeof(McrQMDParamsMapping).Name);
                     break;
                 //Distribution box
-                case 4342852:
+                case cid.CDISTRIBUTIONBOX:
                     value.AddAttribute(1111, typeof(Int16), GetName(new { connectLeftX = (short)1111 }), string.Empty);
                     value.AddAttribute(1113, typeof(Int16), GetName(new { connectLeftY = (short)1113 }), string.Empty);
                     value.AddAttribute(1114, typeof(Int16), GetName(new { connectRightX = (short)1114 }), string.Empty);
@@ -116,15 +116,15 @@ namespace RenroTo.QbaseHandlers
                     value.AddAttribute(6614, typeof(object[]), GetName(new { mcrQMDParamMapping = (short)6614 }), typeof(McrQMDParamsMapping).Name);
                     break;
                 //Duct series & fittings
-                case 6242882: //Circular duct elbows
-                case 6244930: //Duct bends-non circular
-                case 6246210: //Duct branches
-                case 6246466: //Duct dampers
-                case 6246978: //Duct neck rings 
-                case 6247234: //Duct transitions
-                case 6247490: //Ducts
-                case 6248514: //Slotted Ducts
-                case 6248770: //Takeoff fittings
+                case cid.CCIRCULAR_DUCT_ELBOWS: //Circular duct elbows
+                case cid.CDUCT_BENDS_NON_CIRCULAR: //Duct bends-non circular
+                case cid.CDUCT_BRANCHES: //Duct branches
+                case cid.CDUCT_DAMPERS: //Duct dampers
+                case cid.CDUCT_NECK_RINGS: //Duct neck rings 
+                case cid.CDUCT_TRANSITIONS: //Duct transitions
+                case cid.CDUCTS: //Ducts
+                case cid.CSLOTTED_DUCTS: //Slotted Ducts
+                case cid.CTAKEOFF_FITTINGS: //Takeoff fittings
                     value.AddAttribute(1511, typeof(string), GetName(new { libraryType = (short)1511 }), string.Empty);
                     value.AddAttribute(1569, typeof(string), GetName(new { subCategoryName = (short)1569 }), string.Empty);
                     value.AddAttribute(6500, typeof(string), GetName(new { subCategoryInternalName = (short)6500 }), string.Empty);
@@ -144,7 +144,7 @@ namespace RenroTo.QbaseHandlers
                     value.AddAttribute(1381, typeof(float), GetName(new { versatility = (short)1381 }), string.Empty);
                     break;
                 //Duct series & fittings
-                case 6243394: //Circular duct tees, taps & joints
+                case cid.CCIRCULAR_DUCT_TEES_TAPS_JOINTS: //Circular duct tees, taps & joints
                     value.AddAttribute(1511, typeof(string), GetName(new { libraryType = (short)1511 }), string.Empty);
                     value.AddAttribute(1569, typeof(string), GetName(new { subCategoryName = (short)1569 }), string.Empty);
                     value.AddAttribute(6500, typeof(string), GetName(new { subCategoryInternalName = (short)6500 }), string.Empty);
@@ -160,7 +160,7 @@ namespace RenroTo.QbaseHandlers
                     value.AddAttribute(1161, typeof(List<short>), GetName(new { attributes = (short)1161 }), string.Empty);
                     break;
                 //manifold
-                case 4607304:
+                case cid.CMANIFOLD:
                     value.AddAttribute(1647, typeof(object[]), GetName(new { connectionPortSizes = (short)1647 }), typeof(CConnectionPortSizes).Name);
                     value.AddAttribute(1107, typeof(List<short>), GetName(new { minFlow = (short)1107 }), string.Empty);
                     value.AddAttribute(1108, typeof(List<short>), GetName(new { maxFlow = (short)1108 }), string.Empty);
@@ -172,7 +172,7 @@ namespace RenroTo.QbaseHandlers
                     value.AddAttribute(1694, typeof(object), GetName(new { mainPipeElectConnDimData = (short)1694 }), typeof(QpdElectConnDimData).Name);
                     break;
                 //pump
-                case 5591112:
+                case cid.CPUMP:
                     value.AddAttribute(1221, typeof(List<long>), GetName(new { subLanguageKeys = (short)1221 }), string.Empty);
                     value.AddAttribute(1649, typeof(object), GetName(new { hnDimData = (short)1649 }), typeof(HnDeviceDimData).Name);
                     value.AddAttribute(1657, typeof(object[]), GetName(new { ecpdPoints = (short)1657 }), typeof(QvDpPoints).Name);
@@ -180,8 +180,8 @@ namespace RenroTo.QbaseHandlers
                     value.AddAttribute(1694, typeof(object), GetName(new { mainPipeElectConnDimData = (short)1694 }), typeof(QpdElectConnDimData).Name);
                     break;
                 //gas product
-                case 4409160:
-                case 5457736:
+                case cid.CGAS_BOILER:
+                case cid.CGAS_WATER_HEATER:
                     value.AddAttribute(1649, typeof(object), GetName(new { hnDimData = (short)1649 }), typeof(HnDeviceDimData).Name);
                     value.AddAttribute(1647, typeof(object[]), GetName(new { connectionPortSizes = (short)1647 }), typeof(CConnectionPortSizes).Name);
                     value.AddAttribute(1694, typeof(object), GetName(new { mainPipeElectConnDimData = (short)1694 }), typeof(QpdElectConnDimData).Name);
@@ -190,11 +190,11 @@ namespace RenroTo.QbaseHandlers
                     value.Attributes.Remove(GetName(new { productPaths = (short)1604 }));
                     break;
                 //External Well
-                case 5721939: // External Well
+                case cid.CEXTERNAL_WELL: // External Well
                     value.AddAttribute(1647, typeof(object[]), GetName(new { connectionPortSizes = (short)1647 }), typeof(CConnectionPortSizes).Name);
                     break;
                 //Sprinkler product
-                case 5264215: // Sprinkler
+                case cid.CSPRINKLER: // Sprinkler
                     value.AddAttribute(1651, typeof(object), GetName(new { dpInter = (short)1651 }), typeof(DpCurve).Name);
                     value.AddAttribute(1513, typeof(string), GetName(new { airFlow = (short)1513 }), string.Empty);
                     value.AddAttribute(1522, typeof(string), GetName(new { wetArea = (short)1522 }), string.Empty);
@@ -203,7 +203,7 @@ namespace RenroTo.QbaseHandlers
                     value.Attributes.Remove(GetName(new { productPaths = (short)1604 }));
                     break;
                 //Water device
-                case 4478807:
+                case cid.CWATERDEVICE:
                     value.AddAttribute(1304, typeof(float), GetName(new { minInTemp = (short)1304 }), string.Empty);
                     value.AddAttribute(1305, typeof(float), GetName(new { maxInTemp = (short)1305 }), string.Empty);
                     value.AddAttribute(1517, typeof(string), GetName(new { productPurpose = (short)1517 }), string.Empty);
@@ -225,7 +225,7 @@ namespace RenroTo.QbaseHandlers
                     value.Attributes.Remove(GetName(new { productPaths = (short)1604 }));
                     break;
                 //Other device
-                case 4479048:
+                case cid.COTHERDEVICE:
                     value.AddAttribute(1647, typeof(object[]), GetName(new { connectionPortSizes = (short)1647 }), typeof(CConnectionPortSizes).Name);
                     value.AddAttribute(1649, typeof(object), GetName(new { hnDimData = (short)1649 }), typeof(HnDeviceDimData).Name);
                     value.AddAttribute(1651, typeof(object), GetName(new { dpInter = (short)1651 }), typeof(DpCurve).Name);
@@ -233,7 +233,7 @@ namespace RenroTo.QbaseHandlers
                     value.AddAttribute(1366, typeof(float), GetName(new { maximumPressure = (short)1366 }), string.Empty);
                     value.Attributes.Remove(GetName(new { productPaths = (short)1604 }));
                     break;
-                case 5460808: //substation
+                case cid.CSUBSTATION: //substation
                     value.AddAttribute(1647, typeof(object[]), GetName(new { connectionPortSizes = (short)1647 }), typeof(CConnectionPortSizes).Name);
                     value.AddAttribute(1517, typeof(string), GetName(new { productPurpose = (short)1517 }), string.Empty);
                     value.AddAttribute(1649, typeof(object), GetName(new { hnDimData = (short)1649 }), typeof(HnDeviceDimData).Name);
@@ -245,7 +245,7 @@ namespace RenroTo.QbaseHandlers
                     value.AddAttribute(1694, typeof(object), GetName(new { mainPipeElectConnDimData = (short)1694 }), typeof(QpdElectConnDimData).Name);
                     value.Attributes.Remove(GetName(new { productPaths = (short)1604 }));
                     break;
-                case 5392456: //heating radiator
+                case cid.CHEATING_RADIATOR: //heating radiator
                     value.AddAttribute(1511, typeof(string), GetName(new { libraryType = (short)1511 }), string.Empty);
                     value.AddAttribute(1569, typeof(string), GetName(new { subCategoryName = (short)1569 }), string.Empty);
                     value.AddAttribute(6500, typeof(string), GetName(new { subCategoryInternalName = (short)6500 }), string.Empty);
@@ -260,7 +260,7 @@ namespace RenroTo.QbaseHandlers
                     value.AddAttribute(1710, typeof(object[]), GetName(new { effectiveArea = (short)1710 }), typeof(CEffectiveArea).Name);
                     value.Attributes.Remove(GetName(new { productPaths = (short)1604 }));
                     break;
-                case 4477527: //handling radiator
+                case cid.CHANDLING_RADIATOR: //handling radiator
                     value.AddAttribute(1511, typeof(string), GetName(new { libraryType = (short)1511 }), string.Empty);
                     value.AddAttribute(1569, typeof(string), GetName(new { subCategoryName = (short)1569 }), string.Empty);
                     value.AddAttribute(6500, typeof(string), GetName(new { subCategoryInternalName = (short)6500 }), string.Empty);
@@ -273,7 +273,7 @@ namespace RenroTo.QbaseHandlers
                     value.Attributes.Remove(GetName(new { productPaths = (short)1604 }));
                     break;
                 //Shunt
-                case 5591880:
+                case cid.CSHUNT:
                     value.AddAttribute(1695, typeof(object[]), GetName(new { pipeConnectionInfo = (short)1695 }), typeof(QpdPipeConnectionInfo).Name);
                     // Shunt registers line as a single short, while other classes register the
                     // same key 1153 as List<short>.
@@ -281,49 +281,49 @@ namespace RenroTo.QbaseHandlers
                     value.AddAttribute(1694, typeof(object), GetName(new { mainPipeElectConnDimData = (short)1694 }), typeof(QpdElectConnDimData).Name);
                     break;
 
-                case 5724232: // other pipe component
+                case cid.COTHER_PIPE_COMPONENT: // other pipe component
                     value.AddAttribute(1110, typeof(List<short>), GetName(new { entryCategoryInternalNames = (short)1110 }), string.Empty);
                     value.AddAttribute(1221, typeof(List<long>), GetName(new { subLanguageKeys = (short)1221 }), string.Empty);
                     break;
                 // The attribute set for 6248008 matches the "other pipe component" case; the two
                 // are listed apart because CreateModel maps them to different product classes.
-                case 6248008:
+                case cid.COTHERVALVE:
                     value.AddAttribute(1110, typeof(List<short>), GetName(new { entryCategoryInternalNames = (short)1110 }), string.Empty);
                     value.AddAttribute(1221, typeof(List<long>), GetName(new { subLanguageKeys = (short)1221 }), string.Empty);
                     break;
                 // Only subLanguageKeys is added for these classes; every other attribute comes
                 // from the base and common templates.
-                case 5649224:
-                case 5655895:
+                case cid.CTHREEPORTVALVE:
+                case cid.CMIXINGVALVE:
                     value.AddAttribute(1221, typeof(List<long>), GetName(new { subLanguageKeys = (short)1221 }), string.Empty);
                     break;
-                case 5719635:
+                case cid.CSEWERDEVICE:
                     value.AddAttribute(1304, typeof(float), GetName(new { minInTemp = (short)1304 }), string.Empty);
                     value.AddAttribute(1102, typeof(List<short>), GetName(new { flowRange = (short)1102 }), string.Empty);
                     value.AddAttribute(1110, typeof(List<short>), GetName(new { entryCategoryInternalNames = (short)1110 }), string.Empty);
                     value.AddAttribute(1647, typeof(object[]), GetName(new { connectionPortSizes = (short)1647 }), typeof(CConnectionPortSizes).Name);
                     value.AddAttribute(1221, typeof(List<long>), GetName(new { subLanguageKeys = (short)1221 }), string.Empty);
                     break;
-                case 5724243:
+                case cid.CSEWERCOMPONENT:
                     value.AddAttribute(1221, typeof(List<long>), GetName(new { subLanguageKeys = (short)1221 }), string.Empty);
                     break;
-                case 5461576:
+                case cid.CSTOPVALVE:
                     value.AddAttribute(1221, typeof(List<long>), GetName(new { subLanguageKeys = (short)1221 }), string.Empty);
                     break;
                 //Radiator Valve
-                case 4411976: //handling valve
-                case 5396040: //radiator valve
+                case cid.CHANDLING_VALVE: //handling valve
+                case cid.CRADIATOR_VALVE: //radiator valve
                     value.AddAttribute(1221, typeof(List<long>), GetName(new { subLanguageKeys = (short)1221 }), string.Empty);
                     value.AddAttribute(1517, typeof(string), GetName(new { productPurpose = (short)1517 }), string.Empty);
                     break;
-                case 5920328: // balance valve
+                case cid.CBALANCE_VALVE: // balance valve
                     value.AddAttribute(1110, typeof(List<short>), GetName(new { entryCategoryInternalNames = (short)1110 }), string.Empty);
                     value.AddAttribute(1221, typeof(List<long>), GetName(new { subLanguageKeys = (short)1221 }), string.Empty);
                     break;
                 // Pipe-series classes carrying tube-series and flexible-pipe data; other pipe
                 // classes listed in CreateModel receive smaller sets below.
-                case 6243408:
-                case 6243411:
+                case cid.CPIPESERIESANDFITTINGS_6243408:
+                case cid.CPIPESERIESANDFITTINGS_6243411:
                     value.AddAttribute(1511, typeof(string), GetName(new { libraryType = (short)1511 }), string.Empty);
                     value.AddAttribute(1569, typeof(string), GetName(new { subCategoryName = (short)1569 }), string.Empty);
                     value.AddAttribute(6500, typeof(string), GetName(new { subCategoryInternalName = (short)6500 }), string.Empty);
@@ -336,14 +336,14 @@ namespace RenroTo.QbaseHandlers
                     value.AddAttribute(1340, typeof(float), GetName(new { maxLength = (short)1340 }), string.Empty);
                     value.AddAttribute(1151, typeof(short), GetName(new { shapeType = (short)1151 }), string.Empty);
                     break;
-                case 6242899:
+                case cid.CPIPESERIESANDFITTINGS_6242899:
                     value.AddAttribute(1511, typeof(string), GetName(new { libraryType = (short)1511 }), string.Empty);
                     value.AddAttribute(1569, typeof(string), GetName(new { subCategoryName = (short)1569 }), string.Empty);
                     value.AddAttribute(6500, typeof(string), GetName(new { subCategoryInternalName = (short)6500 }), string.Empty);
                     value.AddAttribute(1563, typeof(string), GetName(new { consHeight = (short)1563 }), string.Empty);
                     value.AddAttribute(1106, typeof(List<short>), GetName(new { eqLenCoefData = (short)1106 }), string.Empty);
                     break;
-                case 6242896:
+                case cid.CPIPESERIESANDFITTINGS_6242896:
                     value.AddAttribute(1511, typeof(string), GetName(new { libraryType = (short)1511 }), string.Empty);
                     value.AddAttribute(1569, typeof(string), GetName(new { subCategoryName = (short)1569 }), string.Empty);
                     value.AddAttribute(6500, typeof(string), GetName(new { subCategoryInternalName = (short)6500 }), string.Empty);
@@ -352,9 +352,9 @@ namespace RenroTo.QbaseHandlers
                     value.AddAttribute(1696, typeof(object[]), GetName(new { equivalentLength = (short)1696 }), typeof(EquivalentLength).Name);
                     value.AddAttribute(1701, typeof(object[]), GetName(new { resistanceCoefficients = (short)1701 }), typeof(CZeta_Value).Name);
                     break;
-                case 6244944:
-                case 6246992:
-                case 6247504:
+                case cid.CPIPESERIESANDFITTINGS_6244944:
+                case cid.CPIPESERIESANDFITTINGS_6246992:
+                case cid.CPIPESERIESANDFITTINGS_6247504:
                     value.AddAttribute(1511, typeof(string), GetName(new { libraryType = (short)1511 }), string.Empty);
                     value.AddAttribute(1569, typeof(string), GetName(new { subCategoryName = (short)1569 }), string.Empty);
                     value.AddAttribute(6500, typeof(string), GetName(new { subCategoryInternalName = (short)6500 }), string.Empty);
@@ -364,20 +364,20 @@ namespace RenroTo.QbaseHandlers
                     break;
                 // Most pipe-series ids land here and get only the naming fields plus resistance
                 // coefficients.
-                case 5260880: // pipe sprinkler 
-                case 6244947:
-                case 6245968:
-                case 6245971:
-                case 6246224:
-                case 6246227:
-                case 6246480:
-                case 6246483:
-                case 6246995:
-                case 6247507:
-                case 6248528:
-                case 6248531:
-                case 6248784:
-                case 6248787:
+                case cid.CPIPESERIESANDFITTINGS: // pipe sprinkler 
+                case cid.CPIPESERIESANDFITTINGS_6244947:
+                case cid.CPIPESERIESANDFITTINGS_6245968:
+                case cid.CPIPESERIESANDFITTINGS_6245971:
+                case cid.CPIPESERIESANDFITTINGS_6246224:
+                case cid.CPIPESERIESANDFITTINGS_6246227:
+                case cid.CPIPESERIESANDFITTINGS_6246480:
+                case cid.CPIPESERIESANDFITTINGS_6246483:
+                case cid.CPIPESERIESANDFITTINGS_6246995:
+                case cid.CPIPESERIESANDFITTINGS_6247507:
+                case cid.CPIPESERIESANDFITTINGS_6248528:
+                case cid.CPIPESERIESANDFITTINGS_6248531:
+                case cid.CPIPESERIESANDFITTINGS_6248784:
+                case cid.CPIPESERIESANDFITTINGS_6248787:
                     value.AddAttribute(1511, typeof(string), GetName(new { libraryType = (short)1511 }), string.Empty);
                     value.AddAttribute(1569, typeof(string), GetName(new { subCategoryName = (short)1569 }), string.Empty);
                     value.AddAttribute(6500, typeof(string), GetName(new { subCategoryInternalName = (short)6500 }), string.Empty);
@@ -386,28 +386,28 @@ namespace RenroTo.QbaseHandlers
                     break;
                 // Electrical classes with drive and connection data. Class 3159857 maps to the
                 // same model in CreateModel but has its own case below with only two attributes.
-                case 3158321:
-                case 3158577:
-                case 3158579:
-                case 3158833:
-                case 3158835:
-                case 3159089:
-                case 3159091:
-                case 3159345:
-                case 3159347:
-                case 3159601:
-                case 3159603:
-                case 3159859:
-                case 3160369:
-                case 3160371:
-                case 3225395:
-                case 3290931:
-                case 3356467:
-                case 3422003:
-                case 3485747:
-                case 3487027:
-                case 3487283:
-                case 3488049:
+                case cid.CCABLE_FACILITY:
+                case cid.CELECTRICAL:
+                case cid.CELECTRIC_HEATER:
+                case cid.CISOLATING_SWITCH:
+                case cid.CELECTRICAL_3158835:
+                case cid.CELECTRICAL_3159089:
+                case cid.CPOWER_FACTOR_CORRECTION:
+                case cid.CSTAND_ALONE:
+                case cid.CSTAND_ALONE_CONNECTION_MANUAL_COUNTER:
+                case cid.CTHREE_PHASE_SWITCH_MANUAL_MOTORS_4_20_KW:
+                case cid.CTHREE_PHASE_SWITCH_MANUAL_MOTORS_UNDER_4_KW:
+                case cid.CTHREE_PHASE_SWITCH_STAR_DELTA_MOTORS_UNDER_160_KW:
+                case cid.CVARIABLE_SPEED_DRIVE:
+                case cid.CVARIABLE_SPEED_DRIVE_DISCONNECTOR_SWITCH:
+                case cid.CSTAND_ALONE_SIMPLE:
+                case cid.CTHERMAL_FUSE:
+                case cid.CTHREE_PHASE_SWITCH_MANUAL_MOTORS_20_45_KW:
+                case cid.CTHREE_PHASE_SWITCH_MANUAL_MOTORS_45_75_KW:
+                case cid.CCOOLING_CEILING:
+                case cid.CSERIES_CONNECTION_INDUCTORS:
+                case cid.CRIGID_CAPACITORS:
+                case cid.CFILTER_CONNECTION_CONTROL:
                     value.AddAttribute(1523, typeof(string), GetName(new { engNameElec = (short)1523 }), string.Empty);
                     value.AddAttribute(1160, typeof(short), GetName(new { qpdElectSubTypeCode = (short)1160 }), string.Empty);
                     value.AddAttribute(1524, typeof(string), GetName(new { engNameGroup = (short)1524 }), string.Empty);
@@ -423,18 +423,18 @@ namespace RenroTo.QbaseHandlers
                     value.AddAttribute(1362, typeof(List<float>), GetName(new { vsdPv = (short)1362 }), string.Empty);
                     value.AddAttribute(1376, typeof(float), GetName(new { vsdDegreeUpgrading = (short)1376 }), string.Empty);
                     break;
-                case 3159857:
+                case cid.CTHREE_PHASE_SWITCH_SOFT_MOTORS_UNDER_160_KW:
                     value.AddAttribute(1523, typeof(string), GetName(new { engNameElec = (short)1523 }), string.Empty);
                     value.AddAttribute(1160, typeof(short), GetName(new { qpdElectSubTypeCode = (short)1160 }), string.Empty);
                     break;
                 //Cable Tray Fittings
-                case 4346947:
-                case 4871235:
-                case 5395523:
-                case 5461059:
-                case 5526595:
-                case 5657667:
-                case 5788739:
+                case cid.CCABLE_ELBOW:
+                case cid.CREDUCING_CONNECTOR:
+                case cid.CCABLE_GULLY:
+                case cid.CRIGHT_HAND_CONNECTOR:
+                case cid.CEXTERNAL_CONNECTOR:
+                case cid.CD_WAY_JUNCTION:
+                case cid.CX_WAY_JUNCTION:
                     value.AddAttribute(1511, typeof(string), GetName(new { libraryType = (short)1511 }), string.Empty);
                     value.AddAttribute(1569, typeof(string), GetName(new { subCategoryName = (short)1569 }), string.Empty);
                     value.AddAttribute(6500, typeof(string), GetName(new { subCategoryInternalName = (short)6500 }), string.Empty);
@@ -450,12 +450,12 @@ namespace RenroTo.QbaseHandlers
                     value.AddAttribute(1106, typeof(List<short>), GetName(new { eqLenCoefData = (short)1106 }), string.Empty);
                     break;
                 //Conduit Fittings
-                case 5521987:
-                case 5522243:
-                case 5524035:
-                case 5526083:
-                case 5526339:
-                case 6247491:
+                case cid.CD_WAY_JUNCTION_5521987:
+                case cid.CEXTERNAL_WIDTH_CONNECTOR:
+                case cid.CINTERNAL_WIDTH_CONNECTOR:
+                case cid.CVERTICAL_BEND_CONNECTOR:
+                case cid.CX_WAY_JUNCTION_5526339:
+                case cid.CCONDUIT_FITTING_90_BEND:
                     value.AddAttribute(1511, typeof(string), GetName(new { libraryType = (short)1511 }), string.Empty);
                     value.AddAttribute(1569, typeof(string), GetName(new { subCategoryName = (short)1569 }), string.Empty);
                     value.AddAttribute(6500, typeof(string), GetName(new { subCategoryInternalName = (short)6500 }), string.Empty);
@@ -501,10 +501,10 @@ namespace RenroTo.QbaseHandlers
 
             // The single | operator evaluates all four comparisons. The result is the same as with
             // ||, just without short-circuiting.
-            if (classId == 5784897 | //Slot diffusers
-                classId == 4474177 | //Diffusers
-                classId == 4476737 | // grilles
-                classId == 4477761)   //Outlets
+            if (classId == cid.CSLOT_DIFFUSERS | //Slot diffusers
+                classId == cid.CDIFFUSERS | //Diffusers
+                classId == cid.CGRILLES | // grilles
+                classId == cid.COUTLETS)   //Outlets
             {
                 value.AddAttribute((short)1513, typeof(string), GetName(new { airFlow = (short)1513 }), string.Empty);
             }
@@ -520,161 +520,161 @@ namespace RenroTo.QbaseHandlers
             switch (classId)
             {
                 //Fancoil
-                case 4408899:
+                case cid.CFANCOIL:
                     return new FancoilProduct();
                 //Fan
-                case 4277825:
+                case cid.CFAN:
                     return new FanProduct();
                     // Air terminal devices:
-                case 4474177: //Diffusers
-                case 4476737: //grilles
-                case 4477761: //Outlets
-                case 5784897: //Slot diffusers
+                case cid.CDIFFUSERS: //Diffusers
+                case cid.CGRILLES: //grilles
+                case cid.COUTLETS: //Outlets
+                case cid.CSLOT_DIFFUSERS: //Slot diffusers
                     return new AirTerminalDevicesProduct();
                 //klimabeams
-                case 4342595:
+                case cid.CCLIMATEBEAMS:
                     return new ClimateBeamsProduct();
                 //Components:
-                case 4474433: //CoolingCoils
-                case 4610113: //HeatingCoils
-                case 5462081: //Humidifiers
-                case 5724225: //Heat pumps
+                case cid.CCOOLINGCOILS: //CoolingCoils
+                case cid.CHEATINGCOILS: //HeatingCoils
+                case cid.CHUMIDIFIERS: //Humidifiers
+                case cid.CHEAT_PUMPS: //Heat pumps
                     return new ComponentsProduct();
                 //AccessPanel
-                case 4408129:
+                case cid.CACCESSPANEL:
                     return new AccessPanelProduct();
                 //Distribution box
-                case 4342852:
+                case cid.CDISTRIBUTIONBOX:
                     return new DistributionBoxProduct();
                 //Duct series & fittings
-                case 6242882: //Circular duct elbows
-                case 6243394: //Circular duct tees, taps & joints
-                case 6244930: //Duct bends-non circular
-                case 6246210: //Duct branches
-                case 6246466: //Duct dampers
-                case 6246978: //Duct neck rings 
-                case 6247234: //Duct transitions
-                case 6247490: //Ducts
-                case 6248514: //Slotted Ducts
-                case 6248770: //Takeoff fittings
+                case cid.CCIRCULAR_DUCT_ELBOWS: //Circular duct elbows
+                case cid.CCIRCULAR_DUCT_TEES_TAPS_JOINTS: //Circular duct tees, taps & joints
+                case cid.CDUCT_BENDS_NON_CIRCULAR: //Duct bends-non circular
+                case cid.CDUCT_BRANCHES: //Duct branches
+                case cid.CDUCT_DAMPERS: //Duct dampers
+                case cid.CDUCT_NECK_RINGS: //Duct neck rings 
+                case cid.CDUCT_TRANSITIONS: //Duct transitions
+                case cid.CDUCTS: //Ducts
+                case cid.CSLOTTED_DUCTS: //Slotted Ducts
+                case cid.CTAKEOFF_FITTINGS: //Takeoff fittings
                     return new DuctSeriesAndFittingsProduct();
                 //manifold
-                case 4607304:
+                case cid.CMANIFOLD:
                     return new ManifoldProduct();
-                case 5591112:
+                case cid.CPUMP:
                     return new PumpProduct();
                 //Gas product
-                case 4409160: // Gas Boiler
-                case 5457736: // Gas Water Heater
+                case cid.CGAS_BOILER: // Gas Boiler
+                case cid.CGAS_WATER_HEATER: // Gas Water Heater
                     return new GasProduct();
                 //Gas valve product
-                case 5654344: // Gas valve
+                case cid.CGAS_VALVE: // Gas valve
                     return new GasValveProduct();
                 //External Well product
-                case 5721939: // External Well
+                case cid.CEXTERNAL_WELL: // External Well
                     return new ExternalWellProduct();
                 //Sprinkler product
-                case 5264215: // Sprinkler
+                case cid.CSPRINKLER: // Sprinkler
                     return new SprinklerProduct();
-                case 4477527: //handling radiator
-                case 5392456: //heating radiator
+                case cid.CHANDLING_RADIATOR: //handling radiator
+                case cid.CHEATING_RADIATOR: //heating radiator
                     return new RadiatorsProduct();
                 //Water device product
-                case 4478807:
+                case cid.CWATERDEVICE:
                     return new WaterDeviceProduct();
                 //Other device product
-                case 4479048:
+                case cid.COTHERDEVICE:
                     return new OtherDeviceProduct();
-                case 5460808: //substation
+                case cid.CSUBSTATION: //substation
                     return new SubstationProduct();
-                case 5591880:
+                case cid.CSHUNT:
                     return new ShuntProduct();
-                case 5724232: // other pipe component
+                case cid.COTHER_PIPE_COMPONENT: // other pipe component
                     return new OtherPipeComponentProduct();
-                case 6248008:
+                case cid.COTHERVALVE:
                     return new OtherValveProduct();
-                case 5649224:
+                case cid.CTHREEPORTVALVE:
                     return new ThreePortValveProduct();
-                case 5655895:
+                case cid.CMIXINGVALVE:
                     return new MixingValveProduct();
-                case 5719635:
+                case cid.CSEWERDEVICE:
                     return new SewerDeviceProduct();
-                case 5724243:
+                case cid.CSEWERCOMPONENT:
                     return new SewerComponentProduct();
-                case 5461576:
+                case cid.CSTOPVALVE:
                     return new StopValveProduct();
-                case 5527126:
+                case cid.CVENTURIVALVE:
                     return new VenturiValveProduct();
                 //Radiator Valve product
-                case 4411976: //handling valve
-                case 5396040: //radiator valve
+                case cid.CHANDLING_VALVE: //handling valve
+                case cid.CRADIATOR_VALVE: //radiator valve
                     return new RadiatorValveProduct();
-                case 5920328: // balance valve
+                case cid.CBALANCE_VALVE: // balance valve
                     return new BalancingValveProduct();
                 //pipe product
-                case 5260880:
-                case 6242896:
-                case 6242899:
-                case 6243408:
-                case 6243411:
-                case 6244944:
-                case 6244947:
-                case 6245968:
-                case 6245971:
-                case 6246224:
-                case 6246227:
-                case 6246480:
-                case 6246483:
-                case 6246992:
-                case 6246995:
-                case 6247504:
-                case 6247507:
-                case 6248528:
-                case 6248531:
-                case 6248784:
-                case 6248787:
+                case cid.CPIPESERIESANDFITTINGS:
+                case cid.CPIPESERIESANDFITTINGS_6242896:
+                case cid.CPIPESERIESANDFITTINGS_6242899:
+                case cid.CPIPESERIESANDFITTINGS_6243408:
+                case cid.CPIPESERIESANDFITTINGS_6243411:
+                case cid.CPIPESERIESANDFITTINGS_6244944:
+                case cid.CPIPESERIESANDFITTINGS_6244947:
+                case cid.CPIPESERIESANDFITTINGS_6245968:
+                case cid.CPIPESERIESANDFITTINGS_6245971:
+                case cid.CPIPESERIESANDFITTINGS_6246224:
+                case cid.CPIPESERIESANDFITTINGS_6246227:
+                case cid.CPIPESERIESANDFITTINGS_6246480:
+                case cid.CPIPESERIESANDFITTINGS_6246483:
+                case cid.CPIPESERIESANDFITTINGS_6246992:
+                case cid.CPIPESERIESANDFITTINGS_6246995:
+                case cid.CPIPESERIESANDFITTINGS_6247504:
+                case cid.CPIPESERIESANDFITTINGS_6247507:
+                case cid.CPIPESERIESANDFITTINGS_6248528:
+                case cid.CPIPESERIESANDFITTINGS_6248531:
+                case cid.CPIPESERIESANDFITTINGS_6248784:
+                case cid.CPIPESERIESANDFITTINGS_6248787:
                     return new PipeSeriesAndFittingsProduct();
                 //Electrical product
-                case 3158321: // Cable_Facility.3158321
-                case 3158577:
-                case 3158579: // Electric-Heater.3158579
-                case 3158833: // Isolating_Switch.3158833
-                case 3158835:
-                case 3159089:
-                case 3159091: // Power-Factor-Correction.3159091
-                case 3159345: // Stand_Alone.3159345
-                case 3159347: // Stand_Alone_Connection_manual_counter.3159347
-                case 3159601: // Three_Phase-Switch_-Manual_Motors_4-20_kW.3159601
-                case 3159603: // Three_Phase-Switch_-Manual_Motors_under_4_kW.3159603
-                case 3159857: // Three_Phase-Switch_-Soft_Motors_under_160_kW.3159857
-                case 3159859: // Three_Phase-Switch_-Star-Delta_Motors_under_160_kW.3159859
-                case 3160369: // Variable_Speed_Drive.3160369
-                case 3160371: // Variable_Speed_Drive_Disconnector_Switch.3160371
-                case 3225395: // Stand_Alone_Simple.3225395
-                case 3290931: // Thermal_Fuse.3290931
-                case 3356467: // Three_Phase-Switch_-Manual_Motors_20-45_kW.3356467
-                case 3422003: // Three_Phase-Switch_-Manual_Motors_45-75_kW.3422003
-                case 3485747: // Cooling_Ceiling.3485747
-                case 3487027: // Series_connection_inductors.3487027
-                case 3487283: // Rigid_Capacitors.3487283
-                case 3488049: // Filter_Connection_Control.3488049
+                case cid.CCABLE_FACILITY: // Cable_Facility.3158321
+                case cid.CELECTRICAL:
+                case cid.CELECTRIC_HEATER: // Electric-Heater.3158579
+                case cid.CISOLATING_SWITCH: // Isolating_Switch.3158833
+                case cid.CELECTRICAL_3158835:
+                case cid.CELECTRICAL_3159089:
+                case cid.CPOWER_FACTOR_CORRECTION: // Power-Factor-Correction.3159091
+                case cid.CSTAND_ALONE: // Stand_Alone.3159345
+                case cid.CSTAND_ALONE_CONNECTION_MANUAL_COUNTER: // Stand_Alone_Connection_manual_counter.3159347
+                case cid.CTHREE_PHASE_SWITCH_MANUAL_MOTORS_4_20_KW: // Three_Phase-Switch_-Manual_Motors_4-20_kW.3159601
+                case cid.CTHREE_PHASE_SWITCH_MANUAL_MOTORS_UNDER_4_KW: // Three_Phase-Switch_-Manual_Motors_under_4_kW.3159603
+                case cid.CTHREE_PHASE_SWITCH_SOFT_MOTORS_UNDER_160_KW: // Three_Phase-Switch_-Soft_Motors_under_160_kW.3159857
+                case cid.CTHREE_PHASE_SWITCH_STAR_DELTA_MOTORS_UNDER_160_KW: // Three_Phase-Switch_-Star-Delta_Motors_under_160_kW.3159859
+                case cid.CVARIABLE_SPEED_DRIVE: // Variable_Speed_Drive.3160369
+                case cid.CVARIABLE_SPEED_DRIVE_DISCONNECTOR_SWITCH: // Variable_Speed_Drive_Disconnector_Switch.3160371
+                case cid.CSTAND_ALONE_SIMPLE: // Stand_Alone_Simple.3225395
+                case cid.CTHERMAL_FUSE: // Thermal_Fuse.3290931
+                case cid.CTHREE_PHASE_SWITCH_MANUAL_MOTORS_20_45_KW: // Three_Phase-Switch_-Manual_Motors_20-45_kW.3356467
+                case cid.CTHREE_PHASE_SWITCH_MANUAL_MOTORS_45_75_KW: // Three_Phase-Switch_-Manual_Motors_45-75_kW.3422003
+                case cid.CCOOLING_CEILING: // Cooling_Ceiling.3485747
+                case cid.CSERIES_CONNECTION_INDUCTORS: // Series_connection_inductors.3487027
+                case cid.CRIGID_CAPACITORS: // Rigid_Capacitors.3487283
+                case cid.CFILTER_CONNECTION_CONTROL: // Filter_Connection_Control.3488049
                     return new ElectricalProduct();
                 //Cable Tray Fittings
-                case 4346947: //Cable_Elbow.4346947
-                case 4871235: // Reducing_Connector.4871235
-                case 5395523: // Cable_Gully.5395523
-                case 5461059: // Right_Hand_Connector.5461059
-                case 5526595: // External_Connector.5526595
-                case 5657667: // D_-_Way_Junction.5657667
-                case 5788739: // X_-_Way_Junction.5788739
+                case cid.CCABLE_ELBOW: //Cable_Elbow.4346947
+                case cid.CREDUCING_CONNECTOR: // Reducing_Connector.4871235
+                case cid.CCABLE_GULLY: // Cable_Gully.5395523
+                case cid.CRIGHT_HAND_CONNECTOR: // Right_Hand_Connector.5461059
+                case cid.CEXTERNAL_CONNECTOR: // External_Connector.5526595
+                case cid.CD_WAY_JUNCTION: // D_-_Way_Junction.5657667
+                case cid.CX_WAY_JUNCTION: // X_-_Way_Junction.5788739
                     return new CableTrayFittingsProduct();
                 //Conduit Fittings
-                case 5521987: // D_-_Way_Junction.5521987
-                case 5522243: // External_Width_Connector.5522243
-                case 5524035: // Internal_Width_Connector.5524035
-                case 5526083: // Vertical_Bend_Connector.5526083
-                case 5526339: // X_-_Way_Junction.5526339
-                case 6247491://  conduit fitting 90 bend
+                case cid.CD_WAY_JUNCTION_5521987: // D_-_Way_Junction.5521987
+                case cid.CEXTERNAL_WIDTH_CONNECTOR: // External_Width_Connector.5522243
+                case cid.CINTERNAL_WIDTH_CONNECTOR: // Internal_Width_Connector.5524035
+                case cid.CVERTICAL_BEND_CONNECTOR: // Vertical_Bend_Connector.5526083
+                case cid.CX_WAY_JUNCTION_5526339: // X_-_Way_Junction.5526339
+                case cid.CCONDUIT_FITTING_90_BEND://  conduit fitting 90 bend
                     return new ConduitFittingsProduct();
                 // The warning is added to a new ErrorHandler instance created just for this call.
                 default:

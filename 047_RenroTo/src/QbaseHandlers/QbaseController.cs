@@ -531,7 +531,7 @@ namespace RenroTo.QbaseHandlers
                             {
                                 full.IsEditEnabled = true;
                             }
-                            else if (full.ClassID == 5396040 && full.IsIntegratedValveProduct())
+                            else if (full.ClassID == cid.CRADIATOR_VALVE && full.IsIntegratedValveProduct())
                             {
                                 full.IsEditEnabled = true;
                             }
@@ -564,7 +564,7 @@ namespace RenroTo.QbaseHandlers
 
                 // Products in S-mode 2 of class 4607304 are left out, and S-mode 1 products are
                 // left out for every class.
-                if (full.IsNotSModeTwo() || classId != 4607304)
+                if (full.IsNotSModeTwo() || classId != cid.CMANIFOLD)
                 {
                     if (!full.IsSModeOne())
                         products.Add(full);
@@ -787,7 +787,7 @@ namespace RenroTo.QbaseHandlers
             lock (threadLock)
             {
                 // find FILEHEADER object
-                if (FetchEqualRec(3158064, "FILEHEADER") == ResultCode.OK)
+                if (FetchEqualRec(ecid.FileHeader, "FILEHEADER") == ResultCode.OK)
                 {
                     // read rest of the base data
                     currentQbf.getStr((short)e.ProductAttributeName.Manufacturer, ref manufacturer);
@@ -817,7 +817,7 @@ namespace RenroTo.QbaseHandlers
             lock (threadLock)
             {
                 // find FILEHEADER object
-                if (FetchEqualRec(3158064, "FILEHEADER") == ResultCode.OK)
+                if (FetchEqualRec(ecid.FileHeader, "FILEHEADER") == ResultCode.OK)
                 {
                     // read rest of the base data
                     currentQbf.getStr((short)e.ProductAttributeName.Manufacturer, ref manufacturer);
@@ -858,9 +858,9 @@ namespace RenroTo.QbaseHandlers
             lock (threadLock)
             {
                 // find FILEHEADER object, if it does not exist create it
-                if (FetchEqualRec(3158064, "FILEHEADER") != ResultCode.OK)
+                if (FetchEqualRec(ecid.FileHeader, "FILEHEADER") != ResultCode.OK)
                 {
-                    if (!currentQbf.createRec(3158064, "FILEHEADER"))
+                    if (!currentQbf.createRec(ecid.FileHeader, "FILEHEADER"))
                         errorHandler.AddFatalError(new PException("The header record cannot be created"));
                 }
 
@@ -905,7 +905,7 @@ namespace RenroTo.QbaseHandlers
         /// </summary>
         public void Get3DGeometry(string recordId, ref MemoryStream model)
         {
-            uint classId = 4476241;
+            uint classId = ecid.Qmodel;
             string productId = string.Empty;
             uint cId = 0;
 
@@ -1532,7 +1532,7 @@ namespace RenroTo.QbaseHandlers
 
                 // Index 1 exists only when GetQModelGroup returns two numbers, which it does for
                 // class 5462081.
-                if (qbaseClass == 5462081 && isAngle90Degrees)
+                if (qbaseClass == cid.CHUMIDIFIERS && isAngle90Degrees)
                     newAttachmentGroupNumber = GetQModelGroup(qbaseClass, userDeviceType)[1];
                 else
                     newAttachmentGroupNumber = GetQModelGroup(qbaseClass, userDeviceType)[0];
@@ -2714,19 +2714,19 @@ namespace RenroTo.QbaseHandlers
                 if (productAttribute != null)
                     productAttribute.SetValue<List<string>>(updatedVariantCodeList);
             }
-            else if (classId == 5462081 || classId == 4610113 || classId == 5724225 || classId == 4474433 ||
-                     classId == 5784897 || classId == 4474177 || classId == 4476737 || classId == 4477761 ||
-                     classId == 6243408 || classId == 6242896 || classId == 5260880 || classId == 6244944 ||
-                     classId == 6246224 || classId == 6246480 || classId == 6246992 || classId == 6247504 ||
-                     classId == 6248528 || classId == 6243411 || classId == 6242899 || classId == 6244947 ||
-                     classId == 6246483 || classId == 6246995 || classId == 6247507 || classId == 6248531 ||
-                     classId == 6246227 || classId == 6245971 || classId == 6248787 || classId == 6245968 ||
-                     classId == 6248784 || classId == 6242882 || classId == 6243394 || classId == 6246210 ||
-                     classId == 6247234 || classId == 6244930 || classId == 6246978 || classId == 6247490 ||
-                     classId == 6248514 || classId == 6248770 || classId == 6246466 || classId == 4346947 ||
-                     classId == 5657667 || classId == 5788739 || classId == 5526595 || classId == 5395523 ||
-                     classId == 4871235 || classId == 5461059 || classId == 5521987 || classId == 5522243 ||
-                     classId == 6247491 || classId == 5526083 || classId == 5524035 || classId == 5526339)
+            else if (classId == cid.CHUMIDIFIERS || classId == cid.CHEATINGCOILS || classId == cid.CHEAT_PUMPS || classId == cid.CCOOLINGCOILS ||
+                     classId == cid.CSLOT_DIFFUSERS || classId == cid.CDIFFUSERS || classId == cid.CGRILLES || classId == cid.COUTLETS ||
+                     classId == cid.CPIPESERIESANDFITTINGS_6243408 || classId == cid.CPIPESERIESANDFITTINGS_6242896 || classId == cid.CPIPESERIESANDFITTINGS || classId == cid.CPIPESERIESANDFITTINGS_6244944 ||
+                     classId == cid.CPIPESERIESANDFITTINGS_6246224 || classId == cid.CPIPESERIESANDFITTINGS_6246480 || classId == cid.CPIPESERIESANDFITTINGS_6246992 || classId == cid.CPIPESERIESANDFITTINGS_6247504 ||
+                     classId == cid.CPIPESERIESANDFITTINGS_6248528 || classId == cid.CPIPESERIESANDFITTINGS_6243411 || classId == cid.CPIPESERIESANDFITTINGS_6242899 || classId == cid.CPIPESERIESANDFITTINGS_6244947 ||
+                     classId == cid.CPIPESERIESANDFITTINGS_6246483 || classId == cid.CPIPESERIESANDFITTINGS_6246995 || classId == cid.CPIPESERIESANDFITTINGS_6247507 || classId == cid.CPIPESERIESANDFITTINGS_6248531 ||
+                     classId == cid.CPIPESERIESANDFITTINGS_6246227 || classId == cid.CPIPESERIESANDFITTINGS_6245971 || classId == cid.CPIPESERIESANDFITTINGS_6248787 || classId == cid.CPIPESERIESANDFITTINGS_6245968 ||
+                     classId == cid.CPIPESERIESANDFITTINGS_6248784 || classId == cid.CCIRCULAR_DUCT_ELBOWS || classId == cid.CCIRCULAR_DUCT_TEES_TAPS_JOINTS || classId == cid.CDUCT_BRANCHES ||
+                     classId == cid.CDUCT_TRANSITIONS || classId == cid.CDUCT_BENDS_NON_CIRCULAR || classId == cid.CDUCT_NECK_RINGS || classId == cid.CDUCTS ||
+                     classId == cid.CSLOTTED_DUCTS || classId == cid.CTAKEOFF_FITTINGS || classId == cid.CDUCT_DAMPERS || classId == cid.CCABLE_ELBOW ||
+                     classId == cid.CD_WAY_JUNCTION || classId == cid.CX_WAY_JUNCTION || classId == cid.CEXTERNAL_CONNECTOR || classId == cid.CCABLE_GULLY ||
+                     classId == cid.CREDUCING_CONNECTOR || classId == cid.CRIGHT_HAND_CONNECTOR || classId == cid.CD_WAY_JUNCTION_5521987 || classId == cid.CEXTERNAL_WIDTH_CONNECTOR ||
+                     classId == cid.CCONDUIT_FITTING_90_BEND || classId == cid.CVERTICAL_BEND_CONNECTOR || classId == cid.CINTERNAL_WIDTH_CONNECTOR || classId == cid.CX_WAY_JUNCTION_5526339)
             {
                 Variant variant = variantFactory.GetVariantTemplate(classId, product);
                 ReadVariant(classId, product.ID, variant, fullRead);
@@ -2794,15 +2794,15 @@ namespace RenroTo.QbaseHandlers
                 if (productAttribute != null)  
                     productAttribute.SetValue<List<string>>(updatedVariantCodeList);
             }
-            else if (classId == 4277825 ||
-                     classId == 5462081 ||
-                     classId == 4610113 ||
-                     classId == 5724225 ||
-                     classId == 4474433 ||
-                     classId == 5784897 ||
-                     classId == 4474177 ||
-                     classId == 4476737 ||
-                     classId == 4477761
+            else if (classId == cid.CFAN ||
+                     classId == cid.CHUMIDIFIERS ||
+                     classId == cid.CHEATINGCOILS ||
+                     classId == cid.CHEAT_PUMPS ||
+                     classId == cid.CCOOLINGCOILS ||
+                     classId == cid.CSLOT_DIFFUSERS ||
+                     classId == cid.CDIFFUSERS ||
+                     classId == cid.CGRILLES ||
+                     classId == cid.COUTLETS
             )
             {
                 Variant variant = variantFactory.GetVariantTemplate(classId, product);
@@ -3407,13 +3407,13 @@ namespace RenroTo.QbaseHandlers
 
             switch (qbaseClass)
             {
-                case 5591112:
+                case cid.CPUMP:
                     returnNumber.Add(1251);
                     break;
-                case 4408899:
+                case cid.CFANCOIL:
                     returnNumber.Add(1270);
                     break;
-                case 4277825:
+                case cid.CFAN:
                     if (userDeviceType == FanProduct.UserDeviceType.AHU)
                     {
                         returnNumber.Add(1173);
@@ -3433,126 +3433,126 @@ namespace RenroTo.QbaseHandlers
                         returnNumber.Add(1173);
                     }
                     break;
-                case 4342595:
+                case cid.CCLIMATEBEAMS:
                     returnNumber.Add(1170);
                     break;
-                case 4474177:
-                case 4476737:
-                case 4477761:
-                case 5784897:
+                case cid.CDIFFUSERS:
+                case cid.CGRILLES:
+                case cid.COUTLETS:
+                case cid.CSLOT_DIFFUSERS:
                     returnNumber.Add(1101);
                     break;
-                case 4408129:
+                case cid.CACCESSPANEL:
                     returnNumber.Add(1167);
                     break;
-                case 4342852:
+                case cid.CDISTRIBUTIONBOX:
                     returnNumber.Add(1180);
                     break;
-                case 4474433:
-                case 4610113:
-                case 5724225:
+                case cid.CCOOLINGCOILS:
+                case cid.CHEATINGCOILS:
+                case cid.CHEAT_PUMPS:
                     returnNumber.Add(1118);
                     break;
-                case 5462081:
+                case cid.CHUMIDIFIERS:
                     returnNumber.Add(1118);
                     returnNumber.Add(1119);
                     break;
-                case 4607304:
+                case cid.CMANIFOLD:
                     returnNumber.Add(1281);
                     break;
-                case 4409160:
+                case cid.CGAS_BOILER:
                     returnNumber.Add(1290);
                     break;
-                case 5457736:
+                case cid.CGAS_WATER_HEATER:
                     returnNumber.Add(1291);
                     break;
-                case 5654344:
+                case cid.CGAS_VALVE:
                     returnNumber.Add(1292);
                     break;
-                case 5721939:
+                case cid.CEXTERNAL_WELL:
                     returnNumber.Add(1420);
                     break;
-                case 5719635:
+                case cid.CSEWERDEVICE:
                     returnNumber.Add(1401);
                     break;
-                case 5724243:
+                case cid.CSEWERCOMPONENT:
                     returnNumber.Add(1411);
                     break;
-                case 4478807:
+                case cid.CWATERDEVICE:
                     returnNumber.Add(1301);
                     break;
-                case 4479048:
+                case cid.COTHERDEVICE:
                     returnNumber.Add(1211);
                     break;
-                case 5460808:
+                case cid.CSUBSTATION:
                     returnNumber.Add(1266);
                     break;
-                case 5591880:
+                case cid.CSHUNT:
                     returnNumber.Add(1215);
                     break;
-                case 5264215:
+                case cid.CSPRINKLER:
                     returnNumber.Add(1351);
                     break;
-                case 4477527:
-                case 5392456:
+                case cid.CHANDLING_RADIATOR:
+                case cid.CHEATING_RADIATOR:
                     returnNumber.Add(1201);
                     break;
-                case 5724232:
+                case cid.COTHER_PIPE_COMPONENT:
                     returnNumber.Add(1252);
                     break;
-                case 6248008:
+                case cid.COTHERVALVE:
                     returnNumber.Add(1241);
                     break;
-                case 5461576:
+                case cid.CSTOPVALVE:
                     returnNumber.Add(1231);
                     break;
-                case 5527126:
+                case cid.CVENTURIVALVE:
                     returnNumber.Add(1235);
                     break;
-                case 5396040:
+                case cid.CRADIATOR_VALVE:
                     returnNumber.Add(1221);
                     break;
-                case 4411976:
+                case cid.CHANDLING_VALVE:
                     returnNumber.Add(1222);
                     break;
-                case 5920328:
+                case cid.CBALANCE_VALVE:
                     returnNumber.Add(1231);
                     break;
-                case 5649224:
+                case cid.CTHREEPORTVALVE:
                     returnNumber.Add(1245);
                     break;
-                case 5655895:
+                case cid.CMIXINGVALVE:
                     returnNumber.Add(1310);
                     break;
-                case 3158321:
-                case 3158577:
-                case 3158833:
-                case 3159089:
-                case 3159345:
-                case 3159601:
-                case 3160369:
+                case cid.CCABLE_FACILITY:
+                case cid.CELECTRICAL:
+                case cid.CISOLATING_SWITCH:
+                case cid.CELECTRICAL_3159089:
+                case cid.CSTAND_ALONE:
+                case cid.CTHREE_PHASE_SWITCH_MANUAL_MOTORS_4_20_KW:
+                case cid.CVARIABLE_SPEED_DRIVE:
                     returnNumber.Add(115);
                     break;
-                case 3159857:
+                case cid.CTHREE_PHASE_SWITCH_SOFT_MOTORS_UNDER_160_KW:
                     returnNumber.Add(111);
                     break;
-                case 3488049:
+                case cid.CFILTER_CONNECTION_CONTROL:
                     returnNumber.Add(112);
                     break;
-                case 3158579:
-                case 3158835:
-                case 3159091:
-                case 3159347:
-                case 3159603:
-                case 3159859:
-                case 3160371:
-                case 3225395:
-                case 3290931:
-                case 3356467:
-                case 3422003:
-                case 3485747:
-                case 3487027:
-                case 3487283:
+                case cid.CELECTRIC_HEATER:
+                case cid.CELECTRICAL_3158835:
+                case cid.CPOWER_FACTOR_CORRECTION:
+                case cid.CSTAND_ALONE_CONNECTION_MANUAL_COUNTER:
+                case cid.CTHREE_PHASE_SWITCH_MANUAL_MOTORS_UNDER_4_KW:
+                case cid.CTHREE_PHASE_SWITCH_STAR_DELTA_MOTORS_UNDER_160_KW:
+                case cid.CVARIABLE_SPEED_DRIVE_DISCONNECTOR_SWITCH:
+                case cid.CSTAND_ALONE_SIMPLE:
+                case cid.CTHERMAL_FUSE:
+                case cid.CTHREE_PHASE_SWITCH_MANUAL_MOTORS_20_45_KW:
+                case cid.CTHREE_PHASE_SWITCH_MANUAL_MOTORS_45_75_KW:
+                case cid.CCOOLING_CEILING:
+                case cid.CSERIES_CONNECTION_INDUCTORS:
+                case cid.CRIGID_CAPACITORS:
                     returnNumber.Add(310);
                     break;
                 default:

@@ -12,7 +12,7 @@ namespace RenroTo.QbaseHandlers
 		{
 			Qmodel qmodel = new Qmodel();
 
-			this.AddBaseElementLightTemplate(4476241u, qmodel);
+			this.AddBaseElementLightTemplate(ecid.Qmodel, qmodel);
 
 			// Matching is by name, so these ids are converted to names before the base attributes
 			// are filtered.

@@ -165,7 +165,7 @@ namespace RenroTo.Models.Products
         {
             // Only class 5462081 is checked. Any other class returns false without loading
             // geometry.
-            if (ClassID != 5462081u)
+            if (ClassID != cid.CHUMIDIFIERS)
             {
                 return false;
             }

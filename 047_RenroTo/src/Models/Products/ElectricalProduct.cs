@@ -73,12 +73,12 @@ namespace RenroTo.Models.Products
                 // Several ClassIDs here share the same fixed list. A new class must be added both
                 // here and in RevitCategoryTypes and SetDefaultRevitCategory, or it falls into the
                 // default case of each.
-                switch ((int)base.ClassID)
+                switch (base.ClassID)
                 {
                     // A dimension named exactly "CL" (case-sensitive, ordinal match) selects a
                     // different application list. With no dimensions at all the product is treated
                     // as if no "CL" dimension were present.
-                    case 3158321:
+                    case cid.CCABLE_FACILITY:
                         if (this.Dimensions != null)
                         {
                             bool flag = false;
@@ -122,27 +122,27 @@ namespace RenroTo.Models.Products
                         }
                     // These classes break out of the switch to the shared fallback lists after it,
                     // not to the default case.
-                    case 3158577:
-                    case 3158833:
-                    case 3159089:
-                    case 3159345:
-                    case 3159601:
-                    case 3160369:
+                    case cid.CELECTRICAL:
+                    case cid.CISOLATING_SWITCH:
+                    case cid.CELECTRICAL_3159089:
+                    case cid.CSTAND_ALONE:
+                    case cid.CTHREE_PHASE_SWITCH_MANUAL_MOTORS_4_20_KW:
+                    case cid.CVARIABLE_SPEED_DRIVE:
                         break;
-                    case 3158579:
-                    case 3158835:
-                    case 3159091:
-                    case 3159347:
-                    case 3159603:
-                    case 3159859:
-                    case 3160371:
-                    case 3225395:
-                    case 3290931:
-                    case 3356467:
-                    case 3422003:
-                    case 3485747:
-                    case 3487027:
-                    case 3487283:
+                    case cid.CELECTRIC_HEATER:
+                    case cid.CELECTRICAL_3158835:
+                    case cid.CPOWER_FACTOR_CORRECTION:
+                    case cid.CSTAND_ALONE_CONNECTION_MANUAL_COUNTER:
+                    case cid.CTHREE_PHASE_SWITCH_MANUAL_MOTORS_UNDER_4_KW:
+                    case cid.CTHREE_PHASE_SWITCH_STAR_DELTA_MOTORS_UNDER_160_KW:
+                    case cid.CVARIABLE_SPEED_DRIVE_DISCONNECTOR_SWITCH:
+                    case cid.CSTAND_ALONE_SIMPLE:
+                    case cid.CTHERMAL_FUSE:
+                    case cid.CTHREE_PHASE_SWITCH_MANUAL_MOTORS_20_45_KW:
+                    case cid.CTHREE_PHASE_SWITCH_MANUAL_MOTORS_45_75_KW:
+                    case cid.CCOOLING_CEILING:
+                    case cid.CSERIES_CONNECTION_INDUCTORS:
+                    case cid.CRIGID_CAPACITORS:
                         if (this.IsLodOnly)
                         {
                             base.HandleExcludeApplication("MCE182,MRV182");
@@ -152,7 +152,7 @@ namespace RenroTo.Models.Products
                         return;
                     // This class excludes the "MCE" and "MC" entries without a version, unlike the
                     // other classes.
-                    case 3159857:
+                    case cid.CTHREE_PHASE_SWITCH_SOFT_MOTORS_UNDER_160_KW:
                         if (this.IsLodOnly)
                         {
                             base.HandleExcludeApplication("MCE,MRV182");
@@ -161,7 +161,7 @@ namespace RenroTo.Models.Products
                         base.HandleExcludeApplication("MCE,MC,MRV162");
                         return;
                     // This class gets the same list whether or not it is LOD only.
-                    case 3488049:
+                    case cid.CFILTER_CONNECTION_CONTROL:
                         base.HandleExcludeApplication("MCE192,MRV192");
                         return;
                     default:
@@ -282,38 +282,38 @@ namespace RenroTo.Models.Products
         {
             get
             {
-                switch ((int)base.ClassID)
+                switch (base.ClassID)
                 {
-                    case 3158321:
+                    case cid.CCABLE_FACILITY:
                         return new Dictionary<short, String> { 
                         {(short)MIGD_RevitCategoryType_Values.RevitLightingFixtures , "Lighting fixtures"}
                         };
-                    case 3158577:
-                    case 3159089:
-                    case 3159345:
-                    case 3159857:
-                    case 3488049:
+                    case cid.CELECTRICAL:
+                    case cid.CELECTRICAL_3159089:
+                    case cid.CSTAND_ALONE:
+                    case cid.CTHREE_PHASE_SWITCH_SOFT_MOTORS_UNDER_160_KW:
+                    case cid.CFILTER_CONNECTION_CONTROL:
                         return new Dictionary<short, String> { 
                         {(short)MIGD_RevitCategoryType_Values.RevitElectricalFixtures , "Electrical fixtures"}
                         };
-                    case 3158579:
+                    case cid.CELECTRIC_HEATER:
                         return new Dictionary<short, String> { 
                         { (short)MIGD_RevitCategoryType_Values.RevitDataDevices , "Data devices"},
                         {(short)MIGD_RevitCategoryType_Values.RevitCommunicationDevices , "Communication devices" },
                         {(short)MIGD_RevitCategoryType_Values.RevitTelephoneDevices , "Telephone devices"},
                         };
-                    case 3158833:
+                    case cid.CISOLATING_SWITCH:
                         return new Dictionary<short, String> { 
                         { (short)MIGD_RevitCategoryType_Values.RevitLightingDevices , "Lighting devices"},
                         {(short)MIGD_RevitCategoryType_Values.RevitElectricalEquipment , "Electrical equipment" },
                         {(short)MIGD_RevitCategoryType_Values.RevitElectricalFixtures , "Electrical fixtures"}
                         };
-                    case 3158835:
-                    case 3487027:
+                    case cid.CELECTRICAL_3158835:
+                    case cid.CSERIES_CONNECTION_INDUCTORS:
                         return new Dictionary<short, String> { 
                         {(short)MIGD_RevitCategoryType_Values.RevitCommunicationDevices , "Communication devices" },
                         };
-                    case 3159091:
+                    case cid.CPOWER_FACTOR_CORRECTION:
                         return new Dictionary<short, String> { 
                         {(short)MIGD_RevitCategoryType_Values.RevitElectricalFixtures , "Electrical fixtures" },
                         {(short)MIGD_RevitCategoryType_Values.RevitCommunicationDevices , "Communication devices" },
@@ -322,17 +322,17 @@ namespace RenroTo.Models.Products
                         {(short)MIGD_RevitCategoryType_Values.RevitSecurityDevices , "Security devices"},
                         {(short)MIGD_RevitCategoryType_Values.RevitTelephoneDevices , "Telephone devices"},
                         };
-                    case 3159347:
+                    case cid.CSTAND_ALONE_CONNECTION_MANUAL_COUNTER:
                         return new Dictionary<short, String> { 
                         {(short)MIGD_RevitCategoryType_Values.RevitSecurityDevices , "Security devices"},
                         };
-                    case 3159601:
+                    case cid.CTHREE_PHASE_SWITCH_MANUAL_MOTORS_4_20_KW:
                         return new Dictionary<short, String> { 
                         {(short)MIGD_RevitCategoryType_Values.RevitElectricalEquipment , "Electrical equipment" },
                         {(short)MIGD_RevitCategoryType_Values.RevitElectricalFixtures , "Electrical fixtures"}
                         };
-                    case 3159603:
-                    case 3160371:
+                    case cid.CTHREE_PHASE_SWITCH_MANUAL_MOTORS_UNDER_4_KW:
+                    case cid.CVARIABLE_SPEED_DRIVE_DISCONNECTOR_SWITCH:
                         return new Dictionary<short, String> { 
                         { (short)MIGD_RevitCategoryType_Values.RevitDataDevices , "Data devices"},
                         {(short)MIGD_RevitCategoryType_Values.RevitCommunicationDevices , "Communication devices" },
@@ -340,35 +340,35 @@ namespace RenroTo.Models.Products
                         {(short)MIGD_RevitCategoryType_Values.RevitSecurityDevices , "Security devices"},
                         {(short)MIGD_RevitCategoryType_Values.RevitTelephoneDevices , "Telephone devices"},
                         };
-                    case 3159859:
-                    case 3290931:
+                    case cid.CTHREE_PHASE_SWITCH_STAR_DELTA_MOTORS_UNDER_160_KW:
+                    case cid.CTHERMAL_FUSE:
                         return new Dictionary<short, String> { 
                         {(short)MIGD_RevitCategoryType_Values.RevitDataDevices , "Data devices" },
                         {(short)MIGD_RevitCategoryType_Values.RevitElectricalEquipment , "Electrical equipment"},
                         { (short)MIGD_RevitCategoryType_Values.RevitLightingDevices , "Lighting devices"}
                         };
-                    case 3160369:
+                    case cid.CVARIABLE_SPEED_DRIVE:
                         return new Dictionary<short, String> { 
                         {(short)MIGD_RevitCategoryType_Values.RevitElectricalFixtures , "Electrical fixtures"},
                         {(short)MIGD_RevitCategoryType_Values.RevitElectricalEquipment , "Electrical equipment"},
                         { (short)MIGD_RevitCategoryType_Values.RevitLightingDevices , "Lighting devices"}
                         };
-                    case 3225395:
+                    case cid.CSTAND_ALONE_SIMPLE:
                         return new Dictionary<short, String> { 
                         {(short)MIGD_RevitCategoryType_Values.RevitDataDevices , "Data devices" },
                         {(short)MIGD_RevitCategoryType_Values.RevitElectricalEquipment , "Electrical equipment"}
                         };
-                    case 3356467:
-                    case 3422003:
+                    case cid.CTHREE_PHASE_SWITCH_MANUAL_MOTORS_20_45_KW:
+                    case cid.CTHREE_PHASE_SWITCH_MANUAL_MOTORS_45_75_KW:
                         return new Dictionary<short, String> { 
                         {(short)MIGD_RevitCategoryType_Values.RevitDataDevices , "Data devices" },
                         { (short)MIGD_RevitCategoryType_Values.RevitLightingDevices , "Lighting devices"}
                         };
-                    case 3485747:
+                    case cid.CCOOLING_CEILING:
                         return new Dictionary<short, String> { 
                         {(short)MIGD_RevitCategoryType_Values.RevitElectricalEquipment , "Electrical equipment" }
                         };
-                    case 3487283:
+                    case cid.CRIGID_CAPACITORS:
                         return new Dictionary<short, String> { 
                         {(short)MIGD_RevitCategoryType_Values.RevitFireAlarmDevices , "Fire alarm devices"}
                         };
@@ -391,45 +391,45 @@ namespace RenroTo.Models.Products
         /// </summary>
         private void SetDefaultRevitCategory()
         {
-            switch ((int)base.ClassID)
+            switch (base.ClassID)
             {
-                case 3158321:
+                case cid.CCABLE_FACILITY:
                     this.RevitCategoryType = (short)MIGD_RevitCategoryType_Values.RevitLightingFixtures;
                     break;
-                case 3158577:
-                case 3159089:
-                case 3159091:
-                case 3159345:
-                case 3159857:
-                case 3160369:
-                case 3488049:
+                case cid.CELECTRICAL:
+                case cid.CELECTRICAL_3159089:
+                case cid.CPOWER_FACTOR_CORRECTION:
+                case cid.CSTAND_ALONE:
+                case cid.CTHREE_PHASE_SWITCH_SOFT_MOTORS_UNDER_160_KW:
+                case cid.CVARIABLE_SPEED_DRIVE:
+                case cid.CFILTER_CONNECTION_CONTROL:
                     this.RevitCategoryType = (short)MIGD_RevitCategoryType_Values.RevitElectricalFixtures;
                     break;
-                case 3158579:
-                case 3159603:
-                case 3159859:
-                case 3160371:
-                case 3225395:
-                case 3290931:
-                case 3356467:
-                case 3422003:
+                case cid.CELECTRIC_HEATER:
+                case cid.CTHREE_PHASE_SWITCH_MANUAL_MOTORS_UNDER_4_KW:
+                case cid.CTHREE_PHASE_SWITCH_STAR_DELTA_MOTORS_UNDER_160_KW:
+                case cid.CVARIABLE_SPEED_DRIVE_DISCONNECTOR_SWITCH:
+                case cid.CSTAND_ALONE_SIMPLE:
+                case cid.CTHERMAL_FUSE:
+                case cid.CTHREE_PHASE_SWITCH_MANUAL_MOTORS_20_45_KW:
+                case cid.CTHREE_PHASE_SWITCH_MANUAL_MOTORS_45_75_KW:
                     this.RevitCategoryType = (short)MIGD_RevitCategoryType_Values.RevitDataDevices;
                     break;
-                case 3158833:
+                case cid.CISOLATING_SWITCH:
                     this.RevitCategoryType = (short)MIGD_RevitCategoryType_Values.RevitLightingDevices;
                     break;
-                case 3158835:
-                case 3487027:
+                case cid.CELECTRICAL_3158835:
+                case cid.CSERIES_CONNECTION_INDUCTORS:
                     this.RevitCategoryType = (short)MIGD_RevitCategoryType_Values.RevitCommunicationDevices;
                     break;
-                case 3159347:
+                case cid.CSTAND_ALONE_CONNECTION_MANUAL_COUNTER:
                     this.RevitCategoryType = (short)MIGD_RevitCategoryType_Values.RevitSecurityDevices;
                     break;
-                case 3159601:
-                case 3485747:
+                case cid.CTHREE_PHASE_SWITCH_MANUAL_MOTORS_4_20_KW:
+                case cid.CCOOLING_CEILING:
                     this.RevitCategoryType = (short)MIGD_RevitCategoryType_Values.RevitElectricalEquipment;
                     break;
-                case 3487283:
+                case cid.CRIGID_CAPACITORS:
                     this.RevitCategoryType = (short)MIGD_RevitCategoryType_Values.RevitFireAlarmDevices;
                     break;
                 // Unknown ClassIDs fall back to Electrical equipment.

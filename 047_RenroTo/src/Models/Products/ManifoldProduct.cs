@@ -45,7 +45,7 @@ namespace RenroTo.Models.Products
 			get
 			{
 				var value = ValvePositions.ValveOnSupply;
-				if (ClassID == 4607304)
+				if (ClassID == cid.CMANIFOLD)
 				{
 					ProductAttribute attribute;
 					TryGetAttribute(nameof(ProductAttribute.SIa.qPortWblockCol), out attribute);
@@ -201,7 +201,7 @@ namespace RenroTo.Models.Products
 		public void UpdateQpdSubTypeCode()
 		{
 			// qpdSubTypeCode is used to define the manifold type, either 1wayManifold or 2wayManifold
-			if (ClassID == 4607304)
+			if (ClassID == cid.CMANIFOLD)
 			{
 				ProductAttribute attribute;
 				var attributeExist = TryGetAttribute(nameof(ProductAttribute.SIa.qPortWblockCol), out attribute);

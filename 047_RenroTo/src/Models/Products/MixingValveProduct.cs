@@ -60,21 +60,21 @@ namespace RenroTo.Models.Products
             // MixingValveProduct, the same as 5655895.
             switch (cloneClassID)
             {
-                case 5724232:
+                case cid.COTHER_PIPE_COMPONENT:
                     return base.Clone<OtherPipeComponentProduct>(selectedAttributes, cloneClassID, selectedDatasets);
-                case 6248008:
+                case cid.COTHERVALVE:
                     return base.Clone<OtherValveProduct>(selectedAttributes, cloneClassID, selectedDatasets);
-                case 5396040:
+                case cid.CRADIATOR_VALVE:
                     return base.Clone<RadiatorValveProduct>(selectedAttributes, cloneClassID, selectedDatasets);
-                case 4411976:
+                case cid.CHANDLING_VALVE:
                     return base.Clone<RadiatorValveProduct>(selectedAttributes, cloneClassID, selectedDatasets);
-                case 5461576:
+                case cid.CSTOPVALVE:
                     return base.Clone<StopValveProduct>(selectedAttributes, cloneClassID, selectedDatasets);
-                case 5920328:
+                case cid.CBALANCE_VALVE:
                     return base.Clone<BalancingValveProduct>(selectedAttributes, cloneClassID, selectedDatasets);
-                case 5649224:
+                case cid.CTHREEPORTVALVE:
                     return base.Clone<ThreePortValveProduct>(selectedAttributes, cloneClassID, selectedDatasets);
-                case 5655895:
+                case cid.CMIXINGVALVE:
                     return base.Clone<MixingValveProduct>(selectedAttributes, cloneClassID, selectedDatasets);
                 default:
                     return base.Clone<MixingValveProduct>(selectedAttributes, cloneClassID, selectedDatasets);

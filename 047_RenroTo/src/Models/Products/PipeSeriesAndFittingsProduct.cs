@@ -110,7 +110,7 @@ namespace RenroTo.Models.Products
             List<TubeSeries> tubeSeriesList = new List<TubeSeries>();
             // Only these two classes write tube series. For every other class tubeSeriesList stays
             // empty.
-            if (ClassID == 6243408u || ClassID == 6243411u)
+            if (ClassID == cid.CPIPESERIESANDFITTINGS_6243408 || ClassID == cid.CPIPESERIESANDFITTINGS_6243411)
             {
                 // Rows with 0 or -999 in Din or Dout are dropped. DN is then set equal to Size for
                 // the kept rows.
@@ -119,7 +119,7 @@ namespace RenroTo.Models.Products
                 Attributes["TubeSerieSize"].SetValue<object[]>(tubeSeriesList.ToArray());
             }
 
-            if (ClassID == 6243408u)
+            if (ClassID == cid.CPIPESERIESANDFITTINGS_6243408)
             {
                 // Class 6243408 is also in the set above, so tubeSeriesList is filled here.
                 // Flexible pipes are kept only with a non-zero, non -999 length and equivalent
@@ -131,8 +131,8 @@ namespace RenroTo.Models.Products
                 Attributes["FlexiblePipe"].SetValue<object[]>(fp.ToArray());
             }
 
-            if (ClassID == 6242896u || ClassID == 6246992u ||
-                ClassID == 6247504u || ClassID == 6244944u)
+            if (ClassID == cid.CPIPESERIESANDFITTINGS_6242896 || ClassID == cid.CPIPESERIESANDFITTINGS_6246992 ||
+                ClassID == cid.CPIPESERIESANDFITTINGS_6247504 || ClassID == cid.CPIPESERIESANDFITTINGS_6244944)
             {
                 // A row is dropped only when all four values are zero.
                 EquivalentLength[] eqLen = EquivalentLengths.Where(x => x.DN1 != 0 || x.DN2 != 0 || x.Leqv1 != 0 || x.Leqv2 != 0).ToArray();
@@ -140,8 +140,8 @@ namespace RenroTo.Models.Products
             }
 
             // Same four classes as the equivalent-length block, listed in a different order.
-            if (ClassID == 6242896u || ClassID == 6244944u ||
-                ClassID == 6246992u || ClassID == 6247504u)
+            if (ClassID == cid.CPIPESERIESANDFITTINGS_6242896 || ClassID == cid.CPIPESERIESANDFITTINGS_6244944 ||
+                ClassID == cid.CPIPESERIESANDFITTINGS_6246992 || ClassID == cid.CPIPESERIESANDFITTINGS_6247504)
             {
                 CZeta_Value[] CZZetaValues = ZetaValue.ConvertToCZetaValues(ZetaValues).ToArray();
                 Attributes["Zeta_Value"].SetValue<object[]>(CZZetaValues);
@@ -172,20 +172,20 @@ namespace RenroTo.Models.Products
             {
                 switch (ClassID)
                 {
-                    case 6243408:
-                    case 6243411:
+                    case cid.CPIPESERIESANDFITTINGS_6243408:
+                    case cid.CPIPESERIESANDFITTINGS_6243411:
                         exclude = "MC,MRV190,CRV";
                         break;
-                    case 6245971:
+                    case cid.CPIPESERIESANDFITTINGS_6245971:
                         exclude = "MC,MRV190";
                         break;
                     // These classes recurse with a non-empty string, so the recursive call goes
                     // straight to the base. The manufacturer branch below is skipped, so MCRV is
                     // never added and CLOUD is added here instead.
-                    case 6245968:
-                    case 6246227:
-                    case 6248784:
-                    case 6248787:
+                    case cid.CPIPESERIESANDFITTINGS_6245968:
+                    case cid.CPIPESERIESANDFITTINGS_6246227:
+                    case cid.CPIPESERIESANDFITTINGS_6248784:
+                    case cid.CPIPESERIESANDFITTINGS_6248787:
                         exclude = "MC,MRV";
                         if (CommonUtils.IsGenericOrStandard(QbaseController.Current.Manufacturer))
                         {
@@ -206,7 +206,7 @@ namespace RenroTo.Models.Products
                 else
                 {
                     exclude += ",MCRV";
-                    if (ClassID == 6243394u)
+                    if (ClassID == cid.CCIRCULAR_DUCT_TEES_TAPS_JOINTS)
                     {
                         exclude += ",CRV";
                     }

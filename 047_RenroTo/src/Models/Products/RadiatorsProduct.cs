@@ -29,7 +29,7 @@ namespace RenroTo.Models.Products
         {
             set
             {
-                if (base.ClassID == 5392456)
+                if (base.ClassID == cid.CHEATING_RADIATOR)
                 {
                     this.Attributes["Params"].SetValue(new List<float>());
                     if (value)
@@ -45,7 +45,7 @@ namespace RenroTo.Models.Products
             get
             {
                 bool isEN422 = true;
-                if (base.ClassID == 5392456)
+                if (base.ClassID == cid.CHEATING_RADIATOR)
                 {
                     List<float> paramsAttribute = this.Attributes["Params"].GetValue<List<float>>();
                     // An empty or null Params list reads as EN422.
@@ -66,7 +66,7 @@ namespace RenroTo.Models.Products
         {
             set
             {
-                if (base.ClassID == 5392456)
+                if (base.ClassID == cid.CHEATING_RADIATOR)
                 {
                     // Boolean sets 1 for Heights and 0 for Widths.
                     this.Attributes["McrIsVolumeForHeights"].SetValue<byte>(value ? (byte)1 : (byte)0);
@@ -75,7 +75,7 @@ namespace RenroTo.Models.Products
             get
             {
                 bool isSeparateHeights = true;
-                if (base.ClassID == 5392456 && this.Attributes["McrIsVolumeForHeights"].GetValue<byte>() == 0)
+                if (base.ClassID == cid.CHEATING_RADIATOR && this.Attributes["McrIsVolumeForHeights"].GetValue<byte>() == 0)
                 {
                     isSeparateHeights = false;
                 }
@@ -91,7 +91,7 @@ namespace RenroTo.Models.Products
         {
             set
             {
-                if (base.ClassID == 5392456)
+                if (base.ClassID == cid.CHEATING_RADIATOR)
                 {
                     // Boolean sets 1 for Heights and 0 for Widths.
                     this.Attributes["McrIsVolumeForHeights"].SetValue<byte>(value ? (byte)0 : (byte)1);
@@ -100,7 +100,7 @@ namespace RenroTo.Models.Products
             get
             {
                 bool isVolumeForSeparateHeights = true;
-                if (base.ClassID == 5392456 && this.Attributes["McrIsVolumeForHeights"].GetValue<byte>() == 1)
+                if (base.ClassID == cid.CHEATING_RADIATOR && this.Attributes["McrIsVolumeForHeights"].GetValue<byte>() == 1)
                 {
                     isVolumeForSeparateHeights = false;
                 }
@@ -133,7 +133,7 @@ namespace RenroTo.Models.Products
 
         public override void ProductSpecificInitializationOnCreate(bool isCreatedByTemplate, QbaseController qbaseController)
         {
-            if (base.ClassID == 5392456)
+            if (base.ClassID == cid.CHEATING_RADIATOR)
             {
                 // A stored 0 is changed to 1, so a new product defaults to separate heights. Both
                 // parameter lists then start out empty.

@@ -44,7 +44,7 @@ namespace RenroTo.Models.Products
 		private void SetBehaviour()
 		{
 			ProductAttribute useCasePerConnectionsAttribute;
-			if (ClassID == 5724243 && TryGetAttribute(CommonUtils.GetName<AttributeNameMessages>((short)AttributeNameMessages.CAC_USECASEPERCONNECTIONS), out useCasePerConnectionsAttribute))
+			if (ClassID == cid.CSEWERCOMPONENT && TryGetAttribute(CommonUtils.GetName<AttributeNameMessages>((short)AttributeNameMessages.CAC_USECASEPERCONNECTIONS), out useCasePerConnectionsAttribute))
 			{
 				CQmdConnectionPoint[] points = GetConnectionPointsFromModel(601, 602);
 				// Anything other than exactly two points 601 and 602 clears the use cases instead

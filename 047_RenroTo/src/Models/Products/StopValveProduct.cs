@@ -60,21 +60,21 @@ namespace RenroTo.Models.Products
 			{
 				switch (cloneClassID.Value)
 				{
-					case 5724232: // Other pipe component
+					case cid.COTHER_PIPE_COMPONENT: // Other pipe component
 						return base.Clone<OtherPipeComponentProduct>(selectedAttributes, cloneClassID, selectedDatasets);
-					case 6248008: // Other valve
+					case cid.COTHERVALVE: // Other valve
 						return base.Clone<OtherValveProduct>(selectedAttributes, cloneClassID, selectedDatasets);
-					case 5396040: // Normal radiator valve
+					case cid.CRADIATOR_VALVE: // Normal radiator valve
 						return base.Clone<RadiatorValveProduct>(selectedAttributes, cloneClassID, selectedDatasets);
-					case 4411976: // Pressure independent radiator valve
+					case cid.CHANDLING_VALVE: // Pressure independent radiator valve
 						return base.Clone<RadiatorValveProduct>(selectedAttributes, cloneClassID, selectedDatasets);
-					case 5461576: // Stop valve
+					case cid.CSTOPVALVE: // Stop valve
 						return base.Clone<StopValveProduct>(selectedAttributes, cloneClassID, selectedDatasets);
-					case 5920328: // Balancing valve
+					case cid.CBALANCE_VALVE: // Balancing valve
 						return base.Clone<BalancingValveProduct>(selectedAttributes, cloneClassID, selectedDatasets);
-					case 5649224: // 3-port control valve
+					case cid.CTHREEPORTVALVE: // 3-port control valve
 						return base.Clone<ThreePortValveProduct>(selectedAttributes, cloneClassID, selectedDatasets);
-					case 5655895: // Mixing valve
+					case cid.CMIXINGVALVE: // Mixing valve
 						return base.Clone<MixingValveProduct>(selectedAttributes, cloneClassID, selectedDatasets);
 				}
 			}

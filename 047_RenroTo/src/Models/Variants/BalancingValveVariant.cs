@@ -253,29 +253,29 @@ namespace RenroTo.Models.Variants
                 switch (cloneClassID)
                 {
                     // Other
-                    case 5724232:
+                    case cid.COTHER_PIPE_COMPONENT:
                         return base.Clone<OtherPipeComponentVariant>(selectedAttributes, cloneClassID, selectedDatasets);
 
                     // OtherValveVariant
-                    case 6248008:
+                    case cid.COTHERVALVE:
                         return base.Clone<OtherValveVariant>(selectedAttributes, cloneClassID, selectedDatasets);
 
                     // Radiatorvalves
-                    case 5396040:
+                    case cid.CRADIATOR_VALVE:
                         return base.Clone<RadiatorValveVariant>(selectedAttributes, cloneClassID, selectedDatasets);
-                    case 4411976:
+                    case cid.CHANDLING_VALVE:
                         return base.Clone<RadiatorValveVariant>(selectedAttributes, cloneClassID, selectedDatasets);
                     // StopValveVariant
-                    case 5461576:
+                    case cid.CSTOPVALVE:
                         return base.Clone<StopValveVariant>(selectedAttributes, cloneClassID, selectedDatasets);
                     // BalancingValveVariant
-                    case 5920328:
+                    case cid.CBALANCE_VALVE:
                         return base.Clone<BalancingValveVariant>(selectedAttributes, cloneClassID, selectedDatasets);
                     // ThreePortValveVariant
-                    case 5649224:
+                    case cid.CTHREEPORTVALVE:
                         return base.Clone<ThreePortValveVariant>(selectedAttributes, cloneClassID, selectedDatasets);
                     // MixingValveVariant
-                    case 5655895:
+                    case cid.CMIXINGVALVE:
                         return base.Clone<MixingValveVariant>(selectedAttributes, cloneClassID, selectedDatasets);
 
                     default:

@@ -174,33 +174,33 @@ namespace RenroTo.Models.Variants
                 // still clones as this type, but under the requested ID.
                 switch (cloneClassID)
                 {
-                    case 5724232u:
+                    case cid.COTHER_PIPE_COMPONENT:
                         // updateAfterRead is not passed on, so every branch uses the base default.
                         return base.Clone<OtherPipeComponentVariant>(selectedAttributes, cloneClassID,
                             selectedDatasets);
 
-                    case 6248008u:
+                    case cid.COTHERVALVE:
                         return base.Clone<OtherValveVariant>(selectedAttributes,
                             cloneClassID, selectedDatasets);
 
-                    case 5396040u:
-                    case 4411976u:
+                    case cid.CRADIATOR_VALVE:
+                    case cid.CHANDLING_VALVE:
                         return base.Clone<RadiatorValveVariant>(selectedAttributes,
                             cloneClassID, selectedDatasets);
 
-                    case 5461576u:
+                    case cid.CSTOPVALVE:
                         return base.Clone<StopValveVariant>(selectedAttributes, cloneClassID,
                             selectedDatasets);
 
-                    case 5920328u:
+                    case cid.CBALANCE_VALVE:
                         return base.Clone<BalancingValveVariant>(selectedAttributes,
                             cloneClassID, selectedDatasets);
 
-                    case 5649224u:
+                    case cid.CTHREEPORTVALVE:
                         return base.Clone<ThreePortValveVariant>(selectedAttributes,
                             cloneClassID, selectedDatasets);
 
-                    case 5655895u:
+                    case cid.CMIXINGVALVE:
                         return base.Clone<MixingValveVariant>(selectedAttributes, cloneClassID,
                             selectedDatasets);
                 }

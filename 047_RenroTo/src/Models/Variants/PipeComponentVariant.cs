@@ -108,7 +108,7 @@ namespace RenroTo.Models.Variants
 			var firstConnectionPointIdInPipe = 299;
 
 			// for mixing valve - the dn is read and calculated from the connection point with id=400
-			if (ClassID == 5655895u)
+			if (ClassID == cid.CMIXINGVALVE)
 			{
 				// Exclusive bounds 399 and 500 select IDs 400 to 499 for a mixing valve.
 				firstConnectionPointIdInPipe = 399;
@@ -145,22 +145,22 @@ namespace RenroTo.Models.Variants
             {
                 switch (cloneClassID)
                 {
-                    case 5724232:
+                    case cid.COTHER_PIPE_COMPONENT:
                         return base.Clone<OtherPipeComponentVariant>(selectedAttributes, cloneClassID, selectedDatasets);
-                    case 6248008:
+                    case cid.COTHERVALVE:
                         return base.Clone<OtherValveVariant>(selectedAttributes, cloneClassID, selectedDatasets);
-                    case 4411976:
-                    case 5396040:
+                    case cid.CHANDLING_VALVE:
+                    case cid.CRADIATOR_VALVE:
                         return base.Clone<RadiatorValveVariant>(selectedAttributes, cloneClassID, selectedDatasets);
-                    case 5461576:
+                    case cid.CSTOPVALVE:
                         return base.Clone<StopValveVariant>(selectedAttributes, cloneClassID, selectedDatasets);
-                    case 5920328:
+                    case cid.CBALANCE_VALVE:
                         return base.Clone<BalancingValveVariant>(selectedAttributes, cloneClassID, selectedDatasets);
-                    case 5649224:
+                    case cid.CTHREEPORTVALVE:
                         return base.Clone<ThreePortValveVariant>(selectedAttributes, cloneClassID, selectedDatasets);
-                    case 5655895:
+                    case cid.CMIXINGVALVE:
                         return base.Clone<MixingValveVariant>(selectedAttributes, cloneClassID, selectedDatasets);
-                    case 5527126:
+                    case cid.CVENTURIVALVE:
                         return base.Clone<VenturiValveVariant>(selectedAttributes, cloneClassID, selectedDatasets);
                     default:
                         return base.Clone<PipeComponentVariant>(selectedAttributes, cloneClassID, selectedDatasets);

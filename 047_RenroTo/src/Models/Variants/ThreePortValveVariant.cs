@@ -89,15 +89,15 @@ namespace RenroTo.Models.Variants
                 // requested ID.
                 switch (cloneClassID)
                 {
-                    case 5724232: return base.Clone<OtherPipeComponentVariant>(selectedAttributes, cloneClassID, selectedDatasets);
-                    case 6248008: return base.Clone<OtherValveVariant>(selectedAttributes, cloneClassID, selectedDatasets);
-                    case 5396040: return base.Clone<RadiatorValveVariant>(selectedAttributes, cloneClassID, selectedDatasets);
-                    case 4411976:
+                    case cid.COTHER_PIPE_COMPONENT: return base.Clone<OtherPipeComponentVariant>(selectedAttributes, cloneClassID, selectedDatasets);
+                    case cid.COTHERVALVE: return base.Clone<OtherValveVariant>(selectedAttributes, cloneClassID, selectedDatasets);
+                    case cid.CRADIATOR_VALVE: return base.Clone<RadiatorValveVariant>(selectedAttributes, cloneClassID, selectedDatasets);
+                    case cid.CHANDLING_VALVE:
                         return base.Clone<RadiatorValveVariant>(selectedAttributes, cloneClassID, selectedDatasets);
-                    case 5461576: return base.Clone<StopValveVariant>(selectedAttributes, cloneClassID, selectedDatasets);
-                    case 5920328: return base.Clone<BalancingValveVariant>(selectedAttributes, cloneClassID, selectedDatasets);
-                    case 5649224: return base.Clone<ThreePortValveVariant>(selectedAttributes, cloneClassID, selectedDatasets);
-                    case 5655895: return base.Clone<MixingValveVariant>(selectedAttributes, cloneClassID, selectedDatasets);
+                    case cid.CSTOPVALVE: return base.Clone<StopValveVariant>(selectedAttributes, cloneClassID, selectedDatasets);
+                    case cid.CBALANCE_VALVE: return base.Clone<BalancingValveVariant>(selectedAttributes, cloneClassID, selectedDatasets);
+                    case cid.CTHREEPORTVALVE: return base.Clone<ThreePortValveVariant>(selectedAttributes, cloneClassID, selectedDatasets);
+                    case cid.CMIXINGVALVE: return base.Clone<MixingValveVariant>(selectedAttributes, cloneClassID, selectedDatasets);
                 }
 
                 return base.Clone<ThreePortValveVariant>(selectedAttributes, cloneClassID, selectedDatasets);
