@@ -152,7 +152,7 @@ namespace RenroTo.Models
 
                   // Removing 20005 right after adding it leaves only 1504 as mandatory. The
                   // duplicate check above still sees both ids.
-                  mandatoryAttributesForTheType.Remove(1512);
+                  mandatoryAttributesForTheType.Remove(eaid.MATERIAL);
                   mandatoryAttributesForTheType.Remove(20005);
 
                }

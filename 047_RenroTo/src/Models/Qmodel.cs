@@ -119,7 +119,7 @@ namespace RenroTo.Models
 
                   // Removing ids that are not present does nothing, so this list keeps both 20001
                   // and 20002.
-                  mandatoryAttributesForTheType.Remove(1512);
+                  mandatoryAttributesForTheType.Remove(eaid.MATERIAL);
                   mandatoryAttributesForTheType.Remove(20005);
                }
             }

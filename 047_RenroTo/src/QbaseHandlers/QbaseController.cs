@@ -1925,7 +1925,7 @@ namespace RenroTo.QbaseHandlers
 
                 // Attribute 1150 holds the S-mode. Mode 0 contributes nothing beyond its own
                 // product ID.
-                if (product.TryGetAttribute(1150, out var modeAttribute)
+                if (product.TryGetAttribute(eaid.eaidSizingMode_LOV_, out var modeAttribute)
                     && modeAttribute.IsValueSet)
                 {
                     var mode = modeAttribute.GetValue<short>();
@@ -3190,7 +3190,7 @@ namespace RenroTo.QbaseHandlers
             if (baseElement.ClassID != ecid.Group && baseElement.ClassID != ecid.Qmodel)
             {
                 baseElement.TryGetAttribute(nameof(e.ProductAttributeName.ProductHierarchy), out var productHierarchy);
-                baseElement.TryGetAttribute(eaid.GetMCName(1505), out var qmodelAttribute);
+                baseElement.TryGetAttribute(eaid.GetMCName(eaid.CTL_OBJECT_ID), out var qmodelAttribute);
 
                 if (productHierarchy.GetValue<string>() == null || productHierarchy.GetValue<string>().Equals(string.Empty))
                 {

@@ -17,7 +17,7 @@ namespace RenroTo.QbaseHandlers
 			// Matching is by name, so these ids are converted to names before the base attributes
 			// are filtered.
 			List<string> doNotAddTheseAttributes = new List<string>(Array.ConvertAll<short, string>(
-				new short[] { 1505, 1562, 1512 }, s => eaid.GetMCName(s)));
+				new short[] { eaid.CTL_OBJECT_ID, eaid.CTL_ART_NUMBER, eaid.MATERIAL }, s => eaid.GetMCName(s)));
 
 			// The key list is copied first because removing entries while enumerating the live
 			// dictionary would throw.

@@ -194,7 +194,7 @@ namespace RenroTo.Models.Variants
             var allAttributesAreFilled = base.Fill(variantInfo);
 
             // Sets attribute 1150 to 2 only when its key exists in the attribute set.
-            SetValueForAttributeIfKeyExist(eaid.GetMCName(1150), 2);
+            SetValueForAttributeIfKeyExist(eaid.GetMCName(eaid.eaidSizingMode_LOV_), 2);
 
             // here are the specific attributes to filling for the type
             foreach (var attribute in new short[]

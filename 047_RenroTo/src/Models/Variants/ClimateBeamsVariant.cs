@@ -347,9 +347,9 @@ namespace RenroTo.Models.Variants
             if (airAttribute != null)
             {
                 ProductAttribute calculatedPBandLBAttribute;
-                TryGetAttribute(eaid.GetMCName(1652), out calculatedPBandLBAttribute);
+                TryGetAttribute(eaid.GetMCName(eaid.AttributeID.ADPCURVES), out calculatedPBandLBAttribute);
                 ProductAttribute ADDDPBandLBAttribute;
-                TryGetAttribute(eaid.GetMCName(1651), out ADDDPBandLBAttribute);
+                TryGetAttribute(eaid.GetMCName(eaid.AttributeID.DpCurve), out ADDDPBandLBAttribute);
 
                 bool isADDDPBandLBSet = ADDDPBandLBAttribute == null || (!ADDDPBandLBAttribute.IsValueSet);
                 bool isCalculatedPBandLBSet = calculatedPBandLBAttribute == null || (!calculatedPBandLBAttribute.IsValueSet);

@@ -71,7 +71,7 @@ namespace RenroTo.Models.Variants
             // not a DpCurve.
             ADpCurvesPiping adpCurve = new ADpCurvesPiping(1.0F, -999, -999, GetDiameter());
             ProductAttribute att;
-            TryGetAttribute(1651, out att);
+            TryGetAttribute((short)eaid.AttributeID.DpCurve, out att);
             if (att != null)
             {
 
