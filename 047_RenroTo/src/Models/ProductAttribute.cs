@@ -56,12 +56,12 @@ namespace RenroTo.Models
 
             // Each element of an object[] is copied into a new array, so replacing an element of
             // Value afterwards does not alter OriginalValue.
-            var enumerator = Value as object[];
-            if (enumerator != null)
+            var valueArray = Value as object[];
+            if (valueArray != null)
             {
                 // An empty array is treated as no value. Both fields become null, IsValueSet turns
                 // false, and the return below is reached with nothing copied.
-                if (enumerator.Count() == 0)
+                if (valueArray.Count() == 0)
                 {
                     Value = null;
                     OriginalValue = null;
@@ -71,19 +71,19 @@ namespace RenroTo.Models
 
                 // Only the first element is tested. The foreach casts every element to ICloneable,
                 // so all elements must then implement it.
-                if (enumerator.Count() > 0 && enumerator.First() is ICloneable)
+                if (valueArray.Count() > 0 && valueArray.First() is ICloneable)
                 {
 
-                    foreach (ICloneable v in enumerator)
+                    foreach (ICloneable v in valueArray)
                     {
                         listCopy.Add(v.Clone());
                     }
 
                     OriginalValue = ToTypedArray(listCopy);
                 }
-                else if (enumerator.Count() > 0)
+                else if (valueArray.Count() > 0)
                 {
-                    foreach (var v in enumerator)
+                    foreach (var v in valueArray)
                     {
                         listCopy.Add(CommonUtils.CloneObject(v));
                     }

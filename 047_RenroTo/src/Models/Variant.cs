@@ -213,19 +213,19 @@ namespace RenroTo.Models
             if (productObject != null && productObject.IsSModeTwo() && productObject.Variants != null && productObject.Variants.Count > 0)
             {
 
-                bool flag = false;
+                bool anyVariantUpdatesProduct = false;
                 foreach (Variant variant  in productObject.Variants)
                 {
                     if(variant.IsUpdateQmodelParamsToProduct)
                     {
-                        flag = true;
+                        anyVariantUpdatesProduct = true;
                         break;
                     }
                 }
                 // When no variant of a product in mode two holds the flag, the first variant in
                 // the list claims it and pushes its dimensions to the product, so the product
                 // always has one variant to take its dimensions from.
-                if (!flag && ID.Equals(productObject.Variants[0].ID))
+                if (!anyVariantUpdatesProduct && ID.Equals(productObject.Variants[0].ID))
                 {
                     IsUpdateQmodelParamsToProduct = true;
                     QbaseController qbaseController = QbaseController.Current;

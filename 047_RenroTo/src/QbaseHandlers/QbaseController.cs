@@ -2298,19 +2298,19 @@ namespace RenroTo.QbaseHandlers
                             default:
                                 // Any other element type is read as a struct array whose element
                                 // type comes from the attribute's registered complex type.
-                                Type tstL = eaid.TryGetComplexTypeForAttribute(attrId, false);
-                                Array myL = currentQbf.getStructArray(attrId, tstL);
-                                isFound = myL != null;
-                                returnValue.SetValue(myL, type);
+                                Type structType = eaid.TryGetComplexTypeForAttribute(attrId, false);
+                                Array structArray = currentQbf.getStructArray(attrId, structType);
+                                isFound = structArray != null;
+                                returnValue.SetValue(structArray, type);
                                 break;
                         }
                     }
                     else if (type.IsClass && !(type.IsPrimitive || type == typeof(string) || type.IsEnum) &&
                              !typeof(IEnumerable).IsAssignableFrom(type))
                     {
-                        object my = currentQbf.getStruct(attrId, type);
-                        isFound = my != null;
-                        returnValue.SetValue(my, type);
+                        object structValue = currentQbf.getStruct(attrId, type);
+                        isFound = structValue != null;
+                        returnValue.SetValue(structValue, type);
                     }
                     else
                         throw new NotSupportedException(string.Format("Type {0} is not supported.", type.Name));

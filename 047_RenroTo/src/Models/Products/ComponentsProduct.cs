@@ -218,8 +218,8 @@ namespace RenroTo.Models.Products
             {
                 if (qbaseController == null)
                 {
-                    ErrorHandler daoException = new ErrorHandler();
-                    daoException.AddFatalError(new PException("Database is not open."));
+                    ErrorHandler errorHandler = new ErrorHandler();
+                    errorHandler.AddFatalError(new PException("Database is not open."));
                 }
                 else
                 {
@@ -236,15 +236,15 @@ namespace RenroTo.Models.Products
             }
             if (!model.setQModel(ref memoryStream))
             {
-                ErrorHandler ex = new ErrorHandler();
-                ex.AddFatalError(new PException("Setting Qmodel did not succeed"));
+                ErrorHandler errorHandler = new ErrorHandler();
+                errorHandler.AddFatalError(new PException("Setting Qmodel did not succeed"));
             }
             // Ports 201 and 202 are requested. The result stays null unless getConnectionPoints
             // fills it, so callers check for null and length.
             if (!model.getConnectionPoints(201, 202, ref connectionPointArray))
             {
-                ErrorHandler ex = new ErrorHandler();
-                ex.AddWarning("Connection ports are not available");
+                ErrorHandler errorHandler = new ErrorHandler();
+                errorHandler.AddWarning("Connection ports are not available");
             }
 
             return connectionPointArray;

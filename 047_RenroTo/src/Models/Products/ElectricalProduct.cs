@@ -81,15 +81,15 @@ namespace RenroTo.Models.Products
                     case cid.CCABLE_FACILITY:
                         if (this.Dimensions != null)
                         {
-                            bool flag = false;
+                            bool hasClDimension = false;
                             foreach (Dimension dimension in this.Dimensions)
                             {
                                 if (dimension.Name.Equals("CL"))
                                 {
-                                    flag = true;
+                                    hasClDimension = true;
                                 }
                             }
-                            if (flag)
+                            if (hasClDimension)
                             {
                                 if (this.IsLodOnly)
                                 {

@@ -81,9 +81,9 @@ namespace RenroTo.Models.Products
 				if (TryGetAttribute(nameof(ProductAttribute.SIa.qConnSizes), out var connectionPortSizes))
 				{
 					// remove wBlockC3 values
-					var tmp = csca.Where(portSize => !(portSize.connectionpointID >= 700 && portSize.connectionpointID <= 799)).ToList();
+					var portSizesWithoutWBlockC3 = csca.Where(portSize => !(portSize.connectionpointID >= 700 && portSize.connectionpointID <= 799)).ToList();
 
-					connectionPortSizes.SetValue(tmp.ToArray());
+					connectionPortSizes.SetValue(portSizesWithoutWBlockC3.ToArray());
 					short electConcId = 0;
 					// sets the electric connection id to first connection.
 					foreach (var csa in csca)

@@ -19,11 +19,11 @@ namespace RenroTo.Models.Variants
             {
                 // A copy of the base dictionary is made, so the base set is not modified. Add
                 // throws if the base already contains one of these datasets.
-                var temp = new Dictionary<Dataset, List<string>>(base.AvailableDatasets);
-                temp.Add(Dataset.DiagramLimits, DiagramLimitAttributes);
-                temp.Add(Dataset.Pressure, PressureAttributes);
-                temp.Add(Dataset.Power, PowerAttributes);
-                return temp;
+                var datasets = new Dictionary<Dataset, List<string>>(base.AvailableDatasets);
+                datasets.Add(Dataset.DiagramLimits, DiagramLimitAttributes);
+                datasets.Add(Dataset.Pressure, PressureAttributes);
+                datasets.Add(Dataset.Power, PowerAttributes);
+                return datasets;
             }
         }
         public override List<string> DiagramLimitAttributes

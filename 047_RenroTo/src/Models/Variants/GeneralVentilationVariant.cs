@@ -1414,16 +1414,16 @@ namespace RenroTo.Models.Variants
 
         public bool PipingPortsMissing()
         {
-            bool val2222 = false;
-            bool val4444 = false;
+            bool hasPorts331And361 = false;
+            bool hasPorts341And371 = false;
             CQmdConnectionPort[] connectionPortArray = GetConnectionPortsWithCurrentDimensions();
             if (connectionPortArray != null)
             {
                 // True when neither the 331/361 pair nor the 341/371 pair is present. With no
                 // ports both pairs count as absent.
-                val2222 = connectionPortArray.FirstOrDefault<CQmdConnectionPort>(cport => cport.connectionId() == 331) != null
+                hasPorts331And361 = connectionPortArray.FirstOrDefault<CQmdConnectionPort>(cport => cport.connectionId() == 331) != null
                     && connectionPortArray.FirstOrDefault<CQmdConnectionPort>(cport => cport.connectionId() == 361) != null;
-                val4444 = connectionPortArray.FirstOrDefault<CQmdConnectionPort>(cport => cport.connectionId() == 341) != null
+                hasPorts341And371 = connectionPortArray.FirstOrDefault<CQmdConnectionPort>(cport => cport.connectionId() == 341) != null
                     && connectionPortArray.FirstOrDefault<CQmdConnectionPort>(cport => cport.connectionId() == 371) != null;
             }
             else
@@ -1435,7 +1435,7 @@ namespace RenroTo.Models.Variants
                     errorHandler.AddFatalError(new PException("Connection ports not found"));
                 }
             }
-            return !val2222 && !val4444;
+            return !hasPorts331And361 && !hasPorts341And371;
         }
 
         public void DefinePipingProperties()
