@@ -545,8 +545,7 @@ namespace RenroTo.Models
                     // Convert.ChangeType handles conversions between different numeric types, for
                     // example a boxed int 5 becomes 5L. It still throws on overflow, such as 300
                     // to byte.
-                    object obj = Convert.ChangeType(objValue, typeof(T));
-                    return (dynamic)obj;
+                    return (dynamic)Convert.ChangeType(objValue, typeof(T));
                 }
                 else
                     return (dynamic)objValue;

@@ -258,9 +258,7 @@ namespace RenroTo.Models
       /// </summary>
       public override bool Validate()
       {
-         bool validationSucceeded = base.Validate();
-
-         return validationSucceeded;
+         return base.Validate();
       }
 
       #endregion

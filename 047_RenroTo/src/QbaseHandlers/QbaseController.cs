@@ -1066,8 +1066,7 @@ namespace RenroTo.QbaseHandlers
 
             foreach (string id in allGroupIds.Keys)
             {
-                var num = long.Parse(id);
-                numbers.Add(num);
+                numbers.Add(long.Parse(id));
             }
 
             long candidate = 2;
@@ -3277,8 +3276,7 @@ namespace RenroTo.QbaseHandlers
             var sortedVariantCodeList = new List<string>();
             foreach (Variant variant in sortedVariants)
             {
-                string key = variant.ID;
-                sortedVariantCodeList.Add(key);
+                sortedVariantCodeList.Add(variant.ID);
             }
 
             if (product.TryGetAttribute(nameof(e.ProductAttributeName.VariantProductIds), out var productAttribute))
@@ -3338,8 +3336,7 @@ namespace RenroTo.QbaseHandlers
                             {
                                 inUse += ",";
                             }
-                            var code = webLink.MarketAreaCodeString;
-                            inUse += code;
+                            inUse += webLink.MarketAreaCodeString;
                         }
                     }
                     if (!currentQbf.setStr((short)e.ProductAttributeName.MarketAreasInUse, inUse))

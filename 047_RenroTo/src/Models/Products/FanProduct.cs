@@ -181,8 +181,7 @@ namespace RenroTo.Models.Products
                 {
                     localDeviceType = GetAhuDeviceTypeFromModel();
                 }
-                string stdevicetype = GetDeviceTypeString(localDeviceType);
-                attribute.SetValue(stdevicetype);
+                attribute.SetValue(GetDeviceTypeString(localDeviceType));
 
             }
 
@@ -552,8 +551,7 @@ namespace RenroTo.Models.Products
                     {
                         localDeviceType = GetAhuDeviceTypeFromModel();
                     }
-                    string stdevicetype = GetDeviceTypeString(localDeviceType);
-                    deviceType.SetValue(stdevicetype);
+                    deviceType.SetValue(GetDeviceTypeString(localDeviceType));
 
                 }
                 else

@@ -11,9 +11,7 @@ namespace RenroTo.Models.Variants
         {
             get
             {
-                var availableDatasets = new Dictionary<Dataset, List<string>>();
-
-                return availableDatasets;
+                return new Dictionary<Dataset, List<string>>();
             }
         }
         
