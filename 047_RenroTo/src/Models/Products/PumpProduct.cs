@@ -188,7 +188,7 @@ namespace RenroTo.Models.Products
                         if (mandatoryAttributesForTheType.Exists(item => mandatoryAttributesForTheType.FindIndex(pred => pred == item) != mandatoryAttributesForTheType.FindLastIndex(pred => pred == item)))
                             throw new Exception("There is a duplicate in mandatoryAttributesForTheType list!");
 #endif
-                        //This is a special case for pump (explanation: #11635). Spelling is set to Other by the designer
+                        //This is a special case for pump. Spelling is set to Other by the designer
                         //but it is optional from the net-controller point of view and the value will not be used.
                         mandatoryAttributesForTheType.Remove((short)MagiQDIM.FACTORY_ID.SPELLING);
                     }
