@@ -1351,7 +1351,7 @@ namespace RenroTo.QbaseHandlers
                     if (type == ecid.Qmodel)
                     {
                         string productId = null;
-                        short numberTest = 0;
+                        short groupNumber = 0;
 
                         currentQbf.getObjId(ref productId);
 
@@ -1369,21 +1369,21 @@ namespace RenroTo.QbaseHandlers
 
                         if (!isOldQmodel)
                         {
-                            currentQbf.getShort((short)e.ProductAttributeName.QModelGroupNumber, ref numberTest);
+                            currentQbf.getShort((short)e.ProductAttributeName.QModelGroupNumber, ref groupNumber);
                             // A record is added at most once per match. The fan class can return
                             // three numbers, and they are distinct, so there are no duplicate
                             // adds.
-                            if (numberTest == number[0])
+                            if (groupNumber == number[0])
                             {
                                 qmodelAttachments.Add(productId);
                             }
                             else
                             {
-                                if (number.Count > 1 && numberTest == number[1])
+                                if (number.Count > 1 && groupNumber == number[1])
                                 {
                                     qmodelAttachments.Add(productId);
                                 }
-                                if (number.Count > 2 && numberTest == number[2])
+                                if (number.Count > 2 && groupNumber == number[2])
                                 {
                                     qmodelAttachments.Add(productId);
                                 }

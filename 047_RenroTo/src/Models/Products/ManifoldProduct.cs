@@ -506,14 +506,14 @@ namespace RenroTo.Models.Products
 		/// </summary>
 		public double GetBranchPipeDiameter()
 		{
-			double bd = 0;
+			double branchDiameter = 0;
 			var diameters = GetDiameters();
 			if (diameters.Count > 1)
 			{
-				bd = diameters[1];
+				branchDiameter = diameters[1];
 			}
 
-			return bd;
+			return branchDiameter;
 		}
 
 		/// <summary>

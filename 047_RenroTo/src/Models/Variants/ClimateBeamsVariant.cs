@@ -163,7 +163,7 @@ namespace RenroTo.Models.Variants
         /// </summary>
         private static bool CheckAllHaveDuplicates(List<CConnectionPortSizes> ports)
         {
-            var allSetted = new Dictionary<short, int>();
+            var duplicatedPorts = new Dictionary<short, int>();
             for (int p1 = 0; p1 < ports.Count; p1++)
             {
                 var port1 = ports[p1];
@@ -172,13 +172,13 @@ namespace RenroTo.Models.Variants
                     var port2 = ports[p2];
                     if (port1.b == port2.b && port1.h == port2.h && port1.connectionpointID != port2.connectionpointID)
                     {
-                        allSetted[port1.connectionpointID] = p1;
-                        allSetted[port2.connectionpointID] = p2;
+                        duplicatedPorts[port1.connectionpointID] = p1;
+                        duplicatedPorts[port2.connectionpointID] = p2;
                     }
                 }
             }
 
-            return allSetted.Count == ports.Count;
+            return duplicatedPorts.Count == ports.Count;
         }
 
         public override void ClassSpecificInitializationOfVariant()

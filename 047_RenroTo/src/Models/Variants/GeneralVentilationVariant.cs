@@ -823,22 +823,22 @@ namespace RenroTo.Models.Variants
                     foreach (QvDpLwPointsGeneral qvdpLwPoints in qvdplwPointsList)
                     {
                         float dpTotAtAdjPos = 0f;
-                        float decision = 0f;
+                        float dpAtAdjPos = 0f;
                         flowProductCalculator.getDpTotAtAdjPos((processId)10, qvdpLwPoints.QvAsFloat,
                             qvdpLwPoints.FanSpeedAsFloat, ref dpTotAtAdjPos);
                         // Dp stays total only when the product uses total pressure drop; otherwise
                         // it is converted to static. Either way it is rounded to 8 decimals.
                         if (IsTotalPressureDrop)
                         {
-                            decision = dpTotAtAdjPos;
+                            dpAtAdjPos = dpTotAtAdjPos;
                         }
                         else
                         {
                             float dpStAtAdjPos = 0f;
                             flowProductCalculator.dpTotToDpSt((processId)10, qvdpLwPoints.QvAsFloat, dpTotAtAdjPos, ref dpStAtAdjPos);
-                            decision = dpStAtAdjPos;
+                            dpAtAdjPos = dpStAtAdjPos;
                         }
-                        qvdpLwPoints.DpAsFloat = (float)Math.Round(decision, 8);
+                        qvdpLwPoints.DpAsFloat = (float)Math.Round(dpAtAdjPos, 8);
                     }
                 }
             }
@@ -1368,21 +1368,21 @@ namespace RenroTo.Models.Variants
                 if (productSearch.getAsFlowProduct(ref productSearchItem, ref flowProductCalculator))
                 {
                     float dpTotAtAdjPos = 0f;
-                    float decision = 0f;
+                    float dpAtAdjPos = 0f;
                     flowProductCalculator.getDpTotAtAdjPos((processId)10, qvalue, adjustment, ref dpTotAtAdjPos);
                     if (IsTotalPressureDrop)
                     {
-                        decision = dpTotAtAdjPos;
+                        dpAtAdjPos = dpTotAtAdjPos;
                     }
                     else
                     {
                         float dpStAtAdjPos = 0f;
                         flowProductCalculator.dpTotToDpSt((processId)10, qvalue, dpTotAtAdjPos, ref dpStAtAdjPos);
-                        decision = dpStAtAdjPos;
+                        dpAtAdjPos = dpStAtAdjPos;
                     }
                     // Same form as the non-adjustable path: (Dp / 100000) / (Qv * 3.6)^n. A qvalue
                     // of 0 gives an infinite or NaN K.
-                    kValue = decision / 100000.0f / Math.Pow((qvalue * 3.6f), exponent);
+                    kValue = dpAtAdjPos / 100000.0f / Math.Pow((qvalue * 3.6f), exponent);
                 }
             }
             else if (QvDpPointsList != null && QvDpPointsList.Count > 0)
