@@ -191,12 +191,12 @@ namespace RenroTo.Models
         /// </summary>
         public override bool Equals(object other)
         {
-            ProductAttribute otherMC = other as ProductAttribute;
+            ProductAttribute otherAttribute = other as ProductAttribute;
 
-            if (otherMC == null)
+            if (otherAttribute == null)
                 return false;
 
-            return this.Equals(otherMC);
+            return this.Equals(otherAttribute);
         }
 
 

@@ -1687,11 +1687,11 @@ namespace RenroTo.Models.Variants
                 {
                     DeviceType = parent.FanDeviceType;
 
-                    string tmpType = parent.GetDeviceTypeString(DeviceType);
+                    string deviceTypeText = parent.GetDeviceTypeString(DeviceType);
                     // When the XML has no device type, the parent's type is stored in its string
                     // form, so that saving can write it out again.
                     isOk &= this.SetAttribute<string>(
-                    (short)AttributeID.device_type, tmpType);
+                    (short)AttributeID.device_type, deviceTypeText);
                 }
                 else
                 {
