@@ -1679,9 +1679,8 @@ namespace RenroTo.Models.Variants
                     // Enum.Parse throws on an unknown name, and the catch turns that into false.
                     // The parsed type is not written back to the attribute here, unlike the branch
                     // that falls back to the parent.
-                    var tmpDeviceType = (FanProduct.DeviceType)Enum.Parse(
+                    DeviceType = (FanProduct.DeviceType)Enum.Parse(
                         typeof(FanProduct.DeviceType), elemValue);
-                    DeviceType = tmpDeviceType;
                 }
                 else if (parent != null)
                 {
