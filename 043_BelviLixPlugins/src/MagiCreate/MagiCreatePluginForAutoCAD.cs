@@ -152,10 +152,10 @@ namespace BelviLix.Plugins.MagiCreate
             string language = "en";
             if (!String.IsNullOrEmpty(registrySubKey))
             {
-                var ilng = this.ReadRegistryObject<string>(registrySubKey, "InterfaceLng");
-                if (!string.IsNullOrEmpty(ilng))
+                var interfaceLanguage = this.ReadRegistryObject<string>(registrySubKey, "InterfaceLng");
+                if (!string.IsNullOrEmpty(interfaceLanguage))
                 {
-                    language = ilng;
+                    language = interfaceLanguage;
                 }
             }
             return language;
@@ -234,7 +234,7 @@ namespace BelviLix.Plugins.MagiCreate
                 Title = "BelviLix Plugins",
                 Id = "BelviLix Plugins",
             };
-            bool exists = false;
+            bool tabExists = false;
             // Keep current tab
             RibbonTab currentTab = ribbon.ActiveTab;
             // Tabs are matched by Title, not by Id.
@@ -243,14 +243,14 @@ namespace BelviLix.Plugins.MagiCreate
                 if (tab.Title == "BelviLix Plugins")
                 {
                     pluginsTab = tab;
-                    exists = true;
+                    tabExists = true;
                     break;
                 }
             }
-            if (!exists)
+            if (!tabExists)
             {
                 ribbon.Tabs.Add(pluginsTab);
-                exists = true;
+                tabExists = true;
             }
             // Activating the plug-in tab changes the ribbon's active tab. The tab saved above is
             // restored before returning, so the user stays on their own tab.
@@ -260,28 +260,28 @@ namespace BelviLix.Plugins.MagiCreate
             {
                 Title = "BelviLix Databases",
             };
-            RibbonPanel drawingUtilitiesPanel = new RibbonPanel();
-            drawingUtilitiesPanel.Source = generalSource;
-            bool exists2 = false;
+            RibbonPanel databasesPanel = new RibbonPanel();
+            databasesPanel.Source = generalSource;
+            bool panelExists = false;
             foreach (Autodesk.Windows.RibbonPanel panel in pluginsTab.Panels)
             {
                 if (panel.Source.Title == "BelviLix Databases")
                 {
-                    drawingUtilitiesPanel = panel;
-                    exists2 = true;
+                    databasesPanel = panel;
+                    panelExists = true;
                     break;
                 }
             }
-            if (!exists2)
+            if (!panelExists)
             {
-                pluginsTab.Panels.Add(drawingUtilitiesPanel);
-                exists2 = true;
+                pluginsTab.Panels.Add(databasesPanel);
+                panelExists = true;
             }
-            drawingUtilitiesPanel.IsVisible = true;
+            databasesPanel.IsVisible = true;
             // Restore current tab
             ribbon.ActiveTab = currentTab;
 
-            return drawingUtilitiesPanel;
+            return databasesPanel;
         }
 
         private void AddPluginButton(RibbonPanel panel, string commandName, ImageSource largeImage = null, ImageSource image = null, string toolTip = null, string longDescription = null, ImageSource toolTipImage = null)
@@ -306,13 +306,13 @@ namespace BelviLix.Plugins.MagiCreate
                     CommandHandler = new BelviLix.Plugins.AutoCAD.AutoCADCommandHandler()
                 };
 
-                RibbonToolTip RT = new RibbonToolTip();
-                RT.Title = commandName;
-                RT.Content = toolTip;
-                RT.ExpandedContent = longDescription;
-                RT.ExpandedImage = toolTipImage;
-                RT.IsHelpEnabled = false;
-                button.ToolTip = RT;
+                RibbonToolTip buttonToolTip = new RibbonToolTip();
+                buttonToolTip.Title = commandName;
+                buttonToolTip.Content = toolTip;
+                buttonToolTip.ExpandedContent = longDescription;
+                buttonToolTip.ExpandedImage = toolTipImage;
+                buttonToolTip.IsHelpEnabled = false;
+                button.ToolTip = buttonToolTip;
                 button.IsToolTipEnabled = true;
 
                 panel.Source.Items.Add(button);
