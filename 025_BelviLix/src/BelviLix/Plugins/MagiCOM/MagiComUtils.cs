@@ -80,15 +80,15 @@ namespace BelviLix.Plugins.MagiCOM
         /// </summary>
         public T GetPartAttribute<T>(string handle, string name, T defaultValue)
         {
-            string str;
-            if (mc.GetPartAtt(handle, name, out str) == 0)
+            string attributeText;
+            if (mc.GetPartAtt(handle, name, out attributeText) == 0)
             {
                 // TypeDescriptor returns a converter for every type. The null check only guards
                 // the cast path.
                 TypeConverter converter = TypeDescriptor.GetConverter(typeof(T));
                 if (converter != null)
                 {
-                    return (T)converter.ConvertFromInvariantString(str);
+                    return (T)converter.ConvertFromInvariantString(attributeText);
                 }
             }
 
@@ -155,19 +155,19 @@ namespace BelviLix.Plugins.MagiCOM
                 {
                     // Read may return fewer bytes than asked, so the loop keeps reading into the
                     // remaining part of the buffer until Length bytes have arrived.
-                    int n = dataStream.Read(fileContent, numBytesRead, (int)numBytesToRead);
+                    int bytesRead = dataStream.Read(fileContent, numBytesRead, (int)numBytesToRead);
 
                     // An early end of stream stops the loop. Bytes that were never read stay zero
                     // in the buffer and are still sent with the declared size.
-                    if (n == 0)
+                    if (bytesRead == 0)
                     {
                         numBytesRead = (int) numBytesToRead;
                         numBytesToRead = 0;
                         break;
                     }
 
-                    numBytesRead += n;
-                    numBytesToRead -= n;
+                    numBytesRead += bytesRead;
+                    numBytesToRead -= bytesRead;
                 } while (numBytesToRead > 0);
 
                 // MagiCOM takes binary data as hex text, two characters per byte. A 1,000-byte
@@ -3057,46 +3057,46 @@ namespace BelviLix.Plugins.MagiCOM
 
                  platformSettings.BelviLixVersion = GetVersion();
 
-                 string retString, outputString;
-                 GetVentilationFlowUnitAndLabel(out retString, out outputString);
-                 platformSettings.AirFlowUnit.Value = retString;
-                 platformSettings.AirFlowUnit.Name = outputString;
+                 string unit, label;
+                 GetVentilationFlowUnitAndLabel(out unit, out label);
+                 platformSettings.AirFlowUnit.Value = unit;
+                 platformSettings.AirFlowUnit.Name = label;
 
-                 GetPipingSystemsFlowUnitAndLabel(out retString, out outputString);
-                 platformSettings.PipingLiquidFlowUnit.Value = retString;
-                 platformSettings.PipingLiquidFlowUnit.Name = outputString;
+                 GetPipingSystemsFlowUnitAndLabel(out unit, out label);
+                 platformSettings.PipingLiquidFlowUnit.Value = unit;
+                 platformSettings.PipingLiquidFlowUnit.Name = label;
 
-                 GetPipingSystemsPressureUnitAndLabel(out retString, out outputString);
-                 platformSettings.PipingLiquidPressureUnit.Value = retString;
-                 platformSettings.PipingLiquidPressureUnit.Name = outputString;
+                 GetPipingSystemsPressureUnitAndLabel(out unit, out label);
+                 platformSettings.PipingLiquidPressureUnit.Value = unit;
+                 platformSettings.PipingLiquidPressureUnit.Name = label;
 
-                 GetPipingSystemsTemperatureUnitAndLabel(out retString, out outputString);
-                 platformSettings.PipingLiquidTemperatureUnit.Value = retString;
-                 platformSettings.PipingLiquidTemperatureUnit.Name = outputString;
+                 GetPipingSystemsTemperatureUnitAndLabel(out unit, out label);
+                 platformSettings.PipingLiquidTemperatureUnit.Value = unit;
+                 platformSettings.PipingLiquidTemperatureUnit.Name = label;
 
-                 GetWaterSystemsFlowUnitAndLabel(out retString, out outputString);
-                 platformSettings.WaterLiquidFlowUnit.Value = retString;
-                 platformSettings.WaterLiquidFlowUnit.Name = outputString;
+                 GetWaterSystemsFlowUnitAndLabel(out unit, out label);
+                 platformSettings.WaterLiquidFlowUnit.Value = unit;
+                 platformSettings.WaterLiquidFlowUnit.Name = label;
 
-                 GetWaterSystemsPressureUnitAndLabel(out retString, out outputString);
-                 platformSettings.WaterLiquidPressureUnit.Value = retString;
-                 platformSettings.WaterLiquidPressureUnit.Name = outputString;
+                 GetWaterSystemsPressureUnitAndLabel(out unit, out label);
+                 platformSettings.WaterLiquidPressureUnit.Value = unit;
+                 platformSettings.WaterLiquidPressureUnit.Name = label;
 
-                 GetWaterSystemsTemperatureUnitAndLabel(out retString, out outputString);
-                 platformSettings.WaterLiquidTemperatureUnit.Value = retString;
-                 platformSettings.WaterLiquidTemperatureUnit.Name = outputString;
+                 GetWaterSystemsTemperatureUnitAndLabel(out unit, out label);
+                 platformSettings.WaterLiquidTemperatureUnit.Value = unit;
+                 platformSettings.WaterLiquidTemperatureUnit.Name = label;
 
-                 GetSprinklerSystemsFlowUnitAndLabel(out retString, out outputString);
-                 platformSettings.SprinklerLiquidFlowUnit.Value = retString;
-                 platformSettings.SprinklerLiquidFlowUnit.Name = outputString;
+                 GetSprinklerSystemsFlowUnitAndLabel(out unit, out label);
+                 platformSettings.SprinklerLiquidFlowUnit.Value = unit;
+                 platformSettings.SprinklerLiquidFlowUnit.Name = label;
 
-                 GetSprinklerSystemsPressureUnitAndLabel(out retString, out outputString);
-                 platformSettings.SprinklerLiquidPressureUnit.Value = retString;
-                 platformSettings.SprinklerLiquidPressureUnit.Name = outputString;
+                 GetSprinklerSystemsPressureUnitAndLabel(out unit, out label);
+                 platformSettings.SprinklerLiquidPressureUnit.Value = unit;
+                 platformSettings.SprinklerLiquidPressureUnit.Name = label;
 
-                 GetSprinklerSystemsTemperatureUnitAndLabel(out retString, out outputString);
-                 platformSettings.SprinklerLiquidTemperatureUnit.Value = retString;
-                 platformSettings.SprinklerLiquidTemperatureUnit.Name = outputString;
+                 GetSprinklerSystemsTemperatureUnitAndLabel(out unit, out label);
+                 platformSettings.SprinklerLiquidTemperatureUnit.Value = unit;
+                 platformSettings.SprinklerLiquidTemperatureUnit.Name = label;
              }
 
              catch
@@ -3181,27 +3181,27 @@ namespace BelviLix.Plugins.MagiCOM
         {
             bool currentLogErrors = mc.LogErrors;
             mc.LogErrors = false;
-            string mrCode = GetPartAttribute("", "/project/hpv/marketarea/current/tag", "");
+            string marketAreaCode = GetPartAttribute("", "/project/hpv/marketarea/current/tag", "");
             mc.LogErrors = currentLogErrors;
-            return mrCode;
+            return marketAreaCode;
         }
 
         public string GetMarketAreaFoMCE()
         {
             bool currentLogErrors = mc.LogErrors;
             mc.LogErrors = false;
-            string mrCode = GetPartAttribute("", "/project/e/marketarea/current/tag", "");
+            string marketAreaCode = GetPartAttribute("", "/project/e/marketarea/current/tag", "");
             mc.LogErrors = currentLogErrors;
-            return mrCode;
+            return marketAreaCode;
         }
 
         public string GetExcludeVersion()
         {
             bool currentLogErrors = mc.LogErrors;
             mc.LogErrors = false;
-            string mrCode = GetPartAttribute("", "/app/excludeversion", "");
+            string excludeVersion = GetPartAttribute("", "/app/excludeversion", "");
             mc.LogErrors = currentLogErrors;
-            return mrCode;
+            return excludeVersion;
         }
 
         public void DisablePagiCADProjectFileAccessChecks()
@@ -3584,10 +3584,10 @@ namespace BelviLix.Plugins.MagiCOM
             label = string.Empty;
             // Unit group 2 is read as the flow group here and for each system kind below. Group 4
             // is read as pressure and group 9 as temperature.
-            Int32 ventilationIndex = 2;
+            Int32 unitGroupIndex = 2;
             SystemTypeName systemTypeName = SystemTypeName.ductwork;
 
-            string unitIdStr = GetPartAttribute<string>(null, "/project/" + systemTypeName.ToString() + "/unitgroup[" + ventilationIndex.ToString() + "]/unit/id");
+            string unitIdStr = GetPartAttribute<string>(null, "/project/" + systemTypeName.ToString() + "/unitgroup[" + unitGroupIndex.ToString() + "]/unit/id");
             GetFlowUnitAndLabelWithUnitId(unitIdStr, ref unit, ref label);
         }
 
@@ -3796,10 +3796,10 @@ namespace BelviLix.Plugins.MagiCOM
         private void GetPipingSystemsFlowUnitAndLabel(out string unit, out string label)
         {
             unit = string.Empty; label = string.Empty;
-            Int32 heatingIndex = 2;
+            Int32 unitGroupIndex = 2;
             SystemTypeName systemTypeName = SystemTypeName.heating;
 
-            string unitIdStr = GetPartAttribute<string>(null, "/project/" + systemTypeName.ToString() + "/unitgroup[" + heatingIndex.ToString() + "]/unit/id");
+            string unitIdStr = GetPartAttribute<string>(null, "/project/" + systemTypeName.ToString() + "/unitgroup[" + unitGroupIndex.ToString() + "]/unit/id");
             GetFlowUnitAndLabelWithUnitId(unitIdStr, ref unit, ref label);
         }
 
@@ -3807,10 +3807,10 @@ namespace BelviLix.Plugins.MagiCOM
         {
             unit = string.Empty;
             label = string.Empty;
-            Int32 heatingIndex = 4;
+            Int32 unitGroupIndex = 4;
             SystemTypeName systemTypeName = SystemTypeName.heating;
 
-            string unitIdStr = GetPartAttribute<string>(null, "/project/" + systemTypeName.ToString() + "/unitgroup[" + heatingIndex.ToString() + "]/unit/id");
+            string unitIdStr = GetPartAttribute<string>(null, "/project/" + systemTypeName.ToString() + "/unitgroup[" + unitGroupIndex.ToString() + "]/unit/id");
             GetPressureUnitAndLabelWithUnitId(unitIdStr, ref unit, ref label);
         }
 
@@ -3818,20 +3818,20 @@ namespace BelviLix.Plugins.MagiCOM
         {
             unit = string.Empty;
             label = string.Empty;
-            Int32 heatingIndex = 9;
+            Int32 unitGroupIndex = 9;
             SystemTypeName systemTypeName = SystemTypeName.heating;
 
-            string unitIdStr = GetPartAttribute<string>(null, "/project/" + systemTypeName.ToString() + "/unitgroup[" + heatingIndex.ToString() + "]/unit/id");
+            string unitIdStr = GetPartAttribute<string>(null, "/project/" + systemTypeName.ToString() + "/unitgroup[" + unitGroupIndex.ToString() + "]/unit/id");
             GetTemperatureUnitAndLabelWithUnitId(unitIdStr, ref unit, ref label);
         }
 
         private void GetWaterSystemsFlowUnitAndLabel(out string unit, out string label)
         {
             unit = string.Empty; label = string.Empty;
-            Int32 heatingIndex = 2;
+            Int32 unitGroupIndex = 2;
             SystemTypeName systemTypeName = SystemTypeName.water;
 
-            string unitIdStr = GetPartAttribute<string>(null, "/project/" + systemTypeName.ToString() + "/unitgroup[" + heatingIndex.ToString() + "]/unit/id");
+            string unitIdStr = GetPartAttribute<string>(null, "/project/" + systemTypeName.ToString() + "/unitgroup[" + unitGroupIndex.ToString() + "]/unit/id");
             GetFlowUnitAndLabelWithUnitId(unitIdStr, ref unit, ref label);
         }
 
@@ -3839,10 +3839,10 @@ namespace BelviLix.Plugins.MagiCOM
         {
             unit = string.Empty;
             label = string.Empty;
-            Int32 heatingIndex = 4;
+            Int32 unitGroupIndex = 4;
             SystemTypeName systemTypeName = SystemTypeName.water;
 
-            string unitIdStr = GetPartAttribute<string>(null, "/project/" + systemTypeName.ToString() + "/unitgroup[" + heatingIndex.ToString() + "]/unit/id");
+            string unitIdStr = GetPartAttribute<string>(null, "/project/" + systemTypeName.ToString() + "/unitgroup[" + unitGroupIndex.ToString() + "]/unit/id");
             GetPressureUnitAndLabelWithUnitId(unitIdStr, ref unit, ref label);
         }
 
@@ -3850,20 +3850,20 @@ namespace BelviLix.Plugins.MagiCOM
         {
             unit = string.Empty;
             label = string.Empty;
-            Int32 heatingIndex = 9;
+            Int32 unitGroupIndex = 9;
             SystemTypeName systemTypeName = SystemTypeName.water;
 
-            string unitIdStr = GetPartAttribute<string>(null, "/project/" + systemTypeName.ToString() + "/unitgroup[" + heatingIndex.ToString() + "]/unit/id");
+            string unitIdStr = GetPartAttribute<string>(null, "/project/" + systemTypeName.ToString() + "/unitgroup[" + unitGroupIndex.ToString() + "]/unit/id");
             GetTemperatureUnitAndLabelWithUnitId(unitIdStr, ref unit, ref label);
         }
 
         private void GetSprinklerSystemsFlowUnitAndLabel(out string unit, out string label)
         {
             unit = string.Empty; label = string.Empty;
-            Int32 heatingIndex = 2;
+            Int32 unitGroupIndex = 2;
             SystemTypeName systemTypeName = SystemTypeName.sprinkler;
 
-            string unitIdStr = GetPartAttribute<string>(null, "/project/" + systemTypeName.ToString() + "/unitgroup[" + heatingIndex.ToString() + "]/unit/id");
+            string unitIdStr = GetPartAttribute<string>(null, "/project/" + systemTypeName.ToString() + "/unitgroup[" + unitGroupIndex.ToString() + "]/unit/id");
             GetFlowUnitAndLabelWithUnitId(unitIdStr, ref unit, ref label);
         }
 
@@ -3871,10 +3871,10 @@ namespace BelviLix.Plugins.MagiCOM
         {
             unit = string.Empty;
             label = string.Empty;
-            Int32 heatingIndex = 4;
+            Int32 unitGroupIndex = 4;
             SystemTypeName systemTypeName = SystemTypeName.sprinkler;
 
-            string unitIdStr = GetPartAttribute<string>(null, "/project/" + systemTypeName.ToString() + "/unitgroup[" + heatingIndex.ToString() + "]/unit/id");
+            string unitIdStr = GetPartAttribute<string>(null, "/project/" + systemTypeName.ToString() + "/unitgroup[" + unitGroupIndex.ToString() + "]/unit/id");
             GetPressureUnitAndLabelWithUnitId(unitIdStr, ref unit, ref label);
         }
 
@@ -3882,10 +3882,10 @@ namespace BelviLix.Plugins.MagiCOM
         {
             unit = string.Empty;
             label = string.Empty;
-            Int32 heatingIndex = 9;
+            Int32 unitGroupIndex = 9;
             SystemTypeName systemTypeName = SystemTypeName.sprinkler;
 
-            string unitIdStr = GetPartAttribute<string>(null, "/project/" + systemTypeName.ToString() + "/unitgroup[" + heatingIndex.ToString() + "]/unit/id");
+            string unitIdStr = GetPartAttribute<string>(null, "/project/" + systemTypeName.ToString() + "/unitgroup[" + unitGroupIndex.ToString() + "]/unit/id");
             GetTemperatureUnitAndLabelWithUnitId(unitIdStr, ref unit, ref label);
         }
 
