@@ -2147,9 +2147,8 @@ namespace BelviLix.Plugins.MagiCOM
         private string CreatePart(StringBuilder xmlsb)
         {
             string handles = string.Empty;
-            string xmlString = xmlsb.ToString();
             
-            mc.CreatePart(xmlString, out handles);
+            mc.CreatePart(xmlsb.ToString(), out handles);
             
             return handles;
         }
@@ -2343,8 +2342,7 @@ namespace BelviLix.Plugins.MagiCOM
 
         public void SetPackagePartList(string mainPartHandle, AcadHandlesList partHandles)
         {
-            string partListStr = partHandles.GetAcadHandlesString();
-            SetPartAttribute(mainPartHandle, "/Part/Package/PartList", partListStr);
+            SetPartAttribute(mainPartHandle, "/Part/Package/PartList", partHandles.GetAcadHandlesString());
         }
 
         /// <summary>
@@ -2741,8 +2739,7 @@ namespace BelviLix.Plugins.MagiCOM
             xmlw.Flush();
             xmlw.Close();
 
-            string text = xmlsb.ToString();
-            return SetPartAttribute(handle, "/Part/Geometry/Linetypedef[0]", text);
+            return SetPartAttribute(handle, "/Part/Geometry/Linetypedef[0]", xmlsb.ToString());
         }
 
         public string GetPartHyperlink(string handle)
