@@ -27,11 +27,11 @@ namespace BelviLix.Plugins.MagiCOM
 				{
 					// Attaches to an already running server object and never starts one; if none
 					// is registered the call throws and the instance stays unloaded.
-					object obj = AcadStandIn.ActiveObjects.ByProgId["PelsaVik.BelviLix"];
+					object comObject = AcadStandIn.ActiveObjects.ByProgId["PelsaVik.BelviLix"];
 					// The same object is cast to both interfaces; a server that lacks the newer
 					// one leaves mMc202107 null while mMc is still usable.
-					mMc = obj as PelsaVik.IBelviLix201104;
-					mMc202107 = obj as PelsaVik.IBelviLix202107;
+					mMc = comObject as PelsaVik.IBelviLix201104;
+					mMc202107 = comObject as PelsaVik.IBelviLix202107;
 				}
 			}
 			catch
@@ -590,11 +590,11 @@ namespace BelviLix.Plugins.MagiCOM
 					string formattedMsg = string.Empty;
 					try
 					{
-						XmlDocument errorStr = new XmlDocument();
+						XmlDocument errorDocument = new XmlDocument();
 						// The last error is expected to be XML with ErrorMsg elements; if parsing
 						// fails, the catch below leaves the message empty.
-						errorStr.LoadXml(lastErr);
-						XmlNodeList elements = errorStr.GetElementsByTagName("ErrorMsg");
+						errorDocument.LoadXml(lastErr);
+						XmlNodeList elements = errorDocument.GetElementsByTagName("ErrorMsg");
 						foreach (XmlNode item in elements)
 						{
 							if (formattedMsg.Length > 0) { formattedMsg += "\n"; }
