@@ -659,8 +659,6 @@ namespace BelviLix.Plugins.MagiCOM
 
 	public class Utils
 	{
-		// The PipeSystemType enum that stood here is the one in BelviLix.Plugins.Utils (024), with all its callers' members.
-
 		public Utils()
 		{
 		}
