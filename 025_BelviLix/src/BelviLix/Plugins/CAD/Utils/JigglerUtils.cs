@@ -55,10 +55,10 @@ namespace BelviLix.Plugins.CAD.Utils
                 var second = doc.Editor.GetPoint(new PromptPointOptions("\n" + secondCornerPrompt));
                 if (second.Status != PromptStatus.OK)
                     return null;
-                Point3d a = first.Value, c = second.Value;
-                if (Math.Abs(a.X - c.X) > 1e-9 && Math.Abs(a.Y - c.Y) > 1e-9)
+                Point3d firstCorner = first.Value, secondCorner = second.Value;
+                if (Math.Abs(firstCorner.X - secondCorner.X) > 1e-9 && Math.Abs(firstCorner.Y - secondCorner.Y) > 1e-9)
                 {
-                    var corners = new List<Point3D> { new Point3D(a.X, a.Y, a.Z), new Point3D(c.X, a.Y, a.Z), new Point3D(c.X, c.Y, a.Z), new Point3D(a.X, c.Y, a.Z) };
+                    var corners = new List<Point3D> { new Point3D(firstCorner.X, firstCorner.Y, firstCorner.Z), new Point3D(secondCorner.X, firstCorner.Y, firstCorner.Z), new Point3D(secondCorner.X, secondCorner.Y, firstCorner.Z), new Point3D(firstCorner.X, secondCorner.Y, firstCorner.Z) };
                     rectangle = PolygonDraw.AddPolyline(corners, true);
                     return corners;
                 }
