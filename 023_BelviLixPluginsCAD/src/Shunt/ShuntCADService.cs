@@ -513,8 +513,8 @@ namespace BelviLix.Plugins.CAD.Shunt
 
                         shunt.DeltaT().ToString(cultureInfo),
 
-                        5.ToString(cultureInfo),
-                        5.ToString(cultureInfo),
+                        Models.Shunt.Shunt.QvTolPrs.ToString(cultureInfo),
+                        Models.Shunt.Shunt.DpTolPrs.ToString(cultureInfo),
 
                         position, direction, normal);
 
@@ -538,8 +538,8 @@ namespace BelviLix.Plugins.CAD.Shunt
 
                         shunt.DeltaT().ToString(cultureInfo),
 
-                        5.ToString(cultureInfo),
-                        5.ToString(cultureInfo),
+                        Models.Shunt.Shunt.QvTolPrs.ToString(cultureInfo),
+                        Models.Shunt.Shunt.DpTolPrs.ToString(cultureInfo),
 
                         position, direction, normal);
 
@@ -565,8 +565,8 @@ namespace BelviLix.Plugins.CAD.Shunt
 
                         shunt.DeltaT().ToString(cultureInfo),
 
-                        5.ToString(cultureInfo),
-                        5.ToString(cultureInfo),
+                        Models.Shunt.Shunt.QvTolPrs.ToString(cultureInfo),
+                        Models.Shunt.Shunt.DpTolPrs.ToString(cultureInfo),
 
                         position, direction, normal);
             }
