@@ -130,9 +130,9 @@ namespace BelviLix.Plugins.CAD.Shunt
         /// </summary>
         protected Models.Shunt.Shunt ShuntSelection(string userPrompt)
         {
-            SelectObjectsRetVal checker = SelectObjectsRetVal.Init;
-            AcadHandlesList selectedObjectsList = ACADUtils.SelectObjects(userPrompt, ref checker, true);
-            if (checker == SelectObjectsRetVal.eOk)
+            SelectObjectsRetVal selectionResult = SelectObjectsRetVal.Init;
+            AcadHandlesList selectedObjectsList = ACADUtils.SelectObjects(userPrompt, ref selectionResult, true);
+            if (selectionResult == SelectObjectsRetVal.eOk)
             {
                 // The first selected object that passes every check is returned; any other
                 // selected objects are ignored. A failing object shows a message and the loop

@@ -57,33 +57,33 @@ namespace BelviLix.Plugins.CAD.Spaces
                     {
                         case RoomSelectionType.Rectangular:
                         {
-                            Polyline outEntity = null;
-                            List<Point3D> rectPoints = JigglerUtils.StartRectangularJig(Resources.FirstCornerSelectText, Resources.SecondCornerSelectText, retry: true, out outEntity);
-                            List<Entity> list = new List<Entity>();
-                            list.Add(outEntity);
+                            Polyline rectangle = null;
+                            List<Point3D> rectPoints = JigglerUtils.StartRectangularJig(Resources.FirstCornerSelectText, Resources.SecondCornerSelectText, retry: true, out rectangle);
+                            List<Entity> rectangleEntities = new List<Entity>();
+                            rectangleEntities.Add(rectangle);
 
-                            if (!AddSpaceObject(rectPoints, list, ref spaceProject, roomHeight))
+                            if (!AddSpaceObject(rectPoints, rectangleEntities, ref spaceProject, roomHeight))
                                 return null;
 
                             break;
                         }
                         case RoomSelectionType.Polygon:
                         {
-                            PolygonDraw pDraw = new PolygonDraw();
-                            List<Point3D> pPoints = pDraw.StartPolygonDraw(Resources.RoomBorderSelectionText);
+                            PolygonDraw polygonDraw = new PolygonDraw();
+                            List<Point3D> polygonPoints = polygonDraw.StartPolygonDraw(Resources.RoomBorderSelectionText);
                             // The check returns true for a valid, non-self-crossing outline, so
                             // false here means the polygon crosses itself. The drawn lines are
                             // removed before returning so they are not left in the drawing.
-                            bool intersects = ValidatePolygonForIntersections(pDraw.LineEntities);
+                            bool isValidOutline = ValidatePolygonForIntersections(polygonDraw.LineEntities);
 
-                            if (!intersects)
+                            if (!isValidOutline)
                             {
                                 MessageBox.Show(Resources.InvalidRoomShapeText, CustomerSpecificData.ApplicationName);
-                                ACADUtils.DeleteEntities(pDraw.LineEntities);
+                                ACADUtils.DeleteEntities(polygonDraw.LineEntities);
                                 return null;
                             }
 
-                            if (!AddSpaceObject(pPoints, pDraw.LineEntities, ref spaceProject, roomHeight))
+                            if (!AddSpaceObject(polygonPoints, polygonDraw.LineEntities, ref spaceProject, roomHeight))
                                 return null;
 
                             break;

@@ -160,10 +160,10 @@ namespace BelviLix.Plugins.CAD.Ventilation
             {
                 var vm = new VentilationSystemsSelectionViewModel(defaultIds, systemsList);
                 var systemWindow = new VentilationSystemsSelectionView(vm);
-                var coolingSystemSelection = systemWindow.ShowDialog();
+                var dialogResult = systemWindow.ShowDialog();
                 // Only an explicit false from ShowDialog cancels; a null result falls through to
                 // use the selections.
-                if (coolingSystemSelection == false)
+                if (dialogResult == false)
                 {
                     return null;
                 }
