@@ -52,12 +52,12 @@ namespace BelviLix.Plugins.Models
         }
         private static string GetHelpFile(string helpFileName, bool allowCloseMatches = false)
         {
-            var filepath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData),
+            var helpFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData),
                 CustomerData.CustomerSpecificData.Customer,
                 CustomerData.CustomerSpecificData.ApplicationName);
             // Concatenated without a separator, so helpFileName needs a leading backslash to land
             // inside the folder.
-            var filePath = filepath + helpFileName;
+            var filePath = helpFolder + helpFileName;
 
             if (!allowCloseMatches)
             {
@@ -72,7 +72,7 @@ namespace BelviLix.Plugins.Models
 
             // Fallback: the first PDF whose full path contains "guide" or "help", in the order
             // Directory.GetFiles returns them.
-            var closeMatch = Directory.GetFiles(filepath)
+            var closeMatch = Directory.GetFiles(helpFolder)
             .ToList()
             .FirstOrDefault(item => item.ToLower().EndsWith(".pdf") && (item.ToLower().Contains("guide") || item.ToLower().Contains("help")));
 
@@ -87,17 +87,17 @@ namespace BelviLix.Plugins.Models
         // Downloads the help file into the application's temporary folder and returns its local path.
         private static string DownloadHelpFile(string url, string helpFileName)
         {
-            var filepath = Path.Combine(Path.GetTempPath(),
+            var downloadFolder = Path.Combine(Path.GetTempPath(),
                 CustomerData.CustomerSpecificData.Customer,
                 CustomerData.CustomerSpecificData.ApplicationName);
 
-            if (!Directory.Exists(filepath))
+            if (!Directory.Exists(downloadFolder))
             {
                 // Create directory for files.
-                Directory.CreateDirectory(filepath);
+                Directory.CreateDirectory(downloadFolder);
             }
 
-            var downloadFilepath = Path.Combine(filepath, helpFileName);
+            var downloadFilepath = Path.Combine(downloadFolder, helpFileName);
 
             // Overwrites any earlier download with the same name. Network errors go to the caller.
             using (WebClient myWebClient = new WebClient())

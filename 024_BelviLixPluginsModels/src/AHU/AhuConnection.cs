@@ -67,12 +67,12 @@ namespace BelviLix.Plugins.Models.AHU
 
             set
             {
-                double ret;
+                double parsedValue;
                 // Text that does not parse leaves the previous value unchanged, and parsing uses
                 // the current culture.
-                if (double.TryParse(value, out ret))
+                if (double.TryParse(value, out parsedValue))
                 {
-                    this.dimension1 = ret;
+                    this.dimension1 = parsedValue;
                 }
             }
         }
@@ -88,10 +88,10 @@ namespace BelviLix.Plugins.Models.AHU
 
             set
             {
-                double ret;
-                if (double.TryParse(value, out ret))
+                double parsedValue;
+                if (double.TryParse(value, out parsedValue))
                 {
-                    this.dimension2 = ret;
+                    this.dimension2 = parsedValue;
                 }
             }
         }

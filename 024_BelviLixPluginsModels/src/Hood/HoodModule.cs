@@ -199,7 +199,7 @@ namespace BelviLix.Plugins.Models.Hood
                 return -1;
             }
 
-            int commealong = qmodelParameters.Length;
+            int parametersLength = qmodelParameters.Length;
 
             int startOfParamValue = qmodelParameters.IndexOf(param, StringComparison.InvariantCultureIgnoreCase) +
                                     param.Length;
@@ -207,7 +207,7 @@ namespace BelviLix.Plugins.Models.Hood
             if (endOfParamValue == -1)
             {
                 // The last pair has no trailing ';', so its value runs to the end of the string.
-                endOfParamValue = commealong;
+                endOfParamValue = parametersLength;
             }
 
             var valueUntilEnd = qmodelParameters.Substring(startOfParamValue, endOfParamValue - startOfParamValue);
