@@ -92,8 +92,8 @@ namespace BelviLix.Plugins.Application.ConnectionModule
 
 			for (int i = 0; i < list.Length; i++)
 			{
-				int eq = list[i].IndexOf('=');
-				namesAndValues.Add(eq < 0 ? list[i] : list[i].Substring(0, eq), eq < 0 ? string.Empty : list[i].Substring(eq + 1));
+				int equalsIndex = list[i].IndexOf('=');
+				namesAndValues.Add(equalsIndex < 0 ? list[i] : list[i].Substring(0, equalsIndex), equalsIndex < 0 ? string.Empty : list[i].Substring(equalsIndex + 1));
 			}
 
 			return namesAndValues;

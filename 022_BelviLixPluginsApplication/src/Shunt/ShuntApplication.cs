@@ -437,16 +437,16 @@ namespace BelviLix.Plugins.Application.Shunt
                 // Restores the original user code each pass, because the previous pass overwrote
                 // it with the user's choice.
                 copiedShunt.UserCode = originalUserCode;
-                CopyShuntDialog copyShntDialog = new CopyShuntDialog(CustomerData.ApplicationName, defaultSecSupplySystemID, defaultSecReturnSystemID,
+                CopyShuntDialog copyShuntDialog = new CopyShuntDialog(CustomerData.ApplicationName, defaultSecSupplySystemID, defaultSecReturnSystemID,
                                                                      supplySystems, returnSystems, originalUserCode, originalUserCode);
 
-                copyShntDialog.ShowDialog();
-                if (copyShntDialog.DialogResult == true)
+                copyShuntDialog.ShowDialog();
+                if (copyShuntDialog.DialogResult == true)
                 {
-                    copiedShunt.SecCircuit.SystemId1 = copyShntDialog.SelectedSecSupCircuitSystemId;
-                    copiedShunt.SecCircuit.SystemId2 = copyShntDialog.SelectedSecRetCircuitSystemId;
+                    copiedShunt.SecCircuit.SystemId1 = copyShuntDialog.SelectedSecSupCircuitSystemId;
+                    copiedShunt.SecCircuit.SystemId2 = copyShuntDialog.SelectedSecRetCircuitSystemId;
 
-                    copiedShunt.UserCode = copyShntDialog.SelectedUserCode;
+                    copiedShunt.UserCode = copyShuntDialog.SelectedUserCode;
                     // A new ID keeps each inserted copy distinct from the source unit and from
                     // earlier copies.
                     copiedShunt.ProductId = Models.Shunt.Shunt.NewId();
@@ -616,16 +616,16 @@ namespace BelviLix.Plugins.Application.Shunt
 
         private void RecalculateAndProcessShunts(int webApp = 1)
         {
-            int occuredException = 0;
+            int resultCode = 0;
             string requestMessage = string.Empty;
 
             if (webApp == 1)
             {
-                recalcShuntList = ShuntConnModulePrimary.StartRecalculateOperation(belviLixShuntList, ref occuredException, ref requestMessage);
+                recalcShuntList = ShuntConnModulePrimary.StartRecalculateOperation(belviLixShuntList, ref resultCode, ref requestMessage);
             }
             else
             {
-                recalcShuntList = ShuntConnModuleSecondary.StartRecalculateOperation(belviLixShuntList, ref occuredException, ref requestMessage);
+                recalcShuntList = ShuntConnModuleSecondary.StartRecalculateOperation(belviLixShuntList, ref resultCode, ref requestMessage);
             }
 
             // Results are used only when there is exactly one for each shunt sent, because
@@ -655,10 +655,10 @@ namespace BelviLix.Plugins.Application.Shunt
             {
                 // A positive code means the connection module already reported its error.
                 // Otherwise a generic failure with code -1 is shown.
-                if (occuredException <= 0)
+                if (resultCode <= 0)
                 {
-                    occuredException = -1;
-                    MessageBox.Show($"Recalculate operation failed.{Environment.NewLine}Code: {occuredException}{Environment.NewLine}Message: All shunts not recalculated.", "Shunt recalculate operation", MessageBoxButton.OK, MessageBoxImage.Hand);
+                    resultCode = -1;
+                    MessageBox.Show($"Recalculate operation failed.{Environment.NewLine}Code: {resultCode}{Environment.NewLine}Message: All shunts not recalculated.", "Shunt recalculate operation", MessageBoxButton.OK, MessageBoxImage.Hand);
                 }
             }
         }

@@ -122,14 +122,14 @@ namespace BelviLix.Plugins.Application.Ventilation
 
         public virtual void CommandInsertClimateBeam(Version pluginVersion, bool showInsertView = false)
         {
-            ClimateBeam clim = VentilationConnModule.StartInsertClimateBeamOperation(pluginVersion, CustomerData.ApplicationName);
+            ClimateBeam climateBeam = VentilationConnModule.StartInsertClimateBeamOperation(pluginVersion, CustomerData.ApplicationName);
 
-            if (clim != null)
+            if (climateBeam != null)
             {
-                string autocadResult = VentilationService.InsertAirDevice(clim, showInsertView);
+                string autocadResult = VentilationService.InsertAirDevice(climateBeam, showInsertView);
                 if (autocadResult != null)
                 {
-                    AddStatistics(this, Action.InsertNew, clim.GetProductCodeAll(), autocadResult, clim.StatisticsProductClass(), clim.StatisticsCustomClass());
+                    AddStatistics(this, Action.InsertNew, climateBeam.GetProductCodeAll(), autocadResult, climateBeam.StatisticsProductClass(), climateBeam.StatisticsCustomClass());
                 }
             }
         }
@@ -168,11 +168,11 @@ namespace BelviLix.Plugins.Application.Ventilation
         public virtual void CommandViewFanCoil(string userPrompt)
         {
             FanCoil fanCoil = null;
-            Forms.DialogResult dr = Forms.DialogResult.OK;
+            Forms.DialogResult dialogResult = Forms.DialogResult.OK;
             // Repeats the pick until a fan coil is chosen or the user cancels the message box.
             // When dontShowMessageBox is set, only OK is offered and the command ends after the
             // message.
-            while (fanCoil == null && dr != Forms.DialogResult.Cancel)
+            while (fanCoil == null && dialogResult != Forms.DialogResult.Cancel)
             {
                 bool cancelled;
                 bool dontShowMessageBox = false;
@@ -186,7 +186,7 @@ namespace BelviLix.Plugins.Application.Ventilation
 
                 if (fanCoil == null)
                 {
-                    dr = Forms.MessageBox.Show($"Selected object is not {CustomerDataCS.CustomerSpecificData.ManufacturerName} fan coil product.{Environment.NewLine}Please select a correct product.",
+                    dialogResult = Forms.MessageBox.Show($"Selected object is not {CustomerDataCS.CustomerSpecificData.ManufacturerName} fan coil product.{Environment.NewLine}Please select a correct product.",
                         $"{CustomerDataCS.CustomerSpecificData.ApplicationName} {CustomerDataCS.CustomerSpecificData.PluginAppVersion.ToStringType()}",
                         dontShowMessageBox ? Forms.MessageBoxButtons.OK : Forms.MessageBoxButtons.OKCancel,
                         Forms.MessageBoxIcon.Hand);
@@ -236,12 +236,12 @@ namespace BelviLix.Plugins.Application.Ventilation
                     {
                         ProductSetIn = productsIn;
                         ProductSetReturned = parsedSpaceProject;
-                        ProgressbarView pview = new ProgressbarView(CustomerData.ApplicationName,
+                        ProgressbarView progressView = new ProgressbarView(CustomerData.ApplicationName,
                             Properties.Resources.ProgressbarInfoText,
                             parsedSpaceProject.ProductInstances.Count,
                             ExecuteUpdateProductOperations);
 
-                        pview.ShowDialog();
+                        progressView.ShowDialog();
                     }
                 }
             }
@@ -971,12 +971,12 @@ namespace BelviLix.Plugins.Application.Ventilation
                     if (result == true)
                     {
                         // Place the products
-                        ProgressbarView pview = new ProgressbarView(CustomerData.ApplicationName,
+                        ProgressbarView progressView = new ProgressbarView(CustomerData.ApplicationName,
                             Properties.Resources.ProgressbarInfoText,
                             nProducts,
                             ExecutePostRoomOperations);
 
-                        pview.ShowDialog();
+                        progressView.ShowDialog();
                     }
                 }
             }

@@ -65,13 +65,13 @@ namespace BelviLix.Plugins.Application.ViewModels
                 // Matches by ProductCode rather than ID. Only the flags on this product's own
                 // variants change. When Instance is set, the getter still reads
                 // Instance.VariantId, so this setter has no visible effect there.
-                var findVariant = Product.Variants.Find(vari => (vari.ProductCode == value.ProductCode));
-                if (findVariant != null)
+                var matchingVariant = Product.Variants.Find(vari => (vari.ProductCode == value.ProductCode));
+                if (matchingVariant != null)
                 {
                     // Exactly one variant may carry "1". The others are cleared first, because
                     // GetSelectedVariant reads these flags.
                     Product.Variants.ForEach(vari => { vari.Selected = ""; });
-                    findVariant.Selected = "1";
+                    matchingVariant.Selected = "1";
                     // Airflow is re-raised because, with no Instance, it comes from the selected
                     // variant.
                     NotifyPropertyChanged(nameof(Airflow));
@@ -147,15 +147,15 @@ namespace BelviLix.Plugins.Application.ViewModels
             }
             set
             {
-                float val = value;
+                float litersPerSecond = value;
 
                 if (Settings != null)
-                    val = UnitConverter.UnitToLitersPerSecond(value, Settings.AirFlowUnit.Value);
+                    litersPerSecond = UnitConverter.UnitToLitersPerSecond(value, Settings.AirFlowUnit.Value);
 
                 if (Instance is AirDeviceInstance deviceInstance)
-                    deviceInstance.AirFlow = val;
+                    deviceInstance.AirFlow = litersPerSecond;
                 else
-                    Product.GetSelectedVariant().AirFlow = val;
+                    Product.GetSelectedVariant().AirFlow = litersPerSecond;
             }
         }
 
@@ -306,8 +306,8 @@ namespace BelviLix.Plugins.Application.ViewModels
                 // again on every call.
                 if (relativeBottomLevel == 0)
                 {
-                    QmodelService qdservice = new QmodelService(Product.GetModelStream(), SelectedVariant.GeometryModelParams);
-                    if (qdservice.GetPartMinAndMaxLevel(out relativeBottomLevel, out relativeTopLevel))
+                    QmodelService qmodelService = new QmodelService(Product.GetModelStream(), SelectedVariant.GeometryModelParams);
+                    if (qmodelService.GetPartMinAndMaxLevel(out relativeBottomLevel, out relativeTopLevel))
                         return (HeightLevel + (float)relativeBottomLevel);
                 }
                 else
@@ -327,8 +327,8 @@ namespace BelviLix.Plugins.Application.ViewModels
                 // triggers a new model query each time.
                 if (relativeTopLevel == 0)
                 {
-                    QmodelService qdservice = new QmodelService(Product.GetModelStream(), SelectedVariant.GeometryModelParams);
-                    if (qdservice.GetPartMinAndMaxLevel(out relativeBottomLevel, out relativeTopLevel))
+                    QmodelService qmodelService = new QmodelService(Product.GetModelStream(), SelectedVariant.GeometryModelParams);
+                    if (qmodelService.GetPartMinAndMaxLevel(out relativeBottomLevel, out relativeTopLevel))
                         return (HeightLevel + (float)relativeTopLevel);
                 }
                 else
@@ -344,9 +344,9 @@ namespace BelviLix.Plugins.Application.ViewModels
             {
                 // Unlike the bottom and top levels, this is not cached. Each get builds a new
                 // QmodelService and reads the ports again.
-                QmodelService qdservice = new QmodelService(Product.GetModelStream(), SelectedVariant.GeometryModelParams);
+                QmodelService qmodelService = new QmodelService(Product.GetModelStream(), SelectedVariant.GeometryModelParams);
 
-                List<ConnectionPort> ports = qdservice.GetVentilationConnectionPorts();
+                List<ConnectionPort> ports = qmodelService.GetVentilationConnectionPorts();
                 if (ports.Count > 0)
                 {
                     // The first ventilation port sets the connection level. It is stored so
