@@ -98,8 +98,7 @@ namespace BelviLix.Plugins.Application.Views
       private void BtnDeleteClick(object sender, RoutedEventArgs e)
       {
          // Unlinking clears only the project id; the external id stays in the link info.
-         string str = string.Empty;
-         CustomerSpecificData.ProjectLinkInfo.ProjectId = str;
+         CustomerSpecificData.ProjectLinkInfo.ProjectId = string.Empty;
          ventilationApplication.LinkSelectionToolProjectToCADProject(CustomerSpecificData.ProjectLinkInfo);
          MessageBox.Show("Project link deleted successfully.", CustomerSpecificData.ApplicationName, MessageBoxButton.OK, MessageBoxImage.Asterisk);
          btnDelete.IsEnabled = false;
