@@ -33,7 +33,7 @@ namespace BelviLix.Plugins.MagiCOM
         /// </summary>
         private static MagiComUtils magiComUtils;
 
-        private MagiCOM mc;
+        private MagiCOM magiCom;
 
         /// <summary>
         /// Function names accepted by CreateConnectionStub. CreateConnectionStub compares them with
@@ -81,7 +81,7 @@ namespace BelviLix.Plugins.MagiCOM
         public T GetPartAttribute<T>(string handle, string name, T defaultValue)
         {
             string attributeText;
-            if (mc.GetPartAtt(handle, name, out attributeText) == 0)
+            if (magiCom.GetPartAtt(handle, name, out attributeText) == 0)
             {
                 // TypeDescriptor returns a converter for every type. The null check only guards
                 // the cast path.
@@ -110,18 +110,18 @@ namespace BelviLix.Plugins.MagiCOM
             if (value is Point3D)
             {
                 Point3D pt = (Point3D) (object)value;
-                ret = mc.SetPartAttPoint(handle, name, pt.X, pt.Y, pt.Z);
+                ret = magiCom.SetPartAttPoint(handle, name, pt.X, pt.Y, pt.Z);
             }
             else if (value is Vector3D)
             {
                 Vector3D v = (Vector3D) (object)value;
                 // Vectors use the same point setter. Only the three components are sent, so
                 // MagiCOM cannot tell a direction from a position here.
-                ret = mc.SetPartAttPoint(handle, name, v.X, v.Y, v.Z);
+                ret = magiCom.SetPartAttPoint(handle, name, v.X, v.Y, v.Z);
             }
             else
             {
-                ret = mc.SetPartAtt(handle, name, value.ToString());
+                ret = magiCom.SetPartAtt(handle, name, value.ToString());
             }
             return ret;
         }
@@ -137,7 +137,7 @@ namespace BelviLix.Plugins.MagiCOM
             int ret = -1;
             // The size is declared before any data is written. Data is written once, at offset 0,
             // below.
-            mc.SetBinVariableSize(ivar, (int) dataStream.Length);
+            magiCom.SetBinVariableSize(ivar, (int) dataStream.Length);
             using (dataStream)
             {
                 // Rewinds a seekable stream that a caller has already read, so the full content is
@@ -172,7 +172,7 @@ namespace BelviLix.Plugins.MagiCOM
 
                 // MagiCOM takes binary data as hex text, two characters per byte. A 1,000-byte
                 // stream therefore becomes a 2,000-character string.
-                ret = mc.SetBinVariableData(ivar, 0 , TypeConversion.ByteArrayToHexString(fileContent));
+                ret = magiCom.SetBinVariableData(ivar, 0 , TypeConversion.ByteArrayToHexString(fileContent));
             }
 
             return ret;
@@ -181,8 +181,8 @@ namespace BelviLix.Plugins.MagiCOM
         // Alternative version
         public int BinVariableSetData(int index, byte[] data)
         {
-            mc.SetBinVariableSize(index, data.Length);
-            return mc.SetBinVariableData(index, 0, TypeConversion.ByteArrayToHexString(data));
+            magiCom.SetBinVariableSize(index, data.Length);
+            return magiCom.SetBinVariableData(index, 0, TypeConversion.ByteArrayToHexString(data));
         }
 
         /// <summary>
@@ -205,7 +205,7 @@ namespace BelviLix.Plugins.MagiCOM
         /// </summary>
         public int BinVariableFree(int ivar)
         {
-            return mc.FreeBinVariable(ivar);
+            return magiCom.FreeBinVariable(ivar);
         }
 
         /// <summary>
@@ -224,7 +224,7 @@ namespace BelviLix.Plugins.MagiCOM
                 // 0..count-1 loop in GetPartConnectionsData.
                 string connPositionAttId = string.Format("/part/connection[{0}]/position/wcs", connInd);
                 string result;
-                if (mc.GetPartAtt(handle, connPositionAttId, out result) == 0)
+                if (magiCom.GetPartAtt(handle, connPositionAttId, out result) == 0)
                 {
                     TypeConverter converter = TypeDescriptor.GetConverter(typeof(Point3D));
                     if (converter != null)
@@ -234,7 +234,7 @@ namespace BelviLix.Plugins.MagiCOM
                 }
 
                 string connDirectionAttId = string.Format("/part/connection[{0}]/direction/wcs", connInd);
-                if (mc.GetPartAtt(handle, connDirectionAttId, out result) == 0)
+                if (magiCom.GetPartAtt(handle, connDirectionAttId, out result) == 0)
                 {
                     TypeConverter converter = TypeDescriptor.GetConverter(typeof(Vector3D));
                     if (converter != null)
@@ -244,7 +244,7 @@ namespace BelviLix.Plugins.MagiCOM
                 }
 
                 string connNormalAttId = string.Format("/part/connection[{0}]/normal/wcs", connInd);
-                if (mc.GetPartAtt(handle, connNormalAttId, out result) == 0)
+                if (magiCom.GetPartAtt(handle, connNormalAttId, out result) == 0)
                 {
                     TypeConverter converter = TypeDescriptor.GetConverter(typeof(Vector3D));
                     if (converter != null)
@@ -254,7 +254,7 @@ namespace BelviLix.Plugins.MagiCOM
                 }
 
                 string connShapeIdAttId = string.Format("/part/connection[{0}]/ductsize/shape/id", connInd);
-                if (mc.GetPartAtt(handle, connShapeIdAttId, out result) == 0)
+                if (magiCom.GetPartAtt(handle, connShapeIdAttId, out result) == 0)
                 {
                     TypeConverter converter = TypeDescriptor.GetConverter(typeof(int));
                     if (converter != null)
@@ -268,7 +268,7 @@ namespace BelviLix.Plugins.MagiCOM
                 if (connData.ShapeId == 0) // Circle
                 {
                     string connRadiusAttId = string.Format("/part/connection[{0}]/ductsize/diameter", connInd);
-                    if (mc.GetPartAtt(handle, connRadiusAttId, out result) == 0)
+                    if (magiCom.GetPartAtt(handle, connRadiusAttId, out result) == 0)
                     {
                         TypeConverter converter = TypeDescriptor.GetConverter(typeof(int));
                         if (converter != null)
@@ -282,7 +282,7 @@ namespace BelviLix.Plugins.MagiCOM
                 else // Other -> treated as rectangle
                 {
                     string connHeightAttId = string.Format("/part/connection[{0}]/ductsize/height", connInd);
-                    if (mc.GetPartAtt(handle, connHeightAttId, out result) == 0)
+                    if (magiCom.GetPartAtt(handle, connHeightAttId, out result) == 0)
                     {
                         TypeConverter converter = TypeDescriptor.GetConverter(typeof(int));
                         if (converter != null)
@@ -292,7 +292,7 @@ namespace BelviLix.Plugins.MagiCOM
                     }
 
                     string connWidthAttId = string.Format("/part/connection[{0}]/ductsize/width", connInd);
-                    if (mc.GetPartAtt(handle, connWidthAttId, out result) == 0)
+                    if (magiCom.GetPartAtt(handle, connWidthAttId, out result) == 0)
                     {
                         TypeConverter converter = TypeDescriptor.GetConverter(typeof(int));
                         if (converter != null)
@@ -321,7 +321,7 @@ namespace BelviLix.Plugins.MagiCOM
             try
             {
                 string result;
-                if (mc.GetPartAtt(handle, "count(/part/connection)", out result) != 0)
+                if (magiCom.GetPartAtt(handle, "count(/part/connection)", out result) != 0)
                 {
                     // Turns a failed count read into the empty-list result through the catch
                     // below.
@@ -348,7 +348,7 @@ namespace BelviLix.Plugins.MagiCOM
         /// </summary>
         private MagiComUtils()
         {
-            this.mc = new MagiCOM();
+            this.magiCom = new MagiCOM();
         }
 
         /// <summary>
@@ -356,20 +356,20 @@ namespace BelviLix.Plugins.MagiCOM
         /// </summary>
         public bool TrackCalls
         {
-            get { return this.mc.TrackCalls; }
-            set { this.mc.TrackCalls = value; }
+            get { return this.magiCom.TrackCalls; }
+            set { this.magiCom.TrackCalls = value; }
         }
 
         public bool LogErrors
         {
-            get { return this.mc.LogErrors; }
-            set { this.mc.LogErrors = value; }
+            get { return this.magiCom.LogErrors; }
+            set { this.magiCom.LogErrors = value; }
         }
 
         public bool LogEverything
         {
-            get { return this.mc.LogEverything; }
-            set { this.mc.LogEverything = value; }
+            get { return this.magiCom.LogEverything; }
+            set { this.magiCom.LogEverything = value; }
         }
 
         /// <summary>
@@ -379,7 +379,7 @@ namespace BelviLix.Plugins.MagiCOM
         /// </summary>
         public static MagiComUtils GetMagiComUtilsInstance()
         {
-            if (magiComUtils == null || magiComUtils.mc == null || !magiComUtils.mc.McComInstanceCreated)
+            if (magiComUtils == null || magiComUtils.magiCom == null || !magiComUtils.magiCom.McComInstanceCreated)
             {
                 magiComUtils = new MagiComUtils();
             }
@@ -389,7 +389,7 @@ namespace BelviLix.Plugins.MagiCOM
 
         public int GetVersion()
         {
-            return mc.GetVersion();
+            return magiCom.GetVersion();
         }
 
         // Sound attenuation can be read from BelviLix  acoustic library only from version 2020.0.8.0
@@ -397,17 +397,17 @@ namespace BelviLix.Plugins.MagiCOM
         {
             // GetVersion returns one integer, so the version comparison is a single integer
             // comparison.
-            return mc.GetVersion() >= 20200800;
+            return magiCom.GetVersion() >= 20200800;
         }
 
         public string GetLastCallString()
         {
-            return this.mc.GetLastCallString();
+            return this.magiCom.GetLastCallString();
         }
 
         public string GetLastError()
         {
-            return this.mc.GetLastError();
+            return this.magiCom.GetLastError();
         }
 
         /// <summary>
@@ -456,7 +456,7 @@ namespace BelviLix.Plugins.MagiCOM
         public MemoryStream GetDatasetStream()
         {
             string datasetBase64;
-            if (mc.GetDatasetStreamAsBase64(out datasetBase64) < 0)
+            if (magiCom.GetDatasetStreamAsBase64(out datasetBase64) < 0)
             {
                 return null;
             }
@@ -764,7 +764,7 @@ namespace BelviLix.Plugins.MagiCOM
             string newHandlesStr;
             // The return code is not inspected. A failed call leaves newHandlesStr as MagiCOM set
             // it.
-            mc.CreateConnectionStub(connectionStubXmlSb.ToString(), out newHandlesStr);
+            magiCom.CreateConnectionStub(connectionStubXmlSb.ToString(), out newHandlesStr);
 
             return newHandlesStr;
         }
@@ -2148,7 +2148,7 @@ namespace BelviLix.Plugins.MagiCOM
         {
             string handles = string.Empty;
             
-            mc.CreatePart(xmlsb.ToString(), out handles);
+            magiCom.CreatePart(xmlsb.ToString(), out handles);
             
             return handles;
         }
@@ -2156,7 +2156,7 @@ namespace BelviLix.Plugins.MagiCOM
         private string CreatePart(XDocument xdoc)
         {
             string handles = string.Empty;
-            mc.CreatePart(xdoc.ToString(SaveOptions.DisableFormatting), out handles);
+            magiCom.CreatePart(xdoc.ToString(SaveOptions.DisableFormatting), out handles);
             return handles;
         }
 
@@ -2266,7 +2266,7 @@ namespace BelviLix.Plugins.MagiCOM
             xmlw.Flush();
             xmlw.Close();
 
-            mc.MovePart(xmlsb.ToString());
+            magiCom.MovePart(xmlsb.ToString());
         }
 
         /// <summary>
@@ -2299,7 +2299,7 @@ namespace BelviLix.Plugins.MagiCOM
             xmlw.Flush();
             xmlw.Close();
 
-            mc.MovePart(xmlsb.ToString());
+            magiCom.MovePart(xmlsb.ToString());
         }
 
         public void ErasePart(AcadHandlesList partHandles)
@@ -2323,7 +2323,7 @@ namespace BelviLix.Plugins.MagiCOM
             xmlw.Flush();
             xmlw.Close();
 
-            mc.ErasePart(xmlsb.ToString());
+            magiCom.ErasePart(xmlsb.ToString());
         }
 
         /// <summary>
@@ -2533,7 +2533,7 @@ namespace BelviLix.Plugins.MagiCOM
             xmlWr.Close();
 
             string handleString = "";
-            mc.SelectPart(xmlSb.ToString(), out handleString);
+            magiCom.SelectPart(xmlSb.ToString(), out handleString);
 
             // Since there might be several BelviLix parts with expected parameters, split the list of handles
             return handleString.Split(' ').ToList<string>();
@@ -2562,7 +2562,7 @@ namespace BelviLix.Plugins.MagiCOM
             xmlWr.WriteElementString("SSGetMethod", " C ");
 
             xmlWr.WriteStartElement("Points");
-            // Goes through the singleton rather than this.mc. Both normally refer to the same
+            // Goes through the singleton rather than this.magiCom. Both normally refer to the same
             // object.
             if (GetMagiComUtilsInstance().GetVersion() >= 20150700)
             {
@@ -2602,7 +2602,7 @@ namespace BelviLix.Plugins.MagiCOM
             xmlWr.Close();
 
             string handleString = "";
-            mc.SelectPart(xmlSb.ToString(), out handleString);
+            magiCom.SelectPart(xmlSb.ToString(), out handleString);
 
             return handleString;
         }
@@ -2669,7 +2669,7 @@ namespace BelviLix.Plugins.MagiCOM
             xmlWr.Close();
 
             string handleString = "";
-            mc.SelectPart(xmlSb.ToString(), out handleString);
+            magiCom.SelectPart(xmlSb.ToString(), out handleString);
 
             return handleString;
         }
@@ -3156,48 +3156,48 @@ namespace BelviLix.Plugins.MagiCOM
         /// </summary>
         public bool IsBelviLixForHpvLoaded()
         {
-            bool currentLogErrors = mc.LogErrors;
-            mc.LogErrors = false;
+            bool currentLogErrors = magiCom.LogErrors;
+            magiCom.LogErrors = false;
             bool isValid = !string.IsNullOrEmpty(GetPartAttribute<string>(string.Empty, "/dwg/epjfilename", string.Empty));
-            mc.LogErrors = currentLogErrors;
+            magiCom.LogErrors = currentLogErrors;
             return isValid;
         }
 
         public bool IsBelviLixForMceLoaded()
         {
-            bool currentLogErrors = mc.LogErrors;
-            mc.LogErrors = false;
+            bool currentLogErrors = magiCom.LogErrors;
+            magiCom.LogErrors = false;
             // Compared with null instead of empty. A failed read returns the default null, so any
             // readable name, even "", counts as loaded.
             bool isValid = GetPartAttribute<string>(string.Empty, "/project/e/name") != null;
-            mc.LogErrors = currentLogErrors;
+            magiCom.LogErrors = currentLogErrors;
             return isValid;
         }
 
         public string GetMarketAreaForHPV()
         {
-            bool currentLogErrors = mc.LogErrors;
-            mc.LogErrors = false;
+            bool currentLogErrors = magiCom.LogErrors;
+            magiCom.LogErrors = false;
             string marketAreaCode = GetPartAttribute("", "/project/hpv/marketarea/current/tag", "");
-            mc.LogErrors = currentLogErrors;
+            magiCom.LogErrors = currentLogErrors;
             return marketAreaCode;
         }
 
         public string GetMarketAreaFoMCE()
         {
-            bool currentLogErrors = mc.LogErrors;
-            mc.LogErrors = false;
+            bool currentLogErrors = magiCom.LogErrors;
+            magiCom.LogErrors = false;
             string marketAreaCode = GetPartAttribute("", "/project/e/marketarea/current/tag", "");
-            mc.LogErrors = currentLogErrors;
+            magiCom.LogErrors = currentLogErrors;
             return marketAreaCode;
         }
 
         public string GetExcludeVersion()
         {
-            bool currentLogErrors = mc.LogErrors;
-            mc.LogErrors = false;
+            bool currentLogErrors = magiCom.LogErrors;
+            magiCom.LogErrors = false;
             string excludeVersion = GetPartAttribute("", "/app/excludeversion", "");
-            mc.LogErrors = currentLogErrors;
+            magiCom.LogErrors = currentLogErrors;
             return excludeVersion;
         }
 
@@ -3292,7 +3292,7 @@ namespace BelviLix.Plugins.MagiCOM
             xmlWr.Flush();
             xmlWr.Close();
 
-            return mc.ManageProductData(sbAddDuctSerieSize.ToString());
+            return magiCom.ManageProductData(sbAddDuctSerieSize.ToString());
         }
 
         /// <summary>
@@ -3597,14 +3597,14 @@ namespace BelviLix.Plugins.MagiCOM
         {
             availableVersion = 0;
 
-            if (!mc.IsLoaded())
+            if (!magiCom.IsLoaded())
             {
                 return false;
             }
 
             if (minimumVersion > 0)
             {
-                availableVersion = mc.GetVersion();
+                availableVersion = magiCom.GetVersion();
                 if (availableVersion < minimumVersion)
                 {
                     return false;
@@ -3896,13 +3896,13 @@ namespace BelviLix.Plugins.MagiCOM
             int qbase_binvar = 0;
             if (qbase_stream != null && BinVariableSetData(qbase_binvar, qbase_stream) != 0)
             {
-                new ArgumentException("Can't set qbase_stream data to binary variable " + mc.GetLastCallString());
+                new ArgumentException("Can't set qbase_stream data to binary variable " + magiCom.GetLastCallString());
             }
 
             int symbol_gm_model_binvar = 1;
             if (symbol_gm_model_stream != null && BinVariableSetData(symbol_gm_model_binvar, symbol_gm_model_stream) != 0)
             {
-                new ArgumentException("Can't set symbol_gm_model_stream data to binary variable " + mc.GetLastCallString());
+                new ArgumentException("Can't set symbol_gm_model_stream data to binary variable " + magiCom.GetLastCallString());
             }
 
             StringBuilder sbAddDeviceToBelviLixProject = new StringBuilder();
@@ -3961,21 +3961,21 @@ namespace BelviLix.Plugins.MagiCOM
             xmlWr.Flush();
             xmlWr.Close();
 
-            int retResult = mc.ManageProductData(sbAddDeviceToBelviLixProject.ToString());
+            int retResult = magiCom.ManageProductData(sbAddDeviceToBelviLixProject.ToString());
 
             if (symbol_gm_model_stream != null && BinVariableFree(symbol_gm_model_binvar) != 0)
             {
-                new Exception("Can't free symbol_gm_model_stream binary variable " + mc.GetLastCallString());
+                new Exception("Can't free symbol_gm_model_stream binary variable " + magiCom.GetLastCallString());
             }
 
             if (qbase_stream != null && BinVariableFree(qbase_binvar) != 0)
             {
-                new Exception("Can't free qbase_stream binary variable " + mc.GetLastCallString());
+                new Exception("Can't free qbase_stream binary variable " + magiCom.GetLastCallString());
             }
 
             if (retResult < 0)
             {
-                new Exception("Can not add device to BelviLix project " + mc.GetLastCallString());
+                new Exception("Can not add device to BelviLix project " + magiCom.GetLastCallString());
             }
 
             return retResult;
@@ -3990,7 +3990,7 @@ namespace BelviLix.Plugins.MagiCOM
             int databaseBinvar = 0;
             if (databaseStream != null && BinVariableSetData(databaseBinvar, databaseStream) != 0)
             {
-                new ArgumentException("Can't set database stream data to binary variable " + mc.GetLastCallString());
+                new ArgumentException("Can't set database stream data to binary variable " + magiCom.GetLastCallString());
             }
 
             StringBuilder sbAddDeviceToBelviLixProject = new StringBuilder();
@@ -4028,16 +4028,16 @@ namespace BelviLix.Plugins.MagiCOM
             xmlWr.Flush();
             xmlWr.Close();
 
-            int retResult = mc.ManageProductData(sbAddDeviceToBelviLixProject.ToString());
+            int retResult = magiCom.ManageProductData(sbAddDeviceToBelviLixProject.ToString());
 
             if (databaseStream != null && BinVariableFree(databaseBinvar) != 0)
             {
-                new Exception("Can't free database stream binary variable " + mc.GetLastCallString());
+                new Exception("Can't free database stream binary variable " + magiCom.GetLastCallString());
             }
 
             if (retResult < 0)
             {
-                new Exception("Can not add device to BelviLix project " + mc.GetLastCallString());
+                new Exception("Can not add device to BelviLix project " + magiCom.GetLastCallString());
             }
 
             return retResult;
