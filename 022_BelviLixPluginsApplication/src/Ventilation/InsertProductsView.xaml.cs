@@ -61,7 +61,7 @@ namespace BelviLix.Plugins.Application.Ventilation
 
             if (!viewModel.VisibilitySpaceColumn)
             {
-                widthStep += 125;
+                widthStep += InsertProductsViewModel.SPACE_COLUMN_WIDTH;
             }
 
             if (!viewModel.VisibilityHeatingSupplySystemColumn)
@@ -101,23 +101,23 @@ namespace BelviLix.Plugins.Application.Ventilation
 
             if (!viewModel.ViewConfig.ShowOperationColumn)
             {
-                widthStep += 95;
+                widthStep += InsertProductsViewModel.OPERATION_COLUMN_WIDTH;
             }
 
             if (!viewModel.ViewConfig.ShowSymbolSelection)
             {
-                widthStep += 115;
+                widthStep += InsertProductsViewModel.SYMBOL_COLUMN_WIDTH;
             }
 
             if (!viewModel.ViewConfig.ShowAirflowArrowSelection)
             {
-                widthStep += 115;
+                widthStep += InsertProductsViewModel.SYMBOL_COLUMN_WIDTH;
             }
 
             // A 450-wide variant column needs 170 more pixels, so the reduction is smaller. For
             // example, hiding only the symbol column with a 450 variant column gives 115 - 170 =
             // -55, which widens the window.
-            if (viewModel.VariantColumnWidth == 450)
+            if (viewModel.VariantColumnWidth == InsertProductsViewModel.VARIANT_COLUMN_WIDER_WIDTH)
             {
                 widthStep -= 170;
             }
