@@ -458,8 +458,7 @@ namespace BelviLix.Plugins.Application.ConnectionModule
 		/// </summary>
 		private void WebViewNewWindowEventHandler(object sender, EOBrowser.NewWindowEventArgs e)
 		{
-			EOBrowser.Request request = new EOBrowser.Request(e.TargetUrl);
-			eoWebControl.WebView.LoadRequest(request);
+			eoWebControl.WebView.LoadRequest(new EOBrowser.Request(e.TargetUrl));
 		}
 
 		private void WebViewBeforeContextMenu(object sender, EOBrowser.BeforeContextMenuEventArgs eventArgs)

@@ -569,8 +569,7 @@ namespace BelviLix.Plugins.Application.Ventilation
             // the systems offered.
             if (systemsSelectionAllowanceFunc != null)
             {
-                object[] vals = systemsSelectionAllowanceFunc(project.SpaceList.First().ProductInstances);
-                pipingSystems = VentilationSystemsSelection(vals);
+                pipingSystems = VentilationSystemsSelection(systemsSelectionAllowanceFunc(project.SpaceList.First().ProductInstances));
             }
 
             SpaceProject parsedSpaceProject = SpaceConnModule.StartEditRoomOperation(pluginVersion,
@@ -799,8 +798,7 @@ namespace BelviLix.Plugins.Application.Ventilation
 
             if (systemsSelectionAllowanceFunc != null && project.SpaceList != null && project.SpaceList.Count > 0)
             {
-                object[] vals = systemsSelectionAllowanceFunc(project.SpaceList.First().ProductInstances);
-                pipingSystems = VentilationSystemsSelection(vals);
+                pipingSystems = VentilationSystemsSelection(systemsSelectionAllowanceFunc(project.SpaceList.First().ProductInstances));
             }
 
             SpaceConnModule.ViewRoomAirDistribution(pluginVersion, CustomerData.ApplicationName, project, pipingSystems);
