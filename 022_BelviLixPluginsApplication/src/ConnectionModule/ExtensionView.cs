@@ -87,13 +87,13 @@ namespace BelviLix.Plugins.Application.ConnectionModule
 			// Splits on '&' and drops empty pieces, then splits each piece at its first '=';
 			// "a=1&b=2" gives a→1, b→2. A piece without '=' gets an empty value, and a repeated
 			// name makes Add throw.
-			string[] list           = requestData.Split(separators, StringSplitOptions.None).Where(str => !string.IsNullOrEmpty(str)).ToArray();
+			string[] pairs          = requestData.Split(separators, StringSplitOptions.None).Where(str => !string.IsNullOrEmpty(str)).ToArray();
 			Dictionary<string, string> namesAndValues = new Dictionary<string, string>();
 
-			for (int i = 0; i < list.Length; i++)
+			for (int i = 0; i < pairs.Length; i++)
 			{
-				int equalsIndex = list[i].IndexOf('=');
-				namesAndValues.Add(equalsIndex < 0 ? list[i] : list[i].Substring(0, equalsIndex), equalsIndex < 0 ? string.Empty : list[i].Substring(equalsIndex + 1));
+				int equalsIndex = pairs[i].IndexOf('=');
+				namesAndValues.Add(equalsIndex < 0 ? pairs[i] : pairs[i].Substring(0, equalsIndex), equalsIndex < 0 ? string.Empty : pairs[i].Substring(equalsIndex + 1));
 			}
 
 			return namesAndValues;
@@ -584,14 +584,14 @@ namespace BelviLix.Plugins.Application.ConnectionModule
 		/// </summary>
 		public virtual string GetPlatformId()
 		{
-			Common.PlatformSettings data = CustomerSpecificData.PlatformSettings;
-			if (data.IsAutoCad)
+			Common.PlatformSettings platformSettings = CustomerSpecificData.PlatformSettings;
+			if (platformSettings.IsAutoCad)
 				return AutoCad;
 
-			if (data.IsRevitWithoutMc)
+			if (platformSettings.IsRevitWithoutMc)
 				return Revit;
 
-			if (data.IsRevitWithMc)
+			if (platformSettings.IsRevitWithMc)
 				return McRevit;
 
 			return string.Empty;

@@ -23,13 +23,13 @@ namespace BelviLix.Plugins.Application.Views
         /// In import mode the main button becomes "Insert Products" and closes the dialog with
         /// true; in upload mode it sends spaces without closing.
         /// </summary>
-        public UploadImportSpacesView(UploadImportSpacesViewModel vm, SpaceConnectionModule connModule, VentilationApplication va, SpacesViewMode mode, Version pluginVer, string projId)
+        public UploadImportSpacesView(UploadImportSpacesViewModel vm, SpaceConnectionModule connModule, VentilationApplication ventilationApplication, SpacesViewMode mode, Version pluginVer, string projId)
         {
             InitializeComponent();
             DataContext = vm;
             this.spaceConnectionModule = connModule;
             this.viewModel = vm;
-            this.ventilationApplication = va;
+            this.ventilationApplication = ventilationApplication;
             this.pluginVersion = pluginVer;
             this.viewMode = mode;
             this.ProjectId = projId;
