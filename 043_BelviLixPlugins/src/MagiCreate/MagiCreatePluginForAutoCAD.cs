@@ -214,7 +214,7 @@ namespace BelviLix.Plugins.MagiCreate
             // GetHbitmap allocates a GDI handle that the caller owns. The handle is deleted once
             // the BitmapSource is built, so GDI objects do not pile up on each ribbon update.
             IntPtr bitmapHandle = bitmap.GetHbitmap();
-            var retval = Imaging.CreateBitmapSourceFromHBitmap(bitmapHandle, IntPtr.Zero, System.Windows.Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+            var bitmapSource = Imaging.CreateBitmapSourceFromHBitmap(bitmapHandle, IntPtr.Zero, System.Windows.Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
 
             if (!DeleteObject(bitmapHandle))
             {
@@ -222,7 +222,7 @@ namespace BelviLix.Plugins.MagiCreate
                 throw new Win32Exception();
             }
 
-            return retval;
+            return bitmapSource;
         }
 
         private RibbonPanel GetPluginRibbonPanel()
