@@ -33,7 +33,7 @@ namespace BelviLix.Plugins.MagiCOM
         /// </summary>
         private static MagiComUtils magiComUtils;
 
-        private MagiCOM mc;
+        private MagiCOM magiCom;
 
         /// <summary>
         /// Function names accepted by CreateConnectionStub. CreateConnectionStub compares them with
@@ -80,15 +80,15 @@ namespace BelviLix.Plugins.MagiCOM
         /// </summary>
         public T GetPartAttribute<T>(string handle, string name, T defaultValue)
         {
-            string str;
-            if (mc.GetPartAtt(handle, name, out str) == 0)
+            string attributeText;
+            if (magiCom.GetPartAtt(handle, name, out attributeText) == 0)
             {
                 // TypeDescriptor returns a converter for every type. The null check only guards
                 // the cast path.
                 TypeConverter converter = TypeDescriptor.GetConverter(typeof(T));
                 if (converter != null)
                 {
-                    return (T)converter.ConvertFromInvariantString(str);
+                    return (T)converter.ConvertFromInvariantString(attributeText);
                 }
             }
 
@@ -110,18 +110,18 @@ namespace BelviLix.Plugins.MagiCOM
             if (value is Point3D)
             {
                 Point3D pt = (Point3D) (object)value;
-                ret = mc.SetPartAttPoint(handle, name, pt.X, pt.Y, pt.Z);
+                ret = magiCom.SetPartAttPoint(handle, name, pt.X, pt.Y, pt.Z);
             }
             else if (value is Vector3D)
             {
                 Vector3D v = (Vector3D) (object)value;
                 // Vectors use the same point setter. Only the three components are sent, so
                 // MagiCOM cannot tell a direction from a position here.
-                ret = mc.SetPartAttPoint(handle, name, v.X, v.Y, v.Z);
+                ret = magiCom.SetPartAttPoint(handle, name, v.X, v.Y, v.Z);
             }
             else
             {
-                ret = mc.SetPartAtt(handle, name, value.ToString());
+                ret = magiCom.SetPartAtt(handle, name, value.ToString());
             }
             return ret;
         }
@@ -137,7 +137,7 @@ namespace BelviLix.Plugins.MagiCOM
             int ret = -1;
             // The size is declared before any data is written. Data is written once, at offset 0,
             // below.
-            mc.SetBinVariableSize(ivar, (int) dataStream.Length);
+            magiCom.SetBinVariableSize(ivar, (int) dataStream.Length);
             using (dataStream)
             {
                 // Rewinds a seekable stream that a caller has already read, so the full content is
@@ -155,24 +155,24 @@ namespace BelviLix.Plugins.MagiCOM
                 {
                     // Read may return fewer bytes than asked, so the loop keeps reading into the
                     // remaining part of the buffer until Length bytes have arrived.
-                    int n = dataStream.Read(fileContent, numBytesRead, (int)numBytesToRead);
+                    int bytesRead = dataStream.Read(fileContent, numBytesRead, (int)numBytesToRead);
 
                     // An early end of stream stops the loop. Bytes that were never read stay zero
                     // in the buffer and are still sent with the declared size.
-                    if (n == 0)
+                    if (bytesRead == 0)
                     {
                         numBytesRead = (int) numBytesToRead;
                         numBytesToRead = 0;
                         break;
                     }
 
-                    numBytesRead += n;
-                    numBytesToRead -= n;
+                    numBytesRead += bytesRead;
+                    numBytesToRead -= bytesRead;
                 } while (numBytesToRead > 0);
 
                 // MagiCOM takes binary data as hex text, two characters per byte. A 1,000-byte
                 // stream therefore becomes a 2,000-character string.
-                ret = mc.SetBinVariableData(ivar, 0 , TypeConversion.ByteArrayToHexString(fileContent));
+                ret = magiCom.SetBinVariableData(ivar, 0 , TypeConversion.ByteArrayToHexString(fileContent));
             }
 
             return ret;
@@ -181,8 +181,8 @@ namespace BelviLix.Plugins.MagiCOM
         // Alternative version
         public int BinVariableSetData(int index, byte[] data)
         {
-            mc.SetBinVariableSize(index, data.Length);
-            return mc.SetBinVariableData(index, 0, TypeConversion.ByteArrayToHexString(data));
+            magiCom.SetBinVariableSize(index, data.Length);
+            return magiCom.SetBinVariableData(index, 0, TypeConversion.ByteArrayToHexString(data));
         }
 
         /// <summary>
@@ -205,7 +205,7 @@ namespace BelviLix.Plugins.MagiCOM
         /// </summary>
         public int BinVariableFree(int ivar)
         {
-            return mc.FreeBinVariable(ivar);
+            return magiCom.FreeBinVariable(ivar);
         }
 
         /// <summary>
@@ -224,7 +224,7 @@ namespace BelviLix.Plugins.MagiCOM
                 // 0..count-1 loop in GetPartConnectionsData.
                 string connPositionAttId = string.Format("/part/connection[{0}]/position/wcs", connInd);
                 string result;
-                if (mc.GetPartAtt(handle, connPositionAttId, out result) == 0)
+                if (magiCom.GetPartAtt(handle, connPositionAttId, out result) == 0)
                 {
                     TypeConverter converter = TypeDescriptor.GetConverter(typeof(Point3D));
                     if (converter != null)
@@ -234,7 +234,7 @@ namespace BelviLix.Plugins.MagiCOM
                 }
 
                 string connDirectionAttId = string.Format("/part/connection[{0}]/direction/wcs", connInd);
-                if (mc.GetPartAtt(handle, connDirectionAttId, out result) == 0)
+                if (magiCom.GetPartAtt(handle, connDirectionAttId, out result) == 0)
                 {
                     TypeConverter converter = TypeDescriptor.GetConverter(typeof(Vector3D));
                     if (converter != null)
@@ -244,7 +244,7 @@ namespace BelviLix.Plugins.MagiCOM
                 }
 
                 string connNormalAttId = string.Format("/part/connection[{0}]/normal/wcs", connInd);
-                if (mc.GetPartAtt(handle, connNormalAttId, out result) == 0)
+                if (magiCom.GetPartAtt(handle, connNormalAttId, out result) == 0)
                 {
                     TypeConverter converter = TypeDescriptor.GetConverter(typeof(Vector3D));
                     if (converter != null)
@@ -254,7 +254,7 @@ namespace BelviLix.Plugins.MagiCOM
                 }
 
                 string connShapeIdAttId = string.Format("/part/connection[{0}]/ductsize/shape/id", connInd);
-                if (mc.GetPartAtt(handle, connShapeIdAttId, out result) == 0)
+                if (magiCom.GetPartAtt(handle, connShapeIdAttId, out result) == 0)
                 {
                     TypeConverter converter = TypeDescriptor.GetConverter(typeof(int));
                     if (converter != null)
@@ -268,7 +268,7 @@ namespace BelviLix.Plugins.MagiCOM
                 if (connData.ShapeId == 0) // Circle
                 {
                     string connRadiusAttId = string.Format("/part/connection[{0}]/ductsize/diameter", connInd);
-                    if (mc.GetPartAtt(handle, connRadiusAttId, out result) == 0)
+                    if (magiCom.GetPartAtt(handle, connRadiusAttId, out result) == 0)
                     {
                         TypeConverter converter = TypeDescriptor.GetConverter(typeof(int));
                         if (converter != null)
@@ -282,7 +282,7 @@ namespace BelviLix.Plugins.MagiCOM
                 else // Other -> treated as rectangle
                 {
                     string connHeightAttId = string.Format("/part/connection[{0}]/ductsize/height", connInd);
-                    if (mc.GetPartAtt(handle, connHeightAttId, out result) == 0)
+                    if (magiCom.GetPartAtt(handle, connHeightAttId, out result) == 0)
                     {
                         TypeConverter converter = TypeDescriptor.GetConverter(typeof(int));
                         if (converter != null)
@@ -292,7 +292,7 @@ namespace BelviLix.Plugins.MagiCOM
                     }
 
                     string connWidthAttId = string.Format("/part/connection[{0}]/ductsize/width", connInd);
-                    if (mc.GetPartAtt(handle, connWidthAttId, out result) == 0)
+                    if (magiCom.GetPartAtt(handle, connWidthAttId, out result) == 0)
                     {
                         TypeConverter converter = TypeDescriptor.GetConverter(typeof(int));
                         if (converter != null)
@@ -321,7 +321,7 @@ namespace BelviLix.Plugins.MagiCOM
             try
             {
                 string result;
-                if (mc.GetPartAtt(handle, "count(/part/connection)", out result) != 0)
+                if (magiCom.GetPartAtt(handle, "count(/part/connection)", out result) != 0)
                 {
                     // Turns a failed count read into the empty-list result through the catch
                     // below.
@@ -348,7 +348,7 @@ namespace BelviLix.Plugins.MagiCOM
         /// </summary>
         private MagiComUtils()
         {
-            this.mc = new MagiCOM();
+            this.magiCom = new MagiCOM();
         }
 
         /// <summary>
@@ -356,20 +356,20 @@ namespace BelviLix.Plugins.MagiCOM
         /// </summary>
         public bool TrackCalls
         {
-            get { return this.mc.TrackCalls; }
-            set { this.mc.TrackCalls = value; }
+            get { return this.magiCom.TrackCalls; }
+            set { this.magiCom.TrackCalls = value; }
         }
 
         public bool LogErrors
         {
-            get { return this.mc.LogErrors; }
-            set { this.mc.LogErrors = value; }
+            get { return this.magiCom.LogErrors; }
+            set { this.magiCom.LogErrors = value; }
         }
 
         public bool LogEverything
         {
-            get { return this.mc.LogEverything; }
-            set { this.mc.LogEverything = value; }
+            get { return this.magiCom.LogEverything; }
+            set { this.magiCom.LogEverything = value; }
         }
 
         /// <summary>
@@ -379,7 +379,7 @@ namespace BelviLix.Plugins.MagiCOM
         /// </summary>
         public static MagiComUtils GetMagiComUtilsInstance()
         {
-            if (magiComUtils == null || magiComUtils.mc == null || !magiComUtils.mc.McComInstanceCreated)
+            if (magiComUtils == null || magiComUtils.magiCom == null || !magiComUtils.magiCom.McComInstanceCreated)
             {
                 magiComUtils = new MagiComUtils();
             }
@@ -389,7 +389,7 @@ namespace BelviLix.Plugins.MagiCOM
 
         public int GetVersion()
         {
-            return mc.GetVersion();
+            return magiCom.GetVersion();
         }
 
         // Sound attenuation can be read from BelviLix  acoustic library only from version 2020.0.8.0
@@ -397,17 +397,17 @@ namespace BelviLix.Plugins.MagiCOM
         {
             // GetVersion returns one integer, so the version comparison is a single integer
             // comparison.
-            return mc.GetVersion() >= 20200800;
+            return magiCom.GetVersion() >= 20200800;
         }
 
         public string GetLastCallString()
         {
-            return this.mc.GetLastCallString();
+            return this.magiCom.GetLastCallString();
         }
 
         public string GetLastError()
         {
-            return this.mc.GetLastError();
+            return this.magiCom.GetLastError();
         }
 
         /// <summary>
@@ -456,7 +456,7 @@ namespace BelviLix.Plugins.MagiCOM
         public MemoryStream GetDatasetStream()
         {
             string datasetBase64;
-            if (mc.GetDatasetStreamAsBase64(out datasetBase64) < 0)
+            if (magiCom.GetDatasetStreamAsBase64(out datasetBase64) < 0)
             {
                 return null;
             }
@@ -764,7 +764,7 @@ namespace BelviLix.Plugins.MagiCOM
             string newHandlesStr;
             // The return code is not inspected. A failed call leaves newHandlesStr as MagiCOM set
             // it.
-            mc.CreateConnectionStub(connectionStubXmlSb.ToString(), out newHandlesStr);
+            magiCom.CreateConnectionStub(connectionStubXmlSb.ToString(), out newHandlesStr);
 
             return newHandlesStr;
         }
@@ -2147,9 +2147,8 @@ namespace BelviLix.Plugins.MagiCOM
         private string CreatePart(StringBuilder xmlsb)
         {
             string handles = string.Empty;
-            string xmlString = xmlsb.ToString();
             
-            mc.CreatePart(xmlString, out handles);
+            magiCom.CreatePart(xmlsb.ToString(), out handles);
             
             return handles;
         }
@@ -2157,7 +2156,7 @@ namespace BelviLix.Plugins.MagiCOM
         private string CreatePart(XDocument xdoc)
         {
             string handles = string.Empty;
-            mc.CreatePart(xdoc.ToString(SaveOptions.DisableFormatting), out handles);
+            magiCom.CreatePart(xdoc.ToString(SaveOptions.DisableFormatting), out handles);
             return handles;
         }
 
@@ -2267,7 +2266,7 @@ namespace BelviLix.Plugins.MagiCOM
             xmlw.Flush();
             xmlw.Close();
 
-            mc.MovePart(xmlsb.ToString());
+            magiCom.MovePart(xmlsb.ToString());
         }
 
         /// <summary>
@@ -2300,7 +2299,7 @@ namespace BelviLix.Plugins.MagiCOM
             xmlw.Flush();
             xmlw.Close();
 
-            mc.MovePart(xmlsb.ToString());
+            magiCom.MovePart(xmlsb.ToString());
         }
 
         public void ErasePart(AcadHandlesList partHandles)
@@ -2324,7 +2323,7 @@ namespace BelviLix.Plugins.MagiCOM
             xmlw.Flush();
             xmlw.Close();
 
-            mc.ErasePart(xmlsb.ToString());
+            magiCom.ErasePart(xmlsb.ToString());
         }
 
         /// <summary>
@@ -2343,8 +2342,7 @@ namespace BelviLix.Plugins.MagiCOM
 
         public void SetPackagePartList(string mainPartHandle, AcadHandlesList partHandles)
         {
-            string partListStr = partHandles.GetAcadHandlesString();
-            SetPartAttribute(mainPartHandle, "/Part/Package/PartList", partListStr);
+            SetPartAttribute(mainPartHandle, "/Part/Package/PartList", partHandles.GetAcadHandlesString());
         }
 
         /// <summary>
@@ -2535,7 +2533,7 @@ namespace BelviLix.Plugins.MagiCOM
             xmlWr.Close();
 
             string handleString = "";
-            mc.SelectPart(xmlSb.ToString(), out handleString);
+            magiCom.SelectPart(xmlSb.ToString(), out handleString);
 
             // Since there might be several BelviLix parts with expected parameters, split the list of handles
             return handleString.Split(' ').ToList<string>();
@@ -2564,7 +2562,7 @@ namespace BelviLix.Plugins.MagiCOM
             xmlWr.WriteElementString("SSGetMethod", " C ");
 
             xmlWr.WriteStartElement("Points");
-            // Goes through the singleton rather than this.mc. Both normally refer to the same
+            // Goes through the singleton rather than this.magiCom. Both normally refer to the same
             // object.
             if (GetMagiComUtilsInstance().GetVersion() >= 20150700)
             {
@@ -2604,7 +2602,7 @@ namespace BelviLix.Plugins.MagiCOM
             xmlWr.Close();
 
             string handleString = "";
-            mc.SelectPart(xmlSb.ToString(), out handleString);
+            magiCom.SelectPart(xmlSb.ToString(), out handleString);
 
             return handleString;
         }
@@ -2671,7 +2669,7 @@ namespace BelviLix.Plugins.MagiCOM
             xmlWr.Close();
 
             string handleString = "";
-            mc.SelectPart(xmlSb.ToString(), out handleString);
+            magiCom.SelectPart(xmlSb.ToString(), out handleString);
 
             return handleString;
         }
@@ -2741,8 +2739,7 @@ namespace BelviLix.Plugins.MagiCOM
             xmlw.Flush();
             xmlw.Close();
 
-            string text = xmlsb.ToString();
-            return SetPartAttribute(handle, "/Part/Geometry/Linetypedef[0]", text);
+            return SetPartAttribute(handle, "/Part/Geometry/Linetypedef[0]", xmlsb.ToString());
         }
 
         public string GetPartHyperlink(string handle)
@@ -3057,46 +3054,46 @@ namespace BelviLix.Plugins.MagiCOM
 
                  platformSettings.BelviLixVersion = GetVersion();
 
-                 string retString, outputString;
-                 GetVentilationFlowUnitAndLabel(out retString, out outputString);
-                 platformSettings.AirFlowUnit.Value = retString;
-                 platformSettings.AirFlowUnit.Name = outputString;
+                 string unit, label;
+                 GetVentilationFlowUnitAndLabel(out unit, out label);
+                 platformSettings.AirFlowUnit.Value = unit;
+                 platformSettings.AirFlowUnit.Name = label;
 
-                 GetPipingSystemsFlowUnitAndLabel(out retString, out outputString);
-                 platformSettings.PipingLiquidFlowUnit.Value = retString;
-                 platformSettings.PipingLiquidFlowUnit.Name = outputString;
+                 GetPipingSystemsFlowUnitAndLabel(out unit, out label);
+                 platformSettings.PipingLiquidFlowUnit.Value = unit;
+                 platformSettings.PipingLiquidFlowUnit.Name = label;
 
-                 GetPipingSystemsPressureUnitAndLabel(out retString, out outputString);
-                 platformSettings.PipingLiquidPressureUnit.Value = retString;
-                 platformSettings.PipingLiquidPressureUnit.Name = outputString;
+                 GetPipingSystemsPressureUnitAndLabel(out unit, out label);
+                 platformSettings.PipingLiquidPressureUnit.Value = unit;
+                 platformSettings.PipingLiquidPressureUnit.Name = label;
 
-                 GetPipingSystemsTemperatureUnitAndLabel(out retString, out outputString);
-                 platformSettings.PipingLiquidTemperatureUnit.Value = retString;
-                 platformSettings.PipingLiquidTemperatureUnit.Name = outputString;
+                 GetPipingSystemsTemperatureUnitAndLabel(out unit, out label);
+                 platformSettings.PipingLiquidTemperatureUnit.Value = unit;
+                 platformSettings.PipingLiquidTemperatureUnit.Name = label;
 
-                 GetWaterSystemsFlowUnitAndLabel(out retString, out outputString);
-                 platformSettings.WaterLiquidFlowUnit.Value = retString;
-                 platformSettings.WaterLiquidFlowUnit.Name = outputString;
+                 GetWaterSystemsFlowUnitAndLabel(out unit, out label);
+                 platformSettings.WaterLiquidFlowUnit.Value = unit;
+                 platformSettings.WaterLiquidFlowUnit.Name = label;
 
-                 GetWaterSystemsPressureUnitAndLabel(out retString, out outputString);
-                 platformSettings.WaterLiquidPressureUnit.Value = retString;
-                 platformSettings.WaterLiquidPressureUnit.Name = outputString;
+                 GetWaterSystemsPressureUnitAndLabel(out unit, out label);
+                 platformSettings.WaterLiquidPressureUnit.Value = unit;
+                 platformSettings.WaterLiquidPressureUnit.Name = label;
 
-                 GetWaterSystemsTemperatureUnitAndLabel(out retString, out outputString);
-                 platformSettings.WaterLiquidTemperatureUnit.Value = retString;
-                 platformSettings.WaterLiquidTemperatureUnit.Name = outputString;
+                 GetWaterSystemsTemperatureUnitAndLabel(out unit, out label);
+                 platformSettings.WaterLiquidTemperatureUnit.Value = unit;
+                 platformSettings.WaterLiquidTemperatureUnit.Name = label;
 
-                 GetSprinklerSystemsFlowUnitAndLabel(out retString, out outputString);
-                 platformSettings.SprinklerLiquidFlowUnit.Value = retString;
-                 platformSettings.SprinklerLiquidFlowUnit.Name = outputString;
+                 GetSprinklerSystemsFlowUnitAndLabel(out unit, out label);
+                 platformSettings.SprinklerLiquidFlowUnit.Value = unit;
+                 platformSettings.SprinklerLiquidFlowUnit.Name = label;
 
-                 GetSprinklerSystemsPressureUnitAndLabel(out retString, out outputString);
-                 platformSettings.SprinklerLiquidPressureUnit.Value = retString;
-                 platformSettings.SprinklerLiquidPressureUnit.Name = outputString;
+                 GetSprinklerSystemsPressureUnitAndLabel(out unit, out label);
+                 platformSettings.SprinklerLiquidPressureUnit.Value = unit;
+                 platformSettings.SprinklerLiquidPressureUnit.Name = label;
 
-                 GetSprinklerSystemsTemperatureUnitAndLabel(out retString, out outputString);
-                 platformSettings.SprinklerLiquidTemperatureUnit.Value = retString;
-                 platformSettings.SprinklerLiquidTemperatureUnit.Name = outputString;
+                 GetSprinklerSystemsTemperatureUnitAndLabel(out unit, out label);
+                 platformSettings.SprinklerLiquidTemperatureUnit.Value = unit;
+                 platformSettings.SprinklerLiquidTemperatureUnit.Name = label;
              }
 
              catch
@@ -3159,49 +3156,49 @@ namespace BelviLix.Plugins.MagiCOM
         /// </summary>
         public bool IsBelviLixForHpvLoaded()
         {
-            bool currentLogErrors = mc.LogErrors;
-            mc.LogErrors = false;
+            bool currentLogErrors = magiCom.LogErrors;
+            magiCom.LogErrors = false;
             bool isValid = !string.IsNullOrEmpty(GetPartAttribute<string>(string.Empty, "/dwg/epjfilename", string.Empty));
-            mc.LogErrors = currentLogErrors;
+            magiCom.LogErrors = currentLogErrors;
             return isValid;
         }
 
         public bool IsBelviLixForMceLoaded()
         {
-            bool currentLogErrors = mc.LogErrors;
-            mc.LogErrors = false;
+            bool currentLogErrors = magiCom.LogErrors;
+            magiCom.LogErrors = false;
             // Compared with null instead of empty. A failed read returns the default null, so any
             // readable name, even "", counts as loaded.
             bool isValid = GetPartAttribute<string>(string.Empty, "/project/e/name") != null;
-            mc.LogErrors = currentLogErrors;
+            magiCom.LogErrors = currentLogErrors;
             return isValid;
         }
 
         public string GetMarketAreaForHPV()
         {
-            bool currentLogErrors = mc.LogErrors;
-            mc.LogErrors = false;
-            string mrCode = GetPartAttribute("", "/project/hpv/marketarea/current/tag", "");
-            mc.LogErrors = currentLogErrors;
-            return mrCode;
+            bool currentLogErrors = magiCom.LogErrors;
+            magiCom.LogErrors = false;
+            string marketAreaCode = GetPartAttribute("", "/project/hpv/marketarea/current/tag", "");
+            magiCom.LogErrors = currentLogErrors;
+            return marketAreaCode;
         }
 
         public string GetMarketAreaFoMCE()
         {
-            bool currentLogErrors = mc.LogErrors;
-            mc.LogErrors = false;
-            string mrCode = GetPartAttribute("", "/project/e/marketarea/current/tag", "");
-            mc.LogErrors = currentLogErrors;
-            return mrCode;
+            bool currentLogErrors = magiCom.LogErrors;
+            magiCom.LogErrors = false;
+            string marketAreaCode = GetPartAttribute("", "/project/e/marketarea/current/tag", "");
+            magiCom.LogErrors = currentLogErrors;
+            return marketAreaCode;
         }
 
         public string GetExcludeVersion()
         {
-            bool currentLogErrors = mc.LogErrors;
-            mc.LogErrors = false;
-            string mrCode = GetPartAttribute("", "/app/excludeversion", "");
-            mc.LogErrors = currentLogErrors;
-            return mrCode;
+            bool currentLogErrors = magiCom.LogErrors;
+            magiCom.LogErrors = false;
+            string excludeVersion = GetPartAttribute("", "/app/excludeversion", "");
+            magiCom.LogErrors = currentLogErrors;
+            return excludeVersion;
         }
 
         public void DisablePagiCADProjectFileAccessChecks()
@@ -3295,7 +3292,7 @@ namespace BelviLix.Plugins.MagiCOM
             xmlWr.Flush();
             xmlWr.Close();
 
-            return mc.ManageProductData(sbAddDuctSerieSize.ToString());
+            return magiCom.ManageProductData(sbAddDuctSerieSize.ToString());
         }
 
         /// <summary>
@@ -3584,10 +3581,10 @@ namespace BelviLix.Plugins.MagiCOM
             label = string.Empty;
             // Unit group 2 is read as the flow group here and for each system kind below. Group 4
             // is read as pressure and group 9 as temperature.
-            Int32 ventilationIndex = 2;
+            Int32 unitGroupIndex = 2;
             SystemTypeName systemTypeName = SystemTypeName.ductwork;
 
-            string unitIdStr = GetPartAttribute<string>(null, "/project/" + systemTypeName.ToString() + "/unitgroup[" + ventilationIndex.ToString() + "]/unit/id");
+            string unitIdStr = GetPartAttribute<string>(null, "/project/" + systemTypeName.ToString() + "/unitgroup[" + unitGroupIndex.ToString() + "]/unit/id");
             GetFlowUnitAndLabelWithUnitId(unitIdStr, ref unit, ref label);
         }
 
@@ -3600,14 +3597,14 @@ namespace BelviLix.Plugins.MagiCOM
         {
             availableVersion = 0;
 
-            if (!mc.IsLoaded())
+            if (!magiCom.IsLoaded())
             {
                 return false;
             }
 
             if (minimumVersion > 0)
             {
-                availableVersion = mc.GetVersion();
+                availableVersion = magiCom.GetVersion();
                 if (availableVersion < minimumVersion)
                 {
                     return false;
@@ -3796,10 +3793,10 @@ namespace BelviLix.Plugins.MagiCOM
         private void GetPipingSystemsFlowUnitAndLabel(out string unit, out string label)
         {
             unit = string.Empty; label = string.Empty;
-            Int32 heatingIndex = 2;
+            Int32 unitGroupIndex = 2;
             SystemTypeName systemTypeName = SystemTypeName.heating;
 
-            string unitIdStr = GetPartAttribute<string>(null, "/project/" + systemTypeName.ToString() + "/unitgroup[" + heatingIndex.ToString() + "]/unit/id");
+            string unitIdStr = GetPartAttribute<string>(null, "/project/" + systemTypeName.ToString() + "/unitgroup[" + unitGroupIndex.ToString() + "]/unit/id");
             GetFlowUnitAndLabelWithUnitId(unitIdStr, ref unit, ref label);
         }
 
@@ -3807,10 +3804,10 @@ namespace BelviLix.Plugins.MagiCOM
         {
             unit = string.Empty;
             label = string.Empty;
-            Int32 heatingIndex = 4;
+            Int32 unitGroupIndex = 4;
             SystemTypeName systemTypeName = SystemTypeName.heating;
 
-            string unitIdStr = GetPartAttribute<string>(null, "/project/" + systemTypeName.ToString() + "/unitgroup[" + heatingIndex.ToString() + "]/unit/id");
+            string unitIdStr = GetPartAttribute<string>(null, "/project/" + systemTypeName.ToString() + "/unitgroup[" + unitGroupIndex.ToString() + "]/unit/id");
             GetPressureUnitAndLabelWithUnitId(unitIdStr, ref unit, ref label);
         }
 
@@ -3818,20 +3815,20 @@ namespace BelviLix.Plugins.MagiCOM
         {
             unit = string.Empty;
             label = string.Empty;
-            Int32 heatingIndex = 9;
+            Int32 unitGroupIndex = 9;
             SystemTypeName systemTypeName = SystemTypeName.heating;
 
-            string unitIdStr = GetPartAttribute<string>(null, "/project/" + systemTypeName.ToString() + "/unitgroup[" + heatingIndex.ToString() + "]/unit/id");
+            string unitIdStr = GetPartAttribute<string>(null, "/project/" + systemTypeName.ToString() + "/unitgroup[" + unitGroupIndex.ToString() + "]/unit/id");
             GetTemperatureUnitAndLabelWithUnitId(unitIdStr, ref unit, ref label);
         }
 
         private void GetWaterSystemsFlowUnitAndLabel(out string unit, out string label)
         {
             unit = string.Empty; label = string.Empty;
-            Int32 heatingIndex = 2;
+            Int32 unitGroupIndex = 2;
             SystemTypeName systemTypeName = SystemTypeName.water;
 
-            string unitIdStr = GetPartAttribute<string>(null, "/project/" + systemTypeName.ToString() + "/unitgroup[" + heatingIndex.ToString() + "]/unit/id");
+            string unitIdStr = GetPartAttribute<string>(null, "/project/" + systemTypeName.ToString() + "/unitgroup[" + unitGroupIndex.ToString() + "]/unit/id");
             GetFlowUnitAndLabelWithUnitId(unitIdStr, ref unit, ref label);
         }
 
@@ -3839,10 +3836,10 @@ namespace BelviLix.Plugins.MagiCOM
         {
             unit = string.Empty;
             label = string.Empty;
-            Int32 heatingIndex = 4;
+            Int32 unitGroupIndex = 4;
             SystemTypeName systemTypeName = SystemTypeName.water;
 
-            string unitIdStr = GetPartAttribute<string>(null, "/project/" + systemTypeName.ToString() + "/unitgroup[" + heatingIndex.ToString() + "]/unit/id");
+            string unitIdStr = GetPartAttribute<string>(null, "/project/" + systemTypeName.ToString() + "/unitgroup[" + unitGroupIndex.ToString() + "]/unit/id");
             GetPressureUnitAndLabelWithUnitId(unitIdStr, ref unit, ref label);
         }
 
@@ -3850,20 +3847,20 @@ namespace BelviLix.Plugins.MagiCOM
         {
             unit = string.Empty;
             label = string.Empty;
-            Int32 heatingIndex = 9;
+            Int32 unitGroupIndex = 9;
             SystemTypeName systemTypeName = SystemTypeName.water;
 
-            string unitIdStr = GetPartAttribute<string>(null, "/project/" + systemTypeName.ToString() + "/unitgroup[" + heatingIndex.ToString() + "]/unit/id");
+            string unitIdStr = GetPartAttribute<string>(null, "/project/" + systemTypeName.ToString() + "/unitgroup[" + unitGroupIndex.ToString() + "]/unit/id");
             GetTemperatureUnitAndLabelWithUnitId(unitIdStr, ref unit, ref label);
         }
 
         private void GetSprinklerSystemsFlowUnitAndLabel(out string unit, out string label)
         {
             unit = string.Empty; label = string.Empty;
-            Int32 heatingIndex = 2;
+            Int32 unitGroupIndex = 2;
             SystemTypeName systemTypeName = SystemTypeName.sprinkler;
 
-            string unitIdStr = GetPartAttribute<string>(null, "/project/" + systemTypeName.ToString() + "/unitgroup[" + heatingIndex.ToString() + "]/unit/id");
+            string unitIdStr = GetPartAttribute<string>(null, "/project/" + systemTypeName.ToString() + "/unitgroup[" + unitGroupIndex.ToString() + "]/unit/id");
             GetFlowUnitAndLabelWithUnitId(unitIdStr, ref unit, ref label);
         }
 
@@ -3871,10 +3868,10 @@ namespace BelviLix.Plugins.MagiCOM
         {
             unit = string.Empty;
             label = string.Empty;
-            Int32 heatingIndex = 4;
+            Int32 unitGroupIndex = 4;
             SystemTypeName systemTypeName = SystemTypeName.sprinkler;
 
-            string unitIdStr = GetPartAttribute<string>(null, "/project/" + systemTypeName.ToString() + "/unitgroup[" + heatingIndex.ToString() + "]/unit/id");
+            string unitIdStr = GetPartAttribute<string>(null, "/project/" + systemTypeName.ToString() + "/unitgroup[" + unitGroupIndex.ToString() + "]/unit/id");
             GetPressureUnitAndLabelWithUnitId(unitIdStr, ref unit, ref label);
         }
 
@@ -3882,10 +3879,10 @@ namespace BelviLix.Plugins.MagiCOM
         {
             unit = string.Empty;
             label = string.Empty;
-            Int32 heatingIndex = 9;
+            Int32 unitGroupIndex = 9;
             SystemTypeName systemTypeName = SystemTypeName.sprinkler;
 
-            string unitIdStr = GetPartAttribute<string>(null, "/project/" + systemTypeName.ToString() + "/unitgroup[" + heatingIndex.ToString() + "]/unit/id");
+            string unitIdStr = GetPartAttribute<string>(null, "/project/" + systemTypeName.ToString() + "/unitgroup[" + unitGroupIndex.ToString() + "]/unit/id");
             GetTemperatureUnitAndLabelWithUnitId(unitIdStr, ref unit, ref label);
         }
 
@@ -3899,13 +3896,13 @@ namespace BelviLix.Plugins.MagiCOM
             int qbase_binvar = 0;
             if (qbase_stream != null && BinVariableSetData(qbase_binvar, qbase_stream) != 0)
             {
-                new ArgumentException("Can't set qbase_stream data to binary variable " + mc.GetLastCallString());
+                new ArgumentException("Can't set qbase_stream data to binary variable " + magiCom.GetLastCallString());
             }
 
             int symbol_gm_model_binvar = 1;
             if (symbol_gm_model_stream != null && BinVariableSetData(symbol_gm_model_binvar, symbol_gm_model_stream) != 0)
             {
-                new ArgumentException("Can't set symbol_gm_model_stream data to binary variable " + mc.GetLastCallString());
+                new ArgumentException("Can't set symbol_gm_model_stream data to binary variable " + magiCom.GetLastCallString());
             }
 
             StringBuilder sbAddDeviceToBelviLixProject = new StringBuilder();
@@ -3964,21 +3961,21 @@ namespace BelviLix.Plugins.MagiCOM
             xmlWr.Flush();
             xmlWr.Close();
 
-            int retResult = mc.ManageProductData(sbAddDeviceToBelviLixProject.ToString());
+            int retResult = magiCom.ManageProductData(sbAddDeviceToBelviLixProject.ToString());
 
             if (symbol_gm_model_stream != null && BinVariableFree(symbol_gm_model_binvar) != 0)
             {
-                new Exception("Can't free symbol_gm_model_stream binary variable " + mc.GetLastCallString());
+                new Exception("Can't free symbol_gm_model_stream binary variable " + magiCom.GetLastCallString());
             }
 
             if (qbase_stream != null && BinVariableFree(qbase_binvar) != 0)
             {
-                new Exception("Can't free qbase_stream binary variable " + mc.GetLastCallString());
+                new Exception("Can't free qbase_stream binary variable " + magiCom.GetLastCallString());
             }
 
             if (retResult < 0)
             {
-                new Exception("Can not add device to BelviLix project " + mc.GetLastCallString());
+                new Exception("Can not add device to BelviLix project " + magiCom.GetLastCallString());
             }
 
             return retResult;
@@ -3993,7 +3990,7 @@ namespace BelviLix.Plugins.MagiCOM
             int databaseBinvar = 0;
             if (databaseStream != null && BinVariableSetData(databaseBinvar, databaseStream) != 0)
             {
-                new ArgumentException("Can't set database stream data to binary variable " + mc.GetLastCallString());
+                new ArgumentException("Can't set database stream data to binary variable " + magiCom.GetLastCallString());
             }
 
             StringBuilder sbAddDeviceToBelviLixProject = new StringBuilder();
@@ -4031,16 +4028,16 @@ namespace BelviLix.Plugins.MagiCOM
             xmlWr.Flush();
             xmlWr.Close();
 
-            int retResult = mc.ManageProductData(sbAddDeviceToBelviLixProject.ToString());
+            int retResult = magiCom.ManageProductData(sbAddDeviceToBelviLixProject.ToString());
 
             if (databaseStream != null && BinVariableFree(databaseBinvar) != 0)
             {
-                new Exception("Can't free database stream binary variable " + mc.GetLastCallString());
+                new Exception("Can't free database stream binary variable " + magiCom.GetLastCallString());
             }
 
             if (retResult < 0)
             {
-                new Exception("Can not add device to BelviLix project " + mc.GetLastCallString());
+                new Exception("Can not add device to BelviLix project " + magiCom.GetLastCallString());
             }
 
             return retResult;
