@@ -85,21 +85,20 @@ namespace DalneNex.Connect.AutoCAD.Commands
 
     public sealed override bool TryStartPreOperation(params object[] parameters)
     {
-      bool flag = false;
+      bool succeeded = false;
       try
       {
         if (this.IsEnabled)
         {
           bool? useBelvilixDialogs = this.Info.UseBelviLixDialogs;
-          bool flag2 = true;
           // A command that asks for BelviLix dialogs is refused before any work starts when BelviLix
           // is not loaded; a null UseBelviLixDialogs counts as false.
-          if (useBelvilixDialogs.GetValueOrDefault() == flag2 & useBelvilixDialogs.HasValue && !MCUtils.IsBelviLixLoaded(false))
+          if (useBelvilixDialogs.GetValueOrDefault() == true & useBelvilixDialogs.HasValue && !MCUtils.IsBelviLixLoaded(false))
           {
             Resources.BelviLixNotLoaded.ShowErrorMessage(new ConnectErrorCode?(ConnectErrorCode.Compatibility_BelviLixNotLoaded));
             return false;
           }
-          flag = this.StartPreOperation(parameters);
+          succeeded = this.StartPreOperation(parameters);
         }
       }
       catch (OperationCanceledException ex)
@@ -107,77 +106,77 @@ namespace DalneNex.Connect.AutoCAD.Commands
         // Cancellation is reported at information level and without the last flag set, unlike a
         // failure.
         ex.HandleError(ConnectErrorLevel.Information, ConnectErrorCode.PreOperation_Canceled, false);
-        flag = false;
+        succeeded = false;
       }
       catch (Exception ex)
       {
         ex.HandleError(ConnectErrorLevel.Error, ConnectErrorCode.PreOperation_Failed, true);
-        flag = false;
+        succeeded = false;
       }
       finally
       {
         // The PreOperation event is raised in every case, including when disabled, cancelled or
         // failed, so listeners always learn the step's outcome.
-        this.InvokeOnFeatureInvoked(new FeatureInvokeEventArgs(FeatureStep.PreOperation, flag.ToFeatureStatus(), parameters));
+        this.InvokeOnFeatureInvoked(new FeatureInvokeEventArgs(FeatureStep.PreOperation, succeeded.ToFeatureStatus(), parameters));
       }
-      return flag;
+      return succeeded;
     }
 
     public override bool StartOperation(params object[] parameters) => true;
 
     public sealed override bool TryStartOperation(params object[] parameters)
     {
-      bool flag = false;
+      bool succeeded = false;
       try
       {
         if (this.IsEnabled)
-          flag = this.StartOperation(parameters);
+          succeeded = this.StartOperation(parameters);
       }
       catch (OperationCanceledException ex)
       {
         ex.HandleError(ConnectErrorLevel.Information, ConnectErrorCode.Operation_Canceled, false);
-        flag = false;
+        succeeded = false;
       }
       catch (Exception ex)
       {
         ex.HandleError(ConnectErrorLevel.Error, ConnectErrorCode.Operation_Failed, true);
-        flag = false;
+        succeeded = false;
       }
       finally
       {
         // A failed operation carries the selection's SwitchInfo when one is set, so listeners
         // receive it with the Error status; otherwise the plain success or failure status is
         // reported.
-        this.InvokeOnFeatureInvoked(!flag && this.productSelection.SwitchInfo != null ? new FeatureInvokeEventArgs(FeatureStep.Operation, FeatureStatus.Error, this.productSelection.SwitchInfo, parameters) : new FeatureInvokeEventArgs(FeatureStep.Operation, flag.ToFeatureStatus(), parameters));
+        this.InvokeOnFeatureInvoked(!succeeded && this.productSelection.SwitchInfo != null ? new FeatureInvokeEventArgs(FeatureStep.Operation, FeatureStatus.Error, this.productSelection.SwitchInfo, parameters) : new FeatureInvokeEventArgs(FeatureStep.Operation, succeeded.ToFeatureStatus(), parameters));
       }
-      return flag;
+      return succeeded;
     }
 
     public override bool StartPostOperation(params object[] parameters) => true;
 
     public sealed override bool TryStartPostOperation(params object[] parameters)
     {
-      bool flag = false;
+      bool succeeded = false;
       try
       {
         if (this.IsEnabled)
-          flag = this.StartPostOperation(parameters);
+          succeeded = this.StartPostOperation(parameters);
       }
       catch (OperationCanceledException ex)
       {
         ex.HandleError(ConnectErrorLevel.Information, ConnectErrorCode.PostOperation_Canceled, false);
-        flag = false;
+        succeeded = false;
       }
       catch (Exception ex)
       {
         ex.HandleError(ConnectErrorLevel.Error, ConnectErrorCode.PostOperation_Failed, true);
-        flag = false;
+        succeeded = false;
       }
       finally
       {
-        this.InvokeOnFeatureInvoked(new FeatureInvokeEventArgs(FeatureStep.PostOperation, flag.ToFeatureStatus(), parameters));
+        this.InvokeOnFeatureInvoked(new FeatureInvokeEventArgs(FeatureStep.PostOperation, succeeded.ToFeatureStatus(), parameters));
       }
-      return flag;
+      return succeeded;
     }
 
     protected virtual void ExecuteAsStandalone()

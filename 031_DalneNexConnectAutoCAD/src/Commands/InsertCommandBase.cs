@@ -25,16 +25,16 @@ namespace DalneNex.Connect.AutoCAD.Commands
       // The last object id is captured before inserting so that only objects added afterwards are
       // collected.
       ObjectId id = this.CollectObjectHandles ? ACADUtils.GetLastObjectId() : ObjectId.Null;
-      bool flag = this.productSelection.InsertProducts();
+      bool inserted = this.productSelection.InsertProducts();
       List<string> list;
       // Handles are kept only after a successful insert with collection enabled and a valid
       // starting id; in every other case they are reset to null.
-      if (!flag || !this.CollectObjectHandles || !(id != ObjectId.Null))
+      if (!inserted || !this.CollectObjectHandles || !(id != ObjectId.Null))
         list = null;
       else
         list = ACADUtils.GetInstalledObjectHandles(id);
       this.CollectedHandles = list;
-      return flag;
+      return inserted;
     }
   }
 }
