@@ -73,16 +73,16 @@ namespace DalneNex.Connect.App.Managers.UI
             // Serializes UI updates so that button setup and module updates do not interleave.
             lock (UILoadLock)
             {
-                var fi = GetFeatureInfos();
+                var featureInfos = GetFeatureInfos();
 
                 var acApp = GALSARENAutoCADApp.Instance;
                 //Setup buttons
-                acApp.AllSettings.ApplyFeatureInfosToButtons(fi);
+                acApp.AllSettings.ApplyFeatureInfosToButtons(featureInfos);
 
                 //Update features and UI 
                 foreach (var module in Apps)
                 {
-                    module.TryUpdateModuleFeaturesAndUI(fi);
+                    module.TryUpdateModuleFeaturesAndUI(featureInfos);
                 }
             }
         }
