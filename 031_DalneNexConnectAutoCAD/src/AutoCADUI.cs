@@ -605,7 +605,7 @@ namespace DalneNex.Connect.AutoCAD
         /// <returns>Returns result of changing visibility</returns>
         public static bool TrySetTabVisibility(string tabName, bool isVisible, out bool valueChanged)
         {
-            bool ret = false;
+            bool isSet = false;
             valueChanged = false;
             try
             {
@@ -615,11 +615,11 @@ namespace DalneNex.Connect.AutoCAD
                 {
                     bool before = tab.IsVisible;
                     tab.IsVisible = isVisible;
-                    ret = tab.IsVisible == isVisible;
+                    isSet = tab.IsVisible == isVisible;
                     // valueChanged is true only when the new value held and differed from the old
                     // one.
-                    valueChanged = ret && !(before == isVisible);
-                    if (ret && before != isVisible)
+                    valueChanged = isSet && !(before == isVisible);
+                    if (isSet && before != isVisible)
                     {
                         ErrorUtils.LogMessage($"{tabName} is set " + $"{(isVisible ? "visible" : "hidden.")}",
                             ConnectErrorLevel.Debug);
@@ -628,9 +628,9 @@ namespace DalneNex.Connect.AutoCAD
             }
             catch (Exception)
             {
-                ret = false;
+                isSet = false;
             }
-            return ret;
+            return isSet;
         }
 
         private bool TryFixTooltipLogoSize()

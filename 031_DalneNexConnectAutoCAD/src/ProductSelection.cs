@@ -110,12 +110,12 @@ namespace DalneNex.Connect.AutoCAD
         /// </summary>
         public List<string> SelectProducts(string prompt, bool single)
         {
-            var prorductIdList = new List<string>();
+            var productIdList = new List<string>();
             SelectObjectsRetVal retVal = SelectObjectsRetVal.IF_SELECTION_CHANGE;
             var selectedHandles = ACADUtils.SelectObjects(prompt, ref retVal, single);
             if (retVal == SelectObjectsRetVal.IF_SELECTION_CANCEL)
             {
-                return prorductIdList;
+                return productIdList;
             }
 
             foreach (var handle in selectedHandles)
@@ -125,17 +125,17 @@ namespace DalneNex.Connect.AutoCAD
 
                 if (!Settings.ManufacturerName.Equals(xrecord))
                 {
-                    return prorductIdList;
+                    return productIdList;
                 }
 
                 var productId = XDataUtils.GetXrecord(partToCheck, Settings.AppName, Settings.XRecordKey);
 
                 if (productId != null)
                 {
-                    prorductIdList.Add(productId);
+                    productIdList.Add(productId);
                 }
             }
-            return prorductIdList;
+            return productIdList;
         }
 
         public bool BrowseProducts()
