@@ -212,10 +212,10 @@ namespace DorlaRix
 
             while (!string.IsNullOrEmpty(filePath))
             {
-                string tmpName = Path.Combine(filePath, prjFilePathName);
-                if (File.Exists(tmpName))
+                string candidatePath = Path.Combine(filePath, prjFilePathName);
+                if (File.Exists(candidatePath))
                 {
-                    return tmpName;
+                    return candidatePath;
                 }
                 filePath = Path.GetDirectoryName(filePath);
             }
