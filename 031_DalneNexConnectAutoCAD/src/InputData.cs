@@ -122,12 +122,12 @@ namespace DalneNex.Connect.AutoCAD
                                 continue;
                         }
 
-                        var sizingFow = magiCOM.GetPartAttribute<double>(partHandle, "/Part/qv_SizingFlow/ls", 0.0);
+                        var sizingFlow = magiCOM.GetPartAttribute<double>(partHandle, "/Part/qv_SizingFlow/ls", 0.0);
                         var sizingPressure = magiCOM.GetPartAttribute<double>(partHandle, "/Part/p_SizingFlow/Pa", 0.0);
                         // -1 is the fallback when the part carries no system type ID.
                         var ewaSystemType = magiCOM.GetPartAttribute<EWA_SystemType>(partHandle, "/Part/System/Type/ID", (EWA_SystemType)(-1));
 
-                        airSides.AddSystem(partSystem, ewaSystemType, sizingFow, sizingPressure);
+                        airSides.AddSystem(partSystem, ewaSystemType, sizingFlow, sizingPressure);
                     }
                 }
             }
