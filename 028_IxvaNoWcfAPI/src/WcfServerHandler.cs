@@ -88,9 +88,7 @@ namespace IxvaNo.WcfAPI
 			// Waits at most 30 seconds for the helper's first message.
 			WcfService.ResetEvent.WaitOne(OpenChannelResetEventTimeSpan);
 
-			bool result = WcfService.IsTimeoutReached == false;
-
-			if (result)
+			if (WcfService.IsTimeoutReached == false)
 			{
 				// Parsing the first message here makes a malformed reply throw to the caller
 				// instead of returning a handler.
@@ -124,12 +122,9 @@ namespace IxvaNo.WcfAPI
 			task.Start();
 			WcfService.ResetEvent.WaitOne(ReceiveMessageResetEventTimeSpan);
 
-			bool result = WcfService.IsTimeoutReached == false;
-
-			if (result)
+			if (WcfService.IsTimeoutReached == false)
 			{
-				T response = JsonConvert.DeserializeObject<T>(WcfService.MessageFromClient);
-				MessageFromClient = response;
+				MessageFromClient = JsonConvert.DeserializeObject<T>(WcfService.MessageFromClient);
 
 				WcfService.ResetEvent.Reset();
 
