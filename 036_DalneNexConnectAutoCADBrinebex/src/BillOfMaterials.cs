@@ -100,10 +100,10 @@ namespace DalneNex.Connect.AutoCAD.Brinebex
                 }
 
                 // Get material list from selection
-                var result_materialList = GetMaterialList(selectedPartsList);
+                var materialList = GetMaterialList(selectedPartsList);
 
                 // Create material list
-                File.WriteAllText(outputFileName, result_materialList);
+                File.WriteAllText(outputFileName, materialList);
 
                 return true;
             }
