@@ -36,7 +36,7 @@ namespace DalneNex.Connect.Common.TalleLor.Controls
             // The line breaking here mirrors ArrangeOverride. Change both together, or the desired
             // size will not match the lines actually arranged.
             var lineSize = new Size();
-            var pelement = new Size();
+            var panelSize = new Size();
 
             var children = InternalChildren;
             for (var i = 0; i < children.Count; ++i)
@@ -52,16 +52,16 @@ namespace DalneNex.Connect.Common.TalleLor.Controls
                 // the third starts a new line.
                 if (lineSize.Width + sz.Width > constraint.Width)           //need to break
                 {
-                    pelement.Width = Math.Max(lineSize.Width, pelement.Width);
-                    pelement.Height += lineSize.Height;
+                    panelSize.Width = Math.Max(lineSize.Width, panelSize.Width);
+                    panelSize.Height += lineSize.Height;
                     lineSize = sz;
 
                     // A child wider than the panel takes a line of its own, and the next child
                     // starts a fresh line.
                     if (sz.Width > constraint.Width)                        //element width is bigger then panel width
                     {
-                        pelement.Width = Math.Max(sz.Width, pelement.Width);
-                        pelement.Height += sz.Height;
+                        panelSize.Width = Math.Max(sz.Width, panelSize.Width);
+                        panelSize.Height += sz.Height;
                         lineSize = new Size();
                     }
                 }
@@ -72,9 +72,9 @@ namespace DalneNex.Connect.Common.TalleLor.Controls
                 }
             }
             // This adds the last line, which the loop never closes.
-            pelement.Width = Math.Max(lineSize.Width, pelement.Width);
-            pelement.Height += lineSize.Height;
-            return pelement;
+            panelSize.Width = Math.Max(lineSize.Width, panelSize.Width);
+            panelSize.Height += lineSize.Height;
+            return panelSize;
         }
 
         /// <summary>
@@ -92,25 +92,25 @@ namespace DalneNex.Connect.Common.TalleLor.Controls
             double y = 0;
             var children = InternalChildren;
 
-            for (var ptel = 0; ptel < children.Count; ptel++)
+            for (var i = 0; i < children.Count; i++)
             {
-                var sz = children[ptel].DesiredSize;
+                var sz = children[i].DesiredSize;
 
                 if (lineSize.Width + sz.Width > arrangeBounds.Width)            //need to break
                 {
-                    ArrangeLine(y, lineSize, arrangeBounds.Width, start, ptel);
+                    ArrangeLine(y, lineSize, arrangeBounds.Width, start, i);
                     y += lineSize.Height;
                     lineSize = sz;
                     // start marks the first child of the line now being accumulated.
-                    start = ptel;
+                    start = i;
 
                     if (sz.Width > arrangeBounds.Width)                       //element width is bigger then panel width
                     {
                         // The oversized child is placed alone; the next child starts a fresh line.
-                        ArrangeLine(y, sz, arrangeBounds.Width, ptel, ptel + 1);
+                        ArrangeLine(y, sz, arrangeBounds.Width, i, i + 1);
                         y += sz.Height;
                         lineSize = new Size();
-                        start = ptel + 1;
+                        start = i + 1;
                     }
                 }
                 else                                                            //continue to accumulate a line

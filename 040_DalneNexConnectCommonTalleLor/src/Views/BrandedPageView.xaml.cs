@@ -245,33 +245,33 @@ namespace DalneNex.Connect.Common.TalleLor.Views
             var button = sender as Button;
             if (button == null)
                 return;
-            var t = e.GetPosition(button);
-            var x = t.X;
-            var y = t.Y;
+            var position = e.GetPosition(button);
+            var x = position.X;
+            var y = position.Y;
 
             // For example, the pointer at 50,35 on a 200x140 button gives 0.25 and 0.25. The text
             // form is then cut to four characters, so 0.3333 becomes "0.333".
             double xProp = x / button.ActualWidth;
             double yProp = y / button.ActualHeight;
 
-            string xPropp = xProp.ToString(CultureInfo.InvariantCulture);
-            xPropp = xPropp.Remove(0, xPropp.IndexOf('.'));
-            xPropp = xPropp.Insert(0, "0");
-            if (xPropp.Length > 4) //0.xxx
+            string xPropText = xProp.ToString(CultureInfo.InvariantCulture);
+            xPropText = xPropText.Remove(0, xPropText.IndexOf('.'));
+            xPropText = xPropText.Insert(0, "0");
+            if (xPropText.Length > 4) //0.xxx
             {
-                xPropp = xPropp.Remove(4);
+                xPropText = xPropText.Remove(4);
             }
 
-            string yPropp = yProp.ToString(CultureInfo.InvariantCulture);
-            yPropp = yPropp.Remove(0, xPropp.IndexOf('.'));
-            yPropp = yPropp.Insert(0, "0");
-            if (yPropp.Length > 4) //0.xxx
+            string yPropText = yProp.ToString(CultureInfo.InvariantCulture);
+            yPropText = yPropText.Remove(0, xPropText.IndexOf('.'));
+            yPropText = yPropText.Insert(0, "0");
+            if (yPropText.Length > 4) //0.xxx
             {
-                yPropp = yPropp.Remove(4);
+                yPropText = yPropText.Remove(4);
             }
 
-            button.Resources["BorderX"] = xPropp;
-            button.Resources["BorderY"] = yPropp;
+            button.Resources["BorderX"] = xPropText;
+            button.Resources["BorderY"] = yPropText;
             button.UpdateLayout();
         }
 
