@@ -147,7 +147,7 @@ namespace DalneNex.Connect.AutoCAD.Bratevel.Commands
                         var radiatorHandle = radiatorKeyValue.Key;
                         var connSetHandle = radiatorKeyValue.Value;
                         //get connection set data
-                        if (magiCom.GetConnectionSetSupplyPortData(connSetHandle, out Point3D supplyOrigo, out Vector3D supplyConnSetDir, out Vector3D supplyConnSetNormal, out double supplyDiameter))
+                        if (magiCom.GetConnectionSetSupplyPortData(connSetHandle, out Point3D supplyOrigin, out Vector3D supplyConnSetDir, out Vector3D supplyConnSetNormal, out double supplyDiameter))
                         {
                             // The set counts as opposite when its supply direction points straight
                             // down, with the angle rounded to whole degrees. Such a set is joined
@@ -165,7 +165,7 @@ namespace DalneNex.Connect.AutoCAD.Bratevel.Commands
                             // below it. Example: centre 300 and distance 100 give supply at 350
                             // and return at 250.
                             double supplyHeight = double.Parse(viewModel.PipesCenterHeightLevel) + double.Parse(viewModel.PipesDistance) / 2;
-                            Point3D supplySegmentStart = new Point3D(supplyOrigo.X, supplyOrigo.Y, supplyHeight);
+                            Point3D supplySegmentStart = new Point3D(supplyOrigin.X, supplyOrigin.Y, supplyHeight);
                             // The horizontal pipe starts 400 behind the connection point along the
                             // radiator direction and ends 400 plus the radiator height ahead of
                             // it.
@@ -184,13 +184,13 @@ namespace DalneNex.Connect.AutoCAD.Bratevel.Commands
                             string connSetParentHandle = connSetHandle;
                             if (connSetOpposite)
                             {
-                                supplySegmentEnd = supplyOrigo;
+                                supplySegmentEnd = supplyOrigin;
                                 normal = supplyConnSetNormal;
                                 supplyPipeEndPoint3D = supplySegmentStart;
                             }
                             else
                             {
-                                supplySegmentEnd = supplyOrigo;
+                                supplySegmentEnd = supplyOrigin;
                                 normal = supplyConnSetNormal;
                                 supplyPipeEndPoint3D = supplySegmentEnd.Value + 280 * supplyConnSetDir;
                                 //create a pipe end that overlaps radiator supply pipe and is connected to connection set
@@ -208,11 +208,11 @@ namespace DalneNex.Connect.AutoCAD.Bratevel.Commands
                             magiCom.CreatePipe(connSetParentHandle, supplySegmentEnd, supplyPipeHandle, supplyPipeEndPoint3D, hvacSystemId, partGroupId, normal, supplyPipeSerieId, supplyPipeSize);
 
                             //create return pipes
-                            if (magiCom.GetConnectionSetReturnPortData(connSetHandle, out Point3D returnOrigo, out Vector3D returnConnSetDir, out Vector3D returnConnSetNormal, out double returnDiameter, out string returnPipeHandle))
+                            if (magiCom.GetConnectionSetReturnPortData(connSetHandle, out Point3D returnOrigin, out Vector3D returnConnSetDir, out Vector3D returnConnSetNormal, out double returnDiameter, out string returnPipeHandle))
                             {
                                 if (useConnSetPipeSize) { returnDiameter = SizeExists(returnDiameter, viewModel); }
                                 double returnHeight = double.Parse(viewModel.PipesCenterHeightLevel) - double.Parse(viewModel.PipesDistance) / 2;
-                                Point3D returnSegmentStart = new Point3D(returnOrigo.X, returnOrigo.Y, returnHeight);
+                                Point3D returnSegmentStart = new Point3D(returnOrigin.X, returnOrigin.Y, returnHeight);
                                 supplySegmentEnd = returnSegmentStart - (400 * radiatorDirection);
                                 supplyPipeEndPoint3D = returnSegmentStart + (400 + radiatorHeight) * radiatorDirection;
                                 // The return system id is read from the existing return pipe of
@@ -227,13 +227,13 @@ namespace DalneNex.Connect.AutoCAD.Bratevel.Commands
                                 connSetParentHandle = returnPipeHandle;
                                 if (connSetOpposite)
                                 {
-                                    supplySegmentEnd = returnOrigo;
+                                    supplySegmentEnd = returnOrigin;
                                     normal = returnConnSetNormal;
                                     supplyPipeEndPoint3D = returnSegmentStart;
                                 }
                                 else
                                 {
-                                    supplySegmentEnd = returnOrigo;
+                                    supplySegmentEnd = returnOrigin;
                                     normal = returnConnSetNormal;
                                     supplyPipeEndPoint3D = supplySegmentEnd.Value + 220 * returnConnSetDir;
                                     //create a pipe end that overlaps radiator return pipe and is connected to connection set
