@@ -40,8 +40,7 @@ namespace DalneNex.Connect.AutoCAD.Brinebex
             // Only the first object is used even if the selection somehow holds more; the handle
             // is its hexadecimal value, e.g. 255 becomes "FF".
             var objectId = selectionResult.Value.GetObjectIds().FirstOrDefault();
-            string handle = objectId.Handle.Value.ToString("X");
-            return handle;
+            return objectId.Handle.Value.ToString("X");
         }
 
         public static string GetNote(MagiCOM magicom, string handle)

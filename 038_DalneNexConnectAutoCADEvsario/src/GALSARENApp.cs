@@ -88,8 +88,7 @@ namespace DalneNex.Connect.AutoCAD.Evsario
 
 			// Reads AllSettings, so InitializeOnStartup must have succeeded first. Initialize only
 			// calls this when it did.
-			var success = base.InitializeModuleUIOnStartup(GALSARENApp.AllSettings);
-			return success;
+			return base.InitializeModuleUIOnStartup(GALSARENApp.AllSettings);
 		}
 
 		/// <inheritdoc/>
@@ -99,8 +98,7 @@ namespace DalneNex.Connect.AutoCAD.Evsario
 			// AppSettings.ApplyFeatureInfosToButtons() applies feature info data to settings buttons.
 			// It should be done before updating UI with settings data below.
 			GALSARENApp.AllSettings.ApplyFeatureInfosToButtons(featureInfos);
-			var success = this.TryUpdateModuleUI();
-			return success;
+			return this.TryUpdateModuleUI();
 		}
 
 		#endregion

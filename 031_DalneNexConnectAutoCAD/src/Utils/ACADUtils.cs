@@ -798,8 +798,7 @@ public class ACADUtils
 		}
 		catch (System.Exception)
 		{
-			ObjectId result = default(ObjectId);
-			return result;
+			return default(ObjectId);
 		}
 	}
 
