@@ -24,7 +24,7 @@ public class ACADUtils
 
 	private static Point3d mTrackedPoint;
 
-	private static Matrix3d zmCurrentUCS;
+	private static Matrix3d mSavedUCS;
 
 	public static Version GetAutoCADVersion()
 	{
@@ -560,7 +560,7 @@ public class ACADUtils
 		// The current UCS is saved in a static field because reading DXF and inserting a database
 		// can change it. It is restored at the end, and RestoreCurrentCoordinateSystem later
 		// reuses the value from the latest call.
-		zmCurrentUCS = Application.DocumentManager.MdiActiveDocument.Editor.CurrentUserCoordinateSystem;
+		mSavedUCS = Application.DocumentManager.MdiActiveDocument.Editor.CurrentUserCoordinateSystem;
 		string result = "";
 		if (!File.Exists(DxfFileName))
 		{
@@ -585,7 +585,7 @@ public class ACADUtils
 		{
 			new BelviLix.Plugins.ApplicationException(e.Message);
 		}
-		Application.DocumentManager.MdiActiveDocument.Editor.CurrentUserCoordinateSystem = zmCurrentUCS;
+		Application.DocumentManager.MdiActiveDocument.Editor.CurrentUserCoordinateSystem = mSavedUCS;
 		return result;
 	}
 
@@ -892,22 +892,22 @@ public class ACADUtils
 
 	public static void RestoreCurrentCoordinateSystem()
 	{
-		CoordinateSystem3d coordinateSystem = zmCurrentUCS.CoordinateSystem3d;
+		CoordinateSystem3d coordinateSystem = mSavedUCS.CoordinateSystem3d;
 		Vector3d xaxis = coordinateSystem.Xaxis;
-		coordinateSystem = zmCurrentUCS.CoordinateSystem3d;
+		coordinateSystem = mSavedUCS.CoordinateSystem3d;
 		// The UCS is left unchanged only when the saved X axis equals both the Y and Z axes, as
 		// with a matrix that was never assigned. Any real saved UCS is written back.
 		if (xaxis.Equals(coordinateSystem.Yaxis))
 		{
-			coordinateSystem = zmCurrentUCS.CoordinateSystem3d;
+			coordinateSystem = mSavedUCS.CoordinateSystem3d;
 			Vector3d xaxis2 = coordinateSystem.Xaxis;
-			coordinateSystem = zmCurrentUCS.CoordinateSystem3d;
+			coordinateSystem = mSavedUCS.CoordinateSystem3d;
 			if (xaxis2.Equals(coordinateSystem.Zaxis))
 			{
 				return;
 			}
 		}
-		Application.DocumentManager.MdiActiveDocument.Editor.CurrentUserCoordinateSystem = zmCurrentUCS;
+		Application.DocumentManager.MdiActiveDocument.Editor.CurrentUserCoordinateSystem = mSavedUCS;
 	}
 
 	public static System.Windows.Media.Media3D.Point3D TransformByUCS(System.Windows.Media.Media3D.Point3D point)
@@ -966,8 +966,8 @@ public class ACADUtils
 		Vector2d fromVector = new Vector2d(angleFrom.X, angleFrom.Y);
 		Vector2d other = new Vector2d(angleTo.X, angleTo.Y);
 		Vector2d rotated = new Vector2d(rotateByAngle.X, rotateByAngle.Y);
-		double angleTo2 = fromVector.GetAngleTo(other);
-		rotated = rotated.RotateBy(angleTo2);
+		double angle = fromVector.GetAngleTo(other);
+		rotated = rotated.RotateBy(angle);
 		rotateByAngle.X = rotated.X;
 		rotateByAngle.Y = rotated.Y;
 		return rotateByAngle;
@@ -1046,12 +1046,12 @@ public class ACADUtils
 	public static System.Windows.Media.Media3D.Matrix3D GetTransformationMatrix(System.Windows.Media.Media3D.Point3D pos, System.Windows.Media.Media3D.Vector3D dir, System.Windows.Media.Media3D.Vector3D nor)
 	{
 		Point3d origin = dotNetPointToAcadPoint(pos);
-		Vector3d acadVector = dotNetVectorToAcadVector(dir);
-		Vector3d acadVector2 = dotNetVectorToAcadVector(nor);
-		Vector3d acadVector3 = acadVector2.CrossProduct(acadVector);
+		Vector3d xAxis = dotNetVectorToAcadVector(dir);
+		Vector3d zAxis = dotNetVectorToAcadVector(nor);
+		Vector3d yAxis = zAxis.CrossProduct(xAxis);
 		// This uses the same axis rule as AlignCoordinateSystem (dir as X, nor × dir as Y, nor as
 		// Z), mapping the WCS onto the frame placed at pos.
-		Matrix3d matrix = Matrix3d.AlignCoordinateSystem(default(Point3d), new Vector3d(1.0, 0.0, 0.0), new Vector3d(0.0, 1.0, 0.0), new Vector3d(0.0, 0.0, 1.0), origin, acadVector, acadVector3, acadVector2);
+		Matrix3d matrix = Matrix3d.AlignCoordinateSystem(default(Point3d), new Vector3d(1.0, 0.0, 0.0), new Vector3d(0.0, 1.0, 0.0), new Vector3d(0.0, 0.0, 1.0), origin, xAxis, yAxis, zAxis);
 		return AcadMatrixToDotNetMatrix(matrix);
 	}
 
