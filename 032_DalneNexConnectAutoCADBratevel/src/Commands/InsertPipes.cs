@@ -223,7 +223,7 @@ namespace DalneNex.Connect.AutoCAD.Bratevel.Commands
                                 normal = upwardsNormal;
                                 supplyPipeSerieId = viewModel.SelectedPipeSeries.ID;
                                 supplyPipeSize = useConnSetPipeSize ? returnDiameter : double.Parse(viewModel.SelectedPipeSeriesSize.Name);
-                                string returnPipeHandle2 = magiCom.CreatePipe(null, supplySegmentEnd, null, supplyPipeEndPoint3D, hvacSystemId, partGroupId, normal, supplyPipeSerieId, supplyPipeSize);
+                                string newReturnPipeHandle = magiCom.CreatePipe(null, supplySegmentEnd, null, supplyPipeEndPoint3D, hvacSystemId, partGroupId, normal, supplyPipeSerieId, supplyPipeSize);
                                 connSetParentHandle = returnPipeHandle;
                                 if (connSetOpposite)
                                 {
@@ -243,7 +243,7 @@ namespace DalneNex.Connect.AutoCAD.Bratevel.Commands
                                     normal = returnConnSetDir;
                                     supplyPipeEndPoint3D = new Point3D(supplyPipeEndPoint3D.X, supplyPipeEndPoint3D.Y, returnSegmentStart.Z);
                                 }
-                                magiCom.CreatePipe(connSetParentHandle, supplySegmentEnd, returnPipeHandle2, supplyPipeEndPoint3D, hvacSystemId, partGroupId, normal, supplyPipeSerieId, supplyPipeSize);
+                                magiCom.CreatePipe(connSetParentHandle, supplySegmentEnd, newReturnPipeHandle, supplyPipeEndPoint3D, hvacSystemId, partGroupId, normal, supplyPipeSerieId, supplyPipeSize);
                             }
                         }
                     }
