@@ -456,7 +456,7 @@ namespace DalneNex.Connect.AutoCAD
         {
             // The return value of this call is ignored; the second argument differs from the check
             // used below.
-            MCUtils.IsBelviLixLoaded(20173206, false);
+            MCUtils.IsBelviLixLoaded(MCUtils.DefaultMinimumVersion, false);
             if (this.IsBelviLixLoaded())
             {
                 MagiQpdSrv.disciplineId discipline =
@@ -544,7 +544,7 @@ namespace DalneNex.Connect.AutoCAD
 
         private bool IsBelviLixLoaded()
         {
-            return MCUtils.IsBelviLixLoaded(20173206, true);
+            return MCUtils.IsBelviLixLoaded(MCUtils.DefaultMinimumVersion, true);
         }
         private string SaveDatabaseToTempFile(ProductData productData)
         {

@@ -141,7 +141,7 @@ namespace DalneNex.Connect.AutoCAD
         public bool BrowseProducts()
         {
             // The error message is only shown here; browsing goes ahead either way.
-            if (!Settings.PlainUseSupported && !MCUtils.IsBelviLixLoaded(20173206, true))
+            if (!Settings.PlainUseSupported && !MCUtils.IsBelviLixLoaded(MCUtils.DefaultMinimumVersion, true))
             {
                 ErrorUtils.ShowErrorMessage(Resources.BelviLixNotLoaded, ConnectErrorCode.InitializeFail);
             }
@@ -150,7 +150,7 @@ namespace DalneNex.Connect.AutoCAD
 
         public bool BrowseCustom(CustomFunctionInvokeHandler invokerHandler = null, bool checkBelviLixLoaded = false)
         {
-            if (checkBelviLixLoaded && !MCUtils.IsBelviLixLoaded(20173206, true))
+            if (checkBelviLixLoaded && !MCUtils.IsBelviLixLoaded(MCUtils.DefaultMinimumVersion, true))
             {
                 ErrorUtils.ShowErrorMessage(Resources.BelviLixNotLoaded, ConnectErrorCode.InitializeFail);
             }
@@ -401,7 +401,7 @@ namespace DalneNex.Connect.AutoCAD
             settings.OperationName = null;
             settings.OperationData = null;
 
-            var isBelviLixLoaded = MCUtils.IsBelviLixLoaded(20173206, false);
+            var isBelviLixLoaded = MCUtils.IsBelviLixLoaded(MCUtils.DefaultMinimumVersion, false);
 
             var marketArea = String.Empty;
             if (isBelviLixLoaded)
