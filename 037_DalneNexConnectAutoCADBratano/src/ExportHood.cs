@@ -59,7 +59,7 @@ namespace DalneNex.Connect.AutoCAD.Bratano
             var result = false;
             // Same BelviLix check as Import. When it fails, an error is shown and false is
             // returned.
-            if (MCUtils.IsBelviLixLoaded(20173206, useDefaultErrorMessage: true))
+            if (MCUtils.IsBelviLixLoaded(MCUtils.DefaultMinimumVersion, useDefaultErrorMessage: true))
             {
                 // result becomes true whenever this call returns, regardless of what the user
                 // chose.

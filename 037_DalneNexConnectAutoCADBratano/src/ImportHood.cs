@@ -55,7 +55,7 @@ namespace DalneNex.Connect.AutoCAD.Bratano
             var result = false;
             // If BelviLix is not loaded, an error is shown and false is returned. All three
             // commands pass the same value here.
-            if (MCUtils.IsBelviLixLoaded(20173206, useDefaultErrorMessage: true))
+            if (MCUtils.IsBelviLixLoaded(MCUtils.DefaultMinimumVersion, useDefaultErrorMessage: true))
             {
                 var systems = CADSystemsService.GetVentilationSystems();
 

@@ -58,7 +58,7 @@ namespace DalneNex.Connect.AutoCAD.Bratano
             var result = false;
             // Unlike Import and Export, no extra error is shown when BelviLix is missing. The
             // method only returns false.
-            if (MCUtils.IsBelviLixLoaded(20173206, useDefaultErrorMessage: true))
+            if (MCUtils.IsBelviLixLoaded(MCUtils.DefaultMinimumVersion, useDefaultErrorMessage: true))
             {
                 var systems = CADSystemsService.GetVentilationSystems();
 
