@@ -237,7 +237,7 @@ namespace DalneNex.Connect.AutoCAD.Brinebex
 
             // The serialized data is split into pieces of at most 61 characters, one per numbered
             // user variable, in order. Reading it back means joining them in index order.
-            var data = BrinebexUtils.Split(new ProvisionSerializer().Serialize(provisionData, BrinebexUtils.GetSideVector(pipeSelection, wallSelection)), 61).ToList();
+            var data = BrinebexUtils.Split(new ProvisionSerializer().Serialize(provisionData, BrinebexUtils.GetSideVector(pipeSelection, wallSelection)), ProvisionSerializer.ChunkSize).ToList();
             var i = 0;
             foreach (var part in data)
             {
@@ -405,7 +405,7 @@ namespace DalneNex.Connect.AutoCAD.Brinebex
                     pipeSelection.Pipes = BrinebexUtils.SortPipes(ref pipesData);
                     // Fixed distance passed on to the pipe selection; the command itself never
                     // uses it.
-                    pipeSelection.Distance = 100;
+                    pipeSelection.Distance = PipeSelection.DefaultDistance;
 
                     pipeSelection.Editor = BrinebexApp.DocumentManager.MdiActiveDocument.Editor;
                 }

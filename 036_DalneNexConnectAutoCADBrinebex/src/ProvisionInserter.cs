@@ -18,7 +18,7 @@ namespace DalneNex.Connect.AutoCAD.Brinebex
             {
                 // Only the first unit carries the serialized provision, cut into 61-character
                 // chunks. Later units pass a single empty entry.
-                code = BrinebexUtils.Split(new Serialization.ProvisionSerializer().Serialize(provision, sideVector), 61).ToList();
+                code = BrinebexUtils.Split(new Serialization.ProvisionSerializer().Serialize(provision, sideVector), Serialization.ProvisionSerializer.ChunkSize).ToList();
             }
             else
             {
