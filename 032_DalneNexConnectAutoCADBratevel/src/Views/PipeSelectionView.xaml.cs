@@ -37,18 +37,19 @@ namespace DalneNex.Connect.AutoCAD.Bratevel.Views
         private void SetPipeDistancesDescription()
         {
             PipesDistanceDescriptionLabel.Content = string.Empty;
-            if (PipeDistancesOk(out int d, out double spHl, out double rpHl))
+            if (PipeDistancesOk(out int pipesDistanceMm, out double supplyPipeHeightLevelMm, out double returnPipeHeightLevelMm))
             {
                 PipesDistanceDescriptionLabel.Content =
-                    $"Supply pipe distance from ground level is {spHl:N1} mm." + Environment.NewLine + $"Return pipe distance from ground level is {rpHl:N1} mm.";
+                    $"Supply pipe distance from ground level is {supplyPipeHeightLevelMm:N1} mm." + Environment.NewLine + $"Return pipe distance from ground level is {returnPipeHeightLevelMm:N1} mm.";
                 return;
             }
 
-            // On a parse failure d is 0 and rpHl is 0, so both minimum messages can appear.
-            if (d < PipeSelectionViewModel.MinPipeDistanceMm)
+            // On a parse failure pipesDistanceMm is 0 and returnPipeHeightLevelMm is 0, so both
+            // minimum messages can appear.
+            if (pipesDistanceMm < PipeSelectionViewModel.MinPipeDistanceMm)
                 PipesDistanceDescriptionLabel.Content =
                     $"Minimum supply and return pipe distance is {PipeSelectionViewModel.MinPipeDistanceMm} mm." + Environment.NewLine;
-            if (rpHl < PipeSelectionViewModel.MinReturnPipeHeightLevelMm)
+            if (returnPipeHeightLevelMm < PipeSelectionViewModel.MinReturnPipeHeightLevelMm)
                 PipesDistanceDescriptionLabel.Content +=
                     $"Minimum return pipe distance from ground level is {PipeSelectionViewModel.MinReturnPipeHeightLevelMm} mm.";
         }
