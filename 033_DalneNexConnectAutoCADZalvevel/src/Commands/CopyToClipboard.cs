@@ -52,12 +52,12 @@ namespace DalneNex.Connect.AutoCAD.Zalvevel.Commands
 
          // Each returned string is expected to be the serialized CustomData stored on the product
          // by Insert.
-         var names = productSelection.SelectProducts("Select the product from the project to copy the data from:", true);
+         var serializedCustomData = productSelection.SelectProducts("Select the product from the project to copy the data from:", true);
 
-         if (names.Count >= 1)
+         if (serializedCustomData.Count >= 1)
          {
             // Only the first selected product is used even if several are returned.
-            var data = JSonSerializeUtils.DeserializeObject<CustomData>(names.First());
+            var data = JSonSerializeUtils.DeserializeObject<CustomData>(serializedCustomData.First());
 
             if (!string.IsNullOrEmpty(data.SpecificationDetails))
             {
