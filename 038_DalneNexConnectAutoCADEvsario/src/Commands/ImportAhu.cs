@@ -111,24 +111,24 @@ namespace DalneNex.Connect.AutoCAD.Evsario.Commands
 		public override bool StartPostOperation(params object[] parameters)
 		{
 			bool isSuccessful = false;
-			var customDatas = string.Empty;
+			var customDataJson = string.Empty;
 
 			if (productSelection.ProductDataSet != null && productSelection.ProductDataSet.HasProductDatas())
 			{
 				// Takes the first product with non-empty custom data. If there is none, the result
 				// is null, which skips both the deserialization and the tagging below.
-				customDatas = productSelection.ProductDataSet.ProductDataList.FirstOrDefault(pd => !string.IsNullOrEmpty(pd.CustomData))?.CustomData;
-				if (customDatas != null)
+				customDataJson = productSelection.ProductDataSet.ProductDataList.FirstOrDefault(pd => !string.IsNullOrEmpty(pd.CustomData))?.CustomData;
+				if (customDataJson != null)
 				{
 					// This local shadows the static field, hence the ImportAhu. prefix below.
-					var customData = BelviLix.Plugins.JSonSerializeUtils.DeserializeObject<CustomData>(customDatas);
+					var customData = BelviLix.Plugins.JSonSerializeUtils.DeserializeObject<CustomData>(customDataJson);
 					ImportAhu.customData.ProjectId = customData.ProjectId;
 					ImportAhu.customData.ProductId = customData.ProductId;
 				}
 			}
 
 			isSuccessful |= base.StartPostOperation(parameters);
-			if (isSuccessful && !string.IsNullOrEmpty(customDatas) && CollectedHandles.Count > 0)
+			if (isSuccessful && !string.IsNullOrEmpty(customDataJson) && CollectedHandles.Count > 0)
 			{
 				var mainParts = BelviLix.Plugins.MagiCOM.MagiComUtils.GetMagiComUtilsInstance().FindMainParts(this.CollectedHandles, true);
 				foreach (var mainPart in mainParts)
@@ -137,7 +137,7 @@ namespace DalneNex.Connect.AutoCAD.Evsario.Commands
 					// XRecordKeyManufacturerName (both are "Evsario"), then the raw custom data
 					// JSON under XRecordKey.
 					XDataUtils.SetXrecord(mainPart, this.AppName, GALSARENApp.AllSettings.XRecordKeyManufacturerName, GALSARENApp.AllSettings.ManufacturerName);
-					XDataUtils.SetXrecord(mainPart, this.AppName, GALSARENApp.AllSettings.XRecordKey, customDatas);
+					XDataUtils.SetXrecord(mainPart, this.AppName, GALSARENApp.AllSettings.XRecordKey, customDataJson);
 				}
 			}
 
