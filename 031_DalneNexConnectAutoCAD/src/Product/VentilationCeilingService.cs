@@ -259,25 +259,25 @@ namespace DalneNex.Connect.AutoCAD.Product
 
                 var memoryStream = productData.QpdStream;
 
-                var objectHandlerId = string.Empty;
+                var objectHandleId = string.Empty;
 
                 if (ceilingProduct.ProductType == CeilingProductType.SystemPre)
                 {
                     // Setting the direction here also changes it for every later product in this
                     // loop, not just this one.
                     direction = ACADUtils.TransformByUCS(new Vector3D(1, 0, 0));
-                    objectHandlerId = CreateOtherPartTypeObject(ceilingProduct, productData, insertPoint, direction, productGroup.SelectedSystem.ID);
+                    objectHandleId = CreateOtherPartTypeObject(ceilingProduct, productData, insertPoint, direction, productGroup.SelectedSystem.ID);
                 }
                 else if (ceilingProduct.ProductType == CeilingProductType.SystemPost)
                 {
-                    objectHandlerId = CreateOtherPartTypeObject(ceilingProduct, productData, insertPoint, direction, productGroup.SelectedSystem.ID);
+                    objectHandleId = CreateOtherPartTypeObject(ceilingProduct, productData, insertPoint, direction, productGroup.SelectedSystem.ID);
                 }
                 else
                 {
                     var addDeviceResult = magiCOM.AddDeviceToBelviLixProject(memoryStream, className, ceilingProduct.UserCode, mainProductId, variantId);
                     if (addDeviceResult == 0)
                     {
-                        objectHandlerId = magiCOM.CreateAirTerminalDevice(className, ceilingProduct.UserCode,
+                        objectHandleId = magiCOM.CreateAirTerminalDevice(className, ceilingProduct.UserCode,
                                                 mainProductId, variantId, MagiDefines.GetTypeDefineByQPDClassName(className),
                                                 productGroup.SelectedSystem.ID, insertPoint, direction,
                                                 new Vector3D(0, 0, 1), ceilingProduct.Airflow, 90, 1);
@@ -289,21 +289,21 @@ namespace DalneNex.Connect.AutoCAD.Product
                 }
 
                 // Only a product whose part was created is stored, dragged and moved.
-                if (!string.IsNullOrEmpty(objectHandlerId))
+                if (!string.IsNullOrEmpty(objectHandleId))
                 {
                     var productGroupHandles = new AcadHandlesList();
-                    productGroupHandles.Add(objectHandlerId);
+                    productGroupHandles.Add(objectHandleId);
 
-                    ceilingProduct.ObjectHandle = objectHandlerId;
-                    StoreXrecordMetadata(ceilingProduct, objectHandlerId);
+                    ceilingProduct.ObjectHandle = objectHandleId;
+                    StoreXrecordMetadata(ceilingProduct, objectHandleId);
 
                     JigglerUtils.Jigg(productGroupHandles, ACADUtils.TransformByUCS(new Point3D(0, 0, 0)));
 
-                    var productInsertPoint = magiCOM.GetPartAttribute<Point3D>(objectHandlerId, "/part/position/wcs");
+                    var productInsertPoint = magiCOM.GetPartAttribute<Point3D>(objectHandleId, "/part/position/wcs");
                     var newPosition = new Point3D(productInsertPoint.X, productInsertPoint.Y, productGroup.TopHeightLevel);
 
-                    var productDirection = magiCOM.GetPartAttribute<Vector3D>(objectHandlerId, "/part/direction/wcs");
-                    var productNormal = magiCOM.GetPartAttribute<Vector3D>(objectHandlerId, "/part/normal/wcs");
+                    var productDirection = magiCOM.GetPartAttribute<Vector3D>(objectHandleId, "/part/direction/wcs");
+                    var productNormal = magiCOM.GetPartAttribute<Vector3D>(objectHandleId, "/part/normal/wcs");
 
                     magiCOM.MovePart(productGroupHandles, productInsertPoint, productDirection, productNormal,
                         newPosition, productDirection, productNormal);
