@@ -83,12 +83,12 @@ namespace DalneNex.Connect.Common.Models
                     {
                         // Prefix match is case-sensitive. For "W=600;BH=1200;D=250" the height
                         // becomes 1200.
-                        string heightMayBe = paramArray.ToList().FirstOrDefault(p => p.StartsWith("BH="));
-                        if (!string.IsNullOrWhiteSpace(heightMayBe))
+                        string heightParam = paramArray.ToList().FirstOrDefault(p => p.StartsWith("BH="));
+                        if (!string.IsNullOrWhiteSpace(heightParam))
                         {
-                            heightMayBe = heightMayBe.Substring(heightMayBe.IndexOf("=", StringComparison.Ordinal) + 1);
+                            heightParam = heightParam.Substring(heightParam.IndexOf("=", StringComparison.Ordinal) + 1);
                             // A value that fails to parse leaves height at 0.
-                            Int32.TryParse(heightMayBe, out this.height);
+                            Int32.TryParse(heightParam, out this.height);
                         }
                     }
                 }
