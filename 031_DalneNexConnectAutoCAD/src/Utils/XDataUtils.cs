@@ -231,7 +231,7 @@ namespace DalneNex.Connect.AutoCAD.Utils
 
                     // Here the application name goes in with group code 1000, unlike the 1001
                     // entry used for XData.
-                    var rbXDatanewarray = new ResultBuffer { new TypedValue(1000, appName) };
+                    var xrecordData = new ResultBuffer { new TypedValue(1000, appName) };
                     //double check value size , max size = 32768 - 2 - 4 (\" for syntax , and 4 for x:=); 
                     var stringTempSize = 32768 - key.Length - 2 - 4; //2 for "", and 4 for x:=.
                     // The remainder test uses the key length, not the value length, so this count
@@ -239,7 +239,7 @@ namespace DalneNex.Connect.AutoCAD.Utils
                     var partNo = (key.Length % stringTempSize == 0) ? stringValue.Length / stringTempSize : (stringValue.Length / stringTempSize) + 1;
                     for (var i = 1; i < 1 + partNo; i++)
                     {
-                        rbXDatanewarray.Add(new TypedValue(
+                        xrecordData.Add(new TypedValue(
                                 (int)DxfCode.ExtendedDataAsciiString,
                                 key + ":" + i + "=\"" + stringValue.Substring((i - 1) * stringTempSize, (i * stringTempSize) < stringValue.Length ? stringTempSize : stringValue.Length - ((i - 1) * stringTempSize)) + "\""));
                     }
@@ -253,7 +253,7 @@ namespace DalneNex.Connect.AutoCAD.Utils
                             ent.CreateExtensionDictionary();
                         var dict = (DBDictionary)tr.GetObject(ent.ExtensionDictionary, OpenMode.ForWrite);
                         var xrec = new Xrecord();
-                        xrec.Data = rbXDatanewarray;
+                        xrec.Data = xrecordData;
                         // SetAt under an existing key replaces the previous Xrecord for that key.
                         dict.SetAt(key, xrec);
                         tr.AddNewlyCreatedDBObject(xrec, true);
