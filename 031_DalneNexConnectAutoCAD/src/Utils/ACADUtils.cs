@@ -851,17 +851,16 @@ public class ACADUtils
 		CoordinateSystem3d coordinateSystem3d = editorCS.CoordinateSystem3d;
 		// This aligns the WCS axes with the UCS axes, so UCS coordinates are mapped into WCS. That
 		// is the same as transforming by the UCS matrix.
-		Matrix3d result = Matrix3d.AlignCoordinateSystem(Point3d.Origin, Vector3d.XAxis, Vector3d.YAxis, Vector3d.ZAxis, coordinateSystem3d.Origin, coordinateSystem3d.Xaxis, coordinateSystem3d.Yaxis, coordinateSystem3d.Zaxis);
-		return AcadPointToDotNetPoint(acadPoint.TransformBy(result));
+		Matrix3d ucsToWcs = Matrix3d.AlignCoordinateSystem(Point3d.Origin, Vector3d.XAxis, Vector3d.YAxis, Vector3d.ZAxis, coordinateSystem3d.Origin, coordinateSystem3d.Xaxis, coordinateSystem3d.Yaxis, coordinateSystem3d.Zaxis);
+		return AcadPointToDotNetPoint(acadPoint.TransformBy(ucsToWcs));
 	}
 
 	public static Point3d TransformPointToWCS(Point3d pointToTransform)
 	{
-		Point3d acadPoint = pointToTransform;
 		Matrix3d editorCS = Application.DocumentManager.MdiActiveDocument.Editor.CurrentUserCoordinateSystem;
 		CoordinateSystem3d coordinateSystem3d = editorCS.CoordinateSystem3d;
-		Matrix3d result = Matrix3d.AlignCoordinateSystem(Point3d.Origin, Vector3d.XAxis, Vector3d.YAxis, Vector3d.ZAxis, coordinateSystem3d.Origin, coordinateSystem3d.Xaxis, coordinateSystem3d.Yaxis, coordinateSystem3d.Zaxis);
-		return acadPoint.TransformBy(result);
+		Matrix3d ucsToWcs = Matrix3d.AlignCoordinateSystem(Point3d.Origin, Vector3d.XAxis, Vector3d.YAxis, Vector3d.ZAxis, coordinateSystem3d.Origin, coordinateSystem3d.Xaxis, coordinateSystem3d.Yaxis, coordinateSystem3d.Zaxis);
+		return pointToTransform.TransformBy(ucsToWcs);
 	}
 
 	public static System.Windows.Media.Media3D.Vector3D TransformVectorToWCS(System.Windows.Media.Media3D.Vector3D vectorToTransForm)
@@ -869,8 +868,8 @@ public class ACADUtils
 		Vector3d acadVector = dotNetVectorToAcadVector(vectorToTransForm);
 		Matrix3d editorCS = Application.DocumentManager.MdiActiveDocument.Editor.CurrentUserCoordinateSystem;
 		CoordinateSystem3d coordinateSystem3d = editorCS.CoordinateSystem3d;
-		Matrix3d result = Matrix3d.AlignCoordinateSystem(Point3d.Origin, Vector3d.XAxis, Vector3d.YAxis, Vector3d.ZAxis, coordinateSystem3d.Origin, coordinateSystem3d.Xaxis, coordinateSystem3d.Yaxis, coordinateSystem3d.Zaxis);
-		return AcadVectorToDotNetVector(acadVector.TransformBy(result));
+		Matrix3d ucsToWcs = Matrix3d.AlignCoordinateSystem(Point3d.Origin, Vector3d.XAxis, Vector3d.YAxis, Vector3d.ZAxis, coordinateSystem3d.Origin, coordinateSystem3d.Xaxis, coordinateSystem3d.Yaxis, coordinateSystem3d.Zaxis);
+		return AcadVectorToDotNetVector(acadVector.TransformBy(ucsToWcs));
 	}
 
 	public static System.Windows.Media.Media3D.Vector3D TransformByUCS(System.Windows.Media.Media3D.Vector3D vector)
