@@ -110,12 +110,12 @@ namespace DalneNex.Connect.AutoCAD
         /// </summary>
         public List<string> SelectProducts(string prompt, bool single)
         {
-            var prorductIdList = new List<string>();
+            var productIdList = new List<string>();
             SelectObjectsRetVal retVal = SelectObjectsRetVal.IF_SELECTION_CHANGE;
             var selectedHandles = ACADUtils.SelectObjects(prompt, ref retVal, single);
             if (retVal == SelectObjectsRetVal.IF_SELECTION_CANCEL)
             {
-                return prorductIdList;
+                return productIdList;
             }
 
             foreach (var handle in selectedHandles)
@@ -125,23 +125,23 @@ namespace DalneNex.Connect.AutoCAD
 
                 if (!Settings.ManufacturerName.Equals(xrecord))
                 {
-                    return prorductIdList;
+                    return productIdList;
                 }
 
                 var productId = XDataUtils.GetXrecord(partToCheck, Settings.AppName, Settings.XRecordKey);
 
                 if (productId != null)
                 {
-                    prorductIdList.Add(productId);
+                    productIdList.Add(productId);
                 }
             }
-            return prorductIdList;
+            return productIdList;
         }
 
         public bool BrowseProducts()
         {
             // The error message is only shown here; browsing goes ahead either way.
-            if (!Settings.PlainUseSupported && !MCUtils.IsBelviLixLoaded(20173206, true))
+            if (!Settings.PlainUseSupported && !MCUtils.IsBelviLixLoaded(MCUtils.DefaultMinimumVersion, true))
             {
                 ErrorUtils.ShowErrorMessage(Resources.BelviLixNotLoaded, ConnectErrorCode.InitializeFail);
             }
@@ -150,7 +150,7 @@ namespace DalneNex.Connect.AutoCAD
 
         public bool BrowseCustom(CustomFunctionInvokeHandler invokerHandler = null, bool checkBelviLixLoaded = false)
         {
-            if (checkBelviLixLoaded && !MCUtils.IsBelviLixLoaded(20173206, true))
+            if (checkBelviLixLoaded && !MCUtils.IsBelviLixLoaded(MCUtils.DefaultMinimumVersion, true))
             {
                 ErrorUtils.ShowErrorMessage(Resources.BelviLixNotLoaded, ConnectErrorCode.InitializeFail);
             }
@@ -401,7 +401,7 @@ namespace DalneNex.Connect.AutoCAD
             settings.OperationName = null;
             settings.OperationData = null;
 
-            var isBelviLixLoaded = MCUtils.IsBelviLixLoaded(20173206, false);
+            var isBelviLixLoaded = MCUtils.IsBelviLixLoaded(MCUtils.DefaultMinimumVersion, false);
 
             var marketArea = String.Empty;
             if (isBelviLixLoaded)
