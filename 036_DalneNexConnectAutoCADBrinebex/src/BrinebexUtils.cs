@@ -5,7 +5,6 @@ using System.Text.RegularExpressions;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Geometry;
-// using BelviLix.AcApplicationServicesExtension.Extensions; (no such namespace in this build, and nothing here uses it)
 using BelviLix.Plugins.CAD.Utils;
 using BelviLix.Plugins.MagiCOM;
 using DalneNex.Connect.AutoCAD.Brinebex.Input;

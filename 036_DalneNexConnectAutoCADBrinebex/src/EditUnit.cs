@@ -6,7 +6,6 @@ using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.Runtime;
 using BelviLix.Plugins.CAD.Utils;
 using BelviLix.Plugins.MagiCOM;
-// using BelviLix.Plugins.MagiCOMClient; (no such namespace in this build, and nothing here uses it)
 using DalneNex.Connect.AutoCAD.Commands;
 using DalneNex.Connect.AutoCAD.Brinebex.Input;
 using DalneNex.Connect.AutoCAD.Brinebex.Model;

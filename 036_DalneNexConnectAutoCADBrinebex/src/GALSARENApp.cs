@@ -1,8 +1,6 @@
 using Autodesk.AutoCAD.Windows;
 
-// using BelviLix.Plugins.SelfUpdater.McCad.AutoCAD; (no such namespace in this build, and nothing here uses it)
 
-// using DalneNex.Connect.AutoCAD.Model; (no such namespace in this build, and nothing here uses it)
 using DalneNex.Connect.Common;
 using DalneNex.Connect.Common.Data;
 using DalneNex.Connect.Common.Enums;
@@ -11,7 +9,6 @@ using System;
 using System.Collections.Generic;
 
 using AcApplication = Autodesk.AutoCAD.ApplicationServices.Core.Application;
-// using DockingMode = DalneNex.Connect.AutoCAD.Model.DockingMode; (unused alias of a type no part holds)
 
 namespace DalneNex.Connect.AutoCAD.Brinebex
 {

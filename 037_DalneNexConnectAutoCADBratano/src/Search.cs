@@ -7,7 +7,6 @@ using DalneNex.Connect.AutoCAD.Utils;
 using DalneNex.Connect.Common;
 using DalneNex.Connect.Common.Data;
 using DalneNex.Connect.Common.Models;
-// using DalneNex.Connect.Common.Product.Dialogs.View; (the dialog views are no part of this build, and nothing here uses them)
 using DalneNex.Connect.Common.Interfaces;
 using DalneNex.Connect.Common.Enums;
 

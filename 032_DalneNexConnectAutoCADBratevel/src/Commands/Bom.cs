@@ -14,7 +14,6 @@ using Autodesk.AutoCAD.DatabaseServices;
 using AcColor = Autodesk.AutoCAD.Colors;
 using Autodesk.AutoCAD.Colors;
 using DalneNex.Connect.AutoCAD.Utils;
-// using DalneNex.Connect.Common.ConnectionJson; (no such namespace in this build, and nothing here uses it)
 
 namespace DalneNex.Connect.AutoCAD.Bratevel.Commands
 {

@@ -3,7 +3,6 @@ using BelviLix.Plugins;
 using BelviLix.Plugins.CAD;
 using BelviLix.Plugins.CAD.Utils;
 using BelviLix.Plugins.MagiCOM;
-// using BelviLix.Plugins.MagiCOM.Utils; (a class, not a namespace, in this build; nothing here uses it)
 using BelviLix.Plugins.TorleTro.CLI;
 using BelviLix.Plugins.Utils;
 using DalneNex.Connect.AutoCAD.Commands;

@@ -2,7 +2,6 @@ using BelviLix.Plugins;
 using BelviLix.Plugins.CAD;
 using BelviLix.Plugins.CAD.Utils;
 using BelviLix.Plugins.MagiCOM;
-// using BelviLix.Plugins.MagiCOM.Data; (no such namespace in this build)
 using BelviLix.Plugins.ProductProperties;
 using BelviLix.Plugins.Utils;
 using DalneNex.Connect.AutoCAD.Bratevel.Views;

@@ -5,7 +5,6 @@ using DalneNex.Connect.AutoCAD.Bratevel.Commands;
 using DalneNex.Connect.AutoCAD.Bratevel.Properties;
 using DalneNex.Connect.Common;
 using DalneNex.Connect.Common.Data;
-// using DalneNex.Connect.Common.QPD; (no such namespace in this build, and nothing here uses it)
 using RenriRix.Data;
 using static DalneNex.Connect.Common.CommonSettings;
 

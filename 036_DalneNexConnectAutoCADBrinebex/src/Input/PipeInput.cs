@@ -1,12 +1,8 @@
 using System;
-// using BelviLix.AcApplicationServicesExtension.Extensions; (no such namespace in this build, and nothing here uses it)
 using BelviLix.Plugins.MagiCOM;
 using Autodesk.AutoCAD.Geometry;
 using System.Linq;
-// using BelviLix.Plugins.MagiCOMClient; (no such namespace in this build, and nothing here uses it)
-// using BelviLix.Plugins.CAD.Extensions; (no such namespace in this build, and nothing here uses it)
 using Autodesk.AutoCAD.EditorInput;
-// using BelviLix.AcGraphicsSystemExtension.Extensions; (no such namespace in this build, and nothing here uses it)
 using System.Collections.Generic;
 using DalneNex.Connect.AutoCAD.Brinebex.Model;
 
