@@ -100,10 +100,10 @@ namespace BelviLix.AutoDesign.GRPC
                     MessageCode.GRPC_HANDSHAKE_INFO,
                     $"Handshake request for app={args.App} version={args.Version} {(args.Reply?.Success == true ? "finished successfully" : "failed")} with status={args.Reply?.StatusCode}{(string.IsNullOrEmpty(args.Reply?.ErrorCode) ? string.Empty : $" (errorcode={args.Reply.ErrorCode})")}.");
 
-                var _return = AdapterFactory.CreateHandshakeReplyAdapterService(version).ToReply(args.Reply);
+                var reply = AdapterFactory.CreateHandshakeReplyAdapterService(version).ToReply(args.Reply);
 
                 Services.Logger.LogMessage(MessageCode.GRPC_HANDSHAKE_REPLY, "Replying to handshake request.");
-                return _return;
+                return reply;
             }
             catch (Exception ex)
             {
@@ -194,10 +194,10 @@ namespace BelviLix.AutoDesign.GRPC
                     MessageCode.GRPC_METHOD_INFO,
                     $"Method invoke request {(args.Reply?.Success == true ? "finished successfully" : "failed")} with status={args.Reply?.StatusCode}{(string.IsNullOrEmpty(args.Reply?.ErrorCode) ? string.Empty : $" (errorcode={args.Reply.ErrorCode})")}.");
 
-                var _return = AdapterFactory.CreateReplyAdapterService(version).ToReply(args.Reply);
+                var reply = AdapterFactory.CreateReplyAdapterService(version).ToReply(args.Reply);
 
                 Services.Logger.LogMessage(MessageCode.GRPC_METHOD_REPLY, "Replying to method invoke request.");
-                return _return;
+                return reply;
             }
             catch (Exception ex)
             {

@@ -283,15 +283,15 @@ namespace BelviLix.AutoDesign.GRPC.Services.Internal
                     methodInvoke.SignedContent,
                     methodInvoke.Signature);
 
-                var cachedTokenHash = Hashing.CalculateSHA256Hash(methodInvoke.Token);
-                var cachedVariables = GetCachedAuthenticationData(methodInvoke.AppKey);
+                var tokenHash = Hashing.CalculateSHA256Hash(methodInvoke.Token);
+                var cachedAuthentication = GetCachedAuthenticationData(methodInvoke.AppKey);
 
-                if (cachedVariables.TokenHash != cachedTokenHash ||
-                    cachedVariables.AppId != methodInvoke.AppId ||
-                    cachedVariables.AppKey != methodInvoke.AppKey ||
-                    cachedVariables.ApiVersion != methodInvoke.ApiVersion ||
-                    (cachedVariables.Timestamp >= methodInvoke.Timestamp &&
-                    cachedVariables.Timestamp.AddSeconds(10) < methodInvoke.Timestamp))
+                if (cachedAuthentication.TokenHash != tokenHash ||
+                    cachedAuthentication.AppId != methodInvoke.AppId ||
+                    cachedAuthentication.AppKey != methodInvoke.AppKey ||
+                    cachedAuthentication.ApiVersion != methodInvoke.ApiVersion ||
+                    (cachedAuthentication.Timestamp >= methodInvoke.Timestamp &&
+                    cachedAuthentication.Timestamp.AddSeconds(10) < methodInvoke.Timestamp))
                 {
                     throw Services.ExceptionFactory.Create(
                         ErrorLevel.Error,

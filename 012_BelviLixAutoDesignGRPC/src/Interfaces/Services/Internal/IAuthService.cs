@@ -12,7 +12,7 @@ namespace BelviLix.AutoDesign.GRPC.Interfaces.Services.Internal
 
         string Authenticate(MADGRPCHandshakeArgs handshake);
 
-        bool IsAuthorized(MADGRPCHandshakeArgs methodInvoke);
+        bool IsAuthorized(MADGRPCHandshakeArgs handshake);
 
         bool IsAuthorized(MADGRPCMethodInvokeArgs methodInvoke);
     }
