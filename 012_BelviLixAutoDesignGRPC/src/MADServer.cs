@@ -154,8 +154,7 @@ namespace BelviLix.AutoDesign.GRPC
                 }
                 catch (System.IO.IOException)
                 {
-                    var i18n = $"Failed to use free port ({testPort})";
-                    _logger.LogMessage(MessageCode.GRPC_INITIALIZATION, i18n);
+                    _logger.LogMessage(MessageCode.GRPC_INITIALIZATION, $"Failed to use free port ({testPort})");
                     // Example: if port 50000 fails, the next attempt's hint is 50500.
                     testPort += failStep;
                     continue;

@@ -35,9 +35,7 @@ namespace BelviLix.AutoDesign.GRPC.Factories.Internal
 			var authService = new AuthService(services,
 				authNService, authZService, hashService);
 
-			var service = new MADService(services, adapterFactory, authService);
-
-			return service;
+			return new MADService(services, adapterFactory, authService);
 		}
 	}
 }
