@@ -183,12 +183,12 @@ namespace BelviLix.AutoDesign.Feedback.Services
                     throw new ArgumentNullException("feedback.Content");
                 }
                 // Hashes must be set on MetaData before GetMeta copies it into the sent metadata.
-                var str = Crypter.Encrypt(feedback.Content);
+                var encryptedContent = Crypter.Encrypt(feedback.Content);
                 feedback.MetaData.EncryptionKeyHash = Config.CrypterSecretHash;
-                feedback.MetaData.EncryptedContentHash = Hashing.CalculateSHA256Hash(str);
+                feedback.MetaData.EncryptedContentHash = Hashing.CalculateSHA256Hash(encryptedContent);
                 var meta = GetMeta(feedback);
                 // False only when both Bearer and HMAC attempts failed.
-                var sent = await TrySendFeedbackAsync(meta, str);
+                var sent = await TrySendFeedbackAsync(meta, encryptedContent);
                 if (sent)
                 {
                     Services.Logger.LogMessage(MessageCode.FEEDBACK_SEND_SUCCESSFUL, $"{feedback.MetaData.Type.ToString("G")} feedback with ID {feedback.MetaData.Id} was successfully sent.");
