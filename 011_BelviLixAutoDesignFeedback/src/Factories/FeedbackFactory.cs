@@ -77,7 +77,7 @@ namespace BelviLix.AutoDesign.Feedback.Factories
         {
             // Each call gets a fresh GUID, so two feedback items built from one parameter have
             // different Ids but the same LinkId.
-            FeedbackMetaData meta = new FeedbackMetaData
+            return new FeedbackMetaData
             {
                 Id = Guid.NewGuid().ToString("D"),
                 BuildConfigurationType = Runtime.BuildConfiguration.ToString("G"),
@@ -94,7 +94,6 @@ namespace BelviLix.AutoDesign.Feedback.Factories
                 Timestamp = DateTime.UtcNow,
                 Type = FeedbackContentType.None
             };
-            return meta;
         }
     }
 }

@@ -43,8 +43,7 @@ namespace BelviLix.AutoDesign.Feedback.Services
                 // Re-initialized each time rather than once in the constructor, so the current key
                 // is always used.
                 Crypter.Initialize(CrypterKey);
-                str = Crypter.Encrypt(str);
-                return str;
+                return Crypter.Encrypt(str);
             }
         }
 
