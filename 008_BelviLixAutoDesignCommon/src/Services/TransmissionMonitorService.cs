@@ -67,9 +67,9 @@ namespace BelviLix.AutoDesign.Common.Services
             lock (accessLock)
             {
                 var id = Guid.NewGuid();
-                var movement = new Transmission(id);
-                movement.Context = context;
-                Transmissions[id] = movement;
+                var transmission = new Transmission(id);
+                transmission.Context = context;
+                Transmissions[id] = transmission;
                 return id;
             }
         }
@@ -84,10 +84,10 @@ namespace BelviLix.AutoDesign.Common.Services
                 if (!Transmissions.ContainsKey(id))
                     return;
 
-                var movement = Transmissions[id];
+                var transmission = Transmissions[id];
                 if (Transmissions.Remove(id))
                 {
-                    Completed.Add(movement);
+                    Completed.Add(transmission);
                     if(Completed.Count > MaxHistory)
                     {
                         Completed.RemoveRange(MaxHistory, Completed.Count - MaxHistory);

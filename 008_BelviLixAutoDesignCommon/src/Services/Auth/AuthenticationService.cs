@@ -166,8 +166,8 @@ public class AuthenticationService : AuthServiceBase, IAuthenticationService
     public (string appId, string appKey) GetAppIdAndKey(string token)
     {
         // Throws, rather than returning false, if the token cannot be decrypted or read.
-        var atoken = ExtractToken(token);
-        return (atoken.AppId, atoken.AppKey);
+        var authenticationToken = ExtractToken(token);
+        return (authenticationToken.AppId, authenticationToken.AppKey);
     }
 
     /// <summary>
@@ -182,11 +182,11 @@ public class AuthenticationService : AuthServiceBase, IAuthenticationService
 
             // Decryption or deserialization failures are caught below and turn into a false
             // return.
-            var ws_token = ExtractToken(token);
-            if (ws_token == null)
+            var authenticationToken = ExtractToken(token);
+            if (authenticationToken == null)
                 throw new ArgumentException("The given token is invalid.", nameof(token));
 
-            return IsValid(ws_token);
+            return IsValid(authenticationToken);
         }
         catch (Exception ex)
         {

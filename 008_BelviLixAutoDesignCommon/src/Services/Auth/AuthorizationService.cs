@@ -167,7 +167,7 @@ public class AuthorizationService : AuthServiceBase, IAuthorizationService
     public bool IsAuthorized(string? token, string? claim)
     {
         // Try and get the token
-        AuthorizationToken? atoken;
+        AuthorizationToken? authorizationToken;
         try
         {
             if (string.IsNullOrEmpty(token))
@@ -178,14 +178,14 @@ public class AuthorizationService : AuthServiceBase, IAuthorizationService
 
             // Missing or empty arguments and unreadable tokens are all reported as a bad request,
             // not as invalid.
-            atoken = ExtractToken(token);
-            if (atoken == null)
+            authorizationToken = ExtractToken(token);
+            if (authorizationToken == null)
                 throw new NullReferenceException("Failed to read the given token.");
-            if (string.IsNullOrEmpty(atoken.Signature))
+            if (string.IsNullOrEmpty(authorizationToken.Signature))
                 throw new NullReferenceException("Token is missing signature.");
 
             // A authorization request is the same as an authentication one - we need an authentication token (already authorized).
-            if (string.IsNullOrEmpty(atoken.Authentication))
+            if (string.IsNullOrEmpty(authorizationToken.Authentication))
                 throw new ArgumentException("Token is missing authentication information.");
         }
         catch (Exception ex)
@@ -199,15 +199,15 @@ public class AuthorizationService : AuthServiceBase, IAuthorizationService
         try
         {
             // Make sure the token has not been altered (e.g. tempered with serialized claims)
-            if (!IsSignatureValid(atoken.Value, atoken.Signature))
+            if (!IsSignatureValid(authorizationToken.Value, authorizationToken.Signature))
                 throw new InvalidOperationException("Token has been altered and is therefore invalid.");
 
             // Make sure authentication token for authorization request is still valid, in case someone has intercepted the request and filed away stolen authentication tokens.
-            if (!Authentication.IsValid(atoken.Authentication))
+            if (!Authentication.IsValid(authorizationToken.Authentication))
                 throw new ArgumentException("Authentication token is invalid (see log for more information).");
 
             // The token is the authorization itself (can be passed over local NamedIPC settings if needed).
-            if (!atoken.Claims.Contains(claim))
+            if (!authorizationToken.Claims.Contains(claim))
                 throw new ArgumentException("Token doesn't contain the requested claim (" + claim + ").");
         }
         catch (Exception ex)
@@ -228,10 +228,10 @@ public class AuthorizationService : AuthServiceBase, IAuthorizationService
     {
         // Throws if the token cannot be decrypted; unlike IsAuthorized, this method does not turn
         // errors into false.
-        var atoken = ExtractToken(token);
+        var authorizationToken = ExtractToken(token);
 
         // Extract app ID from authentication token session
-        return Authentication.GetAppIdAndKey(atoken.Authentication);
+        return Authentication.GetAppIdAndKey(authorizationToken.Authentication);
     }
     #endregion
 

@@ -72,7 +72,7 @@ namespace BelviLix.AutoDesign.Common.Services.Cryptography
 
                 var encryptedBlocks = new List<byte[]>();
 
-                var temp = bytes.Length;
+                var length = bytes.Length;
                 int blockLength = defaultBlockLength;
 
                 int offset = 0;
@@ -83,9 +83,9 @@ namespace BelviLix.AutoDesign.Common.Services.Cryptography
                 for (var i = 0; i < maxIterator; i++)
                 {
                     // The last block shrinks to the bytes that remain.
-                    if (temp < offset + blockLength)
+                    if (length < offset + blockLength)
                     {
-                        blockLength = temp - offset;
+                        blockLength = length - offset;
                     }
 
                     var currentBlock = bytes.Skip(offset).Take(blockLength).ToArray();
@@ -114,8 +114,8 @@ namespace BelviLix.AutoDesign.Common.Services.Cryptography
             // per-block Base64.
             var joinedBlocks = Encoding.UTF8.GetString(Convert.FromBase64String(str)).Split(':').ToList();
             var localEncryptedBlocks = joinedBlocks.ConvertAll(base64Block => Convert.FromBase64String(base64Block)).ToList();
-            var decodedFromFirst = Decrypt(localEncryptedBlocks);
-            return Encoding.UTF8.GetString(decodedFromFirst);
+            var decryptedBytes = Decrypt(localEncryptedBlocks);
+            return Encoding.UTF8.GetString(decryptedBytes);
         }
 
         public byte[] Decrypt(byte[] bytes)

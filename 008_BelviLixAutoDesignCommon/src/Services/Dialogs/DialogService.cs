@@ -57,11 +57,11 @@ namespace BelviLix.AutoDesign.Common.Services.Dialogs
 
             try
             {
-                var dr = ShowDialog($"{exception.ErrorCode} {exception.FriendlyMessage}", exception.Level);
+                var result = ShowDialog($"{exception.ErrorCode} {exception.FriendlyMessage}", exception.Level);
                 // The status is set only after the request returns. A throwing handler marks it
                 // Failed, and the exception is rethrown to the caller.
                 exception.ShowExceptionStatus = HandleErrorStatus.Successful;
-                return dr;
+                return result;
             }
             catch (Exception)
             {
@@ -101,9 +101,9 @@ namespace BelviLix.AutoDesign.Common.Services.Dialogs
 
             if (_OnDialogRequest != null)
             {
-                foreach (Delegate _del in _OnDialogRequest.GetInvocationList())
+                foreach (Delegate handler in _OnDialogRequest.GetInvocationList())
                 {
-                    ((DialogRequestHandler)_del)(this, args);
+                    ((DialogRequestHandler)handler)(this, args);
                 }
             }
 

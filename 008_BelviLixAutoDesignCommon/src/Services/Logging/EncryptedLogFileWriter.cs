@@ -59,9 +59,9 @@ namespace BelviLix.AutoDesign.Common.Services.Logging
             BeforeWriteArgs args = new BeforeWriteArgs(content);
             if (_OnBeforeWrite != null)
             {
-                foreach (Delegate _del in _OnBeforeWrite.GetInvocationList())
+                foreach (Delegate handler in _OnBeforeWrite.GetInvocationList())
                 {
-                    ((BeforeWriteHandler)_del)(this, args);
+                    ((BeforeWriteHandler)handler)(this, args);
                 }
                 content = args.Content;
             }

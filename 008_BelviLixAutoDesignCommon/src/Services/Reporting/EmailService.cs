@@ -33,13 +33,13 @@ namespace BelviLix.AutoDesign.Common.Services.Reporting
 
             // Attachments become one quoted, comma-joined, escaped value, e.g.
             // "&attachments=%22a.log%2Cb.log%22".
-            var cs = (email.AttachmentFiles != null && email.AttachmentFiles.Count > 0)
-                ? "&" + string.Format(string.Join("&", acceptableKeys.ConvertAll(agn => agn += "={0}")), Uri.EscapeDataString("\"" + string.Join(",", email.AttachmentFiles) + "\""))
+            var attachmentsPart = (email.AttachmentFiles != null && email.AttachmentFiles.Count > 0)
+                ? "&" + string.Format(string.Join("&", acceptableKeys.ConvertAll(key => key += "={0}")), Uri.EscapeDataString("\"" + string.Join(",", email.AttachmentFiles) + "\""))
                 : null;
 
             // Body and signature are separated by a blank line. Either one alone is enough to
             // produce a body.
-            var bcs = (!string.IsNullOrEmpty(email.Body) || !string.IsNullOrEmpty(email.Signature))
+            var bodyWithSignature = (!string.IsNullOrEmpty(email.Body) || !string.IsNullOrEmpty(email.Signature))
                 ? (email.Body ?? string.Empty) + "\n\n" + (email.Signature ?? string.Empty) 
                 : null;
 
@@ -49,8 +49,8 @@ namespace BelviLix.AutoDesign.Common.Services.Reporting
                 email.Cc != null && email.Cc.Count > 0 ? "cc=" + string.Join(EmailSeparator, email.Cc) : null,
                 email.Bcc != null && email.Bcc.Count > 0 ? "bcc=" + string.Join(EmailSeparator, email.Bcc) : null,
                 !string.IsNullOrEmpty(email.Subject) ? "subject=" + Uri.EscapeDataString(email.Subject) : null,
-                !string.IsNullOrEmpty(bcs) ? "body=" + Uri.EscapeDataString(bcs) : null,
-                cs,
+                !string.IsNullOrEmpty(bodyWithSignature) ? "body=" + Uri.EscapeDataString(bodyWithSignature) : null,
+                attachmentsPart,
             };
 
             // Empty parts are dropped first, so that the first remaining field gets the "?".

@@ -126,8 +126,8 @@ public class ConfigurationAPIClient
         if (response.IsSuccessStatusCode)
         {
             // Reads as UTF-8 but lets a byte order mark in the body override that.
-            using var sread = new StreamReader(response.Content.ReadAsStreamAsync().GetAwaiter().GetResult(), System.Text.Encoding.UTF8, true);
-            return sread.ReadToEnd();
+            using var reader = new StreamReader(response.Content.ReadAsStreamAsync().GetAwaiter().GetResult(), System.Text.Encoding.UTF8, true);
+            return reader.ReadToEnd();
         }
 
         return null;
