@@ -612,8 +612,7 @@ public class TelemetryService : ITelemetryService
 
         InitializeCrypter();
 
-        var encrypted = Crypter.Encrypt(exception.ToString());
-        return encrypted;
+        return Crypter.Encrypt(exception.ToString());
     }
 
     #endregion

@@ -38,13 +38,11 @@ namespace BelviLix.AutoDesign.Common.Utils {
         }
 
         public static string SerializeToJSON(object obj) {
-            string json = JsonConvert.SerializeObject(obj, DefaultSettings);
-            return json;
+            return JsonConvert.SerializeObject(obj, DefaultSettings);
         }
 
         public static string SerializeToJSON(object obj, JsonSerializerSettings settings) {
-            string json = JsonConvert.SerializeObject(obj, settings);
-            return json;
+            return JsonConvert.SerializeObject(obj, settings);
         }
 
         public static string SerializeToJSONUsingDataContracts(object obj) {

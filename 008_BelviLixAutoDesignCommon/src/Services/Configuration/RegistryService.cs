@@ -72,8 +72,7 @@ public class RegistryService : IRegistryService
             object value = Registry.GetValue(registryKey, valueName, null);
             // bitNumber is 1-based: bit 1 tests mask 1, bit 3 tests mask 4; a value that is not a
             // DWORD makes the cast throw.
-            bool? nullableValue = value is null ? null : ((int)value & (1 << (bitNumber - 1))) != 0;
-            return nullableValue;
+            return value is null ? null : ((int)value & (1 << (bitNumber - 1))) != 0;
         }
         catch (Exception) { throw; }
     }
@@ -110,21 +109,18 @@ public class RegistryService : IRegistryService
     {
         // The global telemetry switch under the company key also gates feedback; when that value
         // is absent it counts as enabled.
-        bool feedbackEnabled = GetTelemetryEnabledFromRegistry(true) &&
-                             GetMADFeedbackEnabledFromRegistry(defaultValue);
-        return feedbackEnabled;
+        return GetTelemetryEnabledFromRegistry(true) &&
+               GetMADFeedbackEnabledFromRegistry(defaultValue);
     }
 
     public bool ReadTelemetryEnabled(bool defaultValue = true)
     {
-        bool telemetryEnabled = GetTelemetryEnabledFromRegistry(true) &&
-                                GetMADTelemetryEnabledFromRegistry(defaultValue);
-        return telemetryEnabled;
+        return GetTelemetryEnabledFromRegistry(true) &&
+               GetMADTelemetryEnabledFromRegistry(defaultValue);
     }
     public bool ReadFeedbackSavingEnabled(bool defaultValue = false)
     {
-        bool feedbackSavingEnabled = GetMADFeedbackSavingEnabledFromRegistry(defaultValue);
-        return feedbackSavingEnabled;
+        return GetMADFeedbackSavingEnabledFromRegistry(defaultValue);
     }
 
     private static bool GetMADFeedbackEnabledFromRegistry(bool defaultValue)
