@@ -22,13 +22,13 @@ namespace BelviLix.AutoDesign.GRPC
         /// </summary>
         private string serviceSessionGUID = string.Empty;
 
-        private MADClient(RoutingServiceConnectionInfo ciInfo)
-            : base(new Channel(ciInfo.HostAddress, ciInfo.Port, ChannelCredentials.Insecure))
+        private MADClient(RoutingServiceConnectionInfo connectionInfo)
+            : base(new Channel(connectionInfo.HostAddress, connectionInfo.Port, ChannelCredentials.Insecure))
         {
         }
 
-        public MADClient(RoutingServiceConnectionInfo ciInfo, IAuthService authService)
-            : this(ciInfo)
+        public MADClient(RoutingServiceConnectionInfo connectionInfo, IAuthService authService)
+            : this(connectionInfo)
         {
             _authService = authService;
         }

@@ -260,10 +260,10 @@ namespace BelviLix.AutoDesign.Common.Extensions
         }
         
         /// <summary>
-        /// Recursive deep clone; refernceMap keeps one clone per source object so shared and
+        /// Recursive deep clone; referenceMap keeps one clone per source object so shared and
         /// circular references stay shared instead of recursing forever.
         /// </summary>
-        private static object Clone<T>(this T obj, Dictionary<Type, Type> typeMap, Dictionary<object, object> refernceMap)
+        private static object Clone<T>(this T obj, Dictionary<Type, Type> typeMap, Dictionary<object, object> referenceMap)
         {
             // Casting a null to a type doesn't work.
             // Return nil object if object is null.
@@ -337,7 +337,7 @@ namespace BelviLix.AutoDesign.Common.Extensions
                         {
                             // Items are cloned through the object overload and share the same
                             // reference map.
-                            object item = original.Current.Clone(typeMap, refernceMap);
+                            object item = original.Current.Clone(typeMap, referenceMap);
                             targetCollection.Add(item);
                             ++index;
                         }
@@ -360,9 +360,9 @@ namespace BelviLix.AutoDesign.Common.Extensions
 
             // Ensure that we can refer recursively to same object multiple times.
             // As long as we have a reference in map, return it.
-            if (refernceMap.ContainsKey(obj))
+            if (referenceMap.ContainsKey(obj))
             {
-                return refernceMap[obj];
+                return referenceMap[obj];
             }
 
             // Create a new instance of the object.
@@ -371,23 +371,23 @@ namespace BelviLix.AutoDesign.Common.Extensions
             // Map the reference old to new instance. This is done
             // to ensure that we don't endlessly try to reference back
             // to an already created instance.
-            refernceMap.Add(obj, newObject);
+            referenceMap.Add(obj, newObject);
 
             // Loop through all of the properties of the object.
             // Handle them one-by-one.
-            var props_src = type.GetProperties();
-            foreach (PropertyInfo prop in props_src)
+            var sourceProperties = type.GetProperties();
+            foreach (PropertyInfo prop in sourceProperties)
             {
-                PropertyInfo prop_dst = type.GetProperty(prop.Name);
+                PropertyInfo targetProperty = type.GetProperty(prop.Name);
                 // Read-only properties are skipped; the new instance keeps its constructor value.
-                if (prop_dst.SetMethod == null) continue;
+                if (targetProperty.SetMethod == null) continue;
                     
                 // Indexed properties would throw here, as GetValue gets no index.
                 object oldFieldValue = prop.GetValue(obj);
 
-                var propValue = oldFieldValue.Clone(typeMap, refernceMap);
+                var propValue = oldFieldValue.Clone(typeMap, referenceMap);
 
-                prop_dst?.SetValue(newObject, propValue);
+                targetProperty?.SetValue(newObject, propValue);
             }
 
             return newObject;

@@ -230,10 +230,10 @@ namespace BelviLix.AutoDesign.Common.Services.Auth
                     Expires = (timestamp + expiration).ToString(),
                 };
 
-                var json1 = SerializationUtils.SerializeToJSON(token);
-                token.Signature = Sign(json1);
-                var json2 = SerializationUtils.SerializeToJSON(token);
-                var jsonEncrypted = Encrypt(json2);
+                var unsignedJson = SerializationUtils.SerializeToJSON(token);
+                token.Signature = Sign(unsignedJson);
+                var signedJson = SerializationUtils.SerializeToJSON(token);
+                var jsonEncrypted = Encrypt(signedJson);
                 return jsonEncrypted;
             }
             catch (MADException) { throw; }

@@ -141,9 +141,9 @@ namespace BelviLix.AutoDesign.Common.Services.Configuration
             {
                 // Each handler is called in turn; an exception in one stops the later handlers
                 // from running.
-                foreach(ConfigurationUpdatedHandler del in _OnConfigurationUpdated.GetInvocationList())
+                foreach(ConfigurationUpdatedHandler handler in _OnConfigurationUpdated.GetInvocationList())
                 {
-                    del(this, args);
+                    handler(this, args);
                 }
             }
         }
