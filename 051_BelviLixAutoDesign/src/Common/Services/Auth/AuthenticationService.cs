@@ -233,8 +233,7 @@ namespace BelviLix.AutoDesign.Common.Services.Auth
                 var unsignedJson = SerializationUtils.SerializeToJSON(token);
                 token.Signature = Sign(unsignedJson);
                 var signedJson = SerializationUtils.SerializeToJSON(token);
-                var jsonEncrypted = Encrypt(signedJson);
-                return jsonEncrypted;
+                return Encrypt(signedJson);
             }
             catch (MADException) { throw; }
             catch (Exception e) { throw Services.ExceptionFactory.Create(Enums.ErrorLevel.Warning, Enums.Internal.ErrorCode.AUTHENTICATION_FAILED_INTERNAL, e); }
@@ -245,8 +244,7 @@ namespace BelviLix.AutoDesign.Common.Services.Auth
             if (token == null)
                 throw new ArgumentNullException(nameof(token));
 
-            var json = Decrypt<AuthenticationToken>(token);
-            return json;
+            return Decrypt<AuthenticationToken>(token);
         }
 
     }
