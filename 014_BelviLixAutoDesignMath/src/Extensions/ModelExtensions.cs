@@ -69,7 +69,7 @@ namespace BelviLix.AutoDesign.Math.Extensions
         /// Passes the library's storage array straight to the Matrix constructor; its layout
         /// depends on how that constructor reads it.
         /// </summary>
-        public static Matrix ToMatix(this DenseMatrix matrix) => new Matrix(matrix.Storage.AsArray());
+        public static Matrix ToMatrix(this DenseMatrix matrix) => new Matrix(matrix.Storage.AsArray());
 
         public static DenseMatrix ToDenseMatrix(this Matrix matrix) => MathNet.Numerics.LinearAlgebra.Matrix<double>.Build.DenseOfArray(matrix.ToArray2()) as DenseMatrix;
     }
