@@ -104,15 +104,15 @@ namespace BelviLix.AutoDesign.API.Internal.Factories
 		/// The reply's code is already complete and is copied as is, not rebuilt through the
 		/// factory.
 		/// </summary>
-		public IMADResult CreateErrorResult(MethodInvokeReplyData mird)
+		public IMADResult CreateErrorResult(MethodInvokeReplyData replyData)
 		{
 			return new MADResult(isError: true)
 			{
 				Error = new Error()
 				{
-					DeveloperMessage = mird.DeveloperMessage,
-					ErrorCode = mird.ErrorCode,
-					FriendlyMessage = mird.FriendlyMessage
+					DeveloperMessage = replyData.DeveloperMessage,
+					ErrorCode = replyData.ErrorCode,
+					FriendlyMessage = replyData.FriendlyMessage
 				}
 			};
 		}
