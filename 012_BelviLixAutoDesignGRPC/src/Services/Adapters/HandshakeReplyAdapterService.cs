@@ -37,8 +37,6 @@ namespace BelviLix.AutoDesign.GRPC.Services.Adapters
 
         private MADGRPCHandshakeReply ToReplyMajor0(HandshakeReplyData data)
         {
-            var minor = GRPCClientVersion.Minor;
-
             return new MADGRPCHandshakeReply()
             {
                 Success = data.Success,
@@ -55,9 +53,6 @@ namespace BelviLix.AutoDesign.GRPC.Services.Adapters
         [return: NotNull]
         private MADGRPCHandshakeReply GetDefaultFailReply()
         {
-            var major = GRPCClientVersion.Major;
-            var minor = GRPCClientVersion.Minor;
-
             return new MADGRPCHandshakeReply()
             {
                 Success = false,

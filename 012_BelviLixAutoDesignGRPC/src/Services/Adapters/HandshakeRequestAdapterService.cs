@@ -29,8 +29,6 @@ namespace BelviLix.AutoDesign.GRPC.Services.Adapters
 
         private MADGRPCHandshakeArgs ToArgsMajor0(MADGRPCHandshakeRequest request)
         {
-            var minor = GRPCClientVersion.Minor;
-
             var signedContent = request.GetSignedContent();
 
             return new MADGRPCHandshakeArgs()

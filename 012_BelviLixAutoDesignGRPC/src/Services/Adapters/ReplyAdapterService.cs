@@ -41,8 +41,6 @@ namespace BelviLix.AutoDesign.GRPC.Services.Adapters
 
         private MADGRPCReply ToReplyMajor0(MethodInvokeReplyData data)
         {
-            var minor = GRPCClientVersion.Minor;
-
             return new MADGRPCReply()
             {
                 Success = data.Success,
@@ -57,9 +55,6 @@ namespace BelviLix.AutoDesign.GRPC.Services.Adapters
         [return: NotNull]
         private MADGRPCReply GetDefaultFailReply()
         {
-            var major = GRPCClientVersion.Major;
-            var minor = GRPCClientVersion.Minor;
-
             return new MADGRPCReply()
             {
                 Success = false,

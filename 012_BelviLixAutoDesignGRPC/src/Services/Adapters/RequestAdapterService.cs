@@ -33,8 +33,6 @@ namespace BelviLix.AutoDesign.GRPC.Services.Adapters
 
         private MADGRPCMethodInvokeArgs ToArgsMajor0(MADGRPCRequest request)
         {
-            var minor = GRPCClientVersion.Minor;
-
             var signedContent = request.GetSignedContent();
 
             return new MADGRPCMethodInvokeArgs()
