@@ -581,13 +581,13 @@ public class TelemetryService : ITelemetryService
             int attempts = 10;
             // Each pass then takes off maxLength/50 + 3 characters and adds "...", so 80 + 3 - 3 =
             // 80 characters shorter per pass with 4000, for at most 10 passes.
-            int base64RestLength = (maxLength / 50); // Attempt to make a gap between attempts.
+            int clipLength = (maxLength / 50); // Attempt to make a gap between attempts.
             for (int i = attempts; encrypted.Length > maxLength && i > 0; i--)
             {
                 // From here the truncated string is encrypted, not the exception object, so the
                 // text from ToString is what gets shortened.
                 encrypted = EncryptException(msg);
-                msg = msg.Substring(0, msg.Length - (base64RestLength + 3)) + "..."; // Clip.
+                msg = msg.Substring(0, msg.Length - (clipLength + 3)) + "..."; // Clip.
             }
             if (encrypted.Length > maxLength)
                 encrypted = $"New Relic fields max length (4000 characters) exceeded. Unable to shorten the message after {attempts} attemps.";

@@ -134,15 +134,15 @@ namespace BelviLix.AutoDesign.Common.Utils {
 
         public static int GetPort(string url) {
             string host = GetHost(url);
-            string portStr = @":[0-9]*";
+            string portPattern = @":[0-9]*";
 
             // The host is escaped so it matches literally in the pattern.
-            string hostPortRegex = Regex.Escape(host) + portStr;
+            string hostPortRegex = Regex.Escape(host) + portPattern;
             Match match = Regex.Match(url, hostPortRegex);
             if (match != null && match.Success) {
                 // Drops the leading colon; "example.com:8080/x" returns 8080. A colon with no
                 // digits leaves an empty string and Int32.Parse throws.
-                return Int32.Parse(Regex.Match(match.Value, portStr).Value.Remove(0, 1));
+                return Int32.Parse(Regex.Match(match.Value, portPattern).Value.Remove(0, 1));
             }
 
             // -1 means no explicit port in the URL.

@@ -127,8 +127,8 @@ public class RegistryService : IRegistryService
     {
         // A value that is missing or unreadable falls back to defaultValue; either level set to 0
         // disables feedback.
-        bool? userValue = TryGetBitValue(MADRegistryHKCU, FeedbackEnabledRegistryName, 1, out bool uservalue) ? uservalue : defaultValue;
-        bool? machineValue = TryGetBitValue(MADRegistryHKLM, FeedbackEnabledRegistryName, 1, out bool machinevalue) ? machinevalue : defaultValue;
+        bool? userValue = TryGetBitValue(MADRegistryHKCU, FeedbackEnabledRegistryName, 1, out bool userBit) ? userBit : defaultValue;
+        bool? machineValue = TryGetBitValue(MADRegistryHKLM, FeedbackEnabledRegistryName, 1, out bool machineBit) ? machineBit : defaultValue;
 
         return userValue.Value && machineValue.Value;
     }
@@ -143,15 +143,15 @@ public class RegistryService : IRegistryService
     /// <returns></returns>
     private static bool GetMADTelemetryEnabledFromRegistry(bool defaultValue)
     {
-        bool? userValue = TryGetBitValue(MADRegistryHKCU, TelemetryEnabledRegistryName, 1, out bool uservalue) ? uservalue : defaultValue;
-        bool? machineValue = TryGetBitValue(MADRegistryHKLM, TelemetryEnabledRegistryName, 1, out bool machinevalue) ? machinevalue : defaultValue;
+        bool? userValue = TryGetBitValue(MADRegistryHKCU, TelemetryEnabledRegistryName, 1, out bool userBit) ? userBit : defaultValue;
+        bool? machineValue = TryGetBitValue(MADRegistryHKLM, TelemetryEnabledRegistryName, 1, out bool machineBit) ? machineBit : defaultValue;
 
         return userValue.Value && machineValue.Value;
     }
     private static bool GetMADFeedbackSavingEnabledFromRegistry(bool defaultValue)
     {
         // Only the machine-level setting is consulted for feedback saving.
-        bool? machineValue = TryGetBitValue(MADRegistryHKLM, FeedbackSavingEnabledRegistryName, 1, out bool machinevalue) ? machinevalue : defaultValue;
+        bool? machineValue = TryGetBitValue(MADRegistryHKLM, FeedbackSavingEnabledRegistryName, 1, out bool machineBit) ? machineBit : defaultValue;
         return machineValue.Value;
     }
 
