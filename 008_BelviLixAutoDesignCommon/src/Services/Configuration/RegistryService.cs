@@ -72,8 +72,7 @@ public class RegistryService : IRegistryService
             object value = Registry.GetValue(registryKey, valueName, null);
             // bitNumber is 1-based: bit 1 tests mask 1, bit 3 tests mask 4; a value that is not a
             // DWORD makes the cast throw.
-            bool? nullableValue = value is null ? null : ((int)value & (1 << (bitNumber - 1))) != 0;
-            return nullableValue;
+            return value is null ? null : ((int)value & (1 << (bitNumber - 1))) != 0;
         }
         catch (Exception) { throw; }
     }
@@ -110,29 +109,26 @@ public class RegistryService : IRegistryService
     {
         // The global telemetry switch under the company key also gates feedback; when that value
         // is absent it counts as enabled.
-        bool feedbackEnabled = GetTelemetryEnabledFromRegistry(true) &&
-                             GetMADFeedbackEnabledFromRegistry(defaultValue);
-        return feedbackEnabled;
+        return GetTelemetryEnabledFromRegistry(true) &&
+               GetMADFeedbackEnabledFromRegistry(defaultValue);
     }
 
     public bool ReadTelemetryEnabled(bool defaultValue = true)
     {
-        bool telemetryEnabled = GetTelemetryEnabledFromRegistry(true) &&
-                                GetMADTelemetryEnabledFromRegistry(defaultValue);
-        return telemetryEnabled;
+        return GetTelemetryEnabledFromRegistry(true) &&
+               GetMADTelemetryEnabledFromRegistry(defaultValue);
     }
     public bool ReadFeedbackSavingEnabled(bool defaultValue = false)
     {
-        bool feedbackSavingEnabled = GetMADFeedbackSavingEnabledFromRegistry(defaultValue);
-        return feedbackSavingEnabled;
+        return GetMADFeedbackSavingEnabledFromRegistry(defaultValue);
     }
 
     private static bool GetMADFeedbackEnabledFromRegistry(bool defaultValue)
     {
         // A value that is missing or unreadable falls back to defaultValue; either level set to 0
         // disables feedback.
-        bool? userValue = TryGetBitValue(MADRegistryHKCU, FeedbackEnabledRegistryName, 1, out bool uservalue) ? uservalue : defaultValue;
-        bool? machineValue = TryGetBitValue(MADRegistryHKLM, FeedbackEnabledRegistryName, 1, out bool machinevalue) ? machinevalue : defaultValue;
+        bool? userValue = TryGetBitValue(MADRegistryHKCU, FeedbackEnabledRegistryName, 1, out bool userBit) ? userBit : defaultValue;
+        bool? machineValue = TryGetBitValue(MADRegistryHKLM, FeedbackEnabledRegistryName, 1, out bool machineBit) ? machineBit : defaultValue;
 
         return userValue.Value && machineValue.Value;
     }
@@ -147,15 +143,15 @@ public class RegistryService : IRegistryService
     /// <returns></returns>
     private static bool GetMADTelemetryEnabledFromRegistry(bool defaultValue)
     {
-        bool? userValue = TryGetBitValue(MADRegistryHKCU, TelemetryEnabledRegistryName, 1, out bool uservalue) ? uservalue : defaultValue;
-        bool? machineValue = TryGetBitValue(MADRegistryHKLM, TelemetryEnabledRegistryName, 1, out bool machinevalue) ? machinevalue : defaultValue;
+        bool? userValue = TryGetBitValue(MADRegistryHKCU, TelemetryEnabledRegistryName, 1, out bool userBit) ? userBit : defaultValue;
+        bool? machineValue = TryGetBitValue(MADRegistryHKLM, TelemetryEnabledRegistryName, 1, out bool machineBit) ? machineBit : defaultValue;
 
         return userValue.Value && machineValue.Value;
     }
     private static bool GetMADFeedbackSavingEnabledFromRegistry(bool defaultValue)
     {
         // Only the machine-level setting is consulted for feedback saving.
-        bool? machineValue = TryGetBitValue(MADRegistryHKLM, FeedbackSavingEnabledRegistryName, 1, out bool machinevalue) ? machinevalue : defaultValue;
+        bool? machineValue = TryGetBitValue(MADRegistryHKLM, FeedbackSavingEnabledRegistryName, 1, out bool machineBit) ? machineBit : defaultValue;
         return machineValue.Value;
     }
 

@@ -230,11 +230,10 @@ namespace BelviLix.AutoDesign.Common.Services.Auth
                     Expires = (timestamp + expiration).ToString(),
                 };
 
-                var json1 = SerializationUtils.SerializeToJSON(token);
-                token.Signature = Sign(json1);
-                var json2 = SerializationUtils.SerializeToJSON(token);
-                var jsonEncrypted = Encrypt(json2);
-                return jsonEncrypted;
+                var unsignedJson = SerializationUtils.SerializeToJSON(token);
+                token.Signature = Sign(unsignedJson);
+                var signedJson = SerializationUtils.SerializeToJSON(token);
+                return Encrypt(signedJson);
             }
             catch (MADException) { throw; }
             catch (Exception e) { throw Services.ExceptionFactory.Create(Enums.ErrorLevel.Warning, Enums.Internal.ErrorCode.AUTHENTICATION_FAILED_INTERNAL, e); }
@@ -245,8 +244,7 @@ namespace BelviLix.AutoDesign.Common.Services.Auth
             if (token == null)
                 throw new ArgumentNullException(nameof(token));
 
-            var json = Decrypt<AuthenticationToken>(token);
-            return json;
+            return Decrypt<AuthenticationToken>(token);
         }
 
     }
