@@ -436,14 +436,14 @@ namespace MCDatabaseExcelTransferManager
             // This class list is checked twice, with opposite outcomes. Classes outside it get Qv
             // renamed and split below. Classes inside it keep Qv and gain an extra Kv column for
             // Dp curves.
-            if (baseElement.ClassID != 6248008 &&
-                baseElement.ClassID != 5724232 &&
-                baseElement.ClassID != 5461576 &&
-                baseElement.ClassID != 5920328 &&
-                baseElement.ClassID != 5396040 &&
-                baseElement.ClassID != 4411976 &&
-                baseElement.ClassID != 5649224 &&
-                baseElement.ClassID != 5655895)
+            if (baseElement.ClassID != cid.COTHERVALVE &&
+                baseElement.ClassID != cid.COTHER_PIPE_COMPONENT &&
+                baseElement.ClassID != cid.CSTOPVALVE &&
+                baseElement.ClassID != cid.CBALANCE_VALVE &&
+                baseElement.ClassID != cid.CRADIATOR_VALVE &&
+                baseElement.ClassID != cid.CHANDLING_VALVE &&
+                baseElement.ClassID != cid.CTHREEPORTVALVE &&
+                baseElement.ClassID != cid.CMIXINGVALVE)
             {
                 if (attributeName == "QvDpLwPoints")
                 {
@@ -506,14 +506,14 @@ namespace MCDatabaseExcelTransferManager
                 }
             }
 
-            if (baseElement.ClassID == 6248008 ||
-                baseElement.ClassID == 5724232 ||
-                baseElement.ClassID == 5461576 ||
-                baseElement.ClassID == 5920328 ||
-                baseElement.ClassID == 5396040 ||
-                baseElement.ClassID == 4411976 ||
-                baseElement.ClassID == 5649224 ||
-                baseElement.ClassID == 5655895)
+            if (baseElement.ClassID == cid.COTHERVALVE ||
+                baseElement.ClassID == cid.COTHER_PIPE_COMPONENT ||
+                baseElement.ClassID == cid.CSTOPVALVE ||
+                baseElement.ClassID == cid.CBALANCE_VALVE ||
+                baseElement.ClassID == cid.CRADIATOR_VALVE ||
+                baseElement.ClassID == cid.CHANDLING_VALVE ||
+                baseElement.ClassID == cid.CTHREEPORTVALVE ||
+                baseElement.ClassID == cid.CMIXINGVALVE)
             {
                 if (attributeName.Equals("DpCurve") || attributeName.Equals("aDpCurves"))
                 {
@@ -1378,13 +1378,13 @@ namespace MCDatabaseExcelTransferManager
             switch (technicalKey)
             {
                 case "AirDeviceDimData":
-                    if (baseElement.ClassID == 4342595)
+                    if (baseElement.ClassID == cid.CCLIMATEBEAMS)
                         greyed = !baseElement.GetConnectionPortSizeList().Any(x =>
                             x.connectionpointID.ToString().StartsWith("2"));
                     break;
                 case "DpCurve":
                 case "aDpCurves":
-                    if (baseElement.ClassID == 4342595)
+                    if (baseElement.ClassID == cid.CCLIMATEBEAMS)
                         greyed = !baseElement.GetConnectionPortSizeList().Any(x =>
                             x.connectionpointID.ToString().StartsWith("2"));
 
@@ -1445,7 +1445,7 @@ namespace MCDatabaseExcelTransferManager
 
                     break;
                 case "dLw":
-                    if (baseElement.ClassID == 4342595)
+                    if (baseElement.ClassID == cid.CCLIMATEBEAMS)
                         greyed = !baseElement.GetConnectionPortSizeList().Any(x =>
                             x.connectionpointID.ToString().StartsWith("2"));
 
@@ -1463,7 +1463,7 @@ namespace MCDatabaseExcelTransferManager
 
                     break;
                 case "adLw":
-                    if (baseElement.ClassID == 4342595)
+                    if (baseElement.ClassID == cid.CCLIMATEBEAMS)
                         greyed = !baseElement.GetConnectionPortSizeList().Any(x =>
                             x.connectionpointID.ToString().StartsWith("2"));
 
@@ -1481,7 +1481,7 @@ namespace MCDatabaseExcelTransferManager
 
                     break;
                 case "QvDpLwPoints":
-                    if (baseElement.ClassID == 4342595)
+                    if (baseElement.ClassID == cid.CCLIMATEBEAMS)
                         greyed = !baseElement.GetConnectionPortSizeList().Any(x =>
                             x.connectionpointID.ToString().StartsWith("2"));
 
@@ -1605,11 +1605,11 @@ namespace MCDatabaseExcelTransferManager
             switch (technicalKey)
             {
                 case "qpdAirDpExponent":
-                    if ((baseElement.ClassID == 5784897 ||
-                        baseElement.ClassID == 4474177 ||
-                        baseElement.ClassID == 4477761 ||
-                        baseElement.ClassID == 4476737 ||
-                        baseElement.ClassID == 4342595) &&
+                    if ((baseElement.ClassID == cid.CSLOT_DIFFUSERS ||
+                        baseElement.ClassID == cid.CDIFFUSERS ||
+                        baseElement.ClassID == cid.COUTLETS ||
+                        baseElement.ClassID == cid.CGRILLES ||
+                        baseElement.ClassID == cid.CCLIMATEBEAMS) &&
                         baseElement.Attributes.ContainsKey("qpdAirDpExponent") &&
                         baseElement.Attributes["qpdAirDpExponent"].IsValueSet)
                     {
@@ -1759,7 +1759,7 @@ namespace MCDatabaseExcelTransferManager
                     // conditions, so the columns stay aligned.
                     if (hnDeviceDimFnc == (int)eaid.HnDeviceDimensionDataFunctionType.ELS
                         && technicalKey == "aDpCurves"
-                        && baseElement.ClassID == 5920328)
+                        && baseElement.ClassID == cid.CBALANCE_VALVE)
                     {
                         arrayEnumerator.MoveNext();
                     }
@@ -1783,7 +1783,7 @@ namespace MCDatabaseExcelTransferManager
                     var hnDeviceDimFnc = (int?) HnDeviceDimData?.Func;
                     if (hnDeviceDimFnc == (int)eaid.HnDeviceDimensionDataFunctionType.ELS
                         && technicalKey == "aDpCurves"
-                        && baseElement.ClassID == 5920328)
+                        && baseElement.ClassID == cid.CBALANCE_VALVE)
                     {
                         if (technicalDataDictionary.ContainsKey("a"))
                         {
@@ -2058,12 +2058,12 @@ namespace MCDatabaseExcelTransferManager
                 var variantProductDictionary = baseElementProduct.GetAttributes(variantAttributeKeys);
 
                 ProductAttribute hnDeviceDimDataAttribute = null;
-                // Attribute 1649 is read as HnDeviceDimData to decide on the ELS column handling,
-                // which has to match WriteObjects.
-                firstVariant?.TryGetAttribute(1649, out hnDeviceDimDataAttribute);
+                // HnDeviceDimData is read to decide on the ELS column handling, which has to match
+                // WriteObjects.
+                firstVariant?.TryGetAttribute((short)CommonAttributesIDs.HnDeviceDimData, out hnDeviceDimDataAttribute);
                 var hnDeviceDimData = hnDeviceDimDataAttribute?.GetValue<HnDeviceDimData>();
                 var firstVariantIsELSVariant =
-                    firstVariant != null && firstVariant.ClassID == 5920328;
+                    firstVariant != null && firstVariant.ClassID == cid.CBALANCE_VALVE;
                 foreach (var technicalKey in variantAttributeKeys)
                 {
                     var keyValueCell = workSheet.Cells[1, keyIndex];

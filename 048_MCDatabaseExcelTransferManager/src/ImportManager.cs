@@ -137,7 +137,7 @@ namespace MCDatabaseExcelTransferManager
           {
             classId = rowClassId;
             // This class id selects the group template instead of a product template.
-            if (classId == 4673584U)
+            if (classId == ecid.Group)
               group = groupFactory.GetGroupTemplate();
             else
               productTemplate = productFactory.GetProductTemplate(classId, null);
@@ -521,7 +521,7 @@ namespace MCDatabaseExcelTransferManager
                                   {
                                     // For this class, when the function is 40, a fixed point is
                                     // put before every curve point read from the sheet.
-                                    if (mcName == "aDpCurves" && existingBaseElement.ClassID == 5920328U)
+                                    if (mcName == "aDpCurves" && existingBaseElement.ClassID == cid.CBALANCE_VALVE)
                                     {
                                       int? func = existingBaseElement.Attributes["HnDeviceDimData"].GetValue<RenroTo.Models.OverridedMagiQpd.HnDeviceDimData>()?.Func;
                                       if (func == 40)
@@ -981,11 +981,11 @@ namespace MCDatabaseExcelTransferManager
         {
           // For these classes the variant data lives on the first variant. For all others it lives
           // on the product itself.
-          case 4277825:
-          case 4474433:
-          case 4610113:
-          case 5462081:
-          case 5724225:
+          case cid.CFAN:
+          case cid.CCOOLINGCOILS:
+          case cid.CHEATINGCOILS:
+          case cid.CHUMIDIFIERS:
+          case cid.CHEAT_PUMPS:
             existingBaseElement = product.Variants[0];
             break;
           default:
