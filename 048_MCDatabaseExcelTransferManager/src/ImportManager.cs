@@ -166,24 +166,24 @@ namespace MCDatabaseExcelTransferManager
             {
               if (this.workSheet.Cells[2, index].Text != string.Empty)
               {
-                string str = string.Empty;
+                string mcName = string.Empty;
                 // A "0" id marks a column with no attribute, and it is skipped.
                 if (this.workSheet.Cells[end, index].Text != "0")
-                  str = eaid.GetMCName(Convert.ToInt16(TransferCommonUtils.DecodeAttributeId(this.workSheet.Cells[end, index].Text)));
-                if ((ignoredAttributes == null || !ignoredAttributes.Contains(str)) && !string.IsNullOrEmpty(str))
+                  mcName = eaid.GetMCName(Convert.ToInt16(TransferCommonUtils.DecodeAttributeId(this.workSheet.Cells[end, index].Text)));
+                if ((ignoredAttributes == null || !ignoredAttributes.Contains(mcName)) && !string.IsNullOrEmpty(mcName))
                 {
                   // Attribute types come from the templates, and strings are the fallback for
                   // unknown names.
                   Type type = typeof (string);
-                  if (useGroupTemplate && group.Attributes.ContainsKey(str))
-                    type = group.Attributes[str].Type;
-                  else if (productTemplate.Attributes.ContainsKey(str))
-                    type = productTemplate.Attributes[str].Type;
+                  if (useGroupTemplate && group.Attributes.ContainsKey(mcName))
+                    type = group.Attributes[mcName].Type;
+                  else if (productTemplate.Attributes.ContainsKey(mcName))
+                    type = productTemplate.Attributes[mcName].Type;
                   if (type == typeof (object[]) || TransferCommonUtils.IsICollectionType(type))
                   {
                     if (!isSizingMode2)
                     {
-                      if (sizingMode == 5 && str == "Rectangles")
+                      if (sizingMode == 5 && mcName == "Rectangles")
                       {
                         List<CRectangles> cRectanglesList = new List<CRectangles>();
                         // A multi-row element spans from its own row up to two rows before the
@@ -205,7 +205,7 @@ namespace MCDatabaseExcelTransferManager
                           if (cRectangles.Height != 0 && cRectangles.Width != 0)
                             cRectanglesList.Add(cRectangles);
                         }
-                        CRectangles[] currentArray = baseElement.Attributes[str].GetValue<CRectangles[]>();
+                        CRectangles[] currentArray = baseElement.Attributes[mcName].GetValue<CRectangles[]>();
                         List<CRectangles> currentRectangles = currentArray == null ? null : currentArray.ToList<CRectangles>();
                         List<CRectangles> newRectangles = cRectanglesList;
                         if (newRectangles.Count == 0)
@@ -243,15 +243,15 @@ namespace MCDatabaseExcelTransferManager
                           if (baseElement.Attributes.ContainsKey("McrRectangleRange"))
                             baseElement.Attributes["McrRectangleRange"].Clear();
                           hasChanges = true;
-                          productAttributesWithChanges.Add(str, excelRow);
+                          productAttributesWithChanges.Add(mcName, excelRow);
                         }
                         // A rectangle takes two columns, width and height, so this skips the
                         // height column as well as the current one.
                         ++index;
                       }
-                      else if (sizingMode == 4 && str == "Diameters")
+                      else if (sizingMode == 4 && mcName == "Diameters")
                       {
-                        List<short> shortList = new List<short>();
+                        List<short> diameters = new List<short>();
                         // Zero or unparsable diameter cells are skipped, so blank rows below the
                         // element don't add values.
                         for (int row = excelRow; row < nextRow - 1; ++row)
@@ -259,15 +259,15 @@ namespace MCDatabaseExcelTransferManager
                           short result;
                           short.TryParse(this.workSheet.Cells[row, index].Text, NumberStyles.Any, NumberFormatInfo.InvariantInfo, out result);
                           if (result != 0)
-                            shortList.Add(result);
+                            diameters.Add(result);
                         }
-                        List<short> currentValue = baseElement.Attributes[str].GetValue<List<short>>();
-                        List<short> newValue = shortList;
+                        List<short> currentValue = baseElement.Attributes[mcName].GetValue<List<short>>();
+                        List<short> newValue = diameters;
                         if (CommonUtils.IsListChanges<short>(currentValue, newValue))
                         {
                           baseElement.Attributes["Diameters"].SetValue<List<short>>(newValue);
                           hasChanges = true;
-                          productAttributesWithChanges.Add(str, excelRow);
+                          productAttributesWithChanges.Add(mcName, excelRow);
                         }
                       }
                     }
@@ -277,20 +277,20 @@ namespace MCDatabaseExcelTransferManager
                     object text = workSheet.Cells[excelRow, index].Text;
                     // The market area value takes two sheet columns, so the next column is
                     // skipped.
-                    if (str == "MarketArea")
+                    if (mcName == "MarketArea")
                       ++index;
                     // Localized attributes are kept out of the generic path, except
                     // "ProductCodeALL". They are handled per language or country below.
-                    if (str != "Class" && !str.Contains("Description") && (!str.Contains("qpdWeblink") && (!str.Contains("ProductCode") || str.Equals("ProductCodeALL"))))
+                    if (mcName != "Class" && !mcName.Contains("Description") && (!mcName.Contains("qpdWeblink") && (!mcName.Contains("ProductCode") || mcName.Equals("ProductCodeALL"))))
                     {
-                      short mcKey = eaid.GetMCKey(str);
-                      if (!baseElement.Attributes.ContainsKey(str))
-                        baseElement.AddAttribute(mcKey, type, str, string.Empty);
+                      short mcKey = eaid.GetMCKey(mcName);
+                      if (!baseElement.Attributes.ContainsKey(mcName))
+                        baseElement.AddAttribute(mcKey, type, mcName, string.Empty);
                       if (text == null)
                         continue;
-                      string currentText = baseElement.Attributes[str].GetValue<string>();
+                      string currentText = baseElement.Attributes[mcName].GetValue<string>();
                       string newText = text.ToString();
-                      if (str == "MarketArea")
+                      if (mcName == "MarketArea")
                       {
                         // The stored market area uses codes while the sheet shows country names.
                         // Codes are swapped for countries, then both sides are split and sorted,
@@ -309,12 +309,12 @@ namespace MCDatabaseExcelTransferManager
                           continue;
                         this.SetMarketAreaValue(baseElement, text.ToString());
                         hasChanges = true;
-                        productAttributesWithChanges.Add(str, excelRow);
+                        productAttributesWithChanges.Add(mcName, excelRow);
                         continue;
                       }
                       if (!(currentText != newText))
                         continue;
-                      if (str == "ProductCodeALL")
+                      if (mcName == "ProductCodeALL")
                       {
                         string productCode = text.ToString();
                         char[] chArray = new char[1]{ ' ' };
@@ -325,39 +325,39 @@ namespace MCDatabaseExcelTransferManager
                       }
                       baseElement.SetAttributeValueAccordingToAttributeType(mcKey, text);
                       hasChanges = true;
-                      productAttributesWithChanges.Add(str, excelRow);
+                      productAttributesWithChanges.Add(mcName, excelRow);
                       continue;
                     }
-                    if (str.Contains("Description"))
+                    if (mcName.Contains("Description"))
                     {
                       // For description columns, the id row holds the language code in place of an
                       // attribute id.
                       short languageCode = Convert.ToInt16(TransferCommonUtils.DecodeAttributeId(this.workSheet.Cells[end, index].Text));
                       if (this.SetDescriptionValue(baseElement, text, languageCode))
                       {
-                        if (!productAttributesWithChanges.ContainsKey(str))
-                          productAttributesWithChanges.Add(str, excelRow);
+                        if (!productAttributesWithChanges.ContainsKey(mcName))
+                          productAttributesWithChanges.Add(mcName, excelRow);
                         hasChanges = true;
                       }
                     }
-                    else if (str.Contains("qpdWeblink"))
+                    else if (mcName.Contains("qpdWeblink"))
                     {
                       // Row 3 of a weblink or product code column names the country it belongs to.
                       string country = this.workSheet.Cells[3, index].Text;
                       if (this.SetWeblinkValue(baseElement, text, country))
                       {
-                        if (!productAttributesWithChanges.ContainsKey(str))
-                          productAttributesWithChanges.Add(str, excelRow);
+                        if (!productAttributesWithChanges.ContainsKey(mcName))
+                          productAttributesWithChanges.Add(mcName, excelRow);
                         hasChanges = true;
                       }
                     }
-                    else if (str.Contains("ProductCode"))
+                    else if (mcName.Contains("ProductCode"))
                     {
                       string country = this.workSheet.Cells[3, index].Text;
                       if (this.SetLocalizedProductCodeValue(baseElement, text, country))
                       {
-                        if (!productAttributesWithChanges.ContainsKey(str))
-                          productAttributesWithChanges.Add(str, excelRow);
+                        if (!productAttributesWithChanges.ContainsKey(mcName))
+                          productAttributesWithChanges.Add(mcName, excelRow);
                         hasChanges = true;
                       }
                     }
@@ -516,8 +516,8 @@ namespace MCDatabaseExcelTransferManager
                                     dictionary.Add(structureObject, newValuesList[0]);
                                     newValuesList.RemoveAt(0);
                                   }
-                                  object obj = TransferCommonUtils.FillValues(structureObject, newValuesList);
-                                  if (obj != null)
+                                  object filledStructure = TransferCommonUtils.FillValues(structureObject, newValuesList);
+                                  if (filledStructure != null)
                                   {
                                     // For this class, when the function is 40, a fixed point is
                                     // put before every curve point read from the sheet.
@@ -535,7 +535,7 @@ namespace MCDatabaseExcelTransferManager
                                         objectList.Add(structure);
                                       }
                                     }
-                                    objectList.Add(obj);
+                                    objectList.Add(filledStructure);
                                   }
                                   index += consumeIndex;
                                   ++rowCount;
@@ -627,10 +627,10 @@ namespace MCDatabaseExcelTransferManager
                           }
                           else
                           {
-                            string str = this.workSheet.Cells[excelRow, index].Text.ToString(CultureInfo.InvariantCulture);
+                            string cellText = this.workSheet.Cells[excelRow, index].Text.ToString(CultureInfo.InvariantCulture);
                             // Cells shaded this grey are not read as values, so they never cause a
                             // change.
-                            if (str != null && this.workSheet.Cells[excelRow, index].Style.Fill.BackgroundColor.Rgb != "FFD2D2D2")
+                            if (cellText != null && this.workSheet.Cells[excelRow, index].Style.Fill.BackgroundColor.Rgb != "FFD2D2D2")
                             {
                               string oldTextValue = string.Empty;
                               string typeName = type.Name;
@@ -642,18 +642,18 @@ namespace MCDatabaseExcelTransferManager
                               {
                                 if (existingBaseElement.Attributes.ContainsKey(mcName) && existingBaseElement.Attributes[mcName].IsValueSet)
                                   oldTextValue = existingBaseElement.Attributes[mcName].GetValue<float>().ToString(CultureInfo.InvariantCulture);
-                                else if (!string.IsNullOrEmpty(str) && mcName.Contains("DpExponent"))
+                                else if (!string.IsNullOrEmpty(cellText) && mcName.Contains("DpExponent"))
                                   oldTextValue = "2";
                                 // Both sides are put into the current culture's decimal separator
                                 // before the text comparison, so "1.5" and "1,5" compare equal.
                                 if (CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator == ",")
                                 {
-                                  str = str.Replace(".", ",");
+                                  cellText = cellText.Replace(".", ",");
                                   oldTextValue = oldTextValue.Replace(".", ",");
                                 }
                                 else
                                 {
-                                  str = str.Replace(",", ".");
+                                  cellText = cellText.Replace(",", ".");
                                   oldTextValue = oldTextValue.Replace(",", ".");
                                 }
                               }
@@ -661,12 +661,12 @@ namespace MCDatabaseExcelTransferManager
                               {
                                 if (existingBaseElement.Attributes[mcName].IsValueSet)
                                   oldTextValue = existingBaseElement.Attributes[mcName].GetValue<short>().ToString(CultureInfo.InvariantCulture);
-                                str = CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator == "," ? str.Replace(".", ",") : str.Replace(",", ".");
+                                cellText = CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator == "," ? cellText.Replace(".", ",") : cellText.Replace(",", ".");
                                 oldTextValue = CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator == "," ? oldTextValue.Replace(".", ",") : oldTextValue.Replace(",", ".");
                               }
-                              if (oldTextValue != str)
+                              if (oldTextValue != cellText)
                               {
-                                importedBaseElement.SetAttributeValueAccordingToAttributeType(attributeId, str);
+                                importedBaseElement.SetAttributeValueAccordingToAttributeType(attributeId, cellText);
                                 hasVariantChanges = true;
                                 if (!changesModel.ChangedAttributes.ContainsKey(mcName))
                                   changesModel.ChangedAttributes.Add(mcName, excelRow);
@@ -677,9 +677,9 @@ namespace MCDatabaseExcelTransferManager
                         }
                         else
                         {
-                          string str = this.workSheet.Cells[excelRow, index].Text.ToString(CultureInfo.InvariantCulture);
+                          string cellText = this.workSheet.Cells[excelRow, index].Text.ToString(CultureInfo.InvariantCulture);
                           short languageCode = Convert.ToInt16(TransferCommonUtils.DecodeAttributeId(this.workSheet.Cells[end, index].Text));
-                          if (this.SetDescriptionValue(existingBaseElement, str, languageCode))
+                          if (this.SetDescriptionValue(existingBaseElement, cellText, languageCode))
                           {
                             if (!changesModel.ChangedAttributes.ContainsKey(mcName))
                               changesModel.ChangedAttributes.Add(mcName, excelRow);
@@ -814,14 +814,14 @@ namespace MCDatabaseExcelTransferManager
     /// </summary>
     private void SetMarketAreaValue(BaseElement baseElement, string value)
     {
-      List<string> list = value.Replace(", ", ",").Split(new string[1]
+      List<string> countries = value.Replace(", ", ",").Split(new string[1]
       {
         ","
       }, StringSplitOptions.RemoveEmptyEntries).ToList<string>();
       foreach (MarketAreaWebLink marketAreaWebLink in baseElement.MarketAreaWebLinks)
       {
         MarketAreaWebLink maw = marketAreaWebLink;
-        maw.MarketAreaInUse = list.Any<string>(x => x == maw.Country);
+        maw.MarketAreaInUse = countries.Any<string>(x => x == maw.Country);
       }
     }
 
@@ -857,10 +857,10 @@ namespace MCDatabaseExcelTransferManager
       LocalizedDescription localizedDescription = baseElement.LocalizedDescriptions.FirstOrDefault<LocalizedDescription>(x => x.LanguageCodeShort == languageCode);
       if (localizedDescription != null)
       {
-        string str = value.ToString();
-        if (str.Replace("\n", string.Empty).Replace("\r", string.Empty) != (localizedDescription.Description ?? string.Empty).Replace("\n", string.Empty).Replace("\r", string.Empty))
+        string description = value.ToString();
+        if (description.Replace("\n", string.Empty).Replace("\r", string.Empty) != (localizedDescription.Description ?? string.Empty).Replace("\n", string.Empty).Replace("\r", string.Empty))
         {
-          localizedDescription.Description = str;
+          localizedDescription.Description = description;
           changed = true;
         }
       }
@@ -952,7 +952,7 @@ namespace MCDatabaseExcelTransferManager
       Product product,
       bool isSizingMode2,
       string variantId,
-      VariantFactory vf,
+      VariantFactory variantFactory,
       out BaseElement importedBaseElement,
       out BaseElement existingBaseElement,
       ref bool keepLooping)
@@ -962,7 +962,7 @@ namespace MCDatabaseExcelTransferManager
       existingBaseElement = null;
       if (isSizingMode2)
       {
-        Variant variantTemplate = vf.GetVariantTemplate(classId, product, null);
+        Variant variantTemplate = variantFactory.GetVariantTemplate(classId, product, null);
         Variant variant = product.Variants.FirstOrDefault<Variant>(x => x.ID == variantId);
         variantTemplate.ID = variantId;
         importedBaseElement = variant;
@@ -976,7 +976,7 @@ namespace MCDatabaseExcelTransferManager
       else
       {
         keepLooping = false;
-        importedBaseElement = vf.GetVariantTemplate(classId, product, null);
+        importedBaseElement = variantFactory.GetVariantTemplate(classId, product, null);
         switch (classId)
         {
           // For these classes the variant data lives on the first variant. For all others it lives
