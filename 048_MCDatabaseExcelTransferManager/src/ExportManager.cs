@@ -883,14 +883,14 @@ namespace MCDatabaseExcelTransferManager
                         rowIndex, workSheet.Dimension.End.Column - 2];
                     highlightCells.Style.Fill.PatternType = ExcelFillStyle.Solid;
                     highlightCells.Style.Fill.BackgroundColor.SetColor(lightGrayColor);
-                    var lastSModeTwociHeader = 1;
+                    var variantNumber = 1;
                     foreach (var variant in exportProducts[i].Variants)
                     {
-                        var isBlue = lastSModeTwociHeader % 2 == 0;
+                        var isBlue = variantNumber % 2 == 0;
                         rowIndex += 1;
                         WriteTechnicalData(out columnIndex, ref rowIndex, variant, technicalDataStartColumnIndex,
                             variantTechnicalKeys, classID, variantHeaderKeyFieldDictionary, ref rowIndexOffset, ref highestRowCount, isBlue, numberOfEmptyRows);
-                        lastSModeTwociHeader += 1;
+                        variantNumber += 1;
                     }
 
                     // The product columns beside the variant rows are greyed so that only the
@@ -1587,10 +1587,10 @@ namespace MCDatabaseExcelTransferManager
                     break;
                 case "Weight":
                 case "qpdManufacturerProdId":
-                    var productK = baseElement.Parent as Product;
-                    if (productK != null)
+                    var parentProduct = baseElement.Parent as Product;
+                    if (parentProduct != null)
                     {
-                        greyed = productK.IsSizingMode3Or4Or5();
+                        greyed = parentProduct.IsSizingMode3Or4Or5();
                     }
 
                     break;
@@ -1626,9 +1626,9 @@ namespace MCDatabaseExcelTransferManager
                 case "Weight":
                 case "qpdManufacturerProdId":
                     {
-                        if (baseElement.Parent is Product productK)
+                        if (baseElement.Parent is Product parentProduct)
                         {
-                            greyed = productK.IsSizingMode3Or4Or5();
+                            greyed = parentProduct.IsSizingMode3Or4Or5();
                         }
 
                         break;
@@ -2263,14 +2263,14 @@ namespace MCDatabaseExcelTransferManager
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             void AddLogo()
             {
-                var bi = new BitmapImage();
-                bi.BeginInit();
+                var bitmapImage = new BitmapImage();
+                bitmapImage.BeginInit();
                 // The logo is a WPF pack resource, so this only resolves inside the running
                 // application's resource assembly.
-                bi.UriSource = new Uri("pack://application:,,,/Images/belvilix_logo_horizontal_white_CREATE_1200x217.png");
-                bi.EndInit();
+                bitmapImage.UriSource = new Uri("pack://application:,,,/Images/belvilix_logo_horizontal_white_CREATE_1200x217.png");
+                bitmapImage.EndInit();
 
-                var bitmap = TransferCommonUtils.ToBitmap(bi);
+                var bitmap = TransferCommonUtils.ToBitmap(bitmapImage);
 
                 bitmap.MakeTransparent();
 
@@ -2556,7 +2556,7 @@ namespace MCDatabaseExcelTransferManager
             excelDoc.Workbook.CreateVBAProject();
             var stringBuilder = new StringBuilder();
 
-            var mod = excelDoc.Workbook.VbaProject.Modules.AddModule("btnModule");
+            var vbaModule = excelDoc.Workbook.VbaProject.Modules.AddModule("btnModule");
 
             if(isMarketAreaSelected)
             {
@@ -2711,7 +2711,7 @@ namespace MCDatabaseExcelTransferManager
                 stringBuilder.AppendLine("    CharacterArray = Split(Left(value, Len(value) - 1), vbNullChar)");
                 stringBuilder.AppendLine("End Function");
 
-                mod.Code = stringBuilder.ToString();
+                vbaModule.Code = stringBuilder.ToString();
                 stringBuilder.Clear();
             }
 
