@@ -228,9 +228,9 @@ namespace MCDatabaseValidator.Validators
         {
             var errorDictionary = new Dictionary<int, ErrorMessage>();
             // Exact zero Dp; any number of matches above one still gives a single entry at key 0.
-            var testList = adpcurves.FindAll(x => x.Dp == 0 && x.Qv > 0);
+            var zeroDpRows = adpcurves.FindAll(x => x.Dp == 0 && x.Qv > 0);
 
-            if (testList.Count >= 2)
+            if (zeroDpRows.Count >= 2)
             {
                 errorDictionary.Add(0, ErrorMessage.CurveMustHaveNonEqualFlowRatesAtZeroPressure);
             }

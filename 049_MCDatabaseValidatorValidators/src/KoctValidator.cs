@@ -29,16 +29,16 @@ namespace MCDatabaseValidator.Validators
         {
             var errorDictionary = new Dictionary<int, ErrorMessage>();
             var index = 0;
-            foreach (var cvkoctAAdjust in koctGenerals)
+            foreach (var koctRow in koctGenerals)
             {
                 // Rows where both A and Lw63 are -999 are placeholders; they are skipped and do
                 // not advance index, so keys count the other rows.
-                if (cvkoctAAdjust.AAsFloat != -999 || cvkoctAAdjust.Lw63AsLong != -999)
+                if (koctRow.AAsFloat != -999 || koctRow.Lw63AsLong != -999)
                 {
-                    var localdp = cvkoctAAdjust.A;
+                    var aValue = koctRow.A;
                     // Every row sharing its A with another row is flagged, both of a pair
                     // included; ContainsKey keeps one entry per row.
-                    foreach (var dr in koctGenerals.Where(dr => !dr.Equals(cvkoctAAdjust) && dr.A.Equals(localdp) && !errorDictionary.ContainsKey(index)))
+                    foreach (var otherRow in koctGenerals.Where(otherRow => !otherRow.Equals(koctRow) && otherRow.A.Equals(aValue) && !errorDictionary.ContainsKey(index)))
                     {
                         errorDictionary.Add(index, ErrorMessage.TwoEqualAdjustmentValuesAreNotAllowed);
                     }

@@ -206,9 +206,9 @@ namespace MCDatabaseValidator.Validators
             ErrorMessage errorMessage = ErrorMessage.NoErrors;
             double d2 = 0;
             double d1 = 0;
-            double m2 = 0;
+            double area = 0;
 
-            // With no dimension data, d1 and d2 stay 0 and m2 stays 0.
+            // With no dimension data, d1 and d2 stay 0 and area stays 0.
             if (airDeviceDimData != null)
             {
                 d1 = airDeviceDimData.d1;
@@ -219,21 +219,21 @@ namespace MCDatabaseValidator.Validators
             // m2.
             if (d1 > 0 && d2 == 0)
             {
-                m2 = Math.PI * Math.Pow(((d1 / 2) / 1000), 2);
+                area = Math.PI * Math.Pow(((d1 / 2) / 1000), 2);
             }
 
             // Both sizes give a rectangle: 400 by 200 mm gives 0.08 m2.
             if (d1 > 0 && d2 > 0)
             {
-                m2 = (d1 / 1000) * (d2 / 1000);
+                area = (d1 / 1000) * (d2 / 1000);
             }
 
             // Qv is divided by 1000 before dividing by the area; 80 over 0.08 m2 gives 1.0. With
-            // m2 at 0 the double division gives infinity, or NaN for Qv 0, and then only the
+            // area at 0 the double division gives infinity, or NaN for Qv 0, and then only the
             // infinity case fails the Dp check.
-            double wResult = (qvdpPoints.Qv / 1000d) / m2;
+            double velocity = (qvdpPoints.Qv / 1000d) / area;
 
-            double pressureResult = 0.6f * Math.Pow(wResult, 2);
+            double pressureResult = 0.6f * Math.Pow(velocity, 2);
             if (qvdpPoints.Dp < pressureResult)
                 errorMessage = ErrorMessage.StaticPressureMustBeLargerThanDynamic;
 
