@@ -16,8 +16,7 @@ namespace MCDatabaseValidator.Validators
         /// </summary>
         public static Dictionary<ValidationTarget, List<ErrorMessage>> ValidateKoct(DpCurve dpcurve)
         {
-            var errors = new Dictionary<ValidationTarget, List<ErrorMessage>>();
-            return errors;
+            return new Dictionary<ValidationTarget, List<ErrorMessage>>();
         }
 
         /// <summary>
