@@ -148,16 +148,16 @@ namespace BelviLix.Plugins.QPD
                 // database with no records.
                 switch (MagiQpdClassId(airDevice.Class))
                 {
-                    case 4474177:
-                    case 4474433:
-                    case 4476737:
-                    case 4477761:
-                    case 4610113:
-                    case 5462081:
-                    case 5784897:
+                    case cid.dExtractType:
+                    case cid.dFlowDamperType:
+                    case cid.dOutdoorType:
+                    case cid.dSupplyType:
+                    case cid.dFireDamperType:
+                    case cid.dSilencerType:
+                    case cid.dExhaustType:
                         manager.CreateAirDeviceRecords(airDevice);
                         break;
-                    case 4342595:
+                    case cid.CoolingBeamType:
                         manager.CreateClimateBeamRecords((ClimateBeam)airDevice);
                         break;
                 }
@@ -367,15 +367,15 @@ namespace BelviLix.Plugins.QPD
                 {
                     return classId switch
                     {
-                        4474177 or
-                        4474433 or
-                        4476737 or
-                        4477761 or
-                        4610113 or
-                        5462081 or
-                        5784897 =>
+                        cid.dExtractType or
+                        cid.dFlowDamperType or
+                        cid.dOutdoorType or
+                        cid.dSupplyType or
+                        cid.dFireDamperType or
+                        cid.dSilencerType or
+                        cid.dExhaustType =>
                             ReadAirDeviceProduct(recordId, className),
-                        4342595 =>
+                        cid.CoolingBeamType =>
                             ReadClimateBeamProduct(recordId, className),
                         _ => new DBCommon(),
                     };
@@ -394,7 +394,7 @@ namespace BelviLix.Plugins.QPD
         public string FindRecordIDWithProductCode(string productCode, string className, bool isVariant = false,
             string qpdExcludeApplication = "")
         {
-            var filters = new Dictionary<short, string> { { 1562, productCode } };
+            var filters = new Dictionary<short, string> { { aid.ProductCodeALL, productCode } };
             if (qpdExcludeApplication != string.Empty)
             {
                 filters.Add(1550, qpdExcludeApplication);
@@ -859,7 +859,7 @@ namespace BelviLix.Plugins.QPD
             ModifyRecordQvDpLwPointsData(source, index);
             ModifyAirDeviceDimData(source, ductSize);
 
-            SetDbStringAttribute(source, 1562, extractDeviceId);
+            SetDbStringAttribute(source, aid.ProductCodeALL, extractDeviceId);
             SetDbStringAttribute(source, modelAttributeId, modelId);
             SetDbStringAttribute(source, 1507, modelParams);
             SetDbShortAttribute(source, 1150, 0);
@@ -909,7 +909,7 @@ namespace BelviLix.Plugins.QPD
             SetDbStringAttribute(source, 1503, bstrArr);
             SetDbStringAttribute(source, 1555, codeStr);
             SetDbStringAttribute(source, 1512, extractFamilyID);
-            SetDbStringAttribute(source, 1562, f_DeviceId);
+            SetDbStringAttribute(source, aid.ProductCodeALL, f_DeviceId);
             SetDbStringAttribute(source, 1550, dLogoStr);
             SetDbStringAttribute(source, 1200, eWebLink);
             SetDbShortAttribute(source, 1150, 0);
@@ -1825,19 +1825,19 @@ namespace BelviLix.Plugins.QPD
             var classId = MagiQpdClassId(className);
             switch (classId)
             {
-                case 4474177:
-                case 4476737:
-                case 4477761:
-                case 5784897:
+                case cid.dExtractType:
+                case cid.dOutdoorType:
+                case cid.dSupplyType:
+                case cid.dExhaustType:
                     productToAdd = new AirDevice();
                     break;
-                case 4474433:
+                case cid.dFlowDamperType:
                     productToAdd = new FlowDamper();
                     break;
-                case 4610113:
+                case cid.dFireDamperType:
                     productToAdd = new FireDamper();
                     break;
-                case 5462081:
+                case cid.dSilencerType:
                     productToAdd = new Silencer();
                     break;
                 default:
@@ -2541,7 +2541,7 @@ namespace BelviLix.Plugins.QPD
         {
             var notFoundMessage = "Product not found.";
             source.resetFilters();
-            if (!source.setFilter(1562, "=", searchCriteria[0]))
+            if (!source.setFilter(aid.ProductCodeALL, "=", searchCriteria[0]))
             {
                 throw new Exception(notFoundMessage);
             }
@@ -3078,10 +3078,10 @@ namespace BelviLix.Plugins.QPD
                 CreateRecord(ref qbaseTempFile, "hShuntStationType", shunt.ProductId);
                 // The single & runs every setter even after one fails, and success is false if any
                 // of them failed.
-                success &= qbaseTempFile.setStr(9552, shunt.DescriptionGBR) &
-                           qbaseTempFile.setStr(9551, shunt.DescriptionSWE) &
+                success &= qbaseTempFile.setStr(aid.DescriptionGBR, shunt.DescriptionGBR) &
+                           qbaseTempFile.setStr(aid.DescriptionSWE, shunt.DescriptionSWE) &
                            qbaseTempFile.setStr(1503, shunt.Manufacturer) &
-                           qbaseTempFile.setStr(1562, shunt.ProductCode) &
+                           qbaseTempFile.setStr(aid.ProductCodeALL, shunt.ProductCode) &
                            qbaseTempFile.setStr(1549, shunt.GeometryModelID) &
                            qbaseTempFile.setStr(1507, shunt.QModelParams) &
                            qbaseTempFile.setStr(1512, shunt.MarketArea) &
@@ -3265,27 +3265,27 @@ namespace BelviLix.Plugins.QPD
             {
                 switch ((uint)GetId<cid>(className))
                 {
-                    case 4476737:
+                    case cid.dOutdoorType:
                         return Enum.GetName(typeof(partClassId), 207);
-                    case 5784897:
+                    case cid.dExhaustType:
                         return Enum.GetName(typeof(partClassId), 208);
-                    case 4474177:
+                    case cid.dExtractType:
                         return Enum.GetName(typeof(partClassId), 202);
-                    case 4477761:
+                    case cid.dSupplyType:
                         return Enum.GetName(typeof(partClassId), 201);
-                    case 5462081:
+                    case cid.dSilencerType:
                         return Enum.GetName(typeof(partClassId), 205);
-                    case 4474433:
+                    case cid.dFlowDamperType:
                         return Enum.GetName(typeof(partClassId), 203);
-                    case 4610113:
+                    case cid.dFireDamperType:
                         return Enum.GetName(typeof(partClassId), 204);
-                    case 4342595:
+                    case cid.CoolingBeamType:
                         return Enum.GetName(typeof(partClassId), 401);
                     case 5591880:
                         return Enum.GetName(typeof(partClassId), 330);
                     case 5591112:
                         return Enum.GetName(typeof(partClassId), 319);
-                    case 4277825:
+                    case cid.dFanType:
                         return Enum.GetName(typeof(partClassId), 210);
                     case 4408899:
                         return Enum.GetName(typeof(partClassId), 402);
