@@ -784,14 +784,14 @@ namespace BelviLix.Plugins.QPD
                         // Same preference as the extract model: supply model attribute 1534 is
                         // used first and 1533 is the fallback. The value chosen selects 1549 or
                         // 1525 when writing the supply record.
-                        short suppblaStr = 1534;
+                        short supplyModelAttributeId = 1534;
                         if (hoodModule.HasSupplyDevice)
                         {
-                            supplyModelId = GetDbStringAttributeSilent(source, suppblaStr);
+                            supplyModelId = GetDbStringAttributeSilent(source, supplyModelAttributeId);
                             if (string.IsNullOrEmpty(supplyModelId))
                             {
-                                suppblaStr = 1533;
-                                supplyModelId = GetDbStringAttribute(source, suppblaStr);
+                                supplyModelAttributeId = 1533;
+                                supplyModelId = GetDbStringAttribute(source, supplyModelAttributeId);
                             }
 
                             // Returns the id with the height filled in.
@@ -826,7 +826,7 @@ namespace BelviLix.Plugins.QPD
                         {
                             ModifySupplyDeviceRecord(supplyDevicesWithoutExtension,
                                 hoodModule.SupplyDeviceId, hoodModule.Width,
-                                suppblaStr == 1534 ? (short)1549 : (short)1525, supplyModelId,
+                                supplyModelAttributeId == 1534 ? (short)1549 : (short)1525, supplyModelId,
                                 hoodModule.QModelParameters, hoodModule.SupplyConnSize);
                         }
                     }
@@ -897,7 +897,7 @@ namespace BelviLix.Plugins.QPD
             var f_DeviceId = supplyDeviceId;
             var dLogoStr = GetDbStringAttributeSilent(source, 1550);
             var eWebLink = GetDbStringAttributeSilent(source, 1200);
-            var sCualificacion = GetDbStringAttributeSilent(source, 1504);
+            var qualification = GetDbStringAttributeSilent(source, 1504);
             // The values were read into locals first, because after this delete they can no longer
             // be fetched.
             source.deleteRec(4477761u, supplyFamilyId);
@@ -913,7 +913,7 @@ namespace BelviLix.Plugins.QPD
             SetDbStringAttribute(source, 1550, dLogoStr);
             SetDbStringAttribute(source, 1200, eWebLink);
             SetDbShortAttribute(source, 1150, 0);
-            SetDbStringAttribute(source, 1504, sCualificacion);
+            SetDbStringAttribute(source, 1504, qualification);
             SetDbStringAttribute(source, modelAttributeId, modelId);
             SetDbStringAttribute(source, 1507, modelParams);
             SaveRecord(ref source);
@@ -1779,14 +1779,14 @@ namespace BelviLix.Plugins.QPD
             }
 
             airDevice.SetSelectedVariantId(qpdId);
-            var bstr = string.Empty;
-            if (!source.getStr(1507, ref bstr))
+            var geometryModelParams = string.Empty;
+            if (!source.getStr(1507, ref geometryModelParams))
             {
                 throw new Exception("Model parameters not found.");
             }
 
             // Assumes GetSelectedVariantIndex refers to a variant that already exists in the list.
-            airDevice.Variants[airDevice.GetSelectedVariantIndex()].GeometryModelParams = bstr;
+            airDevice.Variants[airDevice.GetSelectedVariantIndex()].GeometryModelParams = geometryModelParams;
 
             var deviceType = string.Empty;
             if (source.getStr(1517, ref deviceType))
@@ -2697,19 +2697,19 @@ namespace BelviLix.Plugins.QPD
         /// </summary>
         private List<string> GetSizeListVariantIDs()
         {
-            string[] temp = null;
-            var retInfo = new List<string>();
-            if (!qbaseSourceFile.getStrArray(1604, ref temp))
+            string[] sizeList = null;
+            var variantIds = new List<string>();
+            if (!qbaseSourceFile.getStrArray(1604, ref sizeList))
             {
                 throw new Exception("Family variant list not found.");
             }
 
-            foreach (var str in temp)
+            foreach (var variantId in sizeList)
             {
-                retInfo.Add(str);
+                variantIds.Add(variantId);
             }
 
-            return retInfo;
+            return variantIds;
         }
 
         /// <summary>
