@@ -345,8 +345,7 @@ namespace BelviLix.Plugins.QPD
             // opposite sign convention.
             geometry.setViewAngle(angleHorizontal, -angleVertical);
             geometry.zoom(zoomValue);
-            var result = geometry.drawPng(ref pngStream, pixWidth, pixHeight);
-            return result;
+            return geometry.drawPng(ref pngStream, pixWidth, pixHeight);
         }
 
         private static long ModelVersion(CQbaseFile modelFile)
