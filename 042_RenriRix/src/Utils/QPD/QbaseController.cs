@@ -1408,12 +1408,12 @@ namespace RenriRix.Utils.QPD
                     return false;
                 case nameof( Byte ):
                     {
-                        byte r_value = 0;
-                        if ( currentQbaseFile.getByte( attID, ref r_value ) )
+                        byte value = 0;
+                        if ( currentQbaseFile.getByte( attID, ref value ) )
                         {
                             if ( SetActiveRecord( toClass, toID ) )
                             {
-                                return currentQbaseFile.setByte( attID, r_value );
+                                return currentQbaseFile.setByte( attID, value );
                             }
                         }
                         else
@@ -1424,12 +1424,12 @@ namespace RenriRix.Utils.QPD
                 // UInt16 shares short storage, so the raw 16 bits are copied unchanged.
                 case nameof( UInt16 ):
                     {
-                        short r_value = 0;
-                        if ( currentQbaseFile.getShort( attID, ref r_value ) )
+                        short value = 0;
+                        if ( currentQbaseFile.getShort( attID, ref value ) )
                         {
                             if ( SetActiveRecord( toClass, toID ) )
                             {
-                                return currentQbaseFile.setShort( attID, r_value );
+                                return currentQbaseFile.setShort( attID, value );
                             }
                         }
                         else
@@ -1442,12 +1442,12 @@ namespace RenriRix.Utils.QPD
                 case nameof( UInt32 ):
                 case nameof( UInt64 ):
                     {
-                        int r_value = 0;
-                        if ( currentQbaseFile.getLong( attID, ref r_value ) )
+                        int value = 0;
+                        if ( currentQbaseFile.getLong( attID, ref value ) )
                         {
                             if ( SetActiveRecord( toClass, toID ) )
                             {
-                                return currentQbaseFile.setLong( attID, r_value );
+                                return currentQbaseFile.setLong( attID, value );
                             }
                         }
                         else
@@ -1456,12 +1456,12 @@ namespace RenriRix.Utils.QPD
                     break;
                 case nameof( Single ):
                     {
-                        float r_value = 0;
-                        if ( currentQbaseFile.getFloat( attID, ref r_value ) )
+                        float value = 0;
+                        if ( currentQbaseFile.getFloat( attID, ref value ) )
                         {
                             if ( SetActiveRecord( toClass, toID ) )
                             {
-                                return currentQbaseFile.setFloat( attID, r_value );
+                                return currentQbaseFile.setFloat( attID, value );
                             }
                         }
                         else
@@ -1472,12 +1472,12 @@ namespace RenriRix.Utils.QPD
                 // Decimal is stored as double, so the double is copied unchanged.
                 case nameof( Decimal ):
                     {
-                        double r_value = 0;
-                        if ( currentQbaseFile.getDouble( attID, ref r_value ) )
+                        double value = 0;
+                        if ( currentQbaseFile.getDouble( attID, ref value ) )
                         {
                             if ( SetActiveRecord( toClass, toID ) )
                             {
-                                return currentQbaseFile.setDouble( attID, r_value );
+                                return currentQbaseFile.setDouble( attID, value );
                             }
                         }
                         else
@@ -1486,13 +1486,13 @@ namespace RenriRix.Utils.QPD
                     break;
                 case nameof( String ):
                     {
-                        string r_value = null;
+                        string value = null;
                         // A null string is treated as a failed read.
-                        if ( currentQbaseFile.getStr( attID, ref r_value ) && r_value is object )
+                        if ( currentQbaseFile.getStr( attID, ref value ) && value is object )
                         {
                             if ( SetActiveRecord( toClass, toID ) )
                             {
-                                return currentQbaseFile.setStr( attID, r_value );
+                                return currentQbaseFile.setStr( attID, value );
                             }
                         }
                         else
@@ -1501,9 +1501,9 @@ namespace RenriRix.Utils.QPD
                     break;
                 // Other types are copied as a struct read with the given type.
                 default:
-                    object r = currentQbaseFile.getStruct( attID, type );
-                    if ( r is object && SetActiveRecord( toClass, toID ) )
-                        return currentQbaseFile.setStruct( attID, r );
+                    object structValue = currentQbaseFile.getStruct( attID, type );
+                    if ( structValue is object && SetActiveRecord( toClass, toID ) )
+                        return currentQbaseFile.setStruct( attID, structValue );
                     else
                         return false;
             }
@@ -1523,12 +1523,12 @@ namespace RenriRix.Utils.QPD
                 // Char arrays are stored as a single string, so a string is copied.
                 case nameof( Char ):
                     {
-                        string r = null;
-                        if ( currentQbaseFile.getStr( attID, ref r ) && r is object )
+                        string values = null;
+                        if ( currentQbaseFile.getStr( attID, ref values ) && values is object )
                         {
                             if ( SetActiveRecord( toClass, toID ) )
                             {
-                                return currentQbaseFile.setStr( attID, r );
+                                return currentQbaseFile.setStr( attID, values );
                             }
                         }
                         else
@@ -1537,12 +1537,12 @@ namespace RenriRix.Utils.QPD
                     break;
                 case nameof( Byte ):
                     {
-                        byte[] r = null;
-                        if ( currentQbaseFile.getByteArray( attID, ref r ) && r is object )
+                        byte[] values = null;
+                        if ( currentQbaseFile.getByteArray( attID, ref values ) && values is object )
                         {
                             if ( SetActiveRecord( toClass, toID ) )
                             {
-                                return currentQbaseFile.setByteArray( attID, r );
+                                return currentQbaseFile.setByteArray( attID, values );
                             }
                         }
                         else
@@ -1552,12 +1552,12 @@ namespace RenriRix.Utils.QPD
                 case nameof( Int16 ):
                 case nameof( UInt16 ):
                     {
-                        short[] r = null;
-                        if ( currentQbaseFile.getShortArray( attID, ref r ) && r is object )
+                        short[] values = null;
+                        if ( currentQbaseFile.getShortArray( attID, ref values ) && values is object )
                         {
                             if ( SetActiveRecord( toClass, toID ) )
                             {
-                                return currentQbaseFile.setShortArray( attID, r );
+                                return currentQbaseFile.setShortArray( attID, values );
                             }
                         }
                         else
@@ -1569,12 +1569,12 @@ namespace RenriRix.Utils.QPD
                 case nameof( UInt32 ):
                 case nameof( UInt64 ):
                     {
-                        int[] r = null;
-                        if ( currentQbaseFile.getLongArray( attID, ref r ) && r is object )
+                        int[] values = null;
+                        if ( currentQbaseFile.getLongArray( attID, ref values ) && values is object )
                         {
                             if ( SetActiveRecord( toClass, toID ) )
                             {
-                                return currentQbaseFile.setLongArray( attID, r );
+                                return currentQbaseFile.setLongArray( attID, values );
                             }
                         }
                         else
@@ -1583,12 +1583,12 @@ namespace RenriRix.Utils.QPD
                     break;
                 case nameof( Single ):
                     {
-                        float[] r = null;
-                        if ( currentQbaseFile.getFloatArray( attID, ref r ) && r is object )
+                        float[] values = null;
+                        if ( currentQbaseFile.getFloatArray( attID, ref values ) && values is object )
                         {
                             if ( SetActiveRecord( toClass, toID ) )
                             {
-                                return currentQbaseFile.setFloatArray( attID, r );
+                                return currentQbaseFile.setFloatArray( attID, values );
                             }
                         }
                         else
@@ -1598,12 +1598,12 @@ namespace RenriRix.Utils.QPD
                 case nameof( Double ):
                 case nameof( Decimal ):
                     {
-                        double[] r = null;
-                        if ( currentQbaseFile.getDoubleArray( attID, ref r ) && r is object )
+                        double[] values = null;
+                        if ( currentQbaseFile.getDoubleArray( attID, ref values ) && values is object )
                         {
                             if ( SetActiveRecord( toClass, toID ) )
                             {
-                                return currentQbaseFile.setDoubleArray( attID, r );
+                                return currentQbaseFile.setDoubleArray( attID, values );
                             }
                         }
                         else
@@ -1612,12 +1612,12 @@ namespace RenriRix.Utils.QPD
                     break;
                 case nameof( String ):
                     {
-                        string[] r = null;
-                        if ( currentQbaseFile.getStrArray( attID, ref r ) && r is object )
+                        string[] values = null;
+                        if ( currentQbaseFile.getStrArray( attID, ref values ) && values is object )
                         {
                             if ( SetActiveRecord( toClass, toID ) )
                             {
-                                return currentQbaseFile.setStrArray( attID, r );
+                                return currentQbaseFile.setStrArray( attID, values );
                             }
                         }
                         else
@@ -1626,9 +1626,9 @@ namespace RenriRix.Utils.QPD
                     break;
                 // Element types not listed are copied as a struct array of that element type.
                 default:
-                    Array a = currentQbaseFile.getStructArray( attID, type );
-                    if ( a is object && SetActiveRecord( toClass, toID ) )
-                        return currentQbaseFile.setStructArray( attID, a );
+                    Array structValues = currentQbaseFile.getStructArray( attID, type );
+                    if ( structValues is object && SetActiveRecord( toClass, toID ) )
+                        return currentQbaseFile.setStructArray( attID, structValues );
                     else
                         return false;
             }
@@ -1645,20 +1645,20 @@ namespace RenriRix.Utils.QPD
                 // String is handled separately, because complex types are copied as structs.
                 case nameof( String ):
                     {
-                        string r = null;
-                        if ( currentQbaseFile.getStr( attID, ref r ) && r is object )
+                        string value = null;
+                        if ( currentQbaseFile.getStr( attID, ref value ) && value is object )
                         {
                             if ( SetActiveRecord( toClass, toID ) )
                             {
-                                return currentQbaseFile.setStr( attID, r );
+                                return currentQbaseFile.setStr( attID, value );
                             }
                         }
                     }
                     break;
                 default:
-                    object a = currentQbaseFile.getStruct( attID, type );
-                    if ( a is object && SetActiveRecord( toClass, toID ) )
-                        return currentQbaseFile.setStruct( attID, a );
+                    object structValue = currentQbaseFile.getStruct( attID, type );
+                    if ( structValue is object && SetActiveRecord( toClass, toID ) )
+                        return currentQbaseFile.setStruct( attID, structValue );
                     else
                         return false;
             }
