@@ -575,8 +575,7 @@ namespace RenriRix.Handlers
                     // in a single request.
                     GetProductDatasArgs args = new GetProductDatasArgs { From = 0, ProductReferenceGuids = refGuids };
                     string data = JsonConvert.SerializeObject(args);
-                    string result = await client.UploadStringTaskAsync(url, data).ConfigureAwait(false);
-                    return result;
+                    return await client.UploadStringTaskAsync(url, data).ConfigureAwait(false);
                 }
             }
             catch (Exception ex)

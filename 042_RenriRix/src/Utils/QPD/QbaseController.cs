@@ -56,8 +56,7 @@ namespace RenriRix.Utils.QPD
 
             lock ( threadLock )
             {
-                CQbaseFile cqb = new CQbaseFile();
-                currentQbaseFile = cqb;
+                currentQbaseFile = new CQbaseFile();
             }
         }
 
@@ -1297,8 +1296,7 @@ namespace RenriRix.Utils.QPD
                         return false;
                 }
 
-                var success = currentQbaseFile.saveRec();
-                return success;
+                return currentQbaseFile.saveRec();
             }
         }
 
