@@ -68,11 +68,11 @@ namespace RenriRix.Resolvers
                 return null;
             }
 
-            bool condition1 = IsAssemblyInStackTrace("MagiCloud");
-            bool condition2 = IsAssemblyInStackTrace(AssemblyResolver.TargetAssemblyPostfix); //condition2 is necessary because otherwise the other ADDins will try to resolve their assemblies
+            bool isMagiCloudInStack = IsAssemblyInStackTrace("MagiCloud");
+            bool isTargetAssemblyInStack = IsAssemblyInStackTrace(AssemblyResolver.TargetAssemblyPostfix); //isTargetAssemblyInStack is necessary because otherwise the other ADDins will try to resolve their assemblies
 
             //If it is not a MagiCloud-related objects and it is not a Connect-related type then skip with null
-            if (!(condition1 || (ConfigManager.Runtime.IsConnect && !condition2)))
+            if (!(isMagiCloudInStack || (ConfigManager.Runtime.IsConnect && !isTargetAssemblyInStack)))
             {
                 return null;
             }

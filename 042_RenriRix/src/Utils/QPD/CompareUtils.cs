@@ -37,19 +37,19 @@ namespace RenriRix.Utils.QPD
                             return first.Equals(second);
                         if (firstType.IsArray || (firstType.IsGenericType && first is System.Collections.IEnumerable))
                         {
-                            Type theType = null;
+                            Type elementType = null;
                             if (firstType.IsArray)
                             {
-                                theType = firstType.GetElementType();
+                                elementType = firstType.GetElementType();
                             }
                             if (firstType.IsGenericType)
                             {
                                 // A generic type with more than one argument, such as
                                 // Dictionary<TKey,TValue>, is compared element by element as objects.
                                 var genericArguments = firstType.GetGenericArguments();
-                                theType = genericArguments.Length == 1 ? genericArguments[0] : typeof(object);
+                                elementType = genericArguments.Length == 1 ? genericArguments[0] : typeof(object);
                             }
-                            var typeName = theType.Name;
+                            var typeName = elementType.Name;
                             // A matching element type uses a typed SequenceEqual, so elements
                             // compare by value and lengths must match.
                             switch (typeName)
