@@ -146,7 +146,6 @@ namespace RenriRix.Utils.QPD
 
             for (int i = 0; i < fi.Length; i++)
             {
-                Type t = fi[i].GetType();
                 object objSourceValue = fi[i].GetValue(source);
                 object objTargetValue = fi[i].GetValue(target);
                 // The first unequal field ends the comparison.
