@@ -12,9 +12,9 @@ namespace MagiSN
 		public void Initialize()
 		{
 			// Telemetry is enabled by default when the TelemetryEnabled value is absent.
-			var prm = MagiTelemetryEnabler.FromRegistry(Globals.Registry.GetAppKeyName("HKEY_CURRENT_USER", "BelviLix"), "TelemetryEnabled", true);
+			var telemetryEnabler = MagiTelemetryEnabler.FromRegistry(Globals.Registry.GetAppKeyName("HKEY_CURRENT_USER", "BelviLix"), "TelemetryEnabled", true);
 			var server = Server.Telespan;
-			telemetryClient = MagiTelemetryClient.CreateClient("YOUR-TELEMETRY-APP-ID", server, prm);
+			telemetryClient = MagiTelemetryClient.CreateClient("YOUR-TELEMETRY-APP-ID", server, telemetryEnabler);
 		}
 
 		public void Release()
@@ -84,13 +84,13 @@ namespace MagiSN
 			{
 				// The current index is looked up first and then used to select the market area's
 				// name.
-				string curId = Globals.BelviLix.getPartAttString(null, "/project/" + name + "/marketarea/current/index");
-				return Globals.BelviLix.getPartAttString(null, "/project/" + name + "/marketarea[" + curId + "]/name");
+				string currentIndex = Globals.BelviLix.getPartAttString(null, "/project/" + name + "/marketarea/current/index");
+				return Globals.BelviLix.getPartAttString(null, "/project/" + name + "/marketarea[" + currentIndex + "]/name");
 			}
 			if (Globals.MagiBrx != null)
 			{
-				string curId = Globals.MagiBrx.getPartAttString(null, "/project/" + name + "/marketarea/current/index");
-				return Globals.MagiBrx.getPartAttString(null, "/project/" + name + "/marketarea[" + curId + "]/name");
+				string currentIndex = Globals.MagiBrx.getPartAttString(null, "/project/" + name + "/marketarea/current/index");
+				return Globals.MagiBrx.getPartAttString(null, "/project/" + name + "/marketarea[" + currentIndex + "]/name");
 			}
 			return string.Empty;
 		}
