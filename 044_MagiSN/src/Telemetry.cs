@@ -13,8 +13,7 @@ namespace MagiSN
 		{
 			// Telemetry is enabled by default when the TelemetryEnabled value is absent.
 			var telemetryEnabler = MagiTelemetryEnabler.FromRegistry(Globals.Registry.GetAppKeyName("HKEY_CURRENT_USER", "BelviLix"), "TelemetryEnabled", true);
-			var server = Server.Telespan;
-			telemetryClient = MagiTelemetryClient.CreateClient("YOUR-TELEMETRY-APP-ID", server, telemetryEnabler);
+			telemetryClient = MagiTelemetryClient.CreateClient("YOUR-TELEMETRY-APP-ID", Server.Telespan, telemetryEnabler);
 		}
 
 		public void Release()
