@@ -72,12 +72,12 @@ namespace Welvidor.Windows.Forms
         }
         private void DrawLabel(DrawItemEventArgs e, string pText)
         {
-            SizeF ptText = e.Graphics.MeasureString(pText, this.Font);
-            System.Drawing.Size sizeFont = new System.Drawing.Size((int)ptText.Width, (int)ptText.Height);
+            SizeF measuredTextSize = e.Graphics.MeasureString(pText, this.Font);
+            System.Drawing.Size textSize = new System.Drawing.Size((int)measuredTextSize.Width, (int)measuredTextSize.Height);
 
             // Centres the text 5 px left of the middle and 10 px above the item's bottom, e.g.
             // width 200 and text width 60 give x = 100 - 30 - 5 = 65.
-            System.Drawing.Point point = new System.Drawing.Point(e.Bounds.Width / 2 - sizeFont.Width / 2 - 5, e.Bounds.Height - sizeFont.Height - 10);
+            System.Drawing.Point point = new System.Drawing.Point(e.Bounds.Width / 2 - textSize.Width / 2 - 5, e.Bounds.Height - textSize.Height - 10);
             point.Offset(new System.Drawing.Point(e.Bounds.X, e.Bounds.Y));
             System.Drawing.Color textColor = System.Drawing.Color.Gray;
             if ((e.State & DrawItemState.Selected) == DrawItemState.Selected)
