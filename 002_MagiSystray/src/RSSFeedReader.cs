@@ -53,7 +53,7 @@ namespace MagiSystray
             // without categories never does. It is important when a category is sticky. Items are
             // sorted oldest first before the limit, so with a limit of 3 and 5 new items the three
             // oldest are shown.
-            var newsItems = items.Where(
+            return items.Where(
                     i => rssLastNewShowed.CompareTo(i.PublishDate.DateTime) < 0 &&
                     i.Categories.Any(c => (AllCategoryFilters?.Count ?? 0) <= 0 || AllCategoryFilters.Any(f => String.Compare(c.Name, f, true) == 0))
                 ).Select(n => new RSSItem() {
@@ -65,7 +65,6 @@ namespace MagiSystray
                     Categories = n.Categories.Where(c=>!IgnoredCategories.Contains(c.Name)).Select(c=>c.Name).ToList()
                 })
             .OrderBy(i=>i.TimeUTC).Take(MaxNewsCountToBeShown).ToList();
-            return newsItems;
         }
     }
 }
