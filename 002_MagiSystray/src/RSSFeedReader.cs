@@ -36,8 +36,8 @@ namespace MagiSystray
                     var newsFeed = SyndicationFeed.Load(xmlReader);
                     if (newsFeed != null)
                     {
-                        var rssLastNewShowed = Registry.NewsLastShownTime;
-                        newsItems = FilterFeedItems(newsFeed.Items, rssLastNewShowed);
+                        var lastShownTime = Registry.NewsLastShownTime;
+                        newsItems = FilterFeedItems(newsFeed.Items, lastShownTime);
                     }
                 }
             }
@@ -46,7 +46,7 @@ namespace MagiSystray
             }
             return newsItems;
         }
-        public List<RSSItem> FilterFeedItems(IEnumerable<SyndicationItem> items, DateTime rssLastNewShowed)
+        public List<RSSItem> FilterFeedItems(IEnumerable<SyndicationItem> items, DateTime lastShownTime)
         {
             // An item is kept when it is newer than the cutoff and one of its categories matches a
             // filter, ignoring case. With no filters, any item with a category passes, and an item
@@ -54,7 +54,7 @@ namespace MagiSystray
             // sorted oldest first before the limit, so with a limit of 3 and 5 new items the three
             // oldest are shown.
             return items.Where(
-                    i => rssLastNewShowed.CompareTo(i.PublishDate.DateTime) < 0 &&
+                    i => lastShownTime.CompareTo(i.PublishDate.DateTime) < 0 &&
                     i.Categories.Any(c => (AllCategoryFilters?.Count ?? 0) <= 0 || AllCategoryFilters.Any(f => String.Compare(c.Name, f, true) == 0))
                 ).Select(n => new RSSItem() {
                     Www = n.Links.ElementAt(0).Uri.ToString(),
