@@ -852,7 +852,7 @@ namespace BelviLix.Plugins.QPD
         {
             var source = qbaseTempFile;
             LockDatabaseForUpdate(ref source);
-            FetchDatabaseRecord(ref source, new List<string> { extractDeviceId, string.Empty }, 4474177u);
+            FetchDatabaseRecord(ref source, new List<string> { extractDeviceId, string.Empty }, cid.dExtractType);
             // The position found here selects the matching pair of sound points in the next call,
             // so the two attribute arrays must stay aligned.
             int index = ModifyRecordAdpCurvesData(source, separatorNumber);
@@ -890,7 +890,7 @@ namespace BelviLix.Plugins.QPD
         {
             var source = qbaseTempFile;
             LockDatabaseForUpdate(ref source);
-            FetchDatabaseRecord(ref source, new List<string> { supplyFamilyId, string.Empty }, 4477761u);
+            FetchDatabaseRecord(ref source, new List<string> { supplyFamilyId, string.Empty }, cid.dSupplyType);
             var bstrArr = GetDbStringAttributeSilent(source, 1503);
             var codeStr = GetDbStringAttributeSilent(source, 1555);
             var extractFamilyID = GetDbStringAttributeSilent(source, 1512);
@@ -900,8 +900,8 @@ namespace BelviLix.Plugins.QPD
             var qualification = GetDbStringAttributeSilent(source, 1504);
             // The values were read into locals first, because after this delete they can no longer
             // be fetched.
-            source.deleteRec(4477761u, supplyFamilyId);
-            FetchDatabaseRecord(ref source, new List<string> { supplyDeviceId, string.Empty }, 4477761u);
+            source.deleteRec(cid.dSupplyType, supplyFamilyId);
+            FetchDatabaseRecord(ref source, new List<string> { supplyDeviceId, string.Empty }, cid.dSupplyType);
             int index = ModifyRecordAdpCurvesData(source, width);
             ModifyRecordQvDpLwPointsData(source, index);
             ModifyAirDeviceDimData(source, ductSize);
@@ -979,15 +979,15 @@ namespace BelviLix.Plugins.QPD
         private void CopyExtractDeviceRecord(string extractDeviceId, out short sizingMode,
             string extractDeviceIdNew)
         {
-            FetchDatabaseRecord(ref qbaseSourceFile, new List<string> { extractDeviceId, string.Empty }, 4474177u);
+            FetchDatabaseRecord(ref qbaseSourceFile, new List<string> { extractDeviceId, string.Empty }, cid.dExtractType);
             // Read from the source before copying, because the copy is later reset to sizing mode
             // 0.
             sizingMode = GetDbShortAttribute(qbaseSourceFile, 1150);
             CopyRecord(ref qbaseSourceFile, ref qbaseTempFile);
             FetchDatabaseRecord(ref qbaseTempFile, new List<string> { extractDeviceId, string.Empty },
-                4474177u);
+                cid.dExtractType);
             ChangeRecordId(ref qbaseTempFile, extractDeviceIdNew);
-            DeleteRecord(ref qbaseTempFile, 4474177u, extractDeviceId);
+            DeleteRecord(ref qbaseTempFile, cid.dExtractType, extractDeviceId);
         }
 
         /// <summary>
@@ -997,15 +997,15 @@ namespace BelviLix.Plugins.QPD
         private void CopySupplyDeviceRecords(string supplyDeviceId, string supplyFamilyId, out short sizingMode,
             string supplyDeviceIdNew)
         {
-            FetchDatabaseRecord(ref qbaseSourceFile, new List<string> { supplyFamilyId, string.Empty }, 4477761u);
+            FetchDatabaseRecord(ref qbaseSourceFile, new List<string> { supplyFamilyId, string.Empty }, cid.dSupplyType);
             sizingMode = GetDbShortAttribute(qbaseSourceFile, 1150);
             CopyRecord(ref qbaseSourceFile, ref qbaseTempFile);
-            FetchDatabaseRecord(ref qbaseSourceFile, new List<string> { supplyDeviceId, string.Empty }, 4477761u);
+            FetchDatabaseRecord(ref qbaseSourceFile, new List<string> { supplyDeviceId, string.Empty }, cid.dSupplyType);
             CopyRecord(ref qbaseSourceFile, ref qbaseTempFile);
             FetchDatabaseRecord(ref qbaseTempFile, new List<string> { supplyDeviceId, string.Empty },
-                4477761u);
+                cid.dSupplyType);
             ChangeRecordId(ref qbaseTempFile, supplyDeviceIdNew);
-            DeleteRecord(ref qbaseTempFile, 4477761u, supplyDeviceId);
+            DeleteRecord(ref qbaseTempFile, cid.dSupplyType, supplyDeviceId);
         }
 
         /// <summary>
