@@ -894,7 +894,6 @@ namespace BelviLix.Plugins.QPD
             var bstrArr = GetDbStringAttributeSilent(source, 1503);
             var codeStr = GetDbStringAttributeSilent(source, 1555);
             var extractFamilyID = GetDbStringAttributeSilent(source, 1512);
-            var f_DeviceId = supplyDeviceId;
             var dLogoStr = GetDbStringAttributeSilent(source, 1550);
             var eWebLink = GetDbStringAttributeSilent(source, 1200);
             var qualification = GetDbStringAttributeSilent(source, 1504);
@@ -909,7 +908,7 @@ namespace BelviLix.Plugins.QPD
             SetDbStringAttribute(source, 1503, bstrArr);
             SetDbStringAttribute(source, 1555, codeStr);
             SetDbStringAttribute(source, 1512, extractFamilyID);
-            SetDbStringAttribute(source, aid.ProductCodeALL, f_DeviceId);
+            SetDbStringAttribute(source, aid.ProductCodeALL, supplyDeviceId);
             SetDbStringAttribute(source, 1550, dLogoStr);
             SetDbStringAttribute(source, 1200, eWebLink);
             SetDbShortAttribute(source, 1150, 0);
