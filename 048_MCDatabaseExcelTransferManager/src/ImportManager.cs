@@ -317,11 +317,10 @@ namespace MCDatabaseExcelTransferManager
                       if (mcName == "ProductCodeALL")
                       {
                         string productCode = text.ToString();
-                        char[] chArray = new char[1]{ ' ' };
                         // Trailing spaces are removed only after the raw text was found different.
                         // So a value that differs only by trailing spaces is still written,
                         // trimmed, and still flagged as changed.
-                        text = productCode.TrimEnd(chArray);
+                        text = productCode.TrimEnd(' ');
                       }
                       baseElement.SetAttributeValueAccordingToAttributeType(mcKey, text);
                       hasChanges = true;
