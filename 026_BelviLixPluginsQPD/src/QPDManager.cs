@@ -148,16 +148,16 @@ namespace BelviLix.Plugins.QPD
                 // database with no records.
                 switch (MagiQpdClassId(airDevice.Class))
                 {
-                    case 4474177:
-                    case 4474433:
-                    case 4476737:
-                    case 4477761:
-                    case 4610113:
-                    case 5462081:
-                    case 5784897:
+                    case cid.dExtractType:
+                    case cid.dFlowDamperType:
+                    case cid.dOutdoorType:
+                    case cid.dSupplyType:
+                    case cid.dFireDamperType:
+                    case cid.dSilencerType:
+                    case cid.dExhaustType:
                         manager.CreateAirDeviceRecords(airDevice);
                         break;
-                    case 4342595:
+                    case cid.CoolingBeamType:
                         manager.CreateClimateBeamRecords((ClimateBeam)airDevice);
                         break;
                 }
@@ -367,15 +367,15 @@ namespace BelviLix.Plugins.QPD
                 {
                     return classId switch
                     {
-                        4474177 or
-                        4474433 or
-                        4476737 or
-                        4477761 or
-                        4610113 or
-                        5462081 or
-                        5784897 =>
+                        cid.dExtractType or
+                        cid.dFlowDamperType or
+                        cid.dOutdoorType or
+                        cid.dSupplyType or
+                        cid.dFireDamperType or
+                        cid.dSilencerType or
+                        cid.dExhaustType =>
                             ReadAirDeviceProduct(recordId, className),
-                        4342595 =>
+                        cid.CoolingBeamType =>
                             ReadClimateBeamProduct(recordId, className),
                         _ => new DBCommon(),
                     };
@@ -394,7 +394,7 @@ namespace BelviLix.Plugins.QPD
         public string FindRecordIDWithProductCode(string productCode, string className, bool isVariant = false,
             string qpdExcludeApplication = "")
         {
-            var filters = new Dictionary<short, string> { { 1562, productCode } };
+            var filters = new Dictionary<short, string> { { aid.ProductCodeALL, productCode } };
             if (qpdExcludeApplication != string.Empty)
             {
                 filters.Add(1550, qpdExcludeApplication);
@@ -784,14 +784,14 @@ namespace BelviLix.Plugins.QPD
                         // Same preference as the extract model: supply model attribute 1534 is
                         // used first and 1533 is the fallback. The value chosen selects 1549 or
                         // 1525 when writing the supply record.
-                        short suppblaStr = 1534;
+                        short supplyModelAttributeId = 1534;
                         if (hoodModule.HasSupplyDevice)
                         {
-                            supplyModelId = GetDbStringAttributeSilent(source, suppblaStr);
+                            supplyModelId = GetDbStringAttributeSilent(source, supplyModelAttributeId);
                             if (string.IsNullOrEmpty(supplyModelId))
                             {
-                                suppblaStr = 1533;
-                                supplyModelId = GetDbStringAttribute(source, suppblaStr);
+                                supplyModelAttributeId = 1533;
+                                supplyModelId = GetDbStringAttribute(source, supplyModelAttributeId);
                             }
 
                             // Returns the id with the height filled in.
@@ -826,7 +826,7 @@ namespace BelviLix.Plugins.QPD
                         {
                             ModifySupplyDeviceRecord(supplyDevicesWithoutExtension,
                                 hoodModule.SupplyDeviceId, hoodModule.Width,
-                                suppblaStr == 1534 ? (short)1549 : (short)1525, supplyModelId,
+                                supplyModelAttributeId == 1534 ? (short)1549 : (short)1525, supplyModelId,
                                 hoodModule.QModelParameters, hoodModule.SupplyConnSize);
                         }
                     }
@@ -852,14 +852,14 @@ namespace BelviLix.Plugins.QPD
         {
             var source = qbaseTempFile;
             LockDatabaseForUpdate(ref source);
-            FetchDatabaseRecord(ref source, new List<string> { extractDeviceId, string.Empty }, 4474177u);
+            FetchDatabaseRecord(ref source, new List<string> { extractDeviceId, string.Empty }, cid.dExtractType);
             // The position found here selects the matching pair of sound points in the next call,
             // so the two attribute arrays must stay aligned.
             int index = ModifyRecordAdpCurvesData(source, separatorNumber);
             ModifyRecordQvDpLwPointsData(source, index);
             ModifyAirDeviceDimData(source, ductSize);
 
-            SetDbStringAttribute(source, 1562, extractDeviceId);
+            SetDbStringAttribute(source, aid.ProductCodeALL, extractDeviceId);
             SetDbStringAttribute(source, modelAttributeId, modelId);
             SetDbStringAttribute(source, 1507, modelParams);
             SetDbShortAttribute(source, 1150, 0);
@@ -890,18 +890,17 @@ namespace BelviLix.Plugins.QPD
         {
             var source = qbaseTempFile;
             LockDatabaseForUpdate(ref source);
-            FetchDatabaseRecord(ref source, new List<string> { supplyFamilyId, string.Empty }, 4477761u);
+            FetchDatabaseRecord(ref source, new List<string> { supplyFamilyId, string.Empty }, cid.dSupplyType);
             var bstrArr = GetDbStringAttributeSilent(source, 1503);
             var codeStr = GetDbStringAttributeSilent(source, 1555);
             var extractFamilyID = GetDbStringAttributeSilent(source, 1512);
-            var f_DeviceId = supplyDeviceId;
             var dLogoStr = GetDbStringAttributeSilent(source, 1550);
             var eWebLink = GetDbStringAttributeSilent(source, 1200);
-            var sCualificacion = GetDbStringAttributeSilent(source, 1504);
+            var qualification = GetDbStringAttributeSilent(source, 1504);
             // The values were read into locals first, because after this delete they can no longer
             // be fetched.
-            source.deleteRec(4477761u, supplyFamilyId);
-            FetchDatabaseRecord(ref source, new List<string> { supplyDeviceId, string.Empty }, 4477761u);
+            source.deleteRec(cid.dSupplyType, supplyFamilyId);
+            FetchDatabaseRecord(ref source, new List<string> { supplyDeviceId, string.Empty }, cid.dSupplyType);
             int index = ModifyRecordAdpCurvesData(source, width);
             ModifyRecordQvDpLwPointsData(source, index);
             ModifyAirDeviceDimData(source, ductSize);
@@ -909,11 +908,11 @@ namespace BelviLix.Plugins.QPD
             SetDbStringAttribute(source, 1503, bstrArr);
             SetDbStringAttribute(source, 1555, codeStr);
             SetDbStringAttribute(source, 1512, extractFamilyID);
-            SetDbStringAttribute(source, 1562, f_DeviceId);
+            SetDbStringAttribute(source, aid.ProductCodeALL, supplyDeviceId);
             SetDbStringAttribute(source, 1550, dLogoStr);
             SetDbStringAttribute(source, 1200, eWebLink);
             SetDbShortAttribute(source, 1150, 0);
-            SetDbStringAttribute(source, 1504, sCualificacion);
+            SetDbStringAttribute(source, 1504, qualification);
             SetDbStringAttribute(source, modelAttributeId, modelId);
             SetDbStringAttribute(source, 1507, modelParams);
             SaveRecord(ref source);
@@ -979,15 +978,15 @@ namespace BelviLix.Plugins.QPD
         private void CopyExtractDeviceRecord(string extractDeviceId, out short sizingMode,
             string extractDeviceIdNew)
         {
-            FetchDatabaseRecord(ref qbaseSourceFile, new List<string> { extractDeviceId, string.Empty }, 4474177u);
+            FetchDatabaseRecord(ref qbaseSourceFile, new List<string> { extractDeviceId, string.Empty }, cid.dExtractType);
             // Read from the source before copying, because the copy is later reset to sizing mode
             // 0.
             sizingMode = GetDbShortAttribute(qbaseSourceFile, 1150);
             CopyRecord(ref qbaseSourceFile, ref qbaseTempFile);
             FetchDatabaseRecord(ref qbaseTempFile, new List<string> { extractDeviceId, string.Empty },
-                4474177u);
+                cid.dExtractType);
             ChangeRecordId(ref qbaseTempFile, extractDeviceIdNew);
-            DeleteRecord(ref qbaseTempFile, 4474177u, extractDeviceId);
+            DeleteRecord(ref qbaseTempFile, cid.dExtractType, extractDeviceId);
         }
 
         /// <summary>
@@ -997,15 +996,15 @@ namespace BelviLix.Plugins.QPD
         private void CopySupplyDeviceRecords(string supplyDeviceId, string supplyFamilyId, out short sizingMode,
             string supplyDeviceIdNew)
         {
-            FetchDatabaseRecord(ref qbaseSourceFile, new List<string> { supplyFamilyId, string.Empty }, 4477761u);
+            FetchDatabaseRecord(ref qbaseSourceFile, new List<string> { supplyFamilyId, string.Empty }, cid.dSupplyType);
             sizingMode = GetDbShortAttribute(qbaseSourceFile, 1150);
             CopyRecord(ref qbaseSourceFile, ref qbaseTempFile);
-            FetchDatabaseRecord(ref qbaseSourceFile, new List<string> { supplyDeviceId, string.Empty }, 4477761u);
+            FetchDatabaseRecord(ref qbaseSourceFile, new List<string> { supplyDeviceId, string.Empty }, cid.dSupplyType);
             CopyRecord(ref qbaseSourceFile, ref qbaseTempFile);
             FetchDatabaseRecord(ref qbaseTempFile, new List<string> { supplyDeviceId, string.Empty },
-                4477761u);
+                cid.dSupplyType);
             ChangeRecordId(ref qbaseTempFile, supplyDeviceIdNew);
-            DeleteRecord(ref qbaseTempFile, 4477761u, supplyDeviceId);
+            DeleteRecord(ref qbaseTempFile, cid.dSupplyType, supplyDeviceId);
         }
 
         /// <summary>
@@ -1779,14 +1778,14 @@ namespace BelviLix.Plugins.QPD
             }
 
             airDevice.SetSelectedVariantId(qpdId);
-            var bstr = string.Empty;
-            if (!source.getStr(1507, ref bstr))
+            var geometryModelParams = string.Empty;
+            if (!source.getStr(1507, ref geometryModelParams))
             {
                 throw new Exception("Model parameters not found.");
             }
 
             // Assumes GetSelectedVariantIndex refers to a variant that already exists in the list.
-            airDevice.Variants[airDevice.GetSelectedVariantIndex()].GeometryModelParams = bstr;
+            airDevice.Variants[airDevice.GetSelectedVariantIndex()].GeometryModelParams = geometryModelParams;
 
             var deviceType = string.Empty;
             if (source.getStr(1517, ref deviceType))
@@ -1825,19 +1824,19 @@ namespace BelviLix.Plugins.QPD
             var classId = MagiQpdClassId(className);
             switch (classId)
             {
-                case 4474177:
-                case 4476737:
-                case 4477761:
-                case 5784897:
+                case cid.dExtractType:
+                case cid.dOutdoorType:
+                case cid.dSupplyType:
+                case cid.dExhaustType:
                     productToAdd = new AirDevice();
                     break;
-                case 4474433:
+                case cid.dFlowDamperType:
                     productToAdd = new FlowDamper();
                     break;
-                case 4610113:
+                case cid.dFireDamperType:
                     productToAdd = new FireDamper();
                     break;
-                case 5462081:
+                case cid.dSilencerType:
                     productToAdd = new Silencer();
                     break;
                 default:
@@ -2541,7 +2540,7 @@ namespace BelviLix.Plugins.QPD
         {
             var notFoundMessage = "Product not found.";
             source.resetFilters();
-            if (!source.setFilter(1562, "=", searchCriteria[0]))
+            if (!source.setFilter(aid.ProductCodeALL, "=", searchCriteria[0]))
             {
                 throw new Exception(notFoundMessage);
             }
@@ -2697,19 +2696,19 @@ namespace BelviLix.Plugins.QPD
         /// </summary>
         private List<string> GetSizeListVariantIDs()
         {
-            string[] temp = null;
-            var retInfo = new List<string>();
-            if (!qbaseSourceFile.getStrArray(1604, ref temp))
+            string[] sizeList = null;
+            var variantIds = new List<string>();
+            if (!qbaseSourceFile.getStrArray(1604, ref sizeList))
             {
                 throw new Exception("Family variant list not found.");
             }
 
-            foreach (var str in temp)
+            foreach (var variantId in sizeList)
             {
-                retInfo.Add(str);
+                variantIds.Add(variantId);
             }
 
-            return retInfo;
+            return variantIds;
         }
 
         /// <summary>
@@ -3078,10 +3077,10 @@ namespace BelviLix.Plugins.QPD
                 CreateRecord(ref qbaseTempFile, "hShuntStationType", shunt.ProductId);
                 // The single & runs every setter even after one fails, and success is false if any
                 // of them failed.
-                success &= qbaseTempFile.setStr(9552, shunt.DescriptionGBR) &
-                           qbaseTempFile.setStr(9551, shunt.DescriptionSWE) &
+                success &= qbaseTempFile.setStr(aid.DescriptionGBR, shunt.DescriptionGBR) &
+                           qbaseTempFile.setStr(aid.DescriptionSWE, shunt.DescriptionSWE) &
                            qbaseTempFile.setStr(1503, shunt.Manufacturer) &
-                           qbaseTempFile.setStr(1562, shunt.ProductCode) &
+                           qbaseTempFile.setStr(aid.ProductCodeALL, shunt.ProductCode) &
                            qbaseTempFile.setStr(1549, shunt.GeometryModelID) &
                            qbaseTempFile.setStr(1507, shunt.QModelParams) &
                            qbaseTempFile.setStr(1512, shunt.MarketArea) &
@@ -3265,27 +3264,27 @@ namespace BelviLix.Plugins.QPD
             {
                 switch ((uint)GetId<cid>(className))
                 {
-                    case 4476737:
+                    case cid.dOutdoorType:
                         return Enum.GetName(typeof(partClassId), 207);
-                    case 5784897:
+                    case cid.dExhaustType:
                         return Enum.GetName(typeof(partClassId), 208);
-                    case 4474177:
+                    case cid.dExtractType:
                         return Enum.GetName(typeof(partClassId), 202);
-                    case 4477761:
+                    case cid.dSupplyType:
                         return Enum.GetName(typeof(partClassId), 201);
-                    case 5462081:
+                    case cid.dSilencerType:
                         return Enum.GetName(typeof(partClassId), 205);
-                    case 4474433:
+                    case cid.dFlowDamperType:
                         return Enum.GetName(typeof(partClassId), 203);
-                    case 4610113:
+                    case cid.dFireDamperType:
                         return Enum.GetName(typeof(partClassId), 204);
-                    case 4342595:
+                    case cid.CoolingBeamType:
                         return Enum.GetName(typeof(partClassId), 401);
                     case 5591880:
                         return Enum.GetName(typeof(partClassId), 330);
                     case 5591112:
                         return Enum.GetName(typeof(partClassId), 319);
-                    case 4277825:
+                    case cid.dFanType:
                         return Enum.GetName(typeof(partClassId), 210);
                     case 4408899:
                         return Enum.GetName(typeof(partClassId), 402);

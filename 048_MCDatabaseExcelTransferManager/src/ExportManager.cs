@@ -436,14 +436,14 @@ namespace MCDatabaseExcelTransferManager
             // This class list is checked twice, with opposite outcomes. Classes outside it get Qv
             // renamed and split below. Classes inside it keep Qv and gain an extra Kv column for
             // Dp curves.
-            if (baseElement.ClassID != 6248008 &&
-                baseElement.ClassID != 5724232 &&
-                baseElement.ClassID != 5461576 &&
-                baseElement.ClassID != 5920328 &&
-                baseElement.ClassID != 5396040 &&
-                baseElement.ClassID != 4411976 &&
-                baseElement.ClassID != 5649224 &&
-                baseElement.ClassID != 5655895)
+            if (baseElement.ClassID != cid.COTHERVALVE &&
+                baseElement.ClassID != cid.COTHER_PIPE_COMPONENT &&
+                baseElement.ClassID != cid.CSTOPVALVE &&
+                baseElement.ClassID != cid.CBALANCE_VALVE &&
+                baseElement.ClassID != cid.CRADIATOR_VALVE &&
+                baseElement.ClassID != cid.CHANDLING_VALVE &&
+                baseElement.ClassID != cid.CTHREEPORTVALVE &&
+                baseElement.ClassID != cid.CMIXINGVALVE)
             {
                 if (attributeName == "QvDpLwPoints")
                 {
@@ -506,14 +506,14 @@ namespace MCDatabaseExcelTransferManager
                 }
             }
 
-            if (baseElement.ClassID == 6248008 ||
-                baseElement.ClassID == 5724232 ||
-                baseElement.ClassID == 5461576 ||
-                baseElement.ClassID == 5920328 ||
-                baseElement.ClassID == 5396040 ||
-                baseElement.ClassID == 4411976 ||
-                baseElement.ClassID == 5649224 ||
-                baseElement.ClassID == 5655895)
+            if (baseElement.ClassID == cid.COTHERVALVE ||
+                baseElement.ClassID == cid.COTHER_PIPE_COMPONENT ||
+                baseElement.ClassID == cid.CSTOPVALVE ||
+                baseElement.ClassID == cid.CBALANCE_VALVE ||
+                baseElement.ClassID == cid.CRADIATOR_VALVE ||
+                baseElement.ClassID == cid.CHANDLING_VALVE ||
+                baseElement.ClassID == cid.CTHREEPORTVALVE ||
+                baseElement.ClassID == cid.CMIXINGVALVE)
             {
                 if (attributeName.Equals("DpCurve") || attributeName.Equals("aDpCurves"))
                 {
@@ -883,14 +883,14 @@ namespace MCDatabaseExcelTransferManager
                         rowIndex, workSheet.Dimension.End.Column - 2];
                     highlightCells.Style.Fill.PatternType = ExcelFillStyle.Solid;
                     highlightCells.Style.Fill.BackgroundColor.SetColor(lightGrayColor);
-                    var lastSModeTwociHeader = 1;
+                    var variantNumber = 1;
                     foreach (var variant in exportProducts[i].Variants)
                     {
-                        var isBlue = lastSModeTwociHeader % 2 == 0;
+                        var isBlue = variantNumber % 2 == 0;
                         rowIndex += 1;
                         WriteTechnicalData(out columnIndex, ref rowIndex, variant, technicalDataStartColumnIndex,
                             variantTechnicalKeys, classID, variantHeaderKeyFieldDictionary, ref rowIndexOffset, ref highestRowCount, isBlue, numberOfEmptyRows);
-                        lastSModeTwociHeader += 1;
+                        variantNumber += 1;
                     }
 
                     // The product columns beside the variant rows are greyed so that only the
@@ -1378,13 +1378,13 @@ namespace MCDatabaseExcelTransferManager
             switch (technicalKey)
             {
                 case "AirDeviceDimData":
-                    if (baseElement.ClassID == 4342595)
+                    if (baseElement.ClassID == cid.CCLIMATEBEAMS)
                         greyed = !baseElement.GetConnectionPortSizeList().Any(x =>
                             x.connectionpointID.ToString().StartsWith("2"));
                     break;
                 case "DpCurve":
                 case "aDpCurves":
-                    if (baseElement.ClassID == 4342595)
+                    if (baseElement.ClassID == cid.CCLIMATEBEAMS)
                         greyed = !baseElement.GetConnectionPortSizeList().Any(x =>
                             x.connectionpointID.ToString().StartsWith("2"));
 
@@ -1445,7 +1445,7 @@ namespace MCDatabaseExcelTransferManager
 
                     break;
                 case "dLw":
-                    if (baseElement.ClassID == 4342595)
+                    if (baseElement.ClassID == cid.CCLIMATEBEAMS)
                         greyed = !baseElement.GetConnectionPortSizeList().Any(x =>
                             x.connectionpointID.ToString().StartsWith("2"));
 
@@ -1463,7 +1463,7 @@ namespace MCDatabaseExcelTransferManager
 
                     break;
                 case "adLw":
-                    if (baseElement.ClassID == 4342595)
+                    if (baseElement.ClassID == cid.CCLIMATEBEAMS)
                         greyed = !baseElement.GetConnectionPortSizeList().Any(x =>
                             x.connectionpointID.ToString().StartsWith("2"));
 
@@ -1481,7 +1481,7 @@ namespace MCDatabaseExcelTransferManager
 
                     break;
                 case "QvDpLwPoints":
-                    if (baseElement.ClassID == 4342595)
+                    if (baseElement.ClassID == cid.CCLIMATEBEAMS)
                         greyed = !baseElement.GetConnectionPortSizeList().Any(x =>
                             x.connectionpointID.ToString().StartsWith("2"));
 
@@ -1587,10 +1587,10 @@ namespace MCDatabaseExcelTransferManager
                     break;
                 case "Weight":
                 case "qpdManufacturerProdId":
-                    var productK = baseElement.Parent as Product;
-                    if (productK != null)
+                    var parentProduct = baseElement.Parent as Product;
+                    if (parentProduct != null)
                     {
-                        greyed = productK.IsSizingMode3Or4Or5();
+                        greyed = parentProduct.IsSizingMode3Or4Or5();
                     }
 
                     break;
@@ -1605,11 +1605,11 @@ namespace MCDatabaseExcelTransferManager
             switch (technicalKey)
             {
                 case "qpdAirDpExponent":
-                    if ((baseElement.ClassID == 5784897 ||
-                        baseElement.ClassID == 4474177 ||
-                        baseElement.ClassID == 4477761 ||
-                        baseElement.ClassID == 4476737 ||
-                        baseElement.ClassID == 4342595) &&
+                    if ((baseElement.ClassID == cid.CSLOT_DIFFUSERS ||
+                        baseElement.ClassID == cid.CDIFFUSERS ||
+                        baseElement.ClassID == cid.COUTLETS ||
+                        baseElement.ClassID == cid.CGRILLES ||
+                        baseElement.ClassID == cid.CCLIMATEBEAMS) &&
                         baseElement.Attributes.ContainsKey("qpdAirDpExponent") &&
                         baseElement.Attributes["qpdAirDpExponent"].IsValueSet)
                     {
@@ -1626,9 +1626,9 @@ namespace MCDatabaseExcelTransferManager
                 case "Weight":
                 case "qpdManufacturerProdId":
                     {
-                        if (baseElement.Parent is Product productK)
+                        if (baseElement.Parent is Product parentProduct)
                         {
-                            greyed = productK.IsSizingMode3Or4Or5();
+                            greyed = parentProduct.IsSizingMode3Or4Or5();
                         }
 
                         break;
@@ -1759,7 +1759,7 @@ namespace MCDatabaseExcelTransferManager
                     // conditions, so the columns stay aligned.
                     if (hnDeviceDimFnc == (int)eaid.HnDeviceDimensionDataFunctionType.ELS
                         && technicalKey == "aDpCurves"
-                        && baseElement.ClassID == 5920328)
+                        && baseElement.ClassID == cid.CBALANCE_VALVE)
                     {
                         arrayEnumerator.MoveNext();
                     }
@@ -1783,7 +1783,7 @@ namespace MCDatabaseExcelTransferManager
                     var hnDeviceDimFnc = (int?) HnDeviceDimData?.Func;
                     if (hnDeviceDimFnc == (int)eaid.HnDeviceDimensionDataFunctionType.ELS
                         && technicalKey == "aDpCurves"
-                        && baseElement.ClassID == 5920328)
+                        && baseElement.ClassID == cid.CBALANCE_VALVE)
                     {
                         if (technicalDataDictionary.ContainsKey("a"))
                         {
@@ -2058,12 +2058,12 @@ namespace MCDatabaseExcelTransferManager
                 var variantProductDictionary = baseElementProduct.GetAttributes(variantAttributeKeys);
 
                 ProductAttribute hnDeviceDimDataAttribute = null;
-                // Attribute 1649 is read as HnDeviceDimData to decide on the ELS column handling,
-                // which has to match WriteObjects.
-                firstVariant?.TryGetAttribute(1649, out hnDeviceDimDataAttribute);
+                // HnDeviceDimData is read to decide on the ELS column handling, which has to match
+                // WriteObjects.
+                firstVariant?.TryGetAttribute((short)CommonAttributesIDs.HnDeviceDimData, out hnDeviceDimDataAttribute);
                 var hnDeviceDimData = hnDeviceDimDataAttribute?.GetValue<HnDeviceDimData>();
                 var firstVariantIsELSVariant =
-                    firstVariant != null && firstVariant.ClassID == 5920328;
+                    firstVariant != null && firstVariant.ClassID == cid.CBALANCE_VALVE;
                 foreach (var technicalKey in variantAttributeKeys)
                 {
                     var keyValueCell = workSheet.Cells[1, keyIndex];
@@ -2263,14 +2263,14 @@ namespace MCDatabaseExcelTransferManager
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             void AddLogo()
             {
-                var bi = new BitmapImage();
-                bi.BeginInit();
+                var bitmapImage = new BitmapImage();
+                bitmapImage.BeginInit();
                 // The logo is a WPF pack resource, so this only resolves inside the running
                 // application's resource assembly.
-                bi.UriSource = new Uri("pack://application:,,,/Images/belvilix_logo_horizontal_white_CREATE_1200x217.png");
-                bi.EndInit();
+                bitmapImage.UriSource = new Uri("pack://application:,,,/Images/belvilix_logo_horizontal_white_CREATE_1200x217.png");
+                bitmapImage.EndInit();
 
-                var bitmap = TransferCommonUtils.ToBitmap(bi);
+                var bitmap = TransferCommonUtils.ToBitmap(bitmapImage);
 
                 bitmap.MakeTransparent();
 
@@ -2556,7 +2556,7 @@ namespace MCDatabaseExcelTransferManager
             excelDoc.Workbook.CreateVBAProject();
             var stringBuilder = new StringBuilder();
 
-            var mod = excelDoc.Workbook.VbaProject.Modules.AddModule("btnModule");
+            var vbaModule = excelDoc.Workbook.VbaProject.Modules.AddModule("btnModule");
 
             if(isMarketAreaSelected)
             {
@@ -2711,7 +2711,7 @@ namespace MCDatabaseExcelTransferManager
                 stringBuilder.AppendLine("    CharacterArray = Split(Left(value, Len(value) - 1), vbNullChar)");
                 stringBuilder.AppendLine("End Function");
 
-                mod.Code = stringBuilder.ToString();
+                vbaModule.Code = stringBuilder.ToString();
                 stringBuilder.Clear();
             }
 
