@@ -144,7 +144,7 @@ namespace UnderfloorHeating.Common.Models.Routing
                 // Expansion happens only while the start area is still reachable and within the
                 // strict time limit. The loop condition allows 50 ms more, so nodes dequeued in
                 // that extra window are only checked as candidate solutions.
-                var foundBestPath = neighborCells.Count != 0 && reachLongestZone && ((Environment.TickCount - start_time) < routingInputData.UserParameters.MaxSearchTimeMS || continueSearch);
+                var canExpand = neighborCells.Count != 0 && reachLongestZone && ((Environment.TickCount - start_time) < routingInputData.UserParameters.MaxSearchTimeMS || continueSearch);
 
                 if (visitedNode.ContainsKey(explored_node.CNode.Point.Value))
                 {
@@ -167,7 +167,7 @@ namespace UnderfloorHeating.Common.Models.Routing
                     visitedNode.Add(explored_node.CNode.Point.Value, (explored_node.NodeCost, coverPercentage, 0));
                 } // else
                 
-                if (!foundBestPath)
+                if (!canExpand)
                 {
                     // The first target found clears the non-target fallbacks stored earlier. After
                     // that only targets are added, and the list keeps the latest 10, dropping the
@@ -229,10 +229,10 @@ namespace UnderfloorHeating.Common.Models.Routing
                             }
                         } // if(p_node != null)
                     }
-                } // if(!foundBestPath)
+                } // if(!canExpand)
                 else
                 {
-                    bool wasUdacha = false;
+                    bool forwardCoversEnough = false;
                     bool unavoidable = false;
                     if (explored_node.CPath.Count > 1)
                     {
@@ -241,7 +241,7 @@ namespace UnderfloorHeating.Common.Models.Routing
                         var goForward = explored_node.CNode.NeighborCells[idxToNext];
                         if (routingInputData.RoutingParameters.MinCoveragePercentage >= 0 && goForward != null && goForward.Contains(neighborCells[0]) && neighborsCover[0] > routingInputData.RoutingParameters.MinCoveragePercentage)
                         {
-                            wasUdacha = true;
+                            forwardCoversEnough = true;
                         }
 
                         if (goForward is null || goForward.Any(_c => neighborCells.Contains(_c)) == false)
@@ -263,7 +263,7 @@ namespace UnderfloorHeating.Common.Models.Routing
                     }
                     else
                     {
-                        if (routingInputData.RoutingParameters.MaxNumCellVisit >= 0 && unavoidable == false && wasUdacha == false)
+                        if (routingInputData.RoutingParameters.MaxNumCellVisit >= 0 && unavoidable == false && forwardCoversEnough == false)
                         {
                             // A cell reached too often without improving coverage is not expanded
                             // again. Forced turns and the straight-ahead case are exempt, so
@@ -292,7 +292,7 @@ namespace UnderfloorHeating.Common.Models.Routing
                                 //here we decide based on rules to enter new node in queue.
                                 if (neighborsCover[n] > 0)
                                 {
-                                    if (wasUdacha && unavoidable == false && n > 0)
+                                    if (forwardCoversEnough && unavoidable == false && n > 0)
                                     {
                                         // When the straight-ahead cell already keeps enough floor
                                         // reachable, the other neighbors get pushed back by
