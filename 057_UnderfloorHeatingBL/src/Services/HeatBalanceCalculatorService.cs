@@ -31,7 +31,7 @@ namespace UnderfloorHeating.BL.Services
             }
 
             int num_area = 0;
-            double matDeViolacio = 0;
+            double scoreSum = 0;
 
             var list_intersection_wall_idx = GetListOfFirstIntersectionWithExtWalls(routeInGridCells, extWallCells);
 
@@ -44,9 +44,9 @@ namespace UnderfloorHeating.BL.Services
                 current_ctrl_area = list_intersection_wall_idx[0];
             }
 
-            var auxMatDeViolacio = GetHeatBlanceOfWallCells(routeInGridCells, list_intersection_wall_idx,
+            var areaScore = GetHeatBalanceOfWallCells(routeInGridCells, list_intersection_wall_idx,
                 current_ctrl_area);
-            matDeViolacio += auxMatDeViolacio;
+            scoreSum += areaScore;
             num_area += 1;
 
             // Each later area's allowance starts after the cells of the areas already scored.
@@ -62,14 +62,14 @@ namespace UnderfloorHeating.BL.Services
 
                 var internal_list_intersection_wall_idx =
                     GetListOfFirstIntersectionWithExtWalls(routeInGridCells, extWallCellsForWall);
-                auxMatDeViolacio = GetHeatBlanceOfWallCells(routeInGridCells, internal_list_intersection_wall_idx,
+                areaScore = GetHeatBalanceOfWallCells(routeInGridCells, internal_list_intersection_wall_idx,
                     current_ctrl_area);
-                matDeViolacio += auxMatDeViolacio;
+                scoreSum += areaScore;
                 num_area += 1;
                 current_ctrl_area += extWallCellsForWall.Count;
             }
 
-            return matDeViolacio / num_area;
+            return scoreSum / num_area;
         }
 
 
@@ -83,14 +83,14 @@ namespace UnderfloorHeating.BL.Services
                     orderby i.Item2 select i.Item2).ToList();
         }
 
-        private double GetHeatBlanceOfWallCells(List<Int2> _route, List<int> list_intersection_wall_idx,
+        private double GetHeatBalanceOfWallCells(List<Int2> _route, List<int> list_intersection_wall_idx,
             int _not_controlable_area)
         {
             // A sorted first index past the route length means no wall cell of this area is
             // reached, scoring the worst value 1.
             if (list_intersection_wall_idx.Count == 0 || list_intersection_wall_idx[0] > _route.Count)
                 return 1.0;
-            double num = 0;
+            double penaltySum = 0;
 
             for (int idx = 0; idx < list_intersection_wall_idx.Count; idx++)
             {
@@ -105,14 +105,14 @@ namespace UnderfloorHeating.BL.Services
                 // Unreached wall cells count the full penalty of 1.
                 if (list_intersection_wall_idx[idx] > _route.Count)
                 {
-                    num += 1;
+                    penaltySum += 1;
                 }
                 else
                 {
-                    num += Math.Abs((double)subs / _route.Count);
+                    penaltySum += Math.Abs((double)subs / _route.Count);
                 }
             }
-            return num / list_intersection_wall_idx.Count;
+            return penaltySum / list_intersection_wall_idx.Count;
         }
     }
 }
