@@ -251,21 +251,21 @@ namespace RadiatorConnections.BL.Services.Internal
 
             // Remove the pipe segment
             branchRouteParts.RemoveAt(r--);
-            var o = false;
+            var joined = false;
             // Walk back from the end until the new segment is joined. Two cases end the loop: a
             // parallel last part is stretched, or a bend is added. A part whose start lies within
             // 0.1 of the new segment's start is dropped and the loop goes on. If the loop runs out
             // without a join, the segment is simply appended below.
-            while (r >= 0 && !o)
+            while (r >= 0 && !joined)
             {
                 if (branchRouteParts.Last().Type == PipeworkPartType.Bend)
                 {
                     branchRouteParts.RemoveAt(r--);
                 }
-                var artPipe = branchRouteParts.Last();
-                if (artPipe != null)
+                var lastPart = branchRouteParts.Last();
+                if (lastPart != null)
                 {
-                    if (artPipe.StartPoint?.ToPoint3D().DistanceTo(newLastSeg.StartPoint.ToPoint3D()) < 0.1)
+                    if (lastPart.StartPoint?.ToPoint3D().DistanceTo(newLastSeg.StartPoint.ToPoint3D()) < 0.1)
                     {
                         branchRouteParts.RemoveAt(r--);
                         // Need to continue removing
@@ -273,28 +273,28 @@ namespace RadiatorConnections.BL.Services.Internal
                     }
                 }
 
-                if (artPipe != null)
+                if (lastPart != null)
                 {
-                    if (artPipe.Direction.IsParallelTo(newLastSeg.Direction))
+                    if (lastPart.Direction.IsParallelTo(newLastSeg.Direction))
                     {
                         // Just update the end
-                        artPipe.EndPoint = newLastSeg.EndPoint;
-                        o = true;
+                        lastPart.EndPoint = newLastSeg.EndPoint;
+                        joined = true;
                         // No need to replace
                         continue;
                     }
                 }
 
                 // Not parallel
-                artPipe.EndPoint = newLastSeg.StartPoint;
-                var art = new PipeBend(newLastSeg.StartPoint, artPipe.Direction, newLastSeg.StartPoint, newLastSeg.Direction);
-                branchRouteParts.Add(art);
+                lastPart.EndPoint = newLastSeg.StartPoint;
+                var bend = new PipeBend(newLastSeg.StartPoint, lastPart.Direction, newLastSeg.StartPoint, newLastSeg.Direction);
+                branchRouteParts.Add(bend);
                 branchRouteParts.Add(newLastSeg);
-                o = true;
+                joined = true;
 
 
             }
-            if (!o)
+            if (!joined)
             {
                 // Fallback: just add the end
                 branchRouteParts.Add(newLastSeg);
