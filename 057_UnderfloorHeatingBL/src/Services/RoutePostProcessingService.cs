@@ -1110,12 +1110,12 @@ namespace UnderfloorHeating.BL.Services
         // Crossing at a shallow angle needs a longer stretch to stay clear, so the probe is scaled
         // by 1/sin of the angle; at 30 degrees with multiplier 2 that is 4, while a parallel
         // segment keeps 1.
-        var subLengthScalation =
+        var subLengthScale =
           angle.Degrees.AlmostEqual(0, .1) ? 1 : segmentLengthMultiplier * (1 / Sin(Math.Abs(angle.Radians)));
-        var translate = Cos(Math.Abs(angle.Radians)) * subLengthScalation;
+        var translate = Cos(Math.Abs(angle.Radians)) * subLengthScale;
         var delta2 = new Line2D(delta.StartPoint, delta.EndPoint + (delta.Direction * translate * delta.Length));
 
-        var extraSubSeg = (segmentLengthMultiplier - 1) * 0.5 * subLengthScalation;
+        var extraSubSeg = (segmentLengthMultiplier - 1) * 0.5 * subLengthScale;
         var moveStart = -directionNorm * (dirNormLength * extraSubSeg);
         var moveEnd = includeStartAndEndExtras && i == 0
           ? -directionNorm * (highestCellSize * extraSubSeg)
@@ -1190,10 +1190,10 @@ namespace UnderfloorHeating.BL.Services
             ? directionNorm.Negate()
             : directionNorm);
 
-        var subLengthScalation =
+        var subLengthScale =
           angle.Degrees.AlmostEqual(0, .1) ? 1 : lengthMultiplier * (1 / Sin(Math.Abs(angle.Radians)));
 
-        var extraSubSeg = (lengthMultiplier - 1) * 0.5 * subLengthScalation;
+        var extraSubSeg = (lengthMultiplier - 1) * 0.5 * subLengthScale;
         // Each wall is extended at both ends by 0.01 plus part of the cell size so moves that
         // graze a corner still count as hits.
         var moveStart = -directionNorm * (0.01 + (cellSize * extraSubSeg));
@@ -1528,29 +1528,29 @@ namespace UnderfloorHeating.BL.Services
         // The second segment is lengthened by one whole unit plus 1 percent at each end, but the
         // first only by 1 percent, so crossings just past the second segment's ends are caught
         // too.
-        var seconSeg = new Line2D(secondP0 - (secondDelta * (1 + (secondDeltaLen / 100))),
+        var secondSeg = new Line2D(secondP0 - (secondDelta * (1 + (secondDeltaLen / 100))),
           secondP1 + (secondDelta * (1 + (secondDeltaLen / 100))));
 
         // A crossing only counts as a small loop if it lies within 1.5 times the longest of the
         // three segments from an end of each segment; e.g. lengths 2, 1, 3 give 4.5.
-        var zigZagm = new List<double> {firstLen, (secondP0 - firstP1).Length, secondDeltaLen}.Max() * 1.5;
+        var maxLoopReach = new List<double> {firstLen, (secondP0 - firstP1).Length, secondDeltaLen}.Max() * 1.5;
 
-        if (!firstSeg.IsParallelTo(seconSeg))
+        if (!firstSeg.IsParallelTo(secondSeg))
         {
-          var intersection = firstSeg.IntersectWith(seconSeg, Angle.FromDegrees(1));
+          var intersection = firstSeg.IntersectWith(secondSeg, Angle.FromDegrees(1));
 
           if (intersection.HasValue &&
               firstSeg.ClosestPointTo(intersection.Value, true).AlmostEqual(intersection.Value, 0.001) &&
-              seconSeg.ClosestPointTo(intersection.Value, true).AlmostEqual(intersection.Value, 0.001))
+              secondSeg.ClosestPointTo(intersection.Value, true).AlmostEqual(intersection.Value, 0.001))
           {
             var d1 = (intersection.Value - firstSeg.StartPoint).Length;
             var d2 = (intersection.Value - firstSeg.EndPoint).Length;
-            var d3 = (intersection.Value - seconSeg.StartPoint).Length;
-            var d4 = (intersection.Value - seconSeg.EndPoint).Length;
+            var d3 = (intersection.Value - secondSeg.StartPoint).Length;
+            var d4 = (intersection.Value - secondSeg.EndPoint).Length;
 
-            if (d1 >= zigZagm && d2 >= zigZagm)
+            if (d1 >= maxLoopReach && d2 >= maxLoopReach)
               continue;
-            if (d3 >= zigZagm && d4 >= zigZagm)
+            if (d3 >= maxLoopReach && d4 >= maxLoopReach)
               continue;
 
             // The loop is cut by moving the first point onto the crossing and dropping the two
