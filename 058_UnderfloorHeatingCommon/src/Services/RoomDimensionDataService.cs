@@ -95,8 +95,8 @@ namespace UnderfloorHeating.Common.Services
             var tolerance = 5f;
             // Shrinks the room inward by the wall offset, less a 5-unit tolerance so cells lying
             // exactly on the offset line still count as inside.
-            var offsetPization = Clipper.OffsetPolygons(new List<List<IntPoint>> { clipperPts }, -distanceFromWallOffset + tolerance, JoinType.jtMiter).FirstOrDefault();
-            var innerArea = offsetPization?.ToList();
+            var offsetPolygon = Clipper.OffsetPolygons(new List<List<IntPoint>> { clipperPts }, -distanceFromWallOffset + tolerance, JoinType.jtMiter).FirstOrDefault();
+            var innerArea = offsetPolygon?.ToList();
 
             // An empty offset result means the room is too small for the requested wall distance.
             if (innerArea is null)
@@ -115,8 +115,8 @@ namespace UnderfloorHeating.Common.Services
 
             // Unlike the inner area, this shrink uses raw truncated coordinates and the plain wall
             // distance without tolerance or double-row offset.
-            var roomOffsetPization = Clipper.OffsetPolygons(new List<List<IntPoint>> { room.Area.Vertices.Select(pt => new IntPoint((int)pt.X, (int)pt.Y)).ToList() }, -distanceFromWall).FirstOrDefault();
-            var roomArea = roomOffsetPization?.ToList();
+            var roomOffsetPolygon = Clipper.OffsetPolygons(new List<List<IntPoint>> { room.Area.Vertices.Select(pt => new IntPoint((int)pt.X, (int)pt.Y)).ToList() }, -distanceFromWall).FirstOrDefault();
+            var roomArea = roomOffsetPolygon?.ToList();
             // Repeats the first vertex to close the ring.
             roomArea?.Add(roomArea.First());
             var innerRoomPolyline = room.Area;

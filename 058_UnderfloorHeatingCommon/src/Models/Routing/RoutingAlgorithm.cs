@@ -727,27 +727,27 @@ namespace UnderfloorHeating.Common.Models.Routing
 
         private HashSet<GridCell> GetReachableCells(GridCell _cell, HashSet<GridCell> freeCells)
         {
-            var _qc = new List<GridCell> { _cell };
-            var _rc = new HashSet<GridCell>();
+            var _queue = new List<GridCell> { _cell };
+            var _reached = new HashSet<GridCell>();
             // This is a breadth-first flood over four-direction neighbors limited to freeCells.
             // The start cell is included only if it is reached again through a neighbor.
-            while (_qc.Count > 0)
+            while (_queue.Count > 0)
             {
-                GridCell _qn = _qc[0];
-                _qc.RemoveAt(0);
+                GridCell _qn = _queue[0];
+                _queue.RemoveAt(0);
                 var _nbr = _qn.GetFourDirectionNeighborCells().ToList().Where(_c => freeCells.Contains(_c)).ToList();
 
                 for (int i = 0; i < _nbr.Count; i++)
                 {
-                    if (!_rc.Contains(_nbr[i]))
+                    if (!_reached.Contains(_nbr[i]))
                     {
-                        _rc.Add(_nbr[i]);
-                        _qc.Add(_nbr[i]);
+                        _reached.Add(_nbr[i]);
+                        _queue.Add(_nbr[i]);
                     }
                 }
             }
 
-            return _rc;
+            return _reached;
         }
 
 
