@@ -13,7 +13,7 @@ namespace UnderfloorHeating.BL.Interfaces
         /// <summary>
         /// Bestimmt den Anteil ( 0 - 100%) der bedeckten Fläche
         /// </summary>
-        (double coveredAreaPercentage,
+        (double uncoveredAreaPercentage,
             List<Polygon2D> widenRoute) CalculateCoveredAreaPercentage(
                 List<Point2D> route,
                 TravelingSalesManGrid2D grid,

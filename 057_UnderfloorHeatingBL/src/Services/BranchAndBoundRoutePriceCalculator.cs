@@ -46,12 +46,12 @@ namespace UnderfloorHeating.BL.Services
         public BranchAndBoundRoutePriceResult GetRouteScore(List<Point2D> route, UnderfloorHeatingResultScoring scoring, TravelingSalesManGrid2D grid, UserParameters userParameters)
         {
             // get turn info
-            var tuple_result = _routeTurnPercentageCalculatorService.CalculateRouteTurnCountPercentage(route, grid, 2.0);
+            var turnResult = _routeTurnPercentageCalculatorService.CalculateRouteTurnCountPercentage(route, grid, 2.0);
 
             // get uncovered / overheated area percentages
-            var coveredPercentInfo = _coveredAreaPercentageCalculatorService.CalculateCoveredAreaPercentage(route, grid, scoring);
-            double coveredArea = coveredPercentInfo.Item1;
-            List<Polygon2D> coveredPolygons = coveredPercentInfo.Item2;
+            var uncoveredAreaInfo = _coveredAreaPercentageCalculatorService.CalculateCoveredAreaPercentage(route, grid, scoring);
+            double uncoveredArea = uncoveredAreaInfo.Item1;
+            List<Polygon2D> uncoveredCellRectangles = uncoveredAreaInfo.Item2;
 
             List<(int, int)> cornerPairIndices = new List<(int, int)>();
 
@@ -59,9 +59,9 @@ namespace UnderfloorHeating.BL.Services
 
             // Groups consecutive single-cell sections. A run of two or more is stored as a pair of
             // route indices, from the first section's start cell to the last section's end cell.
-            for (var i = 0; i < tuple_result.TurnInfo.RouteInfo.Count; i++)
+            for (var i = 0; i < turnResult.TurnInfo.RouteInfo.Count; i++)
             {
-                var routePoint = tuple_result.TurnInfo.RouteInfo[i];
+                var routePoint = turnResult.TurnInfo.RouteInfo[i];
 
                 if (routePoint.Length == 1)
                 {
@@ -71,13 +71,13 @@ namespace UnderfloorHeating.BL.Services
 
                 // The last section also ends a run, so a run of single-cell sections at the end of
                 // the route is still recorded.
-                if (routePoint.Length > 1 || i == tuple_result.TurnInfo.RouteInfo.Count - 1)
+                if (routePoint.Length > 1 || i == turnResult.TurnInfo.RouteInfo.Count - 1)
                 {
                     if (indexes.Count > 1)
                     {
                         //cross pair found
-                        var startN = tuple_result.TurnInfo.RouteInfo[indexes.First()];
-                        var endN = tuple_result.TurnInfo.RouteInfo[indexes.Last()];
+                        var startN = turnResult.TurnInfo.RouteInfo[indexes.First()];
+                        var endN = turnResult.TurnInfo.RouteInfo[indexes.Last()];
 
                         // IndexOf returns -1 when the absolute point is not exactly in the route,
                         // so a pair may hold -1.
@@ -92,7 +92,7 @@ namespace UnderfloorHeating.BL.Services
             }
 
             // Turns the percentage into a fraction, e.g. 12.5 becomes 0.125.
-            coveredArea /= 100.0;
+            uncoveredArea /= 100.0;
 
 
             // get heat balance percentage
@@ -108,28 +108,28 @@ namespace UnderfloorHeating.BL.Services
                 int lastTurnIndex = -1;
                 IEnumerable<Int2> wallCells = grid.CellsNearExternalWalls.Concat(grid.CellsNearWalls);
 
-                for (var k = 0; k < tuple_result.TurnInfo.RouteInfo.Count; k++) {
-                    var ports = tuple_result.TurnInfo.RouteInfo[k];
+                for (var k = 0; k < turnResult.TurnInfo.RouteInfo.Count; k++) {
+                    var section = turnResult.TurnInfo.RouteInfo[k];
 
                     // Pipe length of a section. Outside the inner cells the pipe spacing is
                     // halved, unless the grid has no inner cells. Example: 4 cells with a spacing
                     // of 0.2 gives 0.8, or 0.4 when halved.
-                    double pipeDist = ports.Length * (ports.IsInInnerCells || grid.InnerCells.Count == 0 ? userParameters.PipeDistance : userParameters.PipeDistance / 2.0);
+                    double pipeDist = section.Length * (section.IsInInnerCells || grid.InnerCells.Count == 0 ? userParameters.PipeDistance : userParameters.PipeDistance / 2.0);
 
                     penaltyLengthFull += pipeDist;
                     // check if currently observed section should receive penalty
-                    var cWC = ports.ContainedCells.Where(c => wallCells.Contains(c)).Count();
+                    var wallCellCount = section.ContainedCells.Where(c => wallCells.Contains(c)).Count();
 
                     // move to next section
-                    if (cWC > ports.Length / 2.0 || ports.Length <= 1) {
+                    if (wallCellCount > section.Length / 2.0 || section.Length <= 1) {
                         continue;
                     }
 
                     if (lastTurnIndex != -1) {
-                        var turnBefore = tuple_result.TurnInfo.RouteInfo[lastTurnIndex];
+                        var turnBefore = turnResult.TurnInfo.RouteInfo[lastTurnIndex];
                         // A change of axis starts a new penalty run. A reversal on the same axis
                         // continues the current run.
-                        if (Math.Abs(turnBefore.Direction.X) != Math.Abs(ports.Direction.X) || Math.Abs(turnBefore.Direction.Y) != Math.Abs(ports.Direction.Y)) {
+                        if (Math.Abs(turnBefore.Direction.X) != Math.Abs(section.Direction.X) || Math.Abs(turnBefore.Direction.Y) != Math.Abs(section.Direction.Y)) {
                             // Use * 2 in inner cells so the length is the same as in wall cells
                             penalties.Add(pipeDist);
                             penaltySum += pipeDist;
@@ -187,14 +187,14 @@ namespace UnderfloorHeating.BL.Services
             var nonUnifiedTargets = new ScoringTargets
                                         {
                                             HeatBalance = heatBalance,
-                                            TurnCountPercentage = tuple_result.SingleTurnCellRatio,
-                                            UncoveredAreaPercentage = coveredArea,
+                                            TurnCountPercentage = turnResult.SingleTurnCellRatio,
+                                            UncoveredAreaPercentage = uncoveredArea,
                                             PatternPenaltyPercentage = newPatternPenaltyPercentage / (penaltyLengthFull + float.Epsilon)
             };
 
             var unifiedScore = _scoringTargetsUnifier.UnifyScoringTargets(nonUnifiedTargets);
 
-            return new BranchAndBoundRoutePriceResult(tuple_result.BendCellRatio, unifiedScore, true, scoring, tuple_result.SingleTurnPoints, coveredPolygons, cornerPairIndices);
+            return new BranchAndBoundRoutePriceResult(turnResult.BendCellRatio, unifiedScore, true, scoring, turnResult.SingleTurnPoints, uncoveredCellRectangles, cornerPairIndices);
         }
     }
 }

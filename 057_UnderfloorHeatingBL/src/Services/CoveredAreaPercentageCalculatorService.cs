@@ -17,7 +17,7 @@ namespace UnderfloorHeating.BL.Services
         /// uncovered cells whose weight was raised near an external wall. Cells with zero area, and
         /// cells any route point snaps to, count as covered.
         /// </summary>
-        public (double coveredAreaPercentage, List<Polygon2D> coveredCellRectangles)
+        public (double uncoveredAreaPercentage, List<Polygon2D> uncoveredCellRectangles)
             CalculateCoveredAreaPercentage(List<Point2D> route, TravelingSalesManGrid2D grid, UnderfloorHeatingResultScoring scoring)
         {
             double uncoveredArea = 0;
@@ -87,8 +87,8 @@ namespace UnderfloorHeating.BL.Services
                 });
 
             //Calculate proportion to free cells area
-            double apportionoedAreaPercentage = uncoveredArea / grid.FreeCellArea * 100;
-            return (apportionoedAreaPercentage, balancedUncoveredCellRectangles);
+            double uncoveredAreaPercentage = uncoveredArea / grid.FreeCellArea * 100;
+            return (uncoveredAreaPercentage, balancedUncoveredCellRectangles);
         }
 
         private Polygon2D GetOffsetPolygon2D(Polygon2D polygon, double offset = 0)

@@ -17,7 +17,7 @@ namespace UnderfloorHeating.BL.Services
         /// <param name="grid">Das Grid für das Routing</param>
         /// <param name="scoring">Scoring-Parameter für die Fläche</param>
         /// <returns>Ein Tupel bestehend aus dem Straffaktor und einer Liste verbreiterter Routen</returns>
-        (double coveredAreaPercentage, List<Polygon2D> coveredCellRectangles) CalculateCoveredAreaPercentage(
+        (double uncoveredAreaPercentage, List<Polygon2D> uncoveredCellRectangles) CalculateCoveredAreaPercentage(
             List<Point2D> route,
             TravelingSalesManGrid2D grid,
             UnderfloorHeatingResultScoring scoring);
