@@ -40,14 +40,12 @@ namespace UnderfloorHeating.BL.Models
             var cf = org.CostFactors.DeepClone();
             var gp = org.GridPath.Select(gc => gc.DeepClone()).ToList();
 
-            GridRoute2DPathWithCost gr2dpwc = new GridRoute2DPathWithCost(null)
+            return new GridRoute2DPathWithCost(null)
             {
                 Cost = org.Cost,
                 CostFactors = cf,
                 GridPath = gp
             };
-
-            return gr2dpwc;
 
 
         }
