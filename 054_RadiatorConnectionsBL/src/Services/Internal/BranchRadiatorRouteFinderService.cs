@@ -222,8 +222,7 @@ namespace RadiatorConnections.BL.Services.Internal
             Plane vPlane_XY = new Plane(closestPoint, lastPartDirection);
             var ray = new Ray3D(lastBranchPart.EndPoint.ToPoint3D(), lastPartDirection);
 
-            var iw = vPlane_XY.IntersectionWith(ray);
-            lastBranchPart.EndPoint = iw.ToPoint3();
+            lastBranchPart.EndPoint = vPlane_XY.IntersectionWith(ray).ToPoint3();
 
             // As adjustment results to a change of direction, replace the last pipe with pipebend
             // If there are not direction change/adjustment, do nothing
