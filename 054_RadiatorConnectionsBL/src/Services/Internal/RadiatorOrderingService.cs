@@ -125,9 +125,9 @@ namespace RadiatorConnections.BL.Services.Internal
                         data.Space, sp, null,
                         new Point2D(prevFixedNode.Path.Last().X,
                             prevFixedNode.Path.Last().Y), options, false);
-                    var newPath3 = prevFixedNode.Path.ToList();
-                    newPath3.Add(nRes.NeighborPoint);
-                    node = new PathDetailNode(newPath3,
+                    var newPath = prevFixedNode.Path.ToList();
+                    newPath.Add(nRes.NeighborPoint);
+                    node = new PathDetailNode(newPath,
                         prevFixedNode, nRes.PathParts.ToPoint3List()
                             .ToInt2List(), prevFixedNode.PathCost + nRes.PathCost);
                 }
@@ -157,21 +157,21 @@ namespace RadiatorConnections.BL.Services.Internal
                 // A full path holds the start point plus every radiator, which is _pointCount.
                 if (pathToExplore.Path.Count == _pointCount)
                 {
-                    var pathCost = pathToExplore;
+                    var scoredNode = pathToExplore;
                     // For same-direction systems the path is scored with the extra leg back to the
                     // start target, but the stored result is still the path without that leg.
                     if (data.SameDirectionSystems)
                     {
-                        var r = startTargets.Where(t => t.Type == RoutingTargetType.Other);
-                        var rs = _neighborPointPointService.GetOrderedNeighbors(pathToExplore.Path,
-                            pathToExplore.DetailedPath, new HashSet<IRoutingTarget>(1) { r.First() }, null, data.Space,
+                        var otherTargets = startTargets.Where(t => t.Type == RoutingTargetType.Other);
+                        var returnLeg = _neighborPointPointService.GetOrderedNeighbors(pathToExplore.Path,
+                            pathToExplore.DetailedPath, new HashSet<IRoutingTarget>(1) { otherTargets.First() }, null, data.Space,
                             _routeCacheService, options, data.RoomTypeOrderWeights);
-                        pathCost = CreateNextNode(pathToExplore, rs.OrderedResults.First(), data);
+                        scoredNode = CreateNextNode(pathToExplore, returnLeg.OrderedResults.First(), data);
                     }
 
-                    if (result == null || pathCost.PathCost <= minCost)
+                    if (result == null || scoredNode.PathCost <= minCost)
                     {
-                        minCost = pathCost.PathCost;
+                        minCost = scoredNode.PathCost;
                         result = pathToExplore;
                         continue;
                     }
@@ -191,7 +191,7 @@ namespace RadiatorConnections.BL.Services.Internal
                         // Children get priorities just below basePriority and fall off one by one,
                         // so earlier ordered neighbours of deeper paths come out first; the
                         // priority never goes below zero.
-                        var notInBoundCouunt = pathToExplore.Path.Count * allPathsQueue.Count + nextResult.OrderedResults.Count;
+                        var notInBoundCount = pathToExplore.Path.Count * allPathsQueue.Count + nextResult.OrderedResults.Count;
                         foreach (var nRes in nextResult.OrderedResults)
                         {
                             var nextNode = CreateNextNode(pathToExplore, nRes, data);
@@ -199,7 +199,7 @@ namespace RadiatorConnections.BL.Services.Internal
                             // queued.
                             if (allPathsQueue.Count < maxQueueSize)
                             {
-                                var priority = basePriority - notInBoundCouunt--;
+                                var priority = basePriority - notInBoundCount--;
                                 allPathsQueue.Enqueue(nextNode, priority >= 0 ? priority : 0);
                             }
                         }
@@ -212,13 +212,13 @@ namespace RadiatorConnections.BL.Services.Internal
 
         private PathDetailNode CreateNextNode(PathDetailNode previous, NeighborPointResult nRes, RadiatorOrderingData data)
         {
-            var newPath3 = previous.Path.ToList();
-            newPath3.Add(nRes.NeighborPoint);
+            var newPath = previous.Path.ToList();
+            newPath.Add(nRes.NeighborPoint);
             var pathCost = previous.PathCost + nRes.PathCost;
             // Multiplies rather than adds, so a crossing costs more on longer paths; a factor at
             // or below 1 would not discourage crossings.
             if (nRes.CrossesExistingPath) pathCost *= data.CrossingPenaltyFactor; //Just to avoid crossings
-            return new PathDetailNode(newPath3, previous,
+            return new PathDetailNode(newPath, previous,
                 nRes.PathParts.ToPoint3List().ToInt2List(), pathCost);
         }
     }
