@@ -58,7 +58,7 @@ namespace UfhRoute2DViewer
         private readonly IDoublePipeOrderManager _doublePipeOrderManager;
 
         private readonly BackgroundWorker _worker;
-        private string _paramter_sets_file_name= "SavedParams.json";
+        private string _parameter_sets_file_name= "SavedParams.json";
         private bool _showCellTypes = true;
 
 
@@ -343,7 +343,7 @@ namespace UfhRoute2DViewer
             // dispatcher.
             Parameters.GridRegenerated += () => this.Dispatcher.Invoke(Draw);
             Parameters.RedrawRequired += () => this.Dispatcher.Invoke(Draw);
-            Settings = _routingSettingsReader.ReadSettings(_paramter_sets_file_name);
+            Settings = _routingSettingsReader.ReadSettings(_parameter_sets_file_name);
             Result = new UnderfloorHeatingRouterResult();
             // Setters above run before the controls exist. ShowRoutingParamsOnViewer guards
             // against a null combo box, and Draw returns early until Loaded.
@@ -631,7 +631,7 @@ namespace UfhRoute2DViewer
         {
             // Same capture and restore as in GetNewRandomEnv: the experimental flag survives
             // loading a file, which replaces Parameters.
-            var useExperimental = !UseExperimentalVersion;
+            var useDeployed = !UseExperimentalVersion;
             try
             {
                 var ufh2DEnvParameters = _viewerParameterReader.ReadParametersFromFile(fileName);
@@ -643,7 +643,7 @@ namespace UfhRoute2DViewer
                 parameters.GridRegenerated += () => this.Dispatcher.Invoke(Draw);
                 parameters.RedrawRequired += () => this.Dispatcher.Invoke(Draw);
                 Parameters = parameters;
-                UseExperimentalVersion = !useExperimental;
+                UseExperimentalVersion = !useDeployed;
 
             }
             catch (Exception exception)
@@ -789,27 +789,27 @@ namespace UfhRoute2DViewer
                 currentMLSampleParams.SampledParams.Name= dlg.Text;
                 // The file is reread rather than taken from Settings, so the write starts from
                 // what is stored on disk.
-                var settings = _routingSettingsReader.ReadSettings(_paramter_sets_file_name);
-                var paramterSets = settings.ParameterSets ?? new List<MLSampleOutput>();
+                var settings = _routingSettingsReader.ReadSettings(_parameter_sets_file_name);
+                var parameterSets = settings.ParameterSets ?? new List<MLSampleOutput>();
                 CompareLogic compare = new CompareLogic();
                 // Duplicates are detected by content with Name ignored. The start point is part of
                 // the comparison.
                 compare.Config.IgnoreProperty<RoutingParameters>(x => x.Name);
-                var set = paramterSets.FirstOrDefault(s=>compare.Compare(s,currentMLSampleParams).AreEqual);
+                var set = parameterSets.FirstOrDefault(s=>compare.Compare(s,currentMLSampleParams).AreEqual);
                 if (set!=null)
                 {
                     MessageBox.Show("There already exists settings " + set.SampledParams.Name + " with the same parameters", "Settings", MessageBoxButton.OK);
                     return;
                 }
                 // Confirmation is asked for only when the name already exists.
-                if (!paramterSets.Any(s => s.SampledParams.Name == dlg.Text) || 
+                if (!parameterSets.Any(s => s.SampledParams.Name == dlg.Text) || 
                     MessageBox.Show("Overwrite existing?", "Settings", MessageBoxButton.YesNo) == MessageBoxResult.Yes)
                 {
                     // Removing the same name before appending keeps names unique and puts the
                     // saved set last.
-                    settings.ParameterSets = paramterSets.Where(s=>s.SampledParams.Name!=dlg.Text).Concat(new[] { currentMLSampleParams }).ToList();
+                    settings.ParameterSets = parameterSets.Where(s=>s.SampledParams.Name!=dlg.Text).Concat(new[] { currentMLSampleParams }).ToList();
                     settings.ActiveParameterSet = dlg.Text;
-                    _routingSettingsWriter.WriteSettings(settings,_paramter_sets_file_name);
+                    _routingSettingsWriter.WriteSettings(settings,_parameter_sets_file_name);
                     Settings = settings;
                 }
             }
@@ -818,15 +818,15 @@ namespace UfhRoute2DViewer
         private void DeleteParametersButton_OnClick(object sender, RoutedEventArgs e)
         {
             if (Settings?.ActiveParameterSet == null) { return; }
-            var settings = _routingSettingsReader.ReadSettings(_paramter_sets_file_name);
-            var paramterSets = settings.ParameterSets ?? new List<MLSampleOutput>();
-            if (paramterSets.Any(s => s.SampledParams.Name==Settings.ActiveParameterSet))
+            var settings = _routingSettingsReader.ReadSettings(_parameter_sets_file_name);
+            var parameterSets = settings.ParameterSets ?? new List<MLSampleOutput>();
+            if (parameterSets.Any(s => s.SampledParams.Name==Settings.ActiveParameterSet))
             {
-                settings.ParameterSets = paramterSets.Where(s => s.SampledParams.Name != Settings.ActiveParameterSet).ToList();
+                settings.ParameterSets = parameterSets.Where(s => s.SampledParams.Name != Settings.ActiveParameterSet).ToList();
                 // After a deletion the first remaining set becomes active, or none when the list
                 // is empty.
                 settings.ActiveParameterSet = settings.ParameterSets.FirstOrDefault()?.SampledParams.Name;
-                _routingSettingsWriter.WriteSettings(settings, _paramter_sets_file_name);             
+                _routingSettingsWriter.WriteSettings(settings, _parameter_sets_file_name);             
                 Settings = settings;
             }
         }
@@ -836,7 +836,7 @@ namespace UfhRoute2DViewer
             // The flag is captured inverted before the environment is replaced.
             // UseExperimentalVersion reads it from the current Parameters, and the new Parameters
             // object would not carry it.
-            var useExperimental = !UseExperimentalVersion;
+            var useDeployed = !UseExperimentalVersion;
 
             try
             {
@@ -846,7 +846,7 @@ namespace UfhRoute2DViewer
                 // The script receives five times the selected combo index. Index 3 sends
                 // "--clusterID 15", and the six items give 0 to 25.
                 string operation = "--clusterID " + (5 * RoomClusterID).ToString();
-                operation += " --useDeployed " + (useExperimental).ToString();
+                operation += " --useDeployed " + (useDeployed).ToString();
                 ProcessStartInfo start = new ProcessStartInfo();
                 start.FileName = python;
                 start.Arguments = string.Format("{0} {1}", file, operation);
@@ -856,8 +856,8 @@ namespace UfhRoute2DViewer
                 {
                     using (StreamReader reader = process.StandardOutput)
                     {
-                        string str = reader.ReadToEnd();
-                        var ufh2DEnvParameters = _viewerParameterReader.ReadParametersFromContent(str);
+                        string scriptOutput = reader.ReadToEnd();
+                        var ufh2DEnvParameters = _viewerParameterReader.ReadParametersFromContent(scriptOutput);
                         var parameters = _converter.GetAllRoutingVariables(ufh2DEnvParameters);
                         parameters.SetGridBuilder(_gridBuilder);
                         parameters.RequiresGridRegen = true;
@@ -868,7 +868,7 @@ namespace UfhRoute2DViewer
                         // Inverting the captured value again writes the original flag onto the
                         // newly assigned Parameters. This must come after the Parameters
                         // assignment.
-                        UseExperimentalVersion = !useExperimental;
+                        UseExperimentalVersion = !useDeployed;
                     }
                 }
                 
@@ -898,8 +898,8 @@ namespace UfhRoute2DViewer
                 string file = @"C:\Projects\MLShapeRecognition\training_pipeline_modules\nn_model_prediction\predict_from_model.py";
                 // Reference loops are skipped instead of making Json.NET throw. The JSON is quoted
                 // so the script receives it as one argument.
-                string folderShapes = JsonConvert.SerializeObject(_converter.GetEnvironmentParameters(Parameters), new JsonSerializerSettings { ReferenceLoopHandling = ReferenceLoopHandling.Ignore });
-                string operation = "--inputRoomJsonStr " + QuoteArgument(folderShapes);
+                string environmentJson = JsonConvert.SerializeObject(_converter.GetEnvironmentParameters(Parameters), new JsonSerializerSettings { ReferenceLoopHandling = ReferenceLoopHandling.Ignore });
+                string operation = "--inputRoomJsonStr " + QuoteArgument(environmentJson);
                 // Passes "True" or "False", the inverse of the experimental checkbox.
                 operation += " --useDeployed "+(!UseExperimentalVersion).ToString();
                 ProcessStartInfo start = new ProcessStartInfo();
@@ -911,15 +911,15 @@ namespace UfhRoute2DViewer
                 {
                     using (StreamReader reader = process.StandardOutput)
                     {
-                        string strAll = reader.ReadToEnd();
+                        string scriptOutput = reader.ReadToEnd();
                         // Output is read as semicolon-separated records, one per candidate set.
                         // Every segment goes to the converter, including an empty one left by a
                         // trailing semicolon.
-                        var str = strAll.Split(';');
+                        var records = scriptOutput.Split(';');
                         List<MLSampleOutput> mlParams = new List<MLSampleOutput>();
-                        for (int i = 0; i < str.Length; i++)
+                        for (int i = 0; i < records.Length; i++)
                         {
-                            var mlParam = MLSampleOutputConverter.ConvertToMLSampleOutput(str[i], false);
+                            var mlParam = MLSampleOutputConverter.ConvertToMLSampleOutput(records[i], false);
                             // Each name gets its position appended, for example "(0)" and "(1)",
                             // so candidates from one run can be told apart.
                             mlParam.SampledParams.Name += "(" + i.ToString() + ")";
