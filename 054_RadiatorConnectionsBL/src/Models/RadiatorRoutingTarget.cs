@@ -177,8 +177,7 @@ namespace RadiatorConnections.BL.Models
             var p = new Point2D( ((_radiator.SupplyConnection.Position.X + _radiator.ReturnConnection.Position.X)/2), ((_radiator.SupplyConnection.Position.Y + _radiator.ReturnConnection.Position.Y)/2) );
             // Unreachable radiators ask for points that leave the room.
             var rp = new RadiatorPointSetProperties(p, this.FacingDirection2D, _secSize, _secOffset, offsetI, mustExitRoom: !IsReachable);
-            var pts = _RadPtsetProvider.AreaPointSetByRadiator(rp, roomFinder);
-            return pts;
+            return _RadPtsetProvider.AreaPointSetByRadiator(rp, roomFinder);
         }
 
         public IRoutingTarget Flatten()

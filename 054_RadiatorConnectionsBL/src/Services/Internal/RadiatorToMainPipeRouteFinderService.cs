@@ -142,10 +142,7 @@ namespace RadiatorConnections.BL.Services.Internal
             var gridProv = SpaceRoutingGridProviderFactory.CreateModifiableGridProvider(routingSpace,
                 connection.Position.ToPoint3(), mainRouteTarget, clonedOptions, _gridBuilder);
 
-            var shortestPathResult =
-                _autoRouter.GetShortestPath(gridProv, routingSpace.Rooms, clonedOptions);
-
-            return shortestPathResult;
+            return _autoRouter.GetShortestPath(gridProv, routingSpace.Rooms, clonedOptions);
         }
 
         /// <summary>
