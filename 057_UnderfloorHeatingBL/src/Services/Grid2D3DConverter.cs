@@ -12,18 +12,14 @@ namespace UnderfloorHeating.BL.Services
         {
             // Only X and Y are compared, so among nodes sharing a 2D position the first in the
             // list wins; null when none match.
-            SpaceGridNode cell3D =
-                gridNodes.FirstOrDefault(node3D => Get2DCell(node3D) == cell2D);
-
-            return cell3D;
+            return gridNodes.FirstOrDefault(node3D => Get2DCell(node3D) == cell2D);
         }
 
         public Int2 Get2DCell(SpaceGridNode node)
         {
             if (node == null)
                 return null;
-            Int2 cell2D = new Int2(node.Position.X, node.Position.Y);
-            return cell2D;
+            return new Int2(node.Position.X, node.Position.Y);
         }
     }
 }

@@ -74,8 +74,7 @@ namespace UnderfloorHeating.BL.Services
                 throw new InvalidOperationException("No route found from room enter to pattern start point");
             }
 
-            var mcRoutePath = shrinkedMcRouteResult.Path.Select(p => new Point2D(p.X, p.Y)).ToList();
-            return mcRoutePath;
+            return shrinkedMcRouteResult.Path.Select(p => new Point2D(p.X, p.Y)).ToList();
         }
 
     }

@@ -243,18 +243,15 @@ namespace UnderfloorHeating.BL.Services
                 .Select(l =>
                 {
                     
-                    var res = new Point2D[] { l.Item1.StartPoint, l.Item1.EndPoint }
+                    return new Point2D[] { l.Item1.StartPoint, l.Item1.EndPoint }
                         .Select(pt => {
                             // Each wall-edge endpoint is snapped to the nearest point on the
                             // shrunken outline, giving a line parallel to the wall at wall depth
                             // plus clearance.
-                            var nearestPt = roomOffsettedArea.ToPolyLine2D().ClosestPointTo(pt);
-                            return nearestPt;
+                            return roomOffsettedArea.ToPolyLine2D().ClosestPointTo(pt);
                         })
                         .Select(pt => new Point3D(pt.X, pt.Y, height))
                         .ToList();
-
-                    return res;                    
                 })
                 .ToList()
                 .Select(line =>

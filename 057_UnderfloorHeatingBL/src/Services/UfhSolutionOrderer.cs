@@ -91,11 +91,9 @@ namespace UnderfloorHeating.BL.Services
             // TakeUntil also returns the element that meets the condition. With min 10 and max 20
             // this keeps at least about ten of the cheapest, and at most twenty-one items
             // including the element that ends the sequence.
-            var res = sorted.TakeUntil(
+            return sorted.TakeUntil(
                 x => ++counter > max_num_sols || x.PricingResult.Score > min_solution_score && counter > min_num_sols)
                 .ToList();
-
-            return res;
         }
     }
 }
