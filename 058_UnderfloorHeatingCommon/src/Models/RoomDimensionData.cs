@@ -50,8 +50,7 @@ namespace UnderfloorHeating.Common.Models
         public Point2D GetCellPtAt(int w, int h, double pipeDistance, bool normalized = true)
         {
             var pt = normalized ? ZeroCellCenterNormalized : ZeroCellCenterPt;
-            var newPt = new Point2D(pt.X + w * pipeDistance, pt.Y + h * pipeDistance);
-            return newPt;
+            return new Point2D(pt.X + w * pipeDistance, pt.Y + h * pipeDistance);
         }
 
         /// <summary>

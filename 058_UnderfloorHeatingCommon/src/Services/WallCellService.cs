@@ -61,8 +61,7 @@ namespace UnderfloorHeating.Common.Services
             {
                 // Each room edge is thickened into a strip before the overlap test, so that cells
                 // sitting right next to a line still count as hits.
-                var roomLinePolygon = GeometryHelpers.GetPipeSegmentAsPolygon(new Point3D(roomLine.StartPoint.X, roomLine.StartPoint.Y, 0), new Point3D(roomLine.EndPoint.X, roomLine.EndPoint.Y, 0), 20, 1).Item1;
-                return roomLinePolygon;
+                return GeometryHelpers.GetPipeSegmentAsPolygon(new Point3D(roomLine.StartPoint.X, roomLine.StartPoint.Y, 0), new Point3D(roomLine.EndPoint.X, roomLine.EndPoint.Y, 0), 20, 1).Item1;
             }).Any(roomLinePolygon => GeometryHelpers.PolygonsIntersect(cellBox, roomLinePolygon));
         }
     }
