@@ -985,7 +985,7 @@ namespace UnderfloorHeating.Preview.Services
         {
             var newP1 = GetScaledPoint(p1, factor, originPoint, height);
             var newP2 = GetScaledPoint(p2, factor, originPoint, height);
-            var _shape = new GraphicsShape()
+            return new GraphicsShape()
             {
                 _shapeType = GraphicsShapeType.Line,
                 _fill_color = _color,
@@ -997,14 +997,13 @@ namespace UnderfloorHeating.Preview.Services
                         new Point2D((float)newP2.X, (float)newP2.Y),
                     }
             };
-            return _shape;
         }
 
         private GraphicsShape GetDisplayLine(double factor, Point2D originPoint, double height, Point2D p1, Point2D p2, InternalColor brush)
         {
             var newP1 = GetScaledPoint(p1, factor, originPoint, height);
             var newP2 = GetScaledPoint(p2, factor, originPoint, height);
-            var _shape = new GraphicsShape()
+            return new GraphicsShape()
             {
                 _shapeType = GraphicsShapeType.Line,
                 _thickness = 5,
@@ -1016,8 +1015,6 @@ namespace UnderfloorHeating.Preview.Services
                         new Point2D((float)newP2.X, (float)newP2.Y),
                     }
             };
-
-            return _shape;
         }
 
         /// <summary>

@@ -792,12 +792,10 @@ namespace UnderfloorHeating.Preview.Services
 		{
 			// Square joins are used; all output polygons are flattened into one point list, so
 			// their boundaries run together.
-			var offsettedRoute = Clipper.OffsetPolygons(routeSegments, distance, JoinType.jtSquare)
+			return Clipper.OffsetPolygons(routeSegments, distance, JoinType.jtSquare)
 				.SelectMany(segment =>
 					segment.Select(pt => new Point2D(pt.X, pt.Y)))
 				.ToList();
-
-			return offsettedRoute;
 		}
 
 
