@@ -70,14 +70,14 @@ namespace UnderfloorHeating.Preview.Services
 
             // Rooms smaller than MaxSpaceArea are drawn proportionally smaller; the ratio is
             // capped at 1 so larger rooms never exceed maxDistance.
-            double c = Math.Min(
+            double areaRatio = Math.Min(
                 1,
                 Math.Abs(Parameters.TotalRoomFreeAreaM2) / Parameters.UserParameters.MaxSpaceArea);
 
-            // Example: room 6 by 3, maxDistance 400, c 0.5 gives width round(400*0.95*0.5)=190 and
+            // Example: room 6 by 3, maxDistance 400, areaRatio 0.5 gives width round(400*0.95*0.5)=190 and
             // height round(200*0.95*0.5)=95.
-            int width = (int)Math.Round((isWidthBigger ? maxDistance : (roomwidth / roomheight) * maxDistance) * 0.95 * c);
-            int height = (int)Math.Round((isWidthBigger ? (roomheight / roomwidth) * maxDistance : maxDistance) * 0.95 * c);
+            int width = (int)Math.Round((isWidthBigger ? maxDistance : (roomwidth / roomheight) * maxDistance) * 0.95 * areaRatio);
+            int height = (int)Math.Round((isWidthBigger ? (roomheight / roomwidth) * maxDistance : maxDistance) * 0.95 * areaRatio);
 
             // Without a reference path the return pipe is assumed to run alongside the supply.
             var returnRoutePosition = ReturnRoutePosition.OnSide;
