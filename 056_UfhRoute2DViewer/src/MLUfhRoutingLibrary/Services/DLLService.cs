@@ -96,19 +96,19 @@ namespace MLUfhRoutingLibrary.Services
                 List<GridCell> route = rt.Item3;
                 // The first occurrence of a route fixes its score and its position in the output;
                 // later duplicates only add their description and parameters.
-                var t = grResults.FindIndex(k => Helper.IsSame(k.Item1, route));
-                if (t == -1) 
+                var foundIndex = grResults.FindIndex(k => Helper.IsSame(k.Item1, route));
+                if (foundIndex == -1) 
                 {
                     grResults.Add((route, rt.Item4, new List<string> { rt.Item1 }, new List<BranchAndBoundRouteParameters> { rt.Item2 }));
                 }
                 else 
                 { 
-                    var e = grResults.ElementAt(t);
-                    e.Item3.Add(rt.Item1);
-                    e.Item4.Add(rt.Item2);
+                    var group = grResults.ElementAt(foundIndex);
+                    group.Item3.Add(rt.Item1);
+                    group.Item4.Add(rt.Item2);
                     // Tuples are value types, so the changed copy must be written back into the
                     // list.
-                    grResults[t] = e;
+                    grResults[foundIndex] = group;
                 }
             });
             return grResults.Select(rt =>
