@@ -1155,9 +1155,9 @@ namespace UnderfloorHeating.BL.Services
           angle = delta.Direction.AngleTo((cell.EndPoint.MidPoint(cell.StartPoint) - delta.StartPoint));
           // A tiny extra up to 0.01 that grows with the angle breaks ties between equally near
           // segments in favour of the one straight ahead.
-          var svgImprovementMulBy =
+          var angleTieBreaker =
             0.01 * (Abs(angle.Degrees) / 90);
-          interSegs.Add((otherDist + svgImprovementMulBy, intersection.Value, cell));
+          interSegs.Add((otherDist + angleTieBreaker, intersection.Value, cell));
         }
       }
 
