@@ -133,7 +133,7 @@ namespace UnderfloorHeating.Common.Models.Routing
             {
                 var explored_node = priorityQueue.Dequeue();
                 var neighborCells = ApplyControlParamsOnNeighbors(explored_node);
-                var (neighborsCover, reachLongestZone) = this.GetReachablilityInfo(explored_node, neighborCells);
+                var (neighborsCover, canReachStart) = this.GetReachablilityInfo(explored_node, neighborCells);
                 var coverPercentage = explored_node.CoveredAreaPercentage;
                 // With no target pattern set, a route counts as a solution only when its last cell
                 // is a four-direction neighbor of the entering cell, so the loop returns to the
@@ -144,7 +144,7 @@ namespace UnderfloorHeating.Common.Models.Routing
                 // Expansion happens only while the start area is still reachable and within the
                 // strict time limit. The loop condition allows 50 ms more, so nodes dequeued in
                 // that extra window are only checked as candidate solutions.
-                var canExpand = neighborCells.Count != 0 && reachLongestZone && ((Environment.TickCount - start_time) < routingInputData.UserParameters.MaxSearchTimeMS || continueSearch);
+                var canExpand = neighborCells.Count != 0 && canReachStart && ((Environment.TickCount - start_time) < routingInputData.UserParameters.MaxSearchTimeMS || continueSearch);
 
                 if (visitedNode.ContainsKey(explored_node.CNode.Point.Value))
                 {
@@ -206,7 +206,7 @@ namespace UnderfloorHeating.Common.Models.Routing
                             }
                         }
                     }
-                    else if (!reachLongestZone && explored_node.CPath.Count > 2)
+                    else if (!canReachStart && explored_node.CPath.Count > 2)
                     {
                         var p_node = explored_node.Parent;
                         if (p_node != null)
@@ -612,9 +612,9 @@ namespace UnderfloorHeating.Common.Models.Routing
             // Directions are listed from the newest step backward, and moveLen is the length of
             // the current straight run. While that run is shorter than MinCellsBeforeTurning, only
             // the forward neighbors are allowed.
-            var moveAngles = cPath.AsEnumerable().Reverse().Pairwise((end, start) => GetMoveDirection(start, end)).ToList();
-            var moveLen = moveAngles.TakeWhile(cellDir => pathDir.X == cellDir.X && pathDir.Y == cellDir.Y).Count();
-            if (forward.Count > 0 && moveAngles.Any() && (routingInputData.RoutingParameters.MinCellsBeforeTurning > 0) && moveLen < routingInputData.RoutingParameters.MinCellsBeforeTurning)
+            var moveDirections = cPath.AsEnumerable().Reverse().Pairwise((end, start) => GetMoveDirection(start, end)).ToList();
+            var moveLen = moveDirections.TakeWhile(cellDir => pathDir.X == cellDir.X && pathDir.Y == cellDir.Y).Count();
+            if (forward.Count > 0 && moveDirections.Any() && (routingInputData.RoutingParameters.MinCellsBeforeTurning > 0) && moveLen < routingInputData.RoutingParameters.MinCellsBeforeTurning)
             {
                 return forward;
             }
@@ -669,14 +669,14 @@ namespace UnderfloorHeating.Common.Models.Routing
                 return cNeighbors;
             }
 
-            var neighborPosAndDistanceAlongPath = cNeighbors.Select(n => ( n, GetCellPosition(n, cPath)  ) ).ToList();
+            var neighborPositions = cNeighbors.Select(n => ( n, GetCellPosition(n, cPath)  ) ).ToList();
 
             // separate path neighbors
-            var pathNeighbors = neighborPosAndDistanceAlongPath.Where(_elem => _elem.Item2.HasFlag(CellPosition.ON_PATH)).ToList();
+            var pathNeighbors = neighborPositions.Where(_elem => _elem.Item2.HasFlag(CellPosition.ON_PATH)).ToList();
 
             if(pathNeighbors.Count > 0)
             {
-                List<GridCell> otherNeighbors = neighborPosAndDistanceAlongPath
+                List<GridCell> otherNeighbors = neighborPositions
                                                                 .Where(_elem => !_elem.Item2.HasFlag(CellPosition.ON_PATH))
                                                                 .Select(_elem => _elem.Item1)
                                                                 .ToList();
