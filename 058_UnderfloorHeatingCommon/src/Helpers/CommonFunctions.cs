@@ -139,8 +139,7 @@ namespace UnderfloorHeating.Common.Helpers
                 v2 = v2.Normalize();
             }
 
-            var angle = v1.AngleTo(v2);
-            return Math.Abs(angle.Degrees);
+            return Math.Abs(v1.AngleTo(v2).Degrees);
         }
 
         /// <summary>

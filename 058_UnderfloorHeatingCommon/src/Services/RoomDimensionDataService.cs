@@ -103,8 +103,7 @@ namespace UnderfloorHeating.Common.Services
             {
                 throw new InvalidGridException("Too long distance from wall!");
             }
-            var innerAreaPts = innerArea;
-            var polyLine = new Polygon2D(innerAreaPts.Select(pt => new Point2D(pt.X, pt.Y)).ToList());
+            var polyLine = new Polygon2D(innerArea.Select(pt => new Point2D(pt.X, pt.Y)).ToList());
 
             // Longest step to a wall a cell may have: one pipe distance plus the larger grid shift
             // plus one unit of slack.
@@ -123,8 +122,7 @@ namespace UnderfloorHeating.Common.Services
             // If the shrink yields nothing, the room's own outline is kept as RoomArea.
             if (roomArea != null)
             {
-                var innerRoomAreaPts = roomArea;
-                innerRoomPolyline = new Polygon2D(innerRoomAreaPts.Select(p => new Point2D(p.X, p.Y)).ToArray());
+                innerRoomPolyline = new Polygon2D(roomArea.Select(p => new Point2D(p.X, p.Y)).ToArray());
             }
 
             return new RoomDimensionData
