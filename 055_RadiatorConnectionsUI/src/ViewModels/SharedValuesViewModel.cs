@@ -620,8 +620,7 @@ namespace RadiatorConnections.UI.ViewModels
                 // Keeps StartPoint3D in step with the 2D point. Z is always 0 here, and
                 // StartPointHeight is not applied. StartPoint3D raises its notice before
                 // StartPoint2D does.
-                var point3D = new Point3D(value.X, value.Y, 0);
-                StartPoint3D = point3D;
+                StartPoint3D = new Point3D(value.X, value.Y, 0);
                 OnPropertyChanged();
             }
         }
