@@ -21,20 +21,20 @@ namespace UnderfloorHeating.BL.Services
         public Ufh2DEnvParameters ReadParametersFromFile(string filePath)
         {
             if (string.IsNullOrWhiteSpace(filePath)) { return null; }
-            Ufh2DEnvParameters inte = null;
+            Ufh2DEnvParameters parameters = null;
             if (File.Exists(filePath))
             {
                 try
                 {
                     String fileContents = File.ReadAllText(filePath);
-                    inte = ReadParametersFromContent(fileContents);
+                    parameters = ReadParametersFromContent(fileContents);
                 }
                 catch (Exception)
                 {
                 }
 
             }
-            return inte;
+            return parameters;
         }
 
         public Ufh2DEnvParameters ReadParametersFromContent(string _content)
