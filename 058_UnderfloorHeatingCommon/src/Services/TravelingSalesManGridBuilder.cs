@@ -223,10 +223,10 @@ namespace UnderfloorHeating.Common.Services
                 // service.
                 obstaclesCells.ForEach(oc =>
                 {
-                    var c = oc.Item1;
+                    var obstacleCell = oc.Item1;
 
-                    if (cellNeighborsEight.ContainsKey(c))
-                        cellNeighborsEight[c].ForEach(n => 
+                    if (cellNeighborsEight.ContainsKey(obstacleCell))
+                        cellNeighborsEight[obstacleCell].ForEach(n => 
                         {
                             if (!updatedNearObstaclesCells.Contains(n) && cellAreas[n] > 0)
                                 updatedNearObstaclesCells.Add(n);
