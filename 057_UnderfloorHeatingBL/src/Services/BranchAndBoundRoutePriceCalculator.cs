@@ -61,9 +61,9 @@ namespace UnderfloorHeating.BL.Services
             // route indices, from the first section's start cell to the last section's end cell.
             for (var i = 0; i < turnResult.TurnInfo.RouteInfo.Count; i++)
             {
-                var routePoint = turnResult.TurnInfo.RouteInfo[i];
+                var section = turnResult.TurnInfo.RouteInfo[i];
 
-                if (routePoint.Length == 1)
+                if (section.Length == 1)
                 {
                     indexes.Add(i);
                 }
@@ -71,7 +71,7 @@ namespace UnderfloorHeating.BL.Services
 
                 // The last section also ends a run, so a run of single-cell sections at the end of
                 // the route is still recorded.
-                if (routePoint.Length > 1 || i == turnResult.TurnInfo.RouteInfo.Count - 1)
+                if (section.Length > 1 || i == turnResult.TurnInfo.RouteInfo.Count - 1)
                 {
                     if (indexes.Count > 1)
                     {
