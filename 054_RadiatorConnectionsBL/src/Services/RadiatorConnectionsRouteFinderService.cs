@@ -42,7 +42,7 @@ namespace RadiatorConnections.BL.Services
 
             // Guide lines are flattened onto the start point's Z, so the main routes run in the
             // horizontal plane at that height; a null guide line list becomes an empty list.
-            var p = new MainRadiatorRouteFinderParameters
+            var mainRouteParameters = new MainRadiatorRouteFinderParameters
             {
                 Space = parameters.Space,
                 Radiators = parameters.Radiators.ToList(),
@@ -70,7 +70,7 @@ namespace RadiatorConnections.BL.Services
 
             // Each entry in the results is a separate route variant; every later step runs once
             // per variant, so the work grows with the number of variants.
-            var mainResults = _mainRadiatorRouteFinderService.FindMainRoutes(p);
+            var mainResults = _mainRadiatorRouteFinderService.FindMainRoutes(mainRouteParameters);
 
             var results = new RadiatorConnectionsRouteResults();
 

@@ -101,7 +101,7 @@ namespace RadiatorConnections.BL.Services.Internal
 					parameters.Radiators, parameters.MainRouteZMm, converter)
 				: new List<Line3D>();
 
-			var rough = _fixedOrderService.GetInitialRadiatorOrder(new InitialRadiatorOrderServiceParameters()
+			var initialOrder = _fixedOrderService.GetInitialRadiatorOrder(new InitialRadiatorOrderServiceParameters()
 			{
 				Space = mainFinderSpace,
 				ObstacleCostFactor = parameters.ObstacleCostFactor,
@@ -119,7 +119,7 @@ namespace RadiatorConnections.BL.Services.Internal
 			// fixed ordering it starts at index 0.
 			var fromIndex = parameters.FixedRadiatorOrdering?.Count ?? 0;
 
-			var p = new RadiatorOrderingData()
+			var orderingData = new RadiatorOrderingData()
 			{
 				StartDirection = null, 
 				StartPoint = new ProxyPoint(parameters.StartPoint),
@@ -135,7 +135,7 @@ namespace RadiatorConnections.BL.Services.Internal
 			};
 
 			//Get the ordering
-			var (invert, normal) = _radiatorOrderingService.InferRadiatorOrdering(rough.OrderedRadiators, p, numberOfFixedRads: fromIndex);
+			var (invert, normal) = _radiatorOrderingService.InferRadiatorOrdering(initialOrder.OrderedRadiators, orderingData, numberOfFixedRads: fromIndex);
 
 			var detailedSpace = _spaceMaker.CreateMainRoutingSpace(
 				parameters.Space,
