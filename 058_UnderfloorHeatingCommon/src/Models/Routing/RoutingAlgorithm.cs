@@ -133,7 +133,7 @@ namespace UnderfloorHeating.Common.Models.Routing
             {
                 var explored_node = priorityQueue.Dequeue();
                 var neighborCells = ApplyControlParamsOnNeighbors(explored_node);
-                var (neighborsCover, reachLongestZone) = this.GetReachablilityInfo(explored_node, neighborCells);
+                var (neighborsCover, canReachStart) = this.GetReachablilityInfo(explored_node, neighborCells);
                 var coverPercentage = explored_node.CoveredAreaPercentage;
                 // With no target pattern set, a route counts as a solution only when its last cell
                 // is a four-direction neighbor of the entering cell, so the loop returns to the
@@ -144,7 +144,7 @@ namespace UnderfloorHeating.Common.Models.Routing
                 // Expansion happens only while the start area is still reachable and within the
                 // strict time limit. The loop condition allows 50 ms more, so nodes dequeued in
                 // that extra window are only checked as candidate solutions.
-                var foundBestPath = neighborCells.Count != 0 && reachLongestZone && ((Environment.TickCount - start_time) < routingInputData.UserParameters.MaxSearchTimeMS || continueSearch);
+                var canExpand = neighborCells.Count != 0 && canReachStart && ((Environment.TickCount - start_time) < routingInputData.UserParameters.MaxSearchTimeMS || continueSearch);
 
                 if (visitedNode.ContainsKey(explored_node.CNode.Point.Value))
                 {
@@ -167,7 +167,7 @@ namespace UnderfloorHeating.Common.Models.Routing
                     visitedNode.Add(explored_node.CNode.Point.Value, (explored_node.NodeCost, coverPercentage, 0));
                 } // else
                 
-                if (!foundBestPath)
+                if (!canExpand)
                 {
                     // The first target found clears the non-target fallbacks stored earlier. After
                     // that only targets are added, and the list keeps the latest 10, dropping the
@@ -206,7 +206,7 @@ namespace UnderfloorHeating.Common.Models.Routing
                             }
                         }
                     }
-                    else if (!reachLongestZone && explored_node.CPath.Count > 2)
+                    else if (!canReachStart && explored_node.CPath.Count > 2)
                     {
                         var p_node = explored_node.Parent;
                         if (p_node != null)
@@ -229,10 +229,10 @@ namespace UnderfloorHeating.Common.Models.Routing
                             }
                         } // if(p_node != null)
                     }
-                } // if(!foundBestPath)
+                } // if(!canExpand)
                 else
                 {
-                    bool wasUdacha = false;
+                    bool forwardCoversEnough = false;
                     bool unavoidable = false;
                     if (explored_node.CPath.Count > 1)
                     {
@@ -241,7 +241,7 @@ namespace UnderfloorHeating.Common.Models.Routing
                         var goForward = explored_node.CNode.NeighborCells[idxToNext];
                         if (routingInputData.RoutingParameters.MinCoveragePercentage >= 0 && goForward != null && goForward.Contains(neighborCells[0]) && neighborsCover[0] > routingInputData.RoutingParameters.MinCoveragePercentage)
                         {
-                            wasUdacha = true;
+                            forwardCoversEnough = true;
                         }
 
                         if (goForward is null || goForward.Any(_c => neighborCells.Contains(_c)) == false)
@@ -263,7 +263,7 @@ namespace UnderfloorHeating.Common.Models.Routing
                     }
                     else
                     {
-                        if (routingInputData.RoutingParameters.MaxNumCellVisit >= 0 && unavoidable == false && wasUdacha == false)
+                        if (routingInputData.RoutingParameters.MaxNumCellVisit >= 0 && unavoidable == false && forwardCoversEnough == false)
                         {
                             // A cell reached too often without improving coverage is not expanded
                             // again. Forced turns and the straight-ahead case are exempt, so
@@ -292,7 +292,7 @@ namespace UnderfloorHeating.Common.Models.Routing
                                 //here we decide based on rules to enter new node in queue.
                                 if (neighborsCover[n] > 0)
                                 {
-                                    if (wasUdacha && unavoidable == false && n > 0)
+                                    if (forwardCoversEnough && unavoidable == false && n > 0)
                                     {
                                         // When the straight-ahead cell already keeps enough floor
                                         // reachable, the other neighbors get pushed back by
@@ -612,9 +612,9 @@ namespace UnderfloorHeating.Common.Models.Routing
             // Directions are listed from the newest step backward, and moveLen is the length of
             // the current straight run. While that run is shorter than MinCellsBeforeTurning, only
             // the forward neighbors are allowed.
-            var moveAngles = cPath.AsEnumerable().Reverse().Pairwise((end, start) => GetMoveDirection(start, end)).ToList();
-            var moveLen = moveAngles.TakeWhile(cellDir => pathDir.X == cellDir.X && pathDir.Y == cellDir.Y).Count();
-            if (forward.Count > 0 && moveAngles.Any() && (routingInputData.RoutingParameters.MinCellsBeforeTurning > 0) && moveLen < routingInputData.RoutingParameters.MinCellsBeforeTurning)
+            var moveDirections = cPath.AsEnumerable().Reverse().Pairwise((end, start) => GetMoveDirection(start, end)).ToList();
+            var moveLen = moveDirections.TakeWhile(cellDir => pathDir.X == cellDir.X && pathDir.Y == cellDir.Y).Count();
+            if (forward.Count > 0 && moveDirections.Any() && (routingInputData.RoutingParameters.MinCellsBeforeTurning > 0) && moveLen < routingInputData.RoutingParameters.MinCellsBeforeTurning)
             {
                 return forward;
             }
@@ -669,14 +669,14 @@ namespace UnderfloorHeating.Common.Models.Routing
                 return cNeighbors;
             }
 
-            var neighborPosAndDistanceAlongPath = cNeighbors.Select(n => ( n, GetCellPosition(n, cPath)  ) ).ToList();
+            var neighborPositions = cNeighbors.Select(n => ( n, GetCellPosition(n, cPath)  ) ).ToList();
 
             // separate path neighbors
-            var pathNeighbors = neighborPosAndDistanceAlongPath.Where(_elem => _elem.Item2.HasFlag(CellPosition.ON_PATH)).ToList();
+            var pathNeighbors = neighborPositions.Where(_elem => _elem.Item2.HasFlag(CellPosition.ON_PATH)).ToList();
 
             if(pathNeighbors.Count > 0)
             {
-                List<GridCell> otherNeighbors = neighborPosAndDistanceAlongPath
+                List<GridCell> otherNeighbors = neighborPositions
                                                                 .Where(_elem => !_elem.Item2.HasFlag(CellPosition.ON_PATH))
                                                                 .Select(_elem => _elem.Item1)
                                                                 .ToList();
@@ -727,27 +727,27 @@ namespace UnderfloorHeating.Common.Models.Routing
 
         private HashSet<GridCell> GetReachableCells(GridCell _cell, HashSet<GridCell> freeCells)
         {
-            var _qc = new List<GridCell> { _cell };
-            var _rc = new HashSet<GridCell>();
+            var _queue = new List<GridCell> { _cell };
+            var _reached = new HashSet<GridCell>();
             // This is a breadth-first flood over four-direction neighbors limited to freeCells.
             // The start cell is included only if it is reached again through a neighbor.
-            while (_qc.Count > 0)
+            while (_queue.Count > 0)
             {
-                GridCell _qn = _qc[0];
-                _qc.RemoveAt(0);
+                GridCell _qn = _queue[0];
+                _queue.RemoveAt(0);
                 var _nbr = _qn.GetFourDirectionNeighborCells().ToList().Where(_c => freeCells.Contains(_c)).ToList();
 
                 for (int i = 0; i < _nbr.Count; i++)
                 {
-                    if (!_rc.Contains(_nbr[i]))
+                    if (!_reached.Contains(_nbr[i]))
                     {
-                        _rc.Add(_nbr[i]);
-                        _qc.Add(_nbr[i]);
+                        _reached.Add(_nbr[i]);
+                        _queue.Add(_nbr[i]);
                     }
                 }
             }
 
-            return _rc;
+            return _reached;
         }
 
 
