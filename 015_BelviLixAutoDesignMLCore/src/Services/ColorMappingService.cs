@@ -20,7 +20,7 @@ namespace BelviLix.AutoDesign.ML.Core.Services
             if (terminalTypeToColorDictionary.TryGetValue(type, out var colorTerminal)) return colorTerminal;
             // Route keys are not bare enum names: the fit-obstacle entry only matches the literal
             // "Routing-" prefix plus the enum name.
-            if (routeTypeConstrain.TryGetValue(type, out var colorRoute)) return colorRoute;
+            if (routeTypeToColorDictionary.TryGetValue(type, out var colorRoute)) return colorRoute;
             // Unknown or unmapped names are drawn black, the same as the background, so they leave
             // no trace in the image.
             return Black;
@@ -97,7 +97,7 @@ namespace BelviLix.AutoDesign.ML.Core.Services
         /// <summary>
         /// Dictionary to map RouteTypeConstain to RGB Values for image creation.
         /// </summary>
-        private static Dictionary<string, (int Red, int Green, int Blue)> routeTypeConstrain = new()
+        private static Dictionary<string, (int Red, int Green, int Blue)> routeTypeToColorDictionary = new()
         {
             { RouteType.Wall.ToString(),                    Black },
             { $"Routing-{RouteType.FitObstacle}",           (210, 105, 30 ) },     // Chocolate

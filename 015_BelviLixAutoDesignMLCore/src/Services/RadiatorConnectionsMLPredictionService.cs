@@ -71,7 +71,7 @@ namespace BelviLix.AutoDesign.ML.Core.Services
         /// <summary>
         /// Second OnnxModel for Data Classification - In Case of False Prediction 
         /// </summary>
-        private InferenceSession mlKmeansData;
+        private InferenceSession mlKmeansSession;
 
         /// <summary>
         /// KMeans Stats for scoring
@@ -98,13 +98,13 @@ namespace BelviLix.AutoDesign.ML.Core.Services
         private List<List<Vector2>> GetWallPolygonsFromParam(MADParameter p)
         {
             var wall_vertices_lst = new List<List<Vector2>>();
-            p.Space.Obstacles.ForEach(_elem =>
+            p.Space.Obstacles.ForEach(obstacle =>
             {
                 // Matches any obstacle type whose name contains "Wall", not only
                 // ObstacleType.Wall.
-                if (_elem.Type.ToString().Contains("Wall"))
+                if (obstacle.Type.ToString().Contains("Wall"))
                 {
-                    wall_vertices_lst.Add(_elem.Geometry.ExtrusionData.Outline.Vertices.ToList());
+                    wall_vertices_lst.Add(obstacle.Geometry.ExtrusionData.Outline.Vertices.ToList());
                 }
             });
             return wall_vertices_lst;
@@ -127,17 +127,17 @@ namespace BelviLix.AutoDesign.ML.Core.Services
                 // Each radiator must have at least two connection points; when the first is not
                 // typed Supply, the two are swapped, so the second is taken as supply without
                 // being checked.
-                var angcp = _radiator.ConnectionPoints[0];
-                var retcp = _radiator.ConnectionPoints[1];
-                if (!angcp.TypeStr.Contains("Supply"))
+                var supplyPoint = _radiator.ConnectionPoints[0];
+                var returnPoint = _radiator.ConnectionPoints[1];
+                if (!supplyPoint.TypeStr.Contains("Supply"))
                 {
-                    angcp = _radiator.ConnectionPoints[1];
-                    retcp = _radiator.ConnectionPoints[0];
+                    supplyPoint = _radiator.ConnectionPoints[1];
+                    returnPoint = _radiator.ConnectionPoints[0];
                 }
-                other_info["SupplyPos"].Add(angcp.Position);
-                other_info["SupplyDir"].Add(angcp.Direction);
-                other_info["ReturnPos"].Add(retcp.Position);
-                other_info["ReturnDir"].Add(retcp.Direction);
+                other_info["SupplyPos"].Add(supplyPoint.Position);
+                other_info["SupplyDir"].Add(supplyPoint.Direction);
+                other_info["ReturnPos"].Add(returnPoint.Position);
+                other_info["ReturnDir"].Add(returnPoint.Direction);
             });
             return (vertices_info, other_info);
         }
@@ -228,7 +228,7 @@ namespace BelviLix.AutoDesign.ML.Core.Services
             }
             if (File.Exists(fullKMeansModelPath))
             {
-                this.mlKmeansData = new InferenceSession(fullKMeansModelPath);
+                this.mlKmeansSession = new InferenceSession(fullKMeansModelPath);
             }
             if (File.Exists(fullKMeansScoreStatsPath))
             {
@@ -310,15 +310,15 @@ namespace BelviLix.AutoDesign.ML.Core.Services
 
             // Second Data Check
 
-            var mlKmeans_in_name = mlKmeansData.InputMetadata.Keys.ToArray();
-            var mlKmeans_out_name = mlKmeansData.OutputMetadata.Keys.ToArray();
+            var mlKmeans_in_name = mlKmeansSession.InputMetadata.Keys.ToArray();
+            var mlKmeans_out_name = mlKmeansSession.OutputMetadata.Keys.ToArray();
             var inputs_kmeans = new List<NamedOnnxValue>
                 {
                     NamedOnnxValue.CreateFromTensor(mlKmeans_in_name[0], onnx_tensor)
                 };
             var results_kmeans = new List<NamedOnnxValue>
                     {
-                        mlKmeansData.Run(inputs_kmeans, new List<string> { mlKmeans_out_name[1] }).Last(),
+                        mlKmeansSession.Run(inputs_kmeans, new List<string> { mlKmeans_out_name[1] }).Last(),
                     };
 
             var scores = results_kmeans.First().AsEnumerable<float>().ToList();

@@ -60,10 +60,10 @@ namespace BelviLix.AutoDesign.ML.Core.Services
                 Point2D ptStart = edgeInfo.StartPoint;
                 Point2D ptEnd = edgeInfo.EndPoint;
 
-                double ptDifX = ptEnd.DistanceTo(ptStart);
-                sideLengths.Add((float)ptDifX);
+                double edgeLength = ptEnd.DistanceTo(ptStart);
+                sideLengths.Add((float)edgeLength);
 
-                totalRoomPerimeter += ptDifX;
+                totalRoomPerimeter += edgeLength;
             }
 
             // Add external wall's length
@@ -76,8 +76,8 @@ namespace BelviLix.AutoDesign.ML.Core.Services
                 Point2D ptStart = externalWall.InnerLine.StartPoint;
                 Point2D ptEnd = externalWall.InnerLine.EndPoint;
 
-                double ptDifX = ptEnd.DistanceTo(ptStart);
-                totalExternalWallsLength += ptDifX;
+                double wallLength = ptEnd.DistanceTo(ptStart);
+                totalExternalWallsLength += wallLength;
             }
 
             float[] imageFeatures = ImageToFeature(null, polygonPoints, UFHFeatureExtractionMethods.HandPickedFeature);
@@ -267,7 +267,7 @@ namespace BelviLix.AutoDesign.ML.Core.Services
             int[] data_categories_without_360 = { 0, 2, 4, 6 };
             int[] data_categories_with_360 = { 1, 3, 5, 7 };
             var polygonPointsList = points.Select(_p => new Point2<float>((int)_p.X, (int)_p.Y)).ToList();
-            var (meanHarmonicDistance, data, data_cloce_to_90, index_90, total_dis) = GetPolygonInfo(polygonPointsList, null);
+            var (angleCounts, data, data_cloce_to_90, index_90, total_dis) = GetPolygonInfo(polygonPointsList, null);
 
             // Finds the largest interior angle, which is the most reflex corner. Ties keep the
             // first one found.
@@ -302,7 +302,7 @@ namespace BelviLix.AutoDesign.ML.Core.Services
             bool flag_270_to_360;
             // When the polygon has 6 or 7 points and exactly one corner near 270 degrees, the room
             // counts as having a reflex corner without the walk test.
-            if (num_points > 7 || num_points <= 5 || meanHarmonicDistance["num_points_around_270"] != 1)
+            if (num_points > 7 || num_points <= 5 || angleCounts["num_points_around_270"] != 1)
             {
                 if (max_angle_next_data_with_difference_90.Count > 0 && next_pos_with_difference_90 != max_angle_pos)
                     flag_270_to_360 = true;
@@ -317,7 +317,7 @@ namespace BelviLix.AutoDesign.ML.Core.Services
             int[] selected_data_ids;
             // If no reflex corner was found, but points near 270 degrees exist in a room of more
             // than 5 points, the room fits no category.
-            if (flag_270_to_360 == false && (num_points <= 5 || (num_points > 5 && meanHarmonicDistance["num_points_around_270"] == 0)))
+            if (flag_270_to_360 == false && (num_points <= 5 || (num_points > 5 && angleCounts["num_points_around_270"] == 0)))
                 selected_data_ids = data_categories_without_360;
             else if (flag_270_to_360 == true)
                 selected_data_ids = data_categories_with_360;
@@ -392,11 +392,11 @@ namespace BelviLix.AutoDesign.ML.Core.Services
             for (int i = 0; i < roomInfoCopy.ActiveRoom.AreaPoints.Length; i++)
             {
                 int prePtID = PrePointID(i, roomInfoCopy.ActiveRoom.AreaPoints.Length);
-                int ptID = NextPointID(i, roomInfoCopy.ActiveRoom.AreaPoints.Length);
+                int nextPtID = NextPointID(i, roomInfoCopy.ActiveRoom.AreaPoints.Length);
 
                 Point2<double> ptInfo = roomInfoCopy.ActiveRoom.AreaPoints[i];
                 Point2<double> preptInfo = roomInfoCopy.ActiveRoom.AreaPoints[prePtID];
-                Point2<double> nextptInfo = roomInfoCopy.ActiveRoom.AreaPoints[ptID];
+                Point2<double> nextptInfo = roomInfoCopy.ActiveRoom.AreaPoints[nextPtID];
 
                 Vector2D preVec = new Vector2D(preptInfo.X - ptInfo.X, preptInfo.Y - ptInfo.Y);
                 Vector2D nextVec = new Vector2D(nextptInfo.X - ptInfo.X, nextptInfo.Y - ptInfo.Y);
@@ -594,16 +594,16 @@ namespace BelviLix.AutoDesign.ML.Core.Services
             {
                 // Calculate the positions of the previous, current, and next points
                 int prePtID = PrePointID(i, polygonPoints.Count);
-                int ptID = NextPointID(i, polygonPoints.Count);
+                int nextPtID = NextPointID(i, polygonPoints.Count);
 
                 var p = polygonPoints[i];
                 var pre_p = polygonPoints[prePtID];
-                var next_p = polygonPoints[ptID];
+                var next_p = polygonPoints[nextPtID];
                 // Calculate the angle between the current point and the previous point
                 Vector2D preVec = new Vector2D(pre_p.X - p.X, pre_p.Y - p.Y);
                 Vector2D nextVec = new Vector2D(next_p.X - p.X, next_p.Y - p.Y);
-                var asisVec = new Vector2D(10, 0);
-                double angle = asisVec.AngleTo(nextVec).Degrees;
+                var xAxisVec = new Vector2D(10, 0);
+                double angle = xAxisVec.AngleTo(nextVec).Degrees;
                 // The heading is measured from the +x axis and made negative when the next edge
                 // points downward, giving a range of -180 to 180 degrees.
                 if (nextVec.Y < 0) angle *= -1;
@@ -698,9 +698,9 @@ namespace BelviLix.AutoDesign.ML.Core.Services
             }
 
            // The arc length is computed and returned, but the only caller ignores it.
-           float ptsFC = (float)Cv2.ArcLength(polygonPoints.Select(_p => new Point2f(_p.X, _p.Y)), true);
+           float arcLength = (float)Cv2.ArcLength(polygonPoints.Select(_p => new Point2f(_p.X, _p.Y)), true);
 
-            return (mtrxOut, ptsFC);
+            return (mtrxOut, arcLength);
         }
 
         /// <summary>

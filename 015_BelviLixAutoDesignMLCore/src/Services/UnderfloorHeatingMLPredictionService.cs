@@ -59,10 +59,10 @@ public class UnderfloorHeatingMLPredictionService
             predictionModelPipeline = CurrentMLContext.Transforms.ApplyOnnxModel(modelFile: modelPath);
         }
 
-        var fireModelPath = Path.GetFullPath(Path.Combine(location, "Resources\\ufh_class_model.onnx"));
-        if (File.Exists(fireModelPath))
+        var classifierModelPath = Path.GetFullPath(Path.Combine(location, "Resources\\ufh_class_model.onnx"));
+        if (File.Exists(classifierModelPath))
         {
-            mlClassifierSession = new InferenceSession(fireModelPath);
+            mlClassifierSession = new InferenceSession(classifierModelPath);
         }
     }
 
@@ -89,22 +89,22 @@ public class UnderfloorHeatingMLPredictionService
 
         // Runs on the classifier's first declared input name, so the model must expose that input
         // first.
-        using var lastOutput = mlClassifierSession.Run(inputs);
+        using var classifierOutputs = mlClassifierSession.Run(inputs);
 
         var predictions = new List<NamedOnnxValue>
         {
-            lastOutput.Last()
+            classifierOutputs.Last()
         }.First().AsEnumerable<float>().ToArray();
 
         // The last classifier output is taken as the class scores and compared directly against
         // the threshold.
-        var hpfDistributoin = OutputToModelMapping!.DistributionService.GetArgMaxOf(predictions.Select(v => (double)v).ToArray());
+        var predictedClass = OutputToModelMapping!.DistributionService.GetArgMaxOf(predictions.Select(v => (double)v).ToArray());
 
         // A class is only written into slot 0 when its score exceeds 0.85, e.g. 0.9 gives the
         // class index and 0.8 gives -1.
-        if (predictions[hpfDistributoin] > 0.85)
+        if (predictions[predictedClass] > 0.85)
         {
-            features[0] = hpfDistributoin;
+            features[0] = predictedClass;
         }
         else
         {
