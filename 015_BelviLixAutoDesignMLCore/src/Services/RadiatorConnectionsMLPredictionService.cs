@@ -188,8 +188,7 @@ namespace BelviLix.AutoDesign.ML.Core.Services
             var (vertices, _) = GetRadiatorsFromParam(radiatorConnectionParameters);
             roomsList[TerminalType.Radiator.ToString()] = vertices;
 
-            var inputImageArray = DrawingService.DrawFloorPlanImage(roomsList, debug: false);
-            return inputImageArray;
+            return DrawingService.DrawFloorPlanImage(roomsList, debug: false);
         }
 
         /// <summary>

@@ -29,14 +29,12 @@ namespace BelviLix.AutoDesign.ML.Core.Services
 
         public float[] ExtractFeatures(string madParamJson)
         {
-            var madParam = JsonConvert.DeserializeObject<MADParameter>(madParamJson);
-            return ExtractFeatures(madParam);
+            return ExtractFeatures(JsonConvert.DeserializeObject<MADParameter>(madParamJson));
         }
 
         public float[] ExtractFeatures(MADParameter madParam)
         {
-            var ufhParam = madParam.ToLegacy();
-            return ExtractFeatures(ufhParam);
+            return ExtractFeatures(madParam.ToLegacy());
         }
 
         public float[] ExtractFeatures(BranchAndBoundRouteParameters ufhParam)
