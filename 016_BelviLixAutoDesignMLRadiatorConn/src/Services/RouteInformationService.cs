@@ -73,8 +73,8 @@ public class RouteInformationService :IRouteInformationService
 
         List<int> initialRoomOrder = GetRoutedRoomOrder(solution, rooms);
 
-        List<int> insideWall = new List<int>();
-        List<int> insideObstacle = new List<int>();
+        List<int> nearWallFlags = new List<int>();
+        List<int> intersectingWallFlags = new List<int>();
         List<int> crosses = new List<int>();
         List<int> crossesWithMainRoute = new List<int>();
 
@@ -139,8 +139,8 @@ public class RouteInformationService :IRouteInformationService
 
                 // One slot per processed segment in each flag list. Later checks overwrite the
                 // last slot with 1, so every list stays aligned with the current segment.
-                insideWall.Add(0);
-                insideObstacle.Add(0);
+                nearWallFlags.Add(0);
+                intersectingWallFlags.Add(0);
                 crosses.Add(0);
                 if (route.RouteType == RouteType.Main)
                 {
@@ -168,7 +168,7 @@ public class RouteInformationService :IRouteInformationService
 
                 if (intersectingWall)
                 {
-                    insideObstacle[insideObstacle.Count - 1] = 1;
+                    intersectingWallFlags[intersectingWallFlags.Count - 1] = 1;
                 }
                 foreach (var insideL in totalInsideWallLengthsTvl)
                 {
@@ -176,7 +176,7 @@ public class RouteInformationService :IRouteInformationService
                 }
                 if (nearWall)
                 {
-                    insideWall[insideWall.Count - 1] = 1;
+                    nearWallFlags[nearWallFlags.Count - 1] = 1;
                 }
                 foreach (var nw in totalLengthTravelledNearWall)
                 {
@@ -517,16 +517,16 @@ public class RouteInformationService :IRouteInformationService
                     // If performance becomes a concern, the walls could be preprosessed so that only those walls near this segment would be iterated over
                     double length = 0;
                     // this is an approximation that may lead to small errors when the segment and wall do cross, but it is fast and doesn't need to be percice
-                    double segmentLengthingPart = DefaultDistanceToWall;
+                    double pieceLength = DefaultDistanceToWall;
                     // Splits the segment into equal pieces no longer than DefaultDistanceToWall.
                     // For example, a 250 mm segment gives count 3 and pieces of 83.3 mm. The 1 +
                     // guarantees at least one piece even for very short segments.
-                    int count = 1 + (int)(segmentLength / segmentLengthingPart);
-                    segmentLengthingPart = segmentLength / count;
+                    int count = 1 + (int)(segmentLength / pieceLength);
+                    pieceLength = segmentLength / count;
                     for (int i = 0; i < count; i++)
                     {
-                        var hintPoint1 = segmentLine.StartPoint + i * segmentLengthingPart * segmentLine.Direction;
-                        var hintPoint2 = hintPoint1 + segmentLengthingPart * segmentLine.Direction;
+                        var hintPoint1 = segmentLine.StartPoint + i * pieceLength * segmentLine.Direction;
+                        var hintPoint2 = hintPoint1 + pieceLength * segmentLine.Direction;
                         var closestPoint1Distance = GetClosestDistanceToLine(wallLine, hintPoint1);
                         var closestPoint2Distance = GetClosestDistanceToLine(wallLine, hintPoint2);
 
@@ -534,7 +534,7 @@ public class RouteInformationService :IRouteInformationService
                         var hint2Near = closestPoint2Distance < nearWallDistance.Value;
                         if (hint1Near && hint2Near)
                         {
-                            length += segmentLengthingPart;
+                            length += pieceLength;
                             continue;
                         }
                         if (hint1Near || hint2Near)
@@ -553,7 +553,7 @@ public class RouteInformationService :IRouteInformationService
                             closenessPercentage = closenessPercentage - travelledInsidePercentage;
                             if (closenessPercentage < 0)
                                 closenessPercentage = 0;
-                            length += closenessPercentage * segmentLengthingPart;
+                            length += closenessPercentage * pieceLength;
                         }
                     }
                     length = length < 0 ? 0 : length > segmentLength ? segmentLength : length;
@@ -727,17 +727,17 @@ public class RouteInformationService :IRouteInformationService
             }
             return crosses;
         }).ToList();
-        var s = polygon.EnclosesPoint(line.StartPoint);
-        var e = polygon.EnclosesPoint(line.EndPoint);
+        var startEnclosed = polygon.EnclosesPoint(line.StartPoint);
+        var endEnclosed = polygon.EnclosesPoint(line.EndPoint);
 
-        bool inside = s;
+        bool inside = startEnclosed;
         double totalLength = line.Length;
-        double outside = 0;
-        double inP = 0;
+        double outsideLength = 0;
+        double insideLength = 0;
         // With no edge crossing the segment lies wholly on one side, so it counts as fully inside
         // (1) if either end is enclosed and 0 otherwise.
         if (intersections.Count == 0)
-            return s || e ? 1 : 0;
+            return startEnclosed || endEnclosed ? 1 : 0;
         // Walks the sub-pieces between consecutive intersection points and flips inside/outside at
         // each one, starting from whether the start point is enclosed. Intersections are gathered
         // in edge order, not sorted along the line, so each piece length assumes the edges meet
@@ -764,13 +764,13 @@ public class RouteInformationService :IRouteInformationService
 
             double length = (end - start).Length;
             if (inside)
-                inP += length;
+                insideLength += length;
             else
-                outside += length;
+                outsideLength += length;
             inside = !inside;
         }
 
-        var percentageInside = inP / totalLength;
+        var percentageInside = insideLength / totalLength;
         if (percentageInside > 1)
             percentageInside = 1;
 
