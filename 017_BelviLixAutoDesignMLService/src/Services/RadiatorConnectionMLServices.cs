@@ -47,13 +47,13 @@ public class RadiatorConnectionMLServices : IRadiatorConnectionMLServices
             if (predictionProperty == null)
                 continue;
 
-            var predList = predictionProperty.GetValue(mlValues);
+            var predictedCost = predictionProperty.GetValue(mlValues);
 
-            if (predList != null)
+            if (predictedCost != null)
             {
                 // Only int, float and double values set a weight; a double is narrowed to float,
                 // and any other value type is ignored.
-                switch (predList)
+                switch (predictedCost)
                 {
                     case int i:
                         weighable.Weight = i;
