@@ -615,8 +615,8 @@ namespace BelviLix.AutoDesign.Models.Preparations.Services
             // direction of every edge in that bin, not the bin's own angle.
             var maxWeightValue = sectorWeights.Max(kvp => kvp.Value);
             // When several bins tie within 1e-6, the first one found in the dictionary is taken.
-            var maxWeights = sectorWeights.First(pair => pair.Value.IsAlmostEqual(maxWeightValue, 0.000001));
-            var weightedDirections = sectors[maxWeights.Key];
+            var heaviestSector = sectorWeights.First(pair => pair.Value.IsAlmostEqual(maxWeightValue, 0.000001));
+            var weightedDirections = sectors[heaviestSector.Key];
 
             var dir_out = new MV.Vector2(
                 weightedDirections.Sum(dir => dir.Direction.X * dir.Weight),
@@ -654,27 +654,27 @@ namespace BelviLix.AutoDesign.Models.Preparations.Services
         {
             // Each edge's direction is folded into the upper half-plane by negating it when its
             // angle is negative. Edge A→B and edge B→A then share one angle in 0..180.
-            var d = end.Subtract(start);
-            var l = d.Length();
+            var edge = end.Subtract(start);
+            var length = edge.Length();
 
             // Zero-length edges, such as repeated vertices, are skipped. A unit vector and angle
             // cannot be taken from them.
-            if (MVE.DoubleExtensions.IsAlmostEqual(l, 0, 0.000001))
+            if (MVE.DoubleExtensions.IsAlmostEqual(length, 0, 0.000001))
             {
                 return;
             }
 
-            var normalized = d.UnitVector();
+            var normalized = edge.UnitVector();
             var angle = normalized.AngleInDegrees();
 
-            // The weight is l·log10(l), which grows faster than the length. A 10-unit edge weighs
+            // The weight is length·log10(length), which grows faster than the length. A 10-unit edge weighs
             // 10, a 100-unit edge weighs 200, and a 1-unit edge weighs 0. Edges shorter than 1 get
             // negative weight and pull their bin down.
             var data = new WeightedDirection()
             {
                 Direction = angle.Value >= 0 ? normalized : normalized.Multiply(-1),
                 Angle = angle.Value >= 0 ? angle : new MV.Angle(angle.Value + 180, ME.AngleUnits.Degrees),
-                Weight = l * Math.Log10(l) //Weight the direction based on the distance of start and end.
+                Weight = length * Math.Log10(length) //Weight the direction based on the distance of start and end.
             };
 
             dirs.Add(data);
@@ -740,15 +740,15 @@ namespace BelviLix.AutoDesign.Models.Preparations.Services
             x = OrientateVector2To(x, system);
             y = OrientateVector2To(y, system);
 
-            var tempCoordSys = new MV.CoordinateSystem2D()
+            var inverseSystem = new MV.CoordinateSystem2D()
             {
                 XAxis = x,
                 YAxis = y
             };
 
-            foreach (var rs in result.Solutions)
+            foreach (var solution in result.Solutions)
             {
-                OrientateSolutionTo(rs, tempCoordSys);
+                OrientateSolutionTo(solution, inverseSystem);
             }
         }
 

@@ -39,8 +39,8 @@ namespace BelviLix.AutoDesign.Models.Preparations.Services.DomainSpecific
             var countryCode = parameter.Options.CountryCode;
             foreach (var obstacle in parameter.Space?.Obstacles ?? new List<IObstacle>())
             {
-                if(obstacle is IWeighable o)
-                    o.Weight = GetWeight(obstacle.Type);
+                if(obstacle is IWeighable weighable)
+                    weighable.Weight = GetWeight(obstacle.Type);
             }
         }
 
@@ -49,8 +49,8 @@ namespace BelviLix.AutoDesign.Models.Preparations.Services.DomainSpecific
             var countryCode = parameter.Options.CountryCode;
             foreach (var terminal in parameter.Space?.Terminals ?? new List<ITerminal>())
             {
-                if (terminal is IWeighable o)
-                    o.Weight = GetWeight(terminal.Type);
+                if (terminal is IWeighable weighable)
+                    weighable.Weight = GetWeight(terminal.Type);
             }
         }
 
@@ -59,8 +59,8 @@ namespace BelviLix.AutoDesign.Models.Preparations.Services.DomainSpecific
             var countryCode = parameter.Options.CountryCode;
             foreach (var room in parameter.Space?.Rooms ?? new List<IRoom>())
             {
-                if (room is IWeighable o)
-                    o.Weight = GetWeight(room.Type);
+                if (room is IWeighable weighable)
+                    weighable.Weight = GetWeight(room.Type);
             }
         }
         
