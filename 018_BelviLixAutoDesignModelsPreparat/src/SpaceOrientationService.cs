@@ -704,7 +704,7 @@ namespace BelviLix.AutoDesign.Models.Preparations.Services
             var roundDigit = 4;
 
             //Tolerance is necessary due to Column limitation with coordinate precision
-            if ((Math.Round(Math.Abs(system.XAxis.X), 4) == 1 && Math.Round(system.XAxis.Y, roundDigit) == 0) ||
+            if ((Math.Round(Math.Abs(system.XAxis.X), roundDigit) == 1 && Math.Round(system.XAxis.Y, roundDigit) == 0) ||
                     (Math.Round(system.XAxis.X, roundDigit) == 0 && Math.Round(Math.Abs(system.XAxis.Y), roundDigit) == 1))
             {
                 if (Math.Round(system.YAxis.X, roundDigit) == 0 && Math.Round(Math.Abs(system.YAxis.Y), roundDigit) == 1 ||
