@@ -70,8 +70,8 @@ namespace BelviLix.AutoDesign.Models.Validation
             // Replacing the index means popping and pushing again, because stack entries cannot be
             // edited in place.
             if (contextStack.Count == 0) return;
-            var peek = PopContext();
-            PushContext(peek.context, index);
+            var popped = PopContext();
+            PushContext(popped.context, index);
         }
 
         public void ClearIndexForCurrent()
@@ -117,9 +117,9 @@ namespace BelviLix.AutoDesign.Models.Validation
         public static ModelValidationContext ConstructFromContextStrings(params string[] contexts)
         {
             var context = new ModelValidationContext(string.Empty);
-            foreach (var context1 in contexts)
+            foreach (var contextName in contexts)
             {
-                context.PushContext(context1);
+                context.PushContext(contextName);
             }
 
             return context;

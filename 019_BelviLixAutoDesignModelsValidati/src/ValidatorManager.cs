@@ -57,14 +57,14 @@ namespace BelviLix.AutoDesign.Models.Validation
                 // Only validators with a public constructor taking exactly a
                 // ModelValidationContext can be created; others yield null.
                 var constructor = validatorType?.GetConstructor(new[] { typeof(ModelValidationContext) });
-                var obj = constructor?.Invoke(new object[] { vc });
-                if (isCollectionType && obj != null)
+                var instance = constructor?.Invoke(new object[] { vc });
+                if (isCollectionType && instance != null)
                 {
-                    validator = new ModelListValidator(obj as IModelValidator, finalType);
+                    validator = new ModelListValidator(instance as IModelValidator, finalType);
                 }
                 else
                 {
-                    validator = obj as IModelValidator;
+                    validator = instance as IModelValidator;
                 }
             }
             catch (Exception)
