@@ -23,8 +23,7 @@ namespace BelviLix.AutoDesign.Models.Validation.Validators
         {
             var vrs = new ValidationResultSet();
             // The cast throws for a value of another type, including null.
-            var vr = Validate((TEnum)value);
-            vrs.Add(vr);
+            vrs.Add(Validate((TEnum)value));
             return vrs;
         }
 

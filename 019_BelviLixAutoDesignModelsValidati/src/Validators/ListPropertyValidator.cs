@@ -41,8 +41,7 @@ namespace BelviLix.AutoDesign.Models.Validation.Validators
         public ValidationResultSet Validate(object value)
         {
             var vrs = new ValidationResultSet();
-            var vr = Validate((TList)value);
-            vrs.Add(vr);
+            vrs.Add(Validate((TList)value));
             return vrs;
         }
 

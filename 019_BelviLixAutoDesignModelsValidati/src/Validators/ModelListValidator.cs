@@ -37,8 +37,7 @@ namespace BelviLix.AutoDesign.Models.Validation.Validators
                         if (item != null)
                         {
                             ValidationContext.SetIndexForCurrent(i.ToString());
-                            var rs = validator.Validate(item);
-                            vrs.AddRange(rs);
+                            vrs.AddRange(validator.Validate(item));
                         }
                     }
                 }

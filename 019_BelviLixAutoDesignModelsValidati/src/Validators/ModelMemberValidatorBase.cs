@@ -38,13 +38,10 @@ namespace BelviLix.AutoDesign.Models.Validation.Validators
             // Order of results is own checks, then property validations, then sub-model results.
             var results = Validate(typedModel);
 
-            var propResults = ValidateProprietary(typedModel);
-
-            results.AddRange(propResults);
+            results.AddRange(ValidateProprietary(typedModel));
             if (RecursiveValidation)
             {
-                var subResults = ValidateSubModels(typedModel);
-                results.AddRange(subResults);
+                results.AddRange(ValidateSubModels(typedModel));
             }
             return results;
         }
@@ -90,8 +87,7 @@ namespace BelviLix.AutoDesign.Models.Validation.Validators
                     // Properties with no matching validator type are silently skipped.
                     if (ValidatorManager.Instance.TryCreateValidator(pt, ValidationContext, out validator))
                     {
-                        var rs = validator.Validate(childModelObj);
-                        results.AddRange(rs);
+                        results.AddRange(validator.Validate(childModelObj));
                     }
                     ValidationContext.PopContext();
                 }
