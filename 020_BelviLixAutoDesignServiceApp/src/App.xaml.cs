@@ -430,15 +430,15 @@ namespace BelviLix.AutoDesign.ServiceApp
         /// <returns></returns>
         private void StartGRPC()
         {
-            IMADServer mADGrpcServer = Container.Resolve<IMADServer>();
-            if (mADGrpcServer is null || !mADGrpcServer.StartGRPC())
+            IMADServer grpcServer = Container.Resolve<IMADServer>();
+            if (grpcServer is null || !grpcServer.StartGRPC())
             {
                 MADException exception = this.Services.ExceptionFactory.Create(ErrorLevel.Fatal, ErrorCode.GRPC_INIT_FAILED, "Starting gRPC FAILED!");
                 this.Services.ErrorHandler.HandleException(exception);
                 return;
             }
 
-            string path = mADGrpcServer.ServerFullAddress;
+            string path = grpcServer.ServerFullAddress;
             if (string.IsNullOrEmpty(path))
             {
                 MADException exception = this.Services.ExceptionFactory.Create(ErrorLevel.Fatal, ErrorCode.GRPC_INIT_FAILED, "Couldn't get the server address.");
@@ -451,12 +451,12 @@ namespace BelviLix.AutoDesign.ServiceApp
             // The connection info is keyed by this process's ID, so a program knowing that ID can
             // find the host and port.
             DataShareId dataShareId = DataShareId.CreateFromProcessId(Process.GetCurrentProcess().Id, DataShareContext.ConnectionInfo);
-            dataShare.ShareProperty(dataShareId, RoutingServiceConnectionInfo.SharedProperties.HostAddress, mADGrpcServer.ServerHostAddress);
+            dataShare.ShareProperty(dataShareId, RoutingServiceConnectionInfo.SharedProperties.HostAddress, grpcServer.ServerHostAddress);
             // ServerPort is expected to hold a value once a full address was obtained above.
-            dataShare.ShareProperty(dataShareId, RoutingServiceConnectionInfo.SharedProperties.Port, mADGrpcServer.ServerPort.Value.ToString());
+            dataShare.ShareProperty(dataShareId, RoutingServiceConnectionInfo.SharedProperties.Port, grpcServer.ServerPort.Value.ToString());
 
             var serviceProvider = Container.Resolve<IMADServiceProvider>();
-            mADGrpcServer.MADService.OnHandshake += delegate (object sender, MADGRPCHandshakeArgs args)
+            grpcServer.MADService.OnHandshake += delegate (object sender, MADGRPCHandshakeArgs args)
             {
                 serviceProvider.HandshakeHandler(args);
 
@@ -464,7 +464,7 @@ namespace BelviLix.AutoDesign.ServiceApp
                 // app when that process goes away.
                 CreateClientProcessGuard(args.Payload.MADAPI.ProcessId);
             };
-            mADGrpcServer.MADService.OnMethodInvoke += (object sender, MADGRPCMethodInvokeArgs args) =>
+            grpcServer.MADService.OnMethodInvoke += (object sender, MADGRPCMethodInvokeArgs args) =>
             {
                 serviceProvider.MethodInvokeHandler(args);
             };
@@ -479,10 +479,10 @@ namespace BelviLix.AutoDesign.ServiceApp
 
             if (this.parameter is null) throw new InvalidOperationException("Routing parameter is missing.");
 
-            var iResult = (Services.Container.Resolve<IAutomaticDesignRouter>() as AutomaticDesignRouter)
+            var result = (Services.Container.Resolve<IAutomaticDesignRouter>() as AutomaticDesignRouter)
                 .RunRouting(parameter);
 
-            _ = TrySaveResult(iResult);
+            _ = TrySaveResult(result);
 
             // Returns the status to the ready state so the background process can take further
             // calls after a parameter-file run.
@@ -580,8 +580,8 @@ namespace BelviLix.AutoDesign.ServiceApp
             // exit from here.
             if (process is not null)
             {
-                var alive = new ClientProcess(process);
-                var guard = new IsAliveGuard(alive, 5000);
+                var clientProcess = new ClientProcess(process);
+                var guard = new IsAliveGuard(clientProcess, 5000);
                 guard.Deceased += (object sender, EventArgs args) =>
                 {
                     ExitApp();

@@ -72,8 +72,8 @@ namespace BelviLix.AutoDesign.ServiceApp.Views.Extenders
                                 // conversion does not stop the rest; the status is only logged.
                                 files.ToList().ForEach(f =>
                                 {
-                                    var res = fileConverter.TryConvertFile(f);
-                                    Services.Logger.LogMessage($" Converting the file ({f}), status = {res}");
+                                    var converted = fileConverter.TryConvertFile(f);
+                                    Services.Logger.LogMessage($" Converting the file ({f}), status = {converted}");
                                 });
                             }
                             else
