@@ -265,15 +265,13 @@ namespace BelviLix.AutoDesign.ServiceApp
                                 parameterFile = args[++i];
                                 if (!Path.IsPathRooted(parameterFile))
                                 {
-                                    string currentDir = Directory.GetCurrentDirectory();
-                                    parameterFile = Path.Combine(currentDir, parameterFile);
+                                    parameterFile = Path.Combine(Directory.GetCurrentDirectory(), parameterFile);
                                 }
                                 if (string.IsNullOrEmpty(parameterFile) || !File.Exists(parameterFile))
                                 {
                                     throw new ArgumentException($"Parameter '{parameterFile}', json file doesn't exist.");
                                 }
-                                string json = File.ReadAllText(parameterFile);
-                                this.parameter = json.DeserializeFromJSONUsingDataContracts<MADModels.MADParameter>();
+                                this.parameter = File.ReadAllText(parameterFile).DeserializeFromJSONUsingDataContracts<MADModels.MADParameter>();
                                 // Order matters here. -p picks LegacyWPF only when no mode is set
                                 // yet, and InitRunMode accepts one mode. So "-b -p job.json" runs
                                 // in background, while "-p job.json -b" makes HandleArgs return

@@ -128,8 +128,7 @@ namespace BelviLix.AutoDesign.ServiceApp.Services
                     return;
                 }
 
-                MADMethod madMethod = method;
-                switch (madMethod)
+                switch (method)
                 {
                     case MADMethod.Status:
                         this.Services.Logger.LogMessage(MessageCode.SERVICE_STATUS, "Current status: " + State.ToString("G"));

@@ -62,8 +62,7 @@ namespace BelviLix.AutoDesign.ServiceApp.Services
 						// Each start gets a new token source, because a source that has been
 						// cancelled cannot be used again.
 						this.CancellationTokenSource = new CancellationTokenSource();
-						var token = this.CancellationTokenSource.Token;
-						this.RefreshViewTask = this.GetNewTask(token);
+						this.RefreshViewTask = this.GetNewTask(this.CancellationTokenSource.Token);
 					}
 					else
 					{

@@ -48,10 +48,9 @@ namespace BelviLix.AutoDesign.ServiceApp.Utils
             var handle = new SafeFileHandle(GetStdHandle(STD_OUTPUT_HANDLE), ownsHandle: true);
             var stream = new FileStream(handle, FileAccess.Write);
 
-            var encoding = Encoding.UTF8;
             // AutoFlush makes each write appear at once, with no flush needed before the console
             // is freed.
-            Console.SetOut(new StreamWriter(stream, encoding) { AutoFlush = true });
+            Console.SetOut(new StreamWriter(stream, Encoding.UTF8) { AutoFlush = true });
             HasConsole = true;
         }
 

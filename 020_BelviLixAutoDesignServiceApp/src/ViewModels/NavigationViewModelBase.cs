@@ -318,8 +318,7 @@ namespace BelviLix.AutoDesign.ServiceApp.ViewModels
             // raising.
             if (OnViewAdded != null)
             {
-                ViewAddedEventArgs args = new ViewAddedEventArgs(key, view);
-                OnViewAdded(this, args);
+                OnViewAdded(this, new ViewAddedEventArgs(key, view));
             }
         }
     }
