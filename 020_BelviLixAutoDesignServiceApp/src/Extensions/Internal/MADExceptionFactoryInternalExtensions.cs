@@ -18,8 +18,8 @@ namespace BelviLix.AutoDesign.ServiceApp.Extensions.Internal
         private static IAppServices Services => _Services.Value;
 
         /// <summary>
-        /// The cast picks the Exception overload, which keeps the call from being ambiguous with
-        /// the string overload when null is passed.
+        /// The null argument goes to the Exception overload, which fits without a default
+        /// argument, so the call is not ambiguous with the string overload.
         /// </summary>
         internal static MADException Create(this IMADExceptionFactory factory, ErrorLevel level, ErrorCode code) => factory.Create(level, code, null);
 
