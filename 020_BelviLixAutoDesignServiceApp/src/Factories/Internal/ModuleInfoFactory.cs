@@ -4,6 +4,7 @@ using BelviLix.AutoDesign.Common.Extensions;
 using BelviLix.AutoDesign.Common.Interfaces.Models;
 using BelviLix.AutoDesign.Common.Interfaces.Services;
 using BelviLix.AutoDesign.Common.Models;
+using BelviLix.AutoDesign.ServiceApp.Module;
 
 namespace BelviLix.AutoDesign.ServiceApp.Factories.Internal
 {
@@ -12,10 +13,10 @@ namespace BelviLix.AutoDesign.ServiceApp.Factories.Internal
 		#region Private Properties and Getters
 
 		/// <summary>
-		/// Kept equal to the abbreviation in LoggerInternalExtensions, so that log codes and module
-		/// info name the same module.
+		/// The same abbreviation LoggerInternalExtensions uses, so that log codes and module info
+		/// name the same module.
 		/// </summary>
-		private static string CurrentModuleAbbreviation => "SAPP";
+		private static string CurrentModuleAbbreviation => StaticValues.CurrentModuleAbbreviation;
 
 		private static IDIContainer Container => BelviLix.AutoDesign.Common.Services.DIContainer.Instance;
 
