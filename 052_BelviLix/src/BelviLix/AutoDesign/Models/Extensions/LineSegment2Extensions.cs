@@ -95,20 +95,20 @@ namespace BelviLix.AutoDesign.Models.Extensions
         {
             // Each line becomes slope a and intercept b; a vertical line gets an infinite slope
             // and stores its X as b.
-            var uvw = line.Point;
-            var xyz = other.Point;
-            var ijk = line.Direction;
-            var pqr = other.Direction;
+            var linePoint = line.Point;
+            var otherPoint = other.Point;
+            var lineDirection = line.Direction;
+            var otherDirection = other.Direction;
 
             // Lines with exactly equal directions are treated as having no intersection, even when
             // they coincide.
-            if (ijk.Equals(pqr)) return null;
+            if (lineDirection.Equals(otherDirection)) return null;
 
-            double a = Math.Abs(ijk.X - 0) <= 0.000001 ? Math.Abs(ijk.Y - 0) <= 0.000001 ? 0 : ijk.Y > 0 ? double.PositiveInfinity : double.NegativeInfinity : ijk.Y / ijk.X;
-            double b = double.IsInfinity(a) ? uvw.X : Math.Abs(a - 0) <= 0.000001 ? uvw.Y : uvw.Y - a * uvw.X;
+            double a = Math.Abs(lineDirection.X - 0) <= 0.000001 ? Math.Abs(lineDirection.Y - 0) <= 0.000001 ? 0 : lineDirection.Y > 0 ? double.PositiveInfinity : double.NegativeInfinity : lineDirection.Y / lineDirection.X;
+            double b = double.IsInfinity(a) ? linePoint.X : Math.Abs(a - 0) <= 0.000001 ? linePoint.Y : linePoint.Y - a * linePoint.X;
             
-            double c = pqr.X == 0 ? Math.Abs(pqr.Y - 0) <= 0.000001 ? 0 : pqr.Y > 0 ? double.PositiveInfinity : double.NegativeInfinity : pqr.Y / pqr.X;
-            double d = double.IsInfinity(c) ? xyz.X : Math.Abs(c - 0) <= 0.000001 ? xyz.Y : xyz.Y - c * xyz.X;
+            double c = otherDirection.X == 0 ? Math.Abs(otherDirection.Y - 0) <= 0.000001 ? 0 : otherDirection.Y > 0 ? double.PositiveInfinity : double.NegativeInfinity : otherDirection.Y / otherDirection.X;
+            double d = double.IsInfinity(c) ? otherPoint.X : Math.Abs(c - 0) <= 0.000001 ? otherPoint.Y : otherPoint.Y - c * otherPoint.X;
 
             // Lines with equal slopes meet only when the intercepts match exactly, and then the
             // line's own point is returned.

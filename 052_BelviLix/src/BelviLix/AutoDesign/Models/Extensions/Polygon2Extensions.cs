@@ -70,24 +70,24 @@ namespace BelviLix.AutoDesign.Models.Extensions
         }
         public static List<(int index1, int index2)> GetLineSegmentIndexes(this IPolygon2 polygon)
         {
-            var pts = new List<(int index1, int index2)>();
+            var segmentIndexes = new List<(int index1, int index2)>();
             var count = polygon.Vertices.ToList().Count;
             if (count < 2)
             {
-                return pts;
+                return segmentIndexes;
             }
             for (int i = 0; i < count-1; i++)
             {
-                pts.Add((i, i+1));
+                segmentIndexes.Add((i, i+1));
             }
             // Two vertices give one segment; three or more also close the outline with the last to
             // first edge.
             if (count > 2)
             {
-                pts.Add((count-1, 0));
+                segmentIndexes.Add((count-1, 0));
             }
 
-            return pts;
+            return segmentIndexes;
         }
         /// <summary>
         /// Determines if a given point is inside a polyline
@@ -123,10 +123,10 @@ namespace BelviLix.AutoDesign.Models.Extensions
         public static bool UpdatePolygonPoint(this Polygon2 polygon, Vector2 orgPt, Vector2 newPt, double tolerance = 0.001)
         {
             // Only the first vertex within tolerance is moved.
-            var oldPoint = polygon.Vertices.ToList().FindIndex(vertex => vertex.DistanceTo(orgPt) < tolerance);
-            if (oldPoint != -1)
+            var oldPointIndex = polygon.Vertices.ToList().FindIndex(vertex => vertex.DistanceTo(orgPt) < tolerance);
+            if (oldPointIndex != -1)
             {
-                polygon.Vertices[oldPoint] = newPt;
+                polygon.Vertices[oldPointIndex] = newPt;
                 return true;
             }
 
@@ -312,9 +312,9 @@ namespace BelviLix.AutoDesign.Models.Extensions
                 {
                     // A merge removes j, so the next segment moves into slot j and is skipped this
                     // pass; the recursive call below goes over them again.
-                    if (TryMergeSegments(segments[i], segments[j], out LineSegment2? mShort))
+                    if (TryMergeSegments(segments[i], segments[j], out LineSegment2? mergedSegment))
                     {
-                        segments[i] = mShort.Value;
+                        segments[i] = mergedSegment.Value;
                         segments.RemoveAt(j);
                     }
                 }
@@ -395,12 +395,12 @@ namespace BelviLix.AutoDesign.Models.Extensions
                 var ray1 = new LineSegment2(center, center + perpDir);
                 var ray2 = new LineSegment2(center, center + perpDirOpp);
 
-                var ls = new List<LineSegment2>();
-                ls.Add(ray1);
-                ls.Add(ray2);
+                var rays = new List<LineSegment2>();
+                rays.Add(ray1);
+                rays.Add(ray2);
 
-                ExtendToLimits(ls, limits);
-                segments.AddRange(ls);
+                ExtendToLimits(rays, limits);
+                segments.AddRange(rays);
             }
 
             return segments;
