@@ -16,8 +16,7 @@ namespace BelviLix.AutoDesign.Models.Utils
             serializer.WriteObject(stream, sourceObj);
             // GetBuffer returns the whole internal buffer, which can be longer than the written
             // data; trimming the zero padding leaves only the JSON.
-            var jsonString = Encoding.UTF8.GetString(stream.GetBuffer()).Trim('\x0');
-            return jsonString;
+            return Encoding.UTF8.GetString(stream.GetBuffer()).Trim('\x0');
         }
 
         /// <summary>
