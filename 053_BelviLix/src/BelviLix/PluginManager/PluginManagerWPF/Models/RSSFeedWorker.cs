@@ -131,7 +131,7 @@ namespace BelviLix.PluginManager.PluginManagerWPF.Models
         // Network and socket failures are ignored without notice. Any other failure shows a
         // topmost dialog with a timestamp and the message.
         string msg = ex.Message;
-        ErrorDialogWPF errorD = new ErrorDialogWPF
+        ErrorDialogWPF errorDialog = new ErrorDialogWPF
         {
           Topmost = true,
           AtTextBox =
@@ -143,7 +143,7 @@ namespace BelviLix.PluginManager.PluginManagerWPF.Models
                       Text = LocalString.Get("ErrorRssFeed") + " " + msg
                   }
         };
-        errorD.ShowDialog();
+        errorDialog.ShowDialog();
       }
     }
   }

@@ -539,10 +539,10 @@ namespace BelviLix.PluginManager.PluginManagerWPF.Models
           }
           else
           {
-            object intValue = regSubKeyUser.GetValue(keyName);
-            if (intValue is T)
+            object value = regSubKeyUser.GetValue(keyName);
+            if (value is T)
             {
-              return (T)intValue;
+              return (T)value;
             }
           }
         }
@@ -560,10 +560,10 @@ namespace BelviLix.PluginManager.PluginManagerWPF.Models
         try
         {
           // The machine hive is read using only the name given, with no second spelling tried.
-          object intValue = regSubKeyMachine.GetValue(keyName);
-          if (intValue is T)
+          object value = regSubKeyMachine.GetValue(keyName);
+          if (value is T)
           {
-            return (T)intValue;
+            return (T)value;
           }
         }
         catch (Exception)
@@ -582,10 +582,10 @@ namespace BelviLix.PluginManager.PluginManagerWPF.Models
       try
       {
         // current user
-        Microsoft.Win32.RegistryKey key1 = this.baseRegistryKey;
+        Microsoft.Win32.RegistryKey keyCU = this.baseRegistryKey;
         // CreateSubKey opens the key if it exists, otherwise it creates the whole path. It throws
         // when access is denied, which returns false.
-        Microsoft.Win32.RegistryKey regSubKey = key1.CreateSubKey(subKey);
+        Microsoft.Win32.RegistryKey regSubKey = keyCU.CreateSubKey(subKey);
 
         // write value to registry
         regSubKey.SetValue(keyName, value);
