@@ -390,8 +390,7 @@ namespace BelviLix.PluginManager.PluginManagerWPF.Models
       {
         // Null when the value is absent from both the user and the machine hive, or is not stored
         // as a string.
-        string serverName = this.ReadRegistryObject<string>(SubKeyRoot, KeySourceServer);
-        return serverName;
+        return this.ReadRegistryObject<string>(SubKeyRoot, KeySourceServer);
       }
 
       set
