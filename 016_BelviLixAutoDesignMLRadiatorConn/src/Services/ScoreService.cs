@@ -105,7 +105,7 @@ namespace BelviLix.AutoDesign.ML.RadiatorConnections.Score.Services
 
             // Clamps to [0, 1]; terms such as the inside-obstacle one, scaled by 100, can push the
             // raw value far past 1.
-            score = score > 1.0 ? 1.0 : score < 0.0 ? 0.0 : score;
+            score = score > MaxScore ? MaxScore : score < MinScore ? MinScore : score;
 
             return score;
         }
