@@ -150,7 +150,7 @@ public class RouteInformationService :IRouteInformationService
                 }
 
                 // Seeds the per-type list with an open part the first time a route of that type is
-                // seen. The part-close step above then always has an entry to add to.
+                // seen. The length step below then always has an entry to add to.
                 if (zigZagRouteParts[route.RouteType].Count == 0)
                 {
                     zigZagRouteParts[route.RouteType].Add(0);
