@@ -353,14 +353,14 @@ public class RouteInformationService :IRouteInformationService
         Dictionary<RouteType, List<IRouteSegment>> segments = new Dictionary<RouteType, List<IRouteSegment>> ();
         foreach (RouteType rt in Enum.GetValues(typeof(RouteType)))
         {
-            var _segments = new List<IRouteSegment>();
+            var segmentsOfType = new List<IRouteSegment>();
             foreach (var route in solution.Routes)
             {
                 if (route.RouteType != rt)
                     continue;
-                _segments = _segments.Concat(route.Segments.Where(_s => !_s.End.Equals(_s.Start) && _s.End.Position.Subtract(_s.Start.Position).To2D().Length() != 0).ToList()).ToList();
+                segmentsOfType = segmentsOfType.Concat(route.Segments.Where(_s => !_s.End.Equals(_s.Start) && _s.End.Position.Subtract(_s.Start.Position).To2D().Length() != 0).ToList()).ToList();
             }
-            segments.Add(rt, _segments);
+            segments.Add(rt, segmentsOfType);
         }
         return segments;
     }
