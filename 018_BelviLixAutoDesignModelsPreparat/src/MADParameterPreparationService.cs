@@ -18,14 +18,14 @@ namespace BelviLix.AutoDesign.Models.Preparations.Services
         {
             // One geometry and one orientation service are shared by all domain services.
             var geometryPreparationService = new GeometryPreparationService();
-            var spacePreparationService = new SpaceOrientationService();
+            var orientationService = new SpaceOrientationService();
 
             DomainSerivices = new Dictionary<DesignDomain, IMADParameterPreparationService>();
-            DomainSerivices[DesignDomain.Default] = new DefaultParameterPreparationService(geometryPreparationService, spacePreparationService);
+            DomainSerivices[DesignDomain.Default] = new DefaultParameterPreparationService(geometryPreparationService, orientationService);
             DomainSerivices[DesignDomain.RadiatorHeating] =
-                new RadiatorHeatingParameterPreparationService(geometryPreparationService, spacePreparationService);
+                new RadiatorHeatingParameterPreparationService(geometryPreparationService, orientationService);
             DomainSerivices[DesignDomain.UnderfloorHeating] =
-                new UnderfloorHeatingParameterPreparationService(geometryPreparationService, spacePreparationService);
+                new UnderfloorHeatingParameterPreparationService(geometryPreparationService, orientationService);
         }
 
         /// <summary>

@@ -19,14 +19,14 @@ namespace BelviLix.AutoDesign.Models.Preparations.Services
 
         public MADResultPreparationService()
         {
-            var spacePreparationService = new SpaceOrientationService();
+            var orientationService = new SpaceOrientationService();
 
             DomainSerivices = new Dictionary<DesignDomain, IMADResultPreparationService>();
             DomainSerivices[DesignDomain.Default] = new DefaultResultPreparationService();
             DomainSerivices[DesignDomain.RadiatorHeating] =
-                new RadiatorHeatingResultPreparationService(spacePreparationService);
+                new RadiatorHeatingResultPreparationService(orientationService);
             DomainSerivices[DesignDomain.UnderfloorHeating] =
-                new UnderfloorHeatingResultPreparationService(spacePreparationService);
+                new UnderfloorHeatingResultPreparationService(orientationService);
         }
 
         public MADResultPreparationService(Dictionary<DesignDomain, IMADResultPreparationService> domainSerivices)
