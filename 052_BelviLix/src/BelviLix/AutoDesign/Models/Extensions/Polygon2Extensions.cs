@@ -10,11 +10,11 @@ namespace BelviLix.AutoDesign.Models.Extensions
     {
         public static List<IVector2> GetBoundingBox(this IPolygon2 p2, double offset = 0)
         {
-            var bb = new List<IVector2>();
+            var boundingBox = new List<IVector2>();
             // Null or empty outlines give an empty list rather than a two-point box.
             if (p2?.Vertices?.Any() != true)
             {
-                return bb;
+                return boundingBox;
             }
             var minX = p2.Vertices.ElementAt(0).X;
             var minY = p2.Vertices.ElementAt(0).Y;
@@ -30,10 +30,10 @@ namespace BelviLix.AutoDesign.Models.Extensions
             minY -= offset;
             maxX += offset;
             maxY += offset;
-            bb.Add(new Vector2(minX, minY));
+            boundingBox.Add(new Vector2(minX, minY));
             // The box is the min corner then the max corner, each grown by offset on both sides.
-            bb.Add(new Vector2(maxX, maxY));
-            return bb;
+            boundingBox.Add(new Vector2(maxX, maxY));
+            return boundingBox;
         }
 
         public static List<Vector2> GetIntersections(this IPolygon2 polygon, Line2 line)
@@ -97,10 +97,10 @@ namespace BelviLix.AutoDesign.Models.Extensions
             bool result = false;
             var pts = polygon.Vertices.ToList();
 
-            int j = pts.Count();
-            int k = j - 1;
+            int vertexCount = pts.Count();
+            int k = vertexCount - 1;
 
-            for (int i = 0; i < j; i++)
+            for (int i = 0; i < vertexCount; i++)
             {
                 // Ray casting: an edge counts only if it crosses the horizontal through pt, with
                 // one end strictly below and one at or above, so a vertex on that line is not
