@@ -171,9 +171,9 @@ namespace BelviLix.AutoDesign.Models.Preparations.Services
                     // around it: corner 0 moves left, 1 up, 2 right, 3 down, giving a 2 x 2 span.
                     for (var i = 0; i < 4; i++)
                     {
-                        var temp = vertices[i];
-                        vertices[i] = new Vector2(temp.X + (i == 2 ? extraWidth : i == 0 ? -extraWidth : 0.0),
-                            temp.Y + (i == 3 ? -extraWidth : i == 1 ? extraWidth : 0.0));
+                        var corner = vertices[i];
+                        vertices[i] = new Vector2(corner.X + (i == 2 ? extraWidth : i == 0 ? -extraWidth : 0.0),
+                            corner.Y + (i == 3 ? -extraWidth : i == 1 ? extraWidth : 0.0));
                     }
                 }
 
