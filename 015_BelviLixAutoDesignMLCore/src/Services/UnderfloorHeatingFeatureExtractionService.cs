@@ -265,7 +265,7 @@ namespace BelviLix.AutoDesign.ML.Core.Services
             int[] data_categories_without_360 = { 0, 2, 4, 6 };
             int[] data_categories_with_360 = { 1, 3, 5, 7 };
             var polygonPointsList = points.Select(_p => new Point2<float>((int)_p.X, (int)_p.Y)).ToList();
-            var (angleCounts, data, data_cloce_to_90, index_90, total_dis) = GetPolygonInfo(polygonPointsList, null);
+            var (angleCounts, data, data_cloce_to_90, nearestCornerIndex, total_dis) = GetPolygonInfo(polygonPointsList, null);
 
             // Finds the largest interior angle, which is the most reflex corner. Ties keep the
             // first one found.
@@ -581,7 +581,7 @@ namespace BelviLix.AutoDesign.ML.Core.Services
                 { "num_points_not_categorized", 0 }
             };
 
-            int index_90 = -1;
+            int nearestCornerIndex = -1;
             float total_dis = 0;
             var data_with_angle_changes = new List<Dictionary<string, float>>();
             var data_with_Fixed_angles = new List<Dictionary<string, float>>();
@@ -634,7 +634,7 @@ namespace BelviLix.AutoDesign.ML.Core.Services
                 {
                     if (refPreLength < min_dis_to_ref)
                     {
-                        index_90 = data_with_angle_changes.Count;
+                        nearestCornerIndex = data_with_angle_changes.Count;
                         min_dis_to_ref = (float)refPreLength;
                     }
                     // Add a new entry with the distance and angle
@@ -660,7 +660,7 @@ namespace BelviLix.AutoDesign.ML.Core.Services
             }
 
             // Return the results
-            return (data, data_with_angle_changes, data_with_Fixed_angles, index_90, total_dis);
+            return (data, data_with_angle_changes, data_with_Fixed_angles, nearestCornerIndex, total_dis);
         }
 
         #region Extract Image Feature
