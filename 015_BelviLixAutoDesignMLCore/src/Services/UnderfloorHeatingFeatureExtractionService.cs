@@ -670,14 +670,10 @@ namespace BelviLix.AutoDesign.ML.Core.Services
         /// </summary>
         private (float[], float) PointsToFeature(List<Point2<float>> polygonPoints)
         {
-            var (data, data_with_angle_changes, data_with_fixed_angles, index_90, total_dis) = GetPolygonInfo(polygonPoints, new Point2<float>(0, 0));
-
-            List<Dictionary<string, float>> dataInfo = data_with_fixed_angles;
-            int pointWith90AngleIndex = index_90;
-            float distanceBetweenPoint = total_dis;
+            var (data, data_with_angle_changes, dataInfo, nearestCornerIndex, distanceBetweenPoint) = GetPolygonInfo(polygonPoints, new Point2<float>(0, 0));
 
             //Get data start from the neareast to given point
-            List<int> orderedIndices = GetOrderedList(dataInfo.Count, pointWith90AngleIndex);
+            List<int> orderedIndices = GetOrderedList(dataInfo.Count, nearestCornerIndex);
 
             float[] mtrxOut = new float[100];
 
