@@ -122,9 +122,9 @@ namespace SyveRia.Adapter.Services
 
             // Wall normals parallel to the supply-return axis, in either sense, are excluded so
             // the extensions leave sideways from the connection.
-            var o1s = returnLastPoint.Subtract(supplyFirstPoint).UnitVector().To2D();
-            var o2s = supplyFirstPoint.Subtract(returnLastPoint).UnitVector().To2D();
-            var invalidDirs = new List<IVector2>() { o1s, o2s };
+            var supplyToReturnDir = returnLastPoint.Subtract(supplyFirstPoint).UnitVector().To2D();
+            var returnToSupplyDir = supplyFirstPoint.Subtract(returnLastPoint).UnitVector().To2D();
+            var invalidDirs = new List<IVector2>() { supplyToReturnDir, returnToSupplyDir };
             return GetOutDirection(parameter, routeMiddle.To2D(), invalidDirs);
         }
 

@@ -120,7 +120,7 @@ public static class MADParameterExtensions
             .Select(spt => new Point2D(spt.Position.X, spt.Position.Y))
             .FirstOrDefault();
         
-        var tmpStartPoint = enteringPoint;
+        var startPoint = enteringPoint;
         if (parameter.Options.MLMeta is MLRoutingParameters meta)
         {
             var metaProperties     = meta.GetType().GetProperties();
@@ -148,7 +148,7 @@ public static class MADParameterExtensions
                     case nameof(MLRoutingParameters.StartPoint):
                         float[] sp = (float[])mlProp.GetValue(meta);
                         var (size, offset) = room.Area.GetSizeAndOffset();
-                        tmpStartPoint = new Point2D(sp[0] * size.X + offset.X, sp[1] * size.Y + offset.Y);
+                        startPoint = new Point2D(sp[0] * size.X + offset.X, sp[1] * size.Y + offset.Y);
                         break;
                 }
             }
@@ -221,7 +221,7 @@ public static class MADParameterExtensions
             RoutingControlParams            = routingParameters,
             Room                            = room,
             ExternalWalls                   = externalWalls,
-            StartPoint                      = tmpStartPoint,
+            StartPoint                      = startPoint,
             EnteringPoint                   = enteringPoint,
             MaxEmptyAreaPercentage          = DefaultValues.UnderFloorHeating.MaxEmptyAreaPercentage,
             PathFollowAfterOneRound         = DefaultValues.UnderFloorHeating.PathFollowAfterOneRound,
@@ -236,7 +236,6 @@ public static class MADParameterExtensions
         var points = parameters.Ufh2DEnvParameters.ActiveRoom.AreaPoints.Select(p => p.ToPoint2D()).ToList();
         var externalWallsIndicesList = UnderfloorHeating.Common.Helpers.CommonFunctions
             .GetStartEndExternalWallsIndices(parameters.Ufh2DEnvParameters, parameters.UserParameters, points).Item2;
-        var startPoint = tmpStartPoint;
         if (externalWallsIndicesList.Count == 0)
         {
             parameters.StartPoint = points[UnderfloorHeating.Common.Helpers.CommonFunctions.GetClosestPointIndexInArray(startPoint, points)];

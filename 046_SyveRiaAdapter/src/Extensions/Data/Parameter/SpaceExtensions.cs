@@ -102,15 +102,15 @@ namespace SyveRia.Adapter.Extensions.Data.Parameter
                     Vector2 pt2OnRight = Vector2.Sum(offsettedPointBL, cNormDirection.Multiply(500));
                     Vector2 pt2OnLeft = Vector2.Sum(offsettedPointBL, ccNormDirection.Multiply(500));
 
-                    var ptsInSpace1 = space.Rooms.FirstOrDefault(r => r.IsPointInside(pt1OnRight));
-                    var ptsInSpace2 = space.Rooms.FirstOrDefault(r => r.IsPointInside(pt1OnLeft));
-                    var ptsInSpace3 = space.Rooms.FirstOrDefault(r => r.IsPointInside(pt2OnRight));
-                    var ptsInSpace4 = space.Rooms.FirstOrDefault(r => r.IsPointInside(pt2OnLeft));
+                    var roomRightOfPt1 = space.Rooms.FirstOrDefault(r => r.IsPointInside(pt1OnRight));
+                    var roomLeftOfPt1 = space.Rooms.FirstOrDefault(r => r.IsPointInside(pt1OnLeft));
+                    var roomRightOfPt2 = space.Rooms.FirstOrDefault(r => r.IsPointInside(pt2OnRight));
+                    var roomLeftOfPt2 = space.Rooms.FirstOrDefault(r => r.IsPointInside(pt2OnLeft));
 
                     // One way of a liner segment is not covered by any room => boundary is found
                     // which corresponds to one side of wall
-                    int pt1SpacesCnt = (ptsInSpace1 != null ? 1 : 0) + (ptsInSpace2 != null ? 1 : 0);
-                    int pt2SpacesCnt = (ptsInSpace3 != null ? 1 : 0) + (ptsInSpace4 != null ? 1 : 0);
+                    int pt1SpacesCnt = (roomRightOfPt1 != null ? 1 : 0) + (roomLeftOfPt1 != null ? 1 : 0);
+                    int pt2SpacesCnt = (roomRightOfPt2 != null ? 1 : 0) + (roomLeftOfPt2 != null ? 1 : 0);
 
                     // A segment counts as a boundary when a probe pair at either end lacks a room
                     // on one side; both sides covered at both ends means an interior wall.
@@ -124,11 +124,11 @@ namespace SyveRia.Adapter.Extensions.Data.Parameter
                             // Both probes at the first end lie in rooms, so the second end is
                             // open; the room on the side still covered there is taken as the
                             // nearest room.
-                            closesRoom = ptsInSpace3 == null ? ptsInSpace1 : ptsInSpace2;
+                            closesRoom = roomRightOfPt2 == null ? roomRightOfPt1 : roomLeftOfPt1;
                         }
                         else if(pt2SpacesCnt == 2)
                         {
-                            closesRoom = ptsInSpace1 == null ? ptsInSpace3 : ptsInSpace4;
+                            closesRoom = roomRightOfPt1 == null ? roomRightOfPt2 : roomLeftOfPt2;
                         }
                     }
                 }
@@ -195,8 +195,8 @@ namespace SyveRia.Adapter.Extensions.Data.Parameter
 
                 // The threshold drops for short walls. Example: width 600 gives 1 - 0.25 - 0.25 =
                 // 0.5; for widths up to 200 it is zero or below, so any coverage is enough.
-                var closeShortWallFactor1 = 1 - (DISTANCE_MARGIN / wallLen) - 0.25;
-                if (boundaryCoverage > closeShortWallFactor1)
+                var coverageThreshold = 1 - (DISTANCE_MARGIN / wallLen) - 0.25;
+                if (boundaryCoverage > coverageThreshold)
                 {
                     // A wall covered enough by boundaries is weighted like an outer wall, so
                     // routing prefers cells next to it.

@@ -13,7 +13,7 @@ public static class ObstaclesExtensions
     /// </summary>
     public static Obstacle ToLegacy(this IObstacle obstacle)
     {
-        var (size, origo) = obstacle.Geometry.GetSizeAndOffset();
+        var (size, offset) = obstacle.Geometry.GetSizeAndOffset();
         var poly          = obstacle.Geometry.ToPolygon2D();
         var height        = obstacle.Geometry.GetZ();
 
