@@ -12,14 +12,12 @@ namespace SyveRia.Adapter.Extensions
     {
         public static Error ToError(this IMADException madEx)
         {
-            var error = new Error
+            return new Error
             {
                 ErrorCode = madEx.ErrorCode,
                 FriendlyMessage = madEx.FriendlyMessage,
                 DeveloperMessage = madEx.DeveloperMessage,
             };
-
-            return error;
         }
     }
 }

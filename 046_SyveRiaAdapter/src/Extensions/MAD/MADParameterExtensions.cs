@@ -53,14 +53,12 @@ public static class MADParameterExtensions
         {
             parameter.ApplyDefaultValuesML();
         }
-        RadiatorConnectionsRouteParameters routeParams = new RadiatorConnectionsRouteParameters
+        return new RadiatorConnectionsRouteParameters
         {
             Options = parameter?.Options.ToLegacyRadiator(),
             Radiators = parameter.Space?.Terminals.ToList().ConvertAll(t => t.ToLegacyRadiator()),
             Space = parameter.Space.ToLegacy(parameter?.Options?.RoutePreferences)
         };
-
-        return routeParams;
     }
     
     /// <summary>

@@ -44,7 +44,7 @@ namespace SyveRia.Adapter.Extensions.UnderFloorHeating
         /// <returns>The converted result.</returns>
         private static IRoutingSolution ToMADRoutingSolution(this BranchAndBoundRouterResult legacy)
         {
-            var result = new RoutingSolution
+            return new RoutingSolution
             {
                 MetaData = new RoutingSolutionMetaData
                 {
@@ -53,8 +53,6 @@ namespace SyveRia.Adapter.Extensions.UnderFloorHeating
                 }, 
                 Routes = GetMADRoutes(legacy)
             };
-
-            return result;
         }
 
         /// <summary>

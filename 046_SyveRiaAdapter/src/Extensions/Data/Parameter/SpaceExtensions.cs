@@ -33,7 +33,7 @@ namespace SyveRia.Adapter.Extensions.Data.Parameter
                 return legacyObstacle;
             });
 
-            AutoRouterSpace autoRouterSpace = new AutoRouterSpace
+            return new AutoRouterSpace
             {
                 Rooms = space.Rooms.ToList().ConvertAll(r =>
                 {
@@ -45,8 +45,6 @@ namespace SyveRia.Adapter.Extensions.Data.Parameter
                 Obstacles = obstacles,
                 Size = size,
             };
-
-            return autoRouterSpace;
         }
 
         /// <summary>

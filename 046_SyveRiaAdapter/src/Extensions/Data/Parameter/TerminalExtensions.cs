@@ -21,7 +21,7 @@ public static class TerminalExtensions
         var supplyConnection = terminal.ConnectionPoints.FirstOrDefault(cp => cp.Type.IsSupply());
         var returnConnection = terminal.ConnectionPoints.FirstOrDefault(cp => cp.Type.IsReturn());
 
-        var radiator = new Radiator
+        return new Radiator
         {
             Id =  Guid.TryParse(terminal.Id, out var id) ? id : Guid.NewGuid(),
             UserCode = terminal.Id,
@@ -32,7 +32,5 @@ public static class TerminalExtensions
             ReturnConnection = returnConnection.ToLegacyConnection(),
             RotationAngleDeg = 0,
         };
-
-        return radiator;
     }
 }

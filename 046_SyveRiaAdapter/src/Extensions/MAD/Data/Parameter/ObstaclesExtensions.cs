@@ -46,12 +46,11 @@ public static class ObstaclesExtensions
         // When several edges qualify, the one whose start point lies nearest to the obstacle's
         // edges is chosen.
         var bestMatch = parallel.OrderBy(parallel => obstacleEdges.Select(edge => edge.ClosestPointTo(parallel.StartPoint).DistanceTo(parallel.StartPoint)).Min()).FirstOrDefault();
-        UnderfloorHeating.Common.Models.ExternalWall externalWall = new UnderfloorHeating.Common.Models.ExternalWall
+        return new UnderfloorHeating.Common.Models.ExternalWall
         {
             Description = obstacle.Description,
             Id          = obstacle.Id,
             InnerLine   = new(bestMatch.StartPoint, bestMatch.EndPoint)
         };
-        return externalWall;
     }
 }
