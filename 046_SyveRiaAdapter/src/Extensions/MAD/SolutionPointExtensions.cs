@@ -37,13 +37,13 @@ public static class SolutionPointExtensions
             pointDirection = pointDirection.Length > 0 ? pointDirection / pointDirection.Length : pointDirection;
             var startPoint = new RoutePoint(position, pointDirection, 0.0);
 
-            var direction = (nextPoint != null ? nextPoint.ToMAD() : position);
+            var endPosition = (nextPoint != null ? nextPoint.ToMAD() : position);
             var nextPointDirection = nextNextPoint != null && nextPoint != null ? (nextNextPoint.Point2D - nextPoint.Point2D).ToMAD()
                 : nextPoint != null ? (nextPoint.Point2D - point.Point2D).ToMAD()
                 : pointDirection;
 
             nextPointDirection = nextPointDirection.Length > 0 ? nextPointDirection / nextPointDirection.Length : nextPointDirection;
-            var endPoint = new RoutePoint(direction, nextPointDirection, 0.0);
+            var endPoint = new RoutePoint(endPosition, nextPointDirection, 0.0);
 
             if (simplify)
             {
@@ -56,14 +56,14 @@ public static class SolutionPointExtensions
                     i++;
                     nextPoint = nextNextPoint;
                     nextNextPoint = i < routePoints.Count - 2 ? routePoints[i + 2] : null;
-                    direction = (nextPoint != null ? nextPoint.ToMAD() : position);
+                    endPosition = (nextPoint != null ? nextPoint.ToMAD() : position);
                     
                     nextPointDirection = nextNextPoint != null
                         ? (nextNextPoint.Point2D - nextPoint.Point2D).ToMAD()
                         : (nextPoint.Point2D - point.Point2D).ToMAD();
                     
                     nextPointDirection = nextPointDirection.Length > 0 ? nextPointDirection / nextPointDirection.Length : nextPointDirection;
-                    endPoint = new RoutePoint(direction, nextPointDirection, 0.0);
+                    endPoint = new RoutePoint(endPosition, nextPointDirection, 0.0);
                 }
             }
 
