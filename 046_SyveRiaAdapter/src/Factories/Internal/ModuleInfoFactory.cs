@@ -21,7 +21,7 @@ namespace SyveRia.Adapter.Factories.Internal
         /// <summary>
         /// Fixed abbreviation for this module. It is passed to ModuleInfo in Create.
         /// </summary>
-        private static string CurrentModuleAbbreviation => "GEN1ADPT";
+        private static string CurrentModuleAbbreviation => Module.StaticValues.CurrentModuleAbbreviation;
 
         private static IDIContainer Container => DIContainer.Instance;
 
