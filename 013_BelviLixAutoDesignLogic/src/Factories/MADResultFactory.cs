@@ -26,7 +26,7 @@ internal sealed class MADResultFactory
     /// <summary>
     /// Used as the module part of every error code this factory builds.
     /// </summary>
-    private static string CurrentModuleAbbreviation => "LOGIC";
+    private static string CurrentModuleAbbreviation => Logic.Module.StaticValues.CurrentModuleAbbreviation;
 
     #endregion
 
