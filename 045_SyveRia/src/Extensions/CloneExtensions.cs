@@ -66,7 +66,7 @@ namespace SyveRia.Extensions
                 // forever.
                 if (clones.ContainsKey(original)) return clones[original];
 
-                var clone = ContstructType(type);
+                var clone = ConstructType(type);
 
                 // Registered before copying fields so a cycle back to original resolves to this
                 // clone.
@@ -119,7 +119,7 @@ namespace SyveRia.Extensions
             return false;
         }
 
-        private static object ContstructType(Type type)
+        private static object ConstructType(Type type)
         {
             object clone = null;
             var ctors = type.GetConstructors(BindingFlags.Public | BindingFlags.Instance | BindingFlags.NonPublic)
@@ -139,7 +139,7 @@ namespace SyveRia.Extensions
                 var ctorParams = pis.First(t => t.n == minArgsCount).pi.ToList();
                 // Parameters without defaults are filled by recursively constructing their types;
                 // values are then overwritten by the field copy.
-                var args = ctorParams.ConvertAll(x => x.HasDefaultValue ? x.DefaultValue : ContstructType(x.ParameterType)).ToArray();
+                var args = ctorParams.ConvertAll(x => x.HasDefaultValue ? x.DefaultValue : ConstructType(x.ParameterType)).ToArray();
                 clone = Activator.CreateInstance(type, args);
             }
 

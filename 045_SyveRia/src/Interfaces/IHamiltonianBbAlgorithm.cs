@@ -20,7 +20,7 @@ namespace SyveRia.Interfaces
         List<(double cost, List<Int2> path)> HamiltonianBbCrossAndReturn(
             List<Int2> points,
             int nrUsedPoints = 1,
-            bool _flag_use_deployed_version = false);
+            bool useDeployedVersion = false);
 
         /// <summary>
         ///      Goes between the given points.

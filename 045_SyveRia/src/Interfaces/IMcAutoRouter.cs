@@ -11,7 +11,7 @@ namespace SyveRia.Interfaces
     /// </summary>
     public interface IMcAutoRouter
     {
-        ShortestRouteResult GetShortestPath(ISpaceRoutingGridProvider srgp, IEnumerable<AutoRouterRoom> rooms, McRoutingOptions options);
+        ShortestRouteResult GetShortestPath(ISpaceRoutingGridProvider gridProvider, IEnumerable<AutoRouterRoom> rooms, McRoutingOptions options);
         /// <summary>
         /// The converter depends on the routing type, since cells differ by strategy.
         /// </summary>

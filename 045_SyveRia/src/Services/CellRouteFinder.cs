@@ -29,12 +29,12 @@ namespace SyveRia.Services
         /// <summary>
         /// Default constructor
         /// </summary>
-        /// <param name="srg">Space routing grid to use</param>
+        /// <param name="spaceRoutingGrid">Space routing grid to use</param>
         /// <param name="rooms">Rooms to use</param>
-        public CellRouteFinder(SpaceRoutingGrid srg, IEnumerable<AutoRouterRoom> rooms,
+        public CellRouteFinder(SpaceRoutingGrid spaceRoutingGrid, IEnumerable<AutoRouterRoom> rooms,
             IReferenceFactorCalculator referenceFactorCalculator, IPointListToPartListService pointListToPartListService)
         {
-            _grid = srg;
+            _grid = spaceRoutingGrid;
             _referenceFactorCalculator = referenceFactorCalculator;
             _pointListToPartListService = pointListToPartListService;
             _rooms = rooms.ToList();
@@ -63,12 +63,12 @@ namespace SyveRia.Services
                 {
                     dist += _grid.Grid.GridLength;
                     var point = _grid.Grid.GetNodeAbsolutePos(_grid.StartNode.Position).ToPoint3D() + dist * options.StartingDirection;
-                    var gIdx = _grid.Grid.GetNodeAtAbsolutePosition(point.ToPoint3());
+                    var gridIndex = _grid.Grid.GetNodeAtAbsolutePosition(point.ToPoint3());
                     // Sample points falling outside the grid are skipped rather than treated as
                     // errors.
-                    var sgn = _grid.Grid.IsIndexInsideGrid(gIdx) ? _grid.Grid.GetNodeAtPos(gIdx) : null;
-                    if (sgn != null)
-                        startPathToAvoid.Add(sgn);
+                    var gridNode = _grid.Grid.IsIndexInsideGrid(gridIndex) ? _grid.Grid.GetNodeAtPos(gridIndex) : null;
+                    if (gridNode != null)
+                        startPathToAvoid.Add(gridNode);
                 }
             }
             

@@ -47,8 +47,8 @@ namespace SyveRia.Services
 
             // A failed search yields an empty point list, which gives no pipe parts; the result
             // then reports failure while still returning the search cost.
-            var pathClose = path?.Select(gridPos => _dynamicGrid.GetNodeAbsolutePos(gridPos)) ?? Enumerable.Empty<Point3<double>>();
-            var pipeParts = GetPipeParts(pathClose, _dynamicGrid.GridLength);
+            var pathPoints = path?.Select(gridPos => _dynamicGrid.GetNodeAbsolutePos(gridPos)) ?? Enumerable.Empty<Point3<double>>();
+            var pipeParts = GetPipeParts(pathPoints, _dynamicGrid.GridLength);
             return (path != null, actualCost, pipeParts);
         }
 
@@ -78,15 +78,15 @@ namespace SyveRia.Services
 
             pathPairwise.Skip(1).ForEach(lineSegment =>
             {
-                var constVal = lineSegment.secondPt.ToPoint3D() - lineSegment.firstPt.ToPoint3D();
+                var segmentDir = lineSegment.secondPt.ToPoint3D() - lineSegment.firstPt.ToPoint3D();
                 // Directions are compared with a tight tolerance, so only a real turn on the grid
                 // starts a bend; collinear steps stay plain segments.
-                if (!constVal.IsParallelTo(currentDir, 0.0000000001))
+                if (!segmentDir.IsParallelTo(currentDir, 0.0000000001))
                 {
                     // A bend replaces the turning step, and the running direction switches to the
                     // new one so later steps are compared against it.
-                    pipeParts.Add(new PipeBend(lineSegment.firstPt, currentDir, lineSegment.secondPt, constVal));
-                    currentDir = constVal;
+                    pipeParts.Add(new PipeBend(lineSegment.firstPt, currentDir, lineSegment.secondPt, segmentDir));
+                    currentDir = segmentDir;
                 }
                 else
                 {

@@ -173,8 +173,8 @@ namespace SyveRia.Services
         public float HeuristicFunction(DynamicAStartSearchNode currentNode, int iteration)
         {
             // just find the distance to the closest end point
-            var d = _endPoints.Select(endPt => endPt.ToPoint3D().DistanceTo(currentNode.Point.ToPoint3D()));
-            return (float)d.Min();
+            var distances = _endPoints.Select(endPt => endPt.ToPoint3D().DistanceTo(currentNode.Point.ToPoint3D()));
+            return (float)distances.Min();
         }
 
 

@@ -53,7 +53,7 @@ namespace SyveRia.Services
             this._pathCostCalculatorService = pathCostCalculatorService;
         }
 
-        public List<(double cost, List<Int2> path)> HamiltonianBbCrossAndReturn(List<Int2> points, int nrInitialPoints, bool _flag_use_deployed_version = false)
+        public List<(double cost, List<Int2> path)> HamiltonianBbCrossAndReturn(List<Int2> points, int nrInitialPoints, bool useDeployedVersion = false)
         {
             if (points == null || !points.Any())
             {
@@ -158,9 +158,9 @@ namespace SyveRia.Services
                     // 4-neighbors of the cells before it are collected along the way.
                     for (int i = 0; i < path.Count && indexOfClosestPoint == -1; i++)
                     {
-                        var tmpClosestPtNeighbors = _neighborService.GetFreeNeighbors(path[i], new HashSet<Int2>(points), this._data, 4);
+                        var freeNeighborsOfPathCell = _neighborService.GetFreeNeighbors(path[i], new HashSet<Int2>(points), this._data, 4);
 
-                        closestPointNeighbors = closestPointNeighbors.Union(tmpClosestPtNeighbors).ToList();
+                        closestPointNeighbors = closestPointNeighbors.Union(freeNeighborsOfPathCell).ToList();
 
                         if (this._data.Grid.CellsNearExternalWalls.Contains(path[i]))
                         {
@@ -178,7 +178,7 @@ namespace SyveRia.Services
                 this._bestCost = Double.MaxValue;
                 this._bestCoverage = Double.MinValue;
                 this._bestResults = new List<(double cost, List<Int2> path)>();
-                if (!_flag_use_deployed_version)
+                if (!useDeployedVersion)
                 {
                     // Only the path tail from that index onward is reopened to search. The head is
                     // put back in front of every result afterwards.
@@ -186,8 +186,8 @@ namespace SyveRia.Services
                 }
                 else
                 {
-                    var branchn1 = path.TakeLast(path.Count - indexOfClosestPoint).ToList();
-                    this._explorableBranches.Add(branchn1);
+                    var branch = path.TakeLast(path.Count - indexOfClosestPoint).ToList();
+                    this._explorableBranches.Add(branch);
                     ExploreBranches(points);
                 }
 
@@ -255,22 +255,22 @@ namespace SyveRia.Services
 
             for (int b = 0; b < _explorableBranches.Count; b++)
             {
-                var branchn1 = _explorableBranches[b].ToList();
+                var branch = _explorableBranches[b].ToList();
 
                 Boolean routingDone = false;
 
                 while (!routingDone)
                 {
 
-                    var availableCells = new HashSet<Int2>(points.Except(branchn1));
-                    this._neighborService.GetOrderedNeighbors(this._data, branchn1, availableCells).ForEach(n =>
+                    var availableCells = new HashSet<Int2>(points.Except(branch));
+                    this._neighborService.GetOrderedNeighbors(this._data, branch, availableCells).ForEach(n =>
                         {
-                            var branchTmp = branchn1.ToList();
+                            var branchTmp = branch.ToList();
                             branchTmp.Add(n);
 
-                            var neibhorList = this._neighborService.GetOrderedNeighbors(this._data, branchTmp, new HashSet<Int2>(availableCells.Except(branchTmp)));
+                            var nextStepNeighbors = this._neighborService.GetOrderedNeighbors(this._data, branchTmp, new HashSet<Int2>(availableCells.Except(branchTmp)));
 
-                            neibhorList.ForEach(n2 =>
+                            nextStepNeighbors.ForEach(n2 =>
                             {
                                 // The timer and the best values are reset for every pair of
                                 // candidate steps, so each deployed search gets its own full time
@@ -291,7 +291,7 @@ namespace SyveRia.Services
                                         return;
                                     }
 
-                                    if (neibhorList.Any(nTmp => _cellService.GetCellPosition(nTmp, branchTmp, this._data).HasFlag(CellPosition.InExtendedExternalWallArea)))
+                                    if (nextStepNeighbors.Any(nTmp => _cellService.GetCellPosition(nTmp, branchTmp, this._data).HasFlag(CellPosition.InExtendedExternalWallArea)))
                                     {
                                         return;
                                     }
@@ -300,9 +300,9 @@ namespace SyveRia.Services
                                 var newBranch = branchTmp.ToList();
                                 newBranch.Add(n2);
 
-                                var notFilledEnviroment = points.Except(newBranch).ToList();
+                                var unfilledCells = points.Except(newBranch).ToList();
 
-                                ExploringUsingPriorityQueue_Deployed(notFilledEnviroment, newBranch);
+                                ExploringUsingPriorityQueue_Deployed(unfilledCells, newBranch);
                                 routingDone = true;
                             });
                         }
@@ -310,11 +310,11 @@ namespace SyveRia.Services
 
                     if (!routingDone)
                     {
-                        if (branchn1.Count == 0)
+                        if (branch.Count == 0)
                         {
                             break;
                         }
-                        branchn1.RemoveAt(branchn1.Count - 1);
+                        branch.RemoveAt(branch.Count - 1);
                     }
                 }
 
@@ -531,19 +531,19 @@ namespace SyveRia.Services
                                 4);
 
                         var exploredPathList = path_to_explore.Path.Take(path_to_explore.Path.Count - 1).ToList();
-                        foreach (var tmpFreeNeighbor in freeNeighbors)
+                        foreach (var freeNeighbor in freeNeighbors)
                         {
                             if (pq.Count >= pq.MaxSize)
                             {
                                 break;
                             }
 
-                            var tmpExploredPathList = exploredPathList.ToList();
-                            tmpExploredPathList.Add(tmpFreeNeighbor);
+                            var backtrackPath = exploredPathList.ToList();
+                            backtrackPath.Add(freeNeighbor);
                             // Backtrack candidates get a priority of twice MaxSize. This is above
                             // any regular priority, so they are dequeued only after every forward
                             // extension has been taken.
-                            pq.Enqueue(new PathNode(tmpExploredPathList, nextPathCost), (2 * pq.MaxSize));
+                            pq.Enqueue(new PathNode(backtrackPath, nextPathCost), (2 * pq.MaxSize));
                         }
                     }
                 
@@ -829,16 +829,16 @@ namespace SyveRia.Services
                             4);
 
                         var exploredPathList = path_to_explore.Path.Take(path_to_explore.Path.Count - 1).ToList();
-                        foreach (var tmpFreeNeighbor in freeNeighbors)
+                        foreach (var freeNeighbor in freeNeighbors)
                         {
                             if (pq.Count >= pq.MaxSize)
                             {
                                 break;
                             }
 
-                            var tmpExploredPathList = exploredPathList.ToList();
-                            tmpExploredPathList.Add(tmpFreeNeighbor);
-                            pq.Enqueue(new PathNode(tmpExploredPathList, nextPathCost), (2 * pq.MaxSize));
+                            var backtrackPath = exploredPathList.ToList();
+                            backtrackPath.Add(freeNeighbor);
+                            pq.Enqueue(new PathNode(backtrackPath, nextPathCost), (2 * pq.MaxSize));
                         }
                     }
                 }

@@ -18,7 +18,7 @@ namespace SyveRia.Services
             RouterFactory = routerFactory;
         }
 
-        public ShortestRouteResult GetShortestPath(ISpaceRoutingGridProvider srgp, IEnumerable<AutoRouterRoom> rooms, McRoutingOptions options)
+        public ShortestRouteResult GetShortestPath(ISpaceRoutingGridProvider gridProvider, IEnumerable<AutoRouterRoom> rooms, McRoutingOptions options)
         {
             try
             {
@@ -26,7 +26,7 @@ namespace SyveRia.Services
                 // milliseconds.
                 var initRouterStartTime = DateTime.Now;
                 // Shortest-path routing always uses cell division here, regardless of the options.
-                var router = RouterFactory.CreateRouteFinder(RoutingType.DivideToCells, srgp, rooms);
+                var router = RouterFactory.CreateRouteFinder(RoutingType.DivideToCells, gridProvider, rooms);
                 // Router construction is timed apart from the search, so setup cost and search
                 // cost are reported separately.
                 var initTime = (DateTime.Now - initRouterStartTime).TotalMilliseconds;

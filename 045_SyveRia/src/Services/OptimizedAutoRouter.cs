@@ -140,14 +140,14 @@ namespace SyveRia.Services
             var maxHeight = pts.Select(p => p.Z).Max() + (space.GridLength + offset);
 
             // The search area and heights are set on a copy so the caller's space stays unchanged.
-            var space2 = space.DeepClone();
-            space2.SearchArea = new Polygon2D(routeArea);
-            space2.MinHeight = minHeight;
-            space2.MaxHeight = maxHeight;
+            var narrowedSpace = space.DeepClone();
+            narrowedSpace.SearchArea = new Polygon2D(routeArea);
+            narrowedSpace.MinHeight = minHeight;
+            narrowedSpace.MaxHeight = maxHeight;
 
             var routeResult = _MCAutoRouter.GetShortestPath(
-                SpaceRoutingGridProviderFactory.CreateModifiableGridProvider(space2, start, target, options,
-                    _gridBuilder), space2.Rooms, options);
+                SpaceRoutingGridProviderFactory.CreateModifiableGridProvider(narrowedSpace, start, target, options,
+                    _gridBuilder), narrowedSpace.Rooms, options);
 
             return routeResult;
         }

@@ -44,7 +44,7 @@ namespace SyveRia.Services
             {
                 if (options.DistanceToFollowedPath.HasValue)
                 {
-                    var dist = options.DistanceToFollowedPath.Value;
+                    var distanceToFollowedPath = options.DistanceToFollowedPath.Value;
 
                     //get only routes with more then 1 points (pathway)
                     var pathsWithActualRoute =
@@ -88,7 +88,7 @@ namespace SyveRia.Services
                                 {
                                     FollowPathPosition.Left, FollowPathPosition.Right, FollowPathPosition.Up, FollowPathPosition.Down
                                 }.Where(pos => options.FollowPathPosition.HasFlag(pos))
-                                .Select(position => MatchesPosition(to, roomFinder, distance, dist, isVertical, position, closestPt, segmentOnPline, up, dir));
+                                .Select(position => MatchesPosition(to, roomFinder, distance, distanceToFollowedPath, isVertical, position, closestPt, segmentOnPline, up, dir));
 
                             // The first matching position wins, in the order Left, Right, Up,
                             // Down.
@@ -113,12 +113,12 @@ namespace SyveRia.Services
         }
 
         private (FollowPathPosition position, bool matches) MatchesPosition(Point3<int> to, IRoomFinder roomFinder,
-            double distance, double dist, bool refPipeIsVertical, FollowPathPosition position, Point3D closestPt,
+            double distance, double distanceToFollowedPath, bool refPipeIsVertical, FollowPathPosition position, Point3D closestPt,
             LineSegment3D segmentOnPline, UnitVector3D up, UnitVector3D dir)
         {
             // The distance to the pipe must be within 50 of the wanted distance. For a wanted 300,
             // any distance strictly between 250 and 350 matches.
-            var matchesDist = Math.Abs(distance - dist) < 50;
+            var matchesDist = Math.Abs(distance - distanceToFollowedPath) < 50;
             switch (position)
             {
                 case FollowPathPosition.Left:

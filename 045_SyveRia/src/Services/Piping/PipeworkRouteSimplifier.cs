@@ -24,8 +24,8 @@ namespace SyveRia.Services.Piping
 
       // Removing reversing stretches can leave two segments side by side, so a second merge pass
       // runs when the cleanup asks for it.
-      CleanOverlappingParts(simplifiedPath, out var resimplyfy);
-      if (resimplyfy)
+      CleanOverlappingParts(simplifiedPath, out var resimplify);
+      if (resimplify)
         simplifiedPath = SimplifyRouteInternal(simplifiedPath);
 
       return simplifiedPath;
@@ -75,9 +75,9 @@ namespace SyveRia.Services.Piping
     /// Walks the bends in order and handles each bend whose in and out directions are parallel,
     /// collapsing the stretch it doubles back over.
     /// </summary>
-    private void CleanOverlappingParts(List<IPipeworkPart> parts, out bool resimplyfy)
+    private void CleanOverlappingParts(List<IPipeworkPart> parts, out bool resimplify)
     {
-      resimplyfy = false;
+      resimplify = false;
       int lastBend = 0;
       int previousBend = 0;
       int index = -1;
@@ -105,7 +105,7 @@ namespace SyveRia.Services.Piping
                   parts.RemoveAt(i);
                 // Removal from the very start needs no second merge pass; anything later may leave
                 // adjacent segments.
-                resimplyfy = previousBend != 0;
+                resimplify = previousBend != 0;
                 goto cycle;
               }
             }

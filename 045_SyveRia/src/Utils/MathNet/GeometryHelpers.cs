@@ -176,10 +176,10 @@ namespace SyveRia.Utils.MathNet
             var distanceBC = Math.Sqrt(bc.X * bc.X + bc.Y * bc.Y);
 
             //Herons formula for triangle side
-            var sp = (distanceAB + distanceAC + distanceBC) / 2;
+            var semiPerimeter = (distanceAB + distanceAC + distanceBC) / 2;
             // For nearly flat triangles rounding can make the product slightly negative, which
             // gives NaN.
-            var triangleArea = Math.Sqrt(sp * (sp - distanceAB) * (sp - distanceAC) * (sp - distanceBC));
+            var triangleArea = Math.Sqrt(semiPerimeter * (semiPerimeter - distanceAB) * (semiPerimeter - distanceAC) * (semiPerimeter - distanceBC));
 
             return triangleArea;
         }
@@ -312,12 +312,12 @@ namespace SyveRia.Utils.MathNet
 
             foreach (var edge in polygon.Edges)
             {
-                var distance = GetDistance(point, edge, out Point2D? result);
+                var distance = GetDistance(point, edge, out Point2D? edgeClosestPoint);
 
-                if (result != null && distance < nearestDistance)
+                if (edgeClosestPoint != null && distance < nearestDistance)
                 {
                     closestEdge = edge;
-                    closestPoint = result;
+                    closestPoint = edgeClosestPoint;
                     nearestDistance = distance;
                 }
             }

@@ -55,8 +55,8 @@ namespace SyveRia.Services.AStar.StaticCells
             _endPtGridPosition = endPtGridPosition;
             _endPtGridSecPositions = endPtGridSecPositions;
             _referenceFactorCalculator = referenceFactorCalculator;
-            var rff = SyveRiaModule.Container.Resolve<IRoomFinderFactory>();
-            _roomFinder = rff.Create(rooms);
+            var roomFinderFactory = SyveRiaModule.Container.Resolve<IRoomFinderFactory>();
+            _roomFinder = roomFinderFactory.Create(rooms);
             alreadyUsed = new HashSet<SpaceGridNode>();
             startTime = DateTime.Now;
             if (options != null)
@@ -71,12 +71,12 @@ namespace SyveRia.Services.AStar.StaticCells
                     startDirection = startDirection.Normalize().ToVector3D();
                     startDirection = startDirection.ScaleBy(grid.GridLength);
                     point = point.Move(startDirection.Negate());
-                    var pt1 = grid.GetNodeAtAbsolutePosition(point.ToPoint3());
+                    var backCellIndex = grid.GetNodeAtAbsolutePosition(point.ToPoint3());
                     // A start on the grid boundary can give a back cell outside the grid. In that
                     // case nothing is marked.
-                    if (grid.IsIndexInsideGrid(pt1))
+                    if (grid.IsIndexInsideGrid(backCellIndex))
                     {
-                        alreadyUsed.Add(grid.GetNodeAtPos(pt1));
+                        alreadyUsed.Add(grid.GetNodeAtPos(backCellIndex));
                     }
                 }
             }

@@ -86,11 +86,11 @@ namespace SyveRia.Services.AStar.StaticCells
 
         public Point3<int> GetPointIntFromGridPos(GridIndex nodePos)
         {
-            Point3<double> res = _dynamicGrid.GetNodeAbsolutePos(nodePos);
+            Point3<double> absolutePos = _dynamicGrid.GetNodeAbsolutePos(nodePos);
             // Convert.ToInt32 rounds half to even, so 2.5 becomes 2 and 3.5 becomes 4.
-            int x = Convert.ToInt32(res.X);
-            int y = Convert.ToInt32(res.Y);
-            int z = Convert.ToInt32(res.Z);
+            int x = Convert.ToInt32(absolutePos.X);
+            int y = Convert.ToInt32(absolutePos.Y);
+            int z = Convert.ToInt32(absolutePos.Z);
             return new Point3<int>(x, y, z);
         }
 
