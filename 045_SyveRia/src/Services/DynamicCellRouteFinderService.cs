@@ -203,8 +203,7 @@ namespace SyveRia.Services
                 return GraphSearchStatus.Break;
             }
 
-            var isGoal = GoalFunction(currentNode);
-            if (isGoal)
+            if (GoalFunction(currentNode))
             {
                 return GraphSearchStatus.Goal;
             }

@@ -142,8 +142,7 @@ namespace SyveRia.Services
             double heightFactor = _preferredHeightsFactorCalculator.CalculateHeightsFactor(ucArgs.CellLoZ, ucArgs.CellHiZ, ucArgs.HeightFactors);
 
             // MatchingRoom must not be null here.
-            double nodeCost = _costSummer.SumCost(ucArgs.MatchingRoom.Cost, matchingObstacles, ucArgs.ObstacleCostFactor, preferWallsCostOffset, heightFactor);
-            node.Cost = nodeCost;
+            node.Cost = _costSummer.SumCost(ucArgs.MatchingRoom.Cost, matchingObstacles, ucArgs.ObstacleCostFactor, preferWallsCostOffset, heightFactor);
         }
 
         private static UpdateCellArgs FromCreateArgs(CreateCellArgs createCellArgs, IRoomFinder roomFinder)

@@ -176,8 +176,7 @@ namespace SyveRia.Services
             }
             var currentCell = path.Last();
             var dir = GetDir(path);
-            Int2 preferredCell = new Int2(currentCell.X + dir.X, currentCell.Y + dir.Y);
-            return preferredCell;
+            return new Int2(currentCell.X + dir.X, currentCell.Y + dir.Y);
         }
 
 

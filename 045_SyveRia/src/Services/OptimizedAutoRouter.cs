@@ -145,11 +145,9 @@ namespace SyveRia.Services
             narrowedSpace.MinHeight = minHeight;
             narrowedSpace.MaxHeight = maxHeight;
 
-            var routeResult = _MCAutoRouter.GetShortestPath(
+            return _MCAutoRouter.GetShortestPath(
                 SpaceRoutingGridProviderFactory.CreateModifiableGridProvider(narrowedSpace, start, target, options,
                     _gridBuilder), narrowedSpace.Rooms, options);
-
-            return routeResult;
         }
     }
 }

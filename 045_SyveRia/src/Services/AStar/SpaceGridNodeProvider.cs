@@ -126,8 +126,7 @@ namespace SyveRia.Services.AStar
       // Each cell writes its own array slot, so the parallel writes do not collide.
       Parallel.ForEach(gridIndices, gindex =>
       {
-          var c = CreateCellCreateArgs(space, options, grid, gindex, offsettedObstacles);
-          _createArgs[gindex.X, gindex.Y, gindex.Z] = c;
+          _createArgs[gindex.X, gindex.Y, gindex.Z] = CreateCellCreateArgs(space, options, grid, gindex, offsettedObstacles);
       });
     } 
 

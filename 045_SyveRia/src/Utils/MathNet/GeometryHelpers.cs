@@ -145,8 +145,7 @@ namespace SyveRia.Utils.MathNet
                     continue;
                 }
 
-                var triangleArea = CalculateTriangleSize(previousPoint, current, polygonCentroid);
-                area += triangleArea;             
+                area += CalculateTriangleSize(previousPoint, current, polygonCentroid);
 
                 previousPoint = current;
             }
@@ -179,9 +178,7 @@ namespace SyveRia.Utils.MathNet
             var semiPerimeter = (distanceAB + distanceAC + distanceBC) / 2;
             // For nearly flat triangles rounding can make the product slightly negative, which
             // gives NaN.
-            var triangleArea = Math.Sqrt(semiPerimeter * (semiPerimeter - distanceAB) * (semiPerimeter - distanceAC) * (semiPerimeter - distanceBC));
-
-            return triangleArea;
+            return Math.Sqrt(semiPerimeter * (semiPerimeter - distanceAB) * (semiPerimeter - distanceAC) * (semiPerimeter - distanceBC));
         }
 
         /// <summary>
