@@ -90,7 +90,7 @@ namespace SyveRia.Extensions
             return cells;
         }
 
-        public List<Int2> GetNeighbors(Int2 cell) => GetNeighbors(cell, 4);
+        public List<Int2> GetNeighbors(Int2 cell) => GetNeighbors(cell, HamiltonianBbAlgorithmData.NeighbourhoodType.VonNeumann);
 
         public List<Int2> GetNeighbors(Int2 cell, HamiltonianBbAlgorithmData.NeighbourhoodType type) => GetNeighbors(cell, (int)type);
 

@@ -83,7 +83,7 @@ namespace SyveRia.Services
 
                 var wallNeighborCells = new List<Int2>();
                 var validNeighborCells = new List<Int2>();
-                this._data.Grid.GetNeighbors(this._data.Grid.EnteringPointCell, 8)
+                this._data.Grid.GetNeighbors(this._data.Grid.EnteringPointCell, HamiltonianBbAlgorithmData.NeighbourhoodType.Moore)
                     .ForEach(n =>
                     {
                         var position = _cellService.GetCellPosition(n, new List<Int2>(), this._data);
@@ -444,7 +444,7 @@ namespace SyveRia.Services
                 var nextPathCost = CalculateNextPathCost(path_to_explore);
                 var lastCell = path_to_explore.Path.Last();
                 var nextPathCoveredArea = this._coveredAreaCalculatorService.CalculatePathCoveredArea(path_to_explore.Path, this._data);
-                var pathIsDoubleRow = this._data.IsPathDoubleRow || this._data.Grid.GetNeighbors(this._data.Grid.EnteringPointCell, 4).Contains(lastCell);
+                var pathIsDoubleRow = this._data.IsPathDoubleRow || this._data.Grid.GetNeighbors(this._data.Grid.EnteringPointCell, HamiltonianBbAlgorithmData.NeighbourhoodType.VonNeumann).Contains(lastCell);
                 // A node is expanded only while it has neighbors, a path is reachable, and time
                 // remains. Otherwise it is treated as a finished candidate and evaluated against
                 // the best result.
@@ -908,7 +908,7 @@ namespace SyveRia.Services
 
 
                         // av unknown reason add valueless cell for plotting coverage (temp hack for plotting)
-                        var isDoubleRow = this._data.IsPathDoubleRow || this._data.Grid.GetNeighbors(this._data.Grid.EnteringPointCell,4).Contains(followPair.Cell);
+                        var isDoubleRow = this._data.IsPathDoubleRow || this._data.Grid.GetNeighbors(this._data.Grid.EnteringPointCell, HamiltonianBbAlgorithmData.NeighbourhoodType.VonNeumann).Contains(followPair.Cell);
 
                         if (followPair.FollowValue > 0 || isDoubleRow)
                         {

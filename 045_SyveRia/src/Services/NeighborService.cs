@@ -153,7 +153,7 @@ namespace SyveRia.Services
         {
             // A linear scan of available for each candidate, with the same result as a Contains
             // check.
-            return data.Grid.GetNeighbors(coordinate, 4).Where(np => available.Any(p => np.Equals(p))).ToList();
+            return data.Grid.GetNeighbors(coordinate, HamiltonianBbAlgorithmData.NeighbourhoodType.VonNeumann).Where(np => available.Any(p => np.Equals(p))).ToList();
         }
 
         /// <summary>
@@ -303,7 +303,7 @@ namespace SyveRia.Services
             // With fewer than two cells there is no earlier path cell to follow, so null is passed
             // on as the distance target.
             if (path.Count < 2) return null;
-            return data.Grid.GetNeighbors(coordinate, 4).Except(path.TakeLast(1)).ToList().Where(_cell => path.Contains(_cell)).FirstOrDefault();
+            return data.Grid.GetNeighbors(coordinate, HamiltonianBbAlgorithmData.NeighbourhoodType.VonNeumann).Except(path.TakeLast(1)).ToList().Where(_cell => path.Contains(_cell)).FirstOrDefault();
         }
 
         private Int2 GetPathNeighbor(Int2 coordinate, List<Int2> path, HamiltonianBbAlgorithmData data)
@@ -312,7 +312,7 @@ namespace SyveRia.Services
             // Paths shorter than four cells have no earlier cell worth following.
             if (path.Count >= 4)
             {
-                var cellNeighbors = data.Grid.GetNeighbors(coordinate, 4);
+                var cellNeighbors = data.Grid.GetNeighbors(coordinate, HamiltonianBbAlgorithmData.NeighbourhoodType.VonNeumann);
                 try
                 {
                             pathNeighbor = path.First(p =>
