@@ -26,15 +26,15 @@ namespace SyveRia.Viewer
         /// Forwards to the typed overload; an argument that is not a SyveRiaLegacyService arrives
         /// there as null and nothing is subscribed.
         /// </summary>
-        public void Initialize(IAutoDesignService rlc)
+        public void Initialize(IAutoDesignService legacyService)
         {
             // The viewer resolves its manager from the container this fills; later calls keep it.
             ViewerModule.Initialize();
-            Initialize(rlc as SyveRiaLegacyService);
+            Initialize(legacyService as SyveRiaLegacyService);
         }
-        public void Initialize(SyveRiaLegacyService rlc)
+        public void Initialize(SyveRiaLegacyService legacyService)
         {
-            if (rlc == null)
+            if (legacyService == null)
                 return;
 
             // Declared before assignment so the lambda can refer to itself and unsubscribe.
@@ -56,10 +56,10 @@ namespace SyveRia.Viewer
                 }
                 finally
                 {
-                    rlc.OnRoutingCompleted -= handler;
+                    legacyService.OnRoutingCompleted -= handler;
                 }
             };
-            rlc.OnRoutingCompleted += handler;
+            legacyService.OnRoutingCompleted += handler;
         }
 
         private void ShowRadiatorConnectionsViewer(OnRoutingCompletedArgs args)
