@@ -122,8 +122,7 @@ namespace SyveRia.Viewer
         /// </summary>
         public static ViewerManager ShowViewer(IViewerParameterProvider vpp)
         {
-            var radiatorConnectionsManager = RadiatorConnections.UI.Installers.Module.ShowParametersInViewer(vpp, UIMode.ModifyRoutes, null, false) as ViewerManager;
-            return radiatorConnectionsManager;
+            return RadiatorConnections.UI.Installers.Module.ShowParametersInViewer(vpp, UIMode.ModifyRoutes, null, false) as ViewerManager;
         }
     }
 
