@@ -9,11 +9,11 @@ namespace SyveRia.Services
 {
     public class BbCostCalculatorService : IBbCostCalculatorService
     {
-        private readonly IGridCalculationService _gridGeometryService;
+        private readonly IGridCalculationService _gridCalculationService;
 
-        public BbCostCalculatorService(IGridCalculationService gridGeometryService)
+        public BbCostCalculatorService(IGridCalculationService gridCalculationService)
         {
-            _gridGeometryService = gridGeometryService;
+            _gridCalculationService = gridCalculationService;
         }
 
         /// <summary>
@@ -30,9 +30,9 @@ namespace SyveRia.Services
             var endCoord = path.Last();
             var secondLast = path.ElementAt(path.Count - 2);
             var thirdLast = path.ElementAt(path.Count - 3);
-            var previousDirection = _gridGeometryService.GetRelativeNeighboringCoordinatesForPoint(thirdLast, secondLast);
-            var currentDirection = _gridGeometryService.GetRelativeNeighboringCoordinatesForPoint(secondLast, endCoord);
-            var turnDir = _gridGeometryService.GetRelativeTurnDirection(previousDirection, currentDirection);
+            var previousDirection = _gridCalculationService.GetRelativeNeighboringCoordinatesForPoint(thirdLast, secondLast);
+            var currentDirection = _gridCalculationService.GetRelativeNeighboringCoordinatesForPoint(secondLast, endCoord);
+            var turnDir = _gridCalculationService.GetRelativeTurnDirection(previousDirection, currentDirection);
             // Going straight or staying put is free, left and right turns use their configured
             // costs, and any other direction throws.
             switch (turnDir)

@@ -41,19 +41,19 @@ namespace SyveRia.Services
                 var offset = options.PipeSize / 2 + options.ObstacleOffset;
                 // With no search area, or one without vertices, every obstacle is kept. Otherwise
                 // only obstacles whose outline meets the search area are kept.
-                var outsideObstacles = space.Obstacles.Where(obstacle => space?.SearchArea?.Vertices?.Any() != true || GeometryHelpers.PolygonsIntersect(space.SearchArea, obstacle.Polygon2D)).ToList();
+                var keptObstacles = space.Obstacles.Where(obstacle => space?.SearchArea?.Vertices?.Any() != true || GeometryHelpers.PolygonsIntersect(space.SearchArea, obstacle.Polygon2D)).ToList();
                 // In Center mode the reference pipes are not turned into obstacles, since the new
                 // pipe is meant to occupy their cells. In every other mode they become obstacles
                 // padded by the clearance.
                 List<Obstacle> referencePathObstacles = options.FollowPathPosition == FollowPathPosition.Center ? null : _referencePathObstacleMaker.GetAsObstacles(options.PathsToFollow?.Where(p => p != null).Select(p => p.Path), options.PipeSize, offset, options.ObstacleOffset, 10); //safety offset small and const
                 if (referencePathObstacles != null)
                 {
-                    outsideObstacles = outsideObstacles.Concat(referencePathObstacles).ToList();
+                    keptObstacles = keptObstacles.Concat(referencePathObstacles).ToList();
                 }
 
                 // Grid bounds and resolution are derived after the reference obstacles are added,
                 // so those obstacles are included in the grid.
-                var gridParams = _spaceGridParamsProvider.GetSpaceGridParams(space, options, outsideObstacles);
+                var gridParams = _spaceGridParamsProvider.GetSpaceGridParams(space, options, keptObstacles);
                 var grid = new SpaceGrid(gridParams);
 
                 var startPtGridPosition = grid.GetNodeAtAbsolutePosition(start);

@@ -35,13 +35,13 @@ namespace SyveRia.Services
             for (int i = 2; i < route.Count; i++)
             {
                 var isLast = i == route.Count - 1;
-                var actDir = _gridGeometryService.GetDirFromPoints(route[i - 1], route[i]);
+                var stepDir = _gridGeometryService.GetDirFromPoints(route[i - 1], route[i]);
 
                 // if the direction changes, the previous cell becomes a turning point
-                if (actDir.X != currentDir.X || actDir.Y != currentDir.Y)
+                if (stepDir.X != currentDir.X || stepDir.Y != currentDir.Y)
                 {
                     simplifiedRoute.Add(route[i - 1]); // put the turning point to the route
-                    currentDir = actDir;
+                    currentDir = stepDir;
                 }
 
                 // the addition of this cell is crucial to keep the original order

@@ -13,13 +13,13 @@ namespace SyveRia.Services
     public class NeighborService : INeighborService
     {
         private readonly ICellService _cellService;
-        private readonly IGridCalculationService _gridGeometryService;
+        private readonly IGridCalculationService _gridCalculationService;
 
         public NeighborService(ICellService cellService,
-            IGridCalculationService gridGeometryService)
+            IGridCalculationService gridCalculationService)
         {
             _cellService = cellService;
-            _gridGeometryService = gridGeometryService;
+            _gridCalculationService = gridCalculationService;
         }
 
         /// <summary>
@@ -191,13 +191,13 @@ namespace SyveRia.Services
                 return neighbors;
 
             var last = path.Last();
-            var dir = _gridGeometryService.GetLastPathSegmentDirection(path);
+            var dir = _gridCalculationService.GetLastPathSegmentDirection(path);
             var dir_neighbor = new Int2(last.X + dir.X, last.Y + dir.Y);
             // Walks the path from its end and takes the step direction of each consecutive pair.
             // The leading run that matches dir is the length of the current straight segment.
             var relativeCoords = path.AsEnumerable()
                 .Reverse()
-                .Pairwise((end, start) => _gridGeometryService.GetRelativeCoordinatesForPoint(start, end))
+                .Pairwise((end, start) => _gridCalculationService.GetRelativeCoordinatesForPoint(start, end))
                 .ToList();
             var actualCount = relativeCoords.TakeWhile(cellDir => dir.X == cellDir.X && dir.Y == cellDir.Y).Count();
 
@@ -216,7 +216,7 @@ namespace SyveRia.Services
 
         private List<Int2> OrderNeighborsByCellAndForwardValues(List<Int2> path, List<Int2> neighbors, HamiltonianBbAlgorithmData data)
         {
-            var forwardCell = _gridGeometryService.GetForwardPreferredCellForLastPathSegment(path, neighbors);
+            var forwardCell = _gridCalculationService.GetForwardPreferredCellForLastPathSegment(path, neighbors);
             // A matching forward cell gets half of PreferForwardValue added to its cell value.
             var forwardValueMultiplier = data.RoutingControlParams.PreferForwardValue / 2f;
             var neighborsAndValues = new List<(Int2, double)>(neighbors.Count);
@@ -273,7 +273,7 @@ namespace SyveRia.Services
                     var remainingNeighbors = pathNeighbors.Where(_elem => !_elem.Item2.HasFlag(CellPosition.NearPath)).Select(_elem => _elem.Item1).ToList();
                     // Each near-path candidate is ranked by the distance along the path to a path
                     // cell next to it, other than the last cell.
-                    var filteredNearest = nearestPathNeighbors.Select(_elem => (_gridGeometryService.DistanceAlongPath(path, GetFilterdPathNeighbor(_elem.Item1, path, data)), _elem.Item1, _elem.Item2)).ToList();
+                    var filteredNearest = nearestPathNeighbors.Select(_elem => (_gridCalculationService.DistanceAlongPath(path, GetFilterdPathNeighbor(_elem.Item1, path, data)), _elem.Item1, _elem.Item2)).ToList();
                     var orderedNearest = data.RoutingControlParams.PathFollowCellPreference == PathFollowCellPreference.PreferFarthest
                         ? filteredNearest.OrderByDescending(_elem => _elem.Item1).ToList()
                         : filteredNearest.OrderBy(_elem => _elem.Item1).ToList();
@@ -338,7 +338,7 @@ namespace SyveRia.Services
 
         private List<int> GetPathNeighborDistance(List<Int2> neighbors, List<Int2> path, HamiltonianBbAlgorithmData data)
         {
-            return neighbors.Select(n => _gridGeometryService.DistanceAlongPath(path, GetPathNeighbor(n, path, data))).ToList();
+            return neighbors.Select(n => _gridCalculationService.DistanceAlongPath(path, GetPathNeighbor(n, path, data))).ToList();
         }
 
     }

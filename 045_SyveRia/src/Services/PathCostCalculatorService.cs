@@ -20,12 +20,12 @@ namespace SyveRia.Services
         {
             // Data is used here without a null check, so the later null checks on data cannot stop
             // a failure at this call.
-            var tci = _turnCounterService.CountTurns(2d, path, data.Grid);
+            var turnCountInfo = _turnCounterService.CountTurns(2d, path, data.Grid);
 
             // Both turn directions are charged the larger of the two costs.
             var singleTurnCost = Math.Max(data?.LeftTurnCost ?? 0d, data?.RightTurnCost ?? 0d);
             // Each turn entry is charged by its count, so count 2 with cost 5 adds 10.
-            var turnCost = tci.TurnPointInfos.Select(i => i.Item2 * singleTurnCost).Sum();
+            var turnCost = turnCountInfo.TurnPointInfos.Select(i => i.Item2 * singleTurnCost).Sum();
             var pathCost = pathCellCosts?.Sum() ?? 0d;
             return turnCost + pathCost;
         }

@@ -13,12 +13,12 @@ namespace SyveRia.Services
 {
     public class PathRoundCheckerService : IPathRoundCheckerService
     {
-        private readonly IGridCalculationService _gridGeometryService;
+        private readonly IGridCalculationService _gridCalculationService;
         private readonly ICellService _cellService;
 
-        public PathRoundCheckerService(IGridCalculationService gridGeometryService, ICellService cellService)
+        public PathRoundCheckerService(IGridCalculationService gridCalculationService, ICellService cellService)
         {
-            _gridGeometryService = gridGeometryService;
+            _gridCalculationService = gridCalculationService;
             _cellService = cellService;
         }
 
@@ -37,21 +37,21 @@ namespace SyveRia.Services
 
             // Counts the direction changes between successive steps, leaving out steps with no
             // turn.
-            var turns = path.Pairwise((p1, p2) => _gridGeometryService.GetLastPathSegmentDirection(new List<Int2> { p1, p2 }))
-                .Pairwise((dir1, dir2) => _gridGeometryService.GetRelativeTurnDirection(dir1, dir2))
+            var turns = path.Pairwise((p1, p2) => _gridCalculationService.GetLastPathSegmentDirection(new List<Int2> { p1, p2 }))
+                .Pairwise((dir1, dir2) => _gridCalculationService.GetRelativeTurnDirection(dir1, dir2))
                 .Where(turnDir => turnDir != Direction.None)
                 .Count();
 
             // Cells from the fifth on are the ones that count as returning to the start, and so
             // are the current neighbors.
-            var any = path.Skip(4).Any(neighbor =>
+            var comesBackToStart = path.Skip(4).Any(neighbor =>
                 _cellService.PointIsNearPoint(neighbor, path.First())) ||
                 neighbors.Any(neighbor =>
                     _cellService.PointIsNearPoint(neighbor, path.First()));
 
 
             // Follow path is used only after at least four turns and a return near the first cell.
-            return turns >= 4 && any;
+            return turns >= 4 && comesBackToStart;
         }
     }
 }

@@ -26,9 +26,9 @@ namespace SyveRia.Services
 
             // The edge direction turned by 90 degrees, which points in or out of the room
             // depending on the edge's winding, not on where the point lies.
-            var dirTemp = nearestWallLineAndPoint.edge.Direction.Rotate(Angle.FromDegrees(90));
+            var wallNormal = nearestWallLineAndPoint.edge.Direction.Rotate(Angle.FromDegrees(90));
 
-            return (nearestPoint, dirTemp);
+            return (nearestPoint, wallNormal);
         }
 
         public Direction GetDirectionFromWallDirection(Polygon2D roomPolygon2D, Point2D basePointInRoom, Point2D anotherPointInRoom)

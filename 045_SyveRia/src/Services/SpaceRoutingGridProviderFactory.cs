@@ -9,10 +9,10 @@ namespace SyveRia.Services
 {
     public class SpaceRoutingGridProviderFactory
     {
-        public static ModifiableSpaceRoutingGridProvider CreateModifiableGridProvider(AutoRouterSpace sp, Point3<double> start, IRoutingTarget target,
+        public static ModifiableSpaceRoutingGridProvider CreateModifiableGridProvider(AutoRouterSpace space, Point3<double> start, IRoutingTarget target,
             McRoutingOptions options, IGridBuilder gridBuilder)
         {
-            return new ModifiableSpaceRoutingGridProvider(sp, start, target, options, gridBuilder);
+            return new ModifiableSpaceRoutingGridProvider(space, start, target, options, gridBuilder);
         }
 
         /// <summary>
@@ -29,10 +29,10 @@ namespace SyveRia.Services
 
             private SpaceRoutingGrid _grid;
 
-            public ModifiableSpaceRoutingGridProvider(AutoRouterSpace sp, Point3<double> start, IRoutingTarget target, McRoutingOptions opts,
+            public ModifiableSpaceRoutingGridProvider(AutoRouterSpace space, Point3<double> start, IRoutingTarget target, McRoutingOptions opts,
                 IGridBuilder gridBuilder)
             {
-                _space = sp;
+                _space = space;
                 _startPoint = start;
                 _target = target;
                 _options = opts;
