@@ -33,7 +33,7 @@ namespace SyveRia.Services
                 refDetailPoints = refPoints;
             }
 
-            var adjPoints = refPoints.Select((Int2 radPt, int index) =>
+            return refPoints.Select((Int2 radPt, int index) =>
             {
                 var adjPoint = new Point2D();
                 // Every route point must appear in the detail list; otherwise IndexOf returns -1
@@ -79,8 +79,6 @@ namespace SyveRia.Services
                 // The cast truncates toward zero, so for example a result of -2.7 becomes -2.
                 return new Int2((int)adjPoint.X, (int)adjPoint.Y);
             }).ToList();
-
-            return adjPoints;
         }
     }
 }

@@ -24,11 +24,9 @@ namespace SyveRia.Services
 
             // The largest factor wins when several preferred heights lie in the range. For
             // 1000→0.5 and 1200→0.8 within the range, the result is 0.8.
-            var hFactor =
-                preferredHeights.Select(preferredHeight =>
+            return preferredHeights.Select(preferredHeight =>
                         heightFactors.ContainsKey(preferredHeight) ? heightFactors[preferredHeight] : 1)
                     .Max();
-            return hFactor;
         }
     }
 }

@@ -118,8 +118,7 @@ namespace SyveRia.Models.Tree
 		float GetDistance(Int2 a, Int2 b)
 		{
 			int dx = a.X - b.X, dy = a.Y - b.Y;
-			float dist = dx * dx + dy * dy;
-			return dist;
+			return dx * dx + dy * dy;
 		}
 
 		/// <summary>
