@@ -1026,7 +1026,7 @@ namespace SyveRia.Services
             return movesToPoint;
         }
 
-        private List<Int2> GetTargetPathPoints(Int2 _entering_point, Int2 _starting_point)
+        private List<Int2> GetTargetPathPoints(Int2 enteringPoint, Int2 startingPoint)
         {
             var targetPoints = new List<Int2>();
 
@@ -1034,25 +1034,25 @@ namespace SyveRia.Services
             {
                 if (this._data.Grid.CellsNearExternalWalls.Count > 0)
                 {
-                    var _intermediate_points_to_pass = this._data.Grid.IntermediateCellsToPass.ToList();
-                    var current_p = new Int2(_entering_point.X, _entering_point.Y);
+                    var intermediatePointsToPass = this._data.Grid.IntermediateCellsToPass.ToList();
+                    var current_p = new Int2(enteringPoint.X, enteringPoint.Y);
 
-                    while (_intermediate_points_to_pass.Count > 0)
+                    while (intermediatePointsToPass.Count > 0)
                     {
                         // Intermediate cells are ordered greedily, each time taking the one
                         // nearest the last. The start point is added last unless it is already in
                         // the list.
-                        var index_closest = CommonTools.GetClosestIndex(_intermediate_points_to_pass, current_p);
-                        var mgn = CommonTools.GetMagnitude(current_p, _intermediate_points_to_pass[index_closest]);
+                        var index_closest = CommonTools.GetClosestIndex(intermediatePointsToPass, current_p);
+                        var mgn = CommonTools.GetMagnitude(current_p, intermediatePointsToPass[index_closest]);
 
-                        targetPoints.Add(_intermediate_points_to_pass[index_closest]);
-                        current_p = _intermediate_points_to_pass[index_closest];
-                        _intermediate_points_to_pass.RemoveAt(index_closest);
+                        targetPoints.Add(intermediatePointsToPass[index_closest]);
+                        current_p = intermediatePointsToPass[index_closest];
+                        intermediatePointsToPass.RemoveAt(index_closest);
                     }
 
-                    if (!targetPoints.Any(p => p == _starting_point))
+                    if (!targetPoints.Any(p => p == startingPoint))
                     {
-                        targetPoints.Add(_starting_point);
+                        targetPoints.Add(startingPoint);
                     }
                 }
                 else
@@ -1060,9 +1060,9 @@ namespace SyveRia.Services
                     // When there are no external-wall cells, the only target is the start cell. If
                     // it is the same as the entry, the list stays empty and the tree search is
                     // skipped.
-                    if (_entering_point != _starting_point)
+                    if (enteringPoint != startingPoint)
                     {
-                        targetPoints.Add(_starting_point);
+                        targetPoints.Add(startingPoint);
                     }
                 }
             }
@@ -1070,9 +1070,9 @@ namespace SyveRia.Services
             {
                 // Whatever the failure, the start point is still added, so the caller always has
                 // at least the start as a target.
-                if (!targetPoints.Any(p => p == _starting_point))
+                if (!targetPoints.Any(p => p == startingPoint))
                 {
-                    targetPoints.Add(_starting_point);
+                    targetPoints.Add(startingPoint);
                 }
 
                 Console.WriteLine(e.Message);

@@ -100,14 +100,14 @@ namespace SyveRia.Models.Geometry
         /// <summary>
         /// 计算与指定点的距离
         /// </summary>
-        /// <param name="_p"></param>
+        /// <param name="other"></param>
         /// <returns></returns>
-        public double DistanceTo(Point2<int> _p)
+        public double DistanceTo(Point2<int> other)
         {
 
             // Squares are computed in int here, while the Int2 overload squares in double. From
             // (0,0) to (3,4) both give 5.
-            return Math.Sqrt((_p.X - this.X) * (_p.X - this.X) + (_p.Y - this.Y) * (_p.Y - this.Y));
+            return Math.Sqrt((other.X - this.X) * (other.X - this.X) + (other.Y - this.Y) * (other.Y - this.Y));
         }
 
         /// <summary>

@@ -65,11 +65,11 @@ namespace SyveRia.Models.Grid
 				RadiusNeighborCells = other.RadiusNeighborCells.ToList();
 		}
 
-		public GridCell(Point2D _p, double _size)
+		public GridCell(Point2D point, double cellSize)
 		{
-			Point = new Point2D(_p.X, _p.Y);
+			Point = new Point2D(point.X, point.Y);
 			Index = new Int2(0, 0);
-			CellSize = _size;
+			CellSize = cellSize;
 			CellBox = CalculateCellBoxArea();
 			Initialize();
 		}

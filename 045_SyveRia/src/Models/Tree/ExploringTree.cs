@@ -189,14 +189,14 @@ namespace SyveRia.Models.Tree
 
 				if (_target_points.Count == 0 && NeedToGetBackToStartPoint)
 				{
-					var _local_free_cells = new HashSet<Int2>(_data.RoomPoints.Except(nNode.CPath));
+					var freeCells = new HashSet<Int2>(_data.RoomPoints.Except(nNode.CPath));
 					// Uses eight directions around the start, but each candidate must still have a
 					// free four-direction neighbour to be reachable.
-					var startPtNeighbors = _neighborService.GetFreeNeighbors(_data.StartPoint, _local_free_cells, _data, 8);
+					var startPtNeighbors = _neighborService.GetFreeNeighbors(_data.StartPoint, freeCells, _data, 8);
 					if (startPtNeighbors.Count == 0)
 						startPtNeighbors = _data.RoomPoints.Except(nNode.CPath).ToList();
 
-					var orderedTarget = startPtNeighbors.Where(n => _neighborService.GetFreeNeighbors(n, _local_free_cells, _data, 4).Count > 0)
+					var orderedTarget = startPtNeighbors.Where(n => _neighborService.GetFreeNeighbors(n, freeCells, _data, 4).Count > 0)
 												.Select(n => (CommonTools.GetMagnitude(n, _data.StartPoint), n)).OrderBy(p => p.Item1).Select(n => n.Item2).ToList();
 
 					// The nearest such cell becomes the single new target, so the search goes on
