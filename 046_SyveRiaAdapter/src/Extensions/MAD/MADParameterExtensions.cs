@@ -266,7 +266,7 @@ public static class MADParameterExtensions
             MaxAvailablePipeLength          = param.Options.RouteOptions.MaxRouteLength,
             FlagEvenPipeDistance            = DefaultValues.UnderFloorHeating.FlagEvenPipeDistance,
             TargetRoutingPattern            = param.Options.RouteOptions.RouteConfigurationType.ToLegacyUFH(),
-            MaxSearchTimeMS                 = 2000,
+            MaxSearchTimeMS                 = DefaultValues.UnderFloorHeating.MaxSearchTimeMs,
             MaxTimeOutMS                    = param.Options.RoutingTimeoutMs,
             UseEntryPoint                   = DefaultValues.UnderFloorHeating.UseEntryPoint
         };
