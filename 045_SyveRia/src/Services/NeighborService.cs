@@ -51,10 +51,10 @@ namespace SyveRia.Services
             return GetFreeNeighbors(node, available, data, 8)
                                         .FirstOrDefault(n =>
                                         {
-                                            var d = n - node;
-                                            if (d.X == 0 && dir.X == 0)
+                                            var offset = n - node;
+                                            if (offset.X == 0 && dir.X == 0)
                                                 return true;
-                                            if (d.Y == 0 && dir.Y == 0)
+                                            if (offset.Y == 0 && dir.Y == 0)
                                                 return true;
                                             return false;
                                         });
@@ -223,12 +223,12 @@ namespace SyveRia.Services
             for (int i=0; i<neighbors.Count; i++)
             {
                 var n = neighbors[i];
-                var is_f = forwardCell != null && forwardCell.X == n.X && forwardCell.Y == n.Y;
+                var isForwardCell = forwardCell != null && forwardCell.X == n.X && forwardCell.Y == n.Y;
                 var pos = _cellService.GetCellPosition(n, path, data);
                 double val = _cellService.GetCellValueFromPosition(pos, n, data);
                 // The non-short-circuit & is used here; with bool operands it gives the same
                 // result as &&.
-                val += data.RoutingControlParams.PreferForwardNeighbor & is_f
+                val += data.RoutingControlParams.PreferForwardNeighbor & isForwardCell
                     ? forwardValueMultiplier : 0;
                 neighborsAndValues.Add((n, val));
 
@@ -238,10 +238,10 @@ namespace SyveRia.Services
             return neighborsAndValues.OrderByDescending(n => n.Item2).Select(n => n.Item1).ToList();
         }
 
-        private double GetRatioDistance(int c_distance, int p_length, HamiltonianBbAlgorithmData data)
+        private double GetRatioDistance(int cellDistance, int pathLength, HamiltonianBbAlgorithmData data)
         {
             // A zero length or distance gives a neutral ratio of 1 and avoids dividing by zero.
-            if (p_length == 0 || c_distance == 0)
+            if (pathLength == 0 || cellDistance == 0)
                 return 1.0;
 
             switch (data.RoutingControlParams.PathFollowCellPreference)
@@ -250,10 +250,10 @@ namespace SyveRia.Services
                     return 1.0;
 
                 case PathFollowCellPreference.PreferFarthest:
-                    return c_distance / (p_length + float.Epsilon);
+                    return cellDistance / (pathLength + float.Epsilon);
 
                 case PathFollowCellPreference.PreferNearest:
-                    return 1.0 / (c_distance + float.Epsilon);
+                    return 1.0 / (cellDistance + float.Epsilon);
 
                 default:
                     return 1.0;

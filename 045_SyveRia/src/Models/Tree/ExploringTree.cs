@@ -61,21 +61,21 @@ namespace SyveRia.Models.Tree
 			List<Int2> childPath = pNode.CPath.ToList();
 			List<Int2> childNeighborPath = pNode.CNeighborPath.ToList();
 			List<Int2> childTargetPoints = pNode.CTargetPoints.ToList();
-			bool bFound = true;
+			bool moveCompleted = true;
 			foreach (var neighbor in moveToNeighbor)
 			{
 				childPath.Add(neighbor);
 
-				List<Int2> cNeighbor = _neighborService.GetFreeNeighbors(neighbor,
+				List<Int2> freeNeighbors = _neighborService.GetFreeNeighbors(neighbor,
 					new HashSet<Int2>(_data.RoomPoints.Except(childPath)), _data, 4);
-				childNeighborPath = childNeighborPath.Concat(cNeighbor).Except(childPath).ToList();
+				childNeighborPath = childNeighborPath.Concat(freeNeighbors).Except(childPath).ToList();
 
 				// If a step consumes the last free valid end neighbour, that cell is dropped from
 				// the path and the child is not queued.
 				if (_data.ValidEndNeighbors.Except(childPath).ToList().Count < 1)
 				{
 					childPath = childPath.Take(childPath.Count - 1).ToList();
-					bFound = false;
+					moveCompleted = false;
 					break;
 				}
 
@@ -97,7 +97,7 @@ namespace SyveRia.Models.Tree
 				BestTreeNode = childNode;
 
 			if (
-				bFound &&
+				moveCompleted &&
 				_target_points.Count > 0 &&
 				childNode.CReachedTargetPoints.Count >= BestTreeNode.CReachedTargetPoints.Count
 			)
