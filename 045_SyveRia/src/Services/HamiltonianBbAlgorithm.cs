@@ -448,7 +448,7 @@ namespace SyveRia.Services
                 // A node is expanded only while it has neighbors, a path is reachable, and time
                 // remains. Otherwise it is treated as a finished candidate and evaluated against
                 // the best result.
-                var terminateSearchCondition = neighbors.Count != 0 && foundPathValue && (Environment.TickCount - _startTickCount < _data.MaxTimeMs || deepSearchOn);
+                var expandNode = neighbors.Count != 0 && foundPathValue && (Environment.TickCount - _startTickCount < _data.MaxTimeMs || deepSearchOn);
 
                 // remember best results in dictionary
                 if (cellDic.ContainsKey(path_to_explore.Path.Last()))
@@ -481,7 +481,7 @@ namespace SyveRia.Services
                         NumVisited: 0));
                 }
 
-                if (!terminateSearchCondition)
+                if (!expandNode)
                 {
                     // Only paths counted as double row can become a best result. Greater coverage
                     // wins, and equal coverage is broken by lower cost. _bestResults keeps at most
@@ -659,7 +659,7 @@ namespace SyveRia.Services
             var userTimeOutMs = Math.Max(0, this._data.UserTimeOutMs);
             // Integer division truncates before scaling: MaxTimeMs 3000 gives 3000/1000*2500 =
             // 7500 iterations, while 999 gives 0 and the while loop runs only once because
-            // terminateSearch turns false after the first pass.
+            // withinIterationBudget turns false after the first pass.
             var benchmarkMaxTimeIters = Math.Min(this._data.MaxTimeMs, 5000) / 1000 * 2500;
 
             var fullCells = new List<Int2>(cells);
@@ -679,8 +679,8 @@ namespace SyveRia.Services
 
             var iters = 0;
 
-            var terminateSearch = true;
-            while (pq.Count > 0 && terminateSearch &&
+            var withinIterationBudget = true;
+            while (pq.Count > 0 && withinIterationBudget &&
                    (Environment.TickCount - _startTickCount < userTimeOutMs ||  // always break if we exceded time budget    
                    deepSearchOn)                                        // only "break" if deep search is on at first loop -> "continue search until time out to search new options 
                    )
@@ -705,7 +705,7 @@ namespace SyveRia.Services
                 var lastCellIsValidEndCell = this._data.ValidEndNeighbors.Contains(lastCell);
                 var nextPathCoveredArea = this._coveredAreaCalculatorService.CalculatePathCoveredArea(path_to_explore.Path, this._data);
                 var pathIsDoubleRow = this._data.IsPathDoubleRow || lastCellIsValidEndCell;
-                var terminateSearchCondition = neighbors.Count != 0 && foundPathValue && terminateSearch;
+                var expandNode = neighbors.Count != 0 && foundPathValue && withinIterationBudget;
 
 
                 // remember best results in dictionary
@@ -738,7 +738,7 @@ namespace SyveRia.Services
 
                 // In the deployed variant, a double-row path is checked as a candidate result even
                 // while it can still be expanded. The expansion block below then runs as well.
-                if (!terminateSearchCondition || pathIsDoubleRow)
+                if (!expandNode || pathIsDoubleRow)
                 {
                     if (pathIsDoubleRow && nextPathCoveredArea.MeaningfullyGreaterThan(_bestCoverage ?? 0, 1) ||
                         pathIsDoubleRow && nextPathCoveredArea == _bestCoverage && nextPathCost < _bestCost)
@@ -844,7 +844,7 @@ namespace SyveRia.Services
                 }
 
 
-                if (terminateSearchCondition)
+                if (expandNode)
                 {
                     var breakFollowing = false;
                     var turnFollowing = false;
@@ -948,7 +948,7 @@ namespace SyveRia.Services
                 // The loop is bounded by the iteration budget and by UserTimeOutMs, whichever
                 // comes first, so the result depends on the iteration count as well as on
                 // wall-clock time.
-                terminateSearch = iters < benchmarkMaxTimeIters;
+                withinIterationBudget = iters < benchmarkMaxTimeIters;
             }
 
             if (this._bestResults.Count == 0)
