@@ -53,7 +53,7 @@ namespace SyveRia.Services
             this._pathCostCalculatorService = pathCostCalculatorService;
         }
 
-        public List<(double cost, List<Int2> path)> HamiltonianBbCrossAndReturn(List<Int2> points, int nrInitialPoints, bool _flag_use_deployed_version = false)
+        public List<(double cost, List<Int2> path)> HamiltonianBbCrossAndReturn(List<Int2> points, int nrInitialPoints, bool useDeployedVersion = false)
         {
             if (points == null || !points.Any())
             {
@@ -83,7 +83,7 @@ namespace SyveRia.Services
 
                 var wallNeighborCells = new List<Int2>();
                 var validNeighborCells = new List<Int2>();
-                this._data.Grid.GetNeighbors(this._data.Grid.EnteringPointCell, 8)
+                this._data.Grid.GetNeighbors(this._data.Grid.EnteringPointCell, HamiltonianBbAlgorithmData.NeighbourhoodType.Moore)
                     .ForEach(n =>
                     {
                         var position = _cellService.GetCellPosition(n, new List<Int2>(), this._data);
@@ -158,9 +158,9 @@ namespace SyveRia.Services
                     // 4-neighbors of the cells before it are collected along the way.
                     for (int i = 0; i < path.Count && indexOfClosestPoint == -1; i++)
                     {
-                        var tmpClosestPtNeighbors = _neighborService.GetFreeNeighbors(path[i], new HashSet<Int2>(points), this._data, 4);
+                        var freeNeighborsOfPathCell = _neighborService.GetFreeNeighbors(path[i], new HashSet<Int2>(points), this._data, 4);
 
-                        closestPointNeighbors = closestPointNeighbors.Union(tmpClosestPtNeighbors).ToList();
+                        closestPointNeighbors = closestPointNeighbors.Union(freeNeighborsOfPathCell).ToList();
 
                         if (this._data.Grid.CellsNearExternalWalls.Contains(path[i]))
                         {
@@ -178,7 +178,7 @@ namespace SyveRia.Services
                 this._bestCost = Double.MaxValue;
                 this._bestCoverage = Double.MinValue;
                 this._bestResults = new List<(double cost, List<Int2> path)>();
-                if (!_flag_use_deployed_version)
+                if (!useDeployedVersion)
                 {
                     // Only the path tail from that index onward is reopened to search. The head is
                     // put back in front of every result afterwards.
@@ -186,8 +186,8 @@ namespace SyveRia.Services
                 }
                 else
                 {
-                    var branchn1 = path.TakeLast(path.Count - indexOfClosestPoint).ToList();
-                    this._explorableBranches.Add(branchn1);
+                    var branch = path.TakeLast(path.Count - indexOfClosestPoint).ToList();
+                    this._explorableBranches.Add(branch);
                     ExploreBranches(points);
                 }
 
@@ -255,22 +255,22 @@ namespace SyveRia.Services
 
             for (int b = 0; b < _explorableBranches.Count; b++)
             {
-                var branchn1 = _explorableBranches[b].ToList();
+                var branch = _explorableBranches[b].ToList();
 
                 Boolean routingDone = false;
 
                 while (!routingDone)
                 {
 
-                    var availableCells = new HashSet<Int2>(points.Except(branchn1));
-                    this._neighborService.GetOrderedNeighbors(this._data, branchn1, availableCells).ForEach(n =>
+                    var availableCells = new HashSet<Int2>(points.Except(branch));
+                    this._neighborService.GetOrderedNeighbors(this._data, branch, availableCells).ForEach(n =>
                         {
-                            var branchTmp = branchn1.ToList();
+                            var branchTmp = branch.ToList();
                             branchTmp.Add(n);
 
-                            var neibhorList = this._neighborService.GetOrderedNeighbors(this._data, branchTmp, new HashSet<Int2>(availableCells.Except(branchTmp)));
+                            var nextStepNeighbors = this._neighborService.GetOrderedNeighbors(this._data, branchTmp, new HashSet<Int2>(availableCells.Except(branchTmp)));
 
-                            neibhorList.ForEach(n2 =>
+                            nextStepNeighbors.ForEach(n2 =>
                             {
                                 // The timer and the best values are reset for every pair of
                                 // candidate steps, so each deployed search gets its own full time
@@ -291,7 +291,7 @@ namespace SyveRia.Services
                                         return;
                                     }
 
-                                    if (neibhorList.Any(nTmp => _cellService.GetCellPosition(nTmp, branchTmp, this._data).HasFlag(CellPosition.InExtendedExternalWallArea)))
+                                    if (nextStepNeighbors.Any(nTmp => _cellService.GetCellPosition(nTmp, branchTmp, this._data).HasFlag(CellPosition.InExtendedExternalWallArea)))
                                     {
                                         return;
                                     }
@@ -300,9 +300,9 @@ namespace SyveRia.Services
                                 var newBranch = branchTmp.ToList();
                                 newBranch.Add(n2);
 
-                                var notFilledEnviroment = points.Except(newBranch).ToList();
+                                var unfilledCells = points.Except(newBranch).ToList();
 
-                                ExploringUsingPriorityQueue_Deployed(notFilledEnviroment, newBranch);
+                                ExploringUsingPriorityQueue_Deployed(unfilledCells, newBranch);
                                 routingDone = true;
                             });
                         }
@@ -310,11 +310,11 @@ namespace SyveRia.Services
 
                     if (!routingDone)
                     {
-                        if (branchn1.Count == 0)
+                        if (branch.Count == 0)
                         {
                             break;
                         }
-                        branchn1.RemoveAt(branchn1.Count - 1);
+                        branch.RemoveAt(branch.Count - 1);
                     }
                 }
 
@@ -444,11 +444,11 @@ namespace SyveRia.Services
                 var nextPathCost = CalculateNextPathCost(path_to_explore);
                 var lastCell = path_to_explore.Path.Last();
                 var nextPathCoveredArea = this._coveredAreaCalculatorService.CalculatePathCoveredArea(path_to_explore.Path, this._data);
-                var pathIsDoubleRow = this._data.IsPathDoubleRow || this._data.Grid.GetNeighbors(this._data.Grid.EnteringPointCell, 4).Contains(lastCell);
+                var pathIsDoubleRow = this._data.IsPathDoubleRow || this._data.Grid.GetNeighbors(this._data.Grid.EnteringPointCell, HamiltonianBbAlgorithmData.NeighbourhoodType.VonNeumann).Contains(lastCell);
                 // A node is expanded only while it has neighbors, a path is reachable, and time
                 // remains. Otherwise it is treated as a finished candidate and evaluated against
                 // the best result.
-                var terminateSearchCondition = neighbors.Count != 0 && foundPathValue && (Environment.TickCount - _startTickCount < _data.MaxTimeMs || deepSearchOn);
+                var expandNode = neighbors.Count != 0 && foundPathValue && (Environment.TickCount - _startTickCount < _data.MaxTimeMs || deepSearchOn);
 
                 // remember best results in dictionary
                 if (cellDic.ContainsKey(path_to_explore.Path.Last()))
@@ -481,7 +481,7 @@ namespace SyveRia.Services
                         NumVisited: 0));
                 }
 
-                if (!terminateSearchCondition)
+                if (!expandNode)
                 {
                     // Only paths counted as double row can become a best result. Greater coverage
                     // wins, and equal coverage is broken by lower cost. _bestResults keeps at most
@@ -531,19 +531,19 @@ namespace SyveRia.Services
                                 4);
 
                         var exploredPathList = path_to_explore.Path.Take(path_to_explore.Path.Count - 1).ToList();
-                        foreach (var tmpFreeNeighbor in freeNeighbors)
+                        foreach (var freeNeighbor in freeNeighbors)
                         {
                             if (pq.Count >= pq.MaxSize)
                             {
                                 break;
                             }
 
-                            var tmpExploredPathList = exploredPathList.ToList();
-                            tmpExploredPathList.Add(tmpFreeNeighbor);
+                            var backtrackPath = exploredPathList.ToList();
+                            backtrackPath.Add(freeNeighbor);
                             // Backtrack candidates get a priority of twice MaxSize. This is above
                             // any regular priority, so they are dequeued only after every forward
                             // extension has been taken.
-                            pq.Enqueue(new PathNode(tmpExploredPathList, nextPathCost), (2 * pq.MaxSize));
+                            pq.Enqueue(new PathNode(backtrackPath, nextPathCost), (2 * pq.MaxSize));
                         }
                     }
                 
@@ -659,7 +659,7 @@ namespace SyveRia.Services
             var userTimeOutMs = Math.Max(0, this._data.UserTimeOutMs);
             // Integer division truncates before scaling: MaxTimeMs 3000 gives 3000/1000*2500 =
             // 7500 iterations, while 999 gives 0 and the while loop runs only once because
-            // terminateSearch turns false after the first pass.
+            // withinIterationBudget turns false after the first pass.
             var benchmarkMaxTimeIters = Math.Min(this._data.MaxTimeMs, 5000) / 1000 * 2500;
 
             var fullCells = new List<Int2>(cells);
@@ -679,8 +679,8 @@ namespace SyveRia.Services
 
             var iters = 0;
 
-            var terminateSearch = true;
-            while (pq.Count > 0 && terminateSearch &&
+            var withinIterationBudget = true;
+            while (pq.Count > 0 && withinIterationBudget &&
                    (Environment.TickCount - _startTickCount < userTimeOutMs ||  // always break if we exceded time budget    
                    deepSearchOn)                                        // only "break" if deep search is on at first loop -> "continue search until time out to search new options 
                    )
@@ -705,7 +705,7 @@ namespace SyveRia.Services
                 var lastCellIsValidEndCell = this._data.ValidEndNeighbors.Contains(lastCell);
                 var nextPathCoveredArea = this._coveredAreaCalculatorService.CalculatePathCoveredArea(path_to_explore.Path, this._data);
                 var pathIsDoubleRow = this._data.IsPathDoubleRow || lastCellIsValidEndCell;
-                var terminateSearchCondition = neighbors.Count != 0 && foundPathValue && terminateSearch;
+                var expandNode = neighbors.Count != 0 && foundPathValue && withinIterationBudget;
 
 
                 // remember best results in dictionary
@@ -738,7 +738,7 @@ namespace SyveRia.Services
 
                 // In the deployed variant, a double-row path is checked as a candidate result even
                 // while it can still be expanded. The expansion block below then runs as well.
-                if (!terminateSearchCondition || pathIsDoubleRow)
+                if (!expandNode || pathIsDoubleRow)
                 {
                     if (pathIsDoubleRow && nextPathCoveredArea.MeaningfullyGreaterThan(_bestCoverage ?? 0, 1) ||
                         pathIsDoubleRow && nextPathCoveredArea == _bestCoverage && nextPathCost < _bestCost)
@@ -829,22 +829,22 @@ namespace SyveRia.Services
                             4);
 
                         var exploredPathList = path_to_explore.Path.Take(path_to_explore.Path.Count - 1).ToList();
-                        foreach (var tmpFreeNeighbor in freeNeighbors)
+                        foreach (var freeNeighbor in freeNeighbors)
                         {
                             if (pq.Count >= pq.MaxSize)
                             {
                                 break;
                             }
 
-                            var tmpExploredPathList = exploredPathList.ToList();
-                            tmpExploredPathList.Add(tmpFreeNeighbor);
-                            pq.Enqueue(new PathNode(tmpExploredPathList, nextPathCost), (2 * pq.MaxSize));
+                            var backtrackPath = exploredPathList.ToList();
+                            backtrackPath.Add(freeNeighbor);
+                            pq.Enqueue(new PathNode(backtrackPath, nextPathCost), (2 * pq.MaxSize));
                         }
                     }
                 }
 
 
-                if (terminateSearchCondition)
+                if (expandNode)
                 {
                     var breakFollowing = false;
                     var turnFollowing = false;
@@ -908,7 +908,7 @@ namespace SyveRia.Services
 
 
                         // av unknown reason add valueless cell for plotting coverage (temp hack for plotting)
-                        var isDoubleRow = this._data.IsPathDoubleRow || this._data.Grid.GetNeighbors(this._data.Grid.EnteringPointCell,4).Contains(followPair.Cell);
+                        var isDoubleRow = this._data.IsPathDoubleRow || this._data.Grid.GetNeighbors(this._data.Grid.EnteringPointCell, HamiltonianBbAlgorithmData.NeighbourhoodType.VonNeumann).Contains(followPair.Cell);
 
                         if (followPair.FollowValue > 0 || isDoubleRow)
                         {
@@ -948,7 +948,7 @@ namespace SyveRia.Services
                 // The loop is bounded by the iteration budget and by UserTimeOutMs, whichever
                 // comes first, so the result depends on the iteration count as well as on
                 // wall-clock time.
-                terminateSearch = iters < benchmarkMaxTimeIters;
+                withinIterationBudget = iters < benchmarkMaxTimeIters;
             }
 
             if (this._bestResults.Count == 0)
@@ -1026,7 +1026,7 @@ namespace SyveRia.Services
             return movesToPoint;
         }
 
-        private List<Int2> GetTargetPathPoints(Int2 _entering_point, Int2 _starting_point)
+        private List<Int2> GetTargetPathPoints(Int2 enteringPoint, Int2 startingPoint)
         {
             var targetPoints = new List<Int2>();
 
@@ -1034,25 +1034,25 @@ namespace SyveRia.Services
             {
                 if (this._data.Grid.CellsNearExternalWalls.Count > 0)
                 {
-                    var _intermediate_points_to_pass = this._data.Grid.IntermediateCellsToPass.ToList();
-                    var current_p = new Int2(_entering_point.X, _entering_point.Y);
+                    var intermediatePointsToPass = this._data.Grid.IntermediateCellsToPass.ToList();
+                    var current_p = new Int2(enteringPoint.X, enteringPoint.Y);
 
-                    while (_intermediate_points_to_pass.Count > 0)
+                    while (intermediatePointsToPass.Count > 0)
                     {
                         // Intermediate cells are ordered greedily, each time taking the one
                         // nearest the last. The start point is added last unless it is already in
                         // the list.
-                        var index_closest = CommonTools.GetClosestIndex(_intermediate_points_to_pass, current_p);
-                        var mgn = CommonTools.GetMagnitude(current_p, _intermediate_points_to_pass[index_closest]);
+                        var index_closest = CommonTools.GetClosestIndex(intermediatePointsToPass, current_p);
+                        var mgn = CommonTools.GetMagnitude(current_p, intermediatePointsToPass[index_closest]);
 
-                        targetPoints.Add(_intermediate_points_to_pass[index_closest]);
-                        current_p = _intermediate_points_to_pass[index_closest];
-                        _intermediate_points_to_pass.RemoveAt(index_closest);
+                        targetPoints.Add(intermediatePointsToPass[index_closest]);
+                        current_p = intermediatePointsToPass[index_closest];
+                        intermediatePointsToPass.RemoveAt(index_closest);
                     }
 
-                    if (!targetPoints.Any(p => p == _starting_point))
+                    if (!targetPoints.Any(p => p == startingPoint))
                     {
-                        targetPoints.Add(_starting_point);
+                        targetPoints.Add(startingPoint);
                     }
                 }
                 else
@@ -1060,9 +1060,9 @@ namespace SyveRia.Services
                     // When there are no external-wall cells, the only target is the start cell. If
                     // it is the same as the entry, the list stays empty and the tree search is
                     // skipped.
-                    if (_entering_point != _starting_point)
+                    if (enteringPoint != startingPoint)
                     {
-                        targetPoints.Add(_starting_point);
+                        targetPoints.Add(startingPoint);
                     }
                 }
             }
@@ -1070,9 +1070,9 @@ namespace SyveRia.Services
             {
                 // Whatever the failure, the start point is still added, so the caller always has
                 // at least the start as a target.
-                if (!targetPoints.Any(p => p == _starting_point))
+                if (!targetPoints.Any(p => p == startingPoint))
                 {
-                    targetPoints.Add(_starting_point);
+                    targetPoints.Add(startingPoint);
                 }
 
                 Console.WriteLine(e.Message);

@@ -13,13 +13,13 @@ namespace SyveRia.Services
     public class NeighborService : INeighborService
     {
         private readonly ICellService _cellService;
-        private readonly IGridCalculationService _gridGeometryService;
+        private readonly IGridCalculationService _gridCalculationService;
 
         public NeighborService(ICellService cellService,
-            IGridCalculationService gridGeometryService)
+            IGridCalculationService gridCalculationService)
         {
             _cellService = cellService;
-            _gridGeometryService = gridGeometryService;
+            _gridCalculationService = gridCalculationService;
         }
 
         /// <summary>
@@ -51,10 +51,10 @@ namespace SyveRia.Services
             return GetFreeNeighbors(node, available, data, 8)
                                         .FirstOrDefault(n =>
                                         {
-                                            var d = n - node;
-                                            if (d.X == 0 && dir.X == 0)
+                                            var offset = n - node;
+                                            if (offset.X == 0 && dir.X == 0)
                                                 return true;
-                                            if (d.Y == 0 && dir.Y == 0)
+                                            if (offset.Y == 0 && dir.Y == 0)
                                                 return true;
                                             return false;
                                         });
@@ -153,7 +153,7 @@ namespace SyveRia.Services
         {
             // A linear scan of available for each candidate, with the same result as a Contains
             // check.
-            return data.Grid.GetNeighbors(coordinate, 4).Where(np => available.Any(p => np.Equals(p))).ToList();
+            return data.Grid.GetNeighbors(coordinate, HamiltonianBbAlgorithmData.NeighbourhoodType.VonNeumann).Where(np => available.Any(p => np.Equals(p))).ToList();
         }
 
         /// <summary>
@@ -191,13 +191,13 @@ namespace SyveRia.Services
                 return neighbors;
 
             var last = path.Last();
-            var dir = _gridGeometryService.GetLastPathSegmentDirection(path);
+            var dir = _gridCalculationService.GetLastPathSegmentDirection(path);
             var dir_neighbor = new Int2(last.X + dir.X, last.Y + dir.Y);
             // Walks the path from its end and takes the step direction of each consecutive pair.
             // The leading run that matches dir is the length of the current straight segment.
             var relativeCoords = path.AsEnumerable()
                 .Reverse()
-                .Pairwise((end, start) => _gridGeometryService.GetRelativeCoordinatesForPoint(start, end))
+                .Pairwise((end, start) => _gridCalculationService.GetRelativeCoordinatesForPoint(start, end))
                 .ToList();
             var actualCount = relativeCoords.TakeWhile(cellDir => dir.X == cellDir.X && dir.Y == cellDir.Y).Count();
 
@@ -216,19 +216,19 @@ namespace SyveRia.Services
 
         private List<Int2> OrderNeighborsByCellAndForwardValues(List<Int2> path, List<Int2> neighbors, HamiltonianBbAlgorithmData data)
         {
-            var forwardCell = _gridGeometryService.GetForwardPreferredCellForLastPathSegment(path, neighbors);
+            var forwardCell = _gridCalculationService.GetForwardPreferredCellForLastPathSegment(path, neighbors);
             // A matching forward cell gets half of PreferForwardValue added to its cell value.
             var forwardValueMultiplier = data.RoutingControlParams.PreferForwardValue / 2f;
             var neighborsAndValues = new List<(Int2, double)>(neighbors.Count);
             for (int i=0; i<neighbors.Count; i++)
             {
                 var n = neighbors[i];
-                var is_f = forwardCell != null && forwardCell.X == n.X && forwardCell.Y == n.Y;
+                var isForwardCell = forwardCell != null && forwardCell.X == n.X && forwardCell.Y == n.Y;
                 var pos = _cellService.GetCellPosition(n, path, data);
                 double val = _cellService.GetCellValueFromPosition(pos, n, data);
                 // The non-short-circuit & is used here; with bool operands it gives the same
                 // result as &&.
-                val += data.RoutingControlParams.PreferForwardNeighbor & is_f
+                val += data.RoutingControlParams.PreferForwardNeighbor & isForwardCell
                     ? forwardValueMultiplier : 0;
                 neighborsAndValues.Add((n, val));
 
@@ -238,10 +238,10 @@ namespace SyveRia.Services
             return neighborsAndValues.OrderByDescending(n => n.Item2).Select(n => n.Item1).ToList();
         }
 
-        private double GetRatioDistance(int c_distance, int p_length, HamiltonianBbAlgorithmData data)
+        private double GetRatioDistance(int cellDistance, int pathLength, HamiltonianBbAlgorithmData data)
         {
             // A zero length or distance gives a neutral ratio of 1 and avoids dividing by zero.
-            if (p_length == 0 || c_distance == 0)
+            if (pathLength == 0 || cellDistance == 0)
                 return 1.0;
 
             switch (data.RoutingControlParams.PathFollowCellPreference)
@@ -250,10 +250,10 @@ namespace SyveRia.Services
                     return 1.0;
 
                 case PathFollowCellPreference.PreferFarthest:
-                    return c_distance / (p_length + float.Epsilon);
+                    return cellDistance / (pathLength + float.Epsilon);
 
                 case PathFollowCellPreference.PreferNearest:
-                    return 1.0 / (c_distance + float.Epsilon);
+                    return 1.0 / (cellDistance + float.Epsilon);
 
                 default:
                     return 1.0;
@@ -273,7 +273,7 @@ namespace SyveRia.Services
                     var remainingNeighbors = pathNeighbors.Where(_elem => !_elem.Item2.HasFlag(CellPosition.NearPath)).Select(_elem => _elem.Item1).ToList();
                     // Each near-path candidate is ranked by the distance along the path to a path
                     // cell next to it, other than the last cell.
-                    var filteredNearest = nearestPathNeighbors.Select(_elem => (_gridGeometryService.DistanceAlongPath(path, GetFilterdPathNeighbor(_elem.Item1, path, data)), _elem.Item1, _elem.Item2)).ToList();
+                    var filteredNearest = nearestPathNeighbors.Select(_elem => (_gridCalculationService.DistanceAlongPath(path, GetFilterdPathNeighbor(_elem.Item1, path, data)), _elem.Item1, _elem.Item2)).ToList();
                     var orderedNearest = data.RoutingControlParams.PathFollowCellPreference == PathFollowCellPreference.PreferFarthest
                         ? filteredNearest.OrderByDescending(_elem => _elem.Item1).ToList()
                         : filteredNearest.OrderBy(_elem => _elem.Item1).ToList();
@@ -303,7 +303,7 @@ namespace SyveRia.Services
             // With fewer than two cells there is no earlier path cell to follow, so null is passed
             // on as the distance target.
             if (path.Count < 2) return null;
-            return data.Grid.GetNeighbors(coordinate, 4).Except(path.TakeLast(1)).ToList().Where(_cell => path.Contains(_cell)).FirstOrDefault();
+            return data.Grid.GetNeighbors(coordinate, HamiltonianBbAlgorithmData.NeighbourhoodType.VonNeumann).Except(path.TakeLast(1)).ToList().Where(_cell => path.Contains(_cell)).FirstOrDefault();
         }
 
         private Int2 GetPathNeighbor(Int2 coordinate, List<Int2> path, HamiltonianBbAlgorithmData data)
@@ -312,7 +312,7 @@ namespace SyveRia.Services
             // Paths shorter than four cells have no earlier cell worth following.
             if (path.Count >= 4)
             {
-                var cellNeighbors = data.Grid.GetNeighbors(coordinate, 4);
+                var cellNeighbors = data.Grid.GetNeighbors(coordinate, HamiltonianBbAlgorithmData.NeighbourhoodType.VonNeumann);
                 try
                 {
                             pathNeighbor = path.First(p =>
@@ -338,7 +338,7 @@ namespace SyveRia.Services
 
         private List<int> GetPathNeighborDistance(List<Int2> neighbors, List<Int2> path, HamiltonianBbAlgorithmData data)
         {
-            return neighbors.Select(n => _gridGeometryService.DistanceAlongPath(path, GetPathNeighbor(n, path, data))).ToList();
+            return neighbors.Select(n => _gridCalculationService.DistanceAlongPath(path, GetPathNeighbor(n, path, data))).ToList();
         }
 
     }

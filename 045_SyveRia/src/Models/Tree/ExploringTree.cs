@@ -61,21 +61,21 @@ namespace SyveRia.Models.Tree
 			List<Int2> childPath = pNode.CPath.ToList();
 			List<Int2> childNeighborPath = pNode.CNeighborPath.ToList();
 			List<Int2> childTargetPoints = pNode.CTargetPoints.ToList();
-			bool bFound = true;
+			bool moveCompleted = true;
 			foreach (var neighbor in moveToNeighbor)
 			{
 				childPath.Add(neighbor);
 
-				List<Int2> cNeighbor = _neighborService.GetFreeNeighbors(neighbor,
+				List<Int2> freeNeighbors = _neighborService.GetFreeNeighbors(neighbor,
 					new HashSet<Int2>(_data.RoomPoints.Except(childPath)), _data, 4);
-				childNeighborPath = childNeighborPath.Concat(cNeighbor).Except(childPath).ToList();
+				childNeighborPath = childNeighborPath.Concat(freeNeighbors).Except(childPath).ToList();
 
 				// If a step consumes the last free valid end neighbour, that cell is dropped from
 				// the path and the child is not queued.
 				if (_data.ValidEndNeighbors.Except(childPath).ToList().Count < 1)
 				{
 					childPath = childPath.Take(childPath.Count - 1).ToList();
-					bFound = false;
+					moveCompleted = false;
 					break;
 				}
 
@@ -97,7 +97,7 @@ namespace SyveRia.Models.Tree
 				BestTreeNode = childNode;
 
 			if (
-				bFound &&
+				moveCompleted &&
 				_target_points.Count > 0 &&
 				childNode.CReachedTargetPoints.Count >= BestTreeNode.CReachedTargetPoints.Count
 			)
@@ -118,8 +118,7 @@ namespace SyveRia.Models.Tree
 		float GetDistance(Int2 a, Int2 b)
 		{
 			int dx = a.X - b.X, dy = a.Y - b.Y;
-			float dist = dx * dx + dy * dy;
-			return dist;
+			return dx * dx + dy * dy;
 		}
 
 		/// <summary>
@@ -190,14 +189,14 @@ namespace SyveRia.Models.Tree
 
 				if (_target_points.Count == 0 && NeedToGetBackToStartPoint)
 				{
-					var _local_free_cells = new HashSet<Int2>(_data.RoomPoints.Except(nNode.CPath));
+					var freeCells = new HashSet<Int2>(_data.RoomPoints.Except(nNode.CPath));
 					// Uses eight directions around the start, but each candidate must still have a
 					// free four-direction neighbour to be reachable.
-					var startPtNeighbors = _neighborService.GetFreeNeighbors(_data.StartPoint, _local_free_cells, _data, 8);
+					var startPtNeighbors = _neighborService.GetFreeNeighbors(_data.StartPoint, freeCells, _data, 8);
 					if (startPtNeighbors.Count == 0)
 						startPtNeighbors = _data.RoomPoints.Except(nNode.CPath).ToList();
 
-					var orderedTarget = startPtNeighbors.Where(n => _neighborService.GetFreeNeighbors(n, _local_free_cells, _data, 4).Count > 0)
+					var orderedTarget = startPtNeighbors.Where(n => _neighborService.GetFreeNeighbors(n, freeCells, _data, 4).Count > 0)
 												.Select(n => (CommonTools.GetMagnitude(n, _data.StartPoint), n)).OrderBy(p => p.Item1).Select(n => n.Item2).ToList();
 
 					// The nearest such cell becomes the single new target, so the search goes on

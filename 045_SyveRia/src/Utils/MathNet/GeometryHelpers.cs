@@ -145,8 +145,7 @@ namespace SyveRia.Utils.MathNet
                     continue;
                 }
 
-                var triangleArea = CalculateTriangleSize(previousPoint, current, polygonCentroid);
-                area += triangleArea;             
+                area += CalculateTriangleSize(previousPoint, current, polygonCentroid);
 
                 previousPoint = current;
             }
@@ -176,12 +175,10 @@ namespace SyveRia.Utils.MathNet
             var distanceBC = Math.Sqrt(bc.X * bc.X + bc.Y * bc.Y);
 
             //Herons formula for triangle side
-            var sp = (distanceAB + distanceAC + distanceBC) / 2;
+            var semiPerimeter = (distanceAB + distanceAC + distanceBC) / 2;
             // For nearly flat triangles rounding can make the product slightly negative, which
             // gives NaN.
-            var triangleArea = Math.Sqrt(sp * (sp - distanceAB) * (sp - distanceAC) * (sp - distanceBC));
-
-            return triangleArea;
+            return Math.Sqrt(semiPerimeter * (semiPerimeter - distanceAB) * (semiPerimeter - distanceAC) * (semiPerimeter - distanceBC));
         }
 
         /// <summary>
@@ -312,12 +309,12 @@ namespace SyveRia.Utils.MathNet
 
             foreach (var edge in polygon.Edges)
             {
-                var distance = GetDistance(point, edge, out Point2D? result);
+                var distance = GetDistance(point, edge, out Point2D? edgeClosestPoint);
 
-                if (result != null && distance < nearestDistance)
+                if (edgeClosestPoint != null && distance < nearestDistance)
                 {
                     closestEdge = edge;
-                    closestPoint = result;
+                    closestPoint = edgeClosestPoint;
                     nearestDistance = distance;
                 }
             }

@@ -53,14 +53,12 @@ public static class MADParameterExtensions
         {
             parameter.ApplyDefaultValuesML();
         }
-        RadiatorConnectionsRouteParameters routeParams = new RadiatorConnectionsRouteParameters
+        return new RadiatorConnectionsRouteParameters
         {
             Options = parameter?.Options.ToLegacyRadiator(),
             Radiators = parameter.Space?.Terminals.ToList().ConvertAll(t => t.ToLegacyRadiator()),
             Space = parameter.Space.ToLegacy(parameter?.Options?.RoutePreferences)
         };
-
-        return routeParams;
     }
     
     /// <summary>
@@ -120,7 +118,7 @@ public static class MADParameterExtensions
             .Select(spt => new Point2D(spt.Position.X, spt.Position.Y))
             .FirstOrDefault();
         
-        var tmpStartPoint = enteringPoint;
+        var startPoint = enteringPoint;
         if (parameter.Options.MLMeta is MLRoutingParameters meta)
         {
             var metaProperties     = meta.GetType().GetProperties();
@@ -148,7 +146,7 @@ public static class MADParameterExtensions
                     case nameof(MLRoutingParameters.StartPoint):
                         float[] sp = (float[])mlProp.GetValue(meta);
                         var (size, offset) = room.Area.GetSizeAndOffset();
-                        tmpStartPoint = new Point2D(sp[0] * size.X + offset.X, sp[1] * size.Y + offset.Y);
+                        startPoint = new Point2D(sp[0] * size.X + offset.X, sp[1] * size.Y + offset.Y);
                         break;
                 }
             }
@@ -221,7 +219,7 @@ public static class MADParameterExtensions
             RoutingControlParams            = routingParameters,
             Room                            = room,
             ExternalWalls                   = externalWalls,
-            StartPoint                      = tmpStartPoint,
+            StartPoint                      = startPoint,
             EnteringPoint                   = enteringPoint,
             MaxEmptyAreaPercentage          = DefaultValues.UnderFloorHeating.MaxEmptyAreaPercentage,
             PathFollowAfterOneRound         = DefaultValues.UnderFloorHeating.PathFollowAfterOneRound,
@@ -236,7 +234,6 @@ public static class MADParameterExtensions
         var points = parameters.Ufh2DEnvParameters.ActiveRoom.AreaPoints.Select(p => p.ToPoint2D()).ToList();
         var externalWallsIndicesList = UnderfloorHeating.Common.Helpers.CommonFunctions
             .GetStartEndExternalWallsIndices(parameters.Ufh2DEnvParameters, parameters.UserParameters, points).Item2;
-        var startPoint = tmpStartPoint;
         if (externalWallsIndicesList.Count == 0)
         {
             parameters.StartPoint = points[UnderfloorHeating.Common.Helpers.CommonFunctions.GetClosestPointIndexInArray(startPoint, points)];
@@ -269,7 +266,7 @@ public static class MADParameterExtensions
             MaxAvailablePipeLength          = param.Options.RouteOptions.MaxRouteLength,
             FlagEvenPipeDistance            = DefaultValues.UnderFloorHeating.FlagEvenPipeDistance,
             TargetRoutingPattern            = param.Options.RouteOptions.RouteConfigurationType.ToLegacyUFH(),
-            MaxSearchTimeMS                 = 2000,
+            MaxSearchTimeMS                 = DefaultValues.UnderFloorHeating.MaxSearchTimeMs,
             MaxTimeOutMS                    = param.Options.RoutingTimeoutMs,
             UseEntryPoint                   = DefaultValues.UnderFloorHeating.UseEntryPoint
         };
