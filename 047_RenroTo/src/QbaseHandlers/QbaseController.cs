@@ -279,7 +279,7 @@ namespace RenroTo.QbaseHandlers
                 // The struct array comes back as a typed Array. The cast to object[] works only
                 // for arrays of reference types, because array covariance does not cover
                 // value-type elements.
-                var returnValue =  currentQbf.getStructArray(attribute.AttributeID, type);
+                var returnValue = currentQbf.getStructArray(attribute.AttributeID, type);
                 attribute.SetValue((object[]) returnValue);
             }}
         };
