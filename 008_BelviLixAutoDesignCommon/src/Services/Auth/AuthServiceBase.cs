@@ -77,9 +77,23 @@ public abstract class AuthServiceBase
         lock (Signing)
         {
             string? verify = Signing.Sign(content, SigningSecret);
-            // Exact string comparison; a null signature only matches a null re-signature.
-            return signature == verify;
+            // A null signature only matches a null re-signature.
+            return SignaturesEqual(signature, verify);
         }
+    }
+
+    /// <summary>
+    /// Compares two signatures in a time that depends only on their lengths, so the time taken
+    /// shows nothing of how much of a signature matches. A null only matches a null.
+    /// </summary>
+    protected static bool SignaturesEqual(string? signature, string? verify)
+    {
+        if (signature == null || verify == null)
+            return signature == verify;
+        int difference = signature.Length ^ verify.Length;
+        for (int i = 0; i < signature.Length && i < verify.Length; i++)
+            difference |= signature[i] ^ verify[i];
+        return difference == 0;
     }
 
     /// <summary>

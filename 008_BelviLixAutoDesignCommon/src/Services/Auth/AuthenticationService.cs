@@ -146,9 +146,9 @@ public class AuthenticationService : AuthServiceBase, IAuthenticationService
                 throw new AuthenticationException("Unknown client.");
 
             // The signature is verified by re-signing the content with the client's secret and
-            // comparing the two strings exactly.
+            // comparing the two strings in constant time.
             string verify = Signing.Sign(content, appSecret.Secret);
-            if (string.IsNullOrEmpty(verify) || signature != verify)
+            if (string.IsNullOrEmpty(verify) || !SignaturesEqual(signature, verify))
                 throw new AuthenticationException("Signature is invalid.");
         }
         catch (MADException) { throw; }
