@@ -112,8 +112,6 @@ namespace DalneNex.Connect.AutoCAD.FenmeRen.Commands
                         }
                     }
                 }
-
-                result = true;
             }
             catch
             {
