@@ -1,3 +1,5 @@
+using BelviLix.AutoDesign.Math.Extensions;
+
 namespace BelviLix.AutoDesign.Math.Models.Base;
 
 /// <inheritdoc cref="Interfaces.Models.IVector{T}"/>
@@ -25,9 +27,8 @@ public abstract class IntVector : Vector<int>, Interfaces.Models.IIntVector
         if (dimensions != arrayB.Length)
             throw new ArgumentException($"Vectors are different sizes ({dimensions} != {arrayB.Length})");
 
-        // The result is created from a's concrete type and cast to DoubleVector, so a must create
-        // an instance that is a DoubleVector.
-        DoubleVector result = (DoubleVector)Activator.CreateInstance(a.GetType())!;
+        // The result is the double vector of a's size (Int2 gives Double2, Int3 gives Double3).
+        DoubleVector result = (DoubleVector)a.ToDouble();
         for (int i = 0; i < dimensions; i++)
         {
             result[i] = a[i] + b[i];
@@ -53,9 +54,8 @@ public abstract class IntVector : Vector<int>, Interfaces.Models.IIntVector
         if (dimensions != arrayB.Length)
             throw new ArgumentException($"Vectors are different sizes ({dimensions} != {arrayB.Length})");
 
-        // The result is created from a's concrete type and cast to DoubleVector, so a must create
-        // an instance that is a DoubleVector.
-        DoubleVector result = (DoubleVector)Activator.CreateInstance(a.GetType())!;
+        // The result is the double vector of a's size (Int2 gives Double2, Int3 gives Double3).
+        DoubleVector result = (DoubleVector)a.ToDouble();
         for (int i = 0; i < dimensions; i++)
         {
             result[i] = a[i] - b[i];
