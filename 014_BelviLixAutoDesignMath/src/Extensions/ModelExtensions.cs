@@ -48,9 +48,9 @@ namespace BelviLix.AutoDesign.Math.Extensions
         /// <returns><paramref name="vector"/> in the form of a <see cref="DenseMatrix"/>.</returns>
         public static DenseMatrix ToColumnDenseMatrix(this IVector<double> vector)
         {
-            // The components are passed as the row arrays, one per element, so n components build
-            // an n x 1 column matrix.
-            return MathNet.Numerics.LinearAlgebra.Matrix<double>.Build.DenseOfRowArrays(vector.ToArray()) as DenseMatrix;
+            // The components are passed as the one column array, so n components build an n x 1
+            // column matrix.
+            return MathNet.Numerics.LinearAlgebra.Matrix<double>.Build.DenseOfColumnArrays(vector.ToArray()) as DenseMatrix;
         }
 
         /// <summary>
@@ -60,9 +60,9 @@ namespace BelviLix.AutoDesign.Math.Extensions
         /// <returns><paramref name="vector"/> in the form of a <see cref="DenseMatrix"/>.</returns>
         public static DenseMatrix ToRowDenseMatrix(this IVector<double> vector)
         {
-            // The components are passed as the column arrays, one per element, so n components
-            // build a 1 x n row matrix.
-            return MathNet.Numerics.LinearAlgebra.Matrix<double>.Build.DenseOfColumnArrays(vector.ToArray()) as DenseMatrix;
+            // The components are passed as the one row array, so n components build a 1 x n row
+            // matrix.
+            return MathNet.Numerics.LinearAlgebra.Matrix<double>.Build.DenseOfRowArrays(vector.ToArray()) as DenseMatrix;
         }
 
         /// <summary>
