@@ -126,11 +126,12 @@ namespace BelviLix.AutoDesign.ServiceApp.ViewModels
         /// <param name="lvl"></param>
         public void ShowMessage(string msg, ErrorLevel lvl = ErrorLevel.Info)
         {
-            // The lock serializes callers, and Invoke runs synchronously on the UI thread, so
-            // messages are applied one at a time in call order.
-            lock (lockShowMessage)
+            // Invoke runs synchronously on the UI thread and the lock is taken there, so messages
+            // are applied one at a time, and a worker never holds the lock while it waits for the
+            // UI thread.
+            Dispatcher.Invoke(() =>
             {
-                Dispatcher.Invoke(() =>
+                lock (lockShowMessage)
                 {
                     switch (lvl)
                     {
@@ -174,10 +175,10 @@ namespace BelviLix.AutoDesign.ServiceApp.ViewModels
 
 
 
-                });
+                }
 
 
-            }
+            });
             
 
         }
