@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Runtime.Serialization;
 using System.Windows.Media.Media3D;
 using System.Xml.Serialization;
@@ -61,16 +62,17 @@ namespace BelviLix.Plugins.Models.AHU
             get
             {
                 // The "r" round-trip format keeps the exact double, so serializing and reading
-                // back loses no precision.
-                return this.dimension1.ToString("r");
+                // back loses no precision; the invariant culture writes the same text on every
+                // machine.
+                return this.dimension1.ToString("r", CultureInfo.InvariantCulture);
             }
 
             set
             {
                 double parsedValue;
                 // Text that does not parse leaves the previous value unchanged, and parsing uses
-                // the current culture.
-                if (double.TryParse(value, out parsedValue))
+                // the invariant culture it was written in.
+                if (double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out parsedValue))
                 {
                     this.dimension1 = parsedValue;
                 }
@@ -83,13 +85,13 @@ namespace BelviLix.Plugins.Models.AHU
         {
             get
             {
-                return this.dimension2.ToString("r");
+                return this.dimension2.ToString("r", CultureInfo.InvariantCulture);
             }
 
             set
             {
                 double parsedValue;
-                if (double.TryParse(value, out parsedValue))
+                if (double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out parsedValue))
                 {
                     this.dimension2 = parsedValue;
                 }
