@@ -87,6 +87,7 @@ namespace BelviLix.AutoDesign.Common.Services
                 var transmission = Transmissions[id];
                 if (Transmissions.Remove(id))
                 {
+                    transmission.End = DateTime.UtcNow;
                     Completed.Add(transmission);
                     if(Completed.Count > MaxHistory)
                     {

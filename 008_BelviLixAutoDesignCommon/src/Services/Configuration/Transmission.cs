@@ -19,9 +19,9 @@ namespace BelviLix.AutoDesign.Common.Models
         public DateTime? Start { get; }
 
         /// <summary>
-        /// No setter, so End stays null and Duration returns null for every instance.
+        /// Null until the transfer ends; Duration returns null until then.
         /// </summary>
-        public DateTime? End { get; }
+        public DateTime? End { get; set; }
 
         public TimeSpan? Duration
         {
