@@ -108,5 +108,17 @@ namespace Common.Tests
 
             Assert.True(transmissions.HasOnGoingTransmissions);
         }
+
+        public class Inner { public int V { get; set; } }
+        public class Base { public string A { get; set; } public Inner Nested { get; set; } }
+        public class Derived : Base { public string Extra { get; set; } }
+
+        [Fact]
+        public void Serializing_as_a_base_type_omits_the_derived_members_and_keeps_nested_objects_whole()
+        {
+            var json = BelviLix.AutoDesign.Common.Utils.SerializationUtils.SerializeToJSON(new Derived { A = "a", Extra = "x", Nested = new Inner { V = 3 } }, typeof(Base));
+
+            Assert.Equal("{\"A\":\"a\",\"Nested\":{\"V\":3}}", json);
+        }
     }
 }

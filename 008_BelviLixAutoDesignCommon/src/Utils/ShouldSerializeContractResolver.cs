@@ -17,10 +17,10 @@ namespace BelviLix.AutoDesign.Common.Utils {
 
             property.ShouldSerialize = instance => {
                 Type valueType = instance.GetType();
-                // The instance must be the target type or one of its subclasses for any property
-                // to be written.
+                // Only instances of the target type or one of its subclasses are restricted;
+                // objects of other types, such as nested values, keep all their properties.
                 bool isMatchingType = TargetType == valueType || TargetType.IsAssignableFrom(valueType) || TargetType.IsSubclassOf(valueType);
-                if (!isMatchingType) return false;
+                if (!isMatchingType) return true;
                 // Name lookup on the target type; properties added only by a subclass are skipped.
                 return (TargetType.GetMember(property.UnderlyingName).Length != 0);
             };
