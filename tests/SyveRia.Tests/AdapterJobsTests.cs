@@ -9,8 +9,11 @@ using MathNet.Spatial.Euclidean;
 using RadiatorConnections.BL.Models.Parameters;
 using RadiatorConnections.BL.Models.Results;
 using SyveRia.Adapter.Services;
+using SyveRia.Services;
 using Xunit;
 using static SyveRia.Tests.AdapterHost;
+using AutoRouterRoom = SyveRia.Models.AutoRouterRoom;
+using Point2 = SyveRia.Models.Geometry.Point2<double>;
 
 namespace SyveRia.Tests
 {
@@ -143,6 +146,22 @@ namespace SyveRia.Tests
                 foreach (var (points, route) in legacyRoutes.Zip(solution.Routes, (p, r) => (p, r)))
                     Assert.Equal(points.Select(p => (p.X, p.Y, p.Z)), route.Segments.Select(s => (s.Start.Position.X, s.Start.Position.Y, s.Start.Position.Z)));
             }
+        }
+
+        private static AutoRouterRoom SquareRoom(string name, double x0, double x1) => new AutoRouterRoom
+        {
+            Name = name,
+            AreaPoints = new[] { new Point2(x0, 0), new Point2(x1, 0), new Point2(x1, 1000), new Point2(x0, 1000) },
+        };
+
+        [Fact]
+        public void Cached_room_lookup_of_points_at_the_same_distance_from_the_origin_finds_each_points_own_room()
+        {
+            var rooms = new[] { SquareRoom("A", 0, 1000), SquareRoom("B", -1000, 0) };
+            var finder = new RoomFinderCache(new RoomFinder(rooms));
+
+            Assert.Equal("A", finder.FindRoomInPt(new Point2D(600, 800)).Name);
+            Assert.Equal("B", finder.FindRoomInPt(new Point2D(-600, 800)).Name);
         }
     }
 }

@@ -12,7 +12,7 @@ namespace SyveRia.Services
     public class RoomFinderCache : IRoomFinder
     {
         private IRoomFinder _roomFinder;
-        private Dictionary<int, AutoRouterRoom> _roomCache = new Dictionary<int, AutoRouterRoom>();
+        private Dictionary<Point2D, AutoRouterRoom> _roomCache = new Dictionary<Point2D, AutoRouterRoom>();
         private object _cacheLock = new object();
 
         public RoomFinderCache(IRoomFinder rf)
@@ -29,13 +29,12 @@ namespace SyveRia.Services
         }
 
         /// <summary>
-        /// The cache key is the rounded distance from the origin, so every point on the same ring,
-        /// such as (3,4) and (5,0), returns the first room cached for that distance.
+        /// The cache key is the point itself, so only a lookup of the same point returns the room
+        /// cached for it.
         /// </summary>
         public AutoRouterRoom FindRoomInPt(Point2D point, double? allowedOutsideDistance = null)
         {
-            var orig = new Point2D(0, 0);
-            var hashKey = Convert.ToInt32(orig.DistanceTo(point));
+            var hashKey = point;
 
             // The read takes the same lock as the write below.
             lock (_cacheLock)
