@@ -155,6 +155,18 @@ namespace SyveRia.Tests
         };
 
         [Fact]
+        public void A_path_segment_crossing_a_room_is_cut_to_the_stretch_inside_and_one_touching_its_corner_is_not()
+        {
+            var crossing = new[] { new Point3D(-500, 500, 0), new Point3D(1500, 500, 0) };
+            var cornerTouching = new[] { new Point3D(-500, 500, 0), new Point3D(500, -500, 0) };
+
+            var roomPaths = new ReferencePathCutterService().GetRoomPaths(new[] { crossing, cornerTouching }, 20, new[] { SquareRoom("R1", 0, 1000) });
+
+            var segment = Assert.Single(Assert.Single(roomPaths).ReferenceSegments);
+            Assert.Equal((new Point3D(0, 500, 0), new Point3D(1000, 500, 0)), (segment.StartPoint, segment.EndPoint));
+        }
+
+        [Fact]
         public void Cached_room_lookup_of_points_at_the_same_distance_from_the_origin_finds_each_points_own_room()
         {
             var rooms = new[] { SquareRoom("A", 0, 1000), SquareRoom("B", -1000, 0) };

@@ -73,8 +73,20 @@ namespace SyveRia.Services
                     Point2InsideRoom = room.Area.EnclosesPoint(new Point2D(pt2.X, pt2.Y)),
                     IsVertical = pt1.DistanceTo(new Point3D(pt2.X, pt2.Y, pt1.Z)) < 10 && Math.Abs(pt1.Z - pt2.Z) > 10
                 })
-                // Reference path can have intersections with room edges
-                .Where(info => info.Point1InsideRoom || info.Point2InsideRoom)
+                // Reference path can have intersections with room edges: a segment with both ends
+                // outside is kept when it crosses the room, i.e. meets its edges at points 10 or more
+                // apart; one that only touches a corner meets them at one point and is dropped.
+                .Where(info =>
+                {
+                    if (info.Point1InsideRoom || info.Point2InsideRoom)
+                        return true;
+                    var line = new LineSegment2D(new Point2D(info.Point1.X, info.Point1.Y), new Point2D(info.Point2.X, info.Point2.Y));
+                    var edgePts = new List<Point2D>();
+                    foreach (var roomLine in room.Area.Edges)
+                        if (roomLine.TryIntersect(line, out var edgePt, Angle.FromDegrees(10)))
+                            edgePts.Add(edgePt);
+                    return edgePts.Any(pt => pt.DistanceTo(edgePts.First()) >= 10);
+                })
                 .ToList();
 
             // For each segment find out if it is located inside the room and how is it located
@@ -121,10 +133,19 @@ namespace SyveRia.Services
                         // Segment is partly inside room (since it is intersecting with room edges)
                         var nrOfInsidePts = (seg.Point1InsideRoom ? 1 : 0) + (seg.Point2InsideRoom ? 1 : 0);
 
-                        // Only segments with at least one end inside survive the earlier filter,
-                        // so the count here is 1 or 2.
+                        // Segments with no end inside survive the earlier filter only when they
+                        // cross the room, so the count here is 0, 1 or 2.
                         switch (nrOfInsidePts)
                         {
+                            case 0:
+                                // Both ends outside: each end is moved onto the crossing point
+                                // nearest to it, e.g. (0,0,5)->(30,0,5) across a room from x=10 to
+                                // x=20 becomes (10,0,5)->(20,0,5).
+                                var entryPt = intersectPoints.OrderBy(pt => pt.DistanceTo(segLineSegment2D.StartPoint)).First();
+                                var exitPt = intersectPoints.OrderBy(pt => pt.DistanceTo(segLineSegment2D.EndPoint)).First();
+                                startPt = new Point3D(entryPt.X, entryPt.Y, seg.Point1.Z);
+                                endPt = new Point3D(exitPt.X, exitPt.Y, seg.Point2.Z);
+                                break;
                             case 1:
                                 // One end inside and one edge crossing: the outside end is moved
                                 // onto the crossing point, e.g. (0,0,5)->(20,0,5) with the edge at
@@ -145,7 +166,7 @@ namespace SyveRia.Services
                                 // Segment is inside room -> shouldn't be here, but let it be
                                 break;
                             default:
-                                // Unreachable given the inside filter above, but kept as a guard.
+                                // Unreachable as a segment has two ends, but kept as a guard.
                                 throw new InvalidOperationException($"Unexpected count of points inside room {nrOfInsidePts}");
                         }
                     }
