@@ -39,8 +39,8 @@ namespace MCDatabaseValidator.Validators
                 errors.Add(ErrorMessage.ValueOutOfRange);
             }
 
-            // Reported under the same target and field name as the operational area type.
-            return new ValidationItem(ValidationTarget.OutOfRange, "operAreaTypeId") { SimpleErrorMessageList = errors };
+            // Reported under the same target as the operational area type, on its own field.
+            return new ValidationItem(ValidationTarget.OutOfRange, "countOfPhases") { SimpleErrorMessageList = errors };
         }
 
         /// <summary>

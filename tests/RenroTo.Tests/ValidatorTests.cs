@@ -79,5 +79,14 @@ namespace RenroTo.Tests
 
             Assert.Equal(ErrorMessage.PressureLossValuesCannotBeEqual, Assert.Single(equal.FloatValueErrorMessageDictionary).Value);
         }
+
+        [Fact]
+        public void Four_phases_are_out_of_range_on_the_phase_count_field()
+        {
+            ValidationItem phases = ElectricalValidator.ValidateCountOfPhases(4);
+
+            Assert.Equal(ErrorMessage.ValueOutOfRange, Assert.Single(phases.SimpleErrorMessageList));
+            Assert.Equal("countOfPhases", phases.FieldName);
+        }
     }
 }
