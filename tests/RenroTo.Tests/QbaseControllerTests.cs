@@ -1,8 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using RenroTo.Models;
+using RenroTo.Models.Products;
 using RenroTo.QbaseHandlers;
+using RenroTo.Utils;
 using Xunit;
 
 namespace RenroTo.Tests
@@ -43,6 +46,17 @@ namespace RenroTo.Tests
             Assert.All(product.Variants[0].Attributes.Where(a => clone.Variants[0].Attributes.ContainsKey(a.Key)),
                 a => Assert.Equal(a.Value.Type, clone.Variants[0].Attributes[a.Key].Type));
             controller.CloseQbaseFile();
+        }
+
+        [Fact]
+        public void An_access_panel_of_unknown_type_is_saved_as_unknown()
+        {
+            var panel = (AccessPanelProduct)new ProductFactory().GetProductTemplate(cid.CACCESSPANEL);
+            panel.DeviceType = AccessPanelProduct.AccessPanelDeviceType.UNKNOWN;
+
+            panel.ProductUpdateBeforeSave(false);
+
+            Assert.Equal("UNKNOWN", panel.Attributes["productPurpose"].GetValue<string>());
         }
 
         [Fact]

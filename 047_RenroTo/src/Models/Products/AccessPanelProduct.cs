@@ -57,9 +57,12 @@ namespace RenroTo.Models.Products
 			UpdateQmodelParamsFromDimensions();
 			ProductAttribute shapeAttribute;
 			bool foundShapeAttribute = TryGetAttribute(CommonUtils.GetName<AttributeNameMessages>((short)AttributeNameMessages.CAC_SHAPE_ID), out shapeAttribute);
-			// The indexer throws KeyNotFoundException when DeviceType is UNKNOWN, because UNKNOWN
-			// has no entry in the dictionary.
-			shapeAttribute.SetValue(new List<short>() { deviceTypeDictionary[DeviceType] });
+			// UNKNOWN has no entry in the dictionary, so its stored shape id is left as it is.
+			short shapeId;
+			if (deviceTypeDictionary.TryGetValue(DeviceType, out shapeId))
+			{
+				shapeAttribute.SetValue(new List<short>() { shapeId });
+			}
 			ProductAttribute deviceTypeAttribute;
 			TryGetAttribute(CommonUtils.GetName<CommonAttributeNameMessages>((short)CommonAttributeNameMessages.CAC_DEVICE_TYPE), out deviceTypeAttribute);
 			if (deviceTypeAttribute != null)

@@ -169,7 +169,13 @@ namespace RenroTo.Models.Variants
             List<short> shape = new List<short>();
             // The first entry is the device type code, followed by the diameter or the width and
             // height, and the length last, for example [1, 300, 200, 500].
-            shape.Add(product.DeviceTypeDictionary[product.DeviceType]); // 0 = Circular 1 = Rectangular 2 = L / LOA-5 3 = BOA-5 4 = BOA-10 5 = CRG-1
+            // UNKNOWN has no device type code, so its stored shape is left as it is.
+            short shapeId;
+            if (!product.DeviceTypeDictionary.TryGetValue(product.DeviceType, out shapeId))
+            {
+                return;
+            }
+            shape.Add(shapeId); // 0 = Circular 1 = Rectangular 2 = L / LOA-5 3 = BOA-5 4 = BOA-10 5 = CRG-1
             short dimension = 0;
             if (product.IsCircular)
             {
