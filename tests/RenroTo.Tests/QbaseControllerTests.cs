@@ -60,6 +60,19 @@ namespace RenroTo.Tests
         }
 
         [Fact]
+        public void A_pipe_component_with_a_shape_code_of_no_known_type_keeps_that_code_when_saved()
+        {
+            Product component = new ProductFactory().GetProductTemplate(cid.COTHER_PIPE_COMPONENT);
+            ProductAttribute shape = component.Attributes[CommonUtils.GetName(new ak<short>(1110))];
+            shape.SetValue(new List<short> { 555 });
+
+            component.ProductUpdateAfterRead(cid.COTHER_PIPE_COMPONENT, null, false);
+            component.ProductUpdateBeforeSave(false);
+
+            Assert.Equal(new short[] { 555 }, shape.GetValue<List<short>>());
+        }
+
+        [Fact]
         public void A_missing_database_leaves_the_controller_uninitialized_and_unregistered()
         {
             var controller = new QbaseController(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".qpd"), false);

@@ -45,9 +45,8 @@ namespace RenroTo.Models.Products
 			// The shape attribute is dereferenced without checking whether it was found.
 			if (shapeAttribute.GetValue<List<short>>() != null && shapeAttribute.GetValue<List<short>>().Count > 0)
 			{
-				// A shape id with no match in the dictionary gives the default pair, whose key is
-				// PlugCircular, the first enum member, not UNKNOWN.
-				DeviceType = deviceTypeDictionary.Where(x => x.Value == shapeAttribute.GetValue<List<short>>()[0]).FirstOrDefault().Key;
+				// A shape id with no match in the dictionary gives UNKNOWN, so the save keeps that id.
+				DeviceType = deviceTypeDictionary.Where(x => x.Value == shapeAttribute.GetValue<List<short>>()[0]).Select(x => x.Key).DefaultIfEmpty(AccessPanelDeviceType.UNKNOWN).First();
 			}
 			base.ProductUpdateAfterRead(classId, qbaseController, isCreateMissingQmodelParams);
 		}

@@ -17,7 +17,7 @@ namespace RenroTo.Models.Products
         #region Enums
         /// <summary>
         /// Each member except UNKNOWN has a shape code in deviceTypeDictionary; saving with UNKNOWN
-        /// would throw.
+        /// leaves the stored shape code as it is.
         /// </summary>
         public enum ComponentDeviceType
         {
@@ -64,8 +64,8 @@ namespace RenroTo.Models.Products
             TryGetAttribute(CommonUtils.GetName(new ak<short>(1110)), out shapeAttribute);
             if (shapeAttribute != null && shapeAttribute.GetValue<List<short>>() != null && shapeAttribute.GetValue<List<short>>().Count > 0)
             {
-                // An unmatched shape code gives default(ComponentDeviceType), which is FlowMeter.
-                DeviceType = deviceTypeDictionary.FirstOrDefault(x => x.Value == shapeAttribute.GetValue<List<short>>()[0]).Key;
+                // An unmatched shape code gives UNKNOWN, so the save keeps that code.
+                DeviceType = deviceTypeDictionary.Where(x => x.Value == shapeAttribute.GetValue<List<short>>()[0]).Select(x => x.Key).DefaultIfEmpty(ComponentDeviceType.UNKNOWN).First();
             }
             else
             {
@@ -89,10 +89,11 @@ namespace RenroTo.Models.Products
 
             ProductAttribute attribute;
             TryGetAttribute(CommonUtils.GetName(new ak<short>(1110)), out attribute);
-            if (attribute != null)
+            short shapeCode;
+            // UNKNOWN has no shape code, so the stored one is left as it is.
+            if (attribute != null && deviceTypeDictionary.TryGetValue(this.DeviceType, out shapeCode))
             {
-                // Throws KeyNotFoundException if DeviceType is UNKNOWN.
-                attribute.SetValue<List<short>>(new List<short>() { deviceTypeDictionary[this.DeviceType] });
+                attribute.SetValue<List<short>>(new List<short>() { shapeCode });
             }
 
             SetBehavior();

@@ -16,7 +16,7 @@ namespace RenroTo.Models.Products
         #region Enums
         /// <summary>
         /// Each member except UNKNOWN maps to a shape code in deviceTypeDictionary; UNKNOWN has no
-        /// entry, so saving with it would throw on the dictionary lookup.
+        /// entry, so saving with it leaves the stored shape code as it is.
         /// </summary>
         public enum ValveDeviceType
         {
@@ -67,9 +67,8 @@ namespace RenroTo.Models.Products
             if (TryGetAttribute(CommonUtils.GetName(new ak<short>(1110)), out shapeAttribute)
                 && shapeAttribute.GetValue<List<short>>() != null && shapeAttribute.GetValue<List<short>>().Count > 0)
             {
-                // FirstOrDefault returns default(ValveDeviceType), which is PressureReducingValve,
-                // when no entry matches the stored shape code, not UNKNOWN.
-                DeviceType = deviceTypeDictionary.FirstOrDefault(x => x.Value == shapeAttribute.GetValue<List<short>>()[0]).Key;
+                // A stored shape code with no entry gives UNKNOWN, so the save keeps that code.
+                DeviceType = deviceTypeDictionary.Where(x => x.Value == shapeAttribute.GetValue<List<short>>()[0]).Select(x => x.Key).DefaultIfEmpty(ValveDeviceType.UNKNOWN).First();
             }
 
             // The device type is resolved before the base read so that base logic sees the current
@@ -87,11 +86,11 @@ namespace RenroTo.Models.Products
             ProductAttribute attribute;
             // The shape attribute may be absent; then no shape code is written.
             TryGetAttribute(CommonUtils.GetName(new ak<short>(1110)), out attribute);
-            if (attribute != null)
+            short shapeCode;
+            // UNKNOWN has no shape code, so the stored one is left as it is.
+            if (attribute != null && deviceTypeDictionary.TryGetValue(this.DeviceType, out shapeCode))
             {
-                // Throws KeyNotFoundException if DeviceType is UNKNOWN, since that value has no
-                // shape code.
-                attribute.SetValue<List<short>>(new List<short>() { deviceTypeDictionary[this.DeviceType] });
+                attribute.SetValue<List<short>>(new List<short>() { shapeCode });
             }
 
             // Behaviour is set before the base save so it is stored along with the other

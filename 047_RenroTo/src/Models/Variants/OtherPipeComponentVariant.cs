@@ -76,10 +76,11 @@ namespace RenroTo.Models.Variants
 
             var attValue = new List<short>();
             var dimensions = Dimensions;
-            if (dimensions.Any(x => x.Name == "L"))
+            if (dimensions.Any(x => x.Name == "L") && product.DeviceTypeDictionary.ContainsKey(product.DeviceType))
             {
                 // Port sizes are stored as the pair [device-type code, truncated length]; they are
-                // only written when an "L" dimension exists.
+                // only written when an "L" dimension exists and the device type (not UNKNOWN) has a
+                // code.
                 attValue.Add(product.DeviceTypeDictionary[product.DeviceType]);
                 float length;
                 // If parsing fails, length stays 0, so the second port-size entry becomes 0

@@ -60,8 +60,9 @@ namespace RenroTo.Models.Variants
             OtherValveProduct comp = (OtherValveProduct)this.Parent;
             List<short> close_and_flow = new List<short>();
             // DN gets the device type code and the truncated L length, or an empty list when there
-            // is no L dimension; an unparsable L gives 0.
-            if (Dimensions.Any(x => x.Name == "L"))
+            // is no L dimension; an unparsable L gives 0. A valve of UNKNOWN type has no code, so
+            // its stored DN is left as it is.
+            if (Dimensions.Any(x => x.Name == "L") && comp.DeviceTypeDictionary.ContainsKey(comp.DeviceType))
             {
                 close_and_flow.Add(comp.DeviceTypeDictionary[comp.DeviceType]);
                 var l = Dimensions.FirstOrDefault(x => x.Name.Equals("L"));
@@ -74,7 +75,10 @@ namespace RenroTo.Models.Variants
 
                 }
             }
-            att.SetValue(close_and_flow);
+            if (comp.DeviceTypeDictionary.ContainsKey(comp.DeviceType))
+            {
+                att.SetValue(close_and_flow);
+            }
 
             var dpValue = this.Attributes["DpCurve"].GetValue<object>() as DpCurve;
             // Both values at -999 mark the placeholder curve, which is saved as null rather than
