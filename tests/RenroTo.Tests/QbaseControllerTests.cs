@@ -1,8 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using RenroTo.Models;
+using RenroTo.Models.Products;
 using RenroTo.QbaseHandlers;
+using RenroTo.Utils;
 using Xunit;
 
 namespace RenroTo.Tests
@@ -43,6 +46,30 @@ namespace RenroTo.Tests
             Assert.All(product.Variants[0].Attributes.Where(a => clone.Variants[0].Attributes.ContainsKey(a.Key)),
                 a => Assert.Equal(a.Value.Type, clone.Variants[0].Attributes[a.Key].Type));
             controller.CloseQbaseFile();
+        }
+
+        [Fact]
+        public void An_access_panel_of_unknown_type_is_saved_as_unknown()
+        {
+            var panel = (AccessPanelProduct)new ProductFactory().GetProductTemplate(cid.CACCESSPANEL);
+            panel.DeviceType = AccessPanelProduct.AccessPanelDeviceType.UNKNOWN;
+
+            panel.ProductUpdateBeforeSave(false);
+
+            Assert.Equal("UNKNOWN", panel.Attributes["productPurpose"].GetValue<string>());
+        }
+
+        [Fact]
+        public void A_pipe_component_with_a_shape_code_of_no_known_type_keeps_that_code_when_saved()
+        {
+            Product component = new ProductFactory().GetProductTemplate(cid.COTHER_PIPE_COMPONENT);
+            ProductAttribute shape = component.Attributes[CommonUtils.GetName(new ak<short>(1110))];
+            shape.SetValue(new List<short> { 555 });
+
+            component.ProductUpdateAfterRead(cid.COTHER_PIPE_COMPONENT, null, false);
+            component.ProductUpdateBeforeSave(false);
+
+            Assert.Equal(new short[] { 555 }, shape.GetValue<List<short>>());
         }
 
         [Fact]

@@ -45,9 +45,8 @@ namespace RenroTo.Models.Products
 			// The shape attribute is dereferenced without checking whether it was found.
 			if (shapeAttribute.GetValue<List<short>>() != null && shapeAttribute.GetValue<List<short>>().Count > 0)
 			{
-				// A shape id with no match in the dictionary gives the default pair, whose key is
-				// PlugCircular, the first enum member, not UNKNOWN.
-				DeviceType = deviceTypeDictionary.Where(x => x.Value == shapeAttribute.GetValue<List<short>>()[0]).FirstOrDefault().Key;
+				// A shape id with no match in the dictionary gives UNKNOWN, so the save keeps that id.
+				DeviceType = deviceTypeDictionary.Where(x => x.Value == shapeAttribute.GetValue<List<short>>()[0]).Select(x => x.Key).DefaultIfEmpty(AccessPanelDeviceType.UNKNOWN).First();
 			}
 			base.ProductUpdateAfterRead(classId, qbaseController, isCreateMissingQmodelParams);
 		}
@@ -57,9 +56,12 @@ namespace RenroTo.Models.Products
 			UpdateQmodelParamsFromDimensions();
 			ProductAttribute shapeAttribute;
 			bool foundShapeAttribute = TryGetAttribute(CommonUtils.GetName<AttributeNameMessages>((short)AttributeNameMessages.CAC_SHAPE_ID), out shapeAttribute);
-			// The indexer throws KeyNotFoundException when DeviceType is UNKNOWN, because UNKNOWN
-			// has no entry in the dictionary.
-			shapeAttribute.SetValue(new List<short>() { deviceTypeDictionary[DeviceType] });
+			// UNKNOWN has no entry in the dictionary, so its stored shape id is left as it is.
+			short shapeId;
+			if (deviceTypeDictionary.TryGetValue(DeviceType, out shapeId))
+			{
+				shapeAttribute.SetValue(new List<short>() { shapeId });
+			}
 			ProductAttribute deviceTypeAttribute;
 			TryGetAttribute(CommonUtils.GetName<CommonAttributeNameMessages>((short)CommonAttributeNameMessages.CAC_DEVICE_TYPE), out deviceTypeAttribute);
 			if (deviceTypeAttribute != null)
