@@ -3,6 +3,7 @@ using System.Linq;
 using Castle.Facilities.TypedFactory;
 using Castle.Windsor;
 using MathNet.Spatial.Euclidean;
+using RadiatorConnections.BL.Enums;
 using RadiatorConnections.BL.Interfaces;
 using RadiatorConnections.BL.Models;
 using RadiatorConnections.BL.Models.Parameters;
@@ -119,6 +120,18 @@ namespace RadiatorConnections.Tests
             Assert.True(results.ResultsFound);
             Assert.All(results.Results, result =>
                 Assert.Equal(new[] { first.Id.ToString() }, result.RadiatorRoutes.Select(r => r.RadiatorReference)));
+        }
+
+        [Fact]
+        public void UnreachableRadiatorInNoRoomGetsItsNearFieldPoints()
+        {
+            // It must leave its room, but no room finder is given, so no room holds it.
+            var target = new RadiatorRoutingTarget(Radiator(1500, 300), RadiatorPrimaryPoint.SupplyConnection, isReachable: false);
+
+            var pointSet = target.GetNearFieldPointSet(100);
+
+            Assert.Equal((1500, 300), (pointSet.PrimaryPoint.Int2.X, pointSet.PrimaryPoint.Int2.Y));
+            Assert.NotEmpty(pointSet.SecondaryPoints);
         }
     }
 }

@@ -29,7 +29,7 @@ public class RadiatorPointSetMarchingAntsProviderService : IRadiatorPointSetProv
         var radiatorRoom = roomFinder?.FindRoomInPt(psetProps.RefPoint);
         var constrainToApartament = radiatorRoom?.RouteTypeConstrain == RouteType.InsideApartment;
 
-        if (psetProps.MustExitRoom)
+        if (psetProps.MustExitRoom && radiatorRoom != null)
         {
             return AreaPointSetByRoom(psetProps.RefPoint, psetProps.FacingDir, psetProps.SecSize, psetProps.SecOffset, psetProps.Offset, roomFinder, radiatorRoom);
         }
@@ -129,8 +129,8 @@ public class RadiatorPointSetMarchingAntsProviderService : IRadiatorPointSetProv
     private PointSet AreaPointSetByRoom(Point2D refPoint, Vector2D facingDir, Int2 secSize, Int2 secOffset,
         int offset, IRoomFinder roomFinder, AutoRouterRoom radiatorRoom)
     {
-        // radiatorRoom must be non-null here; this method is reached from MustExitRoom with a room
-        // found from RefPoint.
+        // radiatorRoom is non-null here; this method is reached from MustExitRoom only when a room
+        // was found from RefPoint; without one, AreaPointSetByRadiator runs its marching search.
         var roomPoly = radiatorRoom.Area;
         var (topLeft, bottomRight) = roomPoly.GetAxisAlignedBoundingBox();
         var padding = 4.5 * offset;
