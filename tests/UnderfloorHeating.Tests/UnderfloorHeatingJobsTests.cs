@@ -87,6 +87,17 @@ namespace UnderfloorHeating.Tests
         }
 
         [Fact]
+        public void ObstaclesSurviveTheSerializableForm()
+        {
+            var request = RoomPatternRequest(null);
+            request.Obstacles.Add(Obstacle.FromPolygon(Rectangle(400, 300), ObstacleType.Wall, 500, -500, 100));
+
+            var received = UfhRoutingParameters.FromSerializableParameters(request.ToSerializableParameters());
+
+            Assert.Equal(Rectangle(400, 300).Vertices, received.Obstacles.Single().Polygon2D.Vertices);
+        }
+
+        [Fact]
         public void BranchAndBoundRouteFillsTheGrid()
         {
             // No empty area is allowed: the loop must cover every free cell, though the wall band (100 mm) stays empty.

@@ -36,8 +36,8 @@ namespace UnderfloorHeating.BL.Models
         public List<RoutingParameters> RoutingParameters { get; set; }
 
         /// <summary>
-        /// Obstacles are not copied into the serializable form, so a round trip returns an empty
-        /// obstacle list. CircuitArea and ExternalWalls must be non-null here, or this throws.
+        /// Each obstacle is copied as its polygon's point list; a round trip rebuilds them as Wall
+        /// obstacles. CircuitArea and ExternalWalls must be non-null here, or this throws.
         /// </summary>
         public SerializableUfhRoutingParameters ToSerializableParameters()
         {
@@ -45,6 +45,7 @@ namespace UnderfloorHeating.BL.Models
             {
                 RoutingMethod = RoutingMethod,
                 CircuitArea = CircuitArea.Vertices.ToList(),
+                Obstacles = Obstacles?.Select(o => o.Polygon2D.Vertices.ToList()).ToList(),
                 StartPoint = StartPoint,
                 RoomEnterPoint = RoomEnterPoint,
                 PipeDistance = PipeDistance,
