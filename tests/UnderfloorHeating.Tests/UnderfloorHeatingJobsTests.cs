@@ -98,6 +98,16 @@ namespace UnderfloorHeating.Tests
         }
 
         [Fact]
+        public void CombinationsOutsideRowInstallationTryBothPathFollowOptions()
+        {
+            var combinations = Resolve<IRouteParameterCombinationsService>().GetAllCombinations(0, false, false, false);
+
+            // Each of the 8 forward values once without and once with path following after one round.
+            Assert.Equal(16, combinations.Count);
+            Assert.Equal(8, combinations.Count(c => c.PathFollowAfterOneRound));
+        }
+
+        [Fact]
         public void BranchAndBoundRouteFillsTheGrid()
         {
             // No empty area is allowed: the loop must cover every free cell, though the wall band (100 mm) stays empty.

@@ -7,9 +7,9 @@ namespace UnderfloorHeating.BL.Interfaces
     {
         /// <summary>
         /// Lists every routing parameter combination within the cell value limit, each paired with
-        /// a flag.
+        /// its path-follow-after-one-round flag (always false for a row installation).
         /// </summary>
-        List<(RoutingParameters Parameters, bool IsForRowInstallation)> GetAllCombinations(
+        List<(RoutingParameters Parameters, bool PathFollowAfterOneRound)> GetAllCombinations(
             int maxValueForCellValues,
             bool isForRowInstallation,
             bool useObstacleValues,

@@ -16,9 +16,9 @@ namespace UnderfloorHeating.BL.Services
         /// wall value is above 0, summed over each external wall value) × 2 × 8. For example, m=2
         /// with no obstacles or external walls gives 3×3×1×3×2×8 = 432 entries.
         /// </summary>
-        public List<(RoutingParameters Parameters, bool IsForRowInstallation)> GetAllCombinations(int maxValueForCellValues, bool isForRowInstallation, bool useObstacleValues, bool hasExternalWalls)
+        public List<(RoutingParameters Parameters, bool PathFollowAfterOneRound)> GetAllCombinations(int maxValueForCellValues, bool isForRowInstallation, bool useObstacleValues, bool hasExternalWalls)
         {
-            var combinations = new List<(RoutingParameters Parameters, bool IsForRowInstallation)>();
+            var combinations = new List<(RoutingParameters Parameters, bool PathFollowAfterOneRound)>();
 
             // Without obstacle values, the obstacle neighbour value stays fixed at 0.
             var obstacleMaxForIteration = useObstacleValues ? maxValueForCellValues : 0;
@@ -46,7 +46,7 @@ namespace UnderfloorHeating.BL.Services
                                 {
                                     // A row installation tries both forward preferences.
                                     // Otherwise, two path-follow options are tried instead, so
-                                    // each case gives two variants.
+                                    // each case gives two variants, told apart by the paired flag.
                                     var preferForwardValues = (!isForRowInstallation ? new List<bool> { true } : new List<bool> { true, false });
                                     var pathFollowAfterOneRoundValues = (!isForRowInstallation ? new List<bool> { false, true } : new List<bool> { false });
                                         
@@ -68,7 +68,7 @@ namespace UnderfloorHeating.BL.Services
                                                     PreferForwardNeighbor = preferForwardNeighbor,
                                                     WallCellValue = wallCellValue,
                                                     PreferForwardValue = preferForwardChangeValue
-                                                }, isForRowInstallation));
+                                                }, pathFollowAfterOneRound));
                                             });
                                         });
                                     });
