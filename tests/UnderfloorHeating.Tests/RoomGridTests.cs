@@ -1,3 +1,4 @@
+using MathNet.Spatial.Euclidean;
 using UnderfloorHeating.BL.Interfaces;
 using UnderfloorHeating.Common.Interfaces;
 using UnderfloorHeating.Common.Models.Grid;
@@ -29,6 +30,23 @@ namespace UnderfloorHeating.Tests
             Assert.Null(parameters.ExternalWalls);
             Assert.NotEmpty(parameters.Grid.GetAvailableCells());
             Assert.NotEmpty(areaGrid.FreeAreaCells);
+        }
+
+        [Fact]
+        public void CellOutsideAnLShapedRoomHasNoArea()
+        {
+            // The room's top right quarter (x over 1800, y over 1500) is not part of it.
+            var environment = Resolve<IViewerParameterReader>().ReadParametersFromContent(
+                "{\"Obstacles\":[],\"ActiveRoom\":{\"AreaPoints\":[{\"X\":0,\"Y\":0},{\"X\":3600,\"Y\":0},{\"X\":3600,\"Y\":1500},{\"X\":1800,\"Y\":1500},{\"X\":1800,\"Y\":3000},{\"X\":0,\"Y\":3000}]}," +
+                "\"RouteStartPoint\":{\"X\":200,\"Y\":200},\"RouteEnteringPoint\":{\"X\":0,\"Y\":200}}");
+            var parameters = Resolve<IBranchAndBoundParameterConverter>().GetAllRoutingVariables(environment, null, null);
+
+            parameters.SetGridBuilder(Resolve<ITravelingSalesManGridBuilder>());
+
+            var grid = parameters.Grid;
+            var outside = grid.GetGridPointFromAbsolute(new Point2D(2700, 2250));
+            Assert.True(grid.CellAreas.ContainsKey(outside));
+            Assert.Equal(0, grid.CellAreas[outside]);
         }
     }
 }

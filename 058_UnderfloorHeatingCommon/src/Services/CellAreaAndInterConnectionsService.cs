@@ -576,8 +576,8 @@ namespace UnderfloorHeating.Common.Services
             clipper.AddPolygon(cellBox.Vertices.Select(v => new IntPoint((int)v.X, (int)v.Y)).ToList(), PolyType.ptSubject);
 
             var _polygons = new List<List<IntPoint>>();
-            // This starts from the full box area, which is returned unchanged when execution fails
-            // or yields no polygon.
+            // This starts from the full box area, which is returned unchanged when execution fails.
+            // A cell wholly outside the room yields no polygon and gets 0.
             double area = Clipper.Area(cellBox.Vertices.Select(v => new IntPoint((int)v.X, (int)v.Y)).ToList());
             if (clipper.Execute(ClipType.ctIntersection, _polygons))
             {
@@ -588,6 +588,10 @@ namespace UnderfloorHeating.Common.Services
                     // Intersection coordinates are already integers, so the casts here lose
                     // nothing.
                     area = polygon.Sum(p => Clipper.Area(p.Vertices.Select(v => new IntPoint((int)v.X, (int)v.Y)).ToList()));
+                }
+                else
+                {
+                    area = 0;
                 }
             }
             return area;
