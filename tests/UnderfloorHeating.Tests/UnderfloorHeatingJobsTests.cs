@@ -87,6 +87,27 @@ namespace UnderfloorHeating.Tests
         }
 
         [Fact]
+        public void ObstaclesSurviveTheSerializableForm()
+        {
+            var request = RoomPatternRequest(null);
+            request.Obstacles.Add(Obstacle.FromPolygon(Rectangle(400, 300), ObstacleType.Wall, 500, -500, 100));
+
+            var received = UfhRoutingParameters.FromSerializableParameters(request.ToSerializableParameters());
+
+            Assert.Equal(Rectangle(400, 300).Vertices, received.Obstacles.Single().Polygon2D.Vertices);
+        }
+
+        [Fact]
+        public void CombinationsOutsideRowInstallationTryBothPathFollowOptions()
+        {
+            var combinations = Resolve<IRouteParameterCombinationsService>().GetAllCombinations(0, false, false, false);
+
+            // Each of the 8 forward values once without and once with path following after one round.
+            Assert.Equal(16, combinations.Count);
+            Assert.Equal(8, combinations.Count(c => c.PathFollowAfterOneRound));
+        }
+
+        [Fact]
         public void BranchAndBoundRouteFillsTheGrid()
         {
             // No empty area is allowed: the loop must cover every free cell, though the wall band (100 mm) stays empty.
