@@ -1,6 +1,7 @@
 using MathNet.Spatial.Euclidean;
 using UnderfloorHeating.BL.Interfaces;
 using UnderfloorHeating.Common.Interfaces;
+using UnderfloorHeating.Common.Models;
 using UnderfloorHeating.Common.Models.Grid;
 using Xunit;
 
@@ -13,17 +14,27 @@ namespace UnderfloorHeating.Tests
     {
         private static T Resolve<T>() => UfhHost.Container.Resolve<T>();
 
+        /// <summary>
+        /// Reads a room file with the given area points and no obstacles, and builds its cell grid through the
+        /// grid builder, as the viewer's window does.
+        /// </summary>
+        private static BranchAndBoundRouteParameters RoomWithCellGrid(string areaPoints)
+        {
+            var environment = Resolve<IViewerParameterReader>().ReadParametersFromContent(
+                "{\"Obstacles\":[],\"ActiveRoom\":{\"AreaPoints\":[" + areaPoints + "]}," +
+                "\"RouteStartPoint\":{\"X\":200,\"Y\":200},\"RouteEnteringPoint\":{\"X\":0,\"Y\":200}}");
+            var parameters = Resolve<IBranchAndBoundParameterConverter>().GetAllRoutingVariables(environment, null, null);
+            parameters.SetGridBuilder(Resolve<ITravelingSalesManGridBuilder>());
+            return parameters;
+        }
+
         [Fact]
         public void RoomFileWithoutExternalWallsGetsBothGrids()
         {
             // A room with no external walls: the file lists none, so the list is null.
-            var environment = Resolve<IViewerParameterReader>().ReadParametersFromContent(
-                "{\"Obstacles\":[],\"ActiveRoom\":{\"AreaPoints\":[{\"X\":0,\"Y\":0},{\"X\":3600,\"Y\":0},{\"X\":3600,\"Y\":3000},{\"X\":0,\"Y\":3000}]}," +
-                "\"RouteStartPoint\":{\"X\":200,\"Y\":200},\"RouteEnteringPoint\":{\"X\":0,\"Y\":200}}");
-            var parameters = Resolve<IBranchAndBoundParameterConverter>().GetAllRoutingVariables(environment, null, null);
+            var parameters = RoomWithCellGrid("{\"X\":0,\"Y\":0},{\"X\":3600,\"Y\":0},{\"X\":3600,\"Y\":3000},{\"X\":0,\"Y\":3000}");
 
-            // As the viewer's window does: the cell grid through the grid builder, then the area grid.
-            parameters.SetGridBuilder(Resolve<ITravelingSalesManGridBuilder>());
+            // Then the area grid, as the viewer's window does.
             var areaGrid = new AreaGrid2D(Resolve<SyveRia.Interfaces.IRoomGeometryService>(), Resolve<ICellAreaAndInterConnectionsService>());
             areaGrid.BuildGrid(parameters.Room, parameters.Obstacles, parameters.ExternalWalls, parameters.StartPoint, parameters.EnteringPoint, parameters.UserParameters, parameters.RoutingControlParams);
 
@@ -36,14 +47,7 @@ namespace UnderfloorHeating.Tests
         public void CellOutsideAnLShapedRoomHasNoArea()
         {
             // The room's top right quarter (x over 1800, y over 1500) is not part of it.
-            var environment = Resolve<IViewerParameterReader>().ReadParametersFromContent(
-                "{\"Obstacles\":[],\"ActiveRoom\":{\"AreaPoints\":[{\"X\":0,\"Y\":0},{\"X\":3600,\"Y\":0},{\"X\":3600,\"Y\":1500},{\"X\":1800,\"Y\":1500},{\"X\":1800,\"Y\":3000},{\"X\":0,\"Y\":3000}]}," +
-                "\"RouteStartPoint\":{\"X\":200,\"Y\":200},\"RouteEnteringPoint\":{\"X\":0,\"Y\":200}}");
-            var parameters = Resolve<IBranchAndBoundParameterConverter>().GetAllRoutingVariables(environment, null, null);
-
-            parameters.SetGridBuilder(Resolve<ITravelingSalesManGridBuilder>());
-
-            var grid = parameters.Grid;
+            var grid = RoomWithCellGrid("{\"X\":0,\"Y\":0},{\"X\":3600,\"Y\":0},{\"X\":3600,\"Y\":1500},{\"X\":1800,\"Y\":1500},{\"X\":1800,\"Y\":3000},{\"X\":0,\"Y\":3000}").Grid;
             var outside = grid.GetGridPointFromAbsolute(new Point2D(2700, 2250));
             Assert.True(grid.CellAreas.ContainsKey(outside));
             Assert.Equal(0, grid.CellAreas[outside]);
