@@ -477,12 +477,12 @@ namespace RenriRix.ViewModels
 
         public void ShowMessage(string msg, ErrorLevel lvl = ErrorLevel.INFO)
         {
-            lock (lockShowMessage)
+            // Runs on the dispatcher thread so that callers on any thread can update the label;
+            // the lock is taken there, so concurrent callers apply their message, colour and
+            // placement one at a time, and a worker never holds it while it waits for the UI thread.
+            Dispatcher.Invoke(() =>
             {
-                // Runs on the dispatcher thread so that callers on any thread can update the
-                // label; the lock makes concurrent callers apply their message, colour and
-                // placement one at a time.
-                Dispatcher.Invoke(() =>
+                lock (lockShowMessage)
                 {
                     switch (lvl)
                     {
@@ -515,8 +515,8 @@ namespace RenriRix.ViewModels
                     // The popup opens only while the window is visible; otherwise it is closed and
                     // the message is not shown.
                     View.InfoPopup.IsOpen = View.IsVisible;
-                });
-            }
+                }
+            });
         }
         #endregion
 
