@@ -67,9 +67,10 @@ namespace BelviLix.AutoDesign.ServiceApp.Services
 		/// Looks up the view with the given key in the main window view model.
 		/// </summary>
 		/// <param name="key">The key.</param>
-		public void HasView(string key)
+		/// <returns>True if the main window view model holds a view with the key.</returns>
+		public bool HasView(string key)
 		{
-			this.MainWindowViewModel.GetView(key);
+			return this.MainWindowViewModel.GetView(key) != null;
 		}
 
 		/// <inheritdoc/>

@@ -16,7 +16,8 @@ namespace BelviLix.AutoDesign.ServiceApp.Interfaces.Services
         /// Checks if a view with the desired key exists
         /// </summary>
         /// <param name="key">The key of the desired view</param>
-        void HasView(string key);
+        /// <returns>True if a view with the key exists</returns>
+        bool HasView(string key);
 
         /// <summary>
         /// Adds the desired view to the <see cref="IViewService"/>. A view can 
