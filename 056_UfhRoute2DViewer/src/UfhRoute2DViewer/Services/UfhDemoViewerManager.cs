@@ -45,8 +45,8 @@ namespace UfhRoute2DViewer.Services
         }
 
         /// <summary>
-        /// The window is created only once; later calls reuse it, so the parameters and file name
-        /// passed on later calls are ignored.
+        /// The window is created once and reused while it is open, so the parameters and file name
+        /// passed on later calls are ignored until it is closed; after that a new window is made.
         /// </summary>
         public void ShowViewer(BranchAndBoundRouteParameters parameters, string parameterFileName = null)
         {
@@ -59,6 +59,7 @@ namespace UfhRoute2DViewer.Services
                 };
                 this.MainWindow.Closed += (sender, args) =>
                 {
+                    this.MainWindow = null;
                     ViewerClosed?.Invoke(this, EventArgs.Empty);
                 };
 
@@ -74,8 +75,8 @@ namespace UfhRoute2DViewer.Services
             Application.Current?.Dispatcher?.Invoke(() =>
             {
                 // Both arguments must be non-null, otherwise the window keeps its current
-                // parameters.
-                if (ufhParam != null && ufhResult != null)
+                // parameters; with the window closed there is none to update.
+                if (ufhParam != null && ufhResult != null && this.MainWindow != null)
                 {
                     this.MainWindow.Parameters = ufhParam;
                     this.MainWindow.Result = new UnderfloorHeatingRouterResult();
