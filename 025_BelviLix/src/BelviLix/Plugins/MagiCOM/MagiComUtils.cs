@@ -2097,6 +2097,7 @@ namespace BelviLix.Plugins.MagiCOM
                 xmlw.WriteEndElement();
                 xmlw.WriteElementString("Usercode", userCode);
                 xmlw.WriteElementString("Productfamilykey", productFamilyKey);
+                xmlw.WriteElementString("Productkey", productKey);
 
                 xmlw.WriteStartElement("Part");
                 {
