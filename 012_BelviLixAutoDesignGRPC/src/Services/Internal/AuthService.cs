@@ -169,10 +169,9 @@ namespace BelviLix.AutoDesign.GRPC.Services.Internal
                 isAuthorized = IsAuthorized(handshake);
                 return true;
             }
-            catch (MADException) { throw; }
             catch (Exception exception)
             {
-                var madException = Services.ExceptionFactory.Create(
+                var madException = exception as MADException ?? Services.ExceptionFactory.Create(
                     ErrorLevel.Error,
                     ErrorCode.GRPC_HANDSHAKE_REJECTED,
                     exception);
@@ -223,10 +222,9 @@ namespace BelviLix.AutoDesign.GRPC.Services.Internal
                 isAuthorized = IsAuthorized(methodInvoke);
                 return true;
             }
-            catch (MADException) { throw; }
             catch (Exception exception)
             {
-                var madException = Services.ExceptionFactory.Create(
+                var madException = exception as MADException ?? Services.ExceptionFactory.Create(
                     ErrorLevel.Error,
                     ErrorCode.GRPC_REQUEST_REJECTED,
                     exception);
