@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using RenroTo.Models;
+using RenroTo.Models.OverridedMagiQpd;
 using RenroTo.Models.Products;
 using RenroTo.QbaseHandlers;
 using RenroTo.Utils;
@@ -70,6 +71,19 @@ namespace RenroTo.Tests
             component.ProductUpdateBeforeSave(false);
 
             Assert.Equal(new short[] { 555 }, shape.GetValue<List<short>>());
+        }
+
+        [Fact]
+        public void A_radiator_whose_last_effective_area_is_removed_saves_no_effective_areas()
+        {
+            var radiator = (RadiatorsProduct)new ProductFactory().GetProductTemplate(cid.CHEATING_RADIATOR);
+            radiator.Attributes["EffectiveArea"].SetValue<object[]>(new object[] { new CEffectiveArea { Width = 600, Height = 500, Area = 0.3f } });
+            radiator.EffectiveAreas = radiator.EffectiveAreaArrayToList();
+
+            radiator.EffectiveAreas.Clear();
+            radiator.EffectiveAreaListToArray();
+
+            Assert.Empty(radiator.EffectiveAreaArrayToList());
         }
 
         [Fact]

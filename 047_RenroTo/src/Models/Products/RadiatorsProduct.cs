@@ -339,9 +339,9 @@ namespace RenroTo.Models.Products
 
         public void EffectiveAreaListToArray()
         {
-            // With an empty list the stored array is left unchanged, so removing the last area is
-            // never saved. A null list throws here.
-            if (this.EffectiveAreas.Count > 0)
+            // An empty list stores an empty array, so removing the last area is saved. A null list
+            // was never read into, so the stored array is left unchanged.
+            if (this.EffectiveAreas != null)
             {
                 List<CEffectiveArea> cEffectiveAreaList = new List<CEffectiveArea>();
                 foreach (Models.OverridedMagiQpd.EffectiveArea effectiveArea in this.EffectiveAreas)
