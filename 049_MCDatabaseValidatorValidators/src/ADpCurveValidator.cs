@@ -163,8 +163,8 @@ namespace MCDatabaseValidator.Validators
         {
             // dynamic pressure formula: ρ*v^2/2
             var errorMessage = ErrorMessage.NoErrors;
-            // Area stays 0 without dimension data or a positive d1; velocity is then Infinity and
-            // any finite Dp fails, or NaN for Qv 0, which passes.
+            // Area stays 0 without dimension data or a positive d1; no velocity can then be worked
+            // out, so the Dp check is skipped and no error is raised.
             var d2 = 0.0; var d1 = 0.0; var area = 0.0;
 
             if (airDeviceDimData != null)
@@ -188,7 +188,7 @@ namespace MCDatabaseValidator.Validators
             var velocity = (adpCurves.Qv / 1000.0) / area;
             var dynamicPressure = 0.6f * Math.Pow(velocity, 2);
 
-            if (adpCurves.Dp < dynamicPressure)
+            if (area > 0 && adpCurves.Dp < dynamicPressure)
             {
                 errorMessage = ErrorMessage.StaticPressureMustBeLargerThanDynamic;
             }

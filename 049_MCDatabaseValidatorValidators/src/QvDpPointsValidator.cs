@@ -229,12 +229,12 @@ namespace MCDatabaseValidator.Validators
             }
 
             // Qv is divided by 1000 before dividing by the area; 80 over 0.08 m2 gives 1.0. With
-            // area at 0 the double division gives infinity, or NaN for Qv 0, and then only the
-            // infinity case fails the Dp check.
+            // area at 0 no velocity can be worked out, so the Dp check is skipped and no error is
+            // raised.
             double velocity = (qvdpPoints.Qv / 1000d) / area;
 
             double pressureResult = 0.6f * Math.Pow(velocity, 2);
-            if (qvdpPoints.Dp < pressureResult)
+            if (area > 0 && qvdpPoints.Dp < pressureResult)
                 errorMessage = ErrorMessage.StaticPressureMustBeLargerThanDynamic;
 
             return new ValidationItem(ValidationTarget.StaticPressure, "")

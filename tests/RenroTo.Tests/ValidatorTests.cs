@@ -54,6 +54,20 @@ namespace RenroTo.Tests
         }
 
         [Fact]
+        public void A_flow_based_static_pressure_check_without_device_dimensions_raises_no_error()
+        {
+            var points = new List<QvDpPoints>
+            {
+                new QvDpPoints { Qv = 50, Dp = 20 },
+                new QvDpPoints { Qv = 100, Dp = 40 },
+            };
+
+            List<ValidationItem> items = QvDpPointsValidator.ValidateQvDpPoints(points, null, true, true, true);
+
+            Assert.DoesNotContain(items, i => i.ValidationTarget == ValidationTarget.StaticPressure);
+        }
+
+        [Fact]
         public void A_fan_curve_with_one_speed_and_a_blank_row_is_asked_for_a_second_speed_on_its_rows()
         {
             List<QvDpPointsGeneral> curve = FanCurve(300).Take(3).ToList();
