@@ -80,8 +80,9 @@ namespace MCDatabaseExcelTransferManager
         /// Scalar values are converted to strings. List&lt;string&gt;, List&lt;Int16&gt; and
         /// List&lt;Single&gt; are returned as lists so that WriteObjects writes one element per
         /// row. List&lt;byte&gt;, List&lt;Int64&gt;, List&lt;Double&gt; and string[] are joined
-        /// with no separator, so [1, 2] becomes "12". Object and Object[] values are passed through
-        /// for expansion into sub-columns.
+        /// with ';' in the current culture, so [1, 2] becomes "1;2", which the import splits and
+        /// parses back. Object and Object[] values are passed through for expansion into
+        /// sub-columns.
         /// </summary>
         private Dictionary<Type, Func<ProductAttribute, object>> BaseElementReadDictionary
         {
@@ -96,7 +97,10 @@ namespace MCDatabaseExcelTransferManager
                         listAttributes.ForEach((x) =>
                         {
                             if (x != null)
+                            {
+                                if (sb.Length > 0) sb.Append(';');
                                 sb.Append(x.ToString());
+                            }
                         });
                         return sb.ToString();
                     }},{typeof(List<String>), (attribute) =>
@@ -114,6 +118,7 @@ namespace MCDatabaseExcelTransferManager
                         var listAttributes = attribute.GetValue<List<byte>>();
                         listAttributes.ForEach((x) =>
                         {
+                            if (sb.Length > 0) sb.Append(';');
                             sb.Append(x.ToString());
                         });
                         return sb.ToString();
@@ -132,6 +137,7 @@ namespace MCDatabaseExcelTransferManager
                         var listAttributes = attribute.GetValue<List<Int64>>();
                         listAttributes.ForEach((x) =>
                         {
+                            if (sb.Length > 0) sb.Append(';');
                             sb.Append(x.ToString());
                         });
                         return sb.ToString();
@@ -147,6 +153,7 @@ namespace MCDatabaseExcelTransferManager
                         var listAttributes = attribute.GetValue<List<Double>>();
                         listAttributes.ForEach((x) =>
                         {
+                            if (sb.Length > 0) sb.Append(';');
                             sb.Append(x.ToString());
                         });
                         return sb.ToString();

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using MCDatabaseExcelTransferManager;
 using MCDatabaseExcelTransferManager.TransferModels;
 using OfficeOpenXml;
@@ -112,6 +113,22 @@ namespace RenroTo.Tests
             int exponentColumn = sheet.Cells[2, 1, 2, sheet.Dimension.End.Column].First(c => c.Text == "qpdAirDpExponent").Start.Column;
             int row = sheet.Cells[sheet.Dimension.Address].First(c => c.Text == "SD-125").Start.Row;
             Assert.Equal("0.5", sheet.Cells[row, exponentColumn].Text);
+        }
+
+        [Fact]
+        public void A_list_of_several_numbers_is_exported_as_text_the_import_reads_back_to_the_same_numbers()
+        {
+            Product pump = new ProductFactory().GetProductTemplate(cid.CPUMP);
+            ProductAttribute keys = pump.Attributes["subLanguageKeys"];
+            keys.SetValue(new List<long> { 12, 3 });
+            var readers = (Dictionary<Type, Func<ProductAttribute, object>>)typeof(ExportManager)
+                .GetProperty("BaseElementReadDictionary", BindingFlags.NonPublic | BindingFlags.Instance)
+                .GetValue(new ExportManager(new Dictionary<string, string>(), "Sample"));
+
+            string cellText = (string)readers[keys.Type](keys);
+            Assert.True(keys.SetValueAccordingToType(cellText));
+
+            Assert.Equal(new long[] { 12, 3 }, keys.GetValue<List<long>>());
         }
 
         [Fact]
