@@ -256,8 +256,8 @@ namespace RenroTo.Models.Products
                 this.TryGetAttribute(CommonUtils.GetName<Mcr_Params_db>(Mcr_Params_db.Key), out paramsAttribute);
                 if (paramsAttribute != null && paramsAttribute.GetValue<List<float>>() != null)
                 {
-                    // The layout after the flag is triplets of height, FiiN and N. The loop bound
-                    // skips the last triplet: with Count 7 (flag plus two triplets) only i=1 is
+                    // The layout after the flag is triplets of height, FiiN and N. The loop reads
+                    // every whole triplet: with Count 7 (flag plus two triplets) i=1 and i=4 are
                     // read.
                     for (int i = 1; i <= paramsAttribute.GetValue<List<float>>().Count - 3; i += 3)
                     {
