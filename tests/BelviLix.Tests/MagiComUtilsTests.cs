@@ -42,6 +42,18 @@ namespace BelviLix.Tests
         }
     }
 
+    /// <summary>Reads a part attribute through MagiComUtils without checking that the add-on runs, and prints the result and the last error.</summary>
+    public static class UncheckedAttributeCommand
+    {
+        [CommandMethod("TESTUNCHECKEDATTRIBUTE")]
+        public static void UncheckedAttribute()
+        {
+            var magiCom = MagiComUtils.GetMagiComUtilsInstance();
+            var editor = Autodesk.AutoCAD.ApplicationServices.Application.DocumentManager.MdiActiveDocument.Editor;
+            editor.WriteMessage("\nread " + magiCom.GetPartAttribute("1", "/Part/Function/Name", "none") + " error " + magiCom.GetLastError() + "\n");
+        }
+    }
+
     public class MagiComUtilsTests
     {
         [Fact]
@@ -54,6 +66,15 @@ namespace BelviLix.Tests
 
             // Without the add-on nothing is placed and the wrapper tells why.
             Assert.Contains("not placed: BelviLix is not loaded", Host.Run(new[] { "BelviLix.Tests.dll" }, "TESTPLACESTUB"));
+        }
+
+        [Fact]
+        public void AttributeCallsWithoutTheAddOnFailWithoutCallingIt()
+        {
+            // The add-on is not offered, so the wrapper reports failure: the read gives the default
+            // and the last error says why.
+            var output = Host.Run(new[] { "BelviLix.Tests.dll" }, "TESTUNCHECKEDATTRIBUTE");
+            Assert.Contains("read none error BelviLix is not loaded", output);
         }
 
         [Fact]

@@ -120,8 +120,8 @@ namespace BelviLix.Plugins.MagiCOM
 		}
 
 		/// <summary>
-		/// Unlike GetVersion, this does not return early when unloaded, so the server call runs
-		/// even if CheckLoaded failed.
+		/// When unloaded this returns the "not loaded" message CheckLoaded leaves in the call
+		/// string, without calling the server.
 		/// </summary>
 		public string GetLastError()
 		{
@@ -129,7 +129,11 @@ namespace BelviLix.Plugins.MagiCOM
 			// lock on the same thread.
 			lock (mLockObject)
 			{
-				CheckLoaded();
+				if (!CheckLoaded())
+				{
+					return mCallTrackerStr;
+				}
+
 				return mMc.getLastError();
 			}
 		}
@@ -138,8 +142,8 @@ namespace BelviLix.Plugins.MagiCOM
 		{
 			lock (mLockObject)
 			{
-				// The only wrapper that returns 0 early when the server is absent; the other
-				// wrappers call the server even if the check fails.
+				// Returns 0 early when the server is absent; the other int wrappers return -1 and
+				// leave their out values at the preset ones, without calling the server.
 				if (!CheckLoaded())
 				{
 					return 0;
@@ -161,13 +165,16 @@ namespace BelviLix.Plugins.MagiCOM
 
 		public int GetPartAtt(string partHandle, string attName, out string attrValue)
 		{
-			// Out values are preset so they have a defined value before the server call fills
-			// them.
+			// Out values are preset so they have a defined value when the server is not loaded
+			// and before the server call fills them.
 			attrValue = "";
 
 			lock (mLockObject)
 			{
-				CheckLoaded();
+				if (!CheckLoaded())
+				{
+					return -1;
+				}
 
 				int ret = mMc.getPartAtt(partHandle, attName, out attrValue);
 
@@ -189,7 +196,10 @@ namespace BelviLix.Plugins.MagiCOM
 		{
 			lock (mLockObject)
 			{
-				CheckLoaded();
+				if (!CheckLoaded())
+				{
+					return -1;
+				}
 				int ret = mMc.setPartAtt(partHandle, attName, attrValue);
 
 				if (mTrackCalls || mLogErrors || mLogEverything)
@@ -212,7 +222,10 @@ namespace BelviLix.Plugins.MagiCOM
 
 			lock (mLockObject)
 			{
-				CheckLoaded();
+				if (!CheckLoaded())
+				{
+					return -1;
+				}
 				int ret = mMc.getPartAttPoint(partHandle, attName, out x, out y, out z);
 
 				if (mTrackCalls || mLogErrors || mLogEverything)
@@ -232,7 +245,10 @@ namespace BelviLix.Plugins.MagiCOM
 
 			lock (mLockObject)
 			{
-				CheckLoaded();
+				if (!CheckLoaded())
+				{
+					return -1;
+				}
 				int ret = mMc.setPartAttPoint(partHandle, attName, x, y, z);
 
 				if (mTrackCalls || mLogErrors || mLogEverything)
@@ -252,7 +268,10 @@ namespace BelviLix.Plugins.MagiCOM
 			attrValue = 0.0;
 			lock (mLockObject)
 			{
-				CheckLoaded();
+				if (!CheckLoaded())
+				{
+					return -1;
+				}
 				int ret = mMc.getPartAttDouble(partHandle, attName, out attrValue);
 
 				if (mTrackCalls || mLogErrors || mLogEverything)
@@ -271,7 +290,10 @@ namespace BelviLix.Plugins.MagiCOM
 		{
 			lock (mLockObject)
 			{
-				CheckLoaded();
+				if (!CheckLoaded())
+				{
+					return -1;
+				}
 				int ret = mMc.setPartAttDouble(partHandle, attName, attrValue);
 
 				if (mTrackCalls || mLogErrors || mLogEverything)
@@ -292,7 +314,10 @@ namespace BelviLix.Plugins.MagiCOM
 
 			lock (mLockObject)
 			{
-				CheckLoaded();
+				if (!CheckLoaded())
+				{
+					return -1;
+				}
 				int ret = mMc.createPart(xmlParams, out partHandle);
 
 				if (mTrackCalls || mLogErrors || mLogEverything)
@@ -313,7 +338,10 @@ namespace BelviLix.Plugins.MagiCOM
 
 			lock (mLockObject)
 			{
-				CheckLoaded();
+				if (!CheckLoaded())
+				{
+					return -1;
+				}
 				int ret = mMc.selectPart(xmlParams, out handleList);
 
 				if (mTrackCalls || mLogErrors || mLogEverything)
@@ -334,7 +362,10 @@ namespace BelviLix.Plugins.MagiCOM
 
 			lock (mLockObject)
 			{
-				CheckLoaded();
+				if (!CheckLoaded())
+				{
+					return -1;
+				}
 				int ret = mMc.createConnectionStub(xmlParams, out partHandle);
 
 				if (mTrackCalls || mLogErrors || mLogEverything)
@@ -353,7 +384,10 @@ namespace BelviLix.Plugins.MagiCOM
 		{
 			lock (mLockObject)
 			{
-				CheckLoaded();
+				if (!CheckLoaded())
+				{
+					return -1;
+				}
 				int ret = mMc.setBinVariableSize(index, sizeInBytes);
 
 				if (mTrackCalls || mLogErrors || mLogEverything)
@@ -372,7 +406,10 @@ namespace BelviLix.Plugins.MagiCOM
 		{
 			lock (mLockObject)
 			{
-				CheckLoaded();
+				if (!CheckLoaded())
+				{
+					return -1;
+				}
 				int ret = mMc.setBinVariableData(index, offsetInBytes, hexData);
 
 				if (mTrackCalls || mLogErrors || mLogEverything)
@@ -394,7 +431,10 @@ namespace BelviLix.Plugins.MagiCOM
 		{
 			lock (mLockObject)
 			{
-				CheckLoaded();
+				if (!CheckLoaded())
+				{
+					return -1;
+				}
 				int ret = mMc.freeBinVariable(index);
 
 				if (mTrackCalls || mLogErrors || mLogEverything)
@@ -413,7 +453,10 @@ namespace BelviLix.Plugins.MagiCOM
 		{
 			lock (mLockObject)
 			{
-				CheckLoaded();
+				if (!CheckLoaded())
+				{
+					return -1;
+				}
 				int ret = mMc.manageProductData(xmlParams);
 
 				if (mTrackCalls || mLogErrors || mLogEverything)
@@ -432,7 +475,10 @@ namespace BelviLix.Plugins.MagiCOM
 		{
 			lock (mLockObject)
 			{
-				CheckLoaded();
+				if (!CheckLoaded())
+				{
+					return -1;
+				}
 				int ret = mMc.erasePart(xmlParams);
 
 				if (mTrackCalls || mLogErrors || mLogEverything)
@@ -451,7 +497,10 @@ namespace BelviLix.Plugins.MagiCOM
 		{
 			lock (mLockObject)
 			{
-				CheckLoaded();
+				if (!CheckLoaded())
+				{
+					return -1;
+				}
 				int ret = mMc.movePart(xmlParams);
 
 				if (mTrackCalls || mLogErrors || mLogEverything)
@@ -472,7 +521,10 @@ namespace BelviLix.Plugins.MagiCOM
 
 			lock (mLockObject)
 			{
-				CheckLoaded();
+				if (!CheckLoaded())
+				{
+					return -1;
+				}
 				int ret = mMc.manageCalculationDatabase(xmlParams, out xmlResults);
 
 				if (mTrackCalls || mLogErrors || mLogEverything)
@@ -491,7 +543,10 @@ namespace BelviLix.Plugins.MagiCOM
 		{
 			lock (mLockObject)
 			{
-				CheckLoaded();
+				if (!CheckLoaded())
+				{
+					return -1;
+				}
 				int ret = mMc.selectProduct(xmlParams);
 
 				if (mTrackCalls || mLogErrors || mLogEverything)
@@ -510,7 +565,10 @@ namespace BelviLix.Plugins.MagiCOM
 		{
 			lock (mLockObject)
 			{
-				CheckLoaded();
+				if (!CheckLoaded())
+				{
+					return -1;
+				}
 				int ret = mMc.calculate(xmlParams);
 
 				if (mTrackCalls || mLogErrors || mLogEverything)
@@ -527,11 +585,16 @@ namespace BelviLix.Plugins.MagiCOM
 
 		public int GetDatasetStreamAsBase64(out string datasetQpdStreamBase64)
 		{
+			datasetQpdStreamBase64 = "";
+
 			lock (mLockObject)
 			{
 				// Checks for the newer interface, which only exists when the running server
 				// supports API 202107.
-				CheckLoaded(202107);
+				if (!CheckLoaded(202107))
+				{
+					return -1;
+				}
 				int ret = mMc202107.getProductQpdStreamAsBase64(out datasetQpdStreamBase64);
 
 				if (mTrackCalls || mLogErrors || mLogEverything)
