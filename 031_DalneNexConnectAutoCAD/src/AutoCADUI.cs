@@ -378,11 +378,14 @@ namespace DalneNex.Connect.AutoCAD
             }
 
             // The patterns are joined into one alternation, so an item is hidden if any single
-            // pattern matches its Name.
+            // pattern matches its Id, or its Name when it has no Id (a button's row copy carries
+            // the suffix in its Id, a split button's row copy in its Name). The copies sit inside
+            // the row panels ApplyStacks added to the panel, so the rows' items are searched.
             string regex = string.Join("|", regexList);
             if (!string.IsNullOrEmpty(regex))
             {
-                foreach (RibbonItem item in panel.Source.Items.Where(item => item.Name != null && Regex.IsMatch(item.Name, regex)))
+                foreach (RibbonItem item in panel.Source.Items.OfType<RibbonRowPanel>().SelectMany(row => row.Items)
+                    .Where(item => (item.Id ?? item.Name) != null && Regex.IsMatch(item.Id ?? item.Name, regex)))
                 {
                     item.IsEnabled = false;
                     item.IsVisible = false;
