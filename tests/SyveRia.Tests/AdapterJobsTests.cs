@@ -10,6 +10,8 @@ using RadiatorConnections.BL.Models.Parameters;
 using RadiatorConnections.BL.Models.Results;
 using SyveRia.Adapter.Services;
 using SyveRia.Services;
+using UnderfloorHeating.BL.Interfaces;
+using UnderfloorHeating.Common.Models;
 using Xunit;
 using static SyveRia.Tests.AdapterHost;
 using AutoRouterRoom = SyveRia.Models.AutoRouterRoom;
@@ -146,6 +148,38 @@ namespace SyveRia.Tests
                 foreach (var (points, route) in legacyRoutes.Zip(solution.Routes, (p, r) => (p, r)))
                     Assert.Equal(points.Select(p => (p.X, p.Y, p.Z)), route.Segments.Select(s => (s.Start.Position.X, s.Start.Position.Y, s.Start.Position.Z)));
             }
+        }
+
+        [Fact]
+        public void Whole_room_underfloor_search_with_a_half_second_budget_still_fills_the_room()
+        {
+            // The whole-room setting with the experimental version off runs 045's deployed search,
+            // whose iteration budget comes from MaxTimeMs; the wall clock (UserTimeOutMs) is left
+            // wide so only that budget bounds it.
+            var parameters = new BranchAndBoundRouteParameters
+            {
+                Room = new AutoRouterRoom { Area = new Polygon2D(new Point2D(0, 0), new Point2D(1200, 0), new Point2D(1200, 1000), new Point2D(0, 1000)) },
+                Obstacles = new List<SyveRia.Models.Obstacle>(),
+                ExternalWalls = new List<ExternalWall>(),
+                StartPoint = new Point2D(100, 100),
+                EnteringPoint = new Point2D(0, 100),
+                PipeDistance = 200,
+                DistanceFromWall = 100,
+                MaxTimeMs = 500,
+                UserTimeOutMs = 60000,
+                MaxEmptyAreaPercentage = 0,
+                RouterSetting = RouterSetting.TopUnderfloorHeating,
+                FlagUseExperimentalVersion = false,
+                PostProcessOperations = UnderfloorHeating.Common.Enums.RoutePostProcessOperations.None,
+            };
+
+            var result = BelviLix.AutoDesign.Common.Services.DIContainer.Instance.Resolve<IBranchAndBoundRouter>().Route(parameters);
+
+            // The best loop found runs through every free cell of the grid the router built, not just the
+            // first steps from the start (the engine may fall short by its 0.05 m2 tolerance: one cell).
+            var available = parameters.Grid.GetAvailableCells();
+            var cells = result.GridRoutes.Max(r => r.GridPath.Select(c => parameters.Grid.GetNearestCell(c.Point.Value)).Distinct().Count());
+            Assert.True(cells >= available.Count - 1, $"{cells} of {available.Count} cells");
         }
 
         private static AutoRouterRoom SquareRoom(string name, double x0, double x1) => new AutoRouterRoom

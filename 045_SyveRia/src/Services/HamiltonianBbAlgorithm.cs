@@ -657,10 +657,10 @@ namespace SyveRia.Services
             var deepSearchOn = false;
 
             var userTimeOutMs = Math.Max(0, this._data.UserTimeOutMs);
-            // Integer division truncates before scaling: MaxTimeMs 3000 gives 3000/1000*2500 =
-            // 7500 iterations, while 999 gives 0 and the while loop runs only once because
-            // withinIterationBudget turns false after the first pass.
-            var benchmarkMaxTimeIters = Math.Min(this._data.MaxTimeMs, 5000) / 1000 * 2500;
+            // 2500 iterations per second of MaxTimeMs (capped at 5 s), scaled before dividing so a
+            // budget below one second keeps its share: 3000 gives 7500 iterations and 500 gives
+            // 1250.
+            var benchmarkMaxTimeIters = Math.Min(this._data.MaxTimeMs, 5000) * 2500 / 1000;
 
             var fullCells = new List<Int2>(cells);
 
