@@ -11,7 +11,9 @@ using RadiatorConnections.BL.Models.Results;
 using SyveRia.Adapter.Services;
 using SyveRia.Services;
 using UnderfloorHeating.BL.Interfaces;
+using UnderfloorHeating.Common.Interfaces;
 using UnderfloorHeating.Common.Models;
+using UnderfloorHeating.Common.Models.Grid;
 using Xunit;
 using static SyveRia.Tests.AdapterHost;
 using AutoRouterRoom = SyveRia.Models.AutoRouterRoom;
@@ -180,6 +182,26 @@ namespace SyveRia.Tests
             var available = parameters.Grid.GetAvailableCells();
             var cells = result.GridRoutes.Max(r => r.GridPath.Select(c => parameters.Grid.GetNearestCell(c.Point.Value)).Distinct().Count());
             Assert.True(cells >= available.Count - 1, $"{cells} of {available.Count} cells");
+        }
+
+        [Fact]
+        public void Underfloor_area_grid_puts_a_cold_cells_neighbours_just_below_and_just_above_east_in_its_east_slot()
+        {
+            // The area grid the experimental router walks, built as the routing library builds it: a
+            // 300 mm cold band of 100 mm cells along the external (left) wall, 200 mm cells beyond it.
+            var services = BelviLix.AutoDesign.Common.Services.DIContainer.Instance;
+            var grid = new AreaGrid2D(services.Resolve<SyveRia.Interfaces.IRoomGeometryService>(), services.Resolve<ICellAreaAndInterConnectionsService>());
+            var room = new AutoRouterRoom { Area = new Polygon2D(new Point2D(0, 0), new Point2D(2000, 0), new Point2D(2000, 1600), new Point2D(0, 1600)) };
+            var wall = new ExternalWall { InnerLine = new Line2D(new Point2D(0, 0), new Point2D(0, 1600)) };
+            var user = new SyveRia.Models.UserParameters { PipeDistance = 200, ThickerPipeDistance = 100, ThickerPipingNearExternalWall = true, ColdAreaDistance = 300, DistanceFromWall = 100 };
+
+            grid.BuildGrid(room, new List<SyveRia.Models.Obstacle>(), new List<ExternalWall> { wall }, new Point2D(300, 100), new Point2D(0, 100), user, new SyveRia.Models.RoutingParameters());
+
+            // From the cold cell at (200, 400) the cells at (500, 300) and (500, 500) lie 18.4 degrees
+            // below and above east (341.6 and 18.4): both are nearest to the 0 key.
+            var cold = grid.FreeAreaCells.Single(c => c.Point.Value == new Point2D(200, 400));
+            Assert.True(cold.IsInColdArea);
+            Assert.Equal(new[] { (500d, 300d), (500d, 500d) }, cold.NeighborCells[0].Select(c => (c.Point.Value.X, c.Point.Value.Y)).OrderBy(p => p.Item2));
         }
 
         private static AutoRouterRoom SquareRoom(string name, double x0, double x1) => new AutoRouterRoom

@@ -86,14 +86,14 @@ namespace SyveRia.Models.Grid
 		}
 
 		/// <summary>
-		/// Maps an angle to the nearest stored key, e.g. -50 becomes 310 and then 315. Angles near
-		/// 360 map to 315, not 0.
+		/// Maps an angle to the nearest stored key around the circle, e.g. -50 becomes 310 and then
+		/// 315, and 350 maps to 0 (10 away across 360), not 315.
 		/// </summary>
 		public double GetClosestKeyNeighborTo(double angle)
 		{
 			if (angle < 0)
 				angle = angle + 360;
-			return NeighborCells.OrderBy(_elem => Math.Abs(_elem.Key - angle)).First().Key;
+			return NeighborCells.OrderBy(_elem => Math.Min(Math.Abs(_elem.Key - angle), 360 - Math.Abs(_elem.Key - angle))).First().Key;
 		}
 
 		public void UpdateCellBox()
