@@ -9,6 +9,7 @@ using MathNet.Spatial.Euclidean;
 using RadiatorConnections.BL.Models.Parameters;
 using RadiatorConnections.BL.Models.Results;
 using SyveRia.Adapter.Services;
+using SyveRia.Extensions;
 using SyveRia.Services;
 using UnderfloorHeating.BL.Interfaces;
 using UnderfloorHeating.Common.Interfaces;
@@ -220,6 +221,27 @@ namespace SyveRia.Tests
 
             var segment = Assert.Single(Assert.Single(roomPaths).ReferenceSegments);
             Assert.Equal((new Point3D(0, 500, 0), new Point3D(1000, 500, 0)), (segment.StartPoint, segment.EndPoint));
+        }
+
+        [Fact]
+        public void Reflection_clone_of_a_space_copies_its_room_list_and_the_rooms_points()
+        {
+            var shared = SquareRoom("A", 0, 1000);
+            var space = new SyveRia.Models.AutoRouterSpace { Rooms = new List<AutoRouterRoom> { shared, shared, SquareRoom("B", -1000, 0) } };
+
+            var clone = space.SyveRiaClone();
+            ((List<AutoRouterRoom>)clone.Rooms).Add(SquareRoom("C", 1000, 2000));
+            clone.Rooms.First().AreaPoints[0].X = 500;
+
+            // The original keeps its three rooms and their points; the clone's rooms are copies, and the
+            // room listed twice is still one room there.
+            Assert.Equal(new[] { "A", "A", "B" }, space.Rooms.Select(r => r.Name));
+            Assert.Equal(0, shared.AreaPoints[0].X);
+            var rooms = clone.Rooms.ToList();
+            Assert.Equal(new[] { "A", "A", "B", "C" }, rooms.Select(r => r.Name));
+            Assert.NotSame(shared, rooms[0]);
+            Assert.Same(rooms[0], rooms[1]);
+            Assert.Equal(1000, rooms[0].AreaPoints[1].X);
         }
 
         [Fact]

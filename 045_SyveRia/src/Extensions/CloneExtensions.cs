@@ -56,8 +56,8 @@ namespace SyveRia.Extensions
 
                 if (original == null) return null;
                 
-                // Value types and System types are shared, not copied, so strings and collections
-                // from System are not cloned.
+                // Value types and System types other than collections are shared, not copied, so
+                // strings stay shared while lists, arrays and dictionaries are cloned.
                 if (ShouldReturnOriginal(type, original)) return original;
 
                 if (clones == null) clones = new Dictionary<object, object>();
@@ -66,11 +66,19 @@ namespace SyveRia.Extensions
                 // forever.
                 if (clones.ContainsKey(original)) return clones[original];
 
-                var clone = ConstructType(type);
+                // An array has no constructor and no fields holding its elements, so it is copied
+                // whole.
+                var clone = type.IsArray ? ((Array) original).Clone() : ConstructType(type);
 
                 // Registered before copying fields so a cycle back to original resolves to this
                 // clone.
                 clones.Add(original, clone);
+
+                // Reference elements of an array are then cloned in turn; value elements were
+                // copied with it.
+                if (clone is Array array && !type.GetElementType().IsValueType)
+                    for (var i = 0; i < array.Length; i++)
+                        array.SetValue(DeepCloneObject(array.GetValue(i), array.GetValue(i)?.GetType(), clones), i);
 
                 // Fields declared on this type and on each of its base classes are read, private
                 // ones included.
@@ -112,6 +120,9 @@ namespace SyveRia.Extensions
             // Value types are returned as is since boxing already copies them; reference fields
             // inside structs stay shared.
             if (type.IsPrimitive || type.IsEnum || type.IsValueType) return true;
+            // Collections (arrays included, whatever their namespace) are cloned; a string, though
+            // enumerable, is immutable and shared.
+            if (original is System.Collections.IEnumerable && !(original is string)) return false;
             // A type with no namespace makes Namespace null and throws here, which the caller
             // turns into a null clone.
             if (type.Namespace.StartsWith("System.Reflection")) return true;
