@@ -9,7 +9,12 @@ using MathNet.Spatial.Euclidean;
 using RadiatorConnections.BL.Models.Parameters;
 using RadiatorConnections.BL.Models.Results;
 using SyveRia.Adapter.Services;
+using SyveRia.Extensions;
 using SyveRia.Services;
+using UnderfloorHeating.BL.Interfaces;
+using UnderfloorHeating.Common.Interfaces;
+using UnderfloorHeating.Common.Models;
+using UnderfloorHeating.Common.Models.Grid;
 using Xunit;
 using static SyveRia.Tests.AdapterHost;
 using AutoRouterRoom = SyveRia.Models.AutoRouterRoom;
@@ -148,6 +153,58 @@ namespace SyveRia.Tests
             }
         }
 
+        [Fact]
+        public void Whole_room_underfloor_search_with_a_half_second_budget_still_fills_the_room()
+        {
+            // The whole-room setting with the experimental version off runs 045's deployed search,
+            // whose iteration budget comes from MaxTimeMs; the wall clock (UserTimeOutMs) is left
+            // wide so only that budget bounds it.
+            var parameters = new BranchAndBoundRouteParameters
+            {
+                Room = new AutoRouterRoom { Area = new Polygon2D(new Point2D(0, 0), new Point2D(1200, 0), new Point2D(1200, 1000), new Point2D(0, 1000)) },
+                Obstacles = new List<SyveRia.Models.Obstacle>(),
+                ExternalWalls = new List<ExternalWall>(),
+                StartPoint = new Point2D(100, 100),
+                EnteringPoint = new Point2D(0, 100),
+                PipeDistance = 200,
+                DistanceFromWall = 100,
+                MaxTimeMs = 500,
+                UserTimeOutMs = 60000,
+                MaxEmptyAreaPercentage = 0,
+                RouterSetting = RouterSetting.TopUnderfloorHeating,
+                FlagUseExperimentalVersion = false,
+                PostProcessOperations = UnderfloorHeating.Common.Enums.RoutePostProcessOperations.None,
+            };
+
+            var result = BelviLix.AutoDesign.Common.Services.DIContainer.Instance.Resolve<IBranchAndBoundRouter>().Route(parameters);
+
+            // The best loop found runs through every free cell of the grid the router built, not just the
+            // first steps from the start (the engine may fall short by its 0.05 m2 tolerance: one cell).
+            var available = parameters.Grid.GetAvailableCells();
+            var cells = result.GridRoutes.Max(r => r.GridPath.Select(c => parameters.Grid.GetNearestCell(c.Point.Value)).Distinct().Count());
+            Assert.True(cells >= available.Count - 1, $"{cells} of {available.Count} cells");
+        }
+
+        [Fact]
+        public void Underfloor_area_grid_puts_a_cold_cells_neighbours_just_below_and_just_above_east_in_its_east_slot()
+        {
+            // The area grid the experimental router walks, built as the routing library builds it: a
+            // 300 mm cold band of 100 mm cells along the external (left) wall, 200 mm cells beyond it.
+            var services = BelviLix.AutoDesign.Common.Services.DIContainer.Instance;
+            var grid = new AreaGrid2D(services.Resolve<SyveRia.Interfaces.IRoomGeometryService>(), services.Resolve<ICellAreaAndInterConnectionsService>());
+            var room = new AutoRouterRoom { Area = new Polygon2D(new Point2D(0, 0), new Point2D(2000, 0), new Point2D(2000, 1600), new Point2D(0, 1600)) };
+            var wall = new ExternalWall { InnerLine = new Line2D(new Point2D(0, 0), new Point2D(0, 1600)) };
+            var user = new SyveRia.Models.UserParameters { PipeDistance = 200, ThickerPipeDistance = 100, ThickerPipingNearExternalWall = true, ColdAreaDistance = 300, DistanceFromWall = 100 };
+
+            grid.BuildGrid(room, new List<SyveRia.Models.Obstacle>(), new List<ExternalWall> { wall }, new Point2D(300, 100), new Point2D(0, 100), user, new SyveRia.Models.RoutingParameters());
+
+            // From the cold cell at (200, 400) the cells at (500, 300) and (500, 500) lie 18.4 degrees
+            // below and above east (341.6 and 18.4): both are nearest to the 0 key.
+            var cold = grid.FreeAreaCells.Single(c => c.Point.Value == new Point2D(200, 400));
+            Assert.True(cold.IsInColdArea);
+            Assert.Equal(new[] { (500d, 300d), (500d, 500d) }, cold.NeighborCells[0].Select(c => (c.Point.Value.X, c.Point.Value.Y)).OrderBy(p => p.Item2));
+        }
+
         private static AutoRouterRoom SquareRoom(string name, double x0, double x1) => new AutoRouterRoom
         {
             Name = name,
@@ -164,6 +221,27 @@ namespace SyveRia.Tests
 
             var segment = Assert.Single(Assert.Single(roomPaths).ReferenceSegments);
             Assert.Equal((new Point3D(0, 500, 0), new Point3D(1000, 500, 0)), (segment.StartPoint, segment.EndPoint));
+        }
+
+        [Fact]
+        public void Reflection_clone_of_a_space_copies_its_room_list_and_the_rooms_points()
+        {
+            var shared = SquareRoom("A", 0, 1000);
+            var space = new SyveRia.Models.AutoRouterSpace { Rooms = new List<AutoRouterRoom> { shared, shared, SquareRoom("B", -1000, 0) } };
+
+            var clone = space.SyveRiaClone();
+            ((List<AutoRouterRoom>)clone.Rooms).Add(SquareRoom("C", 1000, 2000));
+            clone.Rooms.First().AreaPoints[0].X = 500;
+
+            // The original keeps its three rooms and their points; the clone's rooms are copies, and the
+            // room listed twice is still one room there.
+            Assert.Equal(new[] { "A", "A", "B" }, space.Rooms.Select(r => r.Name));
+            Assert.Equal(0, shared.AreaPoints[0].X);
+            var rooms = clone.Rooms.ToList();
+            Assert.Equal(new[] { "A", "A", "B", "C" }, rooms.Select(r => r.Name));
+            Assert.NotSame(shared, rooms[0]);
+            Assert.Same(rooms[0], rooms[1]);
+            Assert.Equal(1000, rooms[0].AreaPoints[1].X);
         }
 
         [Fact]
