@@ -461,7 +461,7 @@ namespace UnderfloorHeating.Common.Models.Grid
 
                             var flag_add_new_neighbor = false;
                             // Within one direction slot, a nearer cell at a similar angle (less
-                            // than minAngle apart) replaces the farther one. An equally far cell,
+                            // than minAngle apart around the circle) replaces the farther one. An equally far cell,
                             // or one at a clearly different angle, is added next to it.
                             if (cCell.NeighborCells[closestRadius] != null)
                             {
@@ -471,13 +471,15 @@ namespace UnderfloorHeating.Common.Models.Grid
                                 {
                                     var pre_dist = _n_c.Point.Value.DistanceTo(cCell.Point.Value);
                                     var pre_angle = CommonFunctions.GetAngleOfUnitVector((cCell.Point.Value.VectorTo(_n_c.Point.Value)).Normalize());
+                                    // Angles are compared around the circle, so 350 and 5 are 15 apart.
+                                    var angle_diff = Math.Min(Math.Abs(pre_angle - n_angle), 360 - Math.Abs(pre_angle - n_angle));
 
-                                    if (n_d < pre_dist && (Math.Abs(pre_angle - n_angle) < minAngle))
+                                    if (n_d < pre_dist && (angle_diff < minAngle))
                                     {
                                         removingCells.Add(_n_c);
                                         flag_add_new_neighbor = true;
                                     }
-                                    else if ((n_d == pre_dist) || (Math.Abs(pre_angle - n_angle) >= minAngle))
+                                    else if ((n_d == pre_dist) || (angle_diff >= minAngle))
                                     {
                                         flag_add_new_neighbor = true;
                                     }
